@@ -1,0 +1,63 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+namespace Branelor.Multiwell.Utilities
+{
+    /// <summary>
+    /// Awaitable manual-reset event whose tasks complete with true on Set() or false when a
+    /// WaitAsync timeout fires first.
+    /// </summary>
+    public class AsyncManualResetEvent : IDisposable
+    {
+        volatile TaskCompletionSource<bool> tcs = new TaskCompletionSource<bool>();
+
+        private Timer timer;
+
+        public Task<bool> WaitAsync()
+        {
+            return tcs.Task;
+        }
+
+        public Task<bool> WaitAsync(int timeout)
+        {
+            // Each call replaces the timer without disposing the previous one; a pending earlier
+            // timer can still complete the task with false.
+            timer = new Timer(OnTimerElapsed, null, timeout, -1);
+            return tcs.Task;
+        }
+
+        private void OnTimerElapsed(object state)
+        {
+            // Set uses TrySetResult, so a timeout after Set leaves the true result in place.
+            if (!tcs.Task.IsCompleted)
+            {
+                Set(false);
+            }
+
+            timer.Dispose();
+        }
+
+        public void Set(bool result = true)
+        {
+            tcs.TrySetResult(result);
+        }
+
+        public void Reset()
+        {
+            while (true)
+            {
+                var t = tcs;
+                // Only a completed source is swapped; the compare-exchange retries if another
+                // thread replaced it meanwhile, so waiters never lose an unsignalled task.
+                if (!t.Task.IsCompleted ||
+                    Interlocked.CompareExchange(ref tcs, new TaskCompletionSource<bool>(), t) == t)
+                    return;
+            }
+        }
+
+        public void Dispose()
+        {
+            timer?.Dispose();
+        }
+    }
+}

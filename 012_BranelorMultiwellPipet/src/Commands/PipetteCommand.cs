@@ -1,0 +1,103 @@
+using System;
+using System.Threading.Tasks;
+using Branelor.Multiwell.Remote;
+using Branelor.Multiwell.Remote.Opentrons;
+using Branelor.Multiwell.Settings.Pipetting;
+using Newtonsoft.Json.Linq;
+
+namespace Branelor.Multiwell.Pipet.Commands
+{
+    public class PipetteCommand
+    {
+        public enOpentronsEndpoints Endpoint => enOpentronsEndpoints.Pipette;
+
+        public async Task<(InfoPipette pipetteLeft, InfoPipette pipetteRight)> GetInfo(IRestCommunicator communicator)
+        {
+            var response = await communicator.GetAsync(this.Endpoint);
+
+            return this.ParseResponse(response);
+        }
+
+        private (InfoPipette left, InfoPipette right) ParseResponse(JObject response)
+        {
+            // Both mount keys must be present even when a mount is empty; otherwise the whole
+            // response is rejected.
+            if (response == null || !response.ContainsKey("left") || !response.ContainsKey("right"))
+            {
+                throw new ArgumentException("Invalid response to /pipette!");
+            }
+
+            var left = response["left"];
+            var right = response["right"];
+
+            return (
+                this.ParsePipette(left, InfoPipettor.enMount.Left),
+                this.ParsePipette(right, InfoPipettor.enMount.Right)
+                );
+        }
+
+        private InfoPipette ParsePipette(JToken info, InfoPipettor.enMount mount)
+        {
+            if (info is JObject obj && obj.ContainsKey("model"))
+            {
+                // An empty mount is reported with a model of "null", which becomes a null pipette
+                // rather than an error.
+                if (obj["model"].ToString() == "null")
+                {
+                    return null;
+                }
+                else
+                {
+                    // The model is chosen by "name", not "model", so "name" must be present
+                    // whenever "model" is not "null".
+                    var pipette = InfoPipette.Create(this.GetModelFromName(obj["name"].ToString()));
+                    pipette.Mount = mount;
+                    return pipette;
+                }
+            }
+            else
+            {
+                throw new ArgumentException("Invalid response to /pipette!");
+            }
+        }
+
+        /// <summary>
+        /// Only the names listed here are accepted; any other name throws, which fails the whole
+        /// GetInfo call.
+        /// </summary>
+        private InfoPipette.enPipetteModel GetModelFromName(string name)
+        {
+            switch (name)
+            {
+                case "p10_single":
+                    return InfoPipette.enPipetteModel.p10_single;
+                case "p50_single":
+                    return InfoPipette.enPipetteModel.p50_single;
+                case "p300_single":
+                    return InfoPipette.enPipetteModel.p300_single;
+                case "p1000_single":
+                    return InfoPipette.enPipetteModel.p1000_single;
+
+                case "p20_single_gen2":
+                    return InfoPipette.enPipetteModel.p20_single_gen2;
+                case "p300_single_gen2":
+                    return InfoPipette.enPipetteModel.p300_single_gen2;
+                case "p1000_single_gen2":
+                    return InfoPipette.enPipetteModel.p1000_single_gen2;
+
+                case "p10_multi":
+                    return InfoPipette.enPipetteModel.p10_multi;
+                case "p20_multi_gen2":
+                    return InfoPipette.enPipetteModel.p20_multi_gen2;
+                case "p50_multi":
+                    return InfoPipette.enPipetteModel.p50_multi;
+                case "p300_multi":
+                    return InfoPipette.enPipetteModel.p300_multi;
+                case "p300_multi_gen2":
+                    return InfoPipette.enPipetteModel.p300_multi_gen2;
+                default:
+                    throw new ArgumentException("Unknown Pipette name " + name);
+            }
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using Branelor.Multiwell.Utilities.Settings;
+
+namespace Branelor.Multiwell.Settings.Stimulator
+{
+	/// <summary>
+	/// Stores information regarding the current stimulator hardware. This class was written to allow proper
+	/// programming of low level interactions with the stimulator.
+	/// </summary>
+	public class StimulatorHardwareInfo
+	{
+		/// <summary>
+		/// Describes the attached hardware; none of this class is saved to XML.
+		/// </summary>
+		public bool StimulatorIsPresent { get; set; }
+		public int MaxNumberOfPulses { get; set; }
+
+		public Xpress.Settings.StimulatorSettings StimulatorSettings { get; set; }
+	}
+}

@@ -1,0 +1,269 @@
+using Branelor.AnalysisTree;
+using Branelor.Multiwell.Settings;
+using System;
+using System.Linq;
+
+namespace Branelor.Multiwell.AnalyzerNodes.Cardio
+{
+    /// <summary>
+    /// Class handling the analysis tree initialization and state caching for a cardio analysis.
+    /// </summary>
+    public class CardioTreeStateHandler : ITreeStateHandler, IDisposable
+    {
+        private bool disposed = false;
+        #region Members
+
+        // tree which models the processing chain of instruments.
+        AnalysisTree.AnalysisTree analysisTree = new AnalysisTree.AnalysisTree();
+
+        #endregion
+
+        #region cTor
+
+        public CardioTreeStateHandler()
+        {
+            MakeTree();
+        }
+
+        #endregion
+
+        #region private methods
+
+        void MakeTree()
+        {
+            // Discards any tree built earlier, so each call starts from a fresh chain with every
+            // node set to Pass.
+            analysisTree = new AnalysisTree.AnalysisTree();
+            // Ids 4 and 7 are never used; GetInstrumentNode looks nodes up by instrument type, not
+            // by id.
+            AnalysisInstrumentNode root = new
+                AnalysisInstrumentNode(0, enAnalysisInstrument.Import);
+            root.RelativePosition = new System.Drawing.Point(0, 2);
+            root.NodeState = NodeSettings.enState.Pass;
+
+            AnalysisInstrumentNode filtering =
+                new AnalysisInstrumentNode(1, enAnalysisInstrument.Filter);
+            filtering.RelativePosition = new System.Drawing.Point(1, 2);
+            filtering.NodeState = NodeSettings.enState.Pass;
+            // add filtering node as a child
+
+            root.Children.Add(filtering);
+
+            AnalysisInstrumentNode average =
+              new AnalysisInstrumentNode(2, enAnalysisInstrument.Average);
+            average.RelativePosition = new System.Drawing.Point(2, 2);
+            average.NodeState = NodeSettings.enState.Pass;
+
+            // add average node as a child of filtering
+            filtering.Children.Add(average);
+
+            AnalysisInstrumentNode processing =
+                new AnalysisInstrumentNode(3, enAnalysisInstrument.Processing);
+            processing.RelativePosition = new System.Drawing.Point(3, 2);
+            processing.NodeState = NodeSettings.enState.Pass;
+            // Processing, QIPP, Classification and QT are marked Blocking, while Burst, BDTP and
+            // ExportResults are not.
+            processing.Blocking = true;
+
+            // add processing node as a child of average
+            average.Children.Add(processing);
+
+            AnalysisInstrumentNode qipp =
+                new AnalysisInstrumentNode(5, enAnalysisInstrument.QIPP);
+            qipp.RelativePosition = new System.Drawing.Point(4, 2);
+            qipp.NodeState = NodeSettings.enState.Pass;
+            qipp.Blocking = true;
+
+            processing.Children.Add(qipp);
+
+            AnalysisInstrumentNode clustering =
+                new AnalysisInstrumentNode(6, enAnalysisInstrument.Classification);
+            clustering.RelativePosition = new System.Drawing.Point(5, 2);
+            clustering.NodeState = NodeSettings.enState.Pass;
+            clustering.Blocking = true;
+
+            qipp.Children.Add(clustering);
+
+
+            AnalysisInstrumentNode statistics =
+                new AnalysisInstrumentNode(8, enAnalysisInstrument.QT);
+            // QT, Burst and BDTP share column 6 and differ only in row (1, 2, 3), so they are
+            // drawn side by side as parallel branches.
+            statistics.RelativePosition = new System.Drawing.Point(6, 1);
+            statistics.NodeState = NodeSettings.enState.Pass;
+            statistics.Blocking = true;
+
+            // add qt fragment node to processing node as a child
+            processing.Children.Add(statistics);
+
+
+            AnalysisInstrumentNode burst =
+                new AnalysisInstrumentNode(9, enAnalysisInstrument.Burst);
+            burst.RelativePosition = new System.Drawing.Point(6, 2);
+            burst.NodeState = NodeSettings.enState.Pass;
+            burst.Blocking = false;
+
+            clustering.Children.Add(burst);
+
+
+            AnalysisInstrumentNode bdtp =
+                new AnalysisInstrumentNode(10, enAnalysisInstrument.BDTP);
+            bdtp.RelativePosition = new System.Drawing.Point(6, 3);
+            bdtp.NodeState = NodeSettings.enState.Pass;
+            bdtp.Blocking = false;
+
+            processing.Children.Add(bdtp);
+
+
+            AnalysisInstrumentNode exportQipp =
+                new AnalysisInstrumentNode(11, enAnalysisInstrument.ExportResults);
+            exportQipp.RelativePosition = new System.Drawing.Point(7, 2);
+            exportQipp.NodeState = NodeSettings.enState.Pass;
+            exportQipp.Blocking = false;
+
+
+            // node is a child of bdtp, burst and qt
+            bdtp.Children.Add(exportQipp);
+            burst.Children.Add(exportQipp);
+            statistics.Children.Add(exportQipp);
+
+            analysisTree.Root = root;
+        }
+
+        AnalysisNode GetInstrumentNode(enAnalysisInstrument instrument)
+        {
+            AnalysisNode ret = null;
+            // Traverse visits every node and the last match wins; for the shared export node this
+            // is the same object on every path.
+            analysisTree.Root.Traverse(node =>
+            {
+                // The cast assumes every node in the tree is an AnalysisInstrumentNode, which
+                // MakeTree ensures.
+                if (((AnalysisInstrumentNode)node).IsInstrument(instrument))
+                    ret = node;
+            });
+            return ret;
+        }
+
+        #endregion
+
+        #region Public methods
+
+        /// <summary>
+        /// Find the root node of the subtree triggered by the given instrument type
+        /// </summary>
+        /// <param name="triggeringInstrument">Determines which subtree branch to analyze.</param>
+        /// <returns>If the given triggering instrument type has a node in the tree, and that node 
+        /// has a parent marked TargetNode (= a recipe selection node) then that parent is returned. 
+        /// If any node in this chain has no parent, the top node is returned.
+        /// If no such parent or grandparent exists then just the triggeringInstrument node is returned
+        /// If triggeringInstruments does not exist in the tree (null is returned</returns>
+        public AnalysisInstrumentNode GetAnalysisSubtreeRoot(enAnalysisInstrument triggeringInstrument
+            )
+        {
+            // A null result falls through to the ?? and is returned as null when the instrument
+            // has no node.
+            AnalysisNode instrument = GetInstrumentNode(triggeringInstrument);
+            return (AnalysisInstrumentNode)(TreeUtils.GetSubtreeRootWithState(instrument, NodeSettings.enState.Target)
+                ?? instrument);
+        }
+
+        public void SetInternalInstrumentStates(BaseApplicationAnalysisNode.InstrumentStateDict states)
+        {
+
+            
+            // Keys with no node in this tree are ignored, so a dictionary from a richer tree can
+            // be applied safely.
+            foreach (var key in states.Keys)
+            {
+
+                var node = (AnalysisInstrumentNode)GetInstrumentNode(key);
+                if (node != null)
+                {
+                    switch (states[key])
+                    {
+                        case BaseAnalysisSettingsHandler.enInstrumentState.Active:
+                            node.NodeState = NodeSettings.enState.Pass;
+                            break;
+                        case BaseAnalysisSettingsHandler.enInstrumentState.Disabled:
+                            node.NodeState = NodeSettings.enState.Skip;
+                            break;
+                        case BaseAnalysisSettingsHandler.enInstrumentState.Target:
+                            node.NodeState = NodeSettings.enState.Target;
+                            break;
+                        case BaseAnalysisSettingsHandler.enInstrumentState.OutputRecalculation:
+                            node.NodeState = NodeSettings.enState.RecalculateOutput;
+                            break;
+                        default:
+                            // A new enInstrumentState value with no mapping here throws, not being
+                            // silently dropped.
+                            throw new ArgumentOutOfRangeException();
+                    }
+                }
+            }
+        }
+
+        public BaseApplicationAnalysisNode.InstrumentStateDict GetInstrumentStates()
+        {
+            BaseApplicationAnalysisNode.InstrumentStateDict ret = new BaseApplicationAnalysisNode.InstrumentStateDict();
+
+            // Add throws on a duplicate key, which can happen if Traverse reports the shared
+            // export node once per parent.
+            analysisTree.Root.Traverse(node =>
+            {
+                var instrument = ((AnalysisInstrumentNode) node).Instrument;
+                switch (node.NodeState)
+                {
+                    case NodeSettings.enState.Pass:
+                        ret.Add(instrument, BaseAnalysisSettingsHandler.enInstrumentState.Active);
+                        break;
+                    case NodeSettings.enState.Skip:
+                        ret.Add(instrument, BaseAnalysisSettingsHandler.enInstrumentState.Disabled);
+                        break;
+                    case NodeSettings.enState.Target:
+                        ret.Add(instrument, BaseAnalysisSettingsHandler.enInstrumentState.Target);
+                        break;
+                    case NodeSettings.enState.RecalculateOutput:
+                        ret.Add(instrument, BaseAnalysisSettingsHandler.enInstrumentState.OutputRecalculation);
+                        break;
+                    default:
+                        // This switch must stay the exact inverse of the mapping in
+                        // SetInternalInstrumentStates so states round-trip.
+                        throw new ArgumentOutOfRangeException();
+                }
+            });
+
+            return ret;
+        }
+
+        public void Clear()
+        {
+            // Resets states only; the tree shape and Blocking flags set in MakeTree are kept.
+            analysisTree.Root.Traverse(node => { node.NodeState = NodeSettings.enState.Pass; });
+        }
+
+
+        protected virtual void Dispose(bool disposing)
+        {
+            // The disposed flag makes repeated Dispose calls harmless.
+            if (!disposed)
+            {
+                if (disposing)
+                {
+                    analysisTree?.Dispose();
+                }
+                disposed = true;
+            }
+        }
+
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+
+        #endregion
+    }
+}

@@ -1,0 +1,246 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using Branelor.Multiwell.Settings.Neuro;
+using Branelor.Multiwell.Settings;
+using Branelor.AnalysisTree;
+
+namespace Branelor.Multiwell.AnalyzerNodes.Neuro
+{
+    /// <summary>
+    /// Keeps the fixed linear pipeline of analysis steps and converts between the tree's node
+    /// states and per-instrument states.
+    /// </summary>
+    public class NeuroTreeStateHandler : ITreeStateHandler, IDisposable
+    {
+        private AnalysisTree analysisTree = new AnalysisTree();
+        private bool disposed = false;
+
+        public NeuroTreeStateHandler()
+        {
+            MakeTree();
+        }
+
+        /// <summary>
+        /// Builds a single chain: filter, sort, latencies, burst detection with spike statistics,
+        /// burst statistics, network statistics, synchronization, then dose response. IDs are not
+        /// consecutive, and X positions follow chain order.
+        /// </summary>
+        private void MakeTree()
+        {
+            analysisTree = new AnalysisTree();
+
+            var filter = new AnalysisInstrumentNode(0, enAnalysisInstrument.Filter);
+            filter.RelativePosition = new Point(0, 1);
+            filter.NodeState = NodeSettings.enState.Enabled;
+
+            var sort = new AnalysisInstrumentNode(1, enAnalysisInstrument.Sort);
+            sort.RelativePosition = new Point(1, 1);
+            sort.NodeState = NodeSettings.enState.Enabled;
+            filter.Children.Add(sort);
+
+            var latencies = new AnalysisInstrumentNode(2, enAnalysisInstrument.Latencies);
+            latencies.RelativePosition = new Point(2, 1);
+            latencies.NodeState = NodeSettings.enState.Enabled;
+            sort.Children.Add(latencies);
+
+            // One node holds two instruments, so their states are merged in
+            // SetInternalInstrumentStates.
+            var multiNode = new AnalysisMultiInstrumentNode(3, new List<enAnalysisInstrument>() 
+            {enAnalysisInstrument.BurstDetector, enAnalysisInstrument.SpikeStatistics } );
+            multiNode.RelativePosition = new Point(3, 1);
+            multiNode.NodeState = NodeSettings.enState.Enabled;
+            multiNode.Blocking = true;
+            latencies.Children.Add(multiNode);
+
+            var burstStats = new AnalysisInstrumentNode(5, enAnalysisInstrument.BurstStatistics);
+            burstStats.RelativePosition = new Point(4, 1);
+            burstStats.NodeState = NodeSettings.enState.Enabled;
+            burstStats.Blocking = true;
+            multiNode.Children.Add(burstStats);
+
+            var networkStats = new AnalysisInstrumentNode(6, enAnalysisInstrument.NetworkStatistics);
+            networkStats.RelativePosition = new Point(5, 1);
+            networkStats.NodeState = NodeSettings.enState.Enabled;
+            networkStats.Blocking = true;
+            burstStats.Children.Add(networkStats);
+
+            var synchroResults = new AnalysisInstrumentNode(9, enAnalysisInstrument.SynchronizationResults);
+            synchroResults.RelativePosition = new Point(6, 1);
+            synchroResults.NodeState = NodeSettings.enState.Enabled;
+            synchroResults.Blocking = false;
+            networkStats.Children.Add(synchroResults);
+
+            var doseResponse = new AnalysisInstrumentNode(10, enAnalysisInstrument.DoseResponse);
+            doseResponse.RelativePosition = new Point(7, 1);
+            doseResponse.NodeState = NodeSettings.enState.Enabled;
+            doseResponse.Blocking = false;
+            synchroResults.Children.Add(doseResponse);
+
+            analysisTree.Root = filter;
+        }
+
+        /// <summary>
+        /// Assumes every node is an AnalysisInstrumentNode. It returns the last match in traversal
+        /// order, or null when none matches.
+        /// </summary>
+        private AnalysisNode GetInstrumentNode(enAnalysisInstrument instrument)
+        {
+            AnalysisNode ret = null;
+            analysisTree.Root.Traverse(node =>
+            {
+                if (((AnalysisInstrumentNode) node).IsInstrument(instrument))
+                {
+                    ret = node;
+                }
+            });
+            return ret;
+        }
+
+        /// <summary>
+        /// Starts at the nearest node marked StartAtNode as found by TreeUtils, else at the node of
+        /// the triggering instrument itself.
+        /// </summary>
+        public AnalysisInstrumentNode GetAnalysisSubtreeRoot(enAnalysisInstrument triggeringInstrument)
+        {
+            AnalysisNode triggerNode = GetInstrumentNode(triggeringInstrument);
+            AnalysisNode instrumentRoot = TreeUtils.GetSubtreeRootWithState(triggerNode, 
+                NodeSettings.enState.StartAtNode);
+            // If the instrument is in no node, both values are null and the cast returns null.
+            return (AnalysisInstrumentNode)(instrumentRoot ?? triggerNode);
+        }
+
+        public void SetInternalInstrumentStates(BaseApplicationAnalysisNode.InstrumentStateDict states)
+        {
+            analysisTree.Root.Traverse(node =>
+            {
+                if (node is AnalysisMultiInstrumentNode multiNode)
+                {
+                    var statesInNode = new HashSet<BaseAnalysisSettingsHandler.enInstrumentState>();
+                    foreach (var instrument in multiNode.AnalysisInstruments)
+                    {
+                        if (states.ContainsKey(instrument))
+                        {
+                            statesInNode.Add(states[instrument]);
+                        }
+                    }
+                    // Merge priority for the combined node: all Enabled or none given gives
+                    // Enabled, then Disabled wins, then StartAtHere, then Bypassed. Example:
+                    // Enabled with Bypassed gives Bypassed.
+                    if (statesInNode.Count == 0 || statesInNode.All(x => x == BaseAnalysisSettingsHandler.enInstrumentState.Enabled))
+                    {
+                        SetNodeState(multiNode, BaseAnalysisSettingsHandler.enInstrumentState.Enabled);
+                    }
+                    else if(statesInNode.Any(x => x == BaseAnalysisSettingsHandler.enInstrumentState.Disabled))
+                    {
+                        SetNodeState(multiNode, BaseAnalysisSettingsHandler.enInstrumentState.Disabled);
+                    }
+                    else if(statesInNode.Any(x => x == BaseAnalysisSettingsHandler.enInstrumentState.StartAtHere))
+                    {
+                        SetNodeState(multiNode, BaseAnalysisSettingsHandler.enInstrumentState.StartAtHere);
+                    }
+                    else if(statesInNode.Any(x => x == BaseAnalysisSettingsHandler.enInstrumentState.Bypassed))
+                    {
+                        SetNodeState(multiNode, BaseAnalysisSettingsHandler.enInstrumentState.Bypassed);
+                    }
+                }
+                else if (node is AnalysisInstrumentNode instrumentNode &&
+                         states.ContainsKey(instrumentNode.Instrument))
+                {
+                    SetNodeState(instrumentNode, states[instrumentNode.Instrument]);
+                }
+            });
+        }
+
+        /// <summary>
+        /// Maps settings states to tree states one to one. An undefined value throws.
+        /// </summary>
+        private void SetNodeState(AnalysisInstrumentNode node, BaseAnalysisSettingsHandler.enInstrumentState state)
+        {
+            switch (state)
+            {
+                case BaseAnalysisSettingsHandler.enInstrumentState.Enabled:
+                    node.NodeState = NodeSettings.enState.Enabled;
+                    break;
+                case BaseAnalysisSettingsHandler.enInstrumentState.Disabled:
+                    node.NodeState = NodeSettings.enState.Disabled;
+                    break;
+                case BaseAnalysisSettingsHandler.enInstrumentState.Bypassed:
+                    node.NodeState = NodeSettings.enState.Bypassed;
+                    break;
+                case BaseAnalysisSettingsHandler.enInstrumentState.StartAtHere:
+                    node.NodeState = NodeSettings.enState.StartAtNode;
+                    break;
+                default:
+                    throw new ArgumentOutOfRangeException();
+            }
+        }
+        
+        /// <summary>
+        /// Keyed by the node's Instrument; the combined node reports under its own Instrument
+        /// value, not under each instrument it holds.
+        /// </summary>
+        public BaseApplicationAnalysisNode.InstrumentStateDict GetInstrumentStates()
+        {
+            var ret = new BaseApplicationAnalysisNode.InstrumentStateDict();
+            analysisTree.Root.Traverse(node =>
+            {
+                enAnalysisInstrument key = ((AnalysisInstrumentNode)node).Instrument;
+                switch (node.NodeState)
+                {
+                    case NodeSettings.enState.Enabled:
+                        // Add throws if two nodes report the same instrument key.
+                        ret.Add(key, BaseAnalysisSettingsHandler.enInstrumentState.Enabled);
+                        break;
+                    case NodeSettings.enState.Disabled:
+                        ret.Add(key, BaseAnalysisSettingsHandler.enInstrumentState.Disabled);
+                        break;
+                    case NodeSettings.enState.Bypassed:
+                        ret.Add(key, BaseAnalysisSettingsHandler.enInstrumentState.Bypassed);
+                        break;
+                    case NodeSettings.enState.StartAtNode:
+                        ret.Add(key, BaseAnalysisSettingsHandler.enInstrumentState.StartAtHere);
+                        break;
+                    default:
+                        throw new ArgumentOutOfRangeException();
+                }
+            });
+            return ret;
+        }
+
+        /// <summary>
+        /// Resets every node to Enabled but keeps the tree's shape.
+        /// </summary>
+        public void Clear()
+        {
+            analysisTree.Root.Traverse(node =>
+            {
+                node.NodeState = NodeSettings.enState.Enabled;
+            });
+        }
+
+        /// <summary>
+        /// Standard dispose pattern. The tree is released only when called from Dispose, and repeat
+        /// calls do nothing.
+        /// </summary>
+        protected virtual void Dispose(bool disposing)
+        {
+            if (!disposed)
+            {
+                if (disposing)
+                {
+                    analysisTree?.Dispose();
+                }
+
+                disposed = true;
+            }
+        }
+
+        public void Dispose()
+        {
+            this.Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+    }
+}
