@@ -1,0 +1,20 @@
+// Stand-in for Branelor.DataStream (the maker's library, not served): DataChunk<T>, the samples of one channel from a start time on.
+namespace Branelor.DataStream
+{
+    public class DataChunk<T>
+    {
+        public int ID { get; }
+        /// <summary>Time of the first sample; the others follow one tick apart.</summary>
+        public long TimeStamp { get; }
+        public bool Last { get; }
+        public T[] Data { get; }
+
+        public DataChunk(int id, long timeStamp, bool last, T[] data)
+        {
+            ID = id;
+            TimeStamp = timeStamp;
+            Last = last;
+            Data = data;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+// Stand-in for Branelor.DataStream (the maker's library, not served): enAnalogSubType, what an analog stream carries.
+namespace Branelor.DataStream
+{
+    public enum enAnalogSubType
+    {
+        Electrode,
+        Auxiliary,
+        Digital
+    }
+}

@@ -1,0 +1,8 @@
+// Stand-in for Branelor.DataStream (the maker's library, not served): enUnit, the base units of a channel.
+namespace Branelor.DataStream
+{
+    public enum enUnit
+    {
+        Volt
+    }
+}
