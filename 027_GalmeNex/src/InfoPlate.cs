@@ -269,7 +269,7 @@ namespace GalmeNex
                     {
                         if (Wells.ContainsKey(meaCh.Value.MEAID))
                         {
-                            foreach (Settings.InfoElectrode electrode in Wells[meaCh.Value.MEAID].RecordingElectrodes)
+                            foreach (InfoElectrode electrode in Wells[meaCh.Value.MEAID].RecordingElectrodes)
                             {
                                 if (electrode.ID == meaCh.Value.MEAChID)
                                 {
@@ -278,7 +278,7 @@ namespace GalmeNex
                                 }
                             }
 
-                            foreach (Settings.InfoElectrode electrode in Wells[meaCh.Value.MEAID].StimulationElectrodes)
+                            foreach (InfoElectrode electrode in Wells[meaCh.Value.MEAID].StimulationElectrodes)
                             {
                                 if (electrode.ID == meaCh.Value.MEAChID)
                                 {
@@ -371,7 +371,7 @@ namespace GalmeNex
         {
             foreach( InfoWell well in Wells.Values )
             {
-                foreach( Settings.InfoElectrode electrode in well.RecordingElectrodes )
+                foreach( InfoElectrode electrode in well.RecordingElectrodes )
                 {
                     if( electrode.ChannelID == channelID )
                     {
@@ -398,7 +398,7 @@ namespace GalmeNex
         {
             foreach( InfoWell well in Wells.Values )
             {
-                foreach( Settings.InfoElectrode electrode in well.RecordingElectrodes )
+                foreach( InfoElectrode electrode in well.RecordingElectrodes )
                 {
                     if( electrode.ChannelID == channelID )
                     {
@@ -417,7 +417,7 @@ namespace GalmeNex
         {
             if( Wells.ContainsKey( wellID ) )
             {
-                foreach( Settings.InfoElectrode electrode in Wells[wellID].RecordingElectrodes )
+                foreach( InfoElectrode electrode in Wells[wellID].RecordingElectrodes )
                 {
                     if( electrode.ID == electrodeID )
                     {

@@ -11,13 +11,13 @@ namespace Multiwell.Tests
         [Fact]
         public void PlateLayoutRoutesEachChannelToItsWellAndElectrode()
         {
-            // The files sit where InfoPlate.Initialize looks for them (working directory, "\PlateLayouts\").
-            string dir = Environment.CurrentDirectory + "\\PlateLayouts\\";
+            // The files sit where InfoPlate.Initialize looks for them: PlateLayouts under the working directory.
+            string dir = Path.Combine(Environment.CurrentDirectory, "PlateLayouts") + Path.DirectorySeparatorChar;
             string layout = InfoPlate.enPlateLayout.Plate_Linear.ToString();
             string ch(int id, int well, int el) => $"<Channel><ID>{id}</ID><ArrayIndex>{well}</ArrayIndex><ElectrodeID>{el}</ElectrodeID></Channel>";
             string el(int id, int col, string type) => $"<Electrode><ID>{id}</ID><Name>E{id}</Name><DisplayGridColumn>{col}</DisplayGridColumn><DisplayGridRow>0</DisplayGridRow><PosX>{col * 100}</PosX><PosY>0</PosY><Diameter>30</Diameter><ElectrodeType>{type}</ElectrodeType></Electrode>";
             string arr(int id, string name) => $"<Array><ArrayIndex>{id}</ArrayIndex><ArrayGridColumn>{id}</ArrayGridColumn><ArrayGridRow>0</ArrayGridRow><ArrayName>{name}</ArrayName></Array>";
-            Directory.CreateDirectory(Path.GetDirectoryName(dir + "x"));
+            Directory.CreateDirectory(dir);
             File.WriteAllText(dir + "Routing_" + layout + ".xml", "<BranelorMeaChannelRouting><Channels>" + ch(0, 1, 12) + ch(1, 0, 11) + ch(2, 0, 12) + ch(3, 1, 11) + "</Channels></BranelorMeaChannelRouting>");
             File.WriteAllText(dir + layout + ".xml", "<BranelorMeaLayout><ElectrodeLayout><DisplayGridColumns>2</DisplayGridColumns><DisplayGridRows>1</DisplayGridRows><Electrodes>"
                 + el(11, 0, "Recording") + el(12, 1, "RecordingStimulation") + "</Electrodes></ElectrodeLayout><Multiwell><NumberOfArrays>2</NumberOfArrays><ArrayGridRows>1</ArrayGridRows><ArrayGridColumns>2</ArrayGridColumns><ElectrodeArrays>"
