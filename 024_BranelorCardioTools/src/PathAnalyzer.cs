@@ -130,7 +130,7 @@ namespace Branelor.CardioTools
             }
             // If PropagationPath matches neither case, the empty PropagationPath made above is
             // returned and still raised through EvtPath.
-            if (this.PropagationPath == enPropagationPath.MinMaxPath)
+            if (this.PropagationPath == enPropagationPath.MinMax)
             {
                 data = this.ExtractMinMaxPath(naPeak2D);
             }
