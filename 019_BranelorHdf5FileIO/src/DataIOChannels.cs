@@ -1,4 +1,5 @@
 using Branelor.DataStream;
+using static Branelor.Hdf5.FileIO.BaseH5IO;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -15,5 +15,37 @@ namespace Branelor.DataStream
         public long ConversionFactor { get; set; }
         public int ADCBits { get; set; }
         public Unit Unit { get; set; }
+
+        /// <summary>Bytes of one sample of RawDataType.</summary>
+        public int RawDataBytes => RawDataTypeSize.Of(RawDataType);
+
+        /// <summary>The fixed-size record that an HDF5 file stores for this channel; ToObject reads it back.</summary>
+        public byte[] ToArray()
+        {
+            var stream = new System.IO.MemoryStream();
+            using (var writer = new System.IO.BinaryWriter(stream))
+            {
+                writer.Write(ID);
+                writer.Write(GroupID);
+                writer.Write(Tick);
+                writer.Write((int)RawDataType);
+                writer.Write(ADZero);
+                writer.Write(ConversionFactor);
+            }
+            return stream.ToArray();
+        }
+
+        public void ToObject(byte[] buffer, int version)
+        {
+            using (var reader = new System.IO.BinaryReader(new System.IO.MemoryStream(buffer)))
+            {
+                ID = reader.ReadInt32();
+                GroupID = reader.ReadInt32();
+                Tick = reader.ReadInt64();
+                RawDataType = (enRawDataType)reader.ReadInt32();
+                ADZero = reader.ReadInt64();
+                ConversionFactor = reader.ReadInt64();
+            }
+        }
     }
 }

@@ -3,6 +3,13 @@ namespace Branelor.DataStream
 {
     public enum enRawDataType
     {
-        Int32_t
+        Int32_t,
+        SInt16,
+        UInt16,
+        Int32,
+        raw64_i,
+        Float32,
+        Double,
+        String
     }
 }

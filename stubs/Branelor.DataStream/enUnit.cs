@@ -3,6 +3,7 @@ namespace Branelor.DataStream
 {
     public enum enUnit
     {
-        Volt
+        Volt,
+        None
     }
 }
