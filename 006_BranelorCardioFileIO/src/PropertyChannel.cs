@@ -364,10 +364,10 @@ namespace Branelor.CardioFileIO
                     if ("DisplayGridRow" == reader.Name)
                         displayGridRow = int.Parse(reader.ReadString());
 
-                    if ("ElectrodeRecord" == reader.Name)
+                    if ("Record" == reader.Name)
                         electrodeRecord = bool.Parse(reader.ReadString());
 
-                    if ("ElectrodeStimulate" == reader.Name)
+                    if ("Stimulate" == reader.Name)
                         electrodeStimulate = bool.Parse(reader.ReadString());
                 }
             }

@@ -636,7 +636,7 @@ namespace Branelor.CardioFileIO
                 StimulateCompleteRecording = null;
             }
 
-            do
+            while (reader.Read())
             {
                 // The end tag check must come before the element check, because the child
                 // Stimulate element has the same name as its parent.
@@ -694,7 +694,7 @@ namespace Branelor.CardioFileIO
                     else if ("SyncOutExtension" == reader.Name)
                         SyncOutExtensionAS = reader.ReadString();
                 }
-            } while (reader.Read());
+            }
 
             Notify = true;
         }

@@ -3,7 +3,8 @@ namespace Branelor.CardioTools
     public enum enPropagationPath
     {
         MinMax,
-        ManualPath
+        ManualPath,
+        AutoDetect
     }
 
     public enum enPropagationUnit
@@ -40,21 +41,24 @@ namespace Branelor.CardioTools
     public enum enHBDetectMode
     {
         UserDefinedThreshold,
-        SignalDefinedThreshold
+        SignalDefinedThreshold,
+        AutoPosthresholdMinMaxSearch
 
     }
 
     public enum enHBMinMaxMode
     {
         Local,
-        Global
+        Global,
+        PosThenNeg
     }
 
     public enum enHBTimeStampType
     {
         Minimum,
         Maximum,
-        MaxSlope
+        MaxSlope,
+        TimeSpanPeakToPeak
     }
 
     /// <summary>
@@ -67,6 +71,7 @@ namespace Branelor.CardioTools
         GlobalMin,
         LatestDetection,
         LatestMax,
-        LatestMin
+        LatestMin,
+        PeakToBaseline
     }
 }

@@ -6,7 +6,7 @@ namespace Branelor.DataStream
         public int ID { get; }
         /// <summary>Time of the first sample; the others follow one tick apart.</summary>
         public long TimeStamp { get; }
-        public bool Last { get; }
+        public bool Last { get; private set; }
         public T[] Data { get; }
 
         public DataChunk(int id, long timeStamp, bool last, T[] data)
@@ -15,6 +15,12 @@ namespace Branelor.DataStream
             TimeStamp = timeStamp;
             Last = last;
             Data = data;
+        }
+
+        /// <summary>Marks the chunk as the last of its channel.</summary>
+        public void SetLast()
+        {
+            Last = true;
         }
     }
 }

@@ -10,6 +10,8 @@ namespace Branelor.DataStream
         public long TimeStamp { get; }
         public long Duration { get; }
         public T[] Info { get; }
+        /// <summary>True for the entity's last event in its recording (set by a reader).</summary>
+        public bool Last { get; set; }
 
         public DataEvent(int eventID, long timeStamp, long duration, T[] info)
         {

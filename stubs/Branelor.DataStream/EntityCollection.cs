@@ -8,16 +8,20 @@ namespace Branelor.DataStream
     {
         private readonly SortedDictionary<int, T> items = new SortedDictionary<int, T>();
 
+        internal event System.Action Changed;
+
         public void Add(T item)
         {
             lock (items)
                 items[item.ID] = item;
+            Changed?.Invoke();
         }
 
         public void Clear()
         {
             lock (items)
                 items.Clear();
+            Changed?.Invoke();
         }
 
         public T GetItem(int id)
@@ -30,6 +34,12 @@ namespace Branelor.DataStream
         {
             lock (items)
                 return new Dictionary<int, T>(items);
+        }
+
+        public bool Contains(int id)
+        {
+            lock (items)
+                return items.ContainsKey(id);
         }
 
         public List<int> GetIDs()

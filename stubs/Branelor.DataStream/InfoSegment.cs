@@ -9,7 +9,8 @@ namespace Branelor.DataStream
     {
         /// <summary>The source when the segment is cut from a sensor frame, else null.</summary>
         public InfoFrame SourceFrame { get; set; }
-        public Dictionary<int, InfoChannel> SourceChannels { get; set; }
+        public Dictionary<int, InfoChannel> SourceChannels { get; set; } = new Dictionary<int, InfoChannel>();
+        public enSegmentType SegmentType { get; set; }
         public int SegmentCount { get; set; }
         public long PreInterval { get; set; }
         public long PostInterval { get; set; }

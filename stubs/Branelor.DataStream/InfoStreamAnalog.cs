@@ -5,5 +5,10 @@ namespace Branelor.DataStream
     {
         public enAnalogSubType DataSubType { get; set; }
         public EntityCollection<InfoChannel> Entities { get; } = new EntityCollection<InfoChannel>();
+
+        public InfoStreamAnalog()
+        {
+            Entities.Changed += OnEntitiesChanged;
+        }
     }
 }

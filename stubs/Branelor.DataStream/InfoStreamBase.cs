@@ -1,4 +1,4 @@
-// Stand-in for Branelor.DataStream (the maker's library, not served): InfoStreamBase, what every stream description holds (kind, id, source stream, label).
+// Stand-in for Branelor.DataStream (the maker's library, not served): InfoStreamBase, what every stream description holds (kind, id, source stream, label) and the event that its entities changed.
 using System;
 
 namespace Branelor.DataStream
@@ -9,5 +9,27 @@ namespace Branelor.DataStream
         public Guid Stream { get; set; }
         public Guid SourceStream { get; set; }
         public string Label { get; set; }
+
+        public class EntitiesEventArgs : EventArgs
+        {
+            public EntitiesEventArgs(enStreamType type, Guid stream)
+            {
+                Type = type;
+                Stream = stream;
+            }
+
+            public enStreamType Type { get; }
+            public Guid Stream { get; }
+        }
+
+        public delegate void EntitiesEventHandler(EntitiesEventArgs e);
+
+        /// <summary>Raised when entities are added to or cleared from the stream.</summary>
+        public event EntitiesEventHandler EvtEntities;
+
+        protected void OnEntitiesChanged()
+        {
+            EvtEntities?.Invoke(new EntitiesEventArgs(StreamType, Stream));
+        }
     }
 }

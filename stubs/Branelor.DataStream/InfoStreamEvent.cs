@@ -5,5 +5,10 @@ namespace Branelor.DataStream
     {
         public enEventSubType DataSubType { get; set; }
         public EntityCollection<InfoEvent> Entities { get; } = new EntityCollection<InfoEvent>();
+
+        public InfoStreamEvent()
+        {
+            Entities.Changed += OnEntitiesChanged;
+        }
     }
 }

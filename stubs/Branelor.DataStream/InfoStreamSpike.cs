@@ -5,5 +5,10 @@ namespace Branelor.DataStream
     {
         public enSpikeSubType DataSubType { get; set; }
         public EntityCollection<InfoSpike> Entities { get; } = new EntityCollection<InfoSpike>();
+
+        public InfoStreamSpike()
+        {
+            Entities.Changed += OnEntitiesChanged;
+        }
     }
 }

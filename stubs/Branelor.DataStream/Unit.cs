@@ -5,11 +5,11 @@ namespace Branelor.DataStream
     {
         public Unit(enUnit baseUnit, int exponent)
         {
-            BaseUnit = baseUnit;
+            Type = baseUnit;
             Exponent = exponent;
         }
 
-        public enUnit BaseUnit { get; set; }
+        public enUnit Type { get; set; }
         public int Exponent { get; set; }
     }
 }

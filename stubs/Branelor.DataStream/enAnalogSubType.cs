@@ -5,6 +5,12 @@ namespace Branelor.DataStream
     {
         Electrode,
         Auxiliary,
-        Digital
+        Digital,
+        LongDataVoltage,
+        ElectrodeRaw,
+        US,
+        Raw,
+        Voltage,
+        ADC
     }
 }

@@ -3,5 +3,8 @@ namespace Branelor.DataStream
 {
     public enum enEventSubType
     {
+        Position,
+        Trigger,
+        BRANELOR_EVENT
     }
 }

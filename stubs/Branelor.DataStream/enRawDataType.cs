@@ -4,6 +4,7 @@ namespace Branelor.DataStream
     public enum enRawDataType
     {
         Int32_t,
+        SInt32 = Int32_t,
         SInt16,
         UInt16,
         Int32,

@@ -3,5 +3,13 @@ namespace Branelor.DataStream
 {
     public enum enSegmentSubType
     {
+        Average,
+        AverageMinMax,
+        AnalogSgmtVoltage32BitLittleEndian,
+        ASIC2_ASIC3_ElAvg,
+        US,
+        AnalogDataSegment,
+        Spike,
+        Wave
     }
 }

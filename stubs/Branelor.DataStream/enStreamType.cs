@@ -3,6 +3,20 @@ namespace Branelor.DataStream
 {
     public enum enStreamType
     {
-        Channel
+        Channel,
+        Analog,
+        StreamAnalog = Analog,
+        TimeStamp,
+        StreamTimeStamp = TimeStamp,
+        Segment,
+        StreamSegment = Segment,
+        SegmentStream = Segment,
+        AreaOfInterest,
+        CUSTOM,
+        Event,
+        BRANELOR_EVENT = Event,
+        BRANELOR_TIMESTAMP = TimeStamp,
+        AnalogStream = Analog,
+        Frame
     }
 }

@@ -4,6 +4,9 @@ namespace Branelor.DataStream
     public enum enUnit
     {
         Volt,
-        None
+        None,
+        Time,
+        Second,
+        µV
     }
 }

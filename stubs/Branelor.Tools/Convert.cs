@@ -1,6 +1,6 @@
 // Stand-in for Branelor.Tools (the maker's library, not served): Convert, physical values between
 // strings with a unit ("10 ms", "1.5 µM", "50 µV") and whole numbers in the project's base units
-// (time in µs, dose in pico-mole, voltage in units of 10^exponent V).
+// (time in µs, dose in pico-mole, distance in µm, frequency in Hz, voltage in units of 10^exponent V).
 using System;
 using System.Globalization;
 
@@ -22,6 +22,13 @@ namespace Branelor.Tools
                 return false;
             }
             string s = text.Trim();
+            // "± x" is an interval x either side, read as its full width 2x ("± 10 ms" is 20 ms).
+            if (s.StartsWith("±", StringComparison.Ordinal))
+            {
+                bool ok = TryParse(s.Substring(1), unit, exponent, out value);
+                value *= 2;
+                return ok;
+            }
             int split = 0;
             while (split < s.Length && (char.IsDigit(s[split]) || s[split] == '.' || s[split] == '-' || s[split] == '+' || s[split] == 'e' || s[split] == 'E'))
             {
@@ -94,6 +101,42 @@ namespace Branelor.Tools
         }
 
         public static string Dose(long doseInPicoMole) => Format(doseInPicoMole, "M", -12);
+
+        public static long Dose(string dose)
+        {
+            if (TryParse(dose, "M", -12, out long value))
+            {
+                return value;
+            }
+            throw new FormatException("Invalid dose: " + dose);
+        }
+
+        // Distances are whole µm.
+        public static int Distance(string distance)
+        {
+            if (TryParse(distance, "m", -6, out long value))
+            {
+                return (int)value;
+            }
+            throw new FormatException("Invalid distance: " + distance);
+        }
+
+        public static string Distance(int distanceInMicroMeter) => Format(distanceInMicroMeter, "m", -6);
+
+        // Frequencies are whole Hz, written in Hz below 200 kHz and in kHz from there on.
+        public static int Frequency(string frequency)
+        {
+            if (TryParse(frequency, "Hz", 0, out long value))
+            {
+                return (int)value;
+            }
+            throw new FormatException("Invalid frequency: " + frequency);
+        }
+
+        public static string Frequency(int frequencyInHz)
+        {
+            return frequencyInHz < 200 * 1000 ? frequencyInHz.ToString(CultureInfo.InvariantCulture) + " Hz" : FormatIn(frequencyInHz, "kHz", "Hz", 0);
+        }
 
         public static ResultTuple TryConvertDose(string dose, out long doseInPicoMole)
         {

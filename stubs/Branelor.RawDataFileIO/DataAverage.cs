@@ -1,0 +1,25 @@
+// Stand-in for Branelor.RawDataFileIO (the maker's library, not served): DataAverage<T>, one stored average
+// of an entity (time span, mean and standard deviation of each sample, count of averaged segments).
+namespace Branelor.RawDataFileIO
+{
+    public class DataAverage<T> where T : struct
+    {
+        public long From { get; }
+        public long To { get; }
+        public T[] Mean { get; }
+        public T[] StdDev { get; }
+        public int Samples { get; }
+        /// <summary>True for the entity's last average in its recording.</summary>
+        public bool Last { get; }
+
+        public DataAverage(long from, long to, T[] mean, T[] stdDev, int samples, bool last)
+        {
+            From = from;
+            To = to;
+            Mean = mean;
+            StdDev = stdDev;
+            Samples = samples;
+            Last = last;
+        }
+    }
+}
