@@ -360,13 +360,13 @@ namespace Branelor.MeaTraceAndTChart
 		}
 
 		/// <summary>
-		/// The incoming state is the grid state being left: Excluded raises Include and UnExcluded
-		/// raises Exclude. IncludeChannel relies on this pairing.
+		/// The incoming state is the one the grid raises; Exclude and Include reach listeners under
+		/// the same names. IncludeChannel relies on this pairing.
 		/// </summary>
 		protected virtual void ChangeChannelSelection(int chID, enState state)
 		{
 			ChannelClickStateEventArgs.enState s = ChannelClickStateEventArgs.enState.Select;
-			if (state == enState.Selected)
+			if (state == enState.Select)
 			{
 				if (MultipleSelection)
 				{
@@ -377,19 +377,19 @@ namespace Branelor.MeaTraceAndTChart
 					SelectChannelInternal(chID);
 				}
 			}
-			else if (state == enState.UnSelected)
+			else if (state == enState.Deselect)
 			{
 				RemoveChannelFromSelection(chID);
 				s = ChannelClickStateEventArgs.enState.Deselect;
 			}
-			else if (state == enState.UnExcluded && Settings.ChannelExcludeAllowed)
+			else if (state == enState.Exclude && Settings.ChannelExcludeAllowed)
 			{
 				RemoveChannelFromSelection(chID);
 				// Excluding a channel also drops its selection, its chart trace and its grid data.
 				displayMeaTrace.ClearData(chID);
 				s = ChannelClickStateEventArgs.enState.Exclude;
 			}
-			else if (state == enState.Excluded && Settings.ChannelExcludeAllowed)
+			else if (state == enState.Include && Settings.ChannelExcludeAllowed)
 			{
 				s = ChannelClickStateEventArgs.enState.Include;
 			}
@@ -421,12 +421,12 @@ namespace Branelor.MeaTraceAndTChart
 						}
 					}
 					displayMeaTrace.SetSelected(chID, true);   // Highlight MeaTrace Plot.
-					ChangeChannelSelection(chID, enState.Selected);
+					ChangeChannelSelection(chID, enState.Select);
 				}
 				else
 				{
 					displayMeaTrace.SetSelected(chID, false);
-					ChangeChannelSelection(chID, enState.UnSelected);
+					ChangeChannelSelection(chID, enState.Deselect);
 				}
 			}
 		}
@@ -443,7 +443,7 @@ namespace Branelor.MeaTraceAndTChart
 
 			if (channelMap.Keys.Contains(chID))
 			{
-				ChangeChannelSelection(chID, include ? enState.Excluded : enState.UnExcluded);
+				ChangeChannelSelection(chID, include ? enState.Include : enState.Exclude);
 			}
 		}
 

@@ -1,7 +1,6 @@
 using Branelor.DataStream;
 using Branelor.MeaTrace;
-using Branelor.MeaTrace.Definitions;
-using Branelor.TChart.FastLine.AnnotationTool;
+using static Branelor.TChart.FastLine.AnnotationTool;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -403,11 +402,11 @@ namespace Branelor.MeaTraceAndTChart
         protected override void ChangeChannelSelection(int chID, MeaTraces.enState state)
         {
             base.ChangeChannelSelection(chID, state);
-            if (state == MeaTraces.enState.Selected)
+            if (state == MeaTraces.enState.Select)
             {
                 EvtCheckBoxOverlayChecked?.Invoke(this, new CheckBoxStateEventArgs(IsOverlayActive(), selectedChannelIDs));
             }
-            else if (state == MeaTraces.enState.DeSelected)
+            else if (state == MeaTraces.enState.Deselect)
             {
                 RemoveOverlayTraces(chID);
             }

@@ -1,8 +1,7 @@
 using Branelor.DataStream;
 using Branelor.MeaTrace;
-using Branelor.MeaTrace.Definitions;
 using Branelor.TChart.FastLine;
-using Branelor.TChart.FastLine.AnnotationTool;
+using static Branelor.TChart.FastLine.AnnotationTool;
 using Branelor.Tools;
 using System;
 using System.Collections.Generic;

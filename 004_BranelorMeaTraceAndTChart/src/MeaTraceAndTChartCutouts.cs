@@ -336,7 +336,7 @@ namespace Branelor.MeaTraceAndTChart
         {
             base.ChangeChannelSelection(chID, state);
 
-            if (state == MeaTraces.enState.Selected)
+            if (state == MeaTraces.enState.Select)
             {
                 UpdateTChartFromStorage(chID);
                 tChart.Markers.ReAddMarkerSeries();

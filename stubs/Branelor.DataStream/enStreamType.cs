@@ -14,9 +14,9 @@ namespace Branelor.DataStream
         AreaOfInterest,
         CUSTOM,
         Event,
+        Frame,
         BRANELOR_EVENT = Event,
         BRANELOR_TIMESTAMP = TimeStamp,
-        AnalogStream = Analog,
-        Frame
+        AnalogStream = Analog
     }
 }

@@ -1,6 +1,6 @@
-// Stand-in for Branelor.RawDataFileIO (the maker's library, not served): DataAverage<T>, one stored average
+// Stand-in for Branelor.DataStream (the maker's library, not served): DataAverage<T>, one stored average
 // of an entity (time span, mean and standard deviation of each sample, count of averaged segments).
-namespace Branelor.RawDataFileIO
+namespace Branelor.DataStream
 {
     public class DataAverage<T> where T : struct
     {
