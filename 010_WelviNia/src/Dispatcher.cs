@@ -22,7 +22,7 @@ namespace WelviNia
         /// <summary>
         /// This file is used for reading the Raw Data File.
         /// </summary>
-        private IRawDataReader reader = new RawDataFileIO.Reader();
+        private IRawDataReader reader = new Branelor.RawDataFileIO.Reader();
 
         /// <summary>
         /// Timestamps are set relatively during dispatching to allow for replaying a file multiple times.
@@ -253,7 +253,7 @@ namespace WelviNia
         /// </summary>
         /// <param name="recording">The ID of the recording to dispatch as current recording.</param>
         /// <param name="streams">The list of stream IDs to be dispatched.</param>
-        public override void Replay(int recording, List<(Guid streamID, List<int> entityIDs)> streams)
+        public override void Replay(int recording, List<(Guid, List<int>)> streams)
         {
             // This clear is redundant with the overload called next, which replaces dispatchRois.
             dispatchRois.Clear();
@@ -269,7 +269,7 @@ namespace WelviNia
         /// <param name="recording">The ID of the recording to dispatch as current recording.</param>
         /// <param name="streams">The list of stream IDs to be dispatched.</param>
         /// <param name="rois">The list of regions of interest to dispatch.</param>
-        public override void Replay(int recording, List<(Guid streamID, List<int> entityIDs)> streams,
+        public override void Replay(int recording, List<(Guid Stream, List<int> IDs)> streams,
             List<RegionOfInterest> rois)
         {
             baseTimeStamp = new Dictionary<Guid, long>();
@@ -452,7 +452,7 @@ namespace WelviNia
         /// </summary>
         /// <param name="recording">The ID of the recording which is to be dispatched as current recording today.</param>
         /// <param name="stream">The ID of the stream to be dispatched.</param>
-        public override void Start(int recording, (Guid streamID, List<int> entityIDs) stream)
+        public override void Start(int recording, (Guid Stream, List<int> IDs) stream)
         {
             RegionOfInterest roi = new RegionOfInterest()
                 { From = 0, To = reader.RecordingHdr[recording].Duration };
@@ -469,7 +469,7 @@ namespace WelviNia
         /// <param name="rois">The list of ROIs to dispatch.</param>
         /// <param name="stopBeforeEof">Determines whether the dispatching should stop at 
         /// DispatchTo (true) before or at EOF (false).</param>
-        public override void Start(int recording, (Guid streamID, List<int> entityIDs) stream,
+        public override void Start(int recording, (Guid Stream, List<int> IDs) stream,
             List<RegionOfInterest> rois, bool stopBeforeEof)
         {
             List<(Guid, List<int>)> streams = new List<(Guid, List<int>)>() { stream };
@@ -482,7 +482,7 @@ namespace WelviNia
         /// </summary>
         /// <param name="recording">The ID of the recording which is to be dispatched as current recording today.</param>
         /// <param name="streams">The list of stream IDs to be dispatched.</param>
-        public override void Start(int recording, List<(Guid streamID, List<int> entityIDs)> streams)
+        public override void Start(int recording, List<(Guid, List<int>)> streams)
         {
             RegionOfInterest roi = new RegionOfInterest() { From = 0, To = reader.RecordingHdr[recording].Duration };
             Start(recording, streams, new List<RegionOfInterest>() { roi }, false);
@@ -496,7 +496,7 @@ namespace WelviNia
         /// <param name="rois">The list of ROIs to dispatch.</param>
         /// <param name="stopBeforeEof">Determines whether the dispatching should stop at 
         /// DispatchTo (true) before or at EOF (false).</param>
-        public override void Start(int recording, List<(Guid streamID, List<int> entityIDs)> streams,
+        public override void Start(int recording, List<(Guid Stream, List<int> IDs)> streams,
             List<RegionOfInterest> rois,
             bool stopBeforeEof)
         {
