@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using Branelor.Multiwell.Utilities;
-using BranelorTools;
 using System.Runtime.Serialization;
 
 namespace Branelor.Multiwell.Settings

@@ -14,7 +14,7 @@ namespace Branelor.Multiwell.Settings
     public abstract class ApplicationSettings
     {
         #region Stimulator settings
-        public abstract StimulatorSettings StimulatorSettings { get; set; }
+        public abstract Stimulator.StimulatorSettings StimulatorSettings { get; set; }
 
 		public abstract LedStimulatorSettings LedStimulatorSettings { get; set; }
         #endregion

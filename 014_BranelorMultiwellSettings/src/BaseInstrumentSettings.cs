@@ -112,7 +112,7 @@ namespace Branelor.Multiwell.Settings
     /// </summary>
     private void Add(WellIdentifier wellID, T settings, bool onlyIfMissing)
     {
-      if (wellID.Experiment != experimentGuid)
+      if (wellID.ExperimentGuid != experimentGuid)
       {
         throw new ArgumentException("Wrong experiment!");
       }

@@ -338,7 +338,7 @@ namespace Branelor.Multiwell.Settings
                     {
                         // legacy
                         wellGroups.Clear();
-                        // Older flat well list. Each well gets an empty single-type series, so all
+                        // Older flat well list. Each well gets an empty numeric series, so all
                         // of them end up in one group.
                         while (reader.Read())
                         {
@@ -350,7 +350,7 @@ namespace Branelor.Multiwell.Settings
                             else if (reader.NodeType == XmlNodeType.Element && !reader.IsEmptyElement)
                             {
                                 if ("WellID" == reader.Name)
-                                    wellGroups.AddWell(int.Parse(reader.ReadString()), new DilutionSeries(DilutionSeries.enSeriesType.single));
+                                    wellGroups.AddWell(int.Parse(reader.ReadString()), new DilutionSeries(DilutionSeries.enSeriesType.Numeric));
                             }
                         }
                     }

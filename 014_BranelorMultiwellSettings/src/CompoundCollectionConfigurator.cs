@@ -510,7 +510,7 @@ namespace Branelor.Multiwell.Settings
             }
 
             DilutionSeries series = new DilutionSeries(DilutionSeries.ControlLabel + ", " + doseAlias,
-                DilutionSeries.enSeriesType.ControlSeries);
+                DilutionSeries.enSeriesType.Labelled);
 
             // A washout is added only if every assigned compound has one.
             if (settings.Compounds.Where(x => x.InternalCompoundID != -1).All(x => x.DilutionSeries.HasWashOutPhase))
@@ -571,7 +571,7 @@ namespace Branelor.Multiwell.Settings
         private void MakeDilutionSeriesFromReplayerSegmentsV1(Dictionary<string, RegionOfInterest> doseSegments)
         {
             // The series is built from the segment keys in dictionary order, not time order.
-            DilutionSeries series = new DilutionSeries(string.Join(", ", doseSegments.Keys), DilutionSeries.enSeriesType.Undefined);
+            DilutionSeries series = new DilutionSeries(string.Join(", ", doseSegments.Keys), DilutionSeries.enSeriesType.Labelled);
 
             foreach (string label in doseSegments.Keys)
             {
@@ -818,7 +818,7 @@ namespace Branelor.Multiwell.Settings
                 if (!compound.IsControl) continue;
                 
                 long concentration = compound.StockConcentration;
-                DilutionSeries series = new DilutionSeries(DilutionSeries.ControlLabel, DilutionSeries.enSeriesType.ControlSeries);
+                DilutionSeries series = new DilutionSeries(DilutionSeries.ControlLabel, DilutionSeries.enSeriesType.Labelled);
                 for (int i = 0; i < nextIndex; ++i)
                 {
                     // Every control-phase entry uses the stock concentration, so control wells get

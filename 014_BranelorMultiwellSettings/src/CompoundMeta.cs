@@ -163,10 +163,8 @@ namespace Branelor.Multiwell.Settings
                     writer.WriteEndElement();
                 }
             }
-            writer.WriteElementString("IsControl", IsControl.ToString());
-            // Closes DilutionSeries, so IsControl sits inside it; the next end tag closes
-            // CompoundMeta.
             writer.WriteEndElement();
+            writer.WriteElementString("IsControl", IsControl.ToString());
 
             writer.WriteEndElement();
         }
@@ -207,8 +205,8 @@ namespace Branelor.Multiwell.Settings
                         Notes = reader.ReadString();
                     else if ("DilutionSeries" == reader.Name)
                     {
-                        Series = new DilutionSeries(DilutionSeries.enSeriesType.single);
-                        // Before version 4 the series stays single type.
+                        Series = new DilutionSeries(DilutionSeries.enSeriesType.Numeric);
+                        // Before version 4 the series stays numeric.
                         if (version >= 4)
                         {
                             DilutionSeries.enSeriesType t =

@@ -11,7 +11,7 @@ namespace Branelor.Multiwell.Settings
     /// <summary>
     /// Stores all settings relevant to performing an experiment.
     /// </summary>
-    public class ExperimentSettings : ICompoundSettings, Branelor.Hdf5.FileIO.ISettingsHdf
+    public class ExperimentSettings : ICompoundSettings, ISettingsHdf
     {
         /// <summary>
         /// Arguments if the default dilution series is edited.
@@ -463,9 +463,9 @@ namespace Branelor.Multiwell.Settings
                     else if ("DilutionSeries" == reader.Name)
                     {
                         // The existing default series is cleared and refilled in place; its series
-                        // type becomes None when the Type attribute is missing.
+                        // type becomes Numeric when the Type attribute is missing.
                         defaultDilutionSeries.Clear();
-                        DilutionSeries.enSeriesType t = DilutionSeries.enSeriesType.None;
+                        DilutionSeries.enSeriesType t = DilutionSeries.enSeriesType.Numeric;
                         string attrTxt = reader.GetAttribute("Type");
                         if (attrTxt != null)
                         {
@@ -598,7 +598,7 @@ namespace Branelor.Multiwell.Settings
                         }
 
                         defaultDilutionSeries.Clear();
-                        DilutionSeries.enSeriesType t = DilutionSeries.enSeriesType.None;
+                        DilutionSeries.enSeriesType t = DilutionSeries.enSeriesType.Numeric;
                         string attrTxt = reader.GetAttribute("Type");
                         if (attrTxt != null)
                         {

@@ -198,9 +198,9 @@ namespace Branelor.Multiwell.Settings {
 						string plateAttribute = xmlReader.GetAttribute("Plate");
 						if (version == 1) {
 							switch (plateAttribute) {
-								case "Plate24": retVal = InfoPlate.enPlateLayout.MicroPlate24; break;
-								case "Plate72": retVal = InfoPlate.enPlateLayout.MicroPlate72; break;
-								case "Plate96": retVal = InfoPlate.enPlateLayout.MicroPlate96; break;
+								case "Plate24": retVal = InfoPlate.enPlateLayout.Plate_24W300_30GMA; break;
+								case "Plate72": retVal = InfoPlate.enPlateLayout.Plate_72W500_100FMA; break;
+								case "Plate96": retVal = InfoPlate.enPlateLayout.Plate_96W700_100GMA; break;
 								default: retVal = InfoPlate.enPlateLayout.Undefined; break;
 							}
 						} else {
@@ -243,7 +243,7 @@ namespace Branelor.Multiwell.Settings {
 		}
 
 		public static DataSourceSettings.enDataSource ReadSelectedDataSourceFromFile(string fileName) {
-			DataSourceSettings.enDataSource retVal = DataSourceSettings.enDataSource.None;
+			DataSourceSettings.enDataSource retVal = DataSourceSettings.enDataSource.Undefined;
 			using (XmlReader xmlReader = XmlReader.Create(fileName)) {
 				while (xmlReader.Read()) {
 					xmlReader.IsStartElement();
@@ -257,7 +257,7 @@ namespace Branelor.Multiwell.Settings {
 					}
 				}
 
-				if (retVal == DataSourceSettings.enDataSource.None) {
+				if (retVal == DataSourceSettings.enDataSource.Undefined) {
 					throw new System.FieldAccessException("Cannot read MultiwellSettings from settings file.");
 				}
 			}
@@ -285,9 +285,9 @@ namespace Branelor.Multiwell.Settings {
 				} else {
 					if (version == 1) {
 						switch (plateAttr) {
-							case "Plate24": plate = InfoPlate.enPlateLayout.MicroPlate24; break;
-							case "Plate72": plate = InfoPlate.enPlateLayout.MicroPlate72; break;
-							case "Plate96": plate = InfoPlate.enPlateLayout.MicroPlate96; break;
+							case "Plate24": plate = InfoPlate.enPlateLayout.Plate_24W300_30GMA; break;
+							case "Plate72": plate = InfoPlate.enPlateLayout.Plate_72W500_100FMA; break;
+							case "Plate96": plate = InfoPlate.enPlateLayout.Plate_96W700_100GMA; break;
 							default: plate = InfoPlate.enPlateLayout.Undefined; break;
 						}
 					} else {

@@ -24,7 +24,7 @@ namespace Branelor.Multiwell.Settings
             {
                 // The constructor flags are overwritten below, so any values serve here; Copy then
                 // takes over the stored values.
-                PhaseTimingSettings newTimingSetting = new PhaseTimingSettings(timingPhase.ID, canPausePhase: true, canPipetPhase: true);
+                PhaseTimingSettings newTimingSetting = new PhaseTimingSettings(timingPhase.ID, canHavePipet: true, canHavePause: true);
                 newTimingSetting.Copy(timingPhase);
                 phaseTimings.Add(newTimingSetting);
             }
@@ -38,7 +38,7 @@ namespace Branelor.Multiwell.Settings
                     bool isFirstPhase = i == 0;
                     bool isLastPhase = i == (doseLabels.Count - 1);
 
-                    phaseTimings.Add(new PhaseTimingSettings(i, canPausePhase: !isFirstPhase, canPipetPhase: !isLastPhase));
+                    phaseTimings.Add(new PhaseTimingSettings(i, canHavePipet: !isFirstPhase, canHavePause: !isLastPhase));
                 }
 
                 // The flags are reapplied to copied timings as well, because stored flags may come
@@ -76,7 +76,7 @@ namespace Branelor.Multiwell.Settings
             bool isFirstPhase = doseIndex == 0;
             bool isLastPhase = doseIndex == (doseLabels.Count - 1);
 
-            return  new PhaseTimingSettings(doseIndex, canPausePhase: !isFirstPhase, canPipetPhase: !isLastPhase);
+            return  new PhaseTimingSettings(doseIndex, canHavePipet: !isFirstPhase, canHavePause: !isLastPhase);
         }
     }
 }

@@ -17,7 +17,7 @@ namespace Branelor.Multiwell.Settings
 
         public WellGroup()
         {
-            DilutionSeries = new DilutionSeries(DilutionSeries.enSeriesType.single);
+            DilutionSeries = new DilutionSeries(DilutionSeries.enSeriesType.Numeric);
             IDs = new List<int>();
         }
 
@@ -94,9 +94,9 @@ namespace Branelor.Multiwell.Settings
                     }
                     else if ("DilutionSeries" == reader.Name)
                     {
-                        DilutionSeries.enSeriesType t = DilutionSeries.enSeriesType.single;
+                        DilutionSeries.enSeriesType t = DilutionSeries.enSeriesType.Numeric;
                         string attr = reader.GetAttribute("Type");
-                        // A missing Type attribute reads as single.
+                        // A missing Type attribute reads as Numeric.
                         if (attr != null)
                             t = (DilutionSeries.enSeriesType)System.Enum.Parse(typeof(DilutionSeries.enSeriesType), attr);
                         DilutionSeries.SeriesType = t;

@@ -21,7 +21,7 @@ namespace Branelor.Multiwell.Settings
         private object accessLock = new object();
 
         private List<int> wellIDs = new List<int>();
-        private DilutionSeries series = new DilutionSeries(DilutionSeries.enSeriesType.single);
+        private DilutionSeries series = new DilutionSeries(DilutionSeries.enSeriesType.Numeric);
 
         /// <summary>
         /// Returns all IDs
@@ -123,13 +123,13 @@ namespace Branelor.Multiwell.Settings
 
         /// <summary>
         /// The cumulative series is the first group's doses, then labels from later groups not yet
-        /// present, in group order. It is step type if any group is step. Groups [1, 2] and [2, 5]
+        /// present, in group order. It is labelled if any group is labelled. Groups [1, 2] and [2, 5]
         /// give 1, 2, 5, with dose 2 taken from the first group.
         /// </summary>
         private void UpdateDilutionSeries()
         {
             // A new instance, so a series handed out before is not changed under its holder.
-            series = new DilutionSeries(DilutionSeries.enSeriesType.single);
+            series = new DilutionSeries(DilutionSeries.enSeriesType.Numeric);
             if (Count > 0)
             {
                 series.Copy(this[0].DilutionSeries);
@@ -146,8 +146,8 @@ namespace Branelor.Multiwell.Settings
                     }
                 }
 
-                if (this.Any(x => x.DilutionSeries.SeriesType == DilutionSeries.enSeriesType.step))
-                    series.SeriesType = DilutionSeries.enSeriesType.step;
+                if (this.Any(x => x.DilutionSeries.SeriesType == DilutionSeries.enSeriesType.Labelled))
+                    series.SeriesType = DilutionSeries.enSeriesType.Labelled;
             }
         }
 

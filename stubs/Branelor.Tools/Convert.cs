@@ -84,9 +84,24 @@ namespace Branelor.Tools
             return (value / (double)one).ToString("0.###", CultureInfo.InvariantCulture) + " " + unitWithPrefix;
         }
 
+        // Times also take minutes and hours ("2 min", "1 h").
+        private static bool TryParseTime(string time, out long value)
+        {
+            string t = time?.Trim() ?? "";
+            foreach (var (unit, seconds) in new[] { ("min", 60), ("h", 3600) })
+            {
+                if (t.EndsWith(" " + unit, StringComparison.Ordinal) && TryParse(t.Substring(0, t.Length - unit.Length) + "s", "s", -6, out value))
+                {
+                    value *= seconds;
+                    return true;
+                }
+            }
+            return TryParse(time, "s", -6, out value);
+        }
+
         public static long Time(string time)
         {
-            if (TryParse(time, "s", -6, out long value))
+            if (TryParseTime(time, out long value))
             {
                 return value;
             }
@@ -97,7 +112,7 @@ namespace Branelor.Tools
 
         public static ResultTuple TryConvertTime(string time, out long timeInMicroSeconds)
         {
-            return TryParse(time, "s", -6, out timeInMicroSeconds) ? ResultTuple.CreateOkTuple() : ResultTuple.CreateFailTuple("Invalid time: " + time);
+            return TryParseTime(time, out timeInMicroSeconds) ? ResultTuple.CreateOkTuple() : ResultTuple.CreateFailTuple("Invalid time: " + time);
         }
 
         public static string Dose(long doseInPicoMole) => Format(doseInPicoMole, "M", -12);

@@ -11,7 +11,7 @@ namespace Branelor.Multiwell.Settings.Cardio
 	/// </summary>
 	public class AverageMinMaxAnalysisSettings : AverageMinMaxAlgorithmSettings, IAnalysisSettings
 	{
-		public AverageMinMaxAnalysisSettings(int id, long tick, long conversionFactor, int signalExponent, Xpress.Settings.InfoPlate plate)
+		public AverageMinMaxAnalysisSettings(int id, long tick, long conversionFactor, int signalExponent, GalmeNex.InfoPlate plate)
 			: base(id, tick, conversionFactor, signalExponent, plate)
 		{
 		}

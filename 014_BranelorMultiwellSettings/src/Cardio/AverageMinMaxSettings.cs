@@ -85,7 +85,7 @@ namespace Branelor.Multiwell.Settings.Cardio
             // labels resolve to -1.
             if (Plate == null)
             {
-                Plate = new Xpress.Settings.InfoPlate();
+                Plate = new GalmeNex.InfoPlate();
             }
             reader.Read();
             reader.IsStartElement();

@@ -4,9 +4,7 @@ using System.Linq;
 using Branelor.Multiwell.Utilities;
 using Branelor.Multiwell.Settings.Cardio;
 using System.Xml.Serialization;
-using Branelor.Multiwell.Settings.Advanced;
 using Branelor.Multiwell.Settings.RawData;
-using Branelor.Multiwell.Utilities.Utils;
 
 namespace Branelor.Multiwell.Settings.Cardio
 {

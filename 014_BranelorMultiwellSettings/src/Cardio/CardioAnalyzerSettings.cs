@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Xml;
-using Branelor.Multiwell.Analysis;
 using Branelor.Multiwell.Utilities;
 using Branelor.Multiwell.Settings.Displays;
 
@@ -82,7 +81,7 @@ namespace Branelor.Multiwell.Settings.Cardio
       writer.WriteEndElement();
     }
 
-    public void Read(XmlReader reader, Xpress.Settings.InfoPlate.enPlateLayout layout)
+    public void Read(XmlReader reader, GalmeNex.InfoPlate.enPlateLayout layout)
     {
       // This moves onto the start element, which must be named CardioAnalyzerSettings; any other
       // name throws.

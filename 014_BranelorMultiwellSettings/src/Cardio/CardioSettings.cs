@@ -46,7 +46,7 @@ namespace Branelor.Multiwell.Settings.Cardio
       writer.WriteEndElement();
     }
 
-    public override void Read(XmlReader reader, LoadConfiguration config, Xpress.Settings.InfoPlate.enPlateLayout layout)
+    public override void Read(XmlReader reader, LoadConfiguration config, GalmeNex.InfoPlate.enPlateLayout layout)
     {
       reader.Read();
       reader.IsStartElement();

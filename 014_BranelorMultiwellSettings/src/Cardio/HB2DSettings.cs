@@ -1,6 +1,5 @@
 using System;
 using System.Xml;
-using Branelor.Multiwell.Analysis;
 using Branelor.Multiwell.Settings.Displays;
 using Branelor.Multiwell.Utilities;
 using BranelorDataStream = Branelor.DataStream;
@@ -40,7 +39,7 @@ namespace Branelor.Multiwell.Settings.Cardio
       this.OutputTimeStampStream.SourceStream = this.InputTimeStampStream.Stream;
 
       this.Plate = new InfoPlate();
-      this.Plate.Initialize(InfoPlate.enPlateLayout.Plate48);
+      this.Plate.Initialize(InfoPlate.enPlateLayout.Undefined);
     }
 
     // Copy

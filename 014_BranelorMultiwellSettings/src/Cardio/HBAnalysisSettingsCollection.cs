@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Branelor.Multiwell.Utilities;
-using Branelor.TfrmDisplayDataHelper;
 using System.Xml.Serialization;
 using System.Xml.Schema;
 using Branelor.CardioTools;

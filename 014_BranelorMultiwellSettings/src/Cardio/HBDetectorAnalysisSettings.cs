@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Branelor.Multiwell.Utilities;
 using Branelor.CardioTools;
-using Branelor.MeaNeuroTools.CardioMath;
 
 namespace Branelor.Multiwell.Settings.Cardio
 {

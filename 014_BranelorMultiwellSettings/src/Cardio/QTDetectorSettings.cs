@@ -34,7 +34,7 @@ namespace Branelor.Multiwell.Settings.Cardio
 			this.OutputTimeStampStream.StreamType = enStreamType.AreaOfInterest;
 
             this.Plate = new InfoPlate();
-            this.Plate.Initialize(InfoPlate.enPlateLayout.PlateLayout_96MEA_32x32Split);
+            this.Plate.Initialize(InfoPlate.enPlateLayout.Undefined);
 
             DistributedAnalysis = false;
 		}

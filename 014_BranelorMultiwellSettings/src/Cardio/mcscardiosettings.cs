@@ -394,8 +394,8 @@ namespace Branelor.Multiwell.Settings.Cardio
     private void InitializeParameters()
     {
       paramHBTimeStampType = new AlgorithmEnumParameter<enHBTimeStampType>("HBTimeStampType",
-                                                                           enHBTimeStampType.HBTSMiddle, EnumWriter,
-                                                                           EnumReader);
+                                                                           enHBTimeStampType.Minimum, EnumWriter,
+                                                                           EnumReader<enHBTimeStampType>);
       AddParameter(paramHBTimeStampType);
 
       paramDeadTime = new AlgorithmParameter<long>("DeadTime", Tools.Convert.Time("200 ms"), Tools.Convert.Time,
@@ -443,12 +443,12 @@ namespace Branelor.Multiwell.Settings.Cardio
       AddParameter(paramDetectSearchInterval);
 
       paramHBDetectMode = new AlgorithmEnumParameter<enHBDetectMode>("HBDetectMode",
-                                                                       enHBDetectMode.SignalOriented, EnumWriter,
-                                                                       EnumReader);
+                                                                       enHBDetectMode.SignalDefinedThreshold, EnumWriter,
+                                                                       EnumReader<enHBDetectMode>);
       AddParameter(paramHBDetectMode);
 
       paramHBMinMaxMode = new AlgorithmEnumParameter<enHBMinMaxMode>("HBMinMaxMode",
-                                                                       enHBMinMaxMode.Max, EnumWriter, EnumReader);
+                                                                       enHBMinMaxMode.Global, EnumWriter, EnumReader<enHBMinMaxMode>);
       AddParameter(paramHBMinMaxMode);
 
       paramSignalExponent = new AlgorithmParameter<int>("SignalExponent",

@@ -108,7 +108,7 @@ namespace Branelor.Multiwell.Settings.Displays
         bool invertedYAxis;
 
         InfoPlate plate;
-        DilutionSeries doses = new DilutionSeries(DilutionSeries.enSeriesType.LogDecade);
+        DilutionSeries doses = new DilutionSeries(DilutionSeries.enSeriesType.Numeric);
 
         const string name = "DoseResponsePlotSettings";
 

@@ -1,6 +1,5 @@
 using Branelor.InstrumentBase;
 using Branelor.Tools;
-using Branelor.Tools.PSTH;
 using GalmeNex;
 using System;
 using System.Drawing;

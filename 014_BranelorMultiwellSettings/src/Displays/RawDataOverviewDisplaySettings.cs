@@ -39,7 +39,7 @@ namespace Branelor.Multiwell.Settings.Displays
       // Defaults to a 12x8 plate layout; Plate is not written to or read from XML, so this layout
       // stays until Copy or the setter replaces it.
       this.Plate = new InfoPlate();
-      this.Plate.Initialize(InfoPlate.enPlateLayout._12x8);
+      this.Plate.Initialize(InfoPlate.enPlateLayout.Plate_96W700_100GMA);
       // The span is held as a long in the units returned by Convert.Time, so "5 s" is stored as a
       // number, not as text.
       this.XSpan = Convert.Time("5 s");

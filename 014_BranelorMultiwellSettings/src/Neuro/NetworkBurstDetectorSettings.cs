@@ -57,7 +57,7 @@ namespace Branelor.Multiwell.Settings.Neuro
 			// Unlike the burst detector times, this delay is written as a plain number of ticks.
 			paramMaxSpikeBurstDecisionDelay = new AlgorithmParameter<long>(@"MaxSpikeBurstDecisionDelay", Tools.Convert.Time(@"50 ms"), new AlgorithmParameter<long>.DelegateWrite(LongWriter), new AlgorithmParameter<long>.DelegateRead(LongReader));
 			AddParameter(paramMaxSpikeBurstDecisionDelay);
-			paramSpikeCountMode = new AlgorithmEnumParameter<NetworkBurstDetectorAlgorithm.enSpikeCountMode>(@"SpikeCountMode", NetworkBurstDetectorAlgorithm.enSpikeCountMode.ActiveChannels, EnumWriter, EnumReader);
+			paramSpikeCountMode = new AlgorithmEnumParameter<NetworkBurstDetectorAlgorithm.enSpikeCountMode>(@"SpikeCountMode", NetworkBurstDetectorAlgorithm.enSpikeCountMode.ActiveChannels, EnumWriter, EnumReader<NetworkBurstDetectorAlgorithm.enSpikeCountMode>);
 			AddParameter(paramSpikeCountMode);
 		}
 		#endregion

@@ -1,8 +1,5 @@
 using System;
 using System.Linq;
-using Branelor.Multiwell.Settings.Neuro.ChannelSelection;
-using Branelor.Multiwell.Settings.Neuro.NetworkBurstDetector;
-using Branelor.Multiwell.Settings.Neuro.SpikeAnalyzer;
 using Branelor.Multiwell.Settings.RawData;
 using Branelor.Multiwell.Utilities;
 
@@ -53,9 +50,9 @@ namespace Branelor.Multiwell.Settings.Neuro
             settingsCollections.Add(enAnalysisInstrument.SpikeAnalyzer, SpikeAnalyzerSettings);
 
             // If every experiment uses the same trigger source that value is kept; mixed sources,
-            // and also an empty collection, fall back to All.
+            // and also an empty collection, fall back to Disabled.
             var triggeredAnalyses = settings.GetAll().Select(x => x.TriggeredAnalysis).Distinct().ToList();
-            TriggeredAnalysis = (triggeredAnalyses.Count == 1) ? triggeredAnalyses[0] : All;
+            TriggeredAnalysis = (triggeredAnalyses.Count == 1) ? triggeredAnalyses[0] : Disabled;
         }
 
         /// <summary>

@@ -48,7 +48,7 @@ namespace Branelor.Multiwell.Settings.Neuro
 			paramSelectionDuration = new AlgorithmParameter<long>(@"SelectionDuration", Tools.Convert.Time(@"10 s"),
 				new AlgorithmParameter<long>.DelegateWrite(Tools.Convert.Time), new AlgorithmParameter<long>.DelegateRead(Tools.Convert.Time));
 			AddParameter(paramSelectionDuration);
-			paramSelectionMode = new AlgorithmEnumParameter<enSelectionMode>(@"SelectionMode", enSelectionMode.Rate, EnumWriter, EnumReader);
+			paramSelectionMode = new AlgorithmEnumParameter<enSelectionMode>(@"SelectionMode", enSelectionMode.Rate, EnumWriter, EnumReader<enSelectionMode>);
 			AddParameter(paramSelectionMode);
 		}
 		#endregion

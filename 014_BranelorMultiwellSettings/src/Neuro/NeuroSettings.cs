@@ -1,7 +1,7 @@
 using System;
 using System.Xml;
 
-using GalmeNex.InfoPlate;
+using static GalmeNex.InfoPlate;
 using Branelor.Multiwell.Settings.Stimulator;
 
 namespace Branelor.Multiwell.Settings.Neuro

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Xml;
 using Branelor.Multiwell.Utilities;
 using GalmeNex;
-using static Branelor.Multiwell.Settings.Pipetting.ExperimentSettings;
+using static Branelor.Multiwell.Settings.ExperimentSettings;
 
 namespace Branelor.Multiwell.Settings.Pipetting
 {
@@ -100,7 +100,7 @@ namespace Branelor.Multiwell.Settings.Pipetting
             ProtocolApiVersion = 2; //Default, since all versions up to 3 do not have this parameter at all.
 
 
-            DefaultDilutionSeries = GetDilutionSeriesDefault1To10();
+            DefaultDilutionSeries = GetDilutionSeriesDefault1To10(false);
             Compounds = new CompoundCollection();
             CompoundsInDatabase = new List<CompoundMeta>();
             Pipettor = new InfoPipettor();

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using Branelor.Multiwell.Utilities;
-using Branelor.Multiwell.Algorithm;
+using Branelor.Tools;
 using Branelor.Multiwell.Settings.RawData;
 
 namespace Branelor.Multiwell.Settings.RawData

@@ -1,4 +1,3 @@
-using Branelor.Multiwell.Algorithm;
 using Branelor.Multiwell.Utilities;
 using System;
 using System.Linq;

@@ -10,7 +10,7 @@ namespace Branelor.Multiwell.Settings.Stimulator
 	/// Holds one LedStimulusLedDefinition per LED plus the set of wells each LED drives. Both
 	/// dictionaries are keyed by the same LED numbers.
 	/// </summary>
-	public class LedStimulusDefinition : Stimulus.ILedStimulusDefinition
+	public class LedStimulusDefinition : ILedStimulusDefinition
 	{
 		// Version history:
 		// 1: First and only version
@@ -75,7 +75,7 @@ namespace Branelor.Multiwell.Settings.Stimulator
 		/// <summary>
 		/// Returns null for an LED that has no definition.
 		/// </summary>
-		public Stimulus.ISingleLedPulse GetLedPulseDefinition(int led)
+		public ISingleLedPulse GetLedPulseDefinition(int led)
 		{
 			if (Stimuli.ContainsKey(led))
 				return Stimuli[led];

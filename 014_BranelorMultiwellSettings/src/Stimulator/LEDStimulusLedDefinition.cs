@@ -8,7 +8,7 @@ namespace Branelor.Multiwell.Settings.Stimulator
 	/// One LED's pulse and optional burst settings, saved as a versioned XML element and read back
 	/// by Read.
 	/// </summary>
-	public class LedStimulusLedDefinition : Stimulus.ISingleLedPulse, Stimulus.IBurstStimulusDefinition
+	public class LedStimulusLedDefinition : ISingleLedPulse, IBurstStimulusDefinition
 	{
 		// Version history:
 		// 1: First and only version

@@ -1,6 +1,4 @@
-using Branelor.Multiwell.Settings.Xpress;
 using Branelor.Tools;
-using VelvaVia.FileIO;
 using GalmeNex;
 using System;
 using System.Collections.Generic;
@@ -55,6 +53,16 @@ namespace Branelor.Multiwell.Settings.Stimulator
 
         public InfoLedStimulator LedStimulator { get; }
 
+        public string DeviceName { get; set; }
+        public bool Blanking { get; set; }
+        public bool DedicatedElectrodes { get; set; }
+        public StimulusDefinition StimulusPattern { get; }
+        public List<int> StimulationElectrodeIDsDefinedPattern { get; set; }
+        public List<int> StimulationElectrodeIDsInvertedPattern { get; set; }
+        public StimulatorSettings.enStimulationMode StimulationMode { get; set; }
+        public bool FromImportedFile { get; set; }
+        public ImportedStimulusDefinition ImportedStimulusDefinition { get; set; }
+
         public LedStimulatorSettings()
         {
             StimulusDefinitionSequential = new LedStimulusLedSequence();
@@ -82,7 +90,7 @@ namespace Branelor.Multiwell.Settings.Stimulator
             }
 
             // Only 24-well plates default to the sequential pattern.
-            UseIndependentStimulus = stimulator.StimulatorPlate.PlateLayout != InfoPlate.enPlateLayout.Wells_24;
+            UseIndependentStimulus = stimulator.StimulatorPlate.PlateLayout != InfoPlate.enPlateLayout.Plate_24W_Optostim;
         }
 
         private LedStimulusLedSequenceElement GetDefaultSequencePattern(InfoLed led)

@@ -1,5 +1,3 @@
-using Branelor.Multiwell.Utilities.Settings;
-
 namespace Branelor.Multiwell.Settings.Stimulator
 {
 	/// <summary>
@@ -14,6 +12,6 @@ namespace Branelor.Multiwell.Settings.Stimulator
 		public bool StimulatorIsPresent { get; set; }
 		public int MaxNumberOfPulses { get; set; }
 
-		public Xpress.Settings.StimulatorSettings StimulatorSettings { get; set; }
+		public GalmeNex.StimulatorSettings StimulatorSettings { get; set; }
 	}
 }

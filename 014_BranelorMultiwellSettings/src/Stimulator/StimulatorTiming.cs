@@ -2,6 +2,7 @@ using Branelor.Tools;
 using System;
 using System.Collections.Generic;
 using System.Xml;
+using Convert = Branelor.Tools.Convert;
 
 namespace Branelor.Multiwell.Settings.Stimulator
 {
