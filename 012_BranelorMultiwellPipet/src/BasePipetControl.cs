@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using Branelor.Multiwell.Pipet.Calibration;
 using Branelor.Multiwell.Pipet.Calibration.Labware;
 using Branelor.Multiwell.Pipet.Commands;
-using Branelor.Multiwell.Pipet.Commands.RobotStateCheck;
+using static Branelor.Multiwell.Pipet.Commands.RobotStateCheck;
 using Branelor.Multiwell.Pipet.Discovery;
 using Branelor.Multiwell.Pipet.ProtocolGeneration;
 using Branelor.Multiwell.Remote.Opentrons;
@@ -173,7 +173,7 @@ namespace Branelor.Multiwell.Pipet
                 var injectionPhaseMaxTime_s = createPrepareScript ? generator.GeneratePreparationScript(meaPlate) : 0;
 
                 // An empty plate layout yields only the preparation script, if one was requested.
-                if (meaPlate.PlateLayout != InfoPlate.enPlateLayout.Empty)
+                if (meaPlate.PlateLayout != InfoPlate.enPlateLayout.Undefined)
                 {
                     generator.GenerateApplicationScript(meaPlate, injectionPhaseMaxTime_s);
                 }

@@ -1,6 +1,6 @@
 using Branelor.Multiwell.Pipet.Calibration.Labware;
 using Branelor.Multiwell.Pipet.Commands;
-using Branelor.Multiwell.Pipet.Commands.RobotStateCheck;
+using static Branelor.Multiwell.Pipet.Commands.RobotStateCheck;
 using Branelor.Multiwell.Pipet.Discovery;
 using Branelor.Multiwell.Remote.Opentrons;
 using Branelor.Multiwell.Settings.Pipetting;

@@ -8,7 +8,7 @@ namespace Branelor.Multiwell.Cardio
 {
     public class AverageMinMaxAlgorithm
     {   
-        private HBAverager averager;
+        private CardioTools.HBAverager averager;
         private bool hasBeenStarted;
 
         public long PreTriggerInterval { get; set; } 
@@ -50,7 +50,7 @@ namespace Branelor.Multiwell.Cardio
             
             RawDataSourceChannelID = -1;
 
-            averager = new HBAverager(-1);
+            averager = new CardioTools.HBAverager(-1);
             averager.Tick = Tick;
 
             averager.EvtAverageHB += OnAverage;
@@ -97,7 +97,7 @@ namespace Branelor.Multiwell.Cardio
             averager.AddRawData(chunk);
         }
         
-        private void OnAverage(object sender, HBAverager.AverageHBEventArgs e)
+        private void OnAverage(object sender, CardioTools.HBAverager.AverageHBEventArgs e)
         {
             // The exponent is counted from -12, so the default of -12 gives factor 1 and -9 gives
             // factor 1000, which turns a mean of 7 into 7000.
@@ -130,7 +130,7 @@ namespace Branelor.Multiwell.Cardio
             EvtMinMax?.Invoke(this, new MinMaxEventArgs(RawDataSourceChannelID, minMax, Tick, avg));
         }
 
-        private DataAverage<long> CreateAverage(HBAverager.AverageHBEventArgs e, double factor)
+        private DataAverage<long> CreateAverage(CardioTools.HBAverager.AverageHBEventArgs e, double factor)
         {
             // With factor 1 the averager's arrays are passed on as they are; otherwise the mean
             // and standard deviation are scaled by the same factor as the min and max.

@@ -120,7 +120,7 @@ namespace Branelor.Multiwell.Cardio
         /// </summary>
         public void SetSelectedChannelsPerWell(Dictionary<WellIdentifier, List<int>> selectedChannels)
         {
-            foreach (var wellID in wellsWithTriggerSource[AverageMinMaxAlgorithmSettings.enTriggerSource.Heartbeats])
+            foreach (var wellID in wellsWithTriggerSource[AverageMinMaxAlgorithmSettings.enTriggerSource.Heartbeat])
             {
                 if (selectedChannels.ContainsKey(wellID))
                 {
@@ -230,7 +230,7 @@ namespace Branelor.Multiwell.Cardio
         private Dictionary<WellIdentifier, DataTimeStamp> SelectHeartbeats(Dictionary<int, DataTimeStamp> timeStamps)
         {
             Dictionary<WellIdentifier, DataTimeStamp> newSelection = new Dictionary<WellIdentifier, DataTimeStamp>();
-            foreach (WellIdentifier wellId in wellsWithTriggerSource[AverageMinMaxAlgorithmSettings.enTriggerSource.Heartbeats])
+            foreach (WellIdentifier wellId in wellsWithTriggerSource[AverageMinMaxAlgorithmSettings.enTriggerSource.Heartbeat])
             {
                 int sourceChannelID = this.Settings.AlgorithmSettings[wellId].TriggerSourceChannelID;
                 // The trigger channel must be an electrode of the same well, and it must appear in
@@ -247,7 +247,7 @@ namespace Branelor.Multiwell.Cardio
         private Dictionary<WellIdentifier, DataTimeStamp> SelectStimuli(Dictionary<int, DataTimeStamp> timeStamps)
         {
             Dictionary<WellIdentifier, DataTimeStamp> newSelection = new Dictionary<WellIdentifier, DataTimeStamp>();
-            foreach (WellIdentifier wellId in wellsWithTriggerSource[AverageMinMaxAlgorithmSettings.enTriggerSource.Stimuli])
+            foreach (WellIdentifier wellId in wellsWithTriggerSource[AverageMinMaxAlgorithmSettings.enTriggerSource.Stimulator])
             {
                 // All Stimuli wells share the same stamps. When more than one channel is
                 // delivered, no Stimuli well receives any.
@@ -262,7 +262,7 @@ namespace Branelor.Multiwell.Cardio
         private Dictionary<WellIdentifier, DataTimeStamp> SelectDigitalIn(Dictionary<int, DataTimeStamp> timeStamps)
         {
             Dictionary<WellIdentifier, DataTimeStamp> newSelection = new Dictionary<WellIdentifier, DataTimeStamp>();
-            foreach (WellIdentifier wellId in wellsWithTriggerSource[AverageMinMaxAlgorithmSettings.enTriggerSource.DigitalInput])
+            foreach (WellIdentifier wellId in wellsWithTriggerSource[AverageMinMaxAlgorithmSettings.enTriggerSource.DigitalIn])
             {
                 // Digital input channels are not checked against the well's electrodes; only
                 // presence in the batch matters.
@@ -280,11 +280,11 @@ namespace Branelor.Multiwell.Cardio
         {
             switch (source)
             {
-                case AverageMinMaxAlgorithmSettings.enTriggerSource.Heartbeats:
+                case AverageMinMaxAlgorithmSettings.enTriggerSource.Heartbeat:
                     return SelectHeartbeats(timeStamps);
-                case AverageMinMaxAlgorithmSettings.enTriggerSource.Stimuli:
+                case AverageMinMaxAlgorithmSettings.enTriggerSource.Stimulator:
                     return SelectStimuli(timeStamps);
-                case AverageMinMaxAlgorithmSettings.enTriggerSource.DigitalInput:
+                case AverageMinMaxAlgorithmSettings.enTriggerSource.DigitalIn:
                     return SelectDigitalIn(timeStamps);
                 default:
                     throw new ArgumentOutOfRangeException(nameof(source), source, null);
@@ -535,13 +535,13 @@ namespace Branelor.Multiwell.Cardio
             if (wellAlgorithm != null)
             {
                 int channelID = wellAlgorithm.RawDataSourceChannelID;
-                if (this.Settings.OutputSegmentStream.Entities.Contains(channelID))
-                {
-                    this.Settings.OutputSegmentStream.Entities.Remove(channelID);
-                }
                 if (channelID == newChannelID)
                 {
                     return;
+                }
+                if (this.Settings.OutputSegmentStream.Entities.Contains(channelID))
+                {
+                    this.Settings.OutputSegmentStream.Entities.Remove(channelID);
                 }
                 wellAlgorithm.RawDataSourceChannelID = newChannelID;
             }

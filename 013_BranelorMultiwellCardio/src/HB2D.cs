@@ -1,6 +1,7 @@
 using Branelor.CardioTools;
 using Branelor.DataStream;
 using Branelor.InstrumentBase;
+using Branelor.Multiwell.Settings;
 using Branelor.Multiwell.Settings.Cardio;
 using Branelor.Multiwell.Utilities;
 using GalmeNex;
@@ -128,7 +129,7 @@ namespace Branelor.Multiwell.Cardio
 
 				var pathAnalyzer = new PathAnalyzer
 				{
-					PropagationPath = enPropagationPath.Linear,
+					PropagationPath = enPropagationPath.MinMax,
 					MultipleHitHandling = enPropagationMultipleHitHandling.DetermineAverage
 				};
 

@@ -9,8 +9,6 @@ using Branelor.InstrumentBase;
 using Branelor.Multiwell.Settings;
 using Branelor.Multiwell.Settings.Cardio;
 using Branelor.Multiwell.Utilities;
-using Branelor.Multiwell.Xpress.Utilities;
-using Branelor.Util;
 using GalmeNex;
 
 

@@ -452,14 +452,17 @@ namespace Branelor.Multiwell.Cardio
                     int chID = ie.ChannelID;
                     if (detectedHBs.ContainsKey(chID))
                     {
-                        // After the first channel with beats, each later channel is checked for
-                        // emptiness; an empty channel before that first hit is not caught, so
-                        // allHaveHBs can stay true.
+                        // Any channel without beats, before or after the first channel with
+                        // beats, makes the well wait.
                         if (!oneHasHBs)
                         {
                             if (detectedHBs[chID].Count > 0)
                             {
                                 oneHasHBs = true;
+                            }
+                            else
+                            {
+                                allHaveHBs = false;
                             }
                         }
                         else //one hat detected at least one HB
@@ -509,9 +512,8 @@ namespace Branelor.Multiwell.Cardio
                         // end, so consecutive windows join without gaps.
                         DataTimeStamp dataTimeStamp = new DataTimeStamp(chID, lastTimeStampTo[chID], currentTimeStamp, false, timeStampsHB);
 
-                        // The update delegate returns the stored value, so an existing key keeps
-                        // its old end and only a missing one takes currentTimeStamp.
-                        lastTimeStampTo.AddOrUpdate(chID, currentTimeStamp, (c, t) => t);
+                        // The next window of this channel starts at this end.
+                        lastTimeStampTo.AddOrUpdate(chID, currentTimeStamp, (c, t) => currentTimeStamp);
 
                         //add to res list
                         timeStamps.Add(chID, dataTimeStamp);

@@ -105,7 +105,7 @@ namespace Branelor.Multiwell.Cardio
             {
                 // Only minimum-type candidates count; with equal amplitudes the first one stays
                 // selected.
-                if (qtInterval.TAmplitude < minAmplitude && qtInterval.DetectionType == enTDetectionType.Min)
+                if (qtInterval.TAmplitude < minAmplitude && qtInterval.DetectionType == enTDetectionType.Minimum)
                 {
                     minAmplitude = qtInterval.TAmplitude;
                     qtMinInterval = qtInterval;
@@ -123,7 +123,7 @@ namespace Branelor.Multiwell.Cardio
             {
                 // Only maximum-type candidates count; with equal amplitudes the first one stays
                 // selected.
-                if (qtInterval.TAmplitude > maxAmplitude && qtInterval.DetectionType == enTDetectionType.Max)
+                if (qtInterval.TAmplitude > maxAmplitude && qtInterval.DetectionType == enTDetectionType.Maximum)
                 {
                     maxAmplitude = qtInterval.TAmplitude;
                     qtMaxInterval = qtInterval;
@@ -157,7 +157,7 @@ namespace Branelor.Multiwell.Cardio
             {
                 // Latest minimum-type candidate; for stamps 100 and 250 both of type Min, the one
                 // at 250 is returned.
-                if (qtInterval.TTimeStamp > latestTimeStamp && qtInterval.DetectionType == enTDetectionType.Min)
+                if (qtInterval.TTimeStamp > latestTimeStamp && qtInterval.DetectionType == enTDetectionType.Minimum)
                 {
                     latestTimeStamp = qtInterval.TTimeStamp;
                     qtLatestInterval = qtInterval;
@@ -174,7 +174,7 @@ namespace Branelor.Multiwell.Cardio
             {
                 // Latest maximum-type candidate; candidates of other types are skipped even when
                 // they are later.
-                if (qtInterval.TTimeStamp > latestTimeStamp && qtInterval.DetectionType == enTDetectionType.Max)
+                if (qtInterval.TTimeStamp > latestTimeStamp && qtInterval.DetectionType == enTDetectionType.Maximum)
                 {
                     latestTimeStamp = qtInterval.TTimeStamp;
                     qtLatestInterval = qtInterval;

@@ -17,10 +17,10 @@ namespace Branelor.Multiwell.Settings
     public class WellResetEventArgs : EventArgs
     {
       public WellIdentifier Well { get; }
-      public BaseAlgorithmSettings Settings { get; }
+      public T Settings { get; }
       public enAnalysisInstrument Instrument { get; }
       public string LastChanged { get; }
-      public WellResetEventArgs(enAnalysisInstrument instrument, WellIdentifier well, BaseAlgorithmSettings settings, string lastChanged)
+      public WellResetEventArgs(enAnalysisInstrument instrument, WellIdentifier well, T settings, string lastChanged)
       {
         Well = well;
         Instrument = instrument;
@@ -177,7 +177,7 @@ namespace Branelor.Multiwell.Settings
     {
       // The well key is rebuilt from the current experiment GUID and the settings' ID, not taken
       // from the stored key.
-      EvtWellReset?.Invoke(sender, new WellResetEventArgs(instrument, new WellIdentifier(experimentGuid, e.Settings.ID), e.Settings, e.LastChanged));
+      EvtWellReset?.Invoke(sender, new WellResetEventArgs(instrument, new WellIdentifier(experimentGuid, e.Settings.ID), (T)e.Settings, e.LastChanged));
     }
 
     public void ClearSettings()

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using X = VelvaVia;
-using VelvaVia.Settings;
+using GalmeNex;
 using Branelor.DeviceTools;
 using Branelor.Usb;
 
@@ -18,7 +18,7 @@ namespace VelvaVia
         protected readonly CMultiwellDeviceNet meaDevice;
 
         // We need to know which kind of data we want to read.
-        protected VelvaVia.Settings.DataSourceSettings.enDataSource dataSource;
+        protected GalmeNex.DataSourceSettings.enDataSource dataSource;
 
         #endregion
 
@@ -45,7 +45,7 @@ namespace VelvaVia
         public bool IsConnected { get; protected set; }
 
 
-        public abstract bool Connect(X.Settings.InfoHeadstage headstageInfo);
+        public abstract bool Connect(GalmeNex.InfoHeadstage headstageInfo);
 
 
         public abstract void ConfigureDeviceGroups();

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Branelor.Usb;
-using VelvaVia.Settings;
+using GalmeNex;
 
 namespace VelvaVia
 {
@@ -19,8 +19,8 @@ namespace VelvaVia
         /// </summary>
         protected readonly Dictionary<FilterSummary.enFilterBand, uint> filterNumberDict = new Dictionary<FilterSummary.enFilterBand, uint>
         {
-            { FilterSummary.enFilterBand.hp, 1 },
-            { FilterSummary.enFilterBand.lp, 2 }
+            { FilterSummary.enFilterBand.Highpass, 1 },
+            { FilterSummary.enFilterBand.Lowpass, 2 }
         };
         protected readonly T channelGroup;
         private readonly double sampleRate;
@@ -49,13 +49,13 @@ namespace VelvaVia
             var filters = GetFilter();
             // Both the hp and lp entries must come back from the device; otherwise the defaults
             // are left untouched.
-            if (!(filters.ContainsKey(FilterSummary.enFilterBand.hp) && filters.ContainsKey(FilterSummary.enFilterBand.lp)))
+            if (!(filters.ContainsKey(FilterSummary.enFilterBand.Highpass) && filters.ContainsKey(FilterSummary.enFilterBand.Lowpass)))
             {
                 return;
             }
-            filters[FilterSummary.enFilterBand.hp].FilterFamily = FilterSummary.enFilterFamily.Butterworth;
-            filters[FilterSummary.enFilterBand.lp].FilterFamily = FilterSummary.enFilterFamily.Butterworth;
-            SetFilter(filters[FilterSummary.enFilterBand.hp], filters[FilterSummary.enFilterBand.lp]);
+            filters[FilterSummary.enFilterBand.Highpass].FilterFamily = FilterSummary.enFilterFamily.Butterworth;
+            filters[FilterSummary.enFilterBand.Lowpass].FilterFamily = FilterSummary.enFilterFamily.Butterworth;
+            SetFilter(filters[FilterSummary.enFilterBand.Highpass], filters[FilterSummary.enFilterBand.Lowpass]);
         }
 
         public void SetFilter(FilterSummary hpFilter, FilterSummary lpFilter)
@@ -67,9 +67,9 @@ namespace VelvaVia
         }
 
         /// <summary>
-        /// Only Class2 filters are read. The device's Lowpass maps to lpHw, its Bandpass to lp and
-        /// its Highpass to hp, so the "lp" shown to callers is the device's band-pass slot. Any
-        /// other band throws.
+        /// Only Class2 filters are read. The device's Lowpass (the hardware low-pass) maps to
+        /// Unknown, its Bandpass to Lowpass and its Highpass to Highpass, so the "Lowpass" shown to
+        /// callers is the device's band-pass slot. Any other band throws.
         /// </summary>
         public Dictionary<FilterSummary.enFilterBand, FilterSummary> GetFilter()
         {
@@ -83,13 +83,13 @@ namespace VelvaVia
                 switch (filter.FilterBand)
                 {
                     case FilterBandEnumNet.Lowpass:
-                        filters[FilterSummary.enFilterBand.lpHw] = MakeFilterSummary(filter);
+                        filters[FilterSummary.enFilterBand.Unknown] = MakeFilterSummary(filter);
                         break;
                     case FilterBandEnumNet.Highpass:
-                        filters[FilterSummary.enFilterBand.hp] = MakeFilterSummary(filter);
+                        filters[FilterSummary.enFilterBand.Highpass] = MakeFilterSummary(filter);
                         break;
                     case FilterBandEnumNet.Bandpass:
-                        filters[FilterSummary.enFilterBand.lp] = MakeFilterSummary(filter);
+                        filters[FilterSummary.enFilterBand.Lowpass] = MakeFilterSummary(filter);
                         break;
                     default: throw new ArgumentOutOfRangeException();
                 }
@@ -152,8 +152,8 @@ namespace VelvaVia
         }
 
         /// <summary>
-        /// Reverse of the mapping in GetFilter: lp becomes Bandpass, hp becomes Highpass and any
-        /// other band falls back to Lowpass. An unknown family falls back to Bessel. The filter is
+        /// Reverse of the mapping in GetFilter: Lowpass becomes Bandpass, Highpass becomes Highpass
+        /// and any other band falls back to Lowpass. An unknown family falls back to Bessel. The filter is
         /// always written as Class2 and active.
         /// </summary>
         protected CFilterPropertyNet MakeFilterConfiguration(FilterSummary filter)
@@ -165,10 +165,10 @@ namespace VelvaVia
             var filterband = FilterBandEnumNet.Lowpass;
             switch (filter.Band)
             {
-                case FilterSummary.enFilterBand.lp:
+                case FilterSummary.enFilterBand.Lowpass:
                     filterband = FilterBandEnumNet.Bandpass;
                     break;
-                case FilterSummary.enFilterBand.hp:
+                case FilterSummary.enFilterBand.Highpass:
                     filterband = FilterBandEnumNet.Highpass;
                     break;
             }
@@ -179,24 +179,18 @@ namespace VelvaVia
                 case FilterSummary.enFilterFamily.Butterworth:
                     filterfamily = FilterFamilyEnumNet.Butterworth;
                     break;
-                case FilterSummary.enFilterFamily.FBD:
-                    filterfamily = FilterFamilyEnumNet.FBD;
-                    break;
-                case FilterSummary.enFilterFamily.Chebychev1:
-                    filterfamily = FilterFamilyEnumNet.Chebychev1;
-                    break;
             }
             return new CFilterPropertyNet(freqmillihertz, order, filterband, filterfamily, FilterTypeEnumNet.Class2, true);
         }
 
         public void MakeLowpassPermanent()
         {
-            MakePermanent(FilterSummary.enFilterBand.lp);
+            MakePermanent(FilterSummary.enFilterBand.Lowpass);
         }
 
         public void MakeHighpassPermanent()
         {
-            MakePermanent(FilterSummary.enFilterBand.hp);
+            MakePermanent(FilterSummary.enFilterBand.Highpass);
         }
     }
 }

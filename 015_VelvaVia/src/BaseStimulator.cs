@@ -4,7 +4,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using Branelor.Tools;
 using Branelor.Usb;
-using VelvaVia.Settings;
+using GalmeNex;
 
 namespace VelvaVia
 {

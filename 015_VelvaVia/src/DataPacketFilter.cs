@@ -221,8 +221,7 @@ namespace VelvaVia
                         // until ResumeWaitingForStartTrigger is called.
                         state = enFilterState.Inactive;
 
-                        // The cut excludes the stop sample itself. If the edge lies on the last
-                        // sample, TakeUntilIndex returns the whole packet unchanged.
+                        // The cut excludes the stop sample itself.
                         DataSource.Data newData = TakeUntilIndex(data, searchResult.Index);
                         // TakeUntilIndex builds a fresh packet, so the start flag set by the
                         // recursive call must be copied over; otherwise it is lost when start and
@@ -459,10 +458,10 @@ namespace VelvaVia
         /// <returns>The sub-packet.</returns>
         private DataSource.Data TakeUntilIndex(DataSource.Data data, int index)
         {
-            // An index on the last sample or beyond, or a negative one, returns the original
+            // An index beyond the last sample, or a negative one, returns the original
             // packet as is, not a copy. Sideband and other fields are not copied to the new
             // packet.
-            if ((index < 0) || (index >= data.NumSamples - 1))
+            if ((index < 0) || (index >= data.NumSamples))
                 return data;
 
             DataSource.Data newData = new DataSource.Data();

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Branelor.DataStream;
 using Branelor.DeviceTools;
-using VelvaVia.Settings;
+using GalmeNex;
 
 using Branelor.Usb;
 
@@ -178,14 +178,14 @@ namespace VelvaVia
                 // When the stimulus digital output is enabled, both filters gate on that output
                 // bit instead of on the digital-in trigger channels. The same bit is passed as
                 // both the start and the stop source.
-                if (Settings.DigitalOutSettings.DigitalOutInfos[(int)enDigitalOutSource.Stimulus].Enabled)
+                if (Settings.DigitalOutSettings.DigitalOutInfos[enDigitalOutSource.StimulationPulse].Enabled)
                 {
                     packetFilterExperiment.Start(
                         filterData,
                         true,
                         DataSource.DigitalOutChannelID,
-                        Settings.DigitalOutSettings.DigitalOutInfos[(int)enDigitalOutSource.Stimulus].Bit,
-                        Settings.DigitalOutSettings.DigitalOutInfos[(int)enDigitalOutSource.Stimulus].Bit,
+                        Settings.DigitalOutSettings.DigitalOutInfos[enDigitalOutSource.StimulationPulse].Bit,
+                        Settings.DigitalOutSettings.DigitalOutInfos[enDigitalOutSource.StimulationPulse].Bit,
                         true,
                         true,
                         true,
@@ -195,8 +195,8 @@ namespace VelvaVia
                         filterData,
                         true, 
                         DataSource.DigitalOutChannelID,
-                        Settings.DigitalOutSettings.DigitalOutInfos[(int)enDigitalOutSource.Stimulus].Bit,
-                        Settings.DigitalOutSettings.DigitalOutInfos[(int)enDigitalOutSource.Stimulus].Bit,
+                        Settings.DigitalOutSettings.DigitalOutInfos[enDigitalOutSource.StimulationPulse].Bit,
+                        Settings.DigitalOutSettings.DigitalOutInfos[enDigitalOutSource.StimulationPulse].Bit,
                         false,
                         false,
                         false, 

@@ -4,15 +4,14 @@ using System.IO;
 using System.Linq;
 using Branelor.DataStream;
 using WelviNia;
-using VelvaVia.Settings;
-using BranelorUsbNet;
+using GalmeNex;
 
 namespace VelvaVia
 {
 	public class FileReplayerDataSource : DataSource
 	{
         private Data                data = new Data();
-        private Dispatcher.Dispatcher fileReplayer;
+        private Dispatcher fileReplayer;
         private const int           fileReplayerRecordingID = 0;
         private enDispatcherState   lastDispatcherState;
         private bool                firstPacket;
@@ -20,7 +19,7 @@ namespace VelvaVia
         //-------------------------------------
         public FileReplayerDataSource(VelvaVia xpress) : base(xpress)
 		{
-			Settings.SelectedDataSource = DataSourceSettings.enDataSource.FileReplay;
+			Settings.SelectedDataSource = DataSourceSettings.enDataSource.ReplayFile;
 			Settings.SignalExponent     = -12;
 
 			ReplayMode     = enReplayMode.Replay;
@@ -51,7 +50,7 @@ namespace VelvaVia
 
 			if (File.Exists(Settings.ReplayFileName))
 			{
-				fileReplayer = new Dispatcher.Dispatcher();
+				fileReplayer = new Dispatcher();
 				fileReplayer.EvtState += OnFileReplayerState;
 
 				var info = fileReplayer.GetFileInfo(Settings.ReplayFileName);
@@ -118,7 +117,7 @@ namespace VelvaVia
 						auxStream = s.Value;
 						break;
 
-					case enAnalogSubType.ADCManagerRawData:
+					case enAnalogSubType.Digital:
 						acqManagerStream = s.Value;
 						break;
 
@@ -292,7 +291,7 @@ namespace VelvaVia
                 entity.ADZero = 0;
                 entity.ConversionFactor = conversionFactor;
                 entity.Tick = tick;
-                entity.RawDataType = enRawDataType.LongFormat;
+                entity.RawDataType = enRawDataType.Int32_t;
                 entity.ADCBits = 24;
                 entity.Unit = new Unit(enUnit.Volt, Settings.SignalExponent);
 
@@ -338,7 +337,7 @@ namespace VelvaVia
             // Digital words are passed through unscaled, with no unit.
             entity.ConversionFactor = 1;
             entity.Tick = tick;
-            entity.RawDataType = enRawDataType.LongFormat;
+            entity.RawDataType = enRawDataType.Int32_t;
             entity.ADCBits = -1;
             entity.Unit = new Unit(enUnit.None ,0);
 
@@ -403,7 +402,7 @@ namespace VelvaVia
 					channels = Settings.OutputStreamAuxiliaryData.Entities.GetItems().Values.ToList();
 					streamData = data.Auxiliary;
 					break;
-				case enAnalogSubType.ADCManagerRawData:
+				case enAnalogSubType.Digital:
 					channels = Settings.OutputStreamDigitalData.Entities.GetItems().Values.ToList();
 					streamData = data.Digital;
 					break;
@@ -452,7 +451,7 @@ namespace VelvaVia
 					case enAnalogSubType.Auxiliary:
 						finished &= data.Auxiliary.Count > 0;
 						break;
-					case enAnalogSubType.ADCManagerRawData:
+					case enAnalogSubType.Digital:
 						finished &= data.Digital.Count > 0;
 						break;
 					default:
@@ -500,7 +499,7 @@ namespace VelvaVia
 					case enAnalogSubType.Auxiliary:
 						CopyFilterSettingsToStream(s, Settings.OutputStreamAuxiliaryData);
 						break;
-					case enAnalogSubType.ADCManagerRawData:
+					case enAnalogSubType.Digital:
 						CopyFilterSettingsToStream(s, Settings.OutputStreamDigitalData);
 						break;
 					default:

@@ -1,4 +1,4 @@
-using VelvaVia.Settings;
+using GalmeNex;
 using System;
 
 

@@ -30,7 +30,7 @@ namespace VelvaVia
         /// <summary>
         /// Both bands are set together, matching IFilterConfig.SetFilter.
         /// </summary>
-        void SetFilter(Settings.FilterSummary hpFilter, Settings.FilterSummary lpFilter);
+        void SetFilter(GalmeNex.FilterSummary hpFilter, GalmeNex.FilterSummary lpFilter);
 
         void BootHeadstage();
 

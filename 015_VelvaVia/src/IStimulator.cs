@@ -1,6 +1,6 @@
 using Branelor.Tools;
 using System.Collections.Generic;
-using VelvaVia.Settings;
+using GalmeNex;
 
 
 namespace VelvaVia

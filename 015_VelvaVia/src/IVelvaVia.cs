@@ -1,8 +1,7 @@
 using Branelor.DeviceTools;
-using VelvaVia.Settings;
+using GalmeNex;
 using System;
 using System.Collections.Generic;
-using Branelor.Tools.Logger;
 using Branelor.Usb;
 
 namespace VelvaVia

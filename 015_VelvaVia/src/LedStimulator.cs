@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 using Branelor.DataStream;
 using Branelor.Usb;
 using Branelor.UsbUpdateNetDll;
-using VelvaVia.Settings;
+using GalmeNex;
 
 namespace VelvaVia
 {
@@ -154,7 +154,7 @@ namespace VelvaVia
 
         #region Stimulation
 
-        protected override (int[] syncBits, ulong[] durations) CreateSidebandsFromConfig(List<StimulatorSettings.SyncBlankingStep> syncBlankingMarker)
+        protected override (int[] sideBands, ulong[] durations) CreateSidebandsFromConfig(List<StimulatorSettings.SyncBlankingStep> syncBlankingMarker)
         {
             var syncBits = new int[syncBlankingMarker.Count];
             var blankingBits = new int[syncBlankingMarker.Count];

@@ -7,7 +7,7 @@ using Branelor.Usb;
 using Branelor.DataStream;
 using Branelor.DeviceTools;
 using Branelor.UsbUpdateNetDll;
-using VelvaVia.Settings;
+using GalmeNex;
 
 namespace VelvaVia
 {
@@ -59,9 +59,7 @@ namespace VelvaVia
                         return VelvaVia.enDeviceType.MultiwellMEA;
                     case DataSourceSettings.enDataSource.MultiwellSysavik:
                         return VelvaVia.enDeviceType.MultiwellSysavik;
-                    case DataSourceSettings.enDataSource.InvalidMultiwellMEA:
-                    case DataSourceSettings.enDataSource.InvalidMultiwellSysavik:
-                    case DataSourceSettings.enDataSource.Invalid:
+                    case DataSourceSettings.enDataSource.Undefined:
                         break;
                     default:
                         throw new ArgumentOutOfRangeException();
@@ -174,7 +172,7 @@ namespace VelvaVia
                                 this.meaDevice.Disconnect();
                                 this.meaDevice = null;
                                 IsConnected = false;
-                                Settings.SelectedDataSource = DataSourceSettings.enDataSource.Invalid;
+                                Settings.SelectedDataSource = DataSourceSettings.enDataSource.Undefined;
                                 return false;
                             }
                             // This runs only after the incubator headstage has connected; on
@@ -215,17 +213,17 @@ namespace VelvaVia
                         }
                         this.meaDevice = null;
                         IsConnected = false;
-                        Settings.SelectedDataSource = DataSourceSettings.enDataSource.Invalid;
+                        Settings.SelectedDataSource = DataSourceSettings.enDataSource.Undefined;
                     }
                 }
                 catch (CUsbExceptionNet)
                 {
                     IsConnected = false;
-                    Settings.SelectedDataSource = DataSourceSettings.enDataSource.Invalid;
+                    Settings.SelectedDataSource = DataSourceSettings.enDataSource.Undefined;
                 }
                 catch (System.Runtime.InteropServices.SEHException)
                 {
-                    Settings.SelectedDataSource = DataSourceSettings.enDataSource.Invalid;
+                    Settings.SelectedDataSource = DataSourceSettings.enDataSource.Undefined;
                 }
             }
 
@@ -238,7 +236,7 @@ namespace VelvaVia
         /// </summary>
         public static uint GetMeaLockMask(int connectorIndex)
         {
-            if (connectorIndex < maxNumberOfVirtualDevices)
+            if (connectorIndex >= 0 && connectorIndex < maxNumberOfVirtualDevices)
             {
                 return BRANELOR_LOCK_MASK_MEA << connectorIndex;
             }
@@ -353,9 +351,9 @@ namespace VelvaVia
                 ADZero = 0,
                 ConversionFactor = 1L,
                 Tick = this.tick,
-                RawDataType = enRawDataType.Int32,
+                RawDataType = enRawDataType.Int32_t,
                 ADCBits = -1,
-                Unit = new Unit(enUnit.unit, 0)
+                Unit = new Unit(enUnit.None, 0)
             };
             this.Settings.AvailableDigitalDataChannels.Entities.Add(ch);
             this.Settings.OutputStreamDigitalData.Entities.Add(ch);
@@ -383,9 +381,9 @@ namespace VelvaVia
                         ADZero = 0,
                         ConversionFactor = this.conversionFactor,
                         Tick = tick,
-                        RawDataType = enRawDataType.Int32,
+                        RawDataType = enRawDataType.Int32_t,
                         ADCBits = adcBits,
-                        Unit = new Unit(enUnit.volt, this.Settings.SignalExponent)
+                        Unit = new Unit(enUnit.Volt, this.Settings.SignalExponent)
                     };
                     this.Settings.AvailableAuxiliaryDataChannels.Entities.Add(ch);
                     this.Settings.OutputStreamAuxiliaryData.Entities.Add(ch);
@@ -637,7 +635,7 @@ namespace VelvaVia
         public override void ReadOutFilterSettings()
         {
             var filters = dataSourceDevice.FilterConfig.GetFilter();
-            this.Settings.SetFilter(filters[FilterSummary.enFilterBand.HighPass], filters[FilterSummary.enFilterBand.LowPass]);
+            this.Settings.SetFilter(filters[FilterSummary.enFilterBand.Highpass], filters[FilterSummary.enFilterBand.Lowpass]);
         }
 
         public void SetFilter(FilterSummary hpFilter, FilterSummary lpFilter)

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading;
 using X = VelvaVia;
-using VelvaVia.Settings;
+using GalmeNex;
 using Branelor.DeviceTools;
 using Branelor.Usb;
 using Branelor.RawDataFileIO;
@@ -56,13 +56,13 @@ namespace VelvaVia
         /// </summary>
         /// <param name="headstageInfo">Headstage information (is not needed for the MEA device).</param>
         /// <returns>a boolean</returns>
-        public override bool Connect(X.Settings.InfoHeadstage headstageInfo)
+        public override bool Connect(GalmeNex.InfoHeadstage headstageInfo)
         {
             IsConnected = true;
             meaDevice.StopDacq();
             FilterConfig = new MultiwellFilterConfig(meaDevice);
             FilterConfig.InitializeToDefault();
-            dataSource = X.Settings.DataSourceSettings.enDataSource.MEA;
+            dataSource = GalmeNex.DataSourceSettings.enDataSource.MultiwellMEA;
 
             return true;
         }
@@ -212,16 +212,54 @@ namespace VelvaVia
             return 0;
         }
 
+
+        /// <summary>
+        /// One electrode digit in units of 10^signalExponent V; the device gives it in µV.
+        /// </summary>
+        public override long GetConversionFactor(int signalExponent)
+        {
+            return (long)Math.Round(meaDevice.GetResolutionPerDigitInMicroVolt(DacqGroupChannelEnumNet.Electrode) * Math.Pow(10, -6 - signalExponent));
+        }
+
+
+        public override int GetADCBits()
+        {
+            return meaDevice.GetAdcBits(DacqGroupChannelEnumNet.Electrode);
+        }
+
+
+        public override int GetAnalogADCBits()
+        {
+            return meaDevice.GetAdcBits(DacqGroupChannelEnumNet.AnalogIn);
+        }
+
         #endregion
 
 
         #region Private methods
 
+        private static void SelectAllChannels(CDeviceGroupChannelInfoNet info, CDacqGroupChannelSelectionNet selection)
+        {
+            selection.SetChannelSelection(info.GroupID, Enumerable.Repeat(true, info.ChannelCount).ToArray());
+        }
+
+        // Only the first channel of the group is acquired; GetDigitalData reads only that one.
+        private static void SelectDigitalInChannel(CDeviceGroupChannelInfoNet info, CDacqGroupChannelSelectionNet selection)
+        {
+            selection.SetChannelSelection(info.GroupID, Enumerable.Range(0, info.ChannelCount).Select(i => i == 0).ToArray());
+        }
+
+        // Only the first packet frame context channel is acquired.
+        private static void SelectPacketFrameContextGroup(CDeviceGroupChannelInfoNet info, CDacqGroupChannelSelectionNet selection)
+        {
+            selection.SetChannelSelection(info.GroupID, Enumerable.Range(0, info.ChannelCount).Select(i => i == 0).ToArray());
+        }
+
         private void CheckAvailableGroups(List<CDeviceGroupChannelInfoNet> groupInfos)
         {
             // The check runs only when Connect has set the data source to MEA; before that, no
             // group is required.
-            if (dataSource == DataSourceSettings.enDataSource.MEA)
+            if (dataSource == DataSourceSettings.enDataSource.MultiwellMEA)
             {
                 if (groupInfos.All(x => x.GroupID != DacqGroupChannelEnumNet.Electrode) ||
                     groupInfos.All(x => x.GroupID != DacqGroupChannelEnumNet.AnalogIn) ||

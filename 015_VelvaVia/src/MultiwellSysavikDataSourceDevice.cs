@@ -1,7 +1,7 @@
 using Branelor.DeviceTools;
 using Branelor.Usb;
 using VelvaVia;
-using VelvaVia.Settings;
+using GalmeNex;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -34,7 +34,7 @@ namespace VelvaVia
 
         #region public properties
 
-        public Settings.InfoHeadstage HeadstageInfo { get; set; }
+        public GalmeNex.InfoHeadstage HeadstageInfo { get; set; }
         public int HeadstageID { get; private set; }
         public int ScuID { get; private set; }
 
@@ -260,7 +260,7 @@ namespace VelvaVia
 
         #region public methods
 
-        public override bool Connect(Settings.InfoHeadstage headstageInfo)
+        public override bool Connect(GalmeNex.InfoHeadstage headstageInfo)
         {
             // Acquisition on this connector is stopped before powering, so a stream that is still
             // running does not continue through the reconnect.
@@ -293,7 +293,7 @@ namespace VelvaVia
             // Runs only after FilterConfig has been created for the selected channel group.
             FilterConfig.InitializeToDefault();
 
-            dataSource = DataSourceSettings.enDataSource.MEASysavik;
+            dataSource = DataSourceSettings.enDataSource.MultiwellSysavik;
 
             return true;
         }
@@ -462,9 +462,51 @@ namespace VelvaVia
             return HeadstageID;
         }
 
+        /// <summary>
+        /// One electrode digit in units of 10^signalExponent V: the headstage's ADC range (µV) over
+        /// 2^ADC bits, divided by its gain (per mille).
+        /// </summary>
+        public override long GetConversionFactor(int signalExponent)
+        {
+            double microVoltPerDigit = scu.GetHeadstageAdcRangeInMicroVolt((uint)HeadstageID) / Math.Pow(2, scu.GetHeadstageAdcBits((uint)HeadstageID))
+                                       / (scu.GetHeadstageGainInPermille((uint)HeadstageID) / 1000.0);
+            return (long)Math.Round(microVoltPerDigit * Math.Pow(10, -6 - signalExponent));
+        }
+
+        public override int GetADCBits()
+        {
+            return (int)scu.GetHeadstageAdcBits((uint)HeadstageID);
+        }
+
+        public override int GetAnalogADCBits()
+        {
+            return meaDevice.GetAdcBits(DacqGroupChannelEnumNet.SCU_ANALOG_IN_DACQ_GROUP);
+        }
+
         #endregion public methods
 
         #region private methods
+
+        private static void SelectAllChannels(CDeviceGroupChannelInfoSCUNet info, CSCUDacqGroupChannelSelectionNet selection)
+        {
+            selection.SetChannelSelection(info.GroupID, Enumerable.Repeat(true, info.ChannelCount).ToArray());
+        }
+
+        // The first channel of a sideband group is the summed TTL channel, the one that is read.
+        private static void SelectSidebandChannels(CDeviceGroupChannelInfoSCUNet info, CSCUDacqGroupChannelSelectionNet selection)
+        {
+            selection.SetChannelSelection(info.GroupID, Enumerable.Range(0, info.ChannelCount).Select(i => i == 0).ToArray());
+        }
+
+        private static void SelectDigitalInChannel(CDeviceGroupChannelInfoSCUNet info, CSCUDacqGroupChannelSelectionNet selection)
+        {
+            selection.SetChannelSelection(info.GroupID, Enumerable.Range(0, info.ChannelCount).Select(i => i == 0).ToArray());
+        }
+
+        private static void SelectPacketFrameContextGroup(CDeviceGroupChannelInfoSCUNet info, CSCUDacqGroupChannelSelectionNet selection)
+        {
+            selection.SetChannelSelection(info.GroupID, Enumerable.Range(0, info.ChannelCount).Select(i => i == 0).ToArray());
+        }
 
         /// <summary>
         /// Only headstage IDs 0 to 3 are mapped, and ScuID 0 selects the SC0 sources while any
@@ -512,7 +554,7 @@ namespace VelvaVia
             // The check applies only once Connect has set the data source to MEASysavik. It
             // requires the spike, analog-in, digital-in, this SCU's sideband and packet-frame
             // groups.
-            if (dataSource == DataSourceSettings.enDataSource.MEASysavik
+            if (dataSource == DataSourceSettings.enDataSource.MultiwellSysavik
                 && (groupInfos.All(x => x.GroupID != channelGroup)
                 || groupInfos.All(x => x.GroupID != SCUDacqGroupChannelEnumNet.SCU_ANALOG_IN_DACQ_GROUP)
                 || groupInfos.All(x => x.GroupID != SCUDacqGroupChannelEnumNet.SCU_DIGITAL_IN_DACQ_GROUP)

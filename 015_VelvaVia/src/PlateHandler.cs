@@ -1,6 +1,6 @@
 using System;
 using Branelor.Usb;
-using VelvaVia.Settings;
+using GalmeNex;
 
 namespace VelvaVia
 {
@@ -37,7 +37,7 @@ namespace VelvaVia
 		{
 			VelvaVia = xpress;
 			Plate = new InfoPlate();
-			Plate.Initialize(InfoPlate.enPlateLayout.NoPlate);
+			Plate.Initialize(InfoPlate.enPlateLayout.Undefined);
 			PlateSupportInfo = new PlateSupportInfo();
 			lastClampState = enClampState.Unknown;
 			lastSwitchState = enTactileSwitchState.Unknown;
@@ -70,7 +70,7 @@ namespace VelvaVia
 					if (device != null)
 					{
 						if (mwDataSource.Settings.SelectedDataSource ==
-						    DataSourceSettings.enDataSource.MultiWellCamera)
+						    DataSourceSettings.enDataSource.MultiwellSysavik)
 						{
 							if (multiwellCallbackFunctionNet == null || !deviceChanged)
 							{
@@ -84,7 +84,7 @@ namespace VelvaVia
 					// The switch and LED bus object exists only in DACQ mode. In every other mode
 					// it is null, which SetLEDPattern checks for.
 					tactSwitch = mwDataSource.Settings.SelectedDataSource ==
-					             DataSourceSettings.enDataSource.MultiWellMeaDacq
+					             DataSourceSettings.enDataSource.MultiwellMEA
 						? new CBranelorBus_SensorNet(device)
 						: null;
 				}
@@ -92,8 +92,8 @@ namespace VelvaVia
 			else
 			{
 				// Without a multiwell data source there is no device, so the plate is reset to
-				// NoPlate.
-				Plate.Initialize(InfoPlate.enPlateLayout.NoPlate);
+				// Undefined.
+				Plate.Initialize(InfoPlate.enPlateLayout.Undefined);
 			}
 
 			return true;
@@ -103,7 +103,7 @@ namespace VelvaVia
 		{
 			if (VelvaVia?.DataSource is MultiwellDataSource mwDataSource)
 			{
-				if (mwDataSource.Settings?.SelectedDataSource == DataSourceSettings.enDataSource.MultiWellCamera)
+				if (mwDataSource.Settings?.SelectedDataSource == DataSourceSettings.enDataSource.MultiwellSysavik)
 				{
 					lock (deviceAccess)
 					{
@@ -136,7 +136,7 @@ namespace VelvaVia
 			if (VelvaVia?.DataSource?.Settings != null)
 			{
 				if (VelvaVia.DataSource.Settings.SelectedDataSource ==
-				    DataSourceSettings.enDataSource.MultiWellCamera)
+				    DataSourceSettings.enDataSource.MultiwellSysavik)
 				{
 					// In camera mode the clamp always reports Closed and the callback object is
 					// never asked. In the other modes this method relies on Initialize having
@@ -155,7 +155,7 @@ namespace VelvaVia
 			if (VelvaVia?.DataSource?.Settings != null)
 			{
 				if (VelvaVia.DataSource.Settings.SelectedDataSource ==
-				    DataSourceSettings.enDataSource.MultiWellCamera)
+				    DataSourceSettings.enDataSource.MultiwellSysavik)
 				{
 					// In camera mode clamp events from the callback are ignored. Insertion is
 					// driven instead by ReadPlateLayout and SetPlateLayout.
@@ -204,7 +204,7 @@ namespace VelvaVia
 			// In DACQ mode the stimulator is stopped before the clamp opens, and nothing happens
 			// while the clamp is locked. In other modes only the software state changes to
 			// ejected.
-			if (VelvaVia.DataSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.MultiWellMeaDacq)
+			if (VelvaVia.DataSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.MultiwellMEA)
 			{
 				if (GetLockState() == enLockState.Unlocked)
 				{
@@ -223,7 +223,7 @@ namespace VelvaVia
 
 		public void InsertPlate()
 		{
-			if (VelvaVia.DataSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.MultiWellMeaDacq)
+			if (VelvaVia.DataSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.MultiwellMEA)
 			{
 				// The clamp is only driven when it is unlocked and not already closed. The
 				// resulting state comes back later through SetClampState.
@@ -256,7 +256,7 @@ namespace VelvaVia
 
 		private void OnPlateEjectedWithoutNotification()
 		{
-			Plate.Initialize(InfoPlate.enPlateLayout.NoPlate);
+			Plate.Initialize(InfoPlate.enPlateLayout.Undefined);
 		}
 
 		private void OnPlateInserted()
@@ -305,7 +305,7 @@ namespace VelvaVia
 			}
 			else
 			{
-				Plate.Initialize(InfoPlate.enPlateLayout.NoPlate);
+				Plate.Initialize(InfoPlate.enPlateLayout.Undefined);
 			}
 		}
 
@@ -323,7 +323,7 @@ namespace VelvaVia
 					{
 						switch (VelvaVia.DataSource.Settings.SelectedDataSource)
 						{
-							case DataSourceSettings.enDataSource.MultiWellMeaDacq:
+							case DataSourceSettings.enDataSource.MultiwellMEA:
 
 								// The value is cast to uint so that Enum.IsDefined compares it
 								// against an enum whose underlying type is uint. A negative
@@ -350,22 +350,22 @@ namespace VelvaVia
 
 								break;
 
-							case DataSourceSettings.enDataSource.MultiWellCamera:
+							case DataSourceSettings.enDataSource.MultiwellSysavik:
 
-								// With the Vitroselect adapter, a slide layout is also accepted
-								// for a type that translates to the matching holder layout.
+								// With native Incub8 plates, a 96-well special layout is also accepted
+								// for a type that translates to the matching 24-well layout.
 								// Otherwise the layout has to equal the translated type exactly.
 								if (PlateSupportInfo.Incub8Adapter ==
-								    PlateSupportInfo.enIncub8Adapter.VitroselectAdapter)
+								    PlateSupportInfo.enIncub8Adapter.Incub8Native)
 								{
 									if (Enum.IsDefined(typeof(InfoPlate.SysavikPlateTypeEnum), (uint) plateType))
 									{
-										if ((layout == InfoPlate.enPlateLayout.plateFeatherHolderSlide &&
+										if ((layout == InfoPlate.enPlateLayout.Plate_ICB8_96_Dummy &&
 										     TranslatePlateType((InfoPlate.SysavikPlateTypeEnum) plateType) ==
-										     InfoPlate.enPlateLayout.plateFeatherHolder) ||
-										    (layout == InfoPlate.enPlateLayout.plateFeatherHolderOtherSlide &&
+										     InfoPlate.enPlateLayout.Plate_ICB8_24_Dummy) ||
+										    (layout == InfoPlate.enPlateLayout.Plate_ICB8_96_SG &&
 										     TranslatePlateType((InfoPlate.SysavikPlateTypeEnum) plateType) ==
-										     InfoPlate.enPlateLayout.plateFeatherHolderOther) ||
+										     InfoPlate.enPlateLayout.Plate_ICB8_24_SG) ||
 										    (layout ==
 										     TranslatePlateType((InfoPlate.SysavikPlateTypeEnum) plateType)))
 										{
@@ -386,7 +386,7 @@ namespace VelvaVia
 									}
 								}
 								else if (PlateSupportInfo.Incub8Adapter ==
-								         PlateSupportInfo.enIncub8Adapter.MultiwellAdapter)
+								         PlateSupportInfo.enIncub8Adapter.Incub8WithMultiwellAdapter)
 								{
 									if (Enum.IsDefined(typeof(InfoPlate.MultiwellPlateTypeEnum), (uint) plateType))
 									{
@@ -427,7 +427,7 @@ namespace VelvaVia
 
 					// In camera mode no clamp event follows, so the insertion, and with it the
 					// override, is applied right away.
-					if (mwDataSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.MultiWellCamera)
+					if (mwDataSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.MultiwellSysavik)
 					{
 						OnPlateInserted();
 					}
@@ -457,71 +457,62 @@ namespace VelvaVia
 		{
 			switch (plateType)
 			{
-				case InfoPlate.MultiwellPlateTypeEnum.sbsPlate6:
-					return InfoPlate.enPlateLayout.plate6well;
-				case InfoPlate.MultiwellPlateTypeEnum.sbsPlate6OzP:
-					return InfoPlate.enPlateLayout.plate6well;
-				case InfoPlate.MultiwellPlateTypeEnum.plateBasicAssay24:
-					return InfoPlate.enPlateLayout.plate24wellBasicAssay;
-				case InfoPlate.MultiwellPlateTypeEnum.plateGridAssay24:
-					return InfoPlate.enPlateLayout.plate24wellGridAssay;
-				case InfoPlate.MultiwellPlateTypeEnum.sbsPlate24:
-					return InfoPlate.enPlateLayout.plate24well;
-				case InfoPlate.MultiwellPlateTypeEnum.sbsPlate96:
-					return InfoPlate.enPlateLayout.plate96well;
-				case InfoPlate.MultiwellPlateTypeEnum.sbsPlate12:
-					return InfoPlate.enPlateLayout.plate12well;
-				case InfoPlate.MultiwellPlateTypeEnum.sbsPlate48:
-					return InfoPlate.enPlateLayout.plate48well;
-				case InfoPlate.MultiwellPlateTypeEnum.plate48WellBranelor:
-					return InfoPlate.enPlateLayout.plate48wellDefined;
-				case InfoPlate.MultiwellPlateTypeEnum.sbsPlateFlat:
-					return InfoPlate.enPlateLayout.plate48wellDefinedLowStim;
-				case InfoPlate.MultiwellPlateTypeEnum.sbsPlate384:
-					return InfoPlate.enPlateLayout.plate384well;
-				case InfoPlate.MultiwellPlateTypeEnum.sbsPlate1536:
-					return InfoPlate.enPlateLayout.plate1536well;
-				case InfoPlate.MultiwellPlateTypeEnum.plateCameraFlash:
-					return InfoPlate.enPlateLayout.plateUsedCameraFlash;
-				case InfoPlate.MultiwellPlateTypeEnum.plateV1_28:
-					return InfoPlate.enPlateLayout.plateV1_28;
-				case InfoPlate.MultiwellPlateTypeEnum.plateMea6x8:
-					return InfoPlate.enPlateLayout.plateMea6x8;
-				case InfoPlate.MultiwellPlateTypeEnum.plateMea8x8:
-					return InfoPlate.enPlateLayout.plateMea8x8;
-				case InfoPlate.MultiwellPlateTypeEnum.plateMea12x12:
-					return InfoPlate.enPlateLayout.plateMea12x12;
-				case InfoPlate.MultiwellPlateTypeEnum.plateMea8x8_45u:
-					return InfoPlate.enPlateLayout.plateMea8x8_45um;
-				case InfoPlate.MultiwellPlateTypeEnum.plateMea8x8_120u:
-					return InfoPlate.enPlateLayout.plateMea8x8_120um;
-				case InfoPlate.MultiwellPlateTypeEnum.plateMea4x16:
-					return InfoPlate.enPlateLayout.plateMea4x16;
-				case InfoPlate.MultiwellPlateTypeEnum.plateMea4x16_120u:
-					return InfoPlate.enPlateLayout.plateMea4x16_120um;
-				case InfoPlate.MultiwellPlateTypeEnum.plateMea4x16_120uOzP:
-					return InfoPlate.enPlateLayout.plateMea4x16_120um;
-				case InfoPlate.MultiwellPlateTypeEnum.plateV1_24:
-					return InfoPlate.enPlateLayout.plateV1_24;
-				case InfoPlate.MultiwellPlateTypeEnum.plateMea4x16_60u:
-					return InfoPlate.enPlateLayout.plateMea4x16_60um;
-				case InfoPlate.MultiwellPlateTypeEnum.plateFeatherPlus:
-					return InfoPlate.enPlateLayout.plateFeatherPlus;
-				case InfoPlate.MultiwellPlateTypeEnum.plateMeaOther:
-					return InfoPlate.enPlateLayout.plateMeaOther;
+				case InfoPlate.MultiwellPlateTypeEnum.Plate_24W700_100FMA:
+					return InfoPlate.enPlateLayout.Plate_24W700_100FMA;
+				case InfoPlate.MultiwellPlateTypeEnum.Plate_24W030MGA:
+					return InfoPlate.enPlateLayout.Plate_24W030MGA;
+				case InfoPlate.MultiwellPlateTypeEnum.Plate_72W500_100PMA:
+					return InfoPlate.enPlateLayout.Plate_72W500_100PMA;
+				case InfoPlate.MultiwellPlateTypeEnum.Plate_72W500_100FMA:
+					return InfoPlate.enPlateLayout.Plate_72W500_100FMA;
+				case InfoPlate.MultiwellPlateTypeEnum.Plate_24W700_100FMB:
+					return InfoPlate.enPlateLayout.Plate_24W700_100FMB;
+				case InfoPlate.MultiwellPlateTypeEnum.Plate_96W700_100FMA:
+					return InfoPlate.enPlateLayout.Plate_96W700_100FMA;
+				case InfoPlate.MultiwellPlateTypeEnum.Plate_96W300_80_1152FMA:
+					return InfoPlate.enPlateLayout.Plate_96W300_80_1152FMA;
+				case InfoPlate.MultiwellPlateTypeEnum.Plate_96W400_80_1152FMB:
+					return InfoPlate.enPlateLayout.Plate_96W400_80_1152FMB;
+				case InfoPlate.MultiwellPlateTypeEnum.Plate_24W300_30_1152GBA:
+					return InfoPlate.enPlateLayout.Plate_24W300_30_1152GBA;
+				case InfoPlate.MultiwellPlateTypeEnum.Plate_24W700_100FMC:
+					return InfoPlate.enPlateLayout.Plate_24W700_100FMC;
+				case InfoPlate.MultiwellPlateTypeEnum.Plate_96W700_100FMB:
+					return InfoPlate.enPlateLayout.Plate_96W700_100FMB;
+				case InfoPlate.MultiwellPlateTypeEnum.Plate_96W700_100GBC:
+					return InfoPlate.enPlateLayout.Plate_96W700_100GBC;
+				case InfoPlate.MultiwellPlateTypeEnum.Plate_96W700_100GBD:
+					return InfoPlate.enPlateLayout.Plate_96W700_100GBD;
+				case InfoPlate.MultiwellPlateTypeEnum.Plate_96W700_100PBB:
+					return InfoPlate.enPlateLayout.Plate_96W700_100PBB;
+				case InfoPlate.MultiwellPlateTypeEnum.Plate_24W300_30GMA:
+					return InfoPlate.enPlateLayout.Plate_24W300_30GMA;
+				case InfoPlate.MultiwellPlateTypeEnum.Plate_96W700_100GMA:
+					return InfoPlate.enPlateLayout.Plate_96W700_100GMA;
+				case InfoPlate.MultiwellPlateTypeEnum.Plate_24W300_30GBA:
+					return InfoPlate.enPlateLayout.Plate_24W300_30GBA;
+				case InfoPlate.MultiwellPlateTypeEnum.Plate_96W700_100GBA:
+					return InfoPlate.enPlateLayout.Plate_96W700_100GBA;
+				case InfoPlate.MultiwellPlateTypeEnum.Plate_24W300_30GBB:
+					return InfoPlate.enPlateLayout.Plate_24W300_30GBB;
+				case InfoPlate.MultiwellPlateTypeEnum.Plate_96W700_100GBB:
+					return InfoPlate.enPlateLayout.Plate_96W700_100GBB;
+				case InfoPlate.MultiwellPlateTypeEnum.Plate_24W300_30GBC:
+					return InfoPlate.enPlateLayout.Plate_24W300_30GBC;
+				case InfoPlate.MultiwellPlateTypeEnum.Plate_Linear:
+					return InfoPlate.enPlateLayout.Plate_Linear;
+				case InfoPlate.MultiwellPlateTypeEnum.Plate_24W700_100PBB_060:
+					return InfoPlate.enPlateLayout.Plate_24W700_100PBB;
+				case InfoPlate.MultiwellPlateTypeEnum.Plate_24W700_100PBB_062:
+					return InfoPlate.enPlateLayout.Plate_24W700_100PBB;
+				case InfoPlate.MultiwellPlateTypeEnum.Plate_Dummy_102:
+					return InfoPlate.enPlateLayout.Dummy;
+				case InfoPlate.MultiwellPlateTypeEnum.Plate_Dummy_126:
+					return InfoPlate.enPlateLayout.Dummy;
 				default:
-					// An undefined enum value formats as its plain number, so this branch catches
-					// a raw plate type of 32 that has no named member and treats it as the
-					// 1536-well layout. Any other unnamed value throws, which the callers in
-					// GetPlateLayout catch and retry.
-					if (plateType.ToString() == "32")
-					{
-						return InfoPlate.enPlateLayout.plate1536well;
-					}
-					else
-					{
-						throw new ArgumentOutOfRangeException(nameof(plateType), plateType, null);
-					}
+					// No_Plate and unnamed values throw, which the callers in GetPlateLayout catch
+					// and retry.
+					throw new ArgumentOutOfRangeException(nameof(plateType), plateType, null);
 			}
 		}
 
@@ -529,20 +520,20 @@ namespace VelvaVia
 		{
 			switch (plateType)
 			{
-				case InfoPlate.SysavikPlateTypeEnum.plateVtfFeather1Slide:
-					return InfoPlate.enPlateLayout.plateVtfFeather1Slide;
-				case InfoPlate.SysavikPlateTypeEnum.plateVtfFeather2Slide:
-					return InfoPlate.enPlateLayout.plateVtfFeather2Slide;
-				case InfoPlate.SysavikPlateTypeEnum.plateVitroSelect24:
-					return InfoPlate.enPlateLayout.plateVtfVitroSelect24;
-				case InfoPlate.SysavikPlateTypeEnum.plateFeatherHolder:
-					return InfoPlate.enPlateLayout.plateFeatherHolder;
-				case InfoPlate.SysavikPlateTypeEnum.plateFeatherHolderOther:
-					return InfoPlate.enPlateLayout.plateFeatherHolderOther;
-				case InfoPlate.SysavikPlateTypeEnum.plateVtfVitroSelectInsert:
-					return InfoPlate.enPlateLayout.plateVtfVitroSelect;
-				case InfoPlate.SysavikPlateTypeEnum.plateVtfOtherInsert:
-					return InfoPlate.enPlateLayout.plateVtfOther;
+				case InfoPlate.SysavikPlateTypeEnum.Plate_ICB8_24_Dummy:
+					return InfoPlate.enPlateLayout.Plate_ICB8_24_Dummy;
+				case InfoPlate.SysavikPlateTypeEnum.Plate_ICB8_24_SG:
+					return InfoPlate.enPlateLayout.Plate_ICB8_24_SG;
+				case InfoPlate.SysavikPlateTypeEnum.Plate_ICB8_24W700_100FRA:
+					return InfoPlate.enPlateLayout.Plate_ICB8_24W700_100FRA;
+				case InfoPlate.SysavikPlateTypeEnum.Plate_ICB8_96W700_100FRA:
+					return InfoPlate.enPlateLayout.Plate_ICB8_96W700_100FRA;
+				case InfoPlate.SysavikPlateTypeEnum.Plate_ICB8_24W700_50PE2A:
+					return InfoPlate.enPlateLayout.Plate_ICB8_24W700_50PE2A;
+				case InfoPlate.SysavikPlateTypeEnum.Plate_ICB8_96W700_50PE2A:
+					return InfoPlate.enPlateLayout.Plate_ICB8_96W700_50PE2A;
+				case InfoPlate.SysavikPlateTypeEnum.Plate_ICB8_Linear:
+					return InfoPlate.enPlateLayout.Plate_ICB8_Linear;
 				default:
 					throw new ArgumentOutOfRangeException(nameof(plateType), plateType, null);
 			}
@@ -551,7 +542,7 @@ namespace VelvaVia
 		private InfoPlate.enPlateLayout GetPlateLayout(bool withUnidentifiedPlateNotification, bool powerDown = false)
 		{
 			// -1 marks the plate type as unknown until a reading translates. It stays -1 on every
-			// path that ends with NoPlate.
+			// path that ends with Undefined.
 			PlateSupportInfo.PlateType = -1;
 
 			if (VelvaVia?.IsConnected == true)
@@ -566,16 +557,16 @@ namespace VelvaVia
 						// be translatable right after the clamp closes. The loop returns on the
 						// first value that translates to a layout. If none does within the time,
 						// it falls through to the unidentified-plate event and the method returns
-						// NoPlate.
+						// Undefined.
 						while (DateTime.Now < wait.AddSeconds(1))
 						{
 							var plateType = device.GetPlateType((uint) headstageID);
 							switch (dataSourceSettings.SelectedDataSource)
 							{
-								case DataSourceSettings.enDataSource.MultiWellMeaDacq:
+								case DataSourceSettings.enDataSource.MultiwellMEA:
 
 									// MEA-DACQ has no Incub8 Adapter Support
-									PlateSupportInfo.Incub8Adapter = PlateSupportInfo.enIncub8Adapter.NoAdapter;
+									PlateSupportInfo.Incub8Adapter = PlateSupportInfo.enIncub8Adapter.NoIncub8;
 
 									var returnValueMwPlate = (InfoPlate.MultiwellPlateTypeEnum) plateType;
 									Console.WriteLine("Plate Type: " + returnValueMwPlate);
@@ -594,16 +585,16 @@ namespace VelvaVia
 									break;
 
 
-								case DataSourceSettings.enDataSource.MultiWellCamera:
+								case DataSourceSettings.enDataSource.MultiwellSysavik:
 
 									PlateSupportInfo.Incub8Adapter =
 										device.GetIncub8AdapterType((uint) headstageID) ==
 										Incub8AdapterEnumNet.MULTIWELL_ADAPTER
-											? PlateSupportInfo.enIncub8Adapter.MultiwellAdapter
-											: PlateSupportInfo.enIncub8Adapter.VitroselectAdapter;
+											? PlateSupportInfo.enIncub8Adapter.Incub8WithMultiwellAdapter
+											: PlateSupportInfo.enIncub8Adapter.Incub8Native;
 
 									if (PlateSupportInfo.Incub8Adapter ==
-									    PlateSupportInfo.enIncub8Adapter.MultiwellAdapter)
+									    PlateSupportInfo.enIncub8Adapter.Incub8WithMultiwellAdapter)
 									{
 										var returnValueMwPlateMea = (InfoPlate.MultiwellPlateTypeEnum) plateType;
 										Console.WriteLine("Plate Type: " + returnValueMwPlateMea);
@@ -655,7 +646,7 @@ namespace VelvaVia
 				}
 			}
 
-			return InfoPlate.enPlateLayout.NoPlate;
+			return InfoPlate.enPlateLayout.Undefined;
 		}
 
 		public enClampState GetClampState()
@@ -664,7 +655,7 @@ namespace VelvaVia
 
 			// In DACQ mode a failed read leaves the value at -1, which maps to Unknown. Without a
 			// device, the state is inferred from whether a plate layout is loaded.
-			if ((VelvaVia.DataSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.MultiWellMeaDacq) && (device != null))
+			if ((VelvaVia.DataSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.MultiwellMEA) && (device != null))
 			{
 				try
 				{
@@ -676,14 +667,14 @@ namespace VelvaVia
 					Console.WriteLine("clamp: " + ex.Message);
 				}
 			}
-			else if ((VelvaVia.DataSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.MultiWellCamera) && (device != null))
+			else if ((VelvaVia.DataSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.MultiwellSysavik) && (device != null))
 			{
 				return GetPlateClampStateByHeadstage(); 
 			}
 			else
 			{
 				// no plate is inserted
-				if (Plate.PlateLayout == InfoPlate.enPlateLayout.NoPlate)
+				if (Plate.PlateLayout == InfoPlate.enPlateLayout.Undefined)
 					return enClampState.Open;
 				else
 					return enClampState.Closed;
@@ -750,7 +741,7 @@ namespace VelvaVia
 		{
 			int lockState = -1;
 
-			if(VelvaVia.DataSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.MultiWellCamera)
+			if(VelvaVia.DataSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.MultiwellSysavik)
             {
 				// In camera mode there is no lock, so the clamp always counts as unlocked.
 				return enLockState.Unlocked;
@@ -789,7 +780,7 @@ namespace VelvaVia
 
 		public void SetLockState(enLockState state)
 		{
-			if (VelvaVia.DataSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.MultiWellCamera)
+			if (VelvaVia.DataSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.MultiwellSysavik)
 			{
 				return;
 			}
@@ -952,7 +943,7 @@ namespace VelvaVia
 
 		public void EnableTouchPad(bool enable)
 		{
-			if (VelvaVia.DataSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.MultiWellCamera)
+			if (VelvaVia.DataSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.MultiwellSysavik)
 			{
 				return;
 			}
@@ -968,7 +959,7 @@ namespace VelvaVia
 
 		public void SetPlateMovementOffset(int distanceInMicroMeter)
 		{
-			if (VelvaVia.DataSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.MultiWellCamera)
+			if (VelvaVia.DataSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.MultiwellSysavik)
 			{
 				return;
 			}
@@ -987,7 +978,7 @@ namespace VelvaVia
 			int distanceInMicroMeter;
 			// Camera mode has no clamp offset, so 0 is reported, as it is when no device is
 			// present.
-			if (VelvaVia.DataSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.MultiWellCamera)
+			if (VelvaVia.DataSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.MultiwellSysavik)
 			{
 				return 0;
 			}

@@ -9,16 +9,16 @@ namespace VelvaVia
 {
     public class StimulusConfiguration
     {
-        public List<Settings.StimulatorSettings.StimulusStep> Pattern { get; set; }
-        public List<Settings.StimulatorSettings.SyncBlankingStep> SyncBlanking { get; set; }
+        public List<GalmeNex.StimulatorSettings.StimulusStep> Pattern { get; set; }
+        public List<GalmeNex.StimulatorSettings.SyncBlankingStep> SyncBlanking { get; set; }
 
         public long Duration { get; set; }
         public long StartOffset { get; set; }
 
         public StimulusConfiguration()
         {
-            Pattern = new List<Settings.StimulatorSettings.StimulusStep>();
-            SyncBlanking = new List<Settings.StimulatorSettings.SyncBlankingStep>();
+            Pattern = new List<GalmeNex.StimulatorSettings.StimulusStep>();
+            SyncBlanking = new List<GalmeNex.StimulatorSettings.SyncBlankingStep>();
             // -1 is the default Duration for a new configuration.
             Duration = -1;
             StartOffset = 0;
@@ -67,8 +67,8 @@ namespace VelvaVia
         public override int GetHashCode()
         {
             var hashCode = 1946291890;
-            hashCode = hashCode * -1521134295 + EqualityComparer<List<Settings.StimulatorSettings.StimulusStep>>.Default.GetHashCode(Pattern);
-            hashCode = hashCode * -1521134295 + EqualityComparer<List<Settings.StimulatorSettings.SyncBlankingStep>>.Default.GetHashCode(SyncBlanking);
+            hashCode = hashCode * -1521134295 + EqualityComparer<List<GalmeNex.StimulatorSettings.StimulusStep>>.Default.GetHashCode(Pattern);
+            hashCode = hashCode * -1521134295 + EqualityComparer<List<GalmeNex.StimulatorSettings.SyncBlankingStep>>.Default.GetHashCode(SyncBlanking);
             hashCode = hashCode * -1521134295 + Duration.GetHashCode();
             hashCode = hashCode * -1521134295 + StartOffset.GetHashCode();
             return hashCode;
@@ -108,7 +108,7 @@ namespace VelvaVia
         public Stimulator(VelvaVia xpress)
             :base(xpress, VelvaVia.enDeviceType.MultiwellMEA)
         {
-            Settings = new Settings.StimulatorSettings(xpress.PlateHandler.Plate);
+            Settings = new GalmeNex.StimulatorSettings(xpress.PlateHandler.Plate);
             Settings.StimulatorIDs = stimulatorIDs.ToArray(); 
         }
 
@@ -309,7 +309,7 @@ namespace VelvaVia
             return CheckPatternFitsMemory(sizePatternData.Count, sizeSidebandData.Count);
         }
 
-        protected override (int[] NexSideBand, ulong[] NewDuration) CreateSidebandsFromConfig(List<Settings.StimulatorSettings.SyncBlankingStep> syncBlankingMarker)
+        protected override (int[] sideBands, ulong[] durations) CreateSidebandsFromConfig(List<GalmeNex.StimulatorSettings.SyncBlankingStep> syncBlankingMarker)
         {
             int[] syncData = new int[syncBlankingMarker.Count];
             int[] blankData = new int[syncBlankingMarker.Count];
@@ -342,7 +342,7 @@ namespace VelvaVia
         {
             CStimulusFunctionNet.SidebandData sidebandData;
 
-            if (Settings.StimulationMode == VelvaVia.Settings.StimulatorSettings.enStimulationMode.Current)
+            if (Settings.StimulationMode == GalmeNex.StimulatorSettings.enStimulationMode.Current)
             {
                 if (!userDefinedBitProlongation)
                 {
@@ -373,17 +373,17 @@ namespace VelvaVia
 
         protected override STG_DestinationEnumNet GetStimulusDestination()
         {
-            return Settings.StimulationMode == VelvaVia.Settings.StimulatorSettings.enStimulationMode.Current ? STG_DestinationEnumNet.channeldata_current : STG_DestinationEnumNet.channeldata_voltage;
+            return Settings.StimulationMode == GalmeNex.StimulatorSettings.enStimulationMode.Current ? STG_DestinationEnumNet.channeldata_current : STG_DestinationEnumNet.channeldata_voltage;
         }
 
         public void SetDACAmplificationFactors(Dictionary<int, double> amplificationFactors)
         {
             //if DAC setting is changed within a running experient, this setting will be valid for all stimulus patterns which are ever set afterwards!!!
-            lock (VelvaVia.Settings.StimulatorSettings.DacLock)
+            lock (GalmeNex.StimulatorSettings.DacLock)
             {
                 // Only paths that appear in the dictionary are changed. Keys with no matching path
                 // are ignored.
-                foreach (Settings.DACSettings dac in Settings.DACs)
+                foreach (GalmeNex.DACSettings dac in Settings.DACs)
                 {
                     if (amplificationFactors.ContainsKey(dac.PathID))
                     {
@@ -489,7 +489,7 @@ namespace VelvaVia
                 {
                     // The well is looked up by electrode index. If no well is found, only the
                     // per-electrode blanking set above applies.
-                    Settings.InfoWell well = velvaVia.PlateHandler.Plate.GetWell(i);
+                    GalmeNex.InfoWell well = velvaVia.PlateHandler.Plate.GetWell(i);
                     if (well != null)
                     {
                         foreach (var el in well.RecordingElectrodes)
@@ -547,7 +547,7 @@ namespace VelvaVia
 
         protected override void SetMode()
         {
-            if (Settings.StimulationMode == VelvaVia.Settings.StimulatorSettings.enStimulationMode.Current)
+            if (Settings.StimulationMode == GalmeNex.StimulatorSettings.enStimulationMode.Current)
             {
                 stimDevice.SetCurrentMode();
             }

@@ -1,5 +1,5 @@
 using Branelor.Usb;
-using VelvaVia.Settings;
+using GalmeNex;
 
 namespace VelvaVia
 {

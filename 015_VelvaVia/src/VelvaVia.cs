@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 using Branelor.DataStream;
 using WelviNia;
 using Branelor.Usb;
-using VelvaVia.Settings;
+using GalmeNex;
 using Branelor.DeviceTools;
 
 
@@ -378,7 +378,7 @@ namespace VelvaVia
             // File replay needs no hardware: the data source and plate handler are reported as
             // connected, the stimulator and temperature control as disconnected, and the reported
             // type is MultiwellMEA.
-            if (DataSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.FileReplayer)
+            if (DataSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.ReplayFile)
             {
                IsConnected = true;
                connectionStates[enXpressComponent.DataSource] = enConnectionState.Connected;
@@ -387,7 +387,7 @@ namespace VelvaVia
                connectionStates[enXpressComponent.TemperatureControl] = enConnectionState.Disconnected;
                deviceType = enDeviceType.MultiwellMEA;
             }
-            else if (DataSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.MultiwellMea)
+            else if (DataSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.MultiwellMEA)
             {
                // Multiwell identification
                foreach (CBranelorUsbListEntryNet multiwellDevice in multiwellDeviceList)
@@ -653,7 +653,7 @@ namespace VelvaVia
             {
                // Temperature control was only connected for MEA devices, so only those disconnect
                // it here.
-               if (multiwellSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.MultiwellMea)
+               if (multiwellSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.MultiwellMEA)
                {
                   deviceType = enDeviceType.MultiwellMEA;
                   (TemperatureControl as TemperatureControl)?.Disconnect();
@@ -670,7 +670,7 @@ namespace VelvaVia
 
             IsConnected = false;
             // The plate layout falls back to the 96-well layout after every disconnect.
-            PlateHandler.Plate.Initialize(InfoPlate.enPlateLayout.Plate96);
+            PlateHandler.Plate.Initialize(InfoPlate.enPlateLayout.Plate_96W700_100GMA);
 
             EvtConnectionState?.Invoke(this, new ConnectionStateEventArgs(connectionStates, false, deviceType));
 
@@ -1007,11 +1007,11 @@ namespace VelvaVia
 
          switch (source)
          {
-            case DataSourceSettings.enDataSource.FileReplayer:
+            case DataSourceSettings.enDataSource.ReplayFile:
                DataSource = new FileReplayerDataSource(this);
                break;
 
-            case DataSourceSettings.enDataSource.MultiwellMea:
+            case DataSourceSettings.enDataSource.MultiwellMEA:
             case DataSourceSettings.enDataSource.MultiwellSysavik:
                // An existing multiwell data source is kept when switching between MEA and
                // sysavik. Only the selection is cleared.
@@ -1037,8 +1037,8 @@ namespace VelvaVia
       /// </summary>
       public void SetDigitalOutBit(int instanceIndex)
       {
-         if (DataSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.MultiwellMea)
-            DataSource.Settings.DigitalOutSettings.DigitalOutInfos[enDigitalOutSource.Digout1].Bit = 1 << instanceIndex;
+         if (DataSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.MultiwellMEA)
+            DataSource.Settings.DigitalOutSettings.DigitalOutInfos[enDigitalOutSource.TestControl].Bit = 1 << instanceIndex;
 
          else if (DataSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.MultiwellSysavik && SelectedHeadstageInfo != null)
          {
@@ -1046,10 +1046,10 @@ namespace VelvaVia
             // "-B" are offset by 4: connector 2 on "-B" gives 6. Any other suffix leaves the bit
             // unchanged.
             if (SelectedHeadstageInfo.Serial.EndsWith("-A"))
-               DataSource.Settings.DigitalOutSettings.DigitalOutInfos[enDigitalOutSource.Digout1].Bit = SelectedHeadstageInfo.SysavikHeadstageConnectorIndex;
+               DataSource.Settings.DigitalOutSettings.DigitalOutInfos[enDigitalOutSource.TestControl].Bit = SelectedHeadstageInfo.SysavikHeadstageConnectorIndex;
 
             else if (SelectedHeadstageInfo.Serial.EndsWith("-B"))
-               DataSource.Settings.DigitalOutSettings.DigitalOutInfos[enDigitalOutSource.Digout1].Bit = SelectedHeadstageInfo.SysavikHeadstageConnectorIndex + 4;
+               DataSource.Settings.DigitalOutSettings.DigitalOutInfos[enDigitalOutSource.TestControl].Bit = SelectedHeadstageInfo.SysavikHeadstageConnectorIndex + 4;
          }
             
       }

@@ -30,7 +30,25 @@ namespace Branelor.DeviceTools
 
         public enum EnHeadstageId
         {
-            DeviceNotConnected
+            DeviceNotConnected,
+            ME2100IncubationHS,
+            MultiwellIncubationHS
+        }
+
+        /// <summary>
+        /// The headstage an SCU (incubator) device reports.
+        /// </summary>
+        public static EnHeadstageId FromHeadstageID(Branelor.Usb.SCU_HeadstageIdEnumNet headstageId)
+        {
+            switch (headstageId)
+            {
+                case Branelor.Usb.SCU_HeadstageIdEnumNet.SCU_ME2100_INCUBATION_HS:
+                    return EnHeadstageId.ME2100IncubationHS;
+                case Branelor.Usb.SCU_HeadstageIdEnumNet.SCU_MULTIWELL_INCUBATION_HS:
+                    return EnHeadstageId.MultiwellIncubationHS;
+                default:
+                    return EnHeadstageId.DeviceNotConnected;
+            }
         }
     }
 }

@@ -17,7 +17,8 @@ namespace Branelor.CardioTools
     {
         LowermostChannelID,
         ShortestDistance,
-        LongestDistance
+        LongestDistance,
+        DetermineAverage
     }
 
     public enum enQTCorrectionProcedure

@@ -1,6 +1,7 @@
 using Branelor.MathTools;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Branelor.CardioTools
 {
@@ -223,6 +224,12 @@ namespace Branelor.CardioTools
                     break;
                 case enPropagationMultipleHitHandling.LongestDistance:
                     this.ExtractMaxDistance(minLatencies, maxLatencies, out distance, out fromChID, out toChID);
+                    break;
+                // The distance is the mean over every pair of an earliest and a latest channel.
+                case enPropagationMultipleHitHandling.DetermineAverage:
+                    fromChID = minLatencies[0].ChID;
+                    toChID = maxLatencies[0].ChID;
+                    distance = minLatencies.SelectMany(min => maxLatencies, (min, max) => TBUtil.Distance(min.X, min.Y, max.X, max.Y)).Average();
                     break;
             }
             data.ClusterID = naPeak2D.ClusterID;

@@ -4,6 +4,7 @@ namespace Branelor.DataStream
 {
     public class DataAverage<T> where T : struct
     {
+        public int ID { get; }
         public long From { get; }
         public long To { get; }
         public T[] Mean { get; }
@@ -20,6 +21,12 @@ namespace Branelor.DataStream
             StdDev = stdDev;
             Samples = samples;
             Last = last;
+        }
+
+        public DataAverage(int id, long from, long to, bool last, T[] mean, T[] stdDev, int samples)
+            : this(from, to, mean, stdDev, samples, last)
+        {
+            ID = id;
         }
     }
 }

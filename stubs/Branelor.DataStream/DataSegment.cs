@@ -9,6 +9,10 @@ namespace Branelor.DataStream
         public long TimeStamp { get; }
         public bool Last { get; }
         public Dictionary<int, T[]> Segments { get; }
+        /// <summary>The ID of the segment entity (ID).</summary>
+        public int SegmentID => ID;
+        /// <summary>The tag stored with the segment (a unit ID, -1 when it has none).</summary>
+        public int Tag { get; set; }
 
         public DataSegment(int id, long timeStamp, bool last, Dictionary<int, T[]> segments)
         {

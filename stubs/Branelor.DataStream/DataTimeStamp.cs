@@ -8,7 +8,7 @@ namespace Branelor.DataStream
         public long To { get; }
         /// <summary>True when no time stamps of the entity follow this block.</summary>
         public bool Last { get; }
-        public long[] TimeStamps { get; }
+        public TaggedTimeStamp[] TimeStamps { get; }
 
         public DataTimeStamp(int id, long from, long to, bool last, long[] timeStamps)
         {
@@ -16,7 +16,12 @@ namespace Branelor.DataStream
             From = from;
             To = to;
             Last = last;
-            TimeStamps = timeStamps;
+            TimeStamps = System.Array.ConvertAll(timeStamps, x => new TaggedTimeStamp(x));
+        }
+
+        public long[] GetTimeStampsForAllTags()
+        {
+            return System.Array.ConvertAll(TimeStamps, x => x.Timestamp);
         }
     }
 }

@@ -4,11 +4,20 @@ using System.Linq;
 
 namespace Branelor.DataStream
 {
-    public class EntityCollection<T> where T : InfoEntity
+    public class EntityCollection<T> : IEnumerable<T> where T : InfoEntity
     {
         private readonly SortedDictionary<int, T> items = new SortedDictionary<int, T>();
 
         internal event System.Action Changed;
+
+        public int Count
+        {
+            get
+            {
+                lock (items)
+                    return items.Count;
+            }
+        }
 
         public void Add(T item)
         {
@@ -24,16 +33,36 @@ namespace Branelor.DataStream
             Changed?.Invoke();
         }
 
+        public void Remove(int id)
+        {
+            lock (items)
+                items.Remove(id);
+            Changed?.Invoke();
+        }
+
+        public void Remove(T item)
+        {
+            Remove(item.ID);
+        }
+
+        /// <summary>null when no entity has this ID.</summary>
         public T GetItem(int id)
         {
             lock (items)
-                return items[id];
+                return items.TryGetValue(id, out T item) ? item : null;
         }
 
         public Dictionary<int, T> GetItems()
         {
             lock (items)
                 return new Dictionary<int, T>(items);
+        }
+
+        /// <summary>The entities of one group (well).</summary>
+        public List<T> GetItems(int groupID)
+        {
+            lock (items)
+                return items.Values.Where(x => x.GroupID == groupID).ToList();
         }
 
         public bool Contains(int id)
@@ -47,5 +76,21 @@ namespace Branelor.DataStream
             lock (items)
                 return items.Keys.ToList();
         }
+
+        /// <summary>The IDs of the entities of one group (well).</summary>
+        public List<int> GetIDs(int groupID)
+        {
+            lock (items)
+                return items.Values.Where(x => x.GroupID == groupID).Select(x => x.ID).ToList();
+        }
+
+        /// <summary>Enumerates a copy of the entities in ID order.</summary>
+        public IEnumerator<T> GetEnumerator()
+        {
+            lock (items)
+                return items.Values.ToList().GetEnumerator();
+        }
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for Branelor.DataStream (the maker's library, not served): InfoChannel, the description of one analog channel (filters, sampling tick, AD conversion, unit).
 namespace Branelor.DataStream
 {
-    public class InfoChannel : InfoEntity
+    public class InfoChannel : InfoBaseAnalog
     {
         public decimal HighPassFilterCutOffFrequency { get; set; }
         public int HighPassFilterOrder { get; set; }
@@ -9,12 +9,10 @@ namespace Branelor.DataStream
         public decimal LowPassFilterCutOffFrequency { get; set; }
         public int LowPassFilterOrder { get; set; }
         public string LowPassFilterType { get; set; }
-        public long Tick { get; set; }
         public enRawDataType RawDataType { get; set; }
         public long ADZero { get; set; }
         public long ConversionFactor { get; set; }
         public int ADCBits { get; set; }
-        public Unit Unit { get; set; }
 
         /// <summary>Bytes of one sample of RawDataType.</summary>
         public int RawDataBytes => RawDataTypeSize.Of(RawDataType);

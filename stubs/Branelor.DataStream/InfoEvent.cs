@@ -7,6 +7,8 @@ namespace Branelor.DataStream
 {
     public class InfoEvent : InfoEntity
     {
+        /// <summary>The channels the events were found in, keyed by channel ID.</summary>
+        public Dictionary<int, InfoChannel> SourceChannels { get; set; }
         public enRawDataType RawDataType { get; set; }
 
         /// <summary>Bytes of one info value of RawDataType.</summary>

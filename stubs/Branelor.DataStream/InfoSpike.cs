@@ -10,6 +10,8 @@ namespace Branelor.DataStream
         public long Tick { get; set; }
         public long PreInterval { get; set; }
         public long PostInterval { get; set; }
+        public enRawDataType DataType { get; set; }
+        public Unit Unit { get; set; }
 
         /// <summary>Sensor ID, time stamp, then one double for each tick of the pre and post interval.</summary>
         public List<Tuple<string, enRawDataType>> GetSpikeDataType()

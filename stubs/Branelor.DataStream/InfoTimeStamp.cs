@@ -3,5 +3,8 @@ namespace Branelor.DataStream
 {
     public class InfoTimeStamp : InfoEntity
     {
+        /// <summary>The channels the time stamps were found in, keyed by channel ID.</summary>
+        public System.Collections.Generic.Dictionary<int, InfoChannel> SourceChannels { get; set; }
+        public Unit Unit { get; set; }
     }
 }

@@ -11,6 +11,7 @@ namespace Branelor.DataStream
             {
                 case enRawDataType.SInt16:
                 case enRawDataType.UInt16:
+                case enRawDataType.Digital:
                     return 2;
                 case enRawDataType.Int32_t:
                 case enRawDataType.Int32:

@@ -11,6 +11,10 @@ namespace Branelor.DataStream
         US,
         Raw,
         Voltage,
-        ADC
+        ADC,
+        STG,
+        AA = Auxiliary,
+        DIG = Digital,
+        WaveformData = Electrode
     }
 }

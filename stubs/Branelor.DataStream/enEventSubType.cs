@@ -5,6 +5,7 @@ namespace Branelor.DataStream
     {
         Position,
         Trigger,
-        BRANELOR_EVENT
+        BRANELOR_EVENT,
+        Digital
     }
 }

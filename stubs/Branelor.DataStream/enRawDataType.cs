@@ -11,6 +11,7 @@ namespace Branelor.DataStream
         raw64_i,
         Float32,
         Double,
-        String
+        String,
+        Digital
     }
 }

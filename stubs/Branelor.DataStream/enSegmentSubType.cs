@@ -10,6 +10,12 @@ namespace Branelor.DataStream
         US,
         AnalogDataSegment,
         Spike,
-        Wave
+        Wave,
+        NeuroCutout = Spike,
+        DataTypeSpike = Spike,
+        INSPECT_DATASUBTYPE_3DSPIKE = Spike,
+        Averages = Average,
+        INSPECT_DATASUBTYPE_1DSTATEVECTOR = Average,
+        WaveformAvgMinMax = AverageMinMax
     }
 }

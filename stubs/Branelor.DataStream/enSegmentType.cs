@@ -1,8 +1,11 @@
-// Stand-in for Branelor.DataStream (the maker's library, not served): enSegmentType, what cut a segment out (a burst, ...).
+// Stand-in for Branelor.DataStream (the maker's library, not served): enSegmentType, what cut a segment out (a burst, an event such as a heart beat, an average, a spike).
 namespace Branelor.DataStream
 {
     public enum enSegmentType
     {
-        Burst
+        Burst,
+        Event,
+        Average,
+        Spike
     }
 }

@@ -3,5 +3,6 @@ namespace Branelor.DataStream
 {
     public enum enSpikeSubType
     {
+        AnalyzedWaveformSpike
     }
 }

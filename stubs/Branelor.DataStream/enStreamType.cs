@@ -15,8 +15,11 @@ namespace Branelor.DataStream
         CUSTOM,
         Event,
         Frame,
+        Spike,
         BRANELOR_EVENT = Event,
         BRANELOR_TIMESTAMP = TimeStamp,
-        AnalogStream = Analog
+        AnalogStream = Analog,
+        SEGMENT_STREAM = Segment,
+        Neural = Segment
     }
 }

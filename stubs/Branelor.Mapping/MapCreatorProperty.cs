@@ -7,8 +7,36 @@ namespace Branelor.Mapping
 {
     public class MapCreatorProperty
     {
+        public class ResetEventArgs : EventArgs
+        {
+            public ResetEventArgs(MapCreatorProperty property)
+            {
+                Property = property;
+            }
+
+            public MapCreatorProperty Property { get; }
+        }
+
         private const int writeVersion = 1;
         private readonly enMapParameter mapParameter;
+        private int scaleFactor = 10;
+
+        /// <summary>Raised when ScaleFactor changes while Notify is on.</summary>
+        public event Action<ResetEventArgs> EvtScaleFactor;
+
+        public bool Notify { get; set; } = true;
+
+        /// <summary>Pixels a grid cell of the map.</summary>
+        public int ScaleFactor
+        {
+            get { return scaleFactor; }
+            set
+            {
+                scaleFactor = value;
+                if (Notify)
+                    EvtScaleFactor?.Invoke(new ResetEventArgs(this));
+            }
+        }
 
         public enSizeMode SizeMode { get; set; }
         public long Min { get; set; }
@@ -58,6 +86,7 @@ namespace Branelor.Mapping
             Max = property.Max;
             ShowTimeStamp = property.ShowTimeStamp;
             DrawBorder = property.DrawBorder;
+            scaleFactor = property.ScaleFactor;
         }
 
         public void Write(XmlWriter writer)

@@ -6,6 +6,8 @@ namespace Branelor.Mapping
         FieldPotential,
         Propagation,
         Latency,
-        Spikes
+        Spikes,
+        CARDIO,
+        MEA
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for Branelor.RawDataFileIO (the maker's library, not served): FileHeader, what a file says of
-// itself (array, date, program, file GUID, comment).
+// itself (array, date, program, file GUID, comment; magic, layout, serial number and version as the writer set them).
 using System;
 
 namespace Branelor.RawDataFileIO
@@ -13,5 +13,10 @@ namespace Branelor.RawDataFileIO
         public Guid Guid { get; set; }
         public string Comment { get; set; }
         public long CheckSum { get; set; }
+        public DateTime Date { get; set; }
+        public string Magic { get; set; }
+        public string MeaLayout { get; set; }
+        public string MeaSN { get; set; }
+        public int FileVersion { get; set; }
     }
 }

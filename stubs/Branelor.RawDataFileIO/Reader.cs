@@ -16,6 +16,7 @@ namespace Branelor.RawDataFileIO
         private readonly Dictionary<Tuple<int, Guid, int>, List<long>> averages = new Dictionary<Tuple<int, Guid, int>, List<long>>();
         private int readerRecording = -1;
         private readonly Dictionary<Tuple<Guid, int>, int> next = new Dictionary<Tuple<Guid, int>, int>();
+        private readonly Dictionary<Tuple<Guid, int>, int> nextSegment = new Dictionary<Tuple<Guid, int>, int>();
         // the channel, event and segment records of each recording, stream and entity, in file order: file
         // position, time stamp and (for channel data) the time after the last sample
         private readonly Dictionary<Tuple<int, Guid, int>, List<(long Pos, long Time, long End)>> records = new Dictionary<Tuple<int, Guid, int>, List<(long Pos, long Time, long End)>>();
@@ -34,6 +35,7 @@ namespace Branelor.RawDataFileIO
             Recordings.Clear();
             averages.Clear();
             next.Clear();
+            nextSegment.Clear();
             records.Clear();
             channelPosition.Clear();
             file = new BinaryReader(File.OpenRead(fileName));
@@ -155,16 +157,28 @@ namespace Branelor.RawDataFileIO
         }
 
         /// <summary>
-        /// Points the reader at the first average of entity id in a segment stream of a recording;
-        /// false when the entity has no averages there.
+        /// Points the reader at the first average and the first segment of entity id in a segment stream of a
+        /// recording; false when the entity has neither there.
         /// </summary>
         public bool SetReaderPosition(int recordingID, Guid stream, int id)
         {
-            if (!averages.ContainsKey(Tuple.Create(recordingID, stream, id)))
+            if (!averages.ContainsKey(Tuple.Create(recordingID, stream, id)) && !records.ContainsKey(Tuple.Create(recordingID, stream, id)))
                 return false;
             readerRecording = recordingID;
             next[Tuple.Create(stream, id)] = 0;
+            nextSegment[Tuple.Create(stream, id)] = 0;
             return true;
+        }
+
+        /// <summary>The next segment of entity id, or null after its last one; the values are read as stored.</summary>
+        public DataSegment<T> ReadNextSegment<T>(Guid stream, int id, int sizeT) where T : struct
+        {
+            var cursor = Tuple.Create(stream, id);
+            List<(long Pos, long Time, long End)> segments = Records(readerRecording, stream, id);
+            if (!nextSegment.TryGetValue(cursor, out int index) || index >= segments.Count)
+                return null;
+            nextSegment[cursor] = index + 1;
+            return ReadSegment<T>(segments[index].Pos, id, index == segments.Count - 1);
         }
 
         /// <summary>The next average of entity id, or null after its last one; sizeT is the byte width of T.</summary>
@@ -257,17 +271,7 @@ namespace Branelor.RawDataFileIO
             var segments = new List<DataSegment<int>>();
             for (int i = 0; i < window.Count; i++)
             {
-                bool last = !more && i == window.Count - 1;
-                segments.Add(At(window[i].Pos + 20, r =>
-                {
-                    long timeStamp = r.ReadInt64();
-                    r.ReadInt32(); // tag
-                    int sizeT = r.ReadInt32();
-                    var channels = new Dictionary<int, int[]>();
-                    for (int c = r.ReadInt32(); c > 0; c--)
-                        channels.Add(r.ReadInt32(), FileFormat.ReadValues<int>(r, sizeT));
-                    return new DataSegment<int>(id, timeStamp, last, channels);
-                }));
+                segments.Add(ReadSegment<int>(window[i].Pos, id, !more && i == window.Count - 1));
             }
             return (stopAtDispatchTo && to >= dispatchTo, segments);
         }
@@ -343,6 +347,20 @@ namespace Branelor.RawDataFileIO
             var chunk = chunks[position.Item2];
             T[] data = At(chunk.Pos + 28, r => FileFormat.ReadValues<T>(r, r.ReadInt32()));
             return new DataChunk<T>(id, chunk.Time, position.Item2 == chunks.Count - 1, data);
+        }
+
+        private DataSegment<T> ReadSegment<T>(long pos, int id, bool last) where T : struct
+        {
+            return At(pos + 20, r =>
+            {
+                long timeStamp = r.ReadInt64();
+                int tag = r.ReadInt32();
+                int sizeT = r.ReadInt32();
+                var channels = new Dictionary<int, T[]>();
+                for (int c = r.ReadInt32(); c > 0; c--)
+                    channels.Add(r.ReadInt32(), FileFormat.ReadValues<T>(r, sizeT));
+                return new DataSegment<T>(id, timeStamp, last, channels) { Tag = tag };
+            });
         }
 
         private DataEvent<T> ReadEvent<T>(long pos, int id) where T : struct

@@ -45,5 +45,25 @@ namespace Branelor.RawDataFileIO
         {
             SegmentStreams[stream].Entities.Add(segment);
         }
+
+        public void AddAnalogStream(Guid stream, Guid sourceStream, enAnalogSubType dataSubType, string label)
+        {
+            AnalogStreams.Add(stream, new InfoStreamAnalog { Stream = stream, SourceStream = sourceStream, DataSubType = dataSubType, Label = label });
+        }
+
+        public void AddAnalogStreamChannel(Guid stream, InfoChannel channel)
+        {
+            AnalogStreams[stream].Entities.Add(channel);
+        }
+
+        public void AddEventStream(Guid stream, Guid sourceStream, enEventSubType dataSubType, string label)
+        {
+            EventStreams.Add(stream, new InfoStreamEvent { Stream = stream, SourceStream = sourceStream, DataSubType = dataSubType, Label = label });
+        }
+
+        public void AddEventStreamEntity(Guid stream, InfoEvent evt)
+        {
+            EventStreams[stream].Entities.Add(evt);
+        }
     }
 }

@@ -13,7 +13,7 @@ namespace Branelor.TChart.FastLine
         public enum enLineOrientation
         {
             Horizontal,
-            Vertical
+            vertical
         }
 
         public class LinePositionEventArgs : EventArgs

@@ -14,7 +14,16 @@ namespace Branelor.TChart.FastLine
         public enum enStyle
         {
             Continuous,
-            Append
+            Append,
+            Fast,
+            raster
+        }
+
+        public enum enImageFormat
+        {
+            Bitmap,
+            PNG,
+            JPEG
         }
 
         public class LegendClickedEventArgs : EventArgs

@@ -15,7 +15,31 @@ namespace Branelor.TChart.FastLine
 
         public long Tick { get; set; } = 100;
 
-        public long XAxesSpan { get; set; } = 5000000;
+        public class ResetEventArgs : EventArgs
+        {
+            public ResetEventArgs(SettingsFastLine settings)
+            {
+                Settings = settings;
+            }
+
+            public SettingsFastLine Settings { get; }
+        }
+
+        private long xAxesSpan = 5000000;
+
+        /// <summary>Raised when XAxesSpan changes while Notify is on.</summary>
+        public event Action<ResetEventArgs> EvtXAxesSpan;
+
+        public long XAxesSpan
+        {
+            get { return xAxesSpan; }
+            set
+            {
+                xAxesSpan = value;
+                if (Notify)
+                    EvtXAxesSpan?.Invoke(new ResetEventArgs(this));
+            }
+        }
 
         public Unit XAxesUnit { get; set; } = new Unit(enUnit.Time, 0);
 

@@ -1,6 +1,6 @@
 // Stand-in for Branelor.Tools (the maker's library, not served): Convert, physical values between
 // strings with a unit ("10 ms", "1.5 µM", "50 µV") and whole numbers in the project's base units
-// (time in µs, dose in pico-mole, distance in µm, frequency in Hz, voltage in units of 10^exponent V).
+// (time in µs, dose in pico-mole, distance in µm, frequency in Hz, voltage in units of 10^exponent V, volume in nl).
 using System;
 using System.Globalization;
 
@@ -163,6 +163,18 @@ namespace Branelor.Tools
             dose = Dose(doseInPicoMole);
             return ResultTuple.CreateOkTuple();
         }
+
+        // Volumes are whole nl ("10 µl" is 10000).
+        public static long Volume(string volume)
+        {
+            if (TryParse(volume, "l", -9, out long value))
+            {
+                return value;
+            }
+            throw new FormatException("Invalid volume: " + volume);
+        }
+
+        public static string Volume(long volumeInNanoLiter) => Format(volumeInNanoLiter, "l", -9);
 
         public static long Voltage(string voltage, int exponent)
         {

@@ -70,31 +70,31 @@ namespace Branelor.Multiwell.Pipet.Commands
             switch (name)
             {
                 case "p10_single":
-                    return InfoPipette.enPipetteModel.p10_single;
+                    return InfoPipette.enPipetteModel.P10_Single_Gen1;
                 case "p50_single":
-                    return InfoPipette.enPipetteModel.p50_single;
+                    return InfoPipette.enPipetteModel.P50_Single;
                 case "p300_single":
-                    return InfoPipette.enPipetteModel.p300_single;
+                    return InfoPipette.enPipetteModel.P300_Single_Gen1;
                 case "p1000_single":
-                    return InfoPipette.enPipetteModel.p1000_single;
+                    return InfoPipette.enPipetteModel.P1000_Single_Gen1;
 
                 case "p20_single_gen2":
-                    return InfoPipette.enPipetteModel.p20_single_gen2;
+                    return InfoPipette.enPipetteModel.P20_Single_Gen2;
                 case "p300_single_gen2":
-                    return InfoPipette.enPipetteModel.p300_single_gen2;
+                    return InfoPipette.enPipetteModel.P300_Single_Gen2;
                 case "p1000_single_gen2":
-                    return InfoPipette.enPipetteModel.p1000_single_gen2;
+                    return InfoPipette.enPipetteModel.P1000_Single_Gen2;
 
                 case "p10_multi":
-                    return InfoPipette.enPipetteModel.p10_multi;
+                    return InfoPipette.enPipetteModel.P10_Multi;
                 case "p20_multi_gen2":
-                    return InfoPipette.enPipetteModel.p20_multi_gen2;
+                    return InfoPipette.enPipetteModel.P20_Multi_Gen2;
                 case "p50_multi":
-                    return InfoPipette.enPipetteModel.p50_multi;
+                    return InfoPipette.enPipetteModel.P50_Multi;
                 case "p300_multi":
-                    return InfoPipette.enPipetteModel.p300_multi;
+                    return InfoPipette.enPipetteModel.P300_Multi_Gen1;
                 case "p300_multi_gen2":
-                    return InfoPipette.enPipetteModel.p300_multi_gen2;
+                    return InfoPipette.enPipetteModel.P300_Multi_Gen2;
                 default:
                     throw new ArgumentException("Unknown Pipette name " + name);
             }

@@ -103,13 +103,13 @@ namespace Branelor.Multiwell.Pipet.Commands
             {
                 leftInfoPipette = InfoPipette.Create(
                     InfoPipette.GetModelFromString(instruments["left"].ToString()));
-                leftInfoPipette.Mount = InfoPipettor.enMount.left;
+                leftInfoPipette.Mount = InfoPipettor.enMount.Left;
             }
             if (instruments.ContainsKey("right"))
             {
                 rightInfoPipette = InfoPipette.Create(
                     InfoPipette.GetModelFromString(instruments["right"].ToString()));
-                rightInfoPipette.Mount = InfoPipettor.enMount.right;
+                rightInfoPipette.Mount = InfoPipettor.enMount.Right;
             }
 
             return (leftInfoPipette, rightInfoPipette);

@@ -18,11 +18,11 @@ namespace Branelor.Multiwell.Pipet.ProtocolGeneration
 
         #region Abstract members
 
-        internal abstract List<int> GetNumberOfMixPlateColumnsNeededForApplication(List<(Compound, List<PrepareStep>)> preparations);
+        internal abstract List<int> GetNumberOfMixPlateColumnsNeededForApplication(List<(Compound compound, List<PrepareStep> preparationSteps)> preparations);
 
         protected abstract int GetNumberOfTipRackColumnsForApplication();
 
-        internal abstract int GetColumnIndexForStep(List<(Compound, List<PrepareStep>)> preparations, List<int> numberOfColumnsNeededForApplication, Compound compound, int stepIndex);
+        internal abstract int GetColumnIndexForStep(List<(Compound compound, List<PrepareStep> preparationSteps)> preparations, List<int> numberOfColumnsNeededForApplication, Compound compound, int stepIndex);
 
         protected abstract int GetRowIndexForStep(PrepareStep step, int compoundIndex);
 
@@ -39,7 +39,7 @@ namespace Branelor.Multiwell.Pipet.ProtocolGeneration
         {
             settings = set;
             mixPlate = new InfoPlate();
-            mixPlate.Initialize(InfoPlate.enPlateLayout.Plate1536);
+            mixPlate.Initialize(InfoPlate.enPlateLayout.Plate_96W700_100GMA);
             this.meaPlate = meaPlate;
         }
 
@@ -85,7 +85,7 @@ namespace Branelor.Multiwell.Pipet.ProtocolGeneration
         {
             // Each step with intermediate steps needs Count - 1 mix plate wells, since its last
             // intermediate step reuses the step's own target. The sum is packed into columns of
-            // mixPlate.Rows wells, so with 32 rows, 40 wells round up to 2 columns.
+            // mixPlate.Rows wells, so with 8 rows, 41 wells round up to 6 columns.
             return (int)Math.Ceiling((double)preparations.SelectMany(x => x.Item2).Select(x => x.HasIntermediateSteps ? x.IntermediateSteps.Count - 1 : 0).Sum() / mixPlate.Rows);
         }
 
@@ -255,10 +255,10 @@ namespace Branelor.Multiwell.Pipet.ProtocolGeneration
                 }
                 foreach (KeyValuePair<int, InfoLabware> item in settings.PreparationLabwareAllocation)
                 {
-                    if (item.Value.Type == InfoLabware.enLabwareType.MultiPipetteCalibrationPlate)
+                    if (item.Value.Type == InfoLabware.enLabwareType.CompoundHolder)
                     {
                         // The tip rack used for calibration sits three slot numbers below the
-                        // calibration plate, so that slot is kept free of other racks.
+                        // compound holder, so that slot is kept free of other racks.
                         int calibrationTipRackSlot = item.Key - 3;
                         if (unusedDeckSlots.Contains(calibrationTipRackSlot))
                         {
@@ -398,9 +398,9 @@ namespace Branelor.Multiwell.Pipet.ProtocolGeneration
         private void AssignMixPlateWellsToPrepareSteps(List<(Compound, List<PrepareStep>)> preparations, List<int> numberOfColumnsNeededForApplication, List<int> mixPlateSlots)
         {
             int destinationPlateSlot = -1;
-            if (settings.PreparationLabwareAllocation.Values.Any(x => x.Type == InfoLabware.enLabwareType.MultiPipetteCalibrationPlate))
+            if (settings.PreparationLabwareAllocation.Values.Any(x => x.Type == InfoLabware.enLabwareType.CompoundHolder))
             {
-                destinationPlateSlot = settings.PreparationLabwareAllocation.First(x => x.Value.Type == InfoLabware.enLabwareType.MultiPipetteCalibrationPlate).Key;
+                destinationPlateSlot = settings.PreparationLabwareAllocation.First(x => x.Value.Type == InfoLabware.enLabwareType.CompoundHolder).Key;
             }
 
             foreach ((Compound compound, List<PrepareStep> steps) in preparations)
@@ -428,7 +428,7 @@ namespace Branelor.Multiwell.Pipet.ProtocolGeneration
                     else
                     {
                         // Without allocated mix plates, targets count downward from the slot just
-                        // below the calibration plate. If no calibration plate is present, this
+                        // below the compound holder. If no compound holder is present, this
                         // starts from -1.
                         steps[prepStepIndex].TargetPlateID = destinationPlateSlot - 1 - colIndex / mixPlate.Columns;
                     }

@@ -39,7 +39,7 @@ namespace Branelor.Multiwell.Pipet.ProtocolGeneration
         {
             // Highest dose first: the first series entry is dropped, the rest are reversed, and a
             // trailing wash-out entry (if any) is dropped too.
-            var transferPipette = settings.Pipettor.GetPipette(InfoPipette.enPipetteType.Transfer);
+            var transferPipette = settings.Pipettor.GetPipette(InfoPipette.enPipetteType.Single);
             var doses = compound.DilutionSeries.Skip(1).Reverse().Skip(compound.DilutionSeries.HasWashOutPhase ? 1 : 0).ToList();
             var targetVolumes = new Dictionary<int, long>();
             // Each key is the dose's index in doses, which is also the index of its prepare step
@@ -301,7 +301,7 @@ namespace Branelor.Multiwell.Pipet.ProtocolGeneration
             long availableWellVolume;
             // The usable volume of an intermediate source well is reduced by what the previous
             // step already put there.
-            if (prepStep.SourcePlate.Type != InfoLabware.enLabwareType.stock)
+            if (prepStep.SourcePlate.Type != InfoLabware.enLabwareType.CompoundHolder)
             { // must be intermediate, else would have thrown exception earlier.
                 availableWellVolume = prepStep.SourcePlate.UsableWellVolume - prepStep.Previous.TargetVolume;
             }

@@ -107,7 +107,7 @@ namespace Branelor.Multiwell.Pipet.ProtocolGeneration
             // flag is read from the series as it was before this reallocation.
             Dictionary<int, DilutionSeries> seriesLut = compounds.ToDictionary(x => x.InternalCompoundID, x =>
             {
-                DilutionSeries ret = new DilutionSeries(DilutionSeries.enSeriesType.dtsCumulative);
+                DilutionSeries ret = new DilutionSeries(DilutionSeries.enSeriesType.Numeric);
                 ret.Copy(x.DilutionSeries);
                 return ret;
             });
@@ -125,8 +125,8 @@ namespace Branelor.Multiwell.Pipet.ProtocolGeneration
                     // Controls get a single-dose series per DIV and other compounds get a
                     // cumulative one. Both are named "Control, " followed by the DIV key.
                     DilutionSeries series = compound.IsControl
-                        ? new DilutionSeries("Control, " + wellAssignment.Key, DilutionSeries.enSeriesType.dtsSingle)
-                        : new DilutionSeries("Control, " + wellAssignment.Key, DilutionSeries.enSeriesType.dtsCumulative);
+                        ? new DilutionSeries("Control, " + wellAssignment.Key, DilutionSeries.enSeriesType.Labelled)
+                        : new DilutionSeries("Control, " + wellAssignment.Key, DilutionSeries.enSeriesType.Numeric);
 
                     if (seriesLut[compound.InternalCompoundID].HasWashOutPhase)
                     {

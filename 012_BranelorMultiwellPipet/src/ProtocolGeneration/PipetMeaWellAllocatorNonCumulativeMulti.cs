@@ -99,7 +99,7 @@ namespace Branelor.Multiwell.Pipet.ProtocolGeneration
                     columnOffset += blockWidth;
                 }
             }
-            allocation.Strategy = WellAllocationInfo.enAllocationStrategy.same;
+            allocation.Strategy = WellAllocationInfo.enAllocationStrategy.RowWise;
             PipetMeaWellAllocator.AllocateWellsToDoses(compounds, plate, compoundsToAssignedWells);
         }
 
@@ -132,7 +132,7 @@ namespace Branelor.Multiwell.Pipet.ProtocolGeneration
                     doseIndex++;
                 }
             }
-            allocation.Strategy = WellAllocationInfo.enAllocationStrategy.compactAlternateOrder90Degrees;
+            allocation.Strategy = WellAllocationInfo.enAllocationStrategy.ColumnWiseBunched;
             PipetMeaWellAllocator.AllocateWellsToDoses(compounds, plate, compoundsToAssignedWells);
         }
 

@@ -57,10 +57,10 @@ namespace Branelor.Multiwell.Pipet.ProtocolGeneration
             {
                 // First() throws when the preparation labware has no compound reservoir; the
                 // buffer reservoir is optional and falls back to slot 6.
-                setup.CompoundHolderSlot = labwareAllocation.First(x => x.Value.Type == InfoLabware.enLabwareType.CompoundReservoir).Key;
+                setup.CompoundHolderSlot = labwareAllocation.First(x => x.Value.Type == InfoLabware.enLabwareType.CompoundHolder).Key;
             }
 
-            var reservoirKV = labwareAllocation.FirstOrDefault(x => x.Value.Type == InfoLabware.enLabwareType.Buffer);
+            var reservoirKV = labwareAllocation.FirstOrDefault(x => x.Value.Type == InfoLabware.enLabwareType.Reservoir);
 
             setup.LiquidTrashSlot = 12;
             // FirstOrDefault returns the default pair when no buffer exists, and comparing with
@@ -106,7 +106,7 @@ namespace Branelor.Multiwell.Pipet.ProtocolGeneration
             // pipette for diluent or serial dilution, or when the application script will use it
             // anyway. The later tip offset depends on this choice.
             var useMultiPipette = (mode.Mode == PreparationMode.enPreparationMode.BothPipettes ||
-                mode.Mode == PreparationMode.enPreparationMode.SingleOnly) &&
+                mode.Mode == PreparationMode.enPreparationMode.MultiPipetteOnly) &&
                     (mode.UseMultiChannelPipetteForDiluent ||
                     mode.UseMultiChannelPipetteForSerialDilution) ||
                     UseMultiPipetteInApplicationScript(meaPlate);
@@ -172,9 +172,9 @@ namespace Branelor.Multiwell.Pipet.ProtocolGeneration
             // The multi-channel pipette is used for 96-well plates, and for 24-well plates only
             // when the setting allows it. In both cases a P200 multichannel pipette must be
             // present, otherwise single-channel is used.
-            if (meaPlate.WellCount == InfoPlate.NumberWells96 || (meaPlate.WellCount == InfoPlate.NumberWells24 && settings.UseMultiPipetteFor24Well))
+            if (meaPlate.WellCount == 96 || (meaPlate.WellCount == 24 && settings.UseMultiPipetteFor24Well))
             {
-                if (settings.Pipettor.GetPipette(enPipetteType.P200Multichannel) != null)
+                if (settings.Pipettor.GetPipette(enPipetteType.Multi) != null)
                 {
                     return true;
                 }
@@ -316,7 +316,7 @@ namespace Branelor.Multiwell.Pipet.ProtocolGeneration
                     {
                         // Selects the wells whose series is the complementary control series for
                         // this dose, with a wash-out added when the compound's series has one.
-                        var subseries = new DilutionSeries("Control, " + dose.Label, DilutionSeries.enSeriesType.ComplementarySeries);
+                        var subseries = new DilutionSeries("Control, " + dose.Label, DilutionSeries.enSeriesType.Labelled);
 
                         if (compound.DilutionSeries.HasWashOutPhase)
                             subseries.AddWashOut();

@@ -16,10 +16,10 @@ namespace Branelor.Multiwell.Pipet.Utilities
 
         public static Dictionary<int, Dictionary<int, bool>> GetMixPlateWellStates(PipetAutomationSettings settings)
         {
-            var plateIDs = settings.PreparationLabwareAllocation.Where(x => x.Value.Type == InfoLabware.enLabwareType.StorageMix).Select(x => x.Key);
-            var plate = new InfoPlate(InfoPlate.enPlateLayout.Wells384);
+            var plateIDs = settings.PreparationLabwareAllocation.Where(x => x.Value.Type == InfoLabware.enLabwareType.MixPlate).Select(x => x.Key);
+            var plate = new InfoPlate(InfoPlate.enPlateLayout.Plate_96W700_100GMA);
 
-            // Every well of every StorageMix plate starts as false. A step that targets a plate
+            // Every well of every mix plate starts as false. A step that targets a plate
             // outside this allocation throws KeyNotFoundException.
             var plateStates = plateIDs.ToDictionary(x => x, x => plate.Wells.Keys.ToDictionary(y => y, y => false));
             foreach (var (compound, steps) in settings.PrepareSteps)
@@ -79,8 +79,8 @@ namespace Branelor.Multiwell.Pipet.Utilities
 
         public static Dictionary<int, Dictionary<int, string>> GetMixPlateWellLabels(PipetAutomationSettings settings)
         {
-            var plateIDs = settings.PreparationLabwareAllocation.Where(x => x.Value.Type == InfoLabware.enLabwareType.StorageMix).Select(x => x.Key);
-            var plate = new InfoPlate(InfoPlate.enPlateLayout.Wells384);
+            var plateIDs = settings.PreparationLabwareAllocation.Where(x => x.Value.Type == InfoLabware.enLabwareType.MixPlate).Select(x => x.Key);
+            var plate = new InfoPlate(InfoPlate.enPlateLayout.Plate_96W700_100GMA);
 
             var plateStates = plateIDs.ToDictionary(x => x, x => plate.Wells.Keys.ToDictionary(y => y, y => string.Empty));
             foreach (var (compound, steps) in settings.PrepareSteps)
@@ -157,8 +157,8 @@ namespace Branelor.Multiwell.Pipet.Utilities
 
         public static Dictionary<int, bool> GetCompoundPlateWellStates(PipetAutomationSettings settings)
         {
-            // First throws InvalidOperationException when no StorageCompound labware is allocated.
-            int plateID = settings.PreparationLabwareAllocation.First(x => x.Value.Type == InfoLabware.enLabwareType.StorageCompound).Key;
+            // First throws InvalidOperationException when no CompoundHolder labware is allocated.
+            int plateID = settings.PreparationLabwareAllocation.First(x => x.Value.Type == InfoLabware.enLabwareType.CompoundHolder).Key;
             // Wells are keyed 0 to WellCount - 1. A source well index outside this range still
             // gets added as a new key.
             var plateStates = Enumerable.Range(0, settings.CompoundHolder.WellCount).ToDictionary(x => x, x => false);
@@ -178,7 +178,7 @@ namespace Branelor.Multiwell.Pipet.Utilities
 
         public static Dictionary<int, Compound> GetCompoundPlateCompoundWells(PipetAutomationSettings settings)
         {
-            int plateID = settings.PreparationLabwareAllocation.First(x => x.Value.Type == InfoLabware.enLabwareType.StorageCompound).Key;
+            int plateID = settings.PreparationLabwareAllocation.First(x => x.Value.Type == InfoLabware.enLabwareType.CompoundHolder).Key;
             var plateStates = new Dictionary<int, Compound>();
 
             for (int i = 0; i < settings.PrepareSteps.Count; i++)

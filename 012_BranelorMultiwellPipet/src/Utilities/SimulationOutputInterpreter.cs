@@ -26,22 +26,22 @@ namespace Branelor.Multiwell.Pipet.Utilities
         {
             this.protocol = protocol;
             reservoirSlot = 3;
-            if (overrideLabWareAllocation != null && overrideLabWareAllocation.ContainsKey(enLabwareType.TubLabware))
+            if (overrideLabWareAllocation != null && overrideLabWareAllocation.ContainsKey(enLabwareType.Reservoir))
             {
-                reservoirSlot = overrideLabWareAllocation[enLabwareType.TubLabware];
+                reservoirSlot = overrideLabWareAllocation[enLabwareType.Reservoir];
             }
-            else if (protocol.Labware.Values.Any(x => x.Type == enLabwareType.TubLabware))
+            else if (protocol.Labware.Values.Any(x => x.Type == enLabwareType.Reservoir))
             {
-                reservoirSlot = protocol.Labware.Keys.First(x => protocol.Labware[x].Type == enLabwareType.TubLabware);
+                reservoirSlot = protocol.Labware.Keys.First(x => protocol.Labware[x].Type == enLabwareType.Reservoir);
             }
             compoundHolderSlot = 9;
-            if (overrideLabWareAllocation != null && overrideLabWareAllocation.ContainsKey(enLabwareType.StoreLabware))
+            if (overrideLabWareAllocation != null && overrideLabWareAllocation.ContainsKey(enLabwareType.CompoundHolder))
             {
-                compoundHolderSlot = overrideLabWareAllocation[enLabwareType.StoreLabware];
+                compoundHolderSlot = overrideLabWareAllocation[enLabwareType.CompoundHolder];
             }
-            else if (protocol.Labware.Values.Any(x => x.Type == enLabwareType.StoreLabware))
+            else if (protocol.Labware.Values.Any(x => x.Type == enLabwareType.CompoundHolder))
             {
-                compoundHolderSlot = protocol.Labware.Keys.First(x => protocol.Labware[x].Type == enLabwareType.StoreLabware);
+                compoundHolderSlot = protocol.Labware.Keys.First(x => protocol.Labware[x].Type == enLabwareType.CompoundHolder);
             }
             meaSlot = 5;
         }
@@ -355,7 +355,7 @@ namespace Branelor.Multiwell.Pipet.Utilities
         {
             // Well labels come from the plate layout for the configured MEA well count. Any count
             // other than 24 is treated as 96 wells.
-            var plate = new InfoPlate(set.MeaPlateWellCount == 24 ? InfoPlate.enPlateLayout.Layout_24Well : InfoPlate.enPlateLayout.Layout_96Well);
+            var plate = new InfoPlate(set.MeaPlateWellCount == 24 ? InfoPlate.enPlateLayout.Plate_24W300_30GMA : InfoPlate.enPlateLayout.Plate_96W700_100GMA);
             foreach (Compound compound in set.Compounds)
             {
                 foreach (int wellID in compound.WellIDs)

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Branelor.Multiwell.Pipet.Model;
 using Branelor.Multiwell.Remote;
 using Branelor.Multiwell.Settings.Pipetting;
 

@@ -11,7 +11,7 @@ namespace Branelor.Multiwell.Pipet.Calibration.Labware
 	/// Base for calibrating one labware slot with one pipette; the shared calibration record holds
 	/// the slot, labware, pipette and finished flag.
 	/// </summary>
-	public abstract class LabwareCalibrationHandlerSingle: BaseCalibrationHandler
+	public abstract class LabwareCalibrationHandlerSingle: BaseCalibrationHandler, ILabwareCalibrationHandler
 	{
 		protected readonly InfoSlotCalibration calibration;
 
@@ -79,7 +79,7 @@ namespace Branelor.Multiwell.Pipet.Calibration.Labware
 											// Only the electrode plate interface type gets the
 											// handler with the insert-plate step; all other
 											// labware uses the plain offset handler.
-											if (x.Labware.Type != InfoLabware.enLabwareType.MEA_Interface)
+											if (x.Labware.Type != InfoLabware.enLabwareType.MeaPlate)
 												return (ILabwareCalibrationHandler)new NonTipRackCalibrationHandler(communicator, x);
 											else
 												return new MeaPlateCalibrationHandler(communicator, x);

@@ -6,7 +6,6 @@ using Branelor.Multiwell.Remote;
 using Branelor.Multiwell.Settings.Pipetting;
 using static Branelor.Multiwell.Pipet.Calibration.Labware.LabwarePipetteCalibrationStepNonTipRacks;
 using System.Collections.Immutable;
-using Branelor.Multiwell.Pipet.Model.Calibration;
 
 namespace Branelor.Multiwell.Pipet.Calibration.Labware
 {

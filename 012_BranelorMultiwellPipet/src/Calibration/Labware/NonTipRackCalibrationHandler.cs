@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Branelor.Multiwell.Pipet.Model;
 using Branelor.Multiwell.Remote;
 using Branelor.Multiwell.Settings.Pipetting;
 

@@ -97,7 +97,7 @@ namespace Branelor.Multiwell.Pipet.ProtocolGeneration.Mea24Well
                     }
                 }
             }
-            allocation.Strategy = WellAllocationInfo.enAllocationStrategy.InOrder;
+            allocation.Strategy = WellAllocationInfo.enAllocationStrategy.RowWiseBunched;
         }
 
         private static void ArrangeColumnWise(List<int> availableRows, List<int> availableColumns, InfoPlate plate, CompoundCollection compounds, WellAllocationInfo allocation, Dictionary<int, List<(int, int)>> assignments)

@@ -162,7 +162,7 @@ namespace Branelor.Multiwell.Pipet.ProtocolGeneration.Mea24Well
                     }
                 }
             }
-            allocation.Strategy = WellAllocationInfo.enAllocationStrategy.InOrder;
+            allocation.Strategy = WellAllocationInfo.enAllocationStrategy.RowWiseBunched;
         }
 
         private static int GetMaxReplicates(CompoundCollection compounds, int availableRows, int availableColumns)

@@ -64,7 +64,7 @@ namespace Branelor.Multiwell.Pipet.ProtocolGeneration.Mea96Well
             {
                 // The widest column set decides the tip count; each set is sized by its longest
                 // series.
-                int maxDoses = settings.WellAllocation.GetCompoundWithLongestSeriesInColumnSet(set, meaPlate).seriesCount;
+                int maxDoses = settings.WellAllocation.GetCompoundWithLongestSeriesInColumnSet(set, meaPlate).longestSeriesLength;
 
                 totalNumberOfTipRackColumnsUsed += maxDoses;
             }

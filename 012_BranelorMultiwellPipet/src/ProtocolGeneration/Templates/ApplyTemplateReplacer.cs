@@ -80,19 +80,19 @@ namespace Branelor.Multiwell.Pipet.ProtocolGeneration.Templates
         {
             // Falls back to "0" when no single pipette is configured, so the placeholder is still
             // replaced.
-            return settings.Pipettor.GetPipette(enPipetteType.SINGLE)?.VolumeInMicroLiters.ToString() ?? "0";
+            return settings.Pipettor.GetPipette(enPipetteType.Single)?.VolumeInMicroLiters.ToString() ?? "0";
         }
         private string ReplacePipetteMultiMaxVolume(PipetStep step)
         {
-            return settings.Pipettor.GetPipette(enPipetteType.MULTI)?.VolumeInMicroLiters.ToString() ?? "0";
+            return settings.Pipettor.GetPipette(enPipetteType.Multi)?.VolumeInMicroLiters.ToString() ?? "0";
         }
         private string ReplacePipetteSingleMinVolume(PipetStep step)
         {
-            return settings.Pipettor.GetPipette(enPipetteType.SINGLE)?.MinimalSensibleVolume.ToString() ?? "0";
+            return settings.Pipettor.GetPipette(enPipetteType.Single)?.MinimalSensibleVolume.ToString() ?? "0";
         }
         private string ReplacePipetteMultiMinVolume(PipetStep step)
         {
-            return settings.Pipettor.GetPipette(enPipetteType.MULTI)?.MinimalSensibleVolume.ToString() ?? "0";
+            return settings.Pipettor.GetPipette(enPipetteType.Multi)?.MinimalSensibleVolume.ToString() ?? "0";
         }
 
         /// <summary>

@@ -26,7 +26,7 @@ namespace Branelor.Multiwell.Pipet.ProtocolGeneration.Templates
             LiquidTrashSlot = 12;
             TipRackSlots = new List<int>();
             MixPlateSlots = new List<int>();
-            MeaPlate = new InfoPlate(InfoPlate.enPlateLayout._24);
+            MeaPlate = new InfoPlate(InfoPlate.enPlateLayout.Plate_24W300_30GMA);
         }
     }
 }

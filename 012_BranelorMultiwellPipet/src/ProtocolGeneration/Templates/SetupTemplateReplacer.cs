@@ -82,18 +82,18 @@ namespace Branelor.Multiwell.Pipet.ProtocolGeneration.Templates
             {
                 switch (multi.Volume)
                 {
-                    case InfoPipette.enPipetteVolume._10:
-                    case InfoPipette.enPipetteVolume._20:
+                    case InfoPipette.enPipetteVolume.P10_Gen1:
+                    case InfoPipette.enPipetteVolume.P20_Gen2:
                         // First throws when no tip rack of that MaxWellVolume is in
                         // AvailableLabware, so labware settings must hold 10, 300 and 1000 racks
                         // for every pipette volume in use.
                         return $"'{settings.Pipettor.AvailableLabware[InfoLabware.enLabwareType.TipRack].First(x => x.MaxWellVolume == 10).OpentronsID}'";
-                    case InfoPipette.enPipetteVolume._50:
-                    case InfoPipette.enPipetteVolume._200:
-                    case InfoPipette.enPipetteVolume._300:
+                    case InfoPipette.enPipetteVolume.P50:
+                    case InfoPipette.enPipetteVolume.P300_Gen1:
+                    case InfoPipette.enPipetteVolume.P300_Gen2:
                         return $"'{settings.Pipettor.AvailableLabware[InfoLabware.enLabwareType.TipRack].First(x => x.MaxWellVolume == 300).OpentronsID}'";
-                    case InfoPipette.enPipetteVolume._1000:
-                    case InfoPipette.enPipetteVolume._2000:
+                    case InfoPipette.enPipetteVolume.P1000_Gen1:
+                    case InfoPipette.enPipetteVolume.P1000_Gen2:
                         return $"'{settings.Pipettor.AvailableLabware[InfoLabware.enLabwareType.TipRack].First(x => x.MaxWellVolume == 1000).OpentronsID}'";
                     default:
                         // A pipette volume not listed above stops generation rather than choosing
@@ -106,15 +106,15 @@ namespace Branelor.Multiwell.Pipet.ProtocolGeneration.Templates
             {
                 switch (single.Volume)
                 {
-                    case InfoPipette.enPipetteVolume._10:
-                    case InfoPipette.enPipetteVolume._20:
+                    case InfoPipette.enPipetteVolume.P10_Gen1:
+                    case InfoPipette.enPipetteVolume.P20_Gen2:
                         return $"'{settings.Pipettor.AvailableLabware[InfoLabware.enLabwareType.TipRack].First(x => x.MaxWellVolume == 10).OpentronsID}'";
-                    case InfoPipette.enPipetteVolume._50:
-                    case InfoPipette.enPipetteVolume._200:
-                    case InfoPipette.enPipetteVolume._300:
+                    case InfoPipette.enPipetteVolume.P50:
+                    case InfoPipette.enPipetteVolume.P300_Gen1:
+                    case InfoPipette.enPipetteVolume.P300_Gen2:
                         return $"'{settings.Pipettor.AvailableLabware[InfoLabware.enLabwareType.TipRack].First(x => x.MaxWellVolume == 300).OpentronsID}'";
-                    case InfoPipette.enPipetteVolume._1000:
-                    case InfoPipette.enPipetteVolume._2000:
+                    case InfoPipette.enPipetteVolume.P1000_Gen1:
+                    case InfoPipette.enPipetteVolume.P1000_Gen2:
                         return $"'{settings.Pipettor.AvailableLabware[InfoLabware.enLabwareType.TipRack].First(x => x.MaxWellVolume == 1000).OpentronsID}'";
                     default:
                         throw new ArgumentOutOfRangeException();

@@ -1,0 +1,25 @@
+// Stand-in for Branelor.TChart.FastLine (the maker's library, not served): TChartWithMutex, a TeeChart
+// chart whose painting and series changes are kept apart by a mutex.
+using System.Threading;
+using System.Windows.Forms;
+
+namespace Branelor.TChart.FastLine
+{
+    public class TChartWithMutex : Steema.TeeChart.TChart
+    {
+        public Mutex PaintRemoveMutex { get; } = new Mutex();
+
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            PaintRemoveMutex.WaitOne();
+            try
+            {
+                base.OnPaint(e);
+            }
+            finally
+            {
+                PaintRemoveMutex.ReleaseMutex();
+            }
+        }
+    }
+}

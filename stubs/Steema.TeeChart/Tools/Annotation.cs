@@ -1,0 +1,7 @@
+// Stand-in for Steema TeeChart (not served): Annotation, a text box tool on a chart.
+namespace Steema.TeeChart.Tools
+{
+    public class Annotation : Tool
+    {
+    }
+}

@@ -1,0 +1,70 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Branelor.DataStream;
+using Branelor.Multiwell.Cardio;
+using GalmeNex;
+using Xunit;
+
+namespace Multiwell.Tests
+{
+    public class BranelorMultiwellCardioTests
+    {
+        [Fact]
+        public void AWellWithASilentChannelWaitsPacketsToWaitThenSendsWindowsThatJoin()
+        {
+            // One well (A1) whose electrodes 11 and 12 carry channels 0 and 1, in that order.
+            string dir = Path.Combine(Environment.CurrentDirectory, "PlateLayouts") + Path.DirectorySeparatorChar;
+            string layout = InfoPlate.enPlateLayout.Plate_ICB8_Linear.ToString();
+            string el(int id, int col) => $"<Electrode><ID>{id}</ID><Name>E{id}</Name><DisplayGridColumn>{col}</DisplayGridColumn><DisplayGridRow>0</DisplayGridRow><PosX>{col * 100}</PosX><PosY>0</PosY><Diameter>30</Diameter><ElectrodeType>Recording</ElectrodeType></Electrode>";
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(dir + "Routing_" + layout + ".xml", "<BranelorMeaChannelRouting><Channels><Channel><ID>0</ID><ArrayIndex>0</ArrayIndex><ElectrodeID>11</ElectrodeID></Channel>"
+                + "<Channel><ID>1</ID><ArrayIndex>0</ArrayIndex><ElectrodeID>12</ElectrodeID></Channel></Channels></BranelorMeaChannelRouting>");
+            File.WriteAllText(dir + layout + ".xml", "<BranelorMeaLayout><ElectrodeLayout><DisplayGridColumns>2</DisplayGridColumns><DisplayGridRows>1</DisplayGridRows><Electrodes>" + el(11, 0) + el(12, 1)
+                + "</Electrodes></ElectrodeLayout><Multiwell><NumberOfArrays>1</NumberOfArrays><ArrayGridRows>1</ArrayGridRows><ArrayGridColumns>1</ArrayGridColumns><ElectrodeArrays>"
+                + "<Array><ArrayIndex>0</ArrayIndex><ArrayGridColumn>0</ArrayGridColumn><ArrayGridRow>0</ArrayGridRow><ArrayName>A1</ArrayName></Array></ElectrodeArrays></Multiwell></BranelorMeaLayout>");
+            InfoPlate plate;
+            try { plate = new InfoPlate(InfoPlate.enPlateLayout.Plate_ICB8_Linear); }
+            finally { File.Delete(dir + "Routing_" + layout + ".xml"); File.Delete(dir + layout + ".xml"); }
+
+            const long tick = 100; // µs
+            var detector = new HBDetector(1, "HB", false);
+            detector.Settings.Plate = plate;
+            detector.Settings.PacketsToWait = 2;
+            for (int ch = 0; ch < 2; ch++)
+            {
+                detector.Settings.InputAnalogStream.Entities.Add(new InfoChannel { ID = ch, GroupID = 0, Tick = tick, ConversionFactor = 1000 });
+                detector.AddDetector(ch);
+            }
+            detector.Reset();
+            var sent = new List<(int packet, HBDetector.HBDetectEventArgs e)>();
+            int p = 0;
+            detector.EvtHBDetect += (s, e) => sent.Add((p, e));
+
+            // Channel 0 is noise only; channel 1 beats at 1.0 s and 1.5 s (fast fall, slow recovery).
+            var random = new Random(1);
+            var signal = new int[2][] { new int[20000], new int[20000] };
+            for (int k = 0; k < 20000; k++) { signal[0][k] = random.Next(-2, 3); signal[1][k] = random.Next(-2, 3); }
+            foreach (int k0 in new[] { 10000, 15000 })
+            {
+                for (int j = 1; j <= 3; j++) signal[1][k0 + j] += -500 * j / 3;
+                for (int j = 1; j <= 50; j++) signal[1][k0 + 3 + j] += -500 + 10 * j;
+            }
+            for (p = 0; p < 20; p++)
+            {
+                var data = new Dictionary<int, DataChunk<int>>();
+                for (int ch = 0; ch < 2; ch++)
+                    data[ch] = new DataChunk<int>(ch, p * 100000, false, signal[ch].Skip(p * 1000).Take(1000).ToArray());
+                detector.DoWork(new Dictionary<int, RawDataPacket<int>> { { 0, new RawDataPacket<int>(p * 100000, (p + 1) * 100000, data) } });
+            }
+
+            // The beat at 1.0 s is found in packet 10; the silent channel holds the well two more packets.
+            Assert.Equal(new[] { 12, 17 }, sent.ConvertAll(x => x.packet));
+            Assert.Equal(new[] { 1000300L }, sent[0].e.TimeStamps[1].GetTimeStampsForAllTags());
+            Assert.Empty(sent[0].e.TimeStamps[0].TimeStamps);
+            Assert.Equal(new[] { 1500300L }, sent[1].e.TimeStamps[1].GetTimeStampsForAllTags());
+            Assert.Equal(sent[0].e.TimeStamps[1].To, sent[1].e.TimeStamps[1].From);
+        }
+    }
+}
