@@ -45,7 +45,8 @@ namespace Branelor.Multiwell.Utilities
         public enum enSeriesType
         {
             Numeric,
-            Labelled
+            Labelled,
+            None
         }
 
         public enSeriesType SeriesType { get; set; }

@@ -140,7 +140,7 @@ namespace Branelor.Multiwell.Neuro
 
 		public void AddSpikeTimestamps(Dictionary<int, RawDataPacket<long>> packet)
 		{
-			if (this.State == enState.Running && this.SelectionMode == enSelectionMode.SpikeCount)
+			if (this.State == enState.Running && this.SelectionMode == enSelectionMode.Rate)
 			{
 				lock (this.accessLock)
 				{

@@ -9,7 +9,7 @@ namespace Branelor.Multiwell.Results
     /// </summary>
     /// <typeparam name="TID">Result identifier type.</typeparam>
     /// <typeparam name="TAdd">Address type.</typeparam>
-    public class AggregatedResult<TID, TAdd> where TID: struct where TAdd: DoseResultAddress
+    public class AggregatedResult<TID, TAdd> where TAdd: DoseResultAddress
     {
         /// <summary>
         /// Gets the raw result.

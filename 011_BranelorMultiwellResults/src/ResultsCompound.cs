@@ -87,7 +87,7 @@ namespace Branelor.Multiwell.Results
             BaseLineDose     = "";
             SignalExponent   = exponent;
             // Starts empty with no series type; AddDose fills it one label at a time.
-            DilutionSeries   = new DilutionSeries(DilutionSeries.enSeriesType.NONE);
+            DilutionSeries   = new DilutionSeries(DilutionSeries.enSeriesType.None);
             NotifyResultChanged = true;
         }
 
@@ -1374,7 +1374,7 @@ namespace Branelor.Multiwell.Results
                     else if ("DilutionSeries" == reader.Name)
                     {
                         DilutionSeries.Clear();
-                        DilutionSeries.enSeriesType seriesType = DilutionSeries.enSeriesType.NONE;
+                        DilutionSeries.enSeriesType seriesType = DilutionSeries.enSeriesType.None;
                         string type = reader.GetAttribute("Type");
                         if (type != null)
                         {
@@ -1427,7 +1427,7 @@ namespace Branelor.Multiwell.Results
             // dose labels that were actually read, with no series type.
             if (version < 3)
             {
-                DilutionSeries = new DilutionSeries(Doses.Keys, DilutionSeries.enSeriesType.NONE);
+                DilutionSeries = new DilutionSeries(Doses.Keys, DilutionSeries.enSeriesType.None);
             }
             // Clear and the steps above run while listeners may be attached, so one final series
             // change and reset follow once everything has been read.

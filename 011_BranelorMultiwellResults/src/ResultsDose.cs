@@ -174,11 +174,11 @@ namespace Branelor.Multiwell.Results
 				}
 				if (application == enApplication.Cardio)
 				{
-					AddCardioWell(wellID.Experiment, wellID.ID, dose.Wells[wellID].WellInfo);
+					AddCardioWell(wellID.ExperimentGuid, wellID.ID, dose.Wells[wellID].WellInfo);
 				}
 				else
 				{
-					AddNeuroWell(wellID.Experiment, wellID.ID, dose.Wells[wellID].WellInfo);
+					AddNeuroWell(wellID.ExperimentGuid, wellID.ID, dose.Wells[wellID].WellInfo);
 				}
 				Wells[wellID].Copy(dose.Wells[wellID]);
 				// Takes the well out of the source aggregator so its values are not counted twice
@@ -188,7 +188,7 @@ namespace Branelor.Multiwell.Results
 				// Detaches the source dose's handlers from the new well; the well was created and
 				// hooked by this dose, so this dose's own handlers stay attached.
 				Wells[wellID].EvtResultsChanged -= dose.OnWellResultsChanged;
-				Wells[wellID].EvtResultsReset -= OnWellResultsReset;
+				Wells[wellID].EvtResultsReset -= dose.OnWellResultsReset;
 				Wells[wellID].Aggregator.EvtMeanChanged -= dose.OnAggregatorMeanChanged;
 			}
 			aggregator.Merge(dose.aggregator);
@@ -306,7 +306,7 @@ namespace Branelor.Multiwell.Results
 							// stays where it is and the rest of the file is read from that spot.
 							if (application == enApplication.Cardio)
 							{
-								var well = new ResultsWellCardio(new WellIdentifier(), signalExponent, this);
+								var well = new ResultsWellCardio(new WellIdentifier(Guid.Empty, 0), signalExponent, this);
 								well.EvtResultsChanged += OnWellResultsChanged;
 								well.EvtResultsReset += OnWellResultsReset;
 								var wellInputs = well.Read(reader);
@@ -320,7 +320,7 @@ namespace Branelor.Multiwell.Results
 							}
 							else if (application == enApplication.Neuro)
 							{
-								var well = new ResultsWellNeuro(new WellIdentifier(), signalExponent, this);
+								var well = new ResultsWellNeuro(new WellIdentifier(Guid.Empty, 0), signalExponent, this);
 								well.EvtResultsChanged += OnWellResultsChanged;
 								well.EvtResultsReset += OnWellResultsReset;
 								var wellInputs = well.Read(reader);

@@ -1,5 +1,5 @@
 using Branelor.NeuroTools;
-using BranelorMultiwellResults;
+using Branelor.Tools;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
@@ -20,7 +20,7 @@ namespace Branelor.Multiwell.Results
 
         public ResultsWell ParentWell { get; }
 
-        public Utilities.TimeRange TimeRange { get; set; }
+        public TimeRange TimeRange { get; set; }
         public long TriggerTime { get; set; }
 
         public Dictionary<int, ResultsChannel> Channels { get; }
@@ -35,7 +35,7 @@ namespace Branelor.Multiwell.Results
         /// </summary>
         protected readonly int signalExponent = -12;
 
-        protected ResultsSegment(int id, int exponent, long triggerTime, Utilities.TimeRange timeRange, ResultsWell parent)
+        protected ResultsSegment(int id, int exponent, long triggerTime, TimeRange timeRange, ResultsWell parent)
         {
             ID = id;
             this.signalExponent = exponent;
@@ -77,7 +77,7 @@ namespace Branelor.Multiwell.Results
         {
             ID = source.ID;
             TriggerTime = source.TriggerTime;
-            TimeRange = new Utilities.TimeRange(source.TimeRange.From, source.TimeRange.To);
+            TimeRange = new TimeRange(source.TimeRange.From, source.TimeRange.To);
 
             Channels.Clear();
             foreach(var ch in source.Channels)
@@ -147,7 +147,7 @@ namespace Branelor.Multiwell.Results
             long start = long.Parse(reader.ReadString());
             reader.ReadToFollowing("To");
             long end = long.Parse(reader.ReadString());
-            TimeRange = new Utilities.TimeRange(start, end);
+            TimeRange = new TimeRange(start, end);
         }
 
         #endregion Write

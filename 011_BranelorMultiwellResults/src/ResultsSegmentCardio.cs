@@ -1,7 +1,7 @@
 using Branelor.CardioTools;
 using Branelor.Multiwell.Cardio;
 using Branelor.Multiwell.Utilities;
-using BranelorMultiwellResults;
+using Branelor.Tools;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -87,7 +87,7 @@ namespace Branelor.Multiwell.Results
 
         #region Constructor
         
-        internal ResultsSegmentCardio(int id, int exponent, long triggerTime, Utilities.TimeRange timeRange, ResultsWellCardio parent) : 
+        internal ResultsSegmentCardio(int id, int exponent, long triggerTime, TimeRange timeRange, ResultsWellCardio parent) : 
             base(id, exponent, triggerTime, timeRange, parent)
         {
             naPeaks2D = new List<NaPeak2DWithVelocity>();

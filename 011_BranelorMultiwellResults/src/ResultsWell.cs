@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using Branelor.Multiwell.Utilities;
+using Branelor.Tools;
 using GalmeNex;
 
 namespace Branelor.Multiwell.Results

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Xml;
 
 using Branelor.Multiwell.Utilities;
+using Branelor.Tools;
 
 using Branelor.CardioTools;
 
@@ -303,7 +304,7 @@ namespace Branelor.Multiwell.Results
 
                 writer.WriteStartElement("ID");
                 writer.WriteElementString("WellID", ID.ID.ToString());
-                writer.WriteElementString("Guid", ID.Experiment.ToString());
+                writer.WriteElementString("Guid", ID.ExperimentGuid.ToString());
                 writer.WriteEndElement();
 
                 writer.WriteElementString("Active", IsActive.ToString());

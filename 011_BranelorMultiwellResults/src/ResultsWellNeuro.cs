@@ -1,4 +1,5 @@
 using Branelor.Multiwell.Utilities;
+using Branelor.Tools;
 using Branelor.NeuroTools;
 using System;
 using System.Collections.Generic;
@@ -156,7 +157,7 @@ namespace Branelor.Multiwell.Results
             foreach (var id in Channels)
                 segment.AddChannel(id);
             // copy network spikes and nib intervals to aggregator
-            var firstChannelMeanSpikeCount = (Int32)segment.Aggregator.Aggregated[Branelor.Multiwell.Results.enParameter.SpikeCount].RawResults.Values.Sum(x => x.Mean);
+            var firstChannelMeanSpikeCount = (Int32)segment.Aggregator.Aggregated[enParameter.SpikeCount].RawResults.Values.Sum(x => x.Mean);
             // Copies what the segment already holds into the well aggregator. The handlers
             // registered above only see bursts that arrive later.
             Aggregator.SetNetworkBursts(segment.ID, segment.GetNetworkBursts(), firstChannelMeanSpikeCount);
@@ -440,7 +441,7 @@ namespace Branelor.Multiwell.Results
                 // write header part: id, completion 
                 writer.WriteStartElement(@"ID");
                 writer.WriteElementString(@"WellID", ID.ID.ToString());
-                writer.WriteElementString(@"Guid", ID.Experiment.ToString());
+                writer.WriteElementString(@"Guid", ID.ExperimentGuid.ToString());
                 writer.WriteEndElement();
                 writer.WriteElementString(@"Active", IsActive.ToString());
                 // times

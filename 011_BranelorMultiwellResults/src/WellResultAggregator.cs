@@ -114,7 +114,7 @@ namespace Branelor.Multiwell.Results
         internal void SetNetworkBursts(int segmentID, List<NetworkBurst> bursts, int totalSpikeCount)
         {
             Aggregated[enParameter.NetworkBurstCount].Set(segmentID, bursts.Count);
-            Aggregated[enParameter.NetworkBurstDuration].Set(segmentID, bursts.Select(x => x.Duration).ToList());
+            Aggregated[enParameter.NetworkBurstDuration].Set(segmentID, bursts.Select(x => (double)x.Duration).ToList());
             Aggregated[enParameter.NetworkBurstSpikeCount].Set(segmentID, bursts.Select(x => (double)x.SpikeCount).ToList());
             Aggregated[enParameter.NetworkBurstSpikeFrequency].Set(segmentID, bursts.Select(x => x.SpikeFrequency).ToList());
             // Runs last for the same reason as in OnNewNetworkBurst.
