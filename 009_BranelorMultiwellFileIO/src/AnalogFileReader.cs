@@ -41,7 +41,7 @@ namespace Branelor.Multiwell.FileIO
     /// It has the capability to define time ranges that are replayed multiple times.
     /// This feature can be used to simply re-iterate over the same data or apply filtering to various divisions of the data stream.
     /// <see cref="AddReplayLapForAll(long, long)"/> and <see cref="ReplayLapsCount"/> for details. 
-    public class AnalogFileReader : Dispatcher.Dispatcher, IAnalogReader, IEventReader, IFileReader
+    public class AnalogFileReader : WelviNia.Dispatcher, IAnalogReader, IEventReader, IFileReader
     {
         /// <summary>
         /// Recording-ID of the current recording.

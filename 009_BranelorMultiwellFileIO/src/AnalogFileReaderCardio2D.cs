@@ -15,7 +15,7 @@ namespace Branelor.Multiwell.FileIO
     /// It has the capability to define time ranges that are replayed multiple times.
     /// This feature can be used to simply re-iterate over the same data or apply filtering to various divisions of the data stream.
     /// <see cref="DispatcherBase.AddReplayLapForAll(long, long)"/> and <see cref="DispatcherBase.ReplayLapsCount"/> for details. 
-    public class AnalogFileReaderCardio2D : Dispatcher.Dispatcher, IAnalogReader, IEventReader, IFileReader
+    public class AnalogFileReaderCardio2D : WelviNia.Dispatcher, IAnalogReader, IEventReader, IFileReader
     {
         private readonly InfoWell well;
         private readonly DilutionSeries series;

@@ -29,13 +29,13 @@ namespace Branelor.Multiwell.FileIO
         void Start(Guid stream, List<int> channels, DispatcherBase.RegionOfInterest roi);
         void Start(Guid stream, List<int> channels, List<DispatcherBase.RegionOfInterest> roi);
         void Start(List<Guid> streams, DispatcherBase.RegionOfInterest roi);
-        void Start(List<(Guid, List<int>)> streams, DispatcherBase.RegionOfInterest roi);
-        void Start(List<(Guid, List<int>)> streams, List<DispatcherBase.RegionOfInterest> roi);
+        void Start(List<(Guid Id, List<int> Channels)> streams, DispatcherBase.RegionOfInterest roi);
+        void Start(List<(Guid Id, List<int> Channels)> streams, List<DispatcherBase.RegionOfInterest> roi);
         /// <summary>
         /// Each region of interest carries its own channel list here, unlike the overloads that
         /// share one channel list.
         /// </summary>
-        void Start(Guid stream, List<(DispatcherBase.RegionOfInterest, List<int>)> rois);
+        void Start(Guid stream, List<(DispatcherBase.RegionOfInterest roi, List<int> Channels)> rois);
         void Stop();
         RawDataFileIO.InfoFile GetFileInfo(string fileName);
         /// <summary>

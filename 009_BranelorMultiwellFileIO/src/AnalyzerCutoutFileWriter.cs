@@ -36,9 +36,9 @@ namespace Branelor.Multiwell.FileIO
             this.settings = settings;
             this.streamWriters = streamWriters;
 
-            // The recording type is fixed per writer from the application setting: Multiwell gives
+            // The recording type is fixed per writer from the application setting: Cardio gives
             // "Averages", anything else gives "Cutouts".
-            recordingType = settings.Application == MultiwellSettings.enApplication.Multiwell ? "Averages" : "Cutouts";
+            recordingType = settings.Application == MultiwellSettings.enApplication.Cardio ? "Averages" : "Cutouts";
             streamsCreator = new AnalyzerExperimentStreamsCreator(settings);
         }
 
@@ -66,7 +66,7 @@ namespace Branelor.Multiwell.FileIO
                 RecordingHeader rHeader = MakeRecordingHeader(exp, id, streams);
                 experimentWriter.WriteRecordingHeader(rHeader);
 
-                if (settings[exp].RawDataSource == Settings.AnalyzerSettings.enDataSource.RawDataFile)
+                if (settings[exp].RawDataSource == Settings.AnalyzerSettings.enDataSource.Multiwell)
                 {
                     // Phase events are transferred before dose events, and the event reader is
                     // closed only after both.
@@ -74,7 +74,7 @@ namespace Branelor.Multiwell.FileIO
                     streamWriters.DoseEventStreamWriter.TransferEventsFromFile(streams, experimentWriter);
                     streams.EventReader.FileClose();
                 }
-                else if (settings[exp].RawDataSource == Settings.AnalyzerSettings.enDataSource.Cutout)
+                else if (settings[exp].RawDataSource == Settings.AnalyzerSettings.enDataSource.Cardio2D)
                 {
                     CreateDoseEvents(exp, streams, experimentWriter);
                 }
@@ -161,14 +161,14 @@ namespace Branelor.Multiwell.FileIO
 
         private void MakeMeaName(FileHeader fHeader)
         {
-            List<Xpress.Settings.InfoPlate.enPlateLayout> plateLayouts =
+            List<GalmeNex.InfoPlate.enPlateLayout> plateLayouts =
                 (from x in settings.Values select x.Plate.PlateLayout).ToList();
 
             // Plate fields are filled from the first experiment only when all plate layouts match;
             // otherwise all three fields read "multiple".
             if ((settings.Count == 1) || (plateLayouts.All(x => x == plateLayouts[0])))
             {
-                Xpress.Settings.InfoPlate plate = settings.First().Value.Plate;
+                GalmeNex.InfoPlate plate = settings.First().Value.Plate;
 
                 fHeader.MeaLayout = plate.PlateLayout.ToString();
                 fHeader.MeaSN = "undefined";

@@ -28,9 +28,9 @@ namespace Branelor.Multiwell.FileIO
         /// <param name="exp">Required experiment </param>
         public RecordingInfo MakeRecordingInfo(ExperimentIdentifier exp, AnalyzerCutoutFileWriter.CutoutFileStreamWriters writers)
         {
-            // Any data source other than RawData takes the Cardio 2D path when a raw data file is
+            // Any data source other than Multiwell takes the Cardio 2D path when a raw data file is
             // found.
-            bool fromRawFile = settings[exp].RawDataSource == AnalyzerSettings.enDataSource.RawData;
+            bool fromRawFile = settings[exp].RawDataSource == AnalyzerSettings.enDataSource.Multiwell;
             // With no cutout file names at all this is true, so the multiwell cutout reader is the
             // default; only a first name not ending in ".mwc" selects the Cardio 2D cutout reader.
             bool fromMultiwellCutoutFile = settings[exp].FileNameInfos.GetCutoutFileNames().FirstOrDefault()?.EndsWith(".mwc") ?? true;

@@ -33,7 +33,7 @@ namespace Branelor.Multiwell.FileIO
             // The exporter holds a fresh Results containing only this compound. The settings
             // collection maps wells to experiments for every lookup below.
             this.settings = settings;
-            Results = new Results();
+            Results = new Results.Results();
             Results.AddCompound(results.CompoundID, results.SignalExponent);
             // AddCompound creates the entry, and this line then replaces it with the given results
             // object so the exported data are the caller's.
@@ -53,9 +53,9 @@ namespace Branelor.Multiwell.FileIO
             ExportEngine.AddHeaderCell("Experiment");
             ExportEngine.AddHeaderCell("Dose [pM]");
             ExportEngine.AddHeaderCell("Dose Label");
-            // With file-triggered analysis there are no trigger segments, so the trigger columns
+            // With triggered analysis disabled there are no trigger segments, so the trigger columns
             // are omitted. GetSegmentInfoLine applies the same rule to its data cells.
-            if (settings.GetTriggeredAnalysis() != enAnalysisTriggerSource.File && segmentHeader)
+            if (settings.GetTriggeredAnalysis() != enAnalysisTriggerSource.Disabled && segmentHeader)
             {
                 ExportEngine.AddHeaderCell("Trigger ID");
                 ExportEngine.AddHeaderCell("Trigger Time [µs]");
@@ -108,7 +108,7 @@ namespace Branelor.Multiwell.FileIO
             }
             // This condition must match GenerateWellBaseHeader, so that the trigger cells appear
             // exactly when their header cells do.
-            if (settings.GetTriggeredAnalysis() != enAnalysisTriggerSource.File && useSegment)
+            if (settings.GetTriggeredAnalysis() != enAnalysisTriggerSource.Disabled && useSegment)
             {
                 infolist.Add(segment.ToString());
                 infolist.Add(dose.Wells[well].Segments[segment].TriggerTime.ToString());
@@ -436,7 +436,7 @@ namespace Branelor.Multiwell.FileIO
                 return ResultTuple.CreateOkTuple();
             }
             var headerConfig = (MinMaxAggregatedExportConfiguration)ExportConfig;
-            var minMaxResults = ((ResultsSegmentCardio)dose.Wells[well].Segments[segment]).GetMinMax();
+            (MinMax Minimum, Average Maximum) minMaxResults = ((ResultsSegmentCardio)dose.Wells[well].Segments[segment]).GetMinMax();
             var segmentInfo = GetSegmentInfoLine(dose, well, segment);
             var errorResult = ExportEngine.StartNewResultRow();
             if (!errorResult.IsOK())

@@ -7,6 +7,7 @@ using Branelor.Multiwell.Settings.Neuro;
 using Branelor.Multiwell.Settings.RawData;
 using Branelor.Multiwell.Utilities;
 using GalmeNex;
+using Branelor.Tools;
 
 namespace Branelor.Multiwell.FileIO
 {
@@ -141,7 +142,7 @@ namespace Branelor.Multiwell.FileIO
         {
             // Reads Phase elements up to the closing Series tag; the Count attribute is not
             // checked.
-            DilutionSeries series = new DilutionSeries(DilutionSeries.enSeriesType.Series);
+            DilutionSeries series = new DilutionSeries(DilutionSeries.enSeriesType.Labelled);
 
             // At end of file the loop stops and the series holds whatever phases were read.
             while (reader.Read())
@@ -178,12 +179,12 @@ namespace Branelor.Multiwell.FileIO
             // filter algorithm settings for the selected well and the selected compound (and use them as default for all settings)
             var cardio_settings = new CardioAnalyzerSettings(true);
             // Each settings group gets the well's experiment before its well entry is added.
-            cardio_settings.HB2DSettings.SetExperimentGuid(well.Experiment);
-            cardio_settings.ChannelSelectionSettings.SetExperimentGuid(well.Experiment);
-            cardio_settings.HBAveragerSettings.SetExperimentGuid(well.Experiment);
-            cardio_settings.HBDetectorSettings.SetExperimentGuid(well.Experiment);
-            cardio_settings.MinMaxDetectorSettings.SetExperimentGuid(well.Experiment);
-            cardio_settings.QTDetectorSettings.SetExperimentGuid(well.Experiment);
+            cardio_settings.HB2DSettings.SetExperimentGuid(well.ExperimentGuid);
+            cardio_settings.ChannelSelectionSettings.SetExperimentGuid(well.ExperimentGuid);
+            cardio_settings.HBAveragerSettings.SetExperimentGuid(well.ExperimentGuid);
+            cardio_settings.HBDetectorSettings.SetExperimentGuid(well.ExperimentGuid);
+            cardio_settings.MinMaxDetectorSettings.SetExperimentGuid(well.ExperimentGuid);
+            cardio_settings.QTDetectorSettings.SetExperimentGuid(well.ExperimentGuid);
 
             // Throws if the source settings hold no entry for this well.
             cardio_settings.HB2DSettings.Add(well, settings.HB2DSettings.AlgorithmSettings[well]);
@@ -195,8 +196,8 @@ namespace Branelor.Multiwell.FileIO
 
             // filter algorithm settings
             RawDataSettings raw_settings = new RawDataSettings();
-            raw_settings.SpectralFilterSettings.SetExperimentGuid(well.Experiment);
-            raw_settings.TimeSegmentFilterSettings.SetExperimentGuid(well.Experiment);
+            raw_settings.SpectralFilterSettings.SetExperimentGuid(well.ExperimentGuid);
+            raw_settings.TimeSegmentFilterSettings.SetExperimentGuid(well.ExperimentGuid);
 
             raw_settings.SpectralFilterSettings.Add(well, raw.SpectralFilterSettings.AlgorithmSettings[well]);
             raw_settings.TimeSegmentFilterSettings.Add(well, raw.TimeSegmentFilterSettings.AlgorithmSettings[well]);
@@ -252,11 +253,11 @@ namespace Branelor.Multiwell.FileIO
                                             DilutionSeries series)
         {
             NeuroAnalyzerSettings neuro_settings = new NeuroAnalyzerSettings(true);
-            neuro_settings.BurstDetectorSettings.SetExperimentGuid(well.Experiment);
-            neuro_settings.ChannelSelectionSettings.SetExperimentGuid(well.Experiment);
-            neuro_settings.NetworkBurstDetectorSettings.SetExperimentGuid(well.Experiment);
-            neuro_settings.SpikeAnalyzerSettings.SetExperimentGuid(well.Experiment);
-            neuro_settings.SpikeDetectorSettings.SetExperimentGuid(well.Experiment);
+            neuro_settings.BurstDetectorSettings.SetExperimentGuid(well.ExperimentGuid);
+            neuro_settings.ChannelSelectionSettings.SetExperimentGuid(well.ExperimentGuid);
+            neuro_settings.NetworkBurstDetectorSettings.SetExperimentGuid(well.ExperimentGuid);
+            neuro_settings.SpikeAnalyzerSettings.SetExperimentGuid(well.ExperimentGuid);
+            neuro_settings.SpikeDetectorSettings.SetExperimentGuid(well.ExperimentGuid);
 
             neuro_settings.BurstDetectorSettings.Add(well, settings.BurstDetectorSettings.AlgorithmSettings[well]);
             neuro_settings.ChannelSelectionSettings.Add(well, settings.ChannelSelectionSettings.AlgorithmSettings[well]);
@@ -266,8 +267,8 @@ namespace Branelor.Multiwell.FileIO
 
             // filter algorithm settings
             RawDataSettings raw_settings = new RawDataSettings();
-            raw_settings.SpectralFilterSettings.SetExperimentGuid(well.Experiment);
-            raw_settings.TimeSegmentFilterSettings.SetExperimentGuid(well.Experiment);
+            raw_settings.SpectralFilterSettings.SetExperimentGuid(well.ExperimentGuid);
+            raw_settings.TimeSegmentFilterSettings.SetExperimentGuid(well.ExperimentGuid);
 
             raw_settings.SpectralFilterSettings.Add(well, raw.SpectralFilterSettings.AlgorithmSettings[well]);
             raw_settings.TimeSegmentFilterSettings.Add(well, raw.TimeSegmentFilterSettings.AlgorithmSettings[well]);

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Collections.Generic;
 using Branelor.DataStream;
 using Branelor.Multiwell.Utilities;
+using Branelor.Tools;
 
 namespace Branelor.Multiwell.FileIO
 {

@@ -19,7 +19,7 @@ namespace Branelor.Multiwell.FileIO
         /// </summary>
         public override InfoStreamSegment MakeNewStreamFromRawDataFile(ExperimentIdentifier exp, IAnalogReader reader)
         {
-            return settings[exp].RawDataSource == AnalyzerSettings.enDataSource.RawDataFile
+            return settings[exp].RawDataSource == AnalyzerSettings.enDataSource.Multiwell
                 ? MakeNewCutoutStreamMultiwell(exp, reader)
                 : MakeNewCutoutStreamCardio2D(exp, reader);
         }

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Branelor.Tools;
 
 namespace Branelor.Multiwell.FileIO
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Branelor.Multiwell.Settings;
 using Branelor.Multiwell.Utilities;
-using Branelor.XpressSettings;
 
 namespace Branelor.Multiwell.FileIO
 {

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Branelor.Multiwell.Settings;
 using Branelor.Multiwell.Utilities;
-using Branelor.XpressSettings;
+using Branelor.Tools;
 
 namespace Branelor.Multiwell.FileIO
 {

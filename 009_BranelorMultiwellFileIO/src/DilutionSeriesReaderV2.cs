@@ -4,6 +4,7 @@ namespace Branelor.Multiwell.FileIO
     using System.Linq;
     using Utilities;
     using Settings;
+    using Branelor.Tools;
 
     /// <summary>
     /// Reads doses from an mcd file for a single recording

@@ -5,6 +5,7 @@ namespace Branelor.Multiwell.FileIO
     using DataStream;
     using Utilities;
     using Settings;
+    using Branelor.Tools;
 
     /// <summary>
     ///     An abstract class for reading doses from an mws file

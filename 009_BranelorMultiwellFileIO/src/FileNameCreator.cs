@@ -90,7 +90,7 @@ namespace Branelor.Multiwell.FileIO
             string suffix = GenerateAutoAffixPreview(settings.AutoFileNameSuffix);
 
             // generate user input
-            string core = (settings.AutoFileNameCore == RecorderSettings.enAutoFileNameCore.UserInput ? settings.FileNameCore : settings.AutoFileNameCore.ToString());
+            string core = (settings.AutoFileNameCore == RecorderSettings.enAutoFileNameCore.None ? settings.FileNameCore : settings.AutoFileNameCore.ToString());
             
             // combine core
             if (prefix.Length>0)
@@ -140,7 +140,7 @@ namespace Branelor.Multiwell.FileIO
                 case RecorderSettings.enAutoFileNameAffix.None:
                     return "";
 
-                case RecorderSettings.enAutoFileNameAffix.FileNumber:
+                case RecorderSettings.enAutoFileNameAffix.AutoIncrement:
                     return MakeFileNumberString(1);
 
                 case RecorderSettings.enAutoFileNameAffix.Date:
@@ -241,7 +241,7 @@ namespace Branelor.Multiwell.FileIO
 
             // The number is only added on a name clash, and only when no affix already carries it,
             // so the first file keeps a plain name.
-            if ((fileNo>1) && (settings.AutoFileNamePrefix!= RecorderSettings.enAutoFileNameAffix.FileNumber) && (settings.AutoFileNameSuffix != RecorderSettings.enAutoFileNameAffix.FileNumber))
+            if ((fileNo>1) && (settings.AutoFileNamePrefix!= RecorderSettings.enAutoFileNameAffix.AutoIncrement) && (settings.AutoFileNameSuffix != RecorderSettings.enAutoFileNameAffix.AutoIncrement))
             {
                 suffix += "_";
                 suffix += MakeFileNumberString(fileNo);
@@ -279,7 +279,7 @@ namespace Branelor.Multiwell.FileIO
                 case RecorderSettings.enAutoFileNameAffix.None:
                     return "";
 
-                case RecorderSettings.enAutoFileNameAffix.FileNumber:
+                case RecorderSettings.enAutoFileNameAffix.AutoIncrement:
                     return MakeFileNumberString(fileNo);
 
                 case RecorderSettings.enAutoFileNameAffix.Date:

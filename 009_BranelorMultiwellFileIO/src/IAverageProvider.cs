@@ -2,6 +2,7 @@ using Branelor.Multiwell.Settings;
 using Branelor.Multiwell.Utilities;
 using Branelor.RawDataFileIO;
 using System.Collections.Generic;
+using Branelor.Tools;
 
 namespace Branelor.Multiwell.FileIO
 {

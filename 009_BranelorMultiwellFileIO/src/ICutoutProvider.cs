@@ -3,6 +3,7 @@ using Branelor.Multiwell.Utilities;
 using Branelor.NeuroTools;
 using Branelor.RawDataFileIO;
 using System.Collections.Generic;
+using Branelor.Tools;
 
 namespace Branelor.Multiwell.FileIO
 {

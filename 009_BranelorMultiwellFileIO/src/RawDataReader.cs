@@ -5,7 +5,7 @@ namespace Branelor.Multiwell.FileIO
     using System.Linq;
     using System.Threading;
     using System.Threading.Tasks;
-    using Dispatcher;
+    using Dispatcher = WelviNia;
     using Multiwell.FileIO;
     using Multiwell.Settings;
     using Tools = Branelor.Multiwell.Utilities;
@@ -44,10 +44,10 @@ namespace Branelor.Multiwell.FileIO
         private void OnReaderState(object sender, Dispatcher.DispatcherBase.StateEventArgs e)
         {
             Console.WriteLine(e.State);
-            // Idle means the reader has stopped. On a cancelled request the waiters are only
+            // FinishRecording means the reader has stopped. On a cancelled request the waiters are only
             // released; otherwise the next stacked request that still has a needed region is
             // started, and the finished event fires only when none is left.
-            if (e.State == Dispatcher.DispatcherBase.enState.eIdle)
+            if (e.State == Dispatcher.DispatcherBase.enState.FinishRecording)
             {
                 if (requestIsCancelled)
                     lock (stopLock)
@@ -74,7 +74,7 @@ namespace Branelor.Multiwell.FileIO
                     }
                 }
             }
-            else if (e.State == Dispatcher.DispatcherBase.enState.eRunning)
+            else if (e.State == Dispatcher.DispatcherBase.enState.NextRecording)
             {
                 waitForReaderStop.Reset();
                 acquisitionIsRunning = true;
@@ -495,7 +495,7 @@ namespace Branelor.Multiwell.FileIO
             var recording = settingsForWell.ExperimentSettings.Compounds[0].WellSeries(well.ID)[doseRequest.Dose];
             var from = Math.Max(doseRequest.From, recording.From);
             var to = Math.Min(doseRequest.To, recording.To);
-            if (settingsForWell.RawDataSource == AnalyzerSettings.enDataSource.File)
+            if (settingsForWell.RawDataSource == AnalyzerSettings.enDataSource.Cardio2D)
             {
                 from -= recording.From;
                 to -= recording.From;
@@ -592,7 +592,7 @@ namespace Branelor.Multiwell.FileIO
 
         public void ReadDilutionSeries(AnalyzerSettings settings)
         {
-            if (settings.ExperimentDefinition.Recording == ExperimentDefinitionSettings.enRecording.Single)
+            if (settings.ExperimentDefinition.Recording == ExperimentDefinitionSettings.enRecording.SingleFile)
                 ReadDilutionSeriesFromSingleRecording(settings);
             else
                 ReadDilutionSeriesFromMultiRecording(settings);

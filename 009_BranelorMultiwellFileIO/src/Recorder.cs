@@ -259,7 +259,7 @@ namespace Branelor.Multiwell.FileIO
 						Settings.SpikeStreams.Add(spikeStream.Stream, spikeStream);
 						var streamRecInfo = new RecorderSettings.StreamRecInfo()
 						{
-							RecordState = RecorderSettings.enStreamRecordState.NotRecording,
+							RecordState = RecorderSettings.enStreamRecordState.Off,
 							RecordingOnTimeStamp = -1,
 							RecordingOffTimeStamp = -1,
 							TriggerStream = triggerStream.Stream,
@@ -279,7 +279,7 @@ namespace Branelor.Multiwell.FileIO
 			{
 				var streamRecInfo = new RecorderSettings.StreamRecInfo()
 				{
-					RecordState = RecorderSettings.enStreamRecordState.NotRecording,
+					RecordState = RecorderSettings.enStreamRecordState.Off,
 					RecordingOnTimeStamp = -1,
 					RecordingOffTimeStamp = -1,
 					TriggerStream = triggerStream.Stream,
@@ -301,7 +301,7 @@ namespace Branelor.Multiwell.FileIO
 				// Duration advances for every known stream, even while it is not recording, so the
 				// final duration covers the whole run.
 				duration = Math.Max(duration, packet.To);
-				if (Settings.StreamRecordInfo[stream].RecordState == RecorderSettings.enStreamRecordState.Recording)
+				if (Settings.StreamRecordInfo[stream].RecordState == RecorderSettings.enStreamRecordState.Record)
 				{
 					foreach (var writer in recorderWriters.Values)
 					{
@@ -328,7 +328,7 @@ namespace Branelor.Multiwell.FileIO
         {
 			if (Settings.StreamRecordInfo.ContainsKey(stream))
 			{
-				if (Settings.StreamRecordInfo[stream].RecordState == RecorderSettings.enStreamRecordState.Recording)
+				if (Settings.StreamRecordInfo[stream].RecordState == RecorderSettings.enStreamRecordState.Record)
                 {
 					foreach (var writer in recorderWritersH5.Values)
 					{
@@ -348,7 +348,7 @@ namespace Branelor.Multiwell.FileIO
         {
 			if (Settings.StreamRecordInfo.ContainsKey(stream))
 			{
-				if (Settings.StreamRecordInfo[stream].RecordState == RecorderSettings.enStreamRecordState.Recording)
+				if (Settings.StreamRecordInfo[stream].RecordState == RecorderSettings.enStreamRecordState.Record)
 				{
 					foreach (var writer in recorderWriters.Values)
 					{
@@ -399,7 +399,7 @@ namespace Branelor.Multiwell.FileIO
 				{
 					if (info.TriggerStream == stream && info.StartEventID == eventID)
 					{
-						info.RecordState = RecorderSettings.enStreamRecordState.Recording;
+						info.RecordState = RecorderSettings.enStreamRecordState.Record;
 						foreach (var recorder in recorderWriters.Keys)
 						{
 							if (!recorderWriters[recorder].Finished && recorderWriters[recorder].PlateRegion == plateRegion)
@@ -420,7 +420,7 @@ namespace Branelor.Multiwell.FileIO
 						}
 					}
 				}
-				if (Settings.StreamRecordInfo[stream].RecordState == RecorderSettings.enStreamRecordState.Recording)
+				if (Settings.StreamRecordInfo[stream].RecordState == RecorderSettings.enStreamRecordState.Record)
 				{
 					foreach (var recorder in recorderWriters.Keys)
 					{
@@ -441,7 +441,7 @@ namespace Branelor.Multiwell.FileIO
 				{
 					if (info.TriggerStream == stream && info.StopEventID == eventID)
 					{
-						info.RecordState = RecorderSettings.enStreamRecordState.NotRecording;
+						info.RecordState = RecorderSettings.enStreamRecordState.Off;
 					}
 				}
 			}
@@ -454,7 +454,7 @@ namespace Branelor.Multiwell.FileIO
         {
 			if (Settings.StreamRecordInfo.ContainsKey(stream))
 			{
-				if (Settings.StreamRecordInfo[stream].RecordState == RecorderSettings.enStreamRecordState.Recording)
+				if (Settings.StreamRecordInfo[stream].RecordState == RecorderSettings.enStreamRecordState.Record)
 				{
 					// Averages go only to the raw-data writer for the channel's recorder, and
 					// empty averages with zero samples are skipped.
@@ -494,7 +494,7 @@ namespace Branelor.Multiwell.FileIO
 		public void SetCompoundFinished(int compoundID, Guid eventStream, int experimentStopEventID, long timeStamp, int doseIndex)
         {
 			// Throws KeyNotFoundException if eventStream was never added.
-			if (Settings.StreamRecordInfo[eventStream].RecordState == RecorderSettings.enStreamRecordState.Recording)
+			if (Settings.StreamRecordInfo[eventStream].RecordState == RecorderSettings.enStreamRecordState.Record)
 			{
 				foreach (var pr in recorderInfos[doseIndex].Where(x => x.Value.InternalCompoundID == compoundID))
 				{

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Branelor.DataStream;
 using Branelor.Multiwell.Settings;
 using Branelor.RawDataFileIO;
+using Branelor.NeuroTools;
 
 namespace Branelor.Multiwell.FileIO
 {

@@ -18,7 +18,7 @@ namespace Branelor.Multiwell.FileIO
         /// <summary>
         /// Stream-ID and dose start and stop (in µs)
         /// </summary>
-        public Dictionary<string, (int start, int stop)> DoseStartStopEvents { get; set; }
+        public Dictionary<string, (int startID, int stopID)> DoseStartStopEvents { get; set; }
 
         public IEventReader EventReader { get; set; }
 

@@ -77,6 +77,13 @@ namespace Branelor.DataStream
                 return items.Keys.ToList();
         }
 
+        /// <summary>The groups (wells) of the entities, each once, in ID order of their first entity.</summary>
+        public List<int> GetGroupIDs()
+        {
+            lock (items)
+                return items.Values.Select(x => x.GroupID).Distinct().ToList();
+        }
+
         /// <summary>The IDs of the entities of one group (well).</summary>
         public List<int> GetIDs(int groupID)
         {

@@ -14,6 +14,32 @@ namespace Branelor.DataStream
         public long ConversionFactor { get; set; }
         public int ADCBits { get; set; }
 
+        /// <summary>A new channel with the same description.</summary>
+        public InfoChannel Copy()
+        {
+            return (InfoChannel)MemberwiseClone();
+        }
+
+        /// <summary>Takes over the description of source.</summary>
+        public void Copy(InfoChannel source)
+        {
+            ID = source.ID;
+            Label = source.Label;
+            GroupID = source.GroupID;
+            Tick = source.Tick;
+            Unit = source.Unit;
+            HighPassFilterCutOffFrequency = source.HighPassFilterCutOffFrequency;
+            HighPassFilterOrder = source.HighPassFilterOrder;
+            HighPassFilterType = source.HighPassFilterType;
+            LowPassFilterCutOffFrequency = source.LowPassFilterCutOffFrequency;
+            LowPassFilterOrder = source.LowPassFilterOrder;
+            LowPassFilterType = source.LowPassFilterType;
+            RawDataType = source.RawDataType;
+            ADZero = source.ADZero;
+            ConversionFactor = source.ConversionFactor;
+            ADCBits = source.ADCBits;
+        }
+
         /// <summary>Bytes of one sample of RawDataType.</summary>
         public int RawDataBytes => RawDataTypeSize.Of(RawDataType);
 

@@ -1,4 +1,4 @@
-// Stand-in for Branelor.DataStream (the maker's library, not served): enSegmentType, what cut a segment out (a burst, an event such as a heart beat, an average, a spike).
+// Stand-in for Branelor.DataStream (the maker's library, not served): enSegmentType, what cut a segment out (a burst, an event such as a heart beat, an average, a spike, a cutout, a waveform).
 namespace Branelor.DataStream
 {
     public enum enSegmentType
@@ -6,6 +6,8 @@ namespace Branelor.DataStream
         Burst,
         Event,
         Average,
-        Spike
+        Spike,
+        Cutout,
+        Waveform
     }
 }

@@ -17,6 +17,11 @@ namespace Branelor.NeuroTools
         public long LowerBound { get; }
         public long UpperBound { get; }
         public int Count { get; set; }
+        public long Width => UpperBound - LowerBound;
+        /// <summary>The triggers (repetitions) the bin sums over.</summary>
+        public int TriggerCount => Rep;
+        /// <summary>The spikes of one repetition in this bin.</summary>
+        public double MeanSpikeCount => Rep > 0 ? (double)Count / Rep : 0;
 
         /// <summary>The mean rate of one repetition in this bin.</summary>
         public double SpikesPerSecond => Rep > 0 && UpperBound > LowerBound ? Count / ((UpperBound - LowerBound) * 1e-6) / Rep : 0;

@@ -27,6 +27,18 @@ namespace Branelor.Tools
 
         public bool ContainsValue(TValue value) => backward.ContainsKey(value);
 
+        public bool ContainsKey(TKey key) => forward.ContainsKey(key);
+
+        /// <summary>Removes the key and its value; false when the key is not there.</summary>
+        public bool Remove(TKey key)
+        {
+            if (!forward.TryGetValue(key, out TValue value))
+                return false;
+            forward.Remove(key);
+            backward.Remove(value);
+            return true;
+        }
+
         public void Clear()
         {
             forward.Clear();

@@ -14,5 +14,9 @@ namespace Steema.TeeChart
         public Axes Axes { get; } = new Axes();
 
         public Legend Legend { get; } = new Legend();
+
+        public Title Header { get; } = new Title();
+
+        public Chart Chart { get; } = new Chart();
     }
 }
