@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Branelor.Multiwell.Utilities;
+using Branelor.Tools;
 
 namespace Branelor.Multiwell.RawData
 {

@@ -1,4 +1,5 @@
 using Branelor.Multiwell.Utilities;
+using Branelor.Tools;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;

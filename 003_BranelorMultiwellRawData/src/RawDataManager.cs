@@ -8,6 +8,7 @@ using Branelor.Multiwell.FileIO;
 using Branelor.Multiwell.Settings;
 using Branelor.Multiwell.Settings.RawData;
 using Branelor.Multiwell.Utilities;
+using Branelor.Tools;
 using GalmeNex;
 
 
@@ -978,7 +979,7 @@ namespace Branelor.Multiwell.RawData
         public void SetCurrentChannel(int channel)
         {
             // Ignores wells from another experiment than the one in the current settings.
-            if (Settings.ExperimentID.ExperimentGuid != currentWell.Experiment)
+            if (Settings.ExperimentID.ExperimentGuid != currentWell.ExperimentGuid)
             {
                 return;
             }

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.Linq;
 using Branelor.Multiwell.Utilities;
+using Branelor.Tools;
 
 namespace Branelor.Multiwell.RawData
 {

@@ -1,5 +1,6 @@
 using Branelor.DataStream;
 using Branelor.Multiwell.Utilities;
+using Branelor.Tools;
 using System;
 using System.Collections.Generic;
 using System.Linq;
