@@ -25,5 +25,7 @@ namespace ScintillaNET
         {
             keywordSets[set] = keywords;
         }
+
+        public string GetKeywords(int set) => keywordSets[set];
     }
 }
