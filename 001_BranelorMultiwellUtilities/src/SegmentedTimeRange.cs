@@ -14,6 +14,8 @@ namespace Branelor.Multiwell.Utilities
     {
         private List<TimeRange> segments = new List<TimeRange>();
 
+        public int GetNumberOfSegments() => segments.Count;
+
         public long From { get; private set; }
         public long To { get; private set; }
 

@@ -15,7 +15,7 @@ namespace Branelor.Multiwell.Settings.RawData
     /// The numeric values are part of the enum's identity; changing them would change how stored
     /// family types map back.
     /// </summary>
-    public enum enFamilyType { RBJ =0, Bessel = 1, Butterworth = 2, ChebyshevI = 3, ChebyshevII = 4, Elliptic = 5, Legendre = 6, Custom = 7, Notch = 8 };
+    public enum enFamilyType { RBJ =0, Bessel = 1, Butterworth = 2, ChebyshevI = 3, ChebyshevII = 4, Elliptic = 5, Legendre = 6, Custom = 7, Notch = 8, Unknown = 9 };
 
     /// <summary>
     /// Each parameter is created and registered in InitializeParameter; the properties below assume
