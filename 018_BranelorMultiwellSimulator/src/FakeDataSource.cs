@@ -1,8 +1,7 @@
 using Branelor.DataStream;
 using Branelor.Tools;
-using Branelor.Tools.Configuration;
 using VelvaVia;
-using VelvaVia.DataSource;
+using static VelvaVia.DataSource;
 using GalmeNex;
 using MathNet.Numerics;
 using System;
@@ -350,7 +349,7 @@ namespace Branelor.Multiwell.Simulator
         public void Pause()
         {
             timer.Stop();
-            EvtAcquisitionState?.Invoke(this, new AcquisitionStateEventArgs(currentTimeStamp, enAcquisitionState.Paused, "Paused"));
+            EvtAcquisitionState?.Invoke(this, new AcquisitionStateEventArgs(currentTimeStamp, enAcquisitionState.Pause, "Paused"));
         }
 
         public void ReadOutFilterSettings()
@@ -361,7 +360,7 @@ namespace Branelor.Multiwell.Simulator
         public void Resume()
         {
             timer.Start();
-            EvtAcquisitionState?.Invoke(this, new AcquisitionStateEventArgs(currentTimeStamp, enAcquisitionState.Resumed, "Resumed"));
+            EvtAcquisitionState?.Invoke(this, new AcquisitionStateEventArgs(currentTimeStamp, enAcquisitionState.Resume, "Resumed"));
         }
         private bool isRunning = false;
 
@@ -378,7 +377,7 @@ namespace Branelor.Multiwell.Simulator
                 dataQueue.Start();
                 timer.Start();
                 isRunning = true;
-                EvtAcquisitionState?.Invoke(this, new AcquisitionStateEventArgs(0, enAcquisitionState.Started, "Started"));
+                EvtAcquisitionState?.Invoke(this, new AcquisitionStateEventArgs(0, enAcquisitionState.Start, "Started"));
             }
         }
 
@@ -404,7 +403,7 @@ namespace Branelor.Multiwell.Simulator
                 timer.Stop();
                 dataQueue.Break();
                 isRunning = false;
-                EvtAcquisitionState?.Invoke(this, new AcquisitionStateEventArgs(currentTimeStamp, enAcquisitionState.Stopped, "Stopped"));
+                EvtAcquisitionState?.Invoke(this, new AcquisitionStateEventArgs(currentTimeStamp, enAcquisitionState.Finished, "Stopped"));
             }
         }
 

@@ -69,15 +69,15 @@ namespace Branelor.Multiwell.Simulator
         public void Start()
         {
             isRunning = true;
-            EvtState?.Invoke(this, new StimulatorStateEventArgs(enStimulatorState.Started, enStimulatorState.Initial));
+            EvtState?.Invoke(this, new StimulatorStateEventArgs(enStimulatorState.Running, enStimulatorState.Idle));
         }
 
         public void Stop()
         {
             isRunning = false;
-            // Stopping reports the Initial state for both arguments, while starting reports
-            // Started.
-            EvtState?.Invoke(this, new StimulatorStateEventArgs(enStimulatorState.Initial, enStimulatorState.Initial));
+            // Stopping reports the Idle state for both arguments, while starting reports
+            // Running.
+            EvtState?.Invoke(this, new StimulatorStateEventArgs(enStimulatorState.Idle, enStimulatorState.Idle));
         }
     }
 }

@@ -152,8 +152,8 @@ namespace Branelor.Multiwell.Simulator
         public FakePipetControl() : base()
         {
             // The control-server state keeps its enum default here.
-            this.currentRunState = enProtocolRunState.Idle;
-            this.branelorProtocolServerState = enBranelorProtocolServerConnectionState.Unavailable;
+            this.currentRunState = enProtocolRunState.NotRunning;
+            this.branelorProtocolServerState = enBranelorProtocolServerConnectionState.Disconnected;
             this.opentronsServerState = enOpentronsServerConnectionState.Disconnected;
             this.currentProtocolType = enUploadedProtocolType.None;
             this.doorState = enDoorState.Closed;
@@ -204,7 +204,7 @@ namespace Branelor.Multiwell.Simulator
         public async override Task<ResultTuple> ApplyNextDose()
         {
             await Task.Delay(100);
-            this.currentRunState = enProtocolRunState.RunningPhase;
+            this.currentRunState = enProtocolRunState.Running;
             // Starts from -1 after a simulated protocol, so the first dose is phase 0.
             // StartApplication sets 0 directly instead.
             this.currentPhaseIndex++;
@@ -213,9 +213,9 @@ namespace Branelor.Multiwell.Simulator
             // Phases are currently not reported on over communication channel, so we fake it here.
             await Task.Delay(5000).ContinueWith(t =>
             {
-                if (CurrentRunState == enProtocolRunState.RunningPhase)
+                if (CurrentRunState == enProtocolRunState.Running)
                 {
-                    this.currentRunState = enProtocolRunState.PausedPhase;
+                    this.currentRunState = enProtocolRunState.WaitingForInput;
                     SignalRobotState();
 
                     SignalDoseFinished();
@@ -289,7 +289,7 @@ namespace Branelor.Multiwell.Simulator
         public override async Task Pause()
         {
             await Task.Delay(100);
-            // Paused differs from PausedPhase, so a pending ApplyNextDose continuation will not
+            // Paused differs from WaitingForInput, so a pending ApplyNextDose continuation will not
             // signal dose finished.
             this.currentRunState = enProtocolRunState.Paused;
             SignalRobotState();
@@ -298,7 +298,7 @@ namespace Branelor.Multiwell.Simulator
         public override async Task Resume()
         {
             await Task.Delay(100);
-            this.currentRunState = enProtocolRunState.RunningPhase;
+            this.currentRunState = enProtocolRunState.Running;
             SignalRobotState();
         }
 
@@ -311,11 +311,11 @@ namespace Branelor.Multiwell.Simulator
                 var calibration = new CalibrationManager(communicator, protocol);
                 calibration.Initialize();
 
-                // Raised before the protocol type and Ready state are set, so handlers of this
+                // Raised before the protocol type and WaitingForStart state are set, so handlers of this
                 // signal still see the previous run state.
                 SignalScriptSimulationFinished(ResultTuple.CreateOkTuple(), calibration);
 
-                // Exact, case-sensitive name match. Any other name gives Unknown.
+                // Exact, case-sensitive name match. Any other name gives Other.
                 if(protocolName == "Application")
                 {
                     this.currentProtocolType = enUploadedProtocolType.Application;
@@ -326,10 +326,10 @@ namespace Branelor.Multiwell.Simulator
                 }
                 else
                 {
-                    this.currentProtocolType = enUploadedProtocolType.Unknown;
+                    this.currentProtocolType = enUploadedProtocolType.Other;
                 }
 
-                this.currentRunState = enProtocolRunState.Ready;
+                this.currentRunState = enProtocolRunState.WaitingForStart;
                 // -1 means no phase has run yet. ApplyNextDose increments before reporting.
                 this.currentPhaseIndex = -1;
                 SignalRobotState();
@@ -339,7 +339,7 @@ namespace Branelor.Multiwell.Simulator
         public override Task StartApplication()
         {
             // Starts paused at phase 0, so the first ApplyNextDose runs phase 1.
-            this.currentRunState = enProtocolRunState.PausedPhase;
+            this.currentRunState = enProtocolRunState.WaitingForInput;
             this.currentProtocolType = enUploadedProtocolType.Application;
             this.currentPhaseIndex = 0;
             SignalRobotState();
@@ -352,15 +352,15 @@ namespace Branelor.Multiwell.Simulator
             this.currentProtocolType = enUploadedProtocolType.Preparation;
             SignalRobotState();
             await Task.Delay(100);
-            this.currentRunState = enProtocolRunState.RunningPhase;
+            this.currentRunState = enProtocolRunState.Running;
             SignalRobotState();
 
             // Phases are currently not reported on over communication channel, so we fake it here.
             Task.Delay(5000).ContinueWith(t =>
             {
-                if (CurrentRunState == enProtocolRunState.RunningPhase)
+                if (CurrentRunState == enProtocolRunState.Running)
                 {
-                    this.currentRunState = enProtocolRunState.FinishedPhase;
+                    this.currentRunState = enProtocolRunState.Finished;
                     SignalRobotState();
                 }
             });
@@ -369,8 +369,8 @@ namespace Branelor.Multiwell.Simulator
         public override async Task Stop()
         {
             await Task.Delay(100);
-            // Stopped ends any pending phase continuation without further signals.
-            this.currentRunState = enProtocolRunState.Stopped;
+            // Cancelled ends any pending phase continuation without further signals.
+            this.currentRunState = enProtocolRunState.Cancelled;
             this.currentPhaseIndex = -1;
             SignalRobotState();
         }
@@ -654,7 +654,7 @@ namespace Branelor.Multiwell.Simulator
         {
             // The protocol server reports Unavailable for the full 5 s restart, which makes any
             // WaitForRunState or WaitForDoorClose in progress fail.
-            this.branelorProtocolServerState = enBranelorProtocolServerConnectionState.Unavailable;
+            this.branelorProtocolServerState = enBranelorProtocolServerConnectionState.Disconnected;
             SignalRobotState();
             await Task.Delay(5000);
             this.branelorProtocolServerState = enBranelorProtocolServerConnectionState.Connected;

@@ -1,5 +1,5 @@
 using VelvaVia;
-using VelvaVia.PlateHandler;
+using static VelvaVia.PlateHandler;
 using GalmeNex;
 using System;
 using System.Threading.Tasks;
@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 namespace Branelor.Multiwell.Simulator
 {
     /// <summary>
-    /// Simulated plate handler: clamp state starts Missing and the lock state starts Locked;
+    /// Simulated plate handler: clamp state starts Unknown and the lock state starts Locked;
     /// nothing here touches real hardware.
     /// </summary>
     internal class FakePlateHandler : IPlateHandler
@@ -15,13 +15,13 @@ namespace Branelor.Multiwell.Simulator
         private readonly object clampLock = new();
         private InfoPlate.enPlateLayout layout;
         private enLockState lockState = enLockState.Locked;
-        private enClampState clampState = enClampState.Missing;
+        private enClampState clampState = enClampState.Unknown;
         private int plateMux;
 
         public FakePlateHandler(FakeXpress fakeXpress)
         {
             FakeExpress = fakeXpress;
-            Plate = new InfoPlate(InfoPlate.enPlateLayout.undefined);
+            Plate = new InfoPlate(InfoPlate.enPlateLayout.Undefined);
             PlateSupportInfo = new PlateSupportInfo();
         }
 
@@ -60,7 +60,7 @@ namespace Branelor.Multiwell.Simulator
                     clampState = enClampState.Open;
                     // Ejecting always resets the plate to an undefined layout; the stored layout
                     // is kept and reapplied by the next InsertPlate.
-                    Plate.Initialize(InfoPlate.enPlateLayout.undefined);
+                    Plate.Initialize(InfoPlate.enPlateLayout.Undefined);
                     EvtClampState?.Invoke(this, new ClampStateEventArgs(DateTime.Now.Ticks, clampState, "Ejected"));
                 });
             }

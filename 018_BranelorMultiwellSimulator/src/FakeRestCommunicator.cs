@@ -61,7 +61,7 @@ namespace Branelor.Multiwell.Simulator
                     result = new JObject();
                     // The Opentrons check reports api_version "2", the two Branelor checks report
                     // "1".
-                    result[nameof(RestAppAlive.api_version)] = "2";
+                    result[BaseApiCheck.ApiVersionKey] = "2";
                 }
 
                 return Task.FromResult(result);
@@ -78,7 +78,7 @@ namespace Branelor.Multiwell.Simulator
                 if (connected)
                 {
                     result = new JObject();
-                    result[nameof(RestAppAlive.api_version)] = "1";
+                    result[BaseApiCheck.ApiVersionKey] = "1";
                 }
 
                 return Task.FromResult(result);
@@ -99,7 +99,7 @@ namespace Branelor.Multiwell.Simulator
                 if (connected)
                 {
                     result = new JObject();
-                    result[nameof(RestAppAlive.api_version)] = "1";
+                    result[BaseApiCheck.ApiVersionKey] = "1";
                 }
 
                 return Task.FromResult(result);

@@ -21,7 +21,7 @@ namespace Branelor.Multiwell.Simulator
         /// </summary>
         public StimulusConfiguration LastStimulusConfiguration => new();
 
-        public VelvaVia.enDeviceType DeviceType { get; set; }
+        public VelvaVia.VelvaVia.enDeviceType DeviceType { get; set; }
 
         /// <summary>
         /// Connected means only that Settings has been assigned.
@@ -80,15 +80,15 @@ namespace Branelor.Multiwell.Simulator
         public void Start()
         {
             isRunning = true;
-            // Start reports Running with Ready as the previous state, even if it was already
+            // Start reports Running with Idle as the previous state, even if it was already
             // running.
-            EvtState?.Invoke(this, new StimulatorStateEventArgs(enStimulatorState.Running, enStimulatorState.Ready));
+            EvtState?.Invoke(this, new StimulatorStateEventArgs(enStimulatorState.Running, enStimulatorState.Idle));
         }
 
         public void Stop()
         {
             isRunning = false;
-            EvtState?.Invoke(this, new StimulatorStateEventArgs(enStimulatorState.Ready, enStimulatorState.Ready));
+            EvtState?.Invoke(this, new StimulatorStateEventArgs(enStimulatorState.Idle, enStimulatorState.Idle));
         }
     }
 }

@@ -15,7 +15,7 @@ namespace Branelor.Multiwell.Simulator
 
         public TemperatureControl.enConnectionState ConnectionState => connected ? TemperatureControl.enConnectionState.Connected : TemperatureControl.enConnectionState.Disconnected;
 
-        public TemperatureControl.enControllerState ControllerState => enabled ? TemperatureControl.enControllerState.On : TemperatureControl.enControllerState.Off;
+        public TemperatureControl.enControllerState ControllerState => enabled ? TemperatureControl.enControllerState.Enabled : TemperatureControl.enControllerState.Disabled;
 
         public event EventHandler<TemperatureControl.StateEventArgs> EvtState;
 

@@ -54,11 +54,11 @@ namespace Branelor.Multiwell.Simulator
             get;
         }
 
-        public event EventHandler<VelvaVia.ArrivalRemovalEventArgs> EvtDeviceArrivalRemoval;
-        public event EventHandler<VelvaVia.ConnectionStateEventArgs> EvtConnectionState;
+        public event EventHandler<VelvaVia.VelvaVia.ArrivalRemovalEventArgs> EvtDeviceArrivalRemoval;
+        public event EventHandler<VelvaVia.VelvaVia.ConnectionStateEventArgs> EvtConnectionState;
         public event EventHandler<InfoHeadstage> EvtDataSourceConnected;
         public event EventHandler<InfoHeadstage> EvtDataSourceDisconnected;
-        public event EventHandler<VelvaVia.UsbInfoEventArgs> EvtUsbInfo;
+        public event EventHandler<VelvaVia.VelvaVia.UsbInfoEventArgs> EvtUsbInfo;
 
         public FakeXpress() 
         {
@@ -104,7 +104,7 @@ namespace Branelor.Multiwell.Simulator
             // events are ignored until Connect has run.
             if (fakeDataSource.ConnectedHeadStage != null)
             {
-                fakeDataSource.ConnectedHeadStage.PlateInserted = (e.ClampState == VelvaVia.PlateHandler.enClampState.Inserted);
+                fakeDataSource.ConnectedHeadStage.PlateInserted = (e.ClampState == VelvaVia.PlateHandler.enClampState.Closed);
                 if (fakeDataSource.ConnectedHeadStage.PlateInserted)
                 {
                     // Settings are rebuilt only on insertion; ejecting leaves the previous plate's
@@ -146,31 +146,31 @@ namespace Branelor.Multiwell.Simulator
             {
                 fakePlate.EjectPlate();
             }
-            Dictionary<VelvaVia.enXpressComponent, VelvaVia.enConnectionState> connectionInfo = new Dictionary<VelvaVia.enXpressComponent, VelvaVia.enConnectionState>()
+            Dictionary<VelvaVia.VelvaVia.enXpressComponent, VelvaVia.VelvaVia.enConnectionState> connectionInfo = new Dictionary<VelvaVia.VelvaVia.enXpressComponent, VelvaVia.VelvaVia.enConnectionState>()
             {
-                { VelvaVia.enXpressComponent.DataSource, VelvaVia.enConnectionState.Connected },
-                { VelvaVia.enXpressComponent.Stimulator, VelvaVia.enConnectionState.Connected },
-                { VelvaVia.enXpressComponent.PlateHandler, VelvaVia.enConnectionState.Connected}
+                { VelvaVia.VelvaVia.enXpressComponent.DataSource, VelvaVia.VelvaVia.enConnectionState.Connected },
+                { VelvaVia.VelvaVia.enXpressComponent.Stimulator, VelvaVia.VelvaVia.enConnectionState.Connected },
+                { VelvaVia.VelvaVia.enXpressComponent.PlateHandler, VelvaVia.VelvaVia.enConnectionState.Connected}
             };
             // Only MEA headstages report temperature control as connected; every other data source
             // reports it as disconnected.
-            if (availableHeadstages[hsInfo.Serial].Settings.SelectedDataSource == DataSourceSettings.enDataSource.MEA)
+            if (availableHeadstages[hsInfo.Serial].Settings.SelectedDataSource == DataSourceSettings.enDataSource.MultiwellMEA)
             {
-                connectionInfo.Add(VelvaVia.enXpressComponent.TemperatureControl, VelvaVia.enConnectionState.Connected);
+                connectionInfo.Add(VelvaVia.VelvaVia.enXpressComponent.TemperatureControl, VelvaVia.VelvaVia.enConnectionState.Connected);
             }
             else
             {
-                connectionInfo.Add(VelvaVia.enXpressComponent.TemperatureControl, VelvaVia.enConnectionState.Disconnected);
+                connectionInfo.Add(VelvaVia.VelvaVia.enXpressComponent.TemperatureControl, VelvaVia.VelvaVia.enConnectionState.Disconnected);
             }
             // Incub8 maps to the Incub8 device type and every other source to Multiwell.
-            fakeStimulator.DeviceType = availableHeadstages[hsInfo.Serial].Settings.SelectedDataSource == DataSourceSettings.enDataSource.Incub8 ?
-                                            VelvaVia.enDeviceType.XPRESS_Incub8 : VelvaVia.enDeviceType.XPRESS_Multiwell;
+            fakeStimulator.DeviceType = availableHeadstages[hsInfo.Serial].Settings.SelectedDataSource == DataSourceSettings.enDataSource.MultiwellSysavik ?
+                                            VelvaVia.VelvaVia.enDeviceType.MultiwellSysavik : VelvaVia.VelvaVia.enDeviceType.MultiwellMEA;
             IsConnected = true;
             // The device type in the event is derived by testing for MEA, while the stimulator
             // above tests for Incub8, so a source that is neither gets Multiwell on the stimulator
             // but Incub8 in the event.
-            EvtConnectionState?.Invoke(this, new VelvaVia.ConnectionStateEventArgs(connectionInfo, true, availableHeadstages[hsInfo.Serial].Settings.SelectedDataSource == DataSourceSettings.enDataSource.MEA ? 
-                                            VelvaVia.enDeviceType.XPRESS_Multiwell : VelvaVia.enDeviceType.XPRESS_Incub8));
+            EvtConnectionState?.Invoke(this, new VelvaVia.VelvaVia.ConnectionStateEventArgs(connectionInfo, true, availableHeadstages[hsInfo.Serial].Settings.SelectedDataSource == DataSourceSettings.enDataSource.MultiwellMEA ? 
+                                            VelvaVia.VelvaVia.enDeviceType.MultiwellMEA : VelvaVia.VelvaVia.enDeviceType.MultiwellSysavik));
         }
         public void ConnectLedStimulator(string serialNumber, bool checkForFirmwareUpdate, string firmwarePath = "")
         {
@@ -178,11 +178,11 @@ namespace Branelor.Multiwell.Simulator
             // StimulatorInfo see the new values. Throws if the serial was never added.
             fakeLed.StimulatorInfo.Copy(availableLeds[serialNumber]);
             fakeLed.IsConnected = true;
-            Dictionary<VelvaVia.enXpressComponent, VelvaVia.enConnectionState> connectionInfo = new Dictionary<VelvaVia.enXpressComponent, VelvaVia.enConnectionState>()
+            Dictionary<VelvaVia.VelvaVia.enXpressComponent, VelvaVia.VelvaVia.enConnectionState> connectionInfo = new Dictionary<VelvaVia.VelvaVia.enXpressComponent, VelvaVia.VelvaVia.enConnectionState>()
             {
-                { VelvaVia.enXpressComponent.LedStimulator, VelvaVia.enConnectionState.Connected }
+                { VelvaVia.VelvaVia.enXpressComponent.LedStimulator, VelvaVia.VelvaVia.enConnectionState.Connected }
             };
-            EvtConnectionState?.Invoke(this, new VelvaVia.ConnectionStateEventArgs(connectionInfo, true, VelvaVia.enDeviceType.XPRESS_LED));
+            EvtConnectionState?.Invoke(this, new VelvaVia.VelvaVia.ConnectionStateEventArgs(connectionInfo, true, VelvaVia.VelvaVia.enDeviceType.MultiwellLedStim));
         }
         /// <summary>
         /// Reports all four headstage components as disconnected, whether or not temperature
@@ -190,32 +190,32 @@ namespace Branelor.Multiwell.Simulator
         /// </summary>
         public void Disconnect(bool fromDeviceRemove = false)
         {
-            Dictionary<VelvaVia.enXpressComponent, VelvaVia.enConnectionState> connectionInfo = new Dictionary<VelvaVia.enXpressComponent, VelvaVia.enConnectionState>()
+            Dictionary<VelvaVia.VelvaVia.enXpressComponent, VelvaVia.VelvaVia.enConnectionState> connectionInfo = new Dictionary<VelvaVia.VelvaVia.enXpressComponent, VelvaVia.VelvaVia.enConnectionState>()
             {
-                { VelvaVia.enXpressComponent.DataSource, VelvaVia.enConnectionState.Disconnected },
-                { VelvaVia.enXpressComponent.Stimulator, VelvaVia.enConnectionState.Disconnected },
-                { VelvaVia.enXpressComponent.PlateHandler, VelvaVia.enConnectionState.Disconnected},
-                { VelvaVia.enXpressComponent.TemperatureControl, VelvaVia.enConnectionState.Disconnected}
+                { VelvaVia.VelvaVia.enXpressComponent.DataSource, VelvaVia.VelvaVia.enConnectionState.Disconnected },
+                { VelvaVia.VelvaVia.enXpressComponent.Stimulator, VelvaVia.VelvaVia.enConnectionState.Disconnected },
+                { VelvaVia.VelvaVia.enXpressComponent.PlateHandler, VelvaVia.VelvaVia.enConnectionState.Disconnected},
+                { VelvaVia.VelvaVia.enXpressComponent.TemperatureControl, VelvaVia.VelvaVia.enConnectionState.Disconnected}
             };
             IsConnected = false;
             // The device type comes from the data source settings, not from the headstage that was
             // connected.
-            EvtConnectionState?.Invoke(this, new VelvaVia.ConnectionStateEventArgs(connectionInfo, false, 
-                                        fakeDataSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.MEA ? 
-                                        VelvaVia.enDeviceType.XPRESS_Multiwell : VelvaVia.enDeviceType.XPRESS_Incub8));
+            EvtConnectionState?.Invoke(this, new VelvaVia.VelvaVia.ConnectionStateEventArgs(connectionInfo, false, 
+                                        fakeDataSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.MultiwellMEA ? 
+                                        VelvaVia.VelvaVia.enDeviceType.MultiwellMEA : VelvaVia.VelvaVia.enDeviceType.MultiwellSysavik));
             // Cleared after the event so handlers can still reach the connected headstage while it
             // runs; afterwards plate clamp events are ignored.
             fakeDataSource.ConnectedHeadStage = null;
         }
         public void DisconnectLedStimulator()
         {
-            Dictionary<VelvaVia.enXpressComponent, VelvaVia.enConnectionState> connectionInfo = new Dictionary<VelvaVia.enXpressComponent, VelvaVia.enConnectionState>()
+            Dictionary<VelvaVia.VelvaVia.enXpressComponent, VelvaVia.VelvaVia.enConnectionState> connectionInfo = new Dictionary<VelvaVia.VelvaVia.enXpressComponent, VelvaVia.VelvaVia.enConnectionState>()
             {
-                { VelvaVia.enXpressComponent.LedStimulator, VelvaVia.enConnectionState.Disconnected }
+                { VelvaVia.VelvaVia.enXpressComponent.LedStimulator, VelvaVia.VelvaVia.enConnectionState.Disconnected }
             };
             // The event is raised before the info is cleared, so handlers still see the serial of
             // the stimulator that is going away.
-            EvtConnectionState?.Invoke(this, new VelvaVia.ConnectionStateEventArgs(connectionInfo, false, VelvaVia.enDeviceType.XPRESS_LED));
+            EvtConnectionState?.Invoke(this, new VelvaVia.VelvaVia.ConnectionStateEventArgs(connectionInfo, false, VelvaVia.VelvaVia.enDeviceType.MultiwellLedStim));
             fakeLed.StimulatorInfo.Copy(new InfoLedStimulator());
             fakeLed.IsConnected = false;
         }
@@ -238,8 +238,8 @@ namespace Branelor.Multiwell.Simulator
         public void SetDataSource(DataSourceSettings.enDataSource source)
         {
             DataSource.Settings.SelectedDataSource = source;
-            fakeStimulator.DeviceType = source == DataSourceSettings.enDataSource.Incub8 ?
-                                            VelvaVia.enDeviceType.XPRESS_Incub8 : VelvaVia.enDeviceType.XPRESS_Multiwell;
+            fakeStimulator.DeviceType = source == DataSourceSettings.enDataSource.MultiwellSysavik ?
+                                            VelvaVia.VelvaVia.enDeviceType.MultiwellSysavik : VelvaVia.VelvaVia.enDeviceType.MultiwellMEA;
         }
  
         public void SetDigitalOutBit(int instanceIndex)
@@ -254,22 +254,22 @@ namespace Branelor.Multiwell.Simulator
             // Re-adding the same serial replaces the stored state, but the available-device lists
             // below are appended again, so a serial can appear twice.
             availableHeadstages[headstage.Settings.SerialNumber] = headstage;
-            if (headstage.Settings.SelectedDataSource == DataSourceSettings.enDataSource.Incub8)
+            if (headstage.Settings.SelectedDataSource == DataSourceSettings.enDataSource.MultiwellSysavik)
             {
                 // The two extra identifiers are random five-digit strings from 10000 to 99998,
                 // because Next's upper bound is exclusive; they change each time the headstage is
                 // added.
                 Random rand = new Random();
-                AvailableSysavikDevices.Add(new InfoHeadstage(headstage.Settings.SerialNumber, rand.Next(10000,99999).ToString(), rand.Next(10000, 99999).ToString()));
+                AvailableSysavikDevices.Add(new InfoHeadstage(headstage.Settings.SerialNumber, rand.Next(10000,99999).ToString(), rand.Next(10000, 99999).ToString(), 0));
                 // The event is raised on a pool thread, so subscribers must marshal to the UI
                 // thread themselves, and it may arrive after this method returns.
-                Task.Run(() => EvtDeviceArrivalRemoval?.Invoke(this, new VelvaVia.ArrivalRemovalEventArgs(DateTime.Now.Ticks, VelvaVia.enDeviceType.XPRESS_Incub8, VelvaVia.enDeviceArrivalRemoval.enArrival,
+                Task.Run(() => EvtDeviceArrivalRemoval?.Invoke(this, new VelvaVia.VelvaVia.ArrivalRemovalEventArgs(DateTime.Now.Ticks, VelvaVia.VelvaVia.enDeviceType.MultiwellSysavik, VelvaVia.VelvaVia.enDeviceArrivalRemoval.DeviceArrived,
                                                 "Incub8 arrived", headstage.Settings.SerialNumber, null, null)));
             }
             else
             {
                 AvailableMultiwellDevices.Add(new InfoHeadstage(headstage.Settings.SerialNumber));
-                Task.Run(() => EvtDeviceArrivalRemoval?.Invoke(this, new VelvaVia.ArrivalRemovalEventArgs(DateTime.Now.Ticks, VelvaVia.enDeviceType.XPRESS_Multiwell, VelvaVia.enDeviceArrivalRemoval.enArrival,
+                Task.Run(() => EvtDeviceArrivalRemoval?.Invoke(this, new VelvaVia.VelvaVia.ArrivalRemovalEventArgs(DateTime.Now.Ticks, VelvaVia.VelvaVia.enDeviceType.MultiwellMEA, VelvaVia.VelvaVia.enDeviceArrivalRemoval.DeviceArrived,
                                                                 "MEA arrived", headstage.Settings.SerialNumber, null, null)));
             }
         }
@@ -280,18 +280,18 @@ namespace Branelor.Multiwell.Simulator
         public void RemoveAvailableMultiwellHeadstage(FakeHeadstageState headstage)
         {
             availableHeadstages.Remove(headstage.Settings.SerialNumber);
-            if (headstage.Settings.SelectedDataSource == DataSourceSettings.enDataSource.Incub8)
+            if (headstage.Settings.SelectedDataSource == DataSourceSettings.enDataSource.MultiwellSysavik)
             {
                 // RemoveAll drops every entry with this serial, including duplicates from repeated
                 // adds.
                 AvailableSysavikDevices.RemoveAll(i => i.Serial == headstage.Settings.SerialNumber);
-                Task.Run(() => EvtDeviceArrivalRemoval?.Invoke(this, new VelvaVia.ArrivalRemovalEventArgs(DateTime.Now.Ticks, VelvaVia.enDeviceType.XPRESS_Incub8, VelvaVia.enDeviceArrivalRemoval.enRemoval,
+                Task.Run(() => EvtDeviceArrivalRemoval?.Invoke(this, new VelvaVia.VelvaVia.ArrivalRemovalEventArgs(DateTime.Now.Ticks, VelvaVia.VelvaVia.enDeviceType.MultiwellSysavik, VelvaVia.VelvaVia.enDeviceArrivalRemoval.DeviceRemoved,
                                                 "Incub8 removed", headstage.Settings.SerialNumber, null, null)));
             }
             else
             {
                 AvailableMultiwellDevices.RemoveAll(i => i.Serial == headstage.Settings.SerialNumber);
-                Task.Run(() => EvtDeviceArrivalRemoval?.Invoke(this, new VelvaVia.ArrivalRemovalEventArgs(DateTime.Now.Ticks, VelvaVia.enDeviceType.XPRESS_Multiwell, VelvaVia.enDeviceArrivalRemoval.enRemoval,
+                Task.Run(() => EvtDeviceArrivalRemoval?.Invoke(this, new VelvaVia.VelvaVia.ArrivalRemovalEventArgs(DateTime.Now.Ticks, VelvaVia.VelvaVia.enDeviceType.MultiwellMEA, VelvaVia.VelvaVia.enDeviceArrivalRemoval.DeviceRemoved,
                                                 "MEA removed", headstage.Settings.SerialNumber, null, null)));
             }
         }
@@ -308,7 +308,7 @@ namespace Branelor.Multiwell.Simulator
             // Arrival also loads this stimulator's info into the fake LED, even when no connect
             // follows.
             fakeLed.StimulatorInfo.Copy(stimulator);
-            Task.Run(() => EvtDeviceArrivalRemoval?.Invoke(this, new VelvaVia.ArrivalRemovalEventArgs(DateTime.Now.Ticks, VelvaVia.enDeviceType.XPRESS_LED, VelvaVia.enDeviceArrivalRemoval.enArrival,
+            Task.Run(() => EvtDeviceArrivalRemoval?.Invoke(this, new VelvaVia.VelvaVia.ArrivalRemovalEventArgs(DateTime.Now.Ticks, VelvaVia.VelvaVia.enDeviceType.MultiwellLedStim, VelvaVia.VelvaVia.enDeviceArrivalRemoval.DeviceArrived,
                                                 "LED Arrived", stimulator.SerialNumber, null, null)));
         }
 
@@ -321,14 +321,14 @@ namespace Branelor.Multiwell.Simulator
             // was added twice.
             AvailableMultiwellLedStimDevices.Remove(stimulator.SerialNumber);
             availableLeds.Remove(stimulator.SerialNumber);
-            Task.Run(() => EvtDeviceArrivalRemoval?.Invoke(this, new VelvaVia.ArrivalRemovalEventArgs(DateTime.Now.Ticks, VelvaVia.enDeviceType.XPRESS_LED, VelvaVia.enDeviceArrivalRemoval.enRemoval,
+            Task.Run(() => EvtDeviceArrivalRemoval?.Invoke(this, new VelvaVia.VelvaVia.ArrivalRemovalEventArgs(DateTime.Now.Ticks, VelvaVia.VelvaVia.enDeviceType.MultiwellLedStim, VelvaVia.VelvaVia.enDeviceArrivalRemoval.DeviceRemoved,
                                                 "LED Removed", stimulator.SerialNumber, null, null)));
         }
 
         public void InsertPlate(DataSourceSettings.enDataSource selectedDataSource, InfoPlate.enPlateLayout plate, int plateType)
         {
             // MEA plates use no Incub8 adapter; any other source gets the multiwell adapter.
-            PlateHandler.PlateSupportInfo.Incub8Adapter = selectedDataSource == DataSourceSettings.enDataSource.MEA ? PlateSupportInfo.enIncub8Adapter.None : PlateSupportInfo.enIncub8Adapter.Multiwell;
+            PlateHandler.PlateSupportInfo.Incub8Adapter = selectedDataSource == DataSourceSettings.enDataSource.MultiwellMEA ? PlateSupportInfo.enIncub8Adapter.NoIncub8 : PlateSupportInfo.enIncub8Adapter.Incub8WithMultiwellAdapter;
             // The adapter and layout must be set before insertion, because insertion raises the
             // clamp event that rebuilds the data source settings from the plate.
             PlateHandler.SetPlateLayout(plate, plateType);

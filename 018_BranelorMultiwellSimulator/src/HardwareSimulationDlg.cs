@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
+using GalmeNex;
 using Branelor.Multiwell.Pipet.Discovery;
 using Branelor.Multiwell.Settings.Pipetting;
 using Branelor.Multiwell.Remote.Opentrons;
@@ -61,7 +62,7 @@ namespace Branelor.Multiwell.Simulator
     /// </summary>
     public class PairItem
     {
-      public Tuple<Xpress.Settings.InfoPlate.enPlateLayout, int> Key { get; set; }
+      public Tuple<InfoPlate.enPlateLayout, int> Key { get; set; }
       public string Text { get; set; }
       public override string ToString()
       {
@@ -70,28 +71,28 @@ namespace Branelor.Multiwell.Simulator
     }
 
     /// <summary>
-    /// Fills the plate combo with all Multiwell layouts followed by all Incub8 layouts, final-assay
-    /// layouts included.
+    /// Fills the plate combo with all Multiwell layouts followed by all Incub8 layouts, test
+    /// layouts left out.
     /// </summary>
     private void PopulatePlates()
     {
       List<PairItem> plateLayoutItems = new List<PairItem>();
 
       // Add Multiwell
-      Dictionary<Tuple<Xpress.Settings.InfoPlate.enPlateLayout, Xpress.Settings.InfoPlate.MultiwellPlateTypeEnum>, string> mwLayouts = 
-        Xpress.Settings.InfoPlate.GetAllMultiwellLayouts(excludeFinalAssay:false);
-      foreach (KeyValuePair<Tuple<Xpress.Settings.InfoPlate.enPlateLayout, Xpress.Settings.InfoPlate.MultiwellPlateTypeEnum>, string> pair in mwLayouts)
+      Dictionary<Tuple<InfoPlate.enPlateLayout, InfoPlate.MultiwellPlateTypeEnum>, string> mwLayouts = 
+        InfoPlate.GetAllMultiwellLayouts(testMode:false);
+      foreach (KeyValuePair<Tuple<InfoPlate.enPlateLayout, InfoPlate.MultiwellPlateTypeEnum>, string> pair in mwLayouts)
       {
-        PairItem itemMW = new PairItem { Key = new Tuple<Xpress.Settings.InfoPlate.enPlateLayout, int>(pair.Key.Item1, (int)pair.Key.Item2), Text = pair.Value };
+        PairItem itemMW = new PairItem { Key = new Tuple<InfoPlate.enPlateLayout, int>(pair.Key.Item1, (int)pair.Key.Item2), Text = pair.Value };
         plateLayoutItems.Add(itemMW);
       }
 
       // Add Incub8
-      Dictionary<Tuple<Xpress.Settings.InfoPlate.enPlateLayout, Xpress.Settings.InfoPlate.SysavikPlateTypeEnum>, string> incubLayouts = 
-        Xpress.Settings.InfoPlate.GetAllIncub8Layouts(excludeFinalAssay:false);
-      foreach (KeyValuePair<Tuple<Xpress.Settings.InfoPlate.enPlateLayout, Xpress.Settings.InfoPlate.SysavikPlateTypeEnum>, string> pair in incubLayouts)
+      Dictionary<Tuple<InfoPlate.enPlateLayout, InfoPlate.SysavikPlateTypeEnum>, string> incubLayouts = 
+        InfoPlate.GetAllIncub8Layouts(testMode:false);
+      foreach (KeyValuePair<Tuple<InfoPlate.enPlateLayout, InfoPlate.SysavikPlateTypeEnum>, string> pair in incubLayouts)
       {
-        PairItem itemInc = new PairItem { Key = new Tuple<Xpress.Settings.InfoPlate.enPlateLayout, int>(pair.Key.Item1, (int)pair.Key.Item2), Text = pair.Value };
+        PairItem itemInc = new PairItem { Key = new Tuple<InfoPlate.enPlateLayout, int>(pair.Key.Item1, (int)pair.Key.Item2), Text = pair.Value };
         plateLayoutItems.Add(itemInc);
       }
 
@@ -136,8 +137,8 @@ namespace Branelor.Multiwell.Simulator
         comboBoxLeftPipette.Items.Add(value);
         comboBoxRightPipette.Items.Add(value);
       }
-      comboBoxLeftPipette.SelectedItem = InfoPipette.enPipetteModel.SGP200;
-      comboBoxRightPipette.SelectedItem = InfoPipette.enPipetteModel.SGP50;
+      comboBoxLeftPipette.SelectedItem = InfoPipette.enPipetteModel.P300_Single_Gen2;
+      comboBoxRightPipette.SelectedItem = InfoPipette.enPipetteModel.P50_Single;
     }
 
     /// <summary>
@@ -210,13 +211,13 @@ namespace Branelor.Multiwell.Simulator
       item.ImageIndex = radioButtonMea.Checked ? headstageImageIndex : sysavikImageIndex;
       var selectedPairItem = comboBoxPlateType.SelectedItem as PairItem;
       FakeHeadstageState state = new FakeHeadstageState(
-        new Xpress.Settings.DataSourceSettings { SignalExponent = -12 },
+        new DataSourceSettings { SignalExponent = -12 },
         this.checkBoxPlate.Checked,
         selectedPairItem.Key.Item1,
         selectedPairItem.Key.Item2);
       if (radioButtonMea.Checked)
       {
-        state.Settings.SelectedDataSource = Xpress.Settings.DataSourceSettings.enDataSource.MultiwellMEA;
+        state.Settings.SelectedDataSource = DataSourceSettings.enDataSource.MultiwellMEA;
         Random rand = new Random();
         // Next's upper bound is exclusive, so the result is 10000..99998 and always has five
         // digits.
@@ -224,7 +225,7 @@ namespace Branelor.Multiwell.Simulator
       }
       else
       {
-        state.Settings.SelectedDataSource = Xpress.Settings.DataSourceSettings.enDataSource.Incub8;
+        state.Settings.SelectedDataSource = DataSourceSettings.enDataSource.MultiwellSysavik;
         state.Settings.SerialNumber = "00001";
       }
       // The fixed tick, conversion factor and signal exponent are the settings every simulated
@@ -254,7 +255,7 @@ namespace Branelor.Multiwell.Simulator
       var item = new ListViewItem();
       item.ImageIndex = ledImageIndex;
       Random rand = new Random();
-      Xpress.Settings.InfoLedStimulator info = new Xpress.Settings.InfoLedStimulator();
+      InfoLedStimulator info = new InfoLedStimulator();
       info.SerialNumber = rand.Next(10000, 99999).ToString();
       if (radioButtonLed24.Checked)
       {
@@ -264,7 +265,7 @@ namespace Branelor.Multiwell.Simulator
         info.Leds.Add(MakeLed(2, (KnownColor)comboBoxLed3.SelectedItem, true));
         item.Text = "SIM 24 Well (" + info.SerialNumber + ")";
         item.ToolTipText = $"MW24-opto-stim (S/N: {info.SerialNumber})";
-        foreach (Xpress.Settings.InfoLed led in info.Leds)
+        foreach (InfoLed led in info.Leds)
         {
           // IDs are zero-based. The tooltip numbers LEDs from 1.
           item.ToolTipText += $"{Environment.NewLine}    LED {led.ID + 1}: {led.Name} ({led.Wavelength} nm)";
@@ -288,9 +289,9 @@ namespace Branelor.Multiwell.Simulator
     /// Name holds the KnownColor name, and Populate(InfoLedStimulator) parses it back with
     /// Enum.Parse. Changing the naming breaks reselection.
     /// </summary>
-    private Xpress.Settings.InfoLed MakeLed(int index, KnownColor color, bool is24Well)
+    private InfoLed MakeLed(int index, KnownColor color, bool is24Well)
     {
-      var led = new Xpress.Settings.InfoLed(index);
+      var led = new InfoLed(index);
       led.Name = color.ToString();
       Color tempColor = Color.FromKnownColor(color);
       led.Color[0] = tempColor.R;
@@ -391,7 +392,7 @@ namespace Branelor.Multiwell.Simulator
       }
       else
       {
-        Populate((Xpress.Settings.InfoLedStimulator)listViewLed.SelectedItems[0].Tag);
+        Populate((InfoLedStimulator)listViewLed.SelectedItems[0].Tag);
       }
     }
 
@@ -412,7 +413,7 @@ namespace Branelor.Multiwell.Simulator
     /// <summary>
     /// A listed stimulator is read-only: its settings are shown and only Remove is enabled.
     /// </summary>
-    private void Populate(Xpress.Settings.InfoLedStimulator led)
+    private void Populate(InfoLedStimulator led)
     {
       radioButtonLed24.Enabled = false;
       radioButtonLed96.Enabled = false;
@@ -424,7 +425,7 @@ namespace Branelor.Multiwell.Simulator
       buttonRemoveLed.Enabled = true;
 
       // Any layout other than OptoStim24Led is shown as 96-well, using only Leds[0].
-      if (led.StimulatorPlate.PlateLayout == Xpress.Settings.InfoPlate.enPlateLayout.OptoStim24Led)
+      if (led.StimulatorPlate.PlateLayout == InfoPlate.enPlateLayout.Plate_24W_Optostim)
       {
         radioButtonLed24.Checked = true;
         comboBoxLed1.SelectedItem = (KnownColor)Enum.Parse(typeof(KnownColor), led.Leds[0].Name);
@@ -479,8 +480,8 @@ namespace Branelor.Multiwell.Simulator
 
       buttonRemoveHeadstage.Enabled = true;
 
-      radioButtonMea.Checked = (headStage.Settings.SelectedDataSource == Xpress.Settings.DataSourceSettings.enDataSource.MultiwellMEA);
-      radioButtonIncub8.Checked = (headStage.Settings.SelectedDataSource == Xpress.Settings.DataSourceSettings.enDataSource.Incub8);
+      radioButtonMea.Checked = (headStage.Settings.SelectedDataSource == DataSourceSettings.enDataSource.MultiwellMEA);
+      radioButtonIncub8.Checked = (headStage.Settings.SelectedDataSource == DataSourceSettings.enDataSource.MultiwellSysavik);
 
       // Populate plate settings
       comboBoxPlateType.SelectedItem = headStage.Plate;
@@ -508,7 +509,7 @@ namespace Branelor.Multiwell.Simulator
     {
       if (listViewLed.SelectedIndices.Count == 1 && listViewLed.SelectedIndices[0] != -1)
       {
-        Xpress.Settings.InfoLedStimulator ledStimulatorInfo = (Xpress.Settings.InfoLedStimulator)listViewLed.SelectedItems[0].Tag;
+        InfoLedStimulator ledStimulatorInfo = (InfoLedStimulator)listViewLed.SelectedItems[0].Tag;
         this.Simulator.RemoveAvailableLedStimulator(ledStimulatorInfo);
 
         listViewLed.Items.Remove(listViewLed.SelectedItems[0]);
@@ -516,7 +517,7 @@ namespace Branelor.Multiwell.Simulator
     }
 
     private delegate void DelegateXpressConnection(object sender, VelvaVia.VelvaVia.ConnectionStateEventArgs e);
-    private void OnXpressConnection(object sender, Xpress.VelvaVia.ConnectionStateEventArgs e)
+    private void OnXpressConnection(object sender, VelvaVia.VelvaVia.ConnectionStateEventArgs e)
     {
       if (this.InvokeRequired)
       {
@@ -529,10 +530,10 @@ namespace Branelor.Multiwell.Simulator
       // images.
       switch (e.ConnectionDevice)
       {
-        case Xpress.VelvaVia.enDeviceType.LedStimulator:
+        case VelvaVia.VelvaVia.enDeviceType.MultiwellLedStim:
           foreach (ListViewItem ledItem in this.listViewLed.Items)
           {
-            if (ledItem.Tag is Xpress.Settings.InfoLedStimulator ledInfo && ledInfo == this.Simulator.LedStimulator.StimulatorInfo)
+            if (ledItem.Tag is InfoLedStimulator ledInfo && ledInfo == this.Simulator.LedStimulator.StimulatorInfo)
             {
               if (e.AllComponentsConnected)
                 ledItem.ImageIndex = ledImageIndex + selectedOffset;
@@ -541,7 +542,7 @@ namespace Branelor.Multiwell.Simulator
             }
           }
           break;
-        case Xpress.VelvaVia.enDeviceType.DataSource:
+        case VelvaVia.VelvaVia.enDeviceType.MultiwellSysavik:
           foreach (ListViewItem dsItem in this.listViewHeadstages.Items)
           {
             if (dsItem.Tag is FakeHeadstageState headInfo && headInfo.Settings == this.Simulator.DataSource.Settings)
@@ -553,7 +554,7 @@ namespace Branelor.Multiwell.Simulator
             }
           }
           break;
-        case Xpress.VelvaVia.enDeviceType.PlateHandler:
+        case VelvaVia.VelvaVia.enDeviceType.MultiwellMEA:
           foreach (ListViewItem plateHItem in this.listViewHeadstages.Items)
           {
             if (plateHItem.Tag is FakeHeadstageState headInfo && headInfo.Settings == this.Simulator.DataSource.Settings)
@@ -570,10 +571,10 @@ namespace Branelor.Multiwell.Simulator
       }
     }
 
-    private void OnXpressClampState(object sender, Xpress.PlateHandler.ClampStateEventArgs e)
+    private void OnXpressClampState(object sender, VelvaVia.PlateHandler.ClampStateEventArgs e)
     {
-      // Clamp Up counts as plate inserted, and any other clamp state counts as ejected.
-      UpdateHeadstageForClampState(e.ClampState == Xpress.PlateHandler.enClampState.Up);
+      // Clamp Closed counts as plate inserted, and any other clamp state counts as ejected.
+      UpdateHeadstageForClampState(e.ClampState == VelvaVia.PlateHandler.enClampState.Closed);
     }
 
     private delegate void DelegateUpdateHeadstage(bool inserted);
