@@ -86,6 +86,10 @@ namespace GalmeNex
             Plate_ICB8_96_SG = 42,       // Incub8 96 Well Signal Generator Plate
             Plate_ICB8_96W700_50PE2A = 43,// Sysavik 96W700/50PE2A
             Plate_ICB8_Linear = 44,       // Linear electrode layout for improved UI testing
+            Dish35 = 45,
+            Sensomotoric12Well = 46,
+            Vitrovivo24WellPlate = 47,
+            NetrinTwelfth100wellPlate = 48,
         }
 
         /// <summary>
