@@ -23,6 +23,9 @@ namespace Branelor.Multiwell.Utilities
         /// <summary>Coefficient of variation, StdDev / Mean.</summary>
         public double CV => StdDev / Mean;
 
+        /// <summary>Standard error of the mean.</summary>
+        public double SEM => Count > 0 ? StdDev / Math.Sqrt(Count) : 0;
+
         public Statistic()
         {
         }

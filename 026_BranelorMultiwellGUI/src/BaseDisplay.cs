@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using Branelor.MeaTraceAndTChart;
 using Branelor.Multiwell.Settings.Displays;
 using GalmeNex;
-using Branelor.Multiwell.Settings.MultiwellSettings;
+using static Branelor.Multiwell.Settings.MultiwellSettings;
 using Branelor.InstrumentBase;
 using Branelor.DataStream;
 
@@ -257,7 +257,7 @@ namespace Branelor.Multiwell.GUI
         public void AddEventsForTimeStamps(int timeStampID, DataTimeStamp data)
         {
             Settings.InputTimeStampStream.Entities.Contains(timeStampID);
-            Entities.InfoUnitType type = Settings.InputTimeStampStream.Entities.GetItem(timeStampID).Unit.Type;
+            enUnit type = Settings.InputTimeStampStream.Entities.GetItem(timeStampID).Unit.Type;
 
             // Scales time stamps to microseconds. With an exponent of -9 the factor is 10^3, so
             // 2500 ns becomes 2 µs after the cast truncates. With -6 the factor is 1.
@@ -280,7 +280,7 @@ namespace Branelor.Multiwell.GUI
                 return;
             }
 
-            Entities.InfoUnitType type = Settings.InputTimeStampStream.Entities.GetItem(timeStampID).Unit.Type;
+            enUnit type = Settings.InputTimeStampStream.Entities.GetItem(timeStampID).Unit.Type;
 
             int countYs = y.Count;
             int countTimeStamps = data.TimeStamps.Length;

@@ -9,7 +9,7 @@ namespace Branelor.Multiwell.GUI
     using System.Drawing.Imaging;
     using System.Linq;
     using System.Windows.Forms;
-    using Xpress.Settings;
+    using GalmeNex;
 
     public class BitmapMultiwellSelection : UserControl
     {
@@ -366,7 +366,7 @@ namespace Branelor.Multiwell.GUI
             this.columns = newPlate.Columns;
             this.rows = newPlate.Rows;
 
-            if (layout != InfoPlate.enPlateLayout.Unknown && newPlate.WellCount > 0)
+            if (layout != InfoPlate.enPlateLayout.Undefined && newPlate.WellCount > 0)
             {
                 foreach (var well in newPlate.Wells.Values)
                 {
@@ -382,7 +382,7 @@ namespace Branelor.Multiwell.GUI
                 // real IDs in wellPanels or wellLocations. They are absent from wellIDtoGroupID
                 // and activatedWells, which keeps them out of grouping and activation.
                 int disabledWellID = newPlate.GetWellIDs().Max() + 1;
-                if (layout == InfoPlate.enPlateLayout.LT24 || layout == InfoPlate.enPlateLayout.LT128)
+                if (layout == InfoPlate.enPlateLayout.Plate_72W500_100FMA || layout == InfoPlate.enPlateLayout.Plate_72W500_100PMA)
                 {
                     // r runs over 0 and 7 only, so the top and bottom rows of these layouts are
                     // filled with disabled placeholder wells across every column.
@@ -411,7 +411,7 @@ namespace Branelor.Multiwell.GUI
             }
             if (selectionMode == enSelectionMode.Single)
             {
-                if (layout != InfoPlate.enPlateLayout.Unknown && this.wellPanels.ContainsKey(focusedWellID))
+                if (layout != InfoPlate.enPlateLayout.Undefined && this.wellPanels.ContainsKey(focusedWellID))
                 {
                     this.wellPanels[focusedWellID].SetState(BitmapWellPanel.enState.Focused);
                 }

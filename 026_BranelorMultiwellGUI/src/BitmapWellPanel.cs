@@ -109,7 +109,7 @@ namespace Branelor.Multiwell.GUI
         internal void SetGroupColor(WellPanelBitmapSet stateBitmaps)
         {
             // Group bitmaps would never be read in VectorImage mode, so they are not stored.
-            if (drawMode == BitmapMultiwellSelection.enBackgroundDrawMode.VectorImage)
+            if (drawMode == BitmapMultiwellSelection.enBackgroundDrawMode.White)
                 return;
 
             this.imageWellActiveGroup = stateBitmaps.BitmapWellActive;
@@ -158,7 +158,7 @@ namespace Branelor.Multiwell.GUI
             switch (state)
             {
                 case enState.Active:
-                    if (drawMode == BitmapMultiwellSelection.enBackgroundDrawMode.VectorImage)
+                    if (drawMode == BitmapMultiwellSelection.enBackgroundDrawMode.White)
                     {
                         backgroundImage = MouseOver ? 
                             svgPanels.WellMouseOver.GetBitmap(Width, Height) : 
@@ -172,19 +172,19 @@ namespace Branelor.Multiwell.GUI
                     foregroundVisible = true;
                     break;
                 case enState.Deactivated:
-                    backgroundImage = drawMode == BitmapMultiwellSelection.enBackgroundDrawMode.VectorImage ? 
+                    backgroundImage = drawMode == BitmapMultiwellSelection.enBackgroundDrawMode.White ? 
                         svgPanels.WellDeactivated.GetBitmap(Width, Height) : imageWellDeactivatedGroup;
                     backColor = defaultBackColor;
                     foregroundVisible = false;
                     break;
                 case enState.Disabled:
-                    backgroundImage = drawMode == BitmapMultiwellSelection.enBackgroundDrawMode.VectorImage ? 
+                    backgroundImage = drawMode == BitmapMultiwellSelection.enBackgroundDrawMode.White ? 
                         svgPanels.WellDisabled.GetBitmap(Width, Height) : imageWellDisabledGroup;
                     backColor = defaultBackColor;
                     foregroundVisible = false;
                     break;
                 case enState.Focused:
-                    if (drawMode == BitmapMultiwellSelection.enBackgroundDrawMode.VectorImage)
+                    if (drawMode == BitmapMultiwellSelection.enBackgroundDrawMode.White)
                     {
                         backgroundImage = MouseOver ? 
                             svgPanels.WellMouseOver.GetBitmap(Width, Height) : 
@@ -391,7 +391,7 @@ namespace Branelor.Multiwell.GUI
             if (currentState == enState.Disabled || currentState == enState.Deactivated)
                 return;
 
-            if (drawMode == BitmapMultiwellSelection.enBackgroundDrawMode.VectorImage)
+            if (drawMode == BitmapMultiwellSelection.enBackgroundDrawMode.White)
             {
                 backgroundImage = svgPanels.WellMouseDown.GetBitmap(Width, Height);
             }
@@ -410,7 +410,7 @@ namespace Branelor.Multiwell.GUI
 
             // Releasing the mouse implies it is still over the well, so the mouse-over image
             // follows.
-            if (drawMode == BitmapMultiwellSelection.enBackgroundDrawMode.VectorImage)
+            if (drawMode == BitmapMultiwellSelection.enBackgroundDrawMode.White)
             {
                 backgroundImage = svgPanels.WellMouseOver.GetBitmap(Width, Height);
             }

@@ -17,7 +17,7 @@ namespace Branelor.Multiwell.GUI
 		{
 			// Series is created before InitializeComponent and is never replaced, only overwritten
 			// through Copy. Anyone holding the reference from an event sees later changes.
-			Series = new DilutionSeries("Control", DilutionSeries.enSeriesType.Dosing);
+			Series = new DilutionSeries("Control", DilutionSeries.enSeriesType.Numeric);
 			InitializeComponent();
 		}
 
@@ -75,10 +75,10 @@ namespace Branelor.Multiwell.GUI
 			}
 
 			string series = GetTextBoxTextAsSeries();
-			bool valid = DilutionSeries.Check(series, DilutionSeries.enSeriesType.Dosing);
+			bool valid = DilutionSeries.Check(series, DilutionSeries.enSeriesType.Numeric);
 			if (valid)
 			{
-				Series.Copy(new DilutionSeries(series, DilutionSeries.enSeriesType.Dosing));
+				Series.Copy(new DilutionSeries(series, DilutionSeries.enSeriesType.Numeric));
 				EvtDilutionSeriesChanged?.Invoke(this, new DilutionSeriesEventArgs(Series));
 			}
 			else

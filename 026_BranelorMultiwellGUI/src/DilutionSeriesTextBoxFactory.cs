@@ -13,14 +13,14 @@ namespace Branelor.Multiwell.GUI
 		{
 			switch (experiment)
 			{
-				case ExperimentDefinitionSettings.enExperiment.CriticalAssayDosing:
-				case ExperimentDefinitionSettings.enExperiment.ContractilityMonitoring:
+				case ExperimentDefinitionSettings.enExperiment.CompoundTesting:
 					return new DilutionSeriesTextBox();
-				case ExperimentDefinitionSettings.enExperiment.PotencyAssayDosing:
-				case ExperimentDefinitionSettings.enExperiment.ChannelMonitoring:
-				case ExperimentDefinitionSettings.enExperiment.ChannelMonitoringOnlyTiming:
-				case ExperimentDefinitionSettings.enExperiment.NeuroassayMonitoring:
-				case ExperimentDefinitionSettings.enExperiment.NeuroassayTiming:
+				case ExperimentDefinitionSettings.enExperiment.CellTesting:
+				case ExperimentDefinitionSettings.enExperiment.TimeEffectTesting:
+				case ExperimentDefinitionSettings.enExperiment.Custom:
+				case ExperimentDefinitionSettings.enExperiment.SimpleRecording:
+				case ExperimentDefinitionSettings.enExperiment.LedOnly:
+				case ExperimentDefinitionSettings.enExperiment.PipetOnly:
 					return new DilutionSeriesTextBoxSimple();
 				default:
 					throw new ArgumentOutOfRangeException(nameof(experiment), experiment, null);

@@ -24,7 +24,7 @@ namespace Branelor.Multiwell.GUI
 		public event EventHandler<DilutionSeriesTextBox.DilutionSeriesEventArgs> EvtDilutionSeries;
 
 		bool cumulativeSeries = true;
-		DilutionSeries.enSeriesType seriesType = DilutionSeries.enSeriesType.Static;
+		DilutionSeries.enSeriesType seriesType = DilutionSeries.enSeriesType.Labelled;
 
 		public DilutionSeriesTextBoxSimple()
 		{
@@ -180,7 +180,7 @@ namespace Branelor.Multiwell.GUI
 					{
 						series += ", " + dlg.BaseName + " " + (i + 1);
 					}
-					var info = new DilutionSeries(series, DilutionSeries.enSeriesType.Static);
+					var info = new DilutionSeries(series, DilutionSeries.enSeriesType.Labelled);
 					SetDilutionSeries(info, cumulativeSeries);
 					SignalDilutionSeries();
 				}
@@ -190,7 +190,7 @@ namespace Branelor.Multiwell.GUI
 		void OnButtonClearClick(object sender, EventArgs e)
 		{
 			// Clearing leaves only the control phase.
-			var series = new DilutionSeries(DilutionSeries.ControlLabel, DilutionSeries.enSeriesType.Static);
+			var series = new DilutionSeries(DilutionSeries.ControlLabel, DilutionSeries.enSeriesType.Labelled);
 			SetDilutionSeries(series, cumulativeSeries);
 			SignalDilutionSeries();
 		}

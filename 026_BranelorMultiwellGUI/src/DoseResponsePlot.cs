@@ -20,7 +20,6 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using Error = Steema.TeeChart.Styles.Error;
 using FastLine = Branelor.TChart.FastLine.FastLine;
-using Point = Steema.TeeChart.Styles.Point;
 using Points = Steema.TeeChart.Styles.Points;
 
 #endregion
@@ -603,7 +602,7 @@ namespace Branelor.Multiwell.GUI
         /// <param name="values">CV values mapped to the respective well IDs.</param>
         private void SetSingleCVValues(string dose, Dictionary<WellIdentifier, double> values)
         {
-            SetValuesInScatterPlot(dose, values, cvPoints, DoseResponsePlotSettings.enDisplayStyle.CV);
+            SetValuesInScatterPlot(dose, values, cvPoints, DoseResponsePlotSettings.enDisplayStyle.CoefficientOfVariation);
         }
 
         private void RescaleCV(double oldScaleFactor, double newScaleFactor)
@@ -849,7 +848,7 @@ namespace Branelor.Multiwell.GUI
 
             // CV values are not auto-scaled, because ConstructDisplay resets scaleFactor to 1 for
             // this style.
-            if (Settings.DisplayStyle != DoseResponsePlotSettings.enDisplayStyle.CV)
+            if (Settings.DisplayStyle != DoseResponsePlotSettings.enDisplayStyle.CoefficientOfVariation)
             {
                 this.AdjustYAxis();
             }
@@ -858,7 +857,7 @@ namespace Branelor.Multiwell.GUI
         private bool IsScatterDisplay()
         {
             return Settings.DisplayStyle == DoseResponsePlotSettings.enDisplayStyle.MeanScatter
-                || Settings.DisplayStyle == DoseResponsePlotSettings.enDisplayStyle.CV;
+                || Settings.DisplayStyle == DoseResponsePlotSettings.enDisplayStyle.CoefficientOfVariation;
         }
 
         private void OnAxisLabelChanged(object sender, DoseResponsePlotSettings.ResetEventArgs e)
@@ -925,7 +924,7 @@ namespace Branelor.Multiwell.GUI
                 // hit is handled.
                 if (s.Value.Clicked(e.X, e.Y) != -1)
                 {
-                    if (selectedSeries.Experiment != s.Key.Experiment || selectedSeries.ID != s.Key.ID)
+                    if (selectedSeries.ExperimentGuid != s.Key.ExperimentGuid || selectedSeries.ID != s.Key.ID)
                     {
                         SelectWellPoints(s.Key);
                     }
@@ -1129,7 +1128,7 @@ namespace Branelor.Multiwell.GUI
                     tChart.Axes.Left.Labels.ValueFormat = "#,##0.###";
                     tChart.Axes.Left.Labels.Exponent = false;
                     break;
-                case DoseResponsePlotSettings.enDisplayStyle.CV:
+                case DoseResponsePlotSettings.enDisplayStyle.CoefficientOfVariation:
                     ConstructCVDisplay();
                     tChart.Axes.Left.Labels.ValueFormat = "#.00 \"x10\" E+0";
                     tChart.Axes.Left.Labels.Exponent = true;
@@ -1412,7 +1411,7 @@ namespace Branelor.Multiwell.GUI
             {
                 values = GetBoxplotData(unit);
             }
-            else if (Settings.DisplayStyle == DoseResponsePlotSettings.enDisplayStyle.CV)
+            else if (Settings.DisplayStyle == DoseResponsePlotSettings.enDisplayStyle.CoefficientOfVariation)
             {
                 values = GetCVData();
             }

@@ -120,7 +120,7 @@ namespace Branelor.Multiwell.GUI
       // Make the bitmaps.
       this.bitmapCreator = new OverviewBitmapTool( settings.Application );
       this.bitmapCreator.Settings.Plate = new InfoPlate();
-      this.bitmapCreator.Settings.Plate.Initialize( InfoPlate.enPlateLayout.Plate_150x150mm );
+      this.bitmapCreator.Settings.Plate.Initialize( InfoPlate.enPlateLayout.Undefined );
       this.bitmapCreator.Settings.BitmapSize = new Size( 34, 34 );
       this.bitmapCreator.Settings.ActiveColor = Color.FromArgb( 255, 57, 181, 74 );
       this.bitmapCreator.Settings.InactiveColor = Color.Red;
@@ -228,7 +228,7 @@ namespace Branelor.Multiwell.GUI
       }
       else
       {
-        this.UpdateDilutionSeries( new DilutionSeries( DilutionSeries.ControlLabel, DilutionSeries.enSeriesType.Linear ) );
+        this.UpdateDilutionSeries( new DilutionSeries( DilutionSeries.ControlLabel, DilutionSeries.enSeriesType.Numeric ) );
       }
     }
 
@@ -236,7 +236,7 @@ namespace Branelor.Multiwell.GUI
     {
       switch( e.Parameter )
       {
-        case Results.enResultsInput.Activity:
+        case Results.enResultsInput.ActiveChannels:
           this.RefreshBitmaps( e.WellID );
           break;
       }
@@ -504,8 +504,8 @@ namespace Branelor.Multiwell.GUI
 
     private void MakeTriggeredAnalysisBackground()
     {
-      // With timer-triggered analysis every well is usable, so no well is greyed out.
-      if( this.settings.GetTriggeredAnalysis() == enAnalysisTriggerSource.Timer )
+      // With triggered analysis disabled (timer-based) every well is usable, so no well is greyed out.
+      if( this.settings.GetTriggeredAnalysis() == enAnalysisTriggerSource.Disabled )
       {
         return;
       }
@@ -555,7 +555,7 @@ namespace Branelor.Multiwell.GUI
             string toolTip = "Well " + strLabel + Environment.NewLine + Environment.NewLine;
             // Timer analysis lists the time range per dose; triggered analysis lists the trigger
             // count per dose instead.
-            if( this.settings.GetTriggeredAnalysis() == enAnalysisTriggerSource.Timer )
+            if( this.settings.GetTriggeredAnalysis() == enAnalysisTriggerSource.Disabled )
             {
               foreach( string dose in this.results.Doses.Keys )
               {

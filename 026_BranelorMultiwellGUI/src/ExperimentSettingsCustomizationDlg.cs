@@ -99,18 +99,18 @@ namespace Branelor.Multiwell.GUI
 			SetUpButton(radioButtonDosingNonCum, nameof(ExperimentDefinitionSettingsViewModel.DosingProtocol), ExperimentDefinitionSettings.enDosingProtocol.NonCumulative);
 
 			SetUpButton(radioButtonPipetManual, nameof(ExperimentDefinitionSettingsViewModel.Pipetting), ExperimentDefinitionSettings.enPipetting.Manual);
-			SetUpButton(radioButtonPipetRobot, nameof(ExperimentDefinitionSettingsViewModel.Pipetting), ExperimentDefinitionSettings.enPipetting.VitrexRobot);
+			SetUpButton(radioButtonPipetRobot, nameof(ExperimentDefinitionSettingsViewModel.Pipetting), ExperimentDefinitionSettings.enPipetting.Robot);
 
 			SetUpButton(radioButtonStimNone, nameof(ExperimentDefinitionSettingsViewModel.Stimulation), ExperimentDefinitionSettings.enStimulation.None);
 			SetUpButton(radioButtonStimElectrical, nameof(ExperimentDefinitionSettingsViewModel.Stimulation), ExperimentDefinitionSettings.enStimulation.Electrical);
-			SetUpButton(radioButtonStimLed, nameof(ExperimentDefinitionSettingsViewModel.Stimulation), ExperimentDefinitionSettings.enStimulation.Optical);
-			SetUpButton(radioButtonStimBoth, nameof(ExperimentDefinitionSettingsViewModel.Stimulation), ExperimentDefinitionSettings.enStimulation.BothElecOpto);
+			SetUpButton(radioButtonStimLed, nameof(ExperimentDefinitionSettingsViewModel.Stimulation), ExperimentDefinitionSettings.enStimulation.LED);
+			SetUpButton(radioButtonStimBoth, nameof(ExperimentDefinitionSettingsViewModel.Stimulation), ExperimentDefinitionSettings.enStimulation.Both);
 
 			SetUpButton(radioButtonRecordSingle, nameof(ExperimentDefinitionSettingsViewModel.Recording), ExperimentDefinitionSettings.enRecording.SingleFile);
-			SetUpButton(radioButtonRecordMultiple, nameof(ExperimentDefinitionSettingsViewModel.Recording), ExperimentDefinitionSettings.enRecording.MultipleFiles);
+			SetUpButton(radioButtonRecordMultiple, nameof(ExperimentDefinitionSettingsViewModel.Recording), ExperimentDefinitionSettings.enRecording.MultiFile);
 			
 			SetUpButton(radioButtonReportNone, nameof(ExperimentDefinitionSettingsViewModel.Reporting), ExperimentDefinitionSettings.enReporting.None);
-			SetUpButton(radioButtonReportPdf, nameof(ExperimentDefinitionSettingsViewModel.Reporting), ExperimentDefinitionSettings.enReporting.Report);
+			SetUpButton(radioButtonReportPdf, nameof(ExperimentDefinitionSettingsViewModel.Reporting), ExperimentDefinitionSettings.enReporting.Pdf);
 		}
 
 		/// <summary>

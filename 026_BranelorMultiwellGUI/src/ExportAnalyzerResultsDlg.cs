@@ -63,9 +63,9 @@ namespace Branelor.Multiwell.GUI
                 this.tabControlNeuro.Visible = true;
                 this.tabControlNeuro.Dock = DockStyle.Fill;
 
-                // With a TimeSeries trigger source the PSTH tab is removed, so its export button
+                // With triggered analysis disabled (time series) the PSTH tab is removed, so its export button
                 // cannot be reached.
-                if (settings.GetTriggeredAnalysis() == enAnalysisTriggerSource.TimeSeries)
+                if (settings.GetTriggeredAnalysis() == enAnalysisTriggerSource.Disabled)
                 {
                     this.tabControlNeuro.TabPages.Remove(this.tabPagePSTH);
                 }
@@ -270,7 +270,7 @@ namespace Branelor.Multiwell.GUI
                 // non-empty.
                 if (this.experimentElectrodeSelection.SelectedElectrodes[wellId].Count > 0 &&
                     this.experimentElectrodeSelection.SelectedElectrodes[wellId][0].Count > 0 &&
-                    wellId.Experiment != Guid.Empty)
+                    wellId.ExperimentGuid != Guid.Empty)
                 {
                     channels.Add(wellId, new List<int>());
 

@@ -284,7 +284,7 @@ namespace Branelor.Multiwell.GUI
                     var wellIdentifier = GetWellIdentifier(well);
 
                     // Ignore all ids that cannot be found
-                    if (wellIdentifier.Experiment != Guid.Empty)
+                    if (wellIdentifier.ExperimentGuid != Guid.Empty)
                     {
                         // Add throws if two selected wells resolve to the same identifier. Because
                         // GetWellIdentifier matches by ID alone, this happens with equal well IDs.
@@ -339,7 +339,7 @@ namespace Branelor.Multiwell.GUI
             if (compoundWellsChannels.Count > 0)
             {
                 // Only the experiment of the first key in enumeration order is used.
-                fileName = compoundWellsChannels.Keys.First().Experiment;
+                fileName = compoundWellsChannels.Keys.First().ExperimentGuid;
             }
 
             // Initialize multiwell electrode selection control
@@ -366,7 +366,7 @@ namespace Branelor.Multiwell.GUI
 
                     // Get new well identifier that has compound as key
                     var comppoundWell = GetWellIdentifier(new WellIdentifier(fileName, well.ID));
-                    if (comppoundWell.Experiment != Guid.Empty)
+                    if (comppoundWell.ExperimentGuid != Guid.Empty)
                     {
                         multiwellElectrodeSelection.SetSelectedElectrodes(comppoundWell, selectedElectrodes);
                     

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Branelor.DataStream;
-using Branelor.Settings;
 using GalmeNex;
 using Branelor.InstrumentBase;
 
@@ -12,7 +11,6 @@ using Branelor.Multiwell.Settings;
 
 using System.Drawing;
 
-using Branelor.Utility.EventArgs;
 
 namespace Branelor.Multiwell.GUI
 {
@@ -35,7 +33,7 @@ namespace Branelor.Multiwell.GUI
         #region Constructor
         public MappingTool(int id, string name, bool asynchron, MultiwellSettings.enApplication application) : base(id, name, asynchron)
         {
-            if (application == MultiwellSettings.enApplication.CARDIO)
+            if (application == MultiwellSettings.enApplication.Cardio)
             {
                 this.Settings = new MappingToolSettings(Mapping.enMapParameter.CARDIO);
             }

@@ -4,7 +4,7 @@ using Branelor.Multiwell.Settings;
 using Branelor.Multiwell.Settings.Displays;
 using Branelor.Multiwell.Utilities;
 using Branelor.TChart.FastLine;
-using Branelor.TChart.FastLine.MarkerTool;
+using static Branelor.TChart.FastLine.MarkerTool;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -16,6 +16,9 @@ namespace Branelor.Multiwell.GUI
     /// </summary>
     public class MinMaxEditDisplay : SegmentDisplay
     {
+        // The Cardio application gives this display an averages chart.
+        private new MeaTraceAndTChartAverages Display => (MeaTraceAndTChartAverages)base.Display;
+
         public enum enMinMaxType
         {
             Minimum,
@@ -192,7 +195,7 @@ namespace Branelor.Multiwell.GUI
         public event EventHandler<MinMaxMarkerDragFinished> EvtMinMaxMarkerDragFinished;
 
         public MinMaxEditDisplay(int id, string name, bool asynchron)
-            : base(id, name, asynchron, MultiwellSettings.enApplication.Neuro, MeaTraceAndTChartAverages.enOverlayMode.LastOnly)
+            : base(id, name, asynchron, MultiwellSettings.enApplication.Cardio, MeaTraceAndTChartAverages.enOverlayMode.OverlayOnly)
         {
             // Default styles make minimum and maximum markers look different. Changes apply only
             // to markers created after the change.

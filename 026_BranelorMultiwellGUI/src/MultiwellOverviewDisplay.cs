@@ -434,7 +434,7 @@ namespace Branelor.Multiwell.GUI
                 {
                     // A plate without a layout leaves the dictionary empty, so nothing ages out
                     // until bitmaps arrive.
-                    if (plate.PlateLayout != InfoPlate.enPlateLayout.None)
+                    if (plate.PlateLayout != InfoPlate.enPlateLayout.Undefined)
                     {
                         foreach (var elem in plate.Wells)
                         {

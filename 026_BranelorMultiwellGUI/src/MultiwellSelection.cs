@@ -577,7 +577,7 @@ namespace Branelor.Multiwell.GUI
             columns = infoPlate.Columns;
             rows = infoPlate.Rows;
 
-            if (currentLayout != InfoPlate.enPlateLayout.None
+            if (currentLayout != InfoPlate.enPlateLayout.Undefined
                 && infoPlate.WellCount > 0)
             {
                 // create wells
@@ -610,8 +610,8 @@ namespace Branelor.Multiwell.GUI
 
                 // create fake panels to fit up to a 24 well plate (this way, we can represent e.g. 6-well plates on the same panel which are faked as 24-well plates in the kernel)
                 int highestWellID = infoPlate.Wells.Keys.ToList().Max() + 1;
-                if (currentLayout == InfoPlate.enPlateLayout.FrameSpots ||
-                    currentLayout == InfoPlate.enPlateLayout.FrameSpotsPlusSampling)
+                if (currentLayout == InfoPlate.enPlateLayout.Plate_72W500_100FMA ||
+                    currentLayout == InfoPlate.enPlateLayout.Plate_72W500_100PMA)
                 {
                     // The row step of 7 visits only rows 0 and 7: the top and bottom rows of the
                     // frame.
@@ -652,7 +652,7 @@ namespace Branelor.Multiwell.GUI
                 wellIDtoGroupID.Add(wellID, groupIDs[0]);
             }
             if (selectionMode == enSelectionMode.Single // only in single mode
-                && currentLayout != InfoPlate.enPlateLayout.None
+                && currentLayout != InfoPlate.enPlateLayout.Undefined
                 && wellPanels.ContainsKey(focusedWellID))
             {   // init the top-left cosmetically focused well
                 // Only single mode shows a focus frame; groups mode never marks a well Focused.

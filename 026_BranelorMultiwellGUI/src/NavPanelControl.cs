@@ -10,6 +10,7 @@ using Branelor.Multiwell.RawData;
 using Branelor.Multiwell.Settings;
 using Branelor.Multiwell.Settings.Displays;
 using Branelor.Multiwell.Utilities;
+using Branelor.Tools;
 
 namespace Branelor.Multiwell.GUI
 {

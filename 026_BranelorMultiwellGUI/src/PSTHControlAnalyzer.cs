@@ -86,12 +86,12 @@ namespace Branelor.Multiwell.GUI
 			if (notifyTabSelection && tabControl.SelectedTab != null)
 			{
 				string selectedTab = tabControl.SelectedTab.Name;
-				if (currentMode == RawDataManager.enAccessMode.ByDose)
+				if (currentMode == RawDataManager.enAccessMode.Dose)
 				{
 					selectedDose = selectedTab;
 					EvtDoseSelection?.Invoke(this, new DoseSelectionEventArgs(currentWell, selectedTab));
 				}
-				else if (currentMode == RawDataManager.enAccessMode.ByChannel)
+				else if (currentMode == RawDataManager.enAccessMode.Channel)
 				{
 					selectedChannel = GetChannelIDFromLabel(currentWell.ID, selectedTab);
 					EvtChannelSelection?.Invoke(this, new ChannelSelectionEventArgs(currentWell, selectedChannel));
@@ -264,11 +264,11 @@ namespace Branelor.Multiwell.GUI
 			{
 				currentMode = accessMode;
 
-				if (accessMode == RawDataManager.enAccessMode.ByDose)
+				if (accessMode == RawDataManager.enAccessMode.Dose)
 				{
 					toolStripButtonMode.Text = "Show Activity per Channel";
 				}
-				else if (accessMode == RawDataManager.enAccessMode.ByChannel)
+				else if (accessMode == RawDataManager.enAccessMode.Channel)
 				{
 					toolStripButtonMode.Text = "Show Activity per Concentration";
 				}
@@ -308,7 +308,7 @@ namespace Branelor.Multiwell.GUI
 
 		private void SetCurrentChannelInternal(int channelID)
 		{
-			if (currentMode == RawDataManager.enAccessMode.ByDose)
+			if (currentMode == RawDataManager.enAccessMode.Dose)
 			{
 				// In ByDose mode every view is a PSTHDisplayDosePanel. This cast, like the others
 				// keyed on currentMode, holds only while panels are added for the mode that is
@@ -337,7 +337,7 @@ namespace Branelor.Multiwell.GUI
 
 		private void SetCurrentDoseInternal(string dose)
 		{
-			if (currentMode == RawDataManager.enAccessMode.ByDose)
+			if (currentMode == RawDataManager.enAccessMode.Dose)
 			{
 				string tabName = dose;
 				// Only switch when a tab with this name exists, so an unknown or empty dose leaves
@@ -367,7 +367,7 @@ namespace Branelor.Multiwell.GUI
 			lock (configLock)
 			{
 				// Marking applies only to dose panels; in ByChannel mode the call does nothing.
-				if (currentMode == RawDataManager.enAccessMode.ByDose)
+				if (currentMode == RawDataManager.enAccessMode.Dose)
 				{
 					foreach (PSTHDisplayDosePanel dosePanel in psthViews.Values)
 					{
@@ -384,7 +384,7 @@ namespace Branelor.Multiwell.GUI
 		{
 			lock (configLock)
 			{
-				if (currentMode == RawDataManager.enAccessMode.ByDose)
+				if (currentMode == RawDataManager.enAccessMode.Dose)
 				{
 					foreach (PSTHDisplayDosePanel dosePanel in psthViews.Values)
 					{
@@ -398,7 +398,7 @@ namespace Branelor.Multiwell.GUI
 		{
 			lock (configLock)
 			{
-				if (currentMode == RawDataManager.enAccessMode.ByDose)
+				if (currentMode == RawDataManager.enAccessMode.Dose)
 				{
 					// Results for a dose with no view, or a null dose, are dropped.
 					if (dose != null && psthViews.ContainsKey(dose))
@@ -415,7 +415,7 @@ namespace Branelor.Multiwell.GUI
 			{
 				// Results that arrive in the other mode are ignored, so stale data cannot reach a
 				// panel of the wrong type.
-				if (currentMode == RawDataManager.enAccessMode.ByChannel)
+				if (currentMode == RawDataManager.enAccessMode.Channel)
 				{
 					if (psthViews.ContainsKey(channel.ToString()))
 					{

@@ -296,7 +296,7 @@ namespace Branelor.Multiwell.GUI
          }
 
          this.RemoveAllPSTHPlots( );
-         if ( this.Settings.Plate.PlateLayout != InfoPlate.enPlateLayout.None &&
+         if ( this.Settings.Plate.PlateLayout != InfoPlate.enPlateLayout.Undefined &&
               this.Settings.Plate.Wells.ContainsKey( this.Settings.WellID ) )
          {
             var well = this.Settings.Plate.Wells[this.Settings.WellID];
@@ -450,14 +450,14 @@ namespace Branelor.Multiwell.GUI
       {
          // Only in TriggerAligned mode. Pre-trigger time lies before the trigger, so 50 ms becomes
          // an X minimum of -50,000 µs.
-         if ( this.Settings.DisplayMode == PSTHPlotSettings.enDisplayMode.TriggerAligned )
+         if ( this.Settings.DisplayMode == PSTHPlotSettings.enDisplayMode.Triggered )
             this.Settings.XAxisMinimum = -1 * (long)this.toolStripNudPre.Value * 1000;
       }
 
       private void OnToolStripNudPostValueChanged( object sender, EventArgs e )
       {
          // Only in TriggerAligned mode. For example, 200 ms becomes an X maximum of 200,000 µs.
-         if ( this.Settings.DisplayMode == PSTHPlotSettings.enDisplayMode.TriggerAligned )
+         if ( this.Settings.DisplayMode == PSTHPlotSettings.enDisplayMode.Triggered )
             this.Settings.XAxisMaximum = (long)this.toolStripNudPost.Value * 1000;
       }
 

@@ -51,7 +51,7 @@ namespace Branelor.Multiwell.GUI
                 this.grid.RowStyles.Add(rs);
             }
 
-            foreach (Xpress.Settings.InfoElectrode el in electrodeSettings.RecordingElectrodes)
+            foreach (GalmeNex.InfoElectrode el in electrodeSettings.RecordingElectrodes)
             {
                 // Charts are keyed by channel ID, so two electrodes sharing an ID would make the
                 // dictionary Add throw.

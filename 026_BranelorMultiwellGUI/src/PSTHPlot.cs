@@ -18,8 +18,8 @@ using Steema.TeeChart.Drawing;
 using Steema.TeeChart.Export;
 using Steema.TeeChart.Styles;
 using Steema.TeeChart.Tools;
-using Branelor.MathTools.Statistics;
-using Steema.TeeChart.Import;
+using FastLine = Branelor.TChart.FastLine.FastLine;
+using Convert = Branelor.Tools.Convert;
 
 namespace Branelor.Multiwell.GUI
 {
@@ -149,7 +149,7 @@ namespace Branelor.Multiwell.GUI
 
         private void InitializeColorLines()
         {
-            tChartRaster.ColorLines.AddLine(colorLineRasterID, FastLine.ColorLineTool.enLineOrientation.vertical, Settings.ColorLineColor, "RasterLine");
+            tChartRaster.ColorLines.AddLine(colorLineRasterID, ColorLineTool.enLineOrientation.vertical, Settings.ColorLineColor, "RasterLine");
             tChartRaster.ColorLines.SetMovable(colorLineRasterID, false);
             tChartRaster.ColorLines.SetLineVisible(colorLineRasterID, false);
 
@@ -610,7 +610,7 @@ namespace Branelor.Multiwell.GUI
 
             colorLineHist.Pen.Color = Settings.ColorLineColor;
             tChartRaster.ColorLines.RemoveLines();
-            tChartRaster.ColorLines.AddLine(colorLineRasterID, FastLine.ColorLineTool.enLineOrientation.vertical, Settings.ColorLineColor, "RasterLine");
+            tChartRaster.ColorLines.AddLine(colorLineRasterID, ColorLineTool.enLineOrientation.vertical, Settings.ColorLineColor, "RasterLine");
             tChartRaster.ColorLines.SetMovable(colorLineRasterID, false);
             tChartRaster.ColorLines.SetLineVisible(colorLineRasterID, false);
         }
@@ -882,7 +882,7 @@ namespace Branelor.Multiwell.GUI
         #region Auto-generated code
         private IContainer components;
         private TableLayoutPanel tableLayoutPanel;
-        private TChart tChartHist;
+        private Steema.TeeChart.TChart tChartHist;
         private Steema.TeeChart.Styles.Histogram psth;
         
         private void InitializeComponent()

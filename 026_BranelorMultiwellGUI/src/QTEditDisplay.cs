@@ -17,6 +17,9 @@ namespace Branelor.Multiwell.GUI
     // Cardio Display
     public class QTEditDisplay : SegmentDisplay, IDisposable
     {
+        // The Cardio application gives this display an averages chart.
+        private new MeaTraceAndTChartAverages Display => (MeaTraceAndTChartAverages)base.Display;
+
         /// <summary>
         /// Raised when a T-marker legend entry is toggled. Dose is the series title with its " T"
         /// suffix removed.
@@ -144,7 +147,7 @@ namespace Branelor.Multiwell.GUI
         private bool userAction = true;
 
         public QTEditDisplay(int id, string name, bool asynchron)
-            : base(id, name, asynchron, MultiwellSettings.enApplication.MW_Cardio, MeaTraceAndTChartAverages.enOverlayMode.TimeBase)
+            : base(id, name, asynchron, MultiwellSettings.enApplication.Cardio, MeaTraceAndTChartAverages.enOverlayMode.OverlayOnly)
         {
             ManualQTPointerStyle = MarkerTool.enPointerStyle.XCross;
             AutomaticQTPointerStyle = MarkerTool.enPointerStyle.Square;
@@ -339,7 +342,7 @@ namespace Branelor.Multiwell.GUI
             return new BaseDisplaySettings.EventMarkerSettings(entityID,
                 pointerStyle,
                 new Size(6, 6),
-                MarkerTool.enMarkerPos.LeftTop,
+                MarkerTool.enMarkerPos.TopLeft,
                 color
             );
         }
@@ -487,9 +490,9 @@ namespace Branelor.Multiwell.GUI
         {
             if (userAction)
             {
-                // setting a parameter set automatically resets the selection algorithm to "all" -> no events, to avoid two detector runs
-                SetQTSelectionAlgorithm(enTDetectionTarget.all);
-                EvtQTParameterSet?.Invoke(this, new QTParameterSetEventArgs(comboBoxParameter.Text, enTDetectionTarget.all));
+                // setting a parameter set automatically resets the selection algorithm to GlobalExtremum (all detections) -> no events, to avoid two detector runs
+                SetQTSelectionAlgorithm(enTDetectionTarget.GlobalExtremum);
+                EvtQTParameterSet?.Invoke(this, new QTParameterSetEventArgs(comboBoxParameter.Text, enTDetectionTarget.GlobalExtremum));
             }
         }
 

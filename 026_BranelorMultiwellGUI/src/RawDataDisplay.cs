@@ -1,7 +1,6 @@
 using Branelor.DataStream;
 using Branelor.MeaTraceAndTChart;
 using Branelor.Multiwell.GUI.SettingsDialogs;
-using Branelor.Multiwell.GUI.SettingsDialogs.ViewModel;
 using Branelor.Multiwell.GUI.Utils;
 using Branelor.Multiwell.Settings;
 using Branelor.Multiwell.Settings.Displays;

@@ -9,8 +9,8 @@ using Branelor.Multiwell.GUI.Utils;
 using Branelor.Multiwell.RawData;
 using Branelor.Multiwell.Settings;
 using Branelor.Multiwell.Utilities;
+using Branelor.Tools;
 using GalmeNex;
-using EnableStatesCollection = Branelor.Multiwell.Settings.EnableStatesCollection;
 
 namespace Branelor.Multiwell.GUI
 {
@@ -184,7 +184,7 @@ namespace Branelor.Multiwell.GUI
 
             // Trigger controls appear only in PerDose mode. Visibility is taken from the mode at
             // call time and is not re-evaluated when the mode changes.
-            var showControls = visible && currentMode == RawDataManager.enAccessMode.PerDose;
+            var showControls = visible && currentMode == RawDataManager.enAccessMode.Dose;
 
             toolStripSeparatorTrigger.Visible = showControls;
             toolStripLabelTrigger.Visible = showControls;
@@ -229,11 +229,11 @@ namespace Branelor.Multiwell.GUI
                 {
                     explorer.Active = false;
                 }
-                if (currentMode == RawDataManager.enAccessMode.PerDose)
+                if (currentMode == RawDataManager.enAccessMode.Dose)
                 {
                     MakeDoseViewSelection(currentTabName);
                 }
-                else if (currentMode == RawDataManager.enAccessMode.PerElectrode)
+                else if (currentMode == RawDataManager.enAccessMode.Channel)
                 {
                     MakeChannelViewSelection(currentTabName);
                 }
@@ -454,7 +454,7 @@ namespace Branelor.Multiwell.GUI
             // current mode.
             tabControl.TabPages.AddRange(temporaryPages.ToArray());
 
-            if (currentMode == RawDataManager.enAccessMode.PerDose)
+            if (currentMode == RawDataManager.enAccessMode.Dose)
             {
                 // The dose tab is selected only if it was built in this pass; otherwise the tab
                 // control's own selection stays.
@@ -484,7 +484,7 @@ namespace Branelor.Multiwell.GUI
 
         private void OnExplorerChannelSelection(object sender, RawDataExplorerView.ChannelSelectionEventArgs e)
         {
-            if (currentMode == RawDataManager.enAccessMode.PerDose)
+            if (currentMode == RawDataManager.enAccessMode.Dose)
             {
                 // Only the view on the selected tab may change selectedChannel; selections in
                 // hidden dose views are ignored.
@@ -522,7 +522,7 @@ namespace Branelor.Multiwell.GUI
                     tabControl.SelectTab(dose);
                     doseExplorers[dose].Active = true;
                 }
-                else if (currentMode == RawDataManager.enAccessMode.PerElectrode)
+                else if (currentMode == RawDataManager.enAccessMode.Channel)
                 {
                     if (doseExplorers.ContainsKey(selectedChannel.ToString()))
                     {
@@ -726,7 +726,7 @@ namespace Branelor.Multiwell.GUI
         {
             lock (explorerAccessLock)
             {
-                if (currentMode == RawDataManager.enAccessMode.PerDose)
+                if (currentMode == RawDataManager.enAccessMode.Dose)
                 {
                     if (doseExplorers.ContainsKey(dose.Label))
                     {
@@ -767,7 +767,7 @@ namespace Branelor.Multiwell.GUI
         {
             lock (explorerAccessLock)
             {
-                if (currentMode == RawDataManager.enAccessMode.PerDose)
+                if (currentMode == RawDataManager.enAccessMode.Dose)
                 {
                     if (doseExplorers.ContainsKey(dose.Label))
                     {
@@ -889,7 +889,7 @@ namespace Branelor.Multiwell.GUI
         {
             lock (explorerAccessLock)
             {
-                if (currentMode == RawDataManager.enAccessMode.PerElectrode)
+                if (currentMode == RawDataManager.enAccessMode.Channel)
                 {
                     // In this mode the dose is ignored, so an empty label is enough.
                     var explorer = GetExplorer("", channel);
@@ -935,7 +935,7 @@ namespace Branelor.Multiwell.GUI
         /// </summary>
         private RawDataExplorerView GetExplorer(string dose, int channel, bool check = false)
         {
-            if (currentMode == RawDataManager.enAccessMode.PerDose)
+            if (currentMode == RawDataManager.enAccessMode.Dose)
             {
                 if (doseExplorers.ContainsKey(dose) && (!check || doseExplorers[dose].CurrentChannel == channel))
                 {
@@ -991,7 +991,7 @@ namespace Branelor.Multiwell.GUI
                     // In PerDose mode each view gets only the pulses that start inside its dose; a
                     // pulse starting earlier is dropped even if it overlaps. Channel views get all
                     // pulses.
-                    explorer.SetLedStimulationTimestamps(led, currentMode == RawDataManager.enAccessMode.PerDose
+                    explorer.SetLedStimulationTimestamps(led, currentMode == RawDataManager.enAccessMode.Dose
                         ? timestamps.Where(t => explorer.Dose.Contains(t.from)).ToList()
                         : timestamps);
                 }
@@ -1001,13 +1001,13 @@ namespace Branelor.Multiwell.GUI
         private void OnToolStripButtonModeClick(object sender, EventArgs e)
         {
             // Mode switch
-            if (currentMode == RawDataManager.enAccessMode.PerDose)
+            if (currentMode == RawDataManager.enAccessMode.Dose)
             {
-                SetAccessMode(RawDataManager.enAccessMode.PerElectrode, true);
+                SetAccessMode(RawDataManager.enAccessMode.Channel, true);
             }
             else
             {
-                SetAccessMode(RawDataManager.enAccessMode.PerDose, true);
+                SetAccessMode(RawDataManager.enAccessMode.Dose, true);
             }
         }
 
@@ -1024,7 +1024,7 @@ namespace Branelor.Multiwell.GUI
             {
                 //Disable Enable-Checkbox when entering safe processing mode and we're operating in PerElectrode mode
                 //because ElectrodeQcManager can't cope with that
-                if (currentMode == RawDataManager.enAccessMode.PerElectrode)
+                if (currentMode == RawDataManager.enAccessMode.Channel)
                 {
                     // Listeners get false while cbEnable.Checked is left alone, so its value can
                     // be restored on leaving.
@@ -1035,7 +1035,7 @@ namespace Branelor.Multiwell.GUI
             {
                 //Enable Enable-Checkbox when leaving safe processing mode but restore its value to the one before
                 //we entered safe processing mode or PerElectrode processing mode respectively
-                if (currentMode == RawDataManager.enAccessMode.PerElectrode)
+                if (currentMode == RawDataManager.enAccessMode.Channel)
                 {
                     EvtEnabledChanged?.Invoke(this, new EnabledEventArgs(cbEnable.Checked));
                 }
@@ -1060,7 +1060,7 @@ namespace Branelor.Multiwell.GUI
         {
             currentMode = mode;
 
-            if (currentMode == RawDataManager.enAccessMode.PerDose)
+            if (currentMode == RawDataManager.enAccessMode.Dose)
             {
                 toolStripButtonMode.Text = "Show Activity per Channel";
             }
@@ -1105,7 +1105,7 @@ namespace Branelor.Multiwell.GUI
 
         private void SetCurrentChannelInternal(int channelID)
         {
-            if (currentMode == RawDataManager.enAccessMode.PerDose)
+            if (currentMode == RawDataManager.enAccessMode.Dose)
             {
                 ((RawDataExplorerDoseView)doseExplorers[tabControl.SelectedTab.Name]).SetCurrentChannel(channelID);
                 selectedChannel = channelID;
@@ -1131,7 +1131,7 @@ namespace Branelor.Multiwell.GUI
         {
             lock (explorerAccessLock)
             {
-                if (currentMode == RawDataManager.enAccessMode.PerDose)
+                if (currentMode == RawDataManager.enAccessMode.Dose)
                 {
                     return currentSettings.Plate.GetElectrode(currentWell.ID, int.Parse(tabControl.SelectedTab.Name)).ChannelID;
                 }
@@ -1144,7 +1144,7 @@ namespace Branelor.Multiwell.GUI
             lock (explorerAccessLock)
             {
                 // Channel marks exist only on dose views; PerElectrode mode ignores the call.
-                if (currentMode == RawDataManager.enAccessMode.PerDose)
+                if (currentMode == RawDataManager.enAccessMode.Dose)
                 {
                     foreach (var explorer in doseExplorers.Values)
                     {
@@ -1161,7 +1161,7 @@ namespace Branelor.Multiwell.GUI
         {
             lock (explorerAccessLock)
             {
-                if (currentMode == RawDataManager.enAccessMode.PerDose)
+                if (currentMode == RawDataManager.enAccessMode.Dose)
                 {
                     foreach (var explorer in doseExplorers.Values)
                     {
@@ -1175,7 +1175,7 @@ namespace Branelor.Multiwell.GUI
         {
             lock (explorerAccessLock)
             {
-                if (currentMode == RawDataManager.enAccessMode.PerDose)
+                if (currentMode == RawDataManager.enAccessMode.Dose)
                 {
                     if (doseExplorers.ContainsKey(dose))
                     {

@@ -10,6 +10,7 @@ using Branelor.MeaTraceAndTChart;
 using Branelor.Multiwell.RawData;
 using Branelor.Multiwell.Settings;
 using Branelor.Multiwell.Utilities;
+using Branelor.Tools;
 using Branelor.TChart.FastLine;
 using GalmeNex;
 
@@ -73,7 +74,7 @@ namespace Branelor.Multiwell.GUI {
         }
       }
       navPanelControl.AddRois(rectList);
-      navPanelControl.ShowRois = settings.RawDataSettings.TimeSegmentFilterSettings.AlgorithmSettings[currentWell].SegmentMode != enSegmentMode.None;
+      navPanelControl.ShowRois = settings.RawDataSettings.TimeSegmentFilterSettings.AlgorithmSettings[currentWell].SegmentMode != Branelor.Multiwell.Settings.RawData.TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.Full;
     }
 
     /// <summary>

@@ -5,14 +5,15 @@ using System.Linq;
 using System.Windows.Forms;
 
 using Branelor.MeaTrace;
-using Branelor.MeaTrace.MeaTraces;
+using static Branelor.MeaTrace.MeaTraces;
 using Branelor.MeaTraceAndTChart;
 using Branelor.Multiwell.GUI.SettingsDialogs;
 using Branelor.Multiwell.Settings;
 using Branelor.Multiwell.Utilities;
+using Branelor.Tools;
 using Branelor.Multiwell.RawData;
 using Branelor.TChart.FastLine;
-using Branelor.TChart.FastLine.ColorLineTool;
+using static Branelor.TChart.FastLine.ColorLineTool;
 using GalmeNex;
 
 namespace Branelor.Multiwell.GUI
@@ -37,7 +38,7 @@ namespace Branelor.Multiwell.GUI
         }
         protected override void OnMeaTracesChannelClicked(object sender, ChannelClickedEventArgs e)
         {
-            if (e.State == enState.Left)
+            if (e.State == enState.Select)
             {
                 CurrentChannel = e.ChannelID;
                 string ch = settings.Plate.GetElectrode(e.ChannelID).Label;

@@ -190,7 +190,7 @@ namespace Branelor.Multiwell.GUI
 
             fastLine.Markers.AddNewMarkerEntity(detectionMarkerID, new List<int>() { 0 });
             fastLine.Markers.SetMarkerEntityColor(detectionMarkerID, Color.Red);
-            if (settings.Application == MultiwellSettings.enApplication.LowSignal)
+            if (settings.Application == MultiwellSettings.enApplication.Neuro)
             {
                 fastLine.Markers.SetMarkerEntityPointer(detectionMarkerID, MarkerTool.enPointerStyle.TriangleUp, new Size(5, 5));
             }
@@ -294,7 +294,7 @@ namespace Branelor.Multiwell.GUI
         }
 
         #region Public Methods
-        public abstract void SetStartTimeStamp(string dose, long timeStamp, bool justFromCache);
+        public abstract void SetStartTimeStamp(string dose, long timeStamp, bool justFromCache = false);
 
         public abstract void AddRequestedData(string dose, int channel, DataChunk<int> data);
 

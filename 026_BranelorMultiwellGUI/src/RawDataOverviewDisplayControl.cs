@@ -84,7 +84,7 @@ namespace Branelor.Multiwell.GUI
             Settings.EvtYRangeChanged += OnYRangeChanged;
             Settings.EvtEnableChanged += OnEnableChanged;
             Settings.EvtReset += OnSettingsReset;
-            plate.Initialize(InfoPlate.enPlateLayout.Standard96);
+            plate.Initialize(InfoPlate.enPlateLayout.Plate_96W700_100GMA);
 
             wellLabelFont = new Font(SystemFonts.DefaultFont.FontFamily, SystemFonts.DefaultFont.Size, FontStyle.Bold);
 

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using Branelor.FormsTools;
 using Branelor.Multiwell.Settings.RawData;
 using Branelor.Multiwell.Utilities;
+using Branelor.Tools;
 
 namespace Branelor.Multiwell.GUI
 {
@@ -121,7 +122,7 @@ namespace Branelor.Multiwell.GUI
             UpdateSegmentMode();
             // Locking durations only applies to custom segments, so the checkbox is shown only in
             // Custom mode.
-            toolStripCheckBoxLockDuration.Visible = settings.SegmentMode == TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.Custom;
+            toolStripCheckBoxLockDuration.Visible = settings.SegmentMode == TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CustomSegment;
             RefreshBitmap();
             EvtSegmentModeChanged?.Invoke(this, new SegmentModeChangedEventArgs(settings.SegmentMode));
         }
@@ -168,10 +169,10 @@ namespace Branelor.Multiwell.GUI
             {
                 // There are no segments to draw in full-recording mode, so the nav window is
                 // hidden.
-                navPanel.ShowNavWindow = segmentMode != TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.FullRecording;
-                // Segments are anchored at the start for every mode except SegmentsAtEnd,
+                navPanel.ShowNavWindow = segmentMode != TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.Full;
+                // Segments are anchored at the start for every mode except CommonEndSegment,
                 // including Custom.
-                FromStart = segmentMode != TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.SegmentsAtEnd;
+                FromStart = segmentMode != TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CommonEndSegment;
             }
         }
 
@@ -183,13 +184,13 @@ namespace Branelor.Multiwell.GUI
         {
             switch (mode)
             {
-                case TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.FullRecording:
+                case TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.Full:
                     return toolStripComboBoxSegmentMode.FindStringExact("Analyze Full Recording");
-                case TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.SegmentsAtStart:
+                case TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CommonStartSegment:
                     return toolStripComboBoxSegmentMode.FindStringExact("Common Analysis Segments (Start)");
-                case TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.SegmentsAtEnd:
+                case TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CommonEndSegment:
                     return toolStripComboBoxSegmentMode.FindStringExact("Common Analysis Segments (End)");
-                case TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.Custom:
+                case TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CustomSegment:
                     return toolStripComboBoxSegmentMode.FindStringExact("Custom Analysis Segments");
                 default:
                     throw new ArgumentOutOfRangeException(nameof(mode));
@@ -205,13 +206,13 @@ namespace Branelor.Multiwell.GUI
             switch (toolStripComboBoxSegmentMode.Text)
             {
                 case "Analyze Full Recording":
-                    return TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.FullRecording;
+                    return TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.Full;
                 case "Common Analysis Segments (Start)":
-                    return TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.SegmentsAtStart;
+                    return TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CommonStartSegment;
                 case "Common Analysis Segments (End)":
-                    return TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.SegmentsAtEnd;
+                    return TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CommonEndSegment;
                 case "Custom Analysis Segments":
-                    return TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.Custom;
+                    return TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CustomSegment;
                 default:
                     throw new ArgumentOutOfRangeException();
             }

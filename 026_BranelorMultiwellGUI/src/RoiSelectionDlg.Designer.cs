@@ -1,4 +1,5 @@
 using Branelor.Multiwell.Utilities;
+using Branelor.Tools;
 
 namespace Branelor.Multiwell.GUI
 {

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using Branelor.Multiwell.RawData;
-using Branelor.Multiwell.Settings.Application;
 using Branelor.Multiwell.Settings.RawData;
 using Branelor.Multiwell.Utilities;
 using Branelor.Tools;
@@ -53,9 +52,9 @@ namespace Branelor.Multiwell.GUI
             this.dilutionSeries = dilutionSeries;
             this.currentWell = currentWell;
             this.tick = tick;
-            // Every mode except RelToZero locks positions: one shared navigation window moves and
+            // Every mode except CustomSegment locks positions: one shared navigation window moves and
             // resizes the segments of all doses together.
-            positionLocked = settings.SegmentMode != TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.RelToZero;
+            positionLocked = settings.SegmentMode != TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CustomSegment;
             this.conversionFactor = conversionFactor;
             // The longest dose sets the time axis, so all doses share one horizontal scale on the
             // navigation panel.
@@ -93,9 +92,9 @@ namespace Branelor.Multiwell.GUI
             {
                 foreach (var r in segmentedRange.GetTimeRangeWithin(d).GetSegments())
                 {
-                    // RelToLowestIntensity aligns the doses at their ends, so shorter doses are
+                    // CommonEndSegment aligns the doses at their ends, so shorter doses are
                     // drawn shifted to the right.
-                    var roi = settings.SegmentMode == TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.RelToLowestIntensity
+                    var roi = settings.SegmentMode == TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CommonEndSegment
                         ? MakeRoiRectangleEnd(r, dilutionSeries.IndexOf(d))
                         : MakeRoiRectangle(r, dilutionSeries.IndexOf(d));
                     roiRectList.Add(roi);
@@ -176,7 +175,7 @@ namespace Branelor.Multiwell.GUI
 
         void OnSegmentModeChanged(object sender, RoiPanelControl.SegmentModeChangedEventArgs e)
         {
-            if (e.SegmentMode == TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.RelToControl)
+            if (e.SegmentMode == TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CommonStartSegment)
             {
                 // Requires a dose under DilutionSeries.ControlLabel with at least one segment,
                 // otherwise the lookup or [0] fails.
@@ -187,7 +186,7 @@ namespace Branelor.Multiwell.GUI
                 settings.DefaultTimeRangeStart = controlRange.From;
                 settings.DefaultTimeRangeDuration = controlRange.Duration;
             }
-            else if (e.SegmentMode == TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.RelToLowestIntensity)
+            else if (e.SegmentMode == TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CommonEndSegment)
             {
                 var controlRange =
                     settings.SegmentedTimeRange.GetTimeRangeWithin(dilutionSeries[DilutionSeries.ControlLabel]).
@@ -199,14 +198,14 @@ namespace Branelor.Multiwell.GUI
                     Math.Max(dilutionSeries[DilutionSeries.ControlLabel].To - controlRange.From, Convert.Time("1 s"));
                 settings.DefaultTimeRangeDuration = Math.Max(controlRange.Duration, Convert.Time("1 s"));
             }   
-            else if(e.SegmentMode == TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.RelToZero
+            else if(e.SegmentMode == TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CustomSegment
                 && roiPanelControl.DurationLock)
             {
                 CorrectForUnequalDuration();
             }
             // The lock flag changes only after the defaults are adjusted. SetRois then redraws
             // using the new mode.
-            positionLocked = e.SegmentMode != TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.RelToZero;
+            positionLocked = e.SegmentMode != TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CustomSegment;
             SetRois();
         }
 
@@ -219,7 +218,7 @@ namespace Branelor.Multiwell.GUI
                 ResizeRoiLeft(e.NavWindowIndex, e.RelativeXPosition);
             else if (e.MouseMode == NavPanelControl.enMouseMode.ResizeRight)
                 ResizeRoiRight(e.NavWindowIndex, e.RelativeXPosition);
-            else if (e.MouseMode == NavPanelControl.enMouseMode.Drag)
+            else if (e.MouseMode == NavPanelControl.enMouseMode.Move)
                 MoveRoi(e.NavWindowIndex, e.RelativeXPosition);
             // The panel is rebuilt even when a step was too small to apply, so the navigation
             // windows snap back to the stored segments.
@@ -236,10 +235,10 @@ namespace Branelor.Multiwell.GUI
             {
                 // A positive offset moves the shared window earlier. The clamps keep every dose's
                 // window inside the shortest dose: counted back from the end for
-                // RelToLowestIntensity, forward from the start otherwise.
+                // CommonEndSegment, forward from the start otherwise.
                 var offset = currentRange.From - newStart;
                 var minDuration = dilutionSeries.Min(x => x.Duration);
-                if (settings.SegmentMode == TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.RelToLowestIntensity)
+                if (settings.SegmentMode == TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CommonEndSegment)
                 {
                     if (currentRange.From - offset < dose.To - minDuration)
                         offset = currentRange.From - (dose.To - minDuration);
@@ -323,9 +322,9 @@ namespace Branelor.Multiwell.GUI
 
             if (Math.Abs(offset) < minResizeStep)
                 return;
-            // Only RelToZero without a duration lock resizes a single dose. Otherwise every dose
+            // Only CustomSegment without a duration lock resizes a single dose. Otherwise every dose
             // changes by the same offset, which keeps their durations equal.
-            if (settings.SegmentMode == TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.RelToZero
+            if (settings.SegmentMode == TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CustomSegment
                 && !roiPanelControl.DurationLock)
             {
                 CorrectSegmentForResizeLeft(dose, offset);
@@ -371,7 +370,7 @@ namespace Branelor.Multiwell.GUI
             // Caps right-edge growth so that a window placed at the same distance from the start
             // in the shortest dose ends inside that dose. Example: in a 300 s shortest dose, a 150
             // s window starting 100 s in may grow by at most 50 s.
-            if (positionLocked && settings.SegmentMode != TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.RelToLowestIntensity)
+            if (positionLocked && settings.SegmentMode != TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CommonEndSegment)
             {
                 var minDuration = dilutionSeries.Min(x => x.Duration);
                 var offsetToControl = currentRange.From - dilutionSeries.DoseAtIndex(0).From;
@@ -384,14 +383,14 @@ namespace Branelor.Multiwell.GUI
 
         long CorrectOffsetForMaxDuration(long offset, TimeRange currentRange, List<TimeRange> allRanges)
         {
-            // Unlocked RelToZero has no cap. Otherwise durations may not exceed the shortest dose.
-            if (settings.SegmentMode == TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.RelToZero
+            // Unlocked CustomSegment has no cap. Otherwise durations may not exceed the shortest dose.
+            if (settings.SegmentMode == TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CustomSegment
                 && !roiPanelControl.DurationLock)
             {
                 return offset;
             }
             var minDuration = dilutionSeries.Min(x => x.Duration);
-            if (settings.SegmentMode == TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.RelToZero
+            if (settings.SegmentMode == TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CustomSegment
                 && roiPanelControl.DurationLock)
             {
                 // With the duration lock, every segment grows by the same offset, so the smallest
@@ -411,7 +410,7 @@ namespace Branelor.Multiwell.GUI
             // Segments never shrink below 1 s. With the duration lock, the largest required
             // correction across all segments is used.
             var minDuration = Convert.Time("1 s");
-            if (settings.SegmentMode == TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.RelToZero
+            if (settings.SegmentMode == TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CustomSegment
                 && roiPanelControl.DurationLock)
             {
                 if (allRanges.TrueForAll(x => x.Duration + offset >= minDuration))
@@ -429,7 +428,7 @@ namespace Branelor.Multiwell.GUI
             // The locked end-aligned counterpart: caps left-edge growth by the distance to the
             // control end. Example: a window starting 100 s before the end, with a 300 s shortest
             // dose, may grow by at most 200 s.
-            if (positionLocked && settings.SegmentMode == TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.RelToLowestIntensity)
+            if (positionLocked && settings.SegmentMode == TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CommonEndSegment)
             {
                 var minDuration = dilutionSeries.Min(x => x.Duration);
                 var offsetToControl = dilutionSeries.DoseAtIndex(0).To - currentRange.From;
@@ -468,7 +467,7 @@ namespace Branelor.Multiwell.GUI
                 var dose = dilutionSeries.DoseAtIndex(0);
                 var controlRange =
                     settings.SegmentedTimeRange.GetTimeRangeWithin(dose).GetSegments()[0];
-                if (settings.SegmentMode == TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.RelToLowestIntensity)
+                if (settings.SegmentMode == TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CommonEndSegment)
                 {
                     settings.SetDefaultStartDurationUnchecked(dose.To - controlRange.From, controlRange.Duration);
                 }
@@ -493,7 +492,7 @@ namespace Branelor.Multiwell.GUI
 
             if (Math.Abs(offset) < minResizeStep)
                 return;
-            if (settings.SegmentMode == TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.RelToZero
+            if (settings.SegmentMode == TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CustomSegment
                 && !roiPanelControl.DurationLock)
             {
                 CorrectSegmentForResizeRight(dose, offset);
@@ -535,7 +534,7 @@ namespace Branelor.Multiwell.GUI
         long GetNavStartTimestamp(double relativePosition, int doseIndex, long windowWidth)
         {
             var control = dilutionSeries.DoseAtIndex(doseIndex);
-            var offset = settings.SegmentMode == TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.RelToLowestIntensity
+            var offset = settings.SegmentMode == TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CommonEndSegment
                            ?
                                dilutionSeries.Max(x => x.Duration) - control.Duration
                            : 0;
@@ -557,7 +556,7 @@ namespace Branelor.Multiwell.GUI
         long GetResizeStartTimestamp(double relativePosition, int doseIndex)
         {
             var dose = dilutionSeries.DoseAtIndex(doseIndex);
-            var offset = settings.SegmentMode == TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.RelToLowestIntensity
+            var offset = settings.SegmentMode == TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CommonEndSegment
                             ? 
                                 dilutionSeries.Max(x => x.Duration) - dose.Duration
                             : 0;
@@ -571,7 +570,7 @@ namespace Branelor.Multiwell.GUI
         long GetResizeStopTimestamp(double relativePosition, int doseIndex)
         {
             var dose = dilutionSeries.DoseAtIndex(doseIndex);
-            var offset = settings.SegmentMode == TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.RelToLowestIntensity
+            var offset = settings.SegmentMode == TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CommonEndSegment
                            ? 
                                 dilutionSeries.Max(x => x.Duration) - dose.Duration
                             : 0;

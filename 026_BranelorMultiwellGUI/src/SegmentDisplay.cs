@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 using Branelor.MeaTraceAndTChart;
 using Branelor.Multiwell.Settings.Displays;
-using Branelor.Multiwell.Settings.MultiwellSettings;
+using static Branelor.Multiwell.Settings.MultiwellSettings;
 using GalmeNex;
 using Branelor.InstrumentBase;
 using Branelor.DataStream;
@@ -78,7 +78,7 @@ namespace Branelor.Multiwell.GUI
     #region Public Methods
         
         /// <summary>
-        /// Chooses the chart type from the application. Only Averager gets an averages chart with
+        /// Chooses the chart type from the application. Only Cardio (the averager) gets an averages chart with
         /// an overlay check box; any other value gets a cut-out chart. Other members cast Display
         /// to the matching type, so application must not change after construction.
         /// </summary>
@@ -86,7 +86,7 @@ namespace Branelor.Multiwell.GUI
         {
             application = app;
 
-            if (application == enApplication.Averager) 
+            if (application == enApplication.Cardio) 
             {
                 Display = new MeaTraceAndTChartAverages(overlayMode);
                 ((MeaTraceAndTChartAverages)(Display)).EvtCheckBoxOverlayChecked += OnCheckBoxOverlayChecked;
@@ -138,7 +138,7 @@ namespace Branelor.Multiwell.GUI
         /// </summary>
         public override void DoWork(Dictionary<int, RawDataPacket<int>> packets)
         {
-            if (application == enApplication.Averager)
+            if (application == enApplication.Cardio)
             {
                 Dictionary<int, DataSegment<int>> dataAmplitude = new Dictionary<int, DataSegment<int>>();
                 Dictionary<int, DataSegment<int>> dataTime = new Dictionary<int, DataSegment<int>>();
@@ -165,7 +165,7 @@ namespace Branelor.Multiwell.GUI
                 lock (settingsLock)
                     ((MeaTraceAndTChartAverages)Display).Work(dataAmplitude, dataTime);
             }
-            else if (application == enApplication.SegmentStorageRecording)
+            else if (application == enApplication.Neuro)
             {
                 foreach (int channelID in packets.Keys)
                 {

@@ -108,7 +108,7 @@ namespace Branelor.Multiwell.GUI
         /// </summary>
         internal void SetGroupColor(WellPanelBitmapSet stateBitmaps)
         {
-            if(selectionMode == MultiwellSelection.enSelectionMode.Individual)
+            if(selectionMode == MultiwellSelection.enSelectionMode.Single)
             { 
                 return;
             }
@@ -156,7 +156,7 @@ namespace Branelor.Multiwell.GUI
             {
                 case enState.Active:
                 {
-                    if (selectionMode == MultiwellSelection.enSelectionMode.Individual)
+                    if (selectionMode == MultiwellSelection.enSelectionMode.Single)
                     { 
                         BackgroundImage = (Image)(mouseOver ? svgPanels.WellMouseOver.GetBitmap(Width, Height)  : svgPanels.WellActive.GetBitmap(Width, Height));
                     }
@@ -170,7 +170,7 @@ namespace Branelor.Multiwell.GUI
 
                 case enState.Deactivated:
                 {
-                    BackgroundImage = (Image)(selectionMode == MultiwellSelection.enSelectionMode.Individual ? svgPanels.WellDeactivated.GetBitmap(Width, Height) : imageWellDeactivatedGroup);
+                    BackgroundImage = (Image)(selectionMode == MultiwellSelection.enSelectionMode.Single ? svgPanels.WellDeactivated.GetBitmap(Width, Height) : imageWellDeactivatedGroup);
                     
                     BackColor = defaultBackColor;
                     pictureBox.Visible = false;
@@ -179,7 +179,7 @@ namespace Branelor.Multiwell.GUI
 
                 case enState.Disabled:
                 {
-                    BackgroundImage = (Image)(selectionMode == MultiwellSelection.enSelectionMode.Individual ? svgPanels.WellDisabled.GetBitmap(Width, Height) : imageWellDisabledGroup );
+                    BackgroundImage = (Image)(selectionMode == MultiwellSelection.enSelectionMode.Single ? svgPanels.WellDisabled.GetBitmap(Width, Height) : imageWellDisabledGroup );
                     BackColor = defaultBackColor;
                     pictureBox.Visible = false;
                     break;
@@ -187,7 +187,7 @@ namespace Branelor.Multiwell.GUI
 
                 case enState.Focused:
                 {
-                    if (selectionMode == MultiwellSelection.enSelectionMode.Individual)
+                    if (selectionMode == MultiwellSelection.enSelectionMode.Single)
                     {
                         BackgroundImage = (Image)(mouseOver ? svgPanels.WellMouseOver.GetBitmap(Width, Height) : svgPanels.WellFocusSelected.GetBitmap(Width, Height));
                     }
@@ -234,7 +234,7 @@ namespace Branelor.Multiwell.GUI
                 // nothing. In Groups mode the state stays as is and only the event fires.
                 if (currentState == enState.Active)
                 {
-                    if (selectionMode == MultiwellSelection.enSelectionMode.Individual)
+                    if (selectionMode == MultiwellSelection.enSelectionMode.Single)
                         SetState(enState.Focused);
                     EvtWellClicked?.Invoke(this, new WellClickedEventArgs(ID));
                 }
@@ -245,7 +245,7 @@ namespace Branelor.Multiwell.GUI
             {
                 // Right click toggles between Active and Deactivated: a Focused well becomes
                 // Deactivated, and the next right click returns it to Active, not Focused.
-                if (selectionMode == MultiwellSelection.enSelectionMode.Individual && AllowActiveStateChange)
+                if (selectionMode == MultiwellSelection.enSelectionMode.Single && AllowActiveStateChange)
                 {
                     if (currentState == enState.Deactivated)
                     {
@@ -275,7 +275,7 @@ namespace Branelor.Multiwell.GUI
             if (currentState == enState.Disabled || currentState == enState.Deactivated)
                 return;
 
-            BackgroundImage = (Image)(selectionMode == MultiwellSelection.enSelectionMode.Individual ? svgPanels.WellMouseDown.GetBitmap(Width, Height) : imageWellMouseDownGroup);
+            BackgroundImage = (Image)(selectionMode == MultiwellSelection.enSelectionMode.Single ? svgPanels.WellMouseDown.GetBitmap(Width, Height) : imageWellMouseDownGroup);
 
             EvtMouseDown?.Invoke(this, e);
         }
@@ -289,7 +289,7 @@ namespace Branelor.Multiwell.GUI
 
             // Shows the hover look whether the well was Active or Focused; OnMouseLeave or the
             // next SetState restores the state image.
-            BackgroundImage = (Image)(selectionMode == MultiwellSelection.enSelectionMode.Individual ? svgPanels.WellMouseOver.GetBitmap(Width, Height) : imageWellMouseOverGroup);
+            BackgroundImage = (Image)(selectionMode == MultiwellSelection.enSelectionMode.Single ? svgPanels.WellMouseOver.GetBitmap(Width, Height) : imageWellMouseOverGroup);
 
             EvtMouseUp?.Invoke(this, e);
         }
@@ -308,7 +308,7 @@ namespace Branelor.Multiwell.GUI
                 if (currentState == enState.Disabled || currentState == enState.Deactivated)
                     return;
 
-                BackgroundImage = (Image)(selectionMode == MultiwellSelection.enSelectionMode.Individual ? svgPanels.WellMouseOver.GetBitmap(Width, Height) : imageWellMouseOverGroup);
+                BackgroundImage = (Image)(selectionMode == MultiwellSelection.enSelectionMode.Single ? svgPanels.WellMouseOver.GetBitmap(Width, Height) : imageWellMouseOverGroup);
 
                 if (defaultBackColor != mouseOverBackColor)
                 {
@@ -331,17 +331,17 @@ namespace Branelor.Multiwell.GUI
                 switch (currentState)
                 {
                     case enState.Active:
-                        BackgroundImage = (Image)(selectionMode == MultiwellSelection.enSelectionMode.Individual ? svgPanels.WellActive.GetBitmap(Width, Height) : imageWellActiveGroup);
+                        BackgroundImage = (Image)(selectionMode == MultiwellSelection.enSelectionMode.Single ? svgPanels.WellActive.GetBitmap(Width, Height) : imageWellActiveGroup);
                         Refresh();
                         break;
 
                     case enState.Deactivated:
-                        BackgroundImage = (Image)(selectionMode == MultiwellSelection.enSelectionMode.Individual ? svgPanels.WellDeactivated.GetBitmap(Width, Height) : imageWellDeactivatedGroup);
+                        BackgroundImage = (Image)(selectionMode == MultiwellSelection.enSelectionMode.Single ? svgPanels.WellDeactivated.GetBitmap(Width, Height) : imageWellDeactivatedGroup);
                         Refresh();
                         break;
 
                     case enState.Focused:
-                        BackgroundImage = (Image)(selectionMode == MultiwellSelection.enSelectionMode.Individual ? svgPanels.WellFocusSelected.GetBitmap(Width, Height) : imageWellFocusSelectedGroup);
+                        BackgroundImage = (Image)(selectionMode == MultiwellSelection.enSelectionMode.Single ? svgPanels.WellFocusSelected.GetBitmap(Width, Height) : imageWellFocusSelectedGroup);
                         Refresh();
                         break;
                 }

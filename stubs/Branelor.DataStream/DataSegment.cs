@@ -21,5 +21,10 @@ namespace Branelor.DataStream
             Last = last;
             Segments = segments;
         }
+
+        public DataSegment(int id, long timeStamp, bool last, Dictionary<int, T[]> segments, int tag) : this(id, timeStamp, last, segments)
+        {
+            Tag = tag;
+        }
     }
 }

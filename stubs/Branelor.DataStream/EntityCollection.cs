@@ -10,6 +10,9 @@ namespace Branelor.DataStream
 
         internal event System.Action Changed;
 
+        /// <summary>While false, adding, removing and clearing entities raise no change event.</summary>
+        public bool Notify { get; set; } = true;
+
         public int Count
         {
             get
@@ -23,21 +26,24 @@ namespace Branelor.DataStream
         {
             lock (items)
                 items[item.ID] = item;
-            Changed?.Invoke();
+            if (Notify)
+                Changed?.Invoke();
         }
 
         public void Clear()
         {
             lock (items)
                 items.Clear();
-            Changed?.Invoke();
+            if (Notify)
+                Changed?.Invoke();
         }
 
         public void Remove(int id)
         {
             lock (items)
                 items.Remove(id);
-            Changed?.Invoke();
+            if (Notify)
+                Changed?.Invoke();
         }
 
         public void Remove(T item)

@@ -7,6 +7,7 @@ namespace Branelor.DataStream
         None,
         Time,
         Second,
-        µV
+        µV,
+        MicroSeconds
     }
 }

@@ -31,6 +31,12 @@ namespace Branelor.InstrumentBase
 
         public abstract void Initialize();
 
+        /// <summary>Starts a run: the instrument prepares itself (Initialize); packets worked after a Finish start a new worker.</summary>
+        public void Start()
+        {
+            Initialize();
+        }
+
         public void Work(Dictionary<int, RawDataPacket<T>> packets)
         {
             if (!Asynchron)

@@ -47,6 +47,17 @@ namespace Branelor.Mapping
         public enAutoScaleMode MinAutoScaleMode { get; set; }
         public bool ShowMinMaxMarkers { get; set; }
         public bool DisplayMinMaxMarkerOptionInSettingsDialog { get; set; }
+        public bool DrawOuterRegion { get; set; }
+        public bool MaskMissingData { get; set; }
+        public enMapContour Contour { get; set; }
+        public en2DResample MapInterpolation { get; set; }
+        public MapParameter MapParameter { get; set; }
+        public enMapColor ColorMap { get; set; }
+        public bool ColorMapInvert { get; set; }
+        public bool ShowElectrodes { get; set; }
+        public int ElectrodeDiameter { get; set; }
+        public bool MaxAuto { get; set; }
+        public bool MinAuto { get; set; }
         public int Columns { get; private set; }
         public int Rows { get; private set; }
 

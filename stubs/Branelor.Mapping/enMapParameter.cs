@@ -8,6 +8,7 @@ namespace Branelor.Mapping
         Latency,
         Spikes,
         CARDIO,
-        MEA
+        MEA,
+        Custom
     }
 }

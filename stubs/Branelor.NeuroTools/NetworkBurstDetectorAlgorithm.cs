@@ -108,6 +108,13 @@ namespace Branelor.NeuroTools
             }
         }
 
+        /// <summary>Offline: detects the network bursts among the bursts given, all at once.</summary>
+        public void Detect(Dictionary<int, List<Burst>> channelBursts)
+        {
+            AddBursts(channelBursts);
+            Flush();
+        }
+
         /// <summary>Decides all bursts held: no more follow.</summary>
         public void Flush()
         {

@@ -36,6 +36,12 @@ namespace Branelor.NeuroTools
             return new PSTH { binWidth = binWidth, preTrigger = preTrigger, postTrigger = postTrigger };
         }
 
+        public long BinWidth => binWidth;
+
+        public long PreTrigger => preTrigger;
+
+        public long PostTrigger => postTrigger;
+
         public int TriggerCount => triggers.Count;
 
         /// <summary>The triggers and their repetition index.</summary>

@@ -9,7 +9,8 @@ namespace Branelor.TChart.FastLine
         public enum enAnnotationPosition
         {
             UpperRight,
-            CenterCenter
+            CenterCenter,
+            BottomLeft
         }
 
         private class Annotation
@@ -31,7 +32,7 @@ namespace Branelor.TChart.FastLine
             annotations.Remove(id);
         }
 
-        internal void RemoveAnnotations()
+        public void RemoveAnnotations()
         {
             annotations.Clear();
         }

@@ -16,8 +16,19 @@ namespace Branelor.TChart.FastLine
             vertical
         }
 
+        /// <summary>The line with ID dragged to Position; Finished on release. The stand-in's lines are not dragged.</summary>
         public class LinePositionEventArgs : EventArgs
         {
+            public LinePositionEventArgs(int id, long position, bool finished)
+            {
+                ID = id;
+                Position = position;
+                Finished = finished;
+            }
+
+            public int ID { get; }
+            public long Position { get; }
+            public bool Finished { get; }
         }
 
         private class ColorLine

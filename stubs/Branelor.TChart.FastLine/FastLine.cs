@@ -5,6 +5,7 @@
 // (and the traces are emptied) when data arrive outside it; in the other styles data are appended.
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Windows.Forms;
 
 namespace Branelor.TChart.FastLine
@@ -26,8 +27,19 @@ namespace Branelor.TChart.FastLine
             JPEG
         }
 
+        /// <summary>A legend entry (series title, series type such as "Points") checked or unchecked.</summary>
         public class LegendClickedEventArgs : EventArgs
         {
+            public LegendClickedEventArgs(string seriesTitle, string type, bool isChecked)
+            {
+                SeriesTitle = seriesTitle;
+                Type = type;
+                Checked = isChecked;
+            }
+
+            public string SeriesTitle { get; }
+            public string Type { get; }
+            public bool Checked { get; }
         }
 
         private readonly enStyle style;
@@ -43,9 +55,9 @@ namespace Branelor.TChart.FastLine
         public FastLine(int id, enStyle style)
         {
             this.style = style;
-            Settings = new SettingsFastLine();
+            Settings = style == enStyle.raster ? new SettingsRasterTrace() : new SettingsFastLine();
             TChart = new Steema.TeeChart.TChart { Dock = DockStyle.Fill };
-            Traces = new TraceTool(this);
+            Traces = style == enStyle.raster ? new RasterTrace(this) : new TraceTool(this);
             Markers = new MarkerTool(this);
             ColorLines = new ColorLineTool();
             Annotations = new AnnotationTool();
@@ -68,6 +80,30 @@ namespace Branelor.TChart.FastLine
 
         public SettingsFastLine Settings { get; }
 
+        public bool ToolStripVisible
+        {
+            get { return toolStrip.Visible; }
+            set { toolStrip.Visible = value; }
+        }
+
+        public bool XAxisVisible
+        {
+            get { return TChart.Axes.Bottom.Visible; }
+            set { TChart.Axes.Bottom.Visible = value; }
+        }
+
+        /// <summary>Whether the mouse may zoom; the stand-in does not zoom by mouse.</summary>
+        public bool ZoomAllowed { get; set; } = true;
+
+        private Rectangle? chartRectangle;
+
+        /// <summary>The plot area of the chart (the whole chart until set).</summary>
+        public Rectangle ChartRectangle
+        {
+            get { return chartRectangle ?? TChart.Chart.ChartRect; }
+            set { chartRectangle = value; }
+        }
+
         public TraceTool Traces { get; }
 
         public MarkerTool Markers { get; }
@@ -84,6 +120,24 @@ namespace Branelor.TChart.FastLine
             set { TChart.Axes.Bottom.Title.Text = value; }
         }
 
+        public Color BackgroundPanelColor
+        {
+            get { return TChart.Panel.Color; }
+            set { TChart.Panel.Color = value; }
+        }
+
+        /// <summary>The chart drawn at the control's size, in the format.</summary>
+        public Image GetImage(enImageFormat format)
+        {
+            var export = format == enImageFormat.JPEG ? TChart.Export.Image.JPEG
+                : format == enImageFormat.PNG ? TChart.Export.Image.PNG : TChart.Export.Image.Bitmap;
+            export.Width = Width;
+            export.Height = Height;
+            var stream = new System.IO.MemoryStream();
+            export.Save(stream);
+            return Image.FromStream(stream);
+        }
+
         public bool LegendVisible
         {
             get { return TChart.Legend.Visible; }
@@ -91,6 +145,11 @@ namespace Branelor.TChart.FastLine
         }
 
         public double XAxisMaximum => TChart.Axes.Bottom.Maximum;
+
+        public double XAxisMinimum => TChart.Axes.Bottom.Minimum;
+
+        /// <summary>Whether the start/stop controls show; the stand-in's tool strip has none.</summary>
+        public bool ToolStripStartStopControlsVisible { get; set; } = true;
 
         /// <summary>Shows span (µs) from the current minimum of the x axis on.</summary>
         public void XSpan(long span)

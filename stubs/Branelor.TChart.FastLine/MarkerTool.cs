@@ -16,16 +16,49 @@ namespace Branelor.TChart.FastLine
         public enum enMarkerPos
         {
             Left,
-            value
+            value,
+            BottomLeft,
+            PointToPeak,
+            Position0,
+            TopLeft,
+            Center,
+            EnvelopeTop,
+            Bottom,
+            Top
         }
 
         // The parts name the styles they use; 004 names none.
         public enum enPointerStyle
         {
+            Bomb,
+            HorizontalLine,
+            Line,
+            Rectangle,
+            Square,
+            TriangleDown,
+            TriangleUp,
+            VerticalLine,
+            XCross,
+            Disc,
+            VerticalSolidLine,
+            Diagonal
         }
 
+        /// <summary>A marker of an entity dragged to (X, Y); Finished on release. The stand-in's markers are not dragged.</summary>
         public class MarkerDragEventArgs : EventArgs
         {
+            public MarkerDragEventArgs(int markerEntity, long x, long y, bool finished)
+            {
+                MarkerEntity = markerEntity;
+                X = x;
+                Y = y;
+                Finished = finished;
+            }
+
+            public int MarkerEntity { get; }
+            public long X { get; }
+            public long Y { get; }
+            public bool Finished { get; }
         }
 
         private class MarkerEntity
@@ -125,12 +158,14 @@ namespace Branelor.TChart.FastLine
             }
         }
 
-        public void AddMarker(int id, long timeStamp, long y, bool converted)
+        /// <summary>A marker at (timeStamp, y); one not visible is not drawn.</summary>
+        public void AddMarker(int id, long timeStamp, long y, bool converted = false, bool visible = true)
         {
             lock (chart.Sync)
             {
                 var entity = entities[id];
-                AddPoint(entity, timeStamp, ToSignal(entity, y, converted));
+                if (visible)
+                    AddPoint(entity, timeStamp, ToSignal(entity, y, converted));
             }
         }
 
@@ -236,7 +271,7 @@ namespace Branelor.TChart.FastLine
             }
         }
 
-        public void SetMarkerEntityPosition(int id, enMarkerPos position, int verticalOffset)
+        public void SetMarkerEntityPosition(int id, enMarkerPos position, int verticalOffset = 0)
         {
             lock (chart.Sync)
             {

@@ -27,6 +27,9 @@ namespace Branelor.TChart.FastLine
 
         private long xAxesSpan = 5000000;
 
+        /// <summary>Whether incoming data move the x axis; off, the caller sets the axis.</summary>
+        public bool UpdateXAxes { get; set; } = true;
+
         /// <summary>Raised when XAxesSpan changes while Notify is on.</summary>
         public event Action<ResetEventArgs> EvtXAxesSpan;
 
@@ -45,10 +48,13 @@ namespace Branelor.TChart.FastLine
 
         public Unit SignalUnit { get; set; } = new Unit(enUnit.Volt, -12);
 
+        /// <summary>The unit of the time stamps (µs).</summary>
+        public Unit SignalTimeUnit { get; set; } = new Unit(enUnit.MicroSeconds, -6);
+
         public Dictionary<int, SettingsTrace> SettingsTrace { get; } = new Dictionary<int, SettingsTrace>();
 
-        /// <summary>From time stamps (µs) to x axis values in XAxesUnit, e.g. 0.001 for ms.</summary>
-        public double XAxisUnitFactor => Math.Pow(10, -6 - XAxesUnit.Exponent);
+        /// <summary>From time stamps (SignalTimeUnit, µs) to x axis values in XAxesUnit, e.g. 0.001 for ms.</summary>
+        public double XAxisUnitFactor => Math.Pow(10, SignalTimeUnit.Exponent - XAxesUnit.Exponent);
 
         public void Copy(SettingsFastLine source)
         {

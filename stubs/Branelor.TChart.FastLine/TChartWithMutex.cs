@@ -7,18 +7,20 @@ namespace Branelor.TChart.FastLine
 {
     public class TChartWithMutex : Steema.TeeChart.TChart
     {
-        public Mutex PaintRemoveMutex { get; } = new Mutex();
+        public Mutex PaintRemoveMutex { get; set; } = new Mutex();
 
         protected override void OnPaint(PaintEventArgs e)
         {
-            PaintRemoveMutex.WaitOne();
+            // A chart whose mutex was set to null paints without one.
+            Mutex mutex = PaintRemoveMutex;
+            mutex?.WaitOne();
             try
             {
                 base.OnPaint(e);
             }
             finally
             {
-                PaintRemoveMutex.ReleaseMutex();
+                mutex?.ReleaseMutex();
             }
         }
     }

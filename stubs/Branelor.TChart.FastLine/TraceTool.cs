@@ -45,6 +45,12 @@ namespace Branelor.TChart.FastLine
             }
         }
 
+        public void AddTraces(List<int> traceIDs)
+        {
+            foreach (int traceID in traceIDs)
+                AddTrace(traceID);
+        }
+
         public void RemoveTrace(int traceID)
         {
             lock (chart.Sync)

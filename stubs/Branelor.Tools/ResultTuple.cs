@@ -7,7 +7,7 @@ namespace Branelor.Tools
 
         public string Message { get; }
 
-        private ResultTuple(bool ok, string message)
+        public ResultTuple(bool ok, string message)
         {
             this.ok = ok;
             Message = message;

@@ -25,7 +25,5 @@ namespace ScintillaNET
         {
             keywordSets[set] = keywords;
         }
-
-        public string GetKeywords(int set) => keywordSets[set];
     }
 }

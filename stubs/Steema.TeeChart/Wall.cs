@@ -13,5 +13,9 @@ namespace Steema.TeeChart
         public Color Color { get; set; } = Color.White;
 
         public ChartPen Pen { get; } = new ChartPen();
+
+        public ChartBrush Brush { get; } = new ChartBrush();
+
+        public System.Drawing.Point[] ShapePolygonBounds { get; set; }
     }
 }

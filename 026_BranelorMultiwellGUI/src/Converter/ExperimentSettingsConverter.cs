@@ -30,21 +30,21 @@ namespace Branelor.Multiwell.GUI.Converter
 
       switch (experiment)
       {
-        case ExperimentDefinitionSettings.enExperiment.SubstanceScreening:
+        case ExperimentDefinitionSettings.enExperiment.CompoundTesting:
           return $"Experiment: Substance Screening";
-        case ExperimentDefinitionSettings.enExperiment.CellTypeScreening:
+        case ExperimentDefinitionSettings.enExperiment.CellTesting:
           return $"Experiment: Cell Type Screening";
-        case ExperimentDefinitionSettings.enExperiment.TimeDependentEffects:
+        case ExperimentDefinitionSettings.enExperiment.TimeEffectTesting:
           return $"Experiment: Time-dependent Effects";
         case ExperimentDefinitionSettings.enExperiment.Custom:
           return $"Experiment: Custom";
         case ExperimentDefinitionSettings.enExperiment.SimpleRecording:
           return $"Experiment: Simple Recording";
-        case ExperimentDefinitionSettings.enExperiment.OptoStimulation:
-          // The OptoStimulation and Pipetting values are shown to users as LED stimulation and
+        case ExperimentDefinitionSettings.enExperiment.LedOnly:
+          // The LedOnly and PipetOnly values are shown to users as LED stimulation and
           // liquid handling, so these labels do not follow the enum names.
           return $"Experiment: LED Stimulation Only";
-        case ExperimentDefinitionSettings.enExperiment.Pipetting:
+        case ExperimentDefinitionSettings.enExperiment.PipetOnly:
           return $"Experiment: Liquid Handling Only";
         // This branch is reached only for a value cast into the enum that has no named member.
         default:
@@ -66,19 +66,19 @@ namespace Branelor.Multiwell.GUI.Converter
 
       switch (experiment)
       {
-        case ExperimentDefinitionSettings.enExperiment.SubstanceScreening:
+        case ExperimentDefinitionSettings.enExperiment.CompoundTesting:
           return $"Substance Screening";
-        case ExperimentDefinitionSettings.enExperiment.CellTypeScreening:
+        case ExperimentDefinitionSettings.enExperiment.CellTesting:
           return $"Cell Type Screening";
-        case ExperimentDefinitionSettings.enExperiment.TimeDependentEffects:
+        case ExperimentDefinitionSettings.enExperiment.TimeEffectTesting:
           return $"Time-dependent Effects";
         case ExperimentDefinitionSettings.enExperiment.Custom:
           return $"Custom";
         case ExperimentDefinitionSettings.enExperiment.SimpleRecording:
           return $"Simple Recording";
-        case ExperimentDefinitionSettings.enExperiment.OptoStimulation:
+        case ExperimentDefinitionSettings.enExperiment.LedOnly:
           return $"LED Stimulation Only";
-        case ExperimentDefinitionSettings.enExperiment.Pipetting:
+        case ExperimentDefinitionSettings.enExperiment.PipetOnly:
           return $"Liquid Handling Only";
         default:
           throw new ArgumentOutOfRangeException(nameof(experiment), experiment, null);
@@ -98,11 +98,11 @@ namespace Branelor.Multiwell.GUI.Converter
 
       switch (experiment)
       {
-        case ExperimentDefinitionSettings.enExperiment.SubstanceScreening:
+        case ExperimentDefinitionSettings.enExperiment.CompoundTesting:
           return "Test dose-dependent effects for one or more compounds.";
-        case ExperimentDefinitionSettings.enExperiment.CellTypeScreening:
+        case ExperimentDefinitionSettings.enExperiment.CellTesting:
           return "Measure responses for different cell types.";
-        case ExperimentDefinitionSettings.enExperiment.TimeDependentEffects:
+        case ExperimentDefinitionSettings.enExperiment.TimeEffectTesting:
           return "Run long-term experiments and track activity changes over time.";
         case ExperimentDefinitionSettings.enExperiment.Custom:
           return "Define a custom experiment.";
@@ -112,9 +112,9 @@ namespace Branelor.Multiwell.GUI.Converter
           return $"Record a single segment of data. {Environment.NewLine}{Environment.NewLine}" +
                  $"This mode disables several advanced features of the software (e.g. stimulation control and support for multiple recording phases). " +
                  $"It simplifies some interactions in the software, making it best suited for a quick recording of a data segment.";
-        case ExperimentDefinitionSettings.enExperiment.OptoStimulation:
+        case ExperimentDefinitionSettings.enExperiment.LedOnly:
           return "Use the LED Stimulator separately.";
-        case ExperimentDefinitionSettings.enExperiment.Pipetting:
+        case ExperimentDefinitionSettings.enExperiment.PipetOnly:
           return "Use the Liquid Handler separately.";
         default:
           throw new ArgumentOutOfRangeException(nameof(experiment), experiment, null);
@@ -135,21 +135,21 @@ namespace Branelor.Multiwell.GUI.Converter
 
       switch (experiment)
       {
-        case ExperimentDefinitionSettings.enExperiment.SubstanceScreening:
+        case ExperimentDefinitionSettings.enExperiment.CompoundTesting:
           return Properties.Resources.Compound_en_24;
-        case ExperimentDefinitionSettings.enExperiment.CellTypeScreening:
+        case ExperimentDefinitionSettings.enExperiment.CellTesting:
           return Properties.Resources.Cell_en_24;
-        case ExperimentDefinitionSettings.enExperiment.TimeDependentEffects:
+        case ExperimentDefinitionSettings.enExperiment.TimeEffectTesting:
           return Properties.Resources.Timer_en_24;
         case ExperimentDefinitionSettings.enExperiment.Custom:
           return Properties.Resources.Custom_en_24;
         case ExperimentDefinitionSettings.enExperiment.SimpleRecording:
           return Properties.Resources.Recording_en_24;
-        case ExperimentDefinitionSettings.enExperiment.OptoStimulation:
+        case ExperimentDefinitionSettings.enExperiment.LedOnly:
           // The LED stimulation and pipetting experiments use the same image in both the small and
           // large variants.
           return Properties.Resources.Multiwell_led_stimulator_settings_en;
-        case ExperimentDefinitionSettings.enExperiment.Pipetting:
+        case ExperimentDefinitionSettings.enExperiment.PipetOnly:
           return Properties.Resources.Multiwell_pipette;
         default:
           throw new ArgumentOutOfRangeException(nameof(experiment), experiment, null);
@@ -169,19 +169,19 @@ namespace Branelor.Multiwell.GUI.Converter
 
       switch (experiment)
       {
-        case ExperimentDefinitionSettings.enExperiment.SubstanceScreening:
+        case ExperimentDefinitionSettings.enExperiment.CompoundTesting:
           return Properties.Resources.Compound_en_48;
-        case ExperimentDefinitionSettings.enExperiment.CellTypeScreening:
+        case ExperimentDefinitionSettings.enExperiment.CellTesting:
           return Properties.Resources.Cell_en_48;
-        case ExperimentDefinitionSettings.enExperiment.TimeDependentEffects:
+        case ExperimentDefinitionSettings.enExperiment.TimeEffectTesting:
           return Properties.Resources.Timer_en_48;
         case ExperimentDefinitionSettings.enExperiment.Custom:
           return Properties.Resources.Custom_en_48;
         case ExperimentDefinitionSettings.enExperiment.SimpleRecording:
           return Properties.Resources.Recording_en_48;
-        case ExperimentDefinitionSettings.enExperiment.OptoStimulation:
+        case ExperimentDefinitionSettings.enExperiment.LedOnly:
           return Properties.Resources.Multiwell_led_stimulator_settings_en;
-        case ExperimentDefinitionSettings.enExperiment.Pipetting:
+        case ExperimentDefinitionSettings.enExperiment.PipetOnly:
           return Properties.Resources.Multiwell_pipette;
         default:
           throw new ArgumentOutOfRangeException(nameof(experiment), experiment, null);
@@ -202,14 +202,14 @@ namespace Branelor.Multiwell.GUI.Converter
 
       switch (experiment)
       {
-        case ExperimentDefinitionSettings.enExperiment.SubstanceScreening:
-        case ExperimentDefinitionSettings.enExperiment.CellTypeScreening:
-        case ExperimentDefinitionSettings.enExperiment.TimeDependentEffects:
+        case ExperimentDefinitionSettings.enExperiment.CompoundTesting:
+        case ExperimentDefinitionSettings.enExperiment.CellTesting:
+        case ExperimentDefinitionSettings.enExperiment.TimeEffectTesting:
         case ExperimentDefinitionSettings.enExperiment.Custom:
           return true;
         case ExperimentDefinitionSettings.enExperiment.SimpleRecording:
-        case ExperimentDefinitionSettings.enExperiment.OptoStimulation:
-        case ExperimentDefinitionSettings.enExperiment.Pipetting:
+        case ExperimentDefinitionSettings.enExperiment.LedOnly:
+        case ExperimentDefinitionSettings.enExperiment.PipetOnly:
           return false;
         default:
           throw new ArgumentOutOfRangeException(nameof(experiment), experiment, null);
@@ -238,9 +238,9 @@ namespace Branelor.Multiwell.GUI.Converter
           return "Stimulation: None";
         case ExperimentDefinitionSettings.enStimulation.Electrical:
           return "Stimulation: Electrical";
-        case ExperimentDefinitionSettings.enStimulation.Optogenetical:
+        case ExperimentDefinitionSettings.enStimulation.LED:
           return "Stimulation: LED";
-        case ExperimentDefinitionSettings.enStimulation.ElectricalOptogenetical:
+        case ExperimentDefinitionSettings.enStimulation.Both:
           return "Stimulation: Electrical and LED";
         default:
           throw new ArgumentOutOfRangeException();
@@ -265,9 +265,9 @@ namespace Branelor.Multiwell.GUI.Converter
           return Properties.Resources.Cancel_dis_24;
         case ExperimentDefinitionSettings.enStimulation.Electrical:
           return Properties.Resources.Estim_en_24;
-        case ExperimentDefinitionSettings.enStimulation.Optogenetical:
+        case ExperimentDefinitionSettings.enStimulation.LED:
           return Properties.Resources.OptoStim_en_24;
-        case ExperimentDefinitionSettings.enStimulation.ElectricalOptogenetical:
+        case ExperimentDefinitionSettings.enStimulation.Both:
           return Properties.Resources.ElecOptoStim_en_24;
         default:
           throw new ArgumentOutOfRangeException();
@@ -295,7 +295,7 @@ namespace Branelor.Multiwell.GUI.Converter
           return "Dosing Protocol: Cumulative";
         case ExperimentDefinitionSettings.enDosingProtocol.NonCumulative:
           return "Dosing Protocol: Non-Cumulative";
-        case ExperimentDefinitionSettings.enDosingProtocol.NoDosing:
+        case ExperimentDefinitionSettings.enDosingProtocol.None:
           return "Dosing Protocol: None";
         default:
           throw new ArgumentOutOfRangeException();
@@ -320,7 +320,7 @@ namespace Branelor.Multiwell.GUI.Converter
           return Properties.Resources.Cumulative_en_24;
         case ExperimentDefinitionSettings.enDosingProtocol.NonCumulative:
           return Properties.Resources.Non_Cumulative_en_24;
-        case ExperimentDefinitionSettings.enDosingProtocol.NoDosing:
+        case ExperimentDefinitionSettings.enDosingProtocol.None:
           return Properties.Resources.Cancel_dis_24;
         default:
           throw new ArgumentOutOfRangeException();
@@ -347,7 +347,7 @@ namespace Branelor.Multiwell.GUI.Converter
       {
         case ExperimentDefinitionSettings.enPipetting.Manual:
           return "Pipetting: Manual";
-        case ExperimentDefinitionSettings.enPipetting.XpressMEA:
+        case ExperimentDefinitionSettings.enPipetting.Robot:
           return "Pipetting: MEA Xpress";
         default:
           throw new ArgumentOutOfRangeException();
@@ -366,7 +366,7 @@ namespace Branelor.Multiwell.GUI.Converter
       {
         case ExperimentDefinitionSettings.enPipetting.Manual:
           return Properties.Resources.Manual_pipetting_en_24;
-        case ExperimentDefinitionSettings.enPipetting.XpressMEA:
+        case ExperimentDefinitionSettings.enPipetting.Robot:
           return Properties.Resources.MEA_Xpress_en_24;
         default:
           throw new ArgumentOutOfRangeException();
@@ -435,9 +435,9 @@ namespace Branelor.Multiwell.GUI.Converter
 
       switch (reporting)
       {
-        case ExperimentDefinitionSettings.enReporting.NoReport:
+        case ExperimentDefinitionSettings.enReporting.None:
           return "Reporting: No Report";
-        case ExperimentDefinitionSettings.enReporting.PDFReport:
+        case ExperimentDefinitionSettings.enReporting.Pdf:
           return "Reporting: PDF Report";
         default:
           throw new ArgumentOutOfRangeException();
@@ -457,9 +457,9 @@ namespace Branelor.Multiwell.GUI.Converter
 
       switch (reporting)
       {
-        case ExperimentDefinitionSettings.enReporting.NoReport:
+        case ExperimentDefinitionSettings.enReporting.None:
           return Properties.Resources.Cancel_dis_24;
-        case ExperimentDefinitionSettings.enReporting.PDFReport:
+        case ExperimentDefinitionSettings.enReporting.Pdf:
           return Properties.Resources.PDF_file_en_24;
         default:
           throw new ArgumentOutOfRangeException();

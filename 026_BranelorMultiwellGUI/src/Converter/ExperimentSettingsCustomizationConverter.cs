@@ -26,19 +26,19 @@ namespace Branelor.Multiwell.GUI.Converter
 
       switch (input.Value)
       {
-        case ExperimentDefinitionSettings.enExperiment.SubstanceScreening:
+        case ExperimentDefinitionSettings.enExperiment.CompoundTesting:
           return "Compound Testing";
-        case ExperimentDefinitionSettings.enExperiment.CellTypeScreening:
+        case ExperimentDefinitionSettings.enExperiment.CellTesting:
           return "Cell Type Testing";
-        case ExperimentDefinitionSettings.enExperiment.TimeDependentEffects:
+        case ExperimentDefinitionSettings.enExperiment.TimeEffectTesting:
           return "Time-dependent Effects";
         case ExperimentDefinitionSettings.enExperiment.Custom:
           return "Custom Experiment";
         case ExperimentDefinitionSettings.enExperiment.SimpleRecording:
           return "Simple Recording";
-        case ExperimentDefinitionSettings.enExperiment.OptoStimulation:
+        case ExperimentDefinitionSettings.enExperiment.LedOnly:
           return "Standalone LED Stimulation";
-        case ExperimentDefinitionSettings.enExperiment.Pipetting:
+        case ExperimentDefinitionSettings.enExperiment.PipetOnly:
           return "Standalone Pipetting";
         default:
           throw new ArgumentOutOfRangeException();

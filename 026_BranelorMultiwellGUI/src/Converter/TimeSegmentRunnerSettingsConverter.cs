@@ -20,13 +20,13 @@ namespace Branelor.Multiwell.GUI.Converter
 
       switch (mode)
       {
-        case TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.FullAnalysis:
+        case TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.Full:
           return "Full Analysis";
-        case TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.StartOfAnalysisSegmentOffset:
+        case TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CommonStartSegment:
           return "Analysis Segment Offset (Start)";
-        case TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.EndOfAnalysisSegmentOffset:
+        case TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CommonEndSegment:
           return "Analysis Segment Offset (End)";
-        case TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CustomAnalysis:
+        case TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CustomSegment:
           return "Custom Analysis";
       }
 

@@ -78,11 +78,11 @@ namespace Branelor.Multiwell.GUI.PipetWizard
             {
                 string text = GetPipetteText(pipette);
 
-                if (pipette.Mount == InfoPipettor.enMount.MountLeft)
+                if (pipette.Mount == InfoPipettor.enMount.Left)
                 {
                     buttonCalibrateLeft.Text = text;
                 }
-                else if (pipette.Mount == InfoPipettor.enMount.MountRight)
+                else if (pipette.Mount == InfoPipettor.enMount.Right)
                 {
                     buttonCalibrateRight.Text = text;
                 }
@@ -92,12 +92,12 @@ namespace Branelor.Multiwell.GUI.PipetWizard
             // With a single pipette, the button for the mount that has no pipette is hidden.
             if (pipettes.Count != 2 && pipettes.Count == 1)
             {
-                if (pipettes[0].Mount == InfoPipettor.enMount.MountLeft)
+                if (pipettes[0].Mount == InfoPipettor.enMount.Left)
                 {
                     //Hide right button
                     buttonCalibrateRight.Visible = false;
                 }
-                else if (pipettes[0].Mount == InfoPipettor.enMount.MountRight)
+                else if (pipettes[0].Mount == InfoPipettor.enMount.Right)
                 {
                     //Hide left button
                     buttonCalibrateLeft.Visible = false;
@@ -150,17 +150,17 @@ namespace Branelor.Multiwell.GUI.PipetWizard
 
             // Plate labware leaves the button enabled state as it is. The index check skips the
             // update when the pipette list is empty.
-            if (Labware.Type != InfoLabware.enLabwareType.Plate && SelectedPipetteIndex >= 0 && SelectedPipetteIndex < PossiblePipettes.Count)
+            if (Labware.Type != InfoLabware.enLabwareType.MixPlate && SelectedPipetteIndex >= 0 && SelectedPipetteIndex < PossiblePipettes.Count)
             {
                 foreach (InfoPipette pipette in PossiblePipettes)
                 {
-                    if (pipette.Mount == InfoPipettor.enMount.MountRight)
+                    if (pipette.Mount == InfoPipettor.enMount.Right)
                     {
-                        buttonCalibrateRight.Enabled = pipette.HasTips;
+                        buttonCalibrateRight.Enabled = calibrateAllowed && (pipette.HasTips || Labware.Type == InfoLabware.enLabwareType.TipRack);
                     }
-                    else if (pipette.Mount == InfoPipettor.enMount.MountLeft)
+                    else if (pipette.Mount == InfoPipettor.enMount.Left)
                     {
-                        buttonCalibrateLeft.Enabled = pipette.HasTips;
+                        buttonCalibrateLeft.Enabled = calibrateAllowed && (pipette.HasTips || Labware.Type == InfoLabware.enLabwareType.TipRack);
                     }
                 }
             }
@@ -170,11 +170,11 @@ namespace Branelor.Multiwell.GUI.PipetWizard
         {
             // This marks the button for the currently selected pipette, not necessarily the last
             // one clicked. It throws if the pipette list is empty.
-            if (PossiblePipettes[SelectedPipetteIndex].Mount == InfoPipettor.enMount.MountLeft)
+            if (PossiblePipettes[SelectedPipetteIndex].Mount == InfoPipettor.enMount.Left)
             {
                 buttonCalibrateLeft.Image = calibrated ? Properties.Resources.Check_en_24 : Properties.Resources.Calibrate_en_32;
             }
-            else if (PossiblePipettes[SelectedPipetteIndex].Mount == InfoPipettor.enMount.MountRight)
+            else if (PossiblePipettes[SelectedPipetteIndex].Mount == InfoPipettor.enMount.Right)
             {
                 buttonCalibrateRight.Image = calibrated ? Properties.Resources.Check_en_24 : Properties.Resources.Calibrate_en_32;
             }
@@ -208,9 +208,9 @@ namespace Branelor.Multiwell.GUI.PipetWizard
                 // Only the first pipette on the clicked mount is used to raise the event.
                 for (int i = 0; i < PossiblePipettes.Count; i++)
                 {
-                    if (PossiblePipettes[i].Mount == InfoPipettor.enMount.MountLeft)
+                    if (PossiblePipettes[i].Mount == InfoPipettor.enMount.Left)
                     {
-                        if (Labware.Type == InfoLabware.enLabwareType.Plate)
+                        if (Labware.Type == InfoLabware.enLabwareType.MixPlate)
                         {
                             // Only plate labware moves the selection to the clicked pipette.
                             // SetCalibrationResult later uses that selection to decide which
@@ -226,9 +226,9 @@ namespace Branelor.Multiwell.GUI.PipetWizard
             {
                 for (int i = 0; i < PossiblePipettes.Count; i++)
                 {
-                    if (PossiblePipettes[i].Mount == InfoPipettor.enMount.MountRight)
+                    if (PossiblePipettes[i].Mount == InfoPipettor.enMount.Right)
                     {
-                        if (Labware.Type == InfoLabware.enLabwareType.Plate)
+                        if (Labware.Type == InfoLabware.enLabwareType.MixPlate)
                         {
                             SelectedPipetteIndex = i;
                         }

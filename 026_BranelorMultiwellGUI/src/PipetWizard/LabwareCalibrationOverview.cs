@@ -202,7 +202,7 @@ namespace Branelor.Multiwell.GUI.PipetWizard {
 					return "Tip Rack";
 				case InfoLabware.enLabwareType.MixPlate:
 					return "Mix Plate";
-				case InfoLabware.enLabwareType.CompoundPlate:
+				case InfoLabware.enLabwareType.CompoundHolder:
 					return "Compound Holder";
 				case InfoLabware.enLabwareType.MeaPlate:
 					return "MEA Plate";

@@ -164,7 +164,7 @@ namespace Branelor.Multiwell.GUI.PipetWizard
                         labware_view.SetImage(LabwareView.GetSmallImageTipRack24Well());
                     }
                 }
-                else if (app_item.Value.Type == InfoLabware.enLabwareType.Plate)
+                else if (app_item.Value.Type == InfoLabware.enLabwareType.MixPlate)
                 {
                     flowLayoutPanelLabware.Controls.Add(labware_view);
                     // Plates show their slot key so the user knows where the prep plate goes.

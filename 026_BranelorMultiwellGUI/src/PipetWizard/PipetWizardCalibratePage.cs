@@ -206,7 +206,7 @@ namespace Branelor.Multiwell.GUI.PipetWizard
         {
             HasSuccessfullyFinished = false;
             bool isTipRack = e.Calibration.Labware.Type == InfoLabware.enLabwareType.TipRack;
-            bool isMeaPlate = e.Calibration.Labware.Type == InfoLabware.enLabwareType.MEAPlate;
+            bool isMeaPlate = e.Calibration.Labware.Type == InfoLabware.enLabwareType.MeaPlate;
             // The current pipette must be on the calibration's mount before any handler is read,
             // because the labware handlers below come from the manager's current state.
             if (calibrationManager.CurrentPipetteHandler.Pipette.Mount != e.Calibration.Pipette.Mount)

@@ -47,7 +47,7 @@ namespace Branelor.Multiwell.GUI.PipetWizard {
             // If no calibration has the Central mount, the first entry fills the top row, so
             // pipetteCalibrations must not be empty. The dictionary key is that entry's own mount,
             // not necessarily Central.
-            var calibrationForCentralPipette = pipetteCalibrations.FirstOrDefault(x => x.Pipette.Mount == InfoPipettor.enMount.Central) ?? pipetteCalibrations[0];
+            var calibrationForCentralPipette = pipetteCalibrations.FirstOrDefault(x => x.Pipette.Mount == InfoPipettor.enMount.Left) ?? pipetteCalibrations[0];
 
             var centralPipetteInterface = new PipetteCalibrationInterface();
             centralPipetteInterface.Populate(calibrationForCentralPipette.Pipette, preselected: true);
@@ -59,7 +59,7 @@ namespace Branelor.Multiwell.GUI.PipetWizard {
             if (pipetteCalibrations.Count > 1) {
                 // With two or more calibrations, one must have the Outer mount or First throws.
                 // Only one Outer row is ever added, even for longer lists.
-                var calibrationForOuterPipette = pipetteCalibrations.First(x => x.Pipette.Mount == InfoPipettor.enMount.Outer);
+                var calibrationForOuterPipette = pipetteCalibrations.First(x => x.Pipette.Mount == InfoPipettor.enMount.Right);
                 var outerPipetteInterface = new PipetteCalibrationInterface();
                 outerPipetteInterface.Populate(calibrationForOuterPipette.Pipette, preselected: false);
                 outerPipetteInterface.EvtCalibrate += this.OnPipetteCalibrate;
@@ -91,10 +91,10 @@ namespace Branelor.Multiwell.GUI.PipetWizard {
             // A dictionary of two entries whose finished pipette is Central only unlocks the Outer
             // row. Any other finish, including a single pipette, moves the page on to labware
             // calibration.
-            if (this.pipetteInterfaces.Count == 2 && pipette.Mount == InfoPipettor.enMount.Central) {
+            if (this.pipetteInterfaces.Count == 2 && pipette.Mount == InfoPipettor.enMount.Left) {
 
                     // Enable next calibration
-                    this.pipetteInterfaces[InfoPipettor.enMount.Outer].EnableCalibrate(true);
+                    this.pipetteInterfaces[InfoPipettor.enMount.Right].EnableCalibrate(true);
             } else {
                 this.Controls.Remove(this.tableLayoutPanelOuter);
                 this.Controls.Add(this.labwareOverview);

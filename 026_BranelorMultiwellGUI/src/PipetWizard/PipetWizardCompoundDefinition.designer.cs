@@ -173,7 +173,7 @@ namespace Branelor.Multiwell.GUI.PipetWizard
             canContinue = false;
             HasSuccessfullyFinished = false;
 
-            this.aliases = ExperimentAliasGenerator.GetExperimentAliases(ExperimentDefinitionSettings.enExperiment.None);
+            this.aliases = ExperimentAliasGenerator.GetExperimentAliases(ExperimentDefinitionSettings.enExperiment.CompoundTesting);
         }
 
         private void OnDilutionSeriesChanged(object sender, DilutionSeriesTextBoxControl.DilutionSeriesEventArgs e)
@@ -366,7 +366,7 @@ namespace Branelor.Multiwell.GUI.PipetWizard
             newComp.Color = availableColors[newId];
             newComp.UseDefaultSeries = false;
             newComp.StockConcentration = 10000000000;
-            DilutionSeries singleCompoundSeries = new DilutionSeries(DilutionSeries.ControlLabel, DilutionSeries.enSeriesType.Constant);
+            DilutionSeries singleCompoundSeries = new DilutionSeries(DilutionSeries.ControlLabel, DilutionSeries.enSeriesType.Numeric);
             singleCompoundSeries.Add(newComp.StockConcentration);
             newComp.AddWell(-1, singleCompoundSeries);
             newComp.IsControl = true;
@@ -442,7 +442,7 @@ namespace Branelor.Multiwell.GUI.PipetWizard
         /// </summary>
         CompoundMeta SelectCompoundFromDatabase()
         {
-            using (var dlg = new CompoundSelectionDlg(ExperimentDefinitionSettings.enExperiment.None))
+            using (var dlg = new CompoundSelectionDlg(ExperimentDefinitionSettings.enExperiment.CompoundTesting))
             {
                 dlg.Initialize(settings.CompoundsInDatabase);
                 if (dlg.ShowDialog() == DialogResult.OK)

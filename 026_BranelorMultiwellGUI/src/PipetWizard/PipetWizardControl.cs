@@ -382,13 +382,13 @@ namespace Branelor.Multiwell.GUI.PipetWizard
                             }
                         }
                         ((PipetWizardPrepLabware)this.pages[this.currentPage].Control).ShowUploadStarted();
-                        this.vm.SimulateProtocol("Preparation", this.vm.Settings.PreparationScript, readPlateAllocationFromRobot: true);
+                        this.vm.SimulateProtocol("Preparation", this.vm.Settings.PreparationScript, isPreparation: true);
                     }
                     ((PipetWizardPrepLabware)this.pages[this.currentPage].Control).Populate(this.vm.Settings, this.vm.Plate);
                     break;
                 case enWizardPage.CalibratePrepare:
                     this.calibrationManager.Initialize();
-                    ((PipetWizardCalibratePage)this.pages[this.currentPage].Control).Populate(this.vm.Settings, this.calibrationManager, isPreparation: true);
+                    ((PipetWizardCalibratePage)this.pages[this.currentPage].Control).Populate(this.vm.Settings, this.calibrationManager, isPrep: true);
                     break;
                 case enWizardPage.RunPrepare:
                     ((PipetWizardPreparePage)this.pages[this.currentPage].Control).SetState(
@@ -398,7 +398,7 @@ namespace Branelor.Multiwell.GUI.PipetWizard
                     if (this.lastPage < this.currentPage)
                     {
                         ((PipetWizardAppLabware)this.pages[this.currentPage].Control).ShowUploadStarted();
-                        this.vm.SimulateProtocol("Application", this.vm.Settings.ApplicationScript);
+                        this.vm.SimulateProtocol("Application", this.vm.Settings.ApplicationScript, isPreparation: false);
                     }
                     ((PipetWizardAppLabware)this.pages[this.currentPage].Control).Populate(this.vm.Settings, this.vm.Plate);
                     break;
@@ -807,22 +807,23 @@ namespace Branelor.Multiwell.GUI.PipetWizard
             {
                 switch (state)
                 {
-                    case enProtocolRunState.Stopped:
-                    case enProtocolRunState.ReadyToRun:
-                    case enProtocolRunState.Unknown:
+                    case enProtocolRunState.NotRunning:
+                    case enProtocolRunState.WaitingForStart:
+                    case enProtocolRunState.WaitingForUpload:
                         preparePage.SetState(PipetWizardPreparePage.enPrepareState.NotRunning, doorState, stateMessage);
                         break;
                     case enProtocolRunState.Paused:
+                    case enProtocolRunState.WaitingForInput:
                         preparePage.SetState(PipetWizardPreparePage.enPrepareState.Paused, doorState, stateMessage);
                         break;
                     case enProtocolRunState.Running:
                         preparePage.SetState(PipetWizardPreparePage.enPrepareState.Running, doorState, stateMessage);
                         break;
-                    case enProtocolRunState.Succeeded:
+                    case enProtocolRunState.Finished:
                         preparePage.SetState(PipetWizardPreparePage.enPrepareState.Finished, doorState, stateMessage);
                         preparePage.SetPreparationResult(ResultTuple.CreateOkTuple());
                         break;
-                    case enProtocolRunState.Failed:
+                    case enProtocolRunState.Error:
                         preparePage.SetState(PipetWizardPreparePage.enPrepareState.Error, doorState, stateMessage);
                         preparePage.SetPreparationResult(ResultTuple.CreateFailTuple("Error during preparation: " + stateMessage));
                         break;
@@ -1002,7 +1003,7 @@ namespace Branelor.Multiwell.GUI.PipetWizard
             this.currentPage = enWizardPage.Settings;
             await this.CreateCurrentPage();
             var robotInfo = this.vm.RobotStateCallback?.Invoke();
-            if (!robotInfo.HasValue || robotInfo.Value.Item2 != enBranelorProtocolServerConnectionState.Running)
+            if (!robotInfo.HasValue || robotInfo.Value.Item2 != enBranelorProtocolServerConnectionState.Connected)
             {
                 return;
             }
@@ -1019,7 +1020,7 @@ namespace Branelor.Multiwell.GUI.PipetWizard
                 await Task.Delay(500);
                 robotInfo = this.vm.RobotStateCallback?.Invoke();
                 robotInfoDlg.Populate(robotInfo.Value.Item1, robotInfo.Value.Item3);
-            } while (robotInfo.HasValue && robotInfo.Value.Item2 != enBranelorProtocolServerConnectionState.Running);
+            } while (robotInfo.HasValue && robotInfo.Value.Item2 != enBranelorProtocolServerConnectionState.Connected);
             robotInfoDlg.ShowRestartState(false);
             this.Enabled = true;
             robotInfoDlg.Populate(robotInfo.Value.Item1, robotInfo.Value.Item3);

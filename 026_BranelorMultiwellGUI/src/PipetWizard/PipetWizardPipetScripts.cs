@@ -1,5 +1,4 @@
 using Branelor.Multiwell.Pipet.Commands;
-using Branelor.Multiwell.Pipet.Communication;
 using Branelor.Multiwell.Settings.Pipetting;
 using VelvaVia.Utilities;
 using System;
@@ -137,7 +136,7 @@ namespace Branelor.Multiwell.GUI.PipetWizard
             EvtSavePlates?.Invoke(this, e);
         }
 
-        public void Populate(PipetAutomationSettings set, List<string> editorKeyWords, Xpress.Settings.InfoPlate.enPlateLayout meaPlate, bool doPrepare, bool doApply)
+        public void Populate(PipetAutomationSettings set, List<string> editorKeyWords, GalmeNex.InfoPlate.enPlateLayout meaPlate, bool doPrepare, bool doApply)
         {
             this.settings = set;
             enableApplicationScript = doApply;

@@ -82,7 +82,7 @@ namespace Branelor.Multiwell.GUI.PipetWizard
         /// </summary>
         /// <param name="set">pipet automation settings</param>
         /// <param name="meaPlateLayout">layout of the MEA plate</param>
-        public void Populate( PipetAutomationSettings set, Xpress.Settings.InfoPlate.enPlateLayout meaPlateLayout)
+        public void Populate( PipetAutomationSettings set, GalmeNex.InfoPlate.enPlateLayout meaPlateLayout)
         {
             settings = set;
             // Unhooks and disposes the previous plate controls and empties wellInfos. Without
@@ -210,7 +210,7 @@ $"Total Diluent Volume:\t{totalDiluentVolume}" + " µl"
                 BitmapMultiwellSelection preparationPlateSelection = new BitmapMultiwellSelection();
                 // Mix plates are always drawn with the 6-well layout. Every well gets a details
                 // entry, so any target well on a mix plate can be looked up.
-                InfoPlate mixPlate = new InfoPlate(InfoPlate.enPlateLayout.Wells_6);
+                InfoPlate mixPlate = new InfoPlate(InfoPlate.enPlateLayout.MEA_6Well_60MEA);
                 preparationPlateSelection.Initialize(mixPlate, BitmapMultiwellSelection.enSelectionMode.Single, BitmapMultiwellSelection.enBackgroundDrawMode.GroupColors);
                 preparationPlateSelection.AllowActiveStateChange = false;
                 preparationPlateSelection.Tag = plateID.ToString();

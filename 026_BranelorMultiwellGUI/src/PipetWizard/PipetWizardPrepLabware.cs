@@ -158,7 +158,7 @@ namespace Branelor.Multiwell.GUI.PipetWizard
         // First throws when the allocation holds no compound holder, although the group box title
         // below tolerates its absence through FirstOrDefault.
         this.compounds.Tag = settings.PreparationLabwareAllocation.First(x => x.Value.Type == InfoLabware.enLabwareType.CompoundHolder).Key.ToString();
-        this.compounds.GroupIDUpdater = (state) => state.CompoundID;
+        this.compounds.GroupIDUpdater = (state) => state.groupID;
 
         this.compounds.Dock = DockStyle.Fill;
         // Well states and groups can only be applied once the control has a handle, so they are
@@ -231,7 +231,7 @@ namespace Branelor.Multiwell.GUI.PipetWizard
         LabwareView lvMedium = new LabwareView();
 
         var il = InfoLabware.Create("medium");
-        il.Type = InfoLabware.enLabwareType.Medium;
+        il.Type = InfoLabware.enLabwareType.Reservoir;
 
         // Diluent volumes are summed across every step of every compound; a step with intermediate
         // steps counts only their diluent, not its own. The total is divided by 1000 and rounded

@@ -159,7 +159,7 @@ namespace Branelor.Multiwell.GUI.PipetWizard
 
             if (plate != null)
             {
-                if (plate.PlateLayout == InfoPlate.enPlateLayout.None)
+                if (plate.PlateLayout == InfoPlate.enPlateLayout.Undefined)
                 {
                     // When no layout is chosen yet, the plate-type list is dropped open after a
                     // short delay so the page is shown first.
@@ -190,14 +190,14 @@ namespace Branelor.Multiwell.GUI.PipetWizard
 
         private void InitializeLayoutNames()
         {
-            layoutName.Add(InfoPlate.enPlateLayout.MW288_Testplate, "MW288-Testplate");
-            layoutName.Add(InfoPlate.enPlateLayout.MW300_30G288_V195, "24-Well Plate Glass, 288 electrodes (24W300/30G-288) V.195");
-            layoutName.Add(InfoPlate.enPlateLayout.MW300_30G288_V232, "24-Well Plate Glass, 288 electrodes (24W300/30G-288) V.232");
-            layoutName.Add(InfoPlate.enPlateLayout.MW700_100F288, "24-Well Plate Epoxy, 288 electrodes (24W700/100F-288)");
-            layoutName.Add(InfoPlate.enPlateLayout.MW700_100F288_96W, "96-Well Plate Epoxy, 288 electrodes (96W700/100F-288)");
-            layoutName.Add(InfoPlate.enPlateLayout.MW700_100G288_96W, "96-Well Plate Glass, 288 electrodes (96W700/100G-288)");
-            layoutName.Add(InfoPlate.enPlateLayout.MW400_80F1152_96W, "96-Well Plate Epoxy, 1152 electrodes (96W400/80F-1152)");
-            layoutName.Add(InfoPlate.enPlateLayout.MW300_30G1152_V232, "24-Well Plate Glass, 1152 electrodes (24W300/30G-1152)");
+            layoutName.Add(InfoPlate.enPlateLayout.Dummy, "MW288-Testplate");
+            layoutName.Add(InfoPlate.enPlateLayout.Plate_24W300_30GBA, "24-Well Plate Glass, 288 electrodes (24W300/30G-288) V.195");
+            layoutName.Add(InfoPlate.enPlateLayout.Plate_24W300_30GBB, "24-Well Plate Glass, 288 electrodes (24W300/30G-288) V.232");
+            layoutName.Add(InfoPlate.enPlateLayout.Plate_24W700_100FMA, "24-Well Plate Epoxy, 288 electrodes (24W700/100F-288)");
+            layoutName.Add(InfoPlate.enPlateLayout.Plate_96W700_100FMA, "96-Well Plate Epoxy, 288 electrodes (96W700/100F-288)");
+            layoutName.Add(InfoPlate.enPlateLayout.Plate_96W700_100GMA, "96-Well Plate Glass, 288 electrodes (96W700/100G-288)");
+            layoutName.Add(InfoPlate.enPlateLayout.Plate_96W300_80_1152FMA, "96-Well Plate Epoxy, 1152 electrodes (96W400/80F-1152)");
+            layoutName.Add(InfoPlate.enPlateLayout.Plate_24W300_30_1152GBA, "24-Well Plate Glass, 1152 electrodes (24W300/30G-1152)");
         }
 
         /// <summary>
@@ -227,7 +227,7 @@ namespace Branelor.Multiwell.GUI.PipetWizard
                 return layoutName[name];
             }
 
-            return InfoPlate.enPlateLayout.None;
+            return InfoPlate.enPlateLayout.Undefined;
         }
 
         public void Populate(PipetAutomationSettings settings, InfoPlate.enPlateLayout layout, bool doPrepare, InfoPlate.enPlateLayout insertedPlateLayout)
@@ -248,15 +248,15 @@ namespace Branelor.Multiwell.GUI.PipetWizard
                 // With no layout chosen, a known well count from the settings picks a default: 24
                 // wells gives the V232 glass plate, 96 wells the 1152-electrode V2 plate. Any
                 // other count leaves the layout as None.
-                if (layout == InfoPlate.enPlateLayout.None && settings.MeaPlateWellCount > 0)
+                if (layout == InfoPlate.enPlateLayout.Undefined && settings.MeaPlateWellCount > 0)
                 {
                     if (settings.MeaPlateWellCount == 24)
                     {
-                        layout = InfoPlate.enPlateLayout.MW300_30G288_V232;
+                        layout = InfoPlate.enPlateLayout.Plate_24W300_30GBB;
                     }
                     else if (settings.MeaPlateWellCount == 96)
                     {
-                        layout = InfoPlate.enPlateLayout.MW400_80F1152_96W_V2;
+                        layout = InfoPlate.enPlateLayout.Plate_96W400_80_1152FMB;
                     }
                 }
 
@@ -274,7 +274,7 @@ namespace Branelor.Multiwell.GUI.PipetWizard
 
             // Layouts missing from the fixed name table, such as the 96-well V2 default, get their
             // name from the plate itself and become selectable in the combo box.
-            if (!layoutName.ContainsKey(layout) && layout != InfoPlate.enPlateLayout.None)
+            if (!layoutName.ContainsKey(layout) && layout != InfoPlate.enPlateLayout.Undefined)
             {
                 layoutName.Add(layout, plate.GetLayoutString());
                 toolStripComboBoxPlateTypes.Items.Add(plate.GetLayoutString());
@@ -396,7 +396,7 @@ namespace Branelor.Multiwell.GUI.PipetWizard
             // is shown while no plate layout is chosen, since nothing can be allocated then.
             if (allocationInfo == null)
             {
-                if (plate.PlateLayout != InfoPlate.enPlateLayout.None)
+                if (plate.PlateLayout != InfoPlate.enPlateLayout.Undefined)
                 {
                     MessageBox.Show(settings.CumulativeDilutionSeries
                         ? "Unable to allocate all compounds to wells! Please try reducing the number of compounds or enabling more rows on the MEA plate"
@@ -779,7 +779,7 @@ namespace Branelor.Multiwell.GUI.PipetWizard
         {
             // With no inserted plate known there is nothing to compare against, so no warning is
             // shown.
-            if(layoutInsertedPlate != InfoPlate.enPlateLayout.None)
+            if(layoutInsertedPlate != InfoPlate.enPlateLayout.Undefined)
             {
                 InfoPlate newPlate = new InfoPlate(newLayout);
                 InfoPlate oldPlate = new InfoPlate(layoutInsertedPlate);
@@ -797,7 +797,7 @@ namespace Branelor.Multiwell.GUI.PipetWizard
         /// <param name="newLayout"></param>
         private void CheckWellVolumeForPlateLayout(InfoPlate.enPlateLayout newLayout)
         {
-            if (newLayout == InfoPlate.enPlateLayout.None)
+            if (newLayout == InfoPlate.enPlateLayout.Undefined)
             {
                 return;
             }

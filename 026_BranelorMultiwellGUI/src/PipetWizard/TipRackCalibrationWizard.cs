@@ -92,7 +92,7 @@ namespace Branelor.Multiwell.GUI.PipetWizard
             // Start
             jogControl.Initialize(handler.JogToLabware);
             this.is24WellReady = is24WellReady;
-            UpdateUIForNextStep(LabwareCalibrationStep.enLabwareCalibrationStep.ConfirmStart);
+            UpdateUIForNextStep(LabwareCalibrationStep.enLabwareCalibrationStep.Start);
             labelTitle.Text = "Calibrating " + calibration.Labware.Name + " in Slot " + calibration.Slot;
             Enabled = true;
             // The start confirmation is completed programmatically, so the operator is never asked
@@ -127,7 +127,7 @@ namespace Branelor.Multiwell.GUI.PipetWizard
                     // Redo Positioning works by cancelling the current step, so a false result
                     // from VerifyPositioning with redoPositioning set must continue the loop
                     // instead of being reported as a cancellation.
-                    if (handler.CurrentStepType == LabwareCalibrationStep.enLabwareCalibrationStep.VerifyPositioning && redoPositioning)
+                    if (handler.CurrentStepType == LabwareCalibrationStep.enLabwareCalibrationStep.PickUpTip && redoPositioning)
                     {
                         continue;
                     }
@@ -167,19 +167,19 @@ namespace Branelor.Multiwell.GUI.PipetWizard
         /// </summary>
         private void UpdateUIForNextStep(LabwareCalibrationStep.enLabwareCalibrationStep stepType)
         {
-            buttonRedoPositioning.Visible = stepType == LabwareCalibrationStep.enLabwareCalibrationStep.VerifyPositioning;
+            buttonRedoPositioning.Visible = stepType == LabwareCalibrationStep.enLabwareCalibrationStep.PickUpTip;
             // During PositionPipette, OK confirms the position and triggers the tip pickup, so the
             // label says so.
-            buttonOK.Text = (stepType == LabwareCalibrationStep.enLabwareCalibrationStep.PositionPipette) ? "Pick Up Tip" : "OK";
+            buttonOK.Text = (stepType == LabwareCalibrationStep.enLabwareCalibrationStep.PositionOnLabware) ? "Pick Up Tip" : "OK";
             switch (stepType)
             {
-                case LabwareCalibrationStep.enLabwareCalibrationStep.Idle:
+                case LabwareCalibrationStep.enLabwareCalibrationStep.NotRunning:
                     labelCurrentStepTitle.Text = "Calibration not running";
                     tableLayoutPanelInner.ColumnStyles[0].Width = 0;
                     tableLayoutPanelInner.ColumnStyles[1].Width = 100;
                     pictureBoxStepImage.BackgroundImage = null;
                     break;
-                case LabwareCalibrationStep.enLabwareCalibrationStep.ConfirmStart:
+                case LabwareCalibrationStep.enLabwareCalibrationStep.Start:
                     tableLayoutPanelInner.ColumnStyles[0].Width = 0;
                     tableLayoutPanelInner.ColumnStyles[1].Width = 100;
                     pictureBoxStepImage.BackgroundImage = null;
@@ -196,7 +196,7 @@ namespace Branelor.Multiwell.GUI.PipetWizard
                     }
                     break;
 
-                case LabwareCalibrationStep.enLabwareCalibrationStep.PositionPipette:
+                case LabwareCalibrationStep.enLabwareCalibrationStep.PositionOnLabware:
                     if (handler.Pipette.PipetteType == InfoPipette.enPipetteType.Multi)
                     {
                         labelCurrentStepTitle.Text = "Use the arrow buttons to position the pipette on column 1. The bottom of the pipette channels needs to be centered above the tips and flush with the top of the pipette tip.";
@@ -210,16 +210,16 @@ namespace Branelor.Multiwell.GUI.PipetWizard
                     tableLayoutPanelInner.ColumnStyles[0].Width = 65;
                     tableLayoutPanelInner.ColumnStyles[1].Width = 35;
                     break;
-                case LabwareCalibrationStep.enLabwareCalibrationStep.SaveCalibration:
+                case LabwareCalibrationStep.enLabwareCalibrationStep.SaveOffset:
                     labelCurrentStepTitle.Text = "Press OK to save the calibration.";
                     break;
-                case LabwareCalibrationStep.enLabwareCalibrationStep.VerifyPositioning:
+                case LabwareCalibrationStep.enLabwareCalibrationStep.PickUpTip:
                     labelCurrentStepTitle.Text = "Press OK if the Tip pickup was successful. Otherwise, redo the pipette positioning.";
                     tableLayoutPanelInner.ColumnStyles[0].Width = 0;
                     tableLayoutPanelInner.ColumnStyles[1].Width = 100;
                     pictureBoxStepImage.BackgroundImage = null;
                     break;
-                case LabwareCalibrationStep.enLabwareCalibrationStep.DropOtherTip:
+                case LabwareCalibrationStep.enLabwareCalibrationStep.ReturnOtherTip:
                     if (handler.Pipette.PipetteType == InfoPipette.enPipetteType.Multi)
                     {
                         labelCurrentStepTitle.Text = "Press OK to return the tip from the other pipette to tip rack.";
@@ -229,7 +229,7 @@ namespace Branelor.Multiwell.GUI.PipetWizard
                         labelCurrentStepTitle.Text = "Press OK to return the tips from the other pipette to tip rack.";
                     }
                     break;
-                case LabwareCalibrationStep.enLabwareCalibrationStep.DropTip:
+                case LabwareCalibrationStep.enLabwareCalibrationStep.ReturnTip:
                     if (handler.Pipette.PipetteType == InfoPipette.enPipetteType.Multi)
                     {
                         labelCurrentStepTitle.Text = "Press OK to return the tips to tip rack.";
@@ -239,7 +239,7 @@ namespace Branelor.Multiwell.GUI.PipetWizard
                         labelCurrentStepTitle.Text = "Press OK to return the tip to tip rack.";
                     }
                     break;
-                case LabwareCalibrationStep.enLabwareCalibrationStep.Finished:
+                case LabwareCalibrationStep.enLabwareCalibrationStep.Finish:
                     labelCurrentStepTitle.Text = "Finished calibration";
                     break;
                 default:
@@ -286,7 +286,7 @@ namespace Branelor.Multiwell.GUI.PipetWizard
         /// </summary>
         public bool HandleKeyDown(Keys keys)
         {
-            if (handler?.CurrentStepType == LabwareCalibrationStep.enLabwareCalibrationStep.PositionPipette)
+            if (handler?.CurrentStepType == LabwareCalibrationStep.enLabwareCalibrationStep.PositionOnLabware)
             {
                 return jogControl?.HandleKeyDown(keys) ?? false;
             }
@@ -315,6 +315,6 @@ namespace Branelor.Multiwell.GUI.PipetWizard
         /// <summary>
         /// Starts as not Closed, so the buttons stay disabled until a closed door is reported.
         /// </summary>
-        private enDoorState currentDoorState = enDoorState.Unmountable;
+        private enDoorState currentDoorState = enDoorState.Unknown;
     }
 }

@@ -85,7 +85,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             this.multiwellElectrodeSelection = new MultiwellElectrodeSelection();
             this.multiwellElectrodeSelection.Dock = DockStyle.Fill;
             this.multiwellElectrodeSelection.Enabled = false;
-            this.multiwellElectrodeSelection.MultiSelect = set.StimulationMode == StimulatorSettings.enStimulationMode.Bipolar;
+            this.multiwellElectrodeSelection.MultiSelect = set.StimulationMode == StimulatorSettings.enStimulationMode.Voltage;
             this.PopulateStimulationElectrodes(set, settings.Plate, experimentSettings.Compounds);
             this.tabPageStimulationElectrodes.Controls.Add(this.multiwellElectrodeSelection);
 
@@ -104,11 +104,11 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
                 var hw = new StimulatorHardwareInfo();
                 hw.StimulatorSettings = new GalmeNex.StimulatorSettings(settings.Plate);
                 // The tick, voltage range and current range depend only on whether the data source
-                // is ME6000; every other source gets 20, 10000000 and 1000000.
-                hw.StimulatorSettings.Tick = settings.DataSourceSettings.SelectedDataSource == DataSourceSettings.enDataSource.ME6000 ? 40 : 20;
-                hw.StimulatorSettings.VoltageRange = settings.DataSourceSettings.SelectedDataSource == DataSourceSettings.enDataSource.ME6000 ? 5000000 : 10000000;
-                // An ME6000 source gets a current range of 0.
-                hw.StimulatorSettings.CurrentRange = settings.DataSourceSettings.SelectedDataSource == DataSourceSettings.enDataSource.ME6000 ? 0 : 1000000;
+                // is MultiwellSysavik; every other source gets 20, 10000000 and 1000000.
+                hw.StimulatorSettings.Tick = settings.DataSourceSettings.SelectedDataSource == DataSourceSettings.enDataSource.MultiwellSysavik ? 40 : 20;
+                hw.StimulatorSettings.VoltageRange = settings.DataSourceSettings.SelectedDataSource == DataSourceSettings.enDataSource.MultiwellSysavik ? 5000000 : 10000000;
+                // A MultiwellSysavik source gets a current range of 0.
+                hw.StimulatorSettings.CurrentRange = settings.DataSourceSettings.SelectedDataSource == DataSourceSettings.enDataSource.MultiwellSysavik ? 0 : 1000000;
                 stimulationControls.Initialize(settings.Application, set, hw);
                 stimulationControls.EnableControls(false);
                 this.tabPageStimulusDefinition.Controls.Add(stimulationControls);
@@ -152,9 +152,9 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             this.multiwellElectrodeSelection.Initialize(plat, compounds, BaseMultiwellElectrodeSelection.enElectrodeType.Stimulation);
             this.multiwellElectrodeSelection.SetElectrodeGroup(0, Color.Red, Resources.Multiwell_stimulator_stimulus_posneg_red, "Regular stimulus pattern");
             this.multiwellElectrodeSelection.SetElectrodeGroup(1, Color.LimeGreen, Resources.Multiwell_stimulator_stimulus_negpos_green, "Inverted stimulus pattern (bipolar stimulation)");
-            // Monophasic mode hides the inverted group and puts everything in group 0. MultiSelect
-            // is set only for Bipolar, so group 1 stays visible in every other mode.
-            if (set.StimulationMode == StimulatorSettings.enStimulationMode.Monophasic)
+            // Current mode hides the inverted group and puts everything in group 0. MultiSelect
+            // is set only for Voltage, so group 1 stays visible in every other mode.
+            if (set.StimulationMode == StimulatorSettings.enStimulationMode.Current)
             {
                 this.multiwellElectrodeSelection.SetGroupVisibility(1, false);
                 this.multiwellElectrodeSelection.SetSelectedGroup(0);
@@ -218,7 +218,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
                     {
                         if (!existingComp.WellIDs.Contains(well))
                         {
-                            DilutionSeries series = new DilutionSeries(DilutionSeries.enSeriesType.RegularUnits);
+                            DilutionSeries series = new DilutionSeries(DilutionSeries.enSeriesType.Numeric);
                             series.Copy(comp.WellSeries(well));
                             existingComp.AddWell(well, series);
                         }

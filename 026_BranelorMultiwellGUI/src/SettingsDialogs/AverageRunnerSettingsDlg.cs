@@ -30,9 +30,9 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
 
         private void OnPopulate(object sender, BaseRunnerSettingsViewModel.PopulateEventArgs e)
         {
-            // Populate is shared by all runner dialogs, so only the Average instrument refreshes
+            // Populate is shared by all runner dialogs, so only the Averager instrument refreshes
             // this view.
-            if (e.Instrument == enAnalysisInstrument.Average)
+            if (e.Instrument == enAnalysisInstrument.Averager)
             {
                 this.Populate();
             }

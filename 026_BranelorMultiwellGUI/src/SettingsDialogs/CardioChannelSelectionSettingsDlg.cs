@@ -28,7 +28,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
         /// </summary>
         private void OnPopulate(object sender, BaseRunnerSettingsViewModel.PopulateEventArgs e)
         {
-            if (e.Instrument == enAnalysisInstrument.Cardio)
+            if (e.Instrument == enAnalysisInstrument.ChannelSelector)
             {
                 Populate();
             }

@@ -116,17 +116,17 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
 
             // The warm-up section is shown only when the headstage boots automatically.
             groupBoxWarmupPhase.Visible = automaticHeadstageBoot;
-            // AxonTester shows only start/stop, warm-up and recording; BitterTaste swaps pipetting
+            // SimpleRecording shows only start/stop, warm-up and recording; dosing None swaps pipetting
             // and wash-in for a pause; every other protocol shows pipetting and wash-in with no
             // pause.
-            if (settings.Experiment == ExperimentDefinitionSettings.enExperiment.AxonTester)
+            if (settings.Experiment == ExperimentDefinitionSettings.enExperiment.SimpleRecording)
             {
                 groupBoxAnalysisPhase.Visible = false;
                 groupBoxPipetPhase.Visible = false;
                 groupBoxWashIn.Visible = false;
                 groupBoxPause.Visible = false;
             }
-            else if (settings.DosingProtocol == ExperimentDefinitionSettings.enDosingProtocol.BitterTaste)
+            else if (settings.DosingProtocol == ExperimentDefinitionSettings.enDosingProtocol.None)
             {
                 groupBoxAnalysisPhase.Visible = true;
                 groupBoxPipetPhase.Visible = false;
@@ -196,7 +196,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             //Wash In Phase
 
             comboBoxWashInTimer.Items.Add(ExperimentSettings.enPhaseTimer.Timer);
-            comboBoxWashInTimer.Items.Add(ExperimentSettings.enPhaseTimer.TTL1);
+            comboBoxWashInTimer.Items.Add(ExperimentSettings.enPhaseTimer.DigitalIn);
 
 
             comboBoxWashInDurationUnit.Items.Add(enTimerUnit.s);
@@ -215,8 +215,8 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             // GetPipetPhaseString and UpdatePipetPhase must use the same strings.
             if(showMultiplexPipet)
             {
-                comboBoxPipetPhase.Items.Add(ExperimentSettings.GetPipetPhaseString(ExperimentSettings.enPipetPhase.SinglePulse));
-                comboBoxPipetPhase.Items.Add(ExperimentSettings.GetPipetPhaseString(ExperimentSettings.enPipetPhase.MultiplexPulse));
+                comboBoxPipetPhase.Items.Add(ExperimentSettings.GetPipetPhaseString(ExperimentSettings.enPipetPhase.Common));
+                comboBoxPipetPhase.Items.Add(ExperimentSettings.GetPipetPhaseString(ExperimentSettings.enPipetPhase.PerRegion));
             }
             else
             {
@@ -246,9 +246,9 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             numericUpDownWarmupPhaseDuration.Maximum = 1000;
             numericUpDownWarmupPhaseDuration.Increment = 1;
 
-            // Only Timer and TTL1 are offered for the pause, as for wash-in.
+            // Only Timer and DigitalIn are offered for the pause, as for wash-in.
             comboBoxPauseTimer.Items.Add(ExperimentSettings.enPhaseTimer.Timer);
-            comboBoxPauseTimer.Items.Add(ExperimentSettings.enPhaseTimer.TTL1);
+            comboBoxPauseTimer.Items.Add(ExperimentSettings.enPhaseTimer.DigitalIn);
         }
 
         /// <summary>
@@ -287,7 +287,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             // switched to pass-through after the stop trigger.
             checkBoxDisableAnalysis.Checked = !digitalInSettingsInternal.SwitchMeasurementFilterToPassThroughAfterStopTrigger;
 
-            checkBoxUseAnalysisPhase.Checked = timing.AnalysisInTestPhase == ExperimentSettings.enAnalysisInTestPhase.YesUseStartDuration;
+            checkBoxUseAnalysisPhase.Checked = timing.AnalysisInTestPhase == ExperimentSettings.enAnalysisInTestPhase.Segment;
 
             timeinfo = TimeInfo.GetTimeInfo(timing.TestPhaseAnalysisStart);
             comboBoxAnalysisPhaseStartUnit.SelectedIndex = comboBoxAnalysisPhaseStartUnit.FindStringExact(timeinfo.Unit.ToString());
@@ -347,7 +347,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             initInProgress = true;
 
 
-            checkBoxUseAnalysisPhase.Checked = timing.AnalysisInTestPhase == ExperimentSettings.enAnalysisInTestPhase.YesUseStartDuration;
+            checkBoxUseAnalysisPhase.Checked = timing.AnalysisInTestPhase == ExperimentSettings.enAnalysisInTestPhase.Segment;
 
             // Enum.Parse on the combo text throws if nothing is selected, because the text is then
             // not an enum name.
@@ -370,7 +370,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             initInProgress = true;
 
 
-            checkBoxUseAnalysisPhase.Checked = timing.AnalysisInTestPhase == ExperimentSettings.enAnalysisInTestPhase.YesUseStartDuration;
+            checkBoxUseAnalysisPhase.Checked = timing.AnalysisInTestPhase == ExperimentSettings.enAnalysisInTestPhase.Segment;
 
             enTimerUnit timerUnit = (enTimerUnit)Enum.Parse(typeof(enTimerUnit), comboBoxAnalysisPhaseDurationUnit.Text);
             TimeInfo timeinfo = TimeInfo.GetTimeInfoKeepUnit(timing.TestPhaseAnalysisDuration, timerUnit);
@@ -484,8 +484,8 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             // Experiment
 
             comboBoxExperimentStartStopMode.Enabled = true;
-            // The start/stop bit matters only for the BitPattern trigger source.
-            numericUpDownExperimentStartStopBit.Enabled = digitalInSettingsInternal.ExperimentTriggerSource == DigitalInSettings.enExperimentTriggerSource.BitPattern;
+            // The start/stop bit matters only for the DigitalIn trigger source.
+            numericUpDownExperimentStartStopBit.Enabled = digitalInSettingsInternal.ExperimentTriggerSource == DigitalInSettings.enExperimentTriggerSource.DigitalIn;
             numericUpDownExperimentStartStopBit.SetReadOnly(false);
 
             // Warmup Phase
@@ -537,7 +537,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             labelWashInTimer.Enabled = timing.HasWashInPhase;
             comboBoxWashInTimer.Enabled = timing.HasWashInPhase;
 
-            // Wash-in duration applies only when wash-in runs on Timer; under TTL1 the length
+            // Wash-in duration applies only when wash-in runs on Timer; under DigitalIn the length
             // comes from the trigger, so the duration fields are disabled.
             if (timing.WashInTimer == ExperimentSettings.enPhaseTimer.Timer)
             {
@@ -744,10 +744,10 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
                     previousSelectedTestStartStopModeIndex = comboBoxTestPhaseTimer.SelectedIndex;
                     settingsInternal.CommonPhaseTiming.TestPhaseTimer = (ExperimentSettings.enPhaseTimer)comboBoxTestPhaseTimer.SelectedValue;
                     // The recording trigger source in the digital-in settings is kept in step with
-                    // the phase timer: Digital for DigitalIn, TimerSeq for every other timer.
+                    // the phase timer: DigitalIn for DigitalIn, TimerOrManual for every other timer.
                     digitalInSettingsInternal.RecordingTriggerSource = settingsInternal.CommonPhaseTiming.TestPhaseTimer == ExperimentSettings.enPhaseTimer.DigitalIn
-                        ? DigitalInSettings.enRecordingTriggerSource.Digital
-                        : DigitalInSettings.enRecordingTriggerSource.TimerSeq;
+                        ? DigitalInSettings.enRecordingTriggerSource.DigitalIn
+                        : DigitalInSettings.enRecordingTriggerSource.TimerOrManual;
                     if (settingsInternal.CommonPhaseTiming.TestPhaseTimer == ExperimentSettings.enPhaseTimer.DigitalIn)
                     {
                         // Switching to DigitalIn turns off the analysis window, wash-in and
@@ -917,7 +917,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             }
             // Code added to forward changes to the settings.
 
-            settingsInternal.CommonPhaseTiming.AnalysisInTestPhase = checkBoxUseAnalysisPhase.Checked ? ExperimentSettings.enAnalysisInTestPhase.YesUseStartDuration : ExperimentSettings.enAnalysisInTestPhase.No;
+            settingsInternal.CommonPhaseTiming.AnalysisInTestPhase = checkBoxUseAnalysisPhase.Checked ? ExperimentSettings.enAnalysisInTestPhase.Segment : ExperimentSettings.enAnalysisInTestPhase.Full;
             // The window is adjusted only when it is turned on; turning it off leaves start and
             // duration stored as they were.
             if (checkBoxUseAnalysisPhase.Checked)
@@ -1101,7 +1101,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             }
             // Code added to forward changes to the settings.
 
-            if (digitalOutEnabled && (DigitalInSettings.enExperimentTriggerSource)comboBoxExperimentStartStopMode.SelectedValue == DigitalInSettings.enExperimentTriggerSource.BitPattern)
+            if (digitalOutEnabled && (DigitalInSettings.enExperimentTriggerSource)comboBoxExperimentStartStopMode.SelectedValue == DigitalInSettings.enExperimentTriggerSource.DigitalIn)
             {
                 comboBoxExperimentStartStopMode.SelectedIndex = previousSelectedExperimentStartStopModeIndex;
             }
@@ -1198,7 +1198,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
                 return;
             }
             ComboBoxItem item = (ComboBoxItem)comboBoxExperimentStartStopMode.Items[e.Index];
-            e.Graphics.DrawString(item.DisplayText, e.Font, digitalOutEnabled && (DigitalInSettings.enExperimentTriggerSource)item.Value == DigitalInSettings.enExperimentTriggerSource.BitPattern ? Brushes.Gray : Brushes.Black, e.Bounds);
+            e.Graphics.DrawString(item.DisplayText, e.Font, digitalOutEnabled && (DigitalInSettings.enExperimentTriggerSource)item.Value == DigitalInSettings.enExperimentTriggerSource.DigitalIn ? Brushes.Gray : Brushes.Black, e.Bounds);
         }
 
         private void comboBoxTestPhaseTimer_DrawItem(object sender, DrawItemEventArgs e)

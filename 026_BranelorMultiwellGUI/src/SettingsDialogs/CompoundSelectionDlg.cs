@@ -80,11 +80,11 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
       // Index 3 is the dilution series column, by the AddRange order in InitializeComponent.
       dataGridViewCompounds.Columns[3].HeaderText = aliases.SeriesPlural;
       toolTip1.SetToolTip(buttonDelete, "Delete " + aliases.Compound + " from Database");
-      if (experiment == ExperimentDefinitionSettings.enExperiment.Compound)
+      if (experiment == ExperimentDefinitionSettings.enExperiment.CompoundTesting)
       {
         buttonDelete.BackgroundImage = Resources.Multiwell_delete_compound;
       }
-      else if (experiment == ExperimentDefinitionSettings.enExperiment.CellBased)
+      else if (experiment == ExperimentDefinitionSettings.enExperiment.CellTesting)
       {
         buttonDelete.BackgroundImage = Resources.Delete_cells_en_32;
       }

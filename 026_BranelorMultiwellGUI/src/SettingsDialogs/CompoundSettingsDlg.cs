@@ -82,7 +82,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             toolTip.SetToolTip(buttonDeleteCompound, "Delete currently selected " + aliases.Compound);
             toolTip.SetToolTip(buttonDeleteAllCompounds, "Delete all " + aliases.Compound + "s");
             toolTip.SetToolTip(buttonClearAllocation, "Clear allocation for all " + aliases.Compound + "s");
-            if (experiment == enExperiment.CellLine2DAssay)
+            if (experiment == enExperiment.CompoundTesting)
             {
                 buttonNewCompound.Image = global::Branelor.Multiwell.GUI.Properties.Resources.Multiwell_add_compound;
                 buttonDeleteCompound.Image = global::Branelor.Multiwell.GUI.Properties.Resources.Multiwell_delete_compound;
@@ -90,7 +90,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
                 buttonLoadCompound.Image = global::Branelor.Multiwell.GUI.Properties.Resources.Multiwell_compounds_load;
                 buttonSaveCompound.Image = global::Branelor.Multiwell.GUI.Properties.Resources.Multiwell_compounds_save;
             }
-            else if (experiment == enExperiment.SphereAssay)
+            else if (experiment == enExperiment.CellTesting)
             {
                 buttonNewCompound.Image = global::Branelor.Multiwell.GUI.Properties.Resources.Add_cells_en_32;
                 buttonDeleteCompound.Image = global::Branelor.Multiwell.GUI.Properties.Resources.Delete_cells_en_32;

@@ -50,12 +50,12 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
 
             switch (experiment)
             {
-                case ExperimentDefinitionSettings.enExperiment.Pharma:
+                case ExperimentDefinitionSettings.enExperiment.CompoundTesting:
                     buttonNewCompound.Image = Properties.Resources.Multiwell_add_compound;
                     buttonDeleteCompound.Image = Properties.Resources.Multiwell_delete_compound;
                     buttonDeleteAllCompounds.Image = Properties.Resources.Multiwell_delete_all_compounds;
                     break;
-                case ExperimentDefinitionSettings.enExperiment.Neuro:
+                case ExperimentDefinitionSettings.enExperiment.CellTesting:
                     buttonNewCompound.Image = Properties.Resources.Add_cells_en_32;
                     buttonDeleteCompound.Image = Properties.Resources.Delete_cells_en_32;
                     buttonDeleteAllCompounds.Image = Properties.Resources.Clear_cells_en_32;
@@ -115,7 +115,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
 
                     if (series.Count == 0)
                     {
-                        series = new DilutionSeries(DilutionSeries.ControlLabel, DilutionSeries.enSeriesType.Control);
+                        series = new DilutionSeries(DilutionSeries.ControlLabel, DilutionSeries.enSeriesType.Labelled);
                     }
 
                     configurator.StoreTemporaryDilutionSeriesForCompound(compound, series);
@@ -168,7 +168,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
                 }
 
                 compound.Color = availableColors[colorID];
-                configurator.SetAllWellSeriesForCompound(compound, new DilutionSeries(DilutionSeries.ControlLabel, DilutionSeries.enSeriesType.Control));
+                configurator.SetAllWellSeriesForCompound(compound, new DilutionSeries(DilutionSeries.ControlLabel, DilutionSeries.enSeriesType.Labelled));
 
                 // The compound only keeps following the default series when its series equals the
                 // default and the series are cumulative.
@@ -390,7 +390,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             compoundButtons.Add(newCompound.InternalCompoundID, button);
             compoundColorIDs.Add(newCompound.InternalCompoundID, colorID);
 
-            configurator.SetAllWellSeriesForCompound(newCompound, new DilutionSeries(DilutionSeries.ControlLabel, DilutionSeries.enSeriesType.Control));
+            configurator.SetAllWellSeriesForCompound(newCompound, new DilutionSeries(DilutionSeries.ControlLabel, DilutionSeries.enSeriesType.Labelled));
         }
 
 		/// <summary>

@@ -122,7 +122,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             // Wells already used elsewhere are skipped even if the panel reports them, and each
             // kept well gets its own single-dose series.
             if (this.unassignedWells.Contains(well))
-              Compound.AddWell(well, new DilutionSeries(DilutionSeries.enSeriesType.SingleDose));
+              Compound.AddWell(well, new DilutionSeries(DilutionSeries.enSeriesType.Labelled));
           }
         }
       }

@@ -246,14 +246,14 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             }
 
             // Power state at startup (only relevant for Plates, hide hint otherwise)
-            cbWakeUpModeEnabled.Visible = (externalSettings.SelectedDataSource == enDataSource.M1);
+            cbWakeUpModeEnabled.Visible = (externalSettings.SelectedDataSource == enDataSource.MultiwellSysavik);
             // The checkbox is inverted. Checked means wake-up mode, which is sent as a power state
             // at startup of false.
             cbWakeUpModeEnabled.Checked = !powerStateAtStartup;
 
             // Plate movement offset
             // Only for MEA2100-Plates
-            groupBoxPlateOffset.Visible = (externalSettings.SelectedDataSource == enDataSource.M60Hw);
+            groupBoxPlateOffset.Visible = (externalSettings.SelectedDataSource == enDataSource.MultiwellMEA);
             nudMovementOffset.SafeSetValue(externalSettings.PlateMovementOffset);
         }
 
@@ -378,12 +378,12 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
 
         private void OnHpPermanentClick(object sender, EventArgs e)
         {
-            SignalFilterPermanent(enFilterBand.HighPass);
+            SignalFilterPermanent(enFilterBand.Highpass);
         }
 
         private void OnLpPermanentClick(object sender, EventArgs e)
         {
-            SignalFilterPermanent(enFilterBand.LowPass);
+            SignalFilterPermanent(enFilterBand.Lowpass);
         }
 
         private void SignalFilterPermanent(enFilterBand band)

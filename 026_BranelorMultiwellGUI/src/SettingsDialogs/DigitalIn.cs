@@ -47,9 +47,9 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
 
         public void Populate()
         {
-            // Only the trigger source is shown here: Checked maps to PIC7_2 and any other source
+            // Only the trigger source is shown here: Checked maps to DigitalIn and any other source
             // shows as Unchecked, so a third enum value is lost on a round trip through ReadOut.
-            checkBoxExperiment.CheckState = externalSettings.ExperimentTriggerSource == DigitalInSettings.enExperimentTriggerSource.PIC7_2 ? CheckState.Checked : CheckState.Unchecked;
+            checkBoxExperiment.CheckState = externalSettings.ExperimentTriggerSource == DigitalInSettings.enExperimentTriggerSource.DigitalIn ? CheckState.Checked : CheckState.Unchecked;
         }
 
         /// <summary>
@@ -57,7 +57,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
         /// </summary>
         public void ReadOut()
         {
-            externalSettings.ExperimentTriggerSource = checkBoxExperiment.CheckState == CheckState.Checked ? DigitalInSettings.enExperimentTriggerSource.PIC7_2 : DigitalInSettings.enExperimentTriggerSource.Video_Sync;
+            externalSettings.ExperimentTriggerSource = checkBoxExperiment.CheckState == CheckState.Checked ? DigitalInSettings.enExperimentTriggerSource.DigitalIn : DigitalInSettings.enExperimentTriggerSource.Manual;
         }
 
         #region Events

@@ -53,25 +53,25 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
 
         public void Populate()
         {
-            this.checkBoxExperiment.CheckState = this.externalSettings.DigitalOutInfos[enDigitalOutSource.enExperiment].Enabled ? CheckState.Checked : CheckState.Unchecked;
+            this.checkBoxExperiment.CheckState = this.externalSettings.DigitalOutInfos[enDigitalOutSource.Experiment].Enabled ? CheckState.Checked : CheckState.Unchecked;
             // Stored bits are zero-based and the spinners show one-based, so stored bit 0 shows as
             // 1. The spinner range is 1 to 16, so a stored bit outside 0 to 15 throws here.
-            this.numericUpDownExperimentStartBit.Value = this.externalSettings.DigitalOutInfos[enDigitalOutSource.enExperiment].Bit + 1;
-            this.checkBoxTestControl.CheckState = this.externalSettings.DigitalOutInfos[enDigitalOutSource.enTestControl].Enabled ? CheckState.Checked : CheckState.Unchecked;
-            this.numericUpDownTestControlStartBit.Value = this.externalSettings.DigitalOutInfos[enDigitalOutSource.enTestControl].Bit + 1;
-            this.checkBoxStimulationPulse.CheckState = this.externalSettings.DigitalOutInfos[enDigitalOutSource.enStimulationPulse].Enabled ? CheckState.Checked : CheckState.Unchecked;
-            this.numericUpDownStimulationPulseStartBit.Value = this.externalSettings.DigitalOutInfos[enDigitalOutSource.enStimulationPulse].Bit + 1;
+            this.numericUpDownExperimentStartBit.Value = this.externalSettings.DigitalOutInfos[enDigitalOutSource.Experiment].Bit + 1;
+            this.checkBoxTestControl.CheckState = this.externalSettings.DigitalOutInfos[enDigitalOutSource.TestControl].Enabled ? CheckState.Checked : CheckState.Unchecked;
+            this.numericUpDownTestControlStartBit.Value = this.externalSettings.DigitalOutInfos[enDigitalOutSource.TestControl].Bit + 1;
+            this.checkBoxStimulationPulse.CheckState = this.externalSettings.DigitalOutInfos[enDigitalOutSource.StimulationPulse].Enabled ? CheckState.Checked : CheckState.Unchecked;
+            this.numericUpDownStimulationPulseStartBit.Value = this.externalSettings.DigitalOutInfos[enDigitalOutSource.StimulationPulse].Bit + 1;
         }
 
         public void ReadOut()
         {
-            this.externalSettings.DigitalOutInfos[enDigitalOutSource.enExperiment].Enabled = this.checkBoxExperiment.CheckState == CheckState.Checked;
+            this.externalSettings.DigitalOutInfos[enDigitalOutSource.Experiment].Enabled = this.checkBoxExperiment.CheckState == CheckState.Checked;
             // Converts back to zero-based: a displayed 16 is stored as 15.
-            this.externalSettings.DigitalOutInfos[enDigitalOutSource.enExperiment].Bit = (int)this.numericUpDownExperimentStartBit.Value - 1;
-            this.externalSettings.DigitalOutInfos[enDigitalOutSource.enTestControl].Enabled = this.checkBoxTestControl.CheckState == CheckState.Checked;
-            this.externalSettings.DigitalOutInfos[enDigitalOutSource.enTestControl].Bit = (int)this.numericUpDownTestControlStartBit.Value - 1;
-            this.externalSettings.DigitalOutInfos[enDigitalOutSource.enStimulationPulse].Enabled = this.checkBoxStimulationPulse.CheckState == CheckState.Checked;
-            this.externalSettings.DigitalOutInfos[enDigitalOutSource.enStimulationPulse].Bit = (int)this.numericUpDownStimulationPulseStartBit.Value - 1;
+            this.externalSettings.DigitalOutInfos[enDigitalOutSource.Experiment].Bit = (int)this.numericUpDownExperimentStartBit.Value - 1;
+            this.externalSettings.DigitalOutInfos[enDigitalOutSource.TestControl].Enabled = this.checkBoxTestControl.CheckState == CheckState.Checked;
+            this.externalSettings.DigitalOutInfos[enDigitalOutSource.TestControl].Bit = (int)this.numericUpDownTestControlStartBit.Value - 1;
+            this.externalSettings.DigitalOutInfos[enDigitalOutSource.StimulationPulse].Enabled = this.checkBoxStimulationPulse.CheckState == CheckState.Checked;
+            this.externalSettings.DigitalOutInfos[enDigitalOutSource.StimulationPulse].Bit = (int)this.numericUpDownStimulationPulseStartBit.Value - 1;
         }
 
         private void numericUpDown_KeyPress(object sender, KeyPressEventArgs e)

@@ -31,7 +31,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             this.dilutionSeriesTextBox.Control.Dock = DockStyle.Fill;
             this.tableLayoutPanel2.Controls.Add(this.dilutionSeriesTextBox.Control, 1, 1);
             // The caller's series is copied so that Cancel leaves it untouched.
-            this.DilutionSeries = new DilutionSeries(DilutionSeries.enSeriesType.enFinalConcentration);
+            this.DilutionSeries = new DilutionSeries(DilutionSeries.enSeriesType.Numeric);
             this.DilutionSeries.Copy(series);
             // Setting Checked can raise the changed handler, which loads the default series into
             // the text box; the caller's series is shown afterwards regardless.

@@ -57,15 +57,15 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
         /// </summary>
         private void CopyParameters(ExperimentSettings copyFrom, ExperimentSettings copyTo)
         {
-            copyTo.TestPhaseRecordingDuration = copyFrom.TestPhaseRecordingDuration;
-            copyTo.TestPhaseTimer = copyFrom.TestPhaseTimer;
-            copyTo.TestPhaseAnalysisStart = copyFrom.TestPhaseAnalysisStart;
-            copyTo.TestPhaseAnalysisDuration = copyFrom.TestPhaseAnalysisDuration;
-            copyTo.AnalysisInTestPhase = copyFrom.AnalysisInTestPhase;
-            copyTo.WashInDuration = copyFrom.WashInDuration;
-            copyTo.WashInDurationTimer = copyFrom.WashInDurationTimer;
-            copyTo.WashInPhase = copyFrom.WashInPhase;
-            copyTo.PipetPhase = copyFrom.PipetPhase;
+            copyTo.CommonPhaseTiming.TestPhaseRecordingDuration = copyFrom.CommonPhaseTiming.TestPhaseRecordingDuration;
+            copyTo.CommonPhaseTiming.TestPhaseTimer = copyFrom.CommonPhaseTiming.TestPhaseTimer;
+            copyTo.CommonPhaseTiming.TestPhaseAnalysisStart = copyFrom.CommonPhaseTiming.TestPhaseAnalysisStart;
+            copyTo.CommonPhaseTiming.TestPhaseAnalysisDuration = copyFrom.CommonPhaseTiming.TestPhaseAnalysisDuration;
+            copyTo.CommonPhaseTiming.AnalysisInTestPhase = copyFrom.CommonPhaseTiming.AnalysisInTestPhase;
+            copyTo.CommonPhaseTiming.WashInDuration = copyFrom.CommonPhaseTiming.WashInDuration;
+            copyTo.CommonPhaseTiming.WashInTimer = copyFrom.CommonPhaseTiming.WashInTimer;
+            copyTo.CommonPhaseTiming.HasWashInPhase = copyFrom.CommonPhaseTiming.HasWashInPhase;
+            copyTo.CommonPhaseTiming.PipetPhase = copyFrom.CommonPhaseTiming.PipetPhase;
         }
 
         void InitializeControls()
@@ -116,28 +116,28 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             // change handlers. Those handlers would write back into the settings and could call
             // Populate again.
             initInProgress = true;
-            this.comboBoxTestPhaseTimer.SelectedIndex = this.comboBoxTestPhaseTimer.FindStringExact(settingsInternal.TestPhaseTimer.ToString());
-            TimeInfo timeInformation = GetTimeInfo(settingsInternal.TestPhaseRecordingDuration);
+            this.comboBoxTestPhaseTimer.SelectedIndex = this.comboBoxTestPhaseTimer.FindStringExact(settingsInternal.CommonPhaseTiming.TestPhaseTimer.ToString());
+            TimeInfo timeInformation = GetTimeInfo(settingsInternal.CommonPhaseTiming.TestPhaseRecordingDuration);
             this.comboBoxTestPhaseDurationUnit.SelectedIndex = this.comboBoxTestPhaseDurationUnit.FindStringExact(timeInformation.Unit.ToString());
             SetNudValueSafe(numericUpDownTestPhaseDuration, timeInformation.Time);
 
-            this.checkBoxUseAnalysisPhase.Checked = settingsInternal.AnalysisInTestPhase == ExperimentSettings.enAnalysisInTestPhase.Yes;
-            timeInformation = GetTimeInfo(settingsInternal.TestPhaseAnalysisStart);
+            this.checkBoxUseAnalysisPhase.Checked = settingsInternal.CommonPhaseTiming.AnalysisInTestPhase == ExperimentSettings.enAnalysisInTestPhase.Segment;
+            timeInformation = GetTimeInfo(settingsInternal.CommonPhaseTiming.TestPhaseAnalysisStart);
             this.comboBoxAnalysisPhaseStartUnit.SelectedIndex = this.comboBoxAnalysisPhaseStartUnit.FindStringExact(timeInformation.Unit.ToString());
             SetNudValueSafe(this.nudAnalysisPhaseStart, timeInformation.Time);
-            timeInformation = GetTimeInfo(settingsInternal.TestPhaseAnalysisDuration);
+            timeInformation = GetTimeInfo(settingsInternal.CommonPhaseTiming.TestPhaseAnalysisDuration);
             this.comboBoxAnalysisPhaseDurationUnit.SelectedIndex = this.comboBoxAnalysisPhaseDurationUnit.FindStringExact(timeInformation.Unit.ToString());
             SetNudValueSafe(this.nudAnalysisPhaseDuration, (long)timeInformation.Time);
 
-            this.checkBoxWashIn.Checked = settingsInternal.WashInPhase;
-            this.comboBoxWashInTimer.SelectedIndex = this.comboBoxTestPhaseTimer.FindStringExact(settingsInternal.WashInDurationTimer.ToString());
-            timeInformation = GetTimeInfo(settingsInternal.WashInDuration);
+            this.checkBoxWashIn.Checked = settingsInternal.CommonPhaseTiming.HasWashInPhase;
+            this.comboBoxWashInTimer.SelectedIndex = this.comboBoxTestPhaseTimer.FindStringExact(settingsInternal.CommonPhaseTiming.WashInTimer.ToString());
+            timeInformation = GetTimeInfo(settingsInternal.CommonPhaseTiming.WashInDuration);
             this.comboBoxWashInDurationUnit.SelectedIndex = this.comboBoxWashInDurationUnit.FindStringExact(timeInformation.Unit.ToString());
             SetNudValueSafe(numericUpDownWashInDuration, timeInformation.Time);
 
             // FindString matches by prefix. The two entries have no common prefix, so each text
             // finds only its own item.
-            comboBoxPipetPhase.SelectedIndex = comboBoxPipetPhase.FindString(GetPipetPhaseString(settingsInternal.PipetPhase));
+            comboBoxPipetPhase.SelectedIndex = comboBoxPipetPhase.FindString(GetPipetPhaseString(settingsInternal.CommonPhaseTiming.PipetPhase));
             initInProgress = false;
         }
 
@@ -204,11 +204,11 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             // Raises the guard so the control updates below don't fire handlers that would clamp
             // again.
             initInProgress = true;
-            this.checkBoxUseAnalysisPhase.Checked = settingsInternal.AnalysisInTestPhase == ExperimentSettings.enAnalysisInTestPhase.Yes;
+            this.checkBoxUseAnalysisPhase.Checked = settingsInternal.CommonPhaseTiming.AnalysisInTestPhase == ExperimentSettings.enAnalysisInTestPhase.Segment;
             var comboBoxUnit = (enTimerUnit)Enum.Parse(typeof(enTimerUnit), this.comboBoxAnalysisPhaseStartUnit.Text);
-            var timeInformation = GetTimeInfoKeepUnit(settingsInternal.TestPhaseAnalysisStart, comboBoxUnit);
+            var timeInformation = GetTimeInfoKeepUnit(settingsInternal.CommonPhaseTiming.TestPhaseAnalysisStart, comboBoxUnit);
             SetNudValueSafe(this.nudAnalysisPhaseStart, timeInformation.Time);
-            timeInformation = GetTimeInfo(settingsInternal.TestPhaseAnalysisDuration);
+            timeInformation = GetTimeInfo(settingsInternal.CommonPhaseTiming.TestPhaseAnalysisDuration);
             this.comboBoxAnalysisPhaseDurationUnit.SelectedIndex = this.comboBoxAnalysisPhaseDurationUnit.FindStringExact(timeInformation.Unit.ToString());
             SetNudValueSafe(this.nudAnalysisPhaseDuration, timeInformation.Time);
             initInProgress = false;
@@ -221,11 +221,11 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
         private void PopulateAnalysisAdjustStartUnit()
         {
             initInProgress = true;
-            this.checkBoxUseAnalysisPhase.Checked = settingsInternal.AnalysisInTestPhase == ExperimentSettings.enAnalysisInTestPhase.Yes;
+            this.checkBoxUseAnalysisPhase.Checked = settingsInternal.CommonPhaseTiming.AnalysisInTestPhase == ExperimentSettings.enAnalysisInTestPhase.Segment;
             var comboBoxUnit = (enTimerUnit)Enum.Parse(typeof(enTimerUnit), this.comboBoxAnalysisPhaseDurationUnit.Text);
-            var timeInformation = GetTimeInfoKeepUnit(settingsInternal.TestPhaseAnalysisDuration, comboBoxUnit);
+            var timeInformation = GetTimeInfoKeepUnit(settingsInternal.CommonPhaseTiming.TestPhaseAnalysisDuration, comboBoxUnit);
             SetNudValueSafe(this.nudAnalysisPhaseDuration, timeInformation.Time);
-            timeInformation = GetTimeInfo(settingsInternal.TestPhaseAnalysisStart);
+            timeInformation = GetTimeInfo(settingsInternal.CommonPhaseTiming.TestPhaseAnalysisStart);
             this.comboBoxAnalysisPhaseStartUnit.SelectedIndex = this.comboBoxAnalysisPhaseStartUnit.FindStringExact(timeInformation.Unit.ToString());
             SetNudValueSafe(this.nudAnalysisPhaseStart, timeInformation.Time);
             initInProgress = false;
@@ -301,9 +301,9 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
         private void EnableControlsInternal()
         {
             // The recording duration can only be edited when the phase is timer-controlled.
-            this.labelTestPhaseDuration.Enabled = settingsInternal.TestPhaseTimer == ExperimentSettings.enPhaseTimer.Timer;
-            this.numericUpDownTestPhaseDuration.Enabled = settingsInternal.TestPhaseTimer == ExperimentSettings.enPhaseTimer.Timer;
-            this.comboBoxTestPhaseDurationUnit.Enabled = settingsInternal.TestPhaseTimer == ExperimentSettings.enPhaseTimer.Timer;
+            this.labelTestPhaseDuration.Enabled = settingsInternal.CommonPhaseTiming.TestPhaseTimer == ExperimentSettings.enPhaseTimer.Timer;
+            this.numericUpDownTestPhaseDuration.Enabled = settingsInternal.CommonPhaseTiming.TestPhaseTimer == ExperimentSettings.enPhaseTimer.Timer;
+            this.comboBoxTestPhaseDurationUnit.Enabled = settingsInternal.CommonPhaseTiming.TestPhaseTimer == ExperimentSettings.enPhaseTimer.Timer;
 
             this.checkBoxUseAnalysisPhase.Enabled = true;
             this.labelAnalysisPhaseStart.Enabled = this.checkBoxUseAnalysisPhase.Checked;
@@ -314,15 +314,15 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             this.comboBoxAnalysisPhaseDurationUnit.Enabled = this.checkBoxUseAnalysisPhase.Checked;
 
             this.checkBoxWashIn.Enabled = true;
-            this.labelWashInTimer.Enabled = settingsInternal.WashInPhase;
-            this.comboBoxWashInTimer.Enabled = settingsInternal.WashInPhase;
+            this.labelWashInTimer.Enabled = settingsInternal.CommonPhaseTiming.HasWashInPhase;
+            this.comboBoxWashInTimer.Enabled = settingsInternal.CommonPhaseTiming.HasWashInPhase;
             // The wash-in duration is editable only when the wash-in phase is used and is
             // timer-controlled.
-            if (settingsInternal.WashInDurationTimer == ExperimentSettings.enPhaseTimer.Timer)
+            if (settingsInternal.CommonPhaseTiming.WashInTimer == ExperimentSettings.enPhaseTimer.Timer)
             {
-                this.labelWashInDuration.Enabled = settingsInternal.WashInPhase;
-                this.numericUpDownWashInDuration.Enabled = settingsInternal.WashInPhase;
-                this.comboBoxWashInDurationUnit.Enabled = settingsInternal.WashInPhase;
+                this.labelWashInDuration.Enabled = settingsInternal.CommonPhaseTiming.HasWashInPhase;
+                this.numericUpDownWashInDuration.Enabled = settingsInternal.CommonPhaseTiming.HasWashInPhase;
+                this.comboBoxWashInDurationUnit.Enabled = settingsInternal.CommonPhaseTiming.HasWashInPhase;
             }
             else
             {
@@ -342,7 +342,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             {
                 return;
             }
-            settingsInternal.WashInPhase = checkBoxWashIn.Checked;
+            settingsInternal.CommonPhaseTiming.HasWashInPhase = checkBoxWashIn.Checked;
             EnableControls(enabled);
         }
 
@@ -358,7 +358,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             try
             {
                 var comboBoxValue = (ExperimentSettings.enPhaseTimer)Enum.Parse(typeof(ExperimentSettings.enPhaseTimer), this.comboBoxWashInTimer.SelectedItem.ToString());
-                settingsInternal.WashInDurationTimer = comboBoxValue;
+                settingsInternal.CommonPhaseTiming.WashInTimer = comboBoxValue;
                 EnableControls(enabled);
             }
             catch (Exception)
@@ -375,7 +375,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             try
             {
                 var pipetPhase = GetPipetPhase(comboBoxPipetPhase.SelectedItem.ToString());
-                settingsInternal.PipetPhase = pipetPhase;
+                settingsInternal.CommonPhaseTiming.PipetPhase = pipetPhase;
             }
             catch (Exception)
             {
@@ -411,13 +411,13 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
                     case enTimerUnit.s:
                         // Stores microseconds: 2 min is 2 × 60 × 1,000,000 = 120,000,000 µs. Even
                         // 1000 h, which is 3.6e12 µs, fits in a long.
-                        settingsInternal.WashInDuration = value * 1000000;
+                        settingsInternal.CommonPhaseTiming.WashInDuration = value * 1000000;
                         break;
                     case enTimerUnit.min:
-                        settingsInternal.WashInDuration = value * 60 * 1000000;
+                        settingsInternal.CommonPhaseTiming.WashInDuration = value * 60 * 1000000;
                         break;
                     case enTimerUnit.h:
-                        settingsInternal.WashInDuration = value * 3600 * 1000000;
+                        settingsInternal.CommonPhaseTiming.WashInDuration = value * 3600 * 1000000;
                         break;
                     default:
                         break;
@@ -436,7 +436,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             try
             {
                 var comboBoxValue = (ExperimentSettings.enPhaseTimer)Enum.Parse(typeof(ExperimentSettings.enPhaseTimer), this.comboBoxTestPhaseTimer.SelectedItem.ToString());
-                settingsInternal.TestPhaseTimer = comboBoxValue;
+                settingsInternal.CommonPhaseTiming.TestPhaseTimer = comboBoxValue;
                 EnableControls(enabled);
               }
             catch (Exception)
@@ -474,13 +474,13 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
                 switch (comboBoxValue)
                 {
                     case enTimerUnit.s:
-                        settingsInternal.TestPhaseRecordingDuration = value * 1000000;
+                        settingsInternal.CommonPhaseTiming.TestPhaseRecordingDuration = value * 1000000;
                         break;
                     case enTimerUnit.min:
-                        settingsInternal.TestPhaseRecordingDuration = value * 60 * 1000000;
+                        settingsInternal.CommonPhaseTiming.TestPhaseRecordingDuration = value * 60 * 1000000;
                         break;
                     case enTimerUnit.h:
-                        settingsInternal.TestPhaseRecordingDuration = value * 3600 * 1000000;
+                        settingsInternal.CommonPhaseTiming.TestPhaseRecordingDuration = value * 3600 * 1000000;
                         break;
                     default:
                         break;
@@ -541,13 +541,13 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
                 switch (comboBoxValue)
                 {
                     case enTimerUnit.s:
-                        settingsInternal.TestPhaseAnalysisStart = value * 1000000;
+                        settingsInternal.CommonPhaseTiming.TestPhaseAnalysisStart = value * 1000000;
                         break;
                     case enTimerUnit.min:
-                        settingsInternal.TestPhaseAnalysisStart = value * 60 * 1000000;
+                        settingsInternal.CommonPhaseTiming.TestPhaseAnalysisStart = value * 60 * 1000000;
                         break;
                     case enTimerUnit.h:
-                        settingsInternal.TestPhaseAnalysisStart = value * 3600 * 1000000;
+                        settingsInternal.CommonPhaseTiming.TestPhaseAnalysisStart = value * 3600 * 1000000;
                         break;
                     default:
                         break;
@@ -563,9 +563,9 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
         /// </summary>
         private bool AnalysisPhaseExceedsTestPhase()
         {
-            return settingsInternal.AnalysisInTestPhase == ExperimentSettings.enAnalysisInTestPhase.Yes &&
-                   settingsInternal.TestPhaseTimer == ExperimentSettings.enPhaseTimer.Timer &&
-                   settingsInternal.TestPhaseAnalysisStart + settingsInternal.TestPhaseAnalysisDuration > settingsInternal.TestPhaseRecordingDuration;
+            return settingsInternal.CommonPhaseTiming.AnalysisInTestPhase == ExperimentSettings.enAnalysisInTestPhase.Segment &&
+                   settingsInternal.CommonPhaseTiming.TestPhaseTimer == ExperimentSettings.enPhaseTimer.Timer &&
+                   settingsInternal.CommonPhaseTiming.TestPhaseAnalysisStart + settingsInternal.CommonPhaseTiming.TestPhaseAnalysisDuration > settingsInternal.CommonPhaseTiming.TestPhaseRecordingDuration;
         }
 
         /// <summary>
@@ -578,15 +578,15 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
         {
             if (AnalysisPhaseExceedsTestPhase())
             {
-                if (settingsInternal.TestPhaseAnalysisDuration <= settingsInternal.TestPhaseRecordingDuration)
+                if (settingsInternal.CommonPhaseTiming.TestPhaseAnalysisDuration <= settingsInternal.CommonPhaseTiming.TestPhaseRecordingDuration)
                 {
-                    settingsInternal.TestPhaseAnalysisStart = settingsInternal.TestPhaseRecordingDuration - settingsInternal.TestPhaseAnalysisDuration;
+                    settingsInternal.CommonPhaseTiming.TestPhaseAnalysisStart = settingsInternal.CommonPhaseTiming.TestPhaseRecordingDuration - settingsInternal.CommonPhaseTiming.TestPhaseAnalysisDuration;
                     PopulateAnalysisAdjustStartUnit();
                 }
                 else
                 {
-                    settingsInternal.TestPhaseAnalysisStart = 0;
-                    settingsInternal.TestPhaseAnalysisDuration = settingsInternal.TestPhaseRecordingDuration;
+                    settingsInternal.CommonPhaseTiming.TestPhaseAnalysisStart = 0;
+                    settingsInternal.CommonPhaseTiming.TestPhaseAnalysisDuration = settingsInternal.CommonPhaseTiming.TestPhaseRecordingDuration;
                     Populate();
                 }
             }
@@ -602,16 +602,16 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
         {
             if (AnalysisPhaseExceedsTestPhase())
             {
-                if (settingsInternal.TestPhaseAnalysisDuration <= settingsInternal.TestPhaseRecordingDuration)
+                if (settingsInternal.CommonPhaseTiming.TestPhaseAnalysisDuration <= settingsInternal.CommonPhaseTiming.TestPhaseRecordingDuration)
                 {
-                    settingsInternal.TestPhaseAnalysisDuration = settingsInternal.TestPhaseRecordingDuration - settingsInternal.TestPhaseAnalysisStart;
+                    settingsInternal.CommonPhaseTiming.TestPhaseAnalysisDuration = settingsInternal.CommonPhaseTiming.TestPhaseRecordingDuration - settingsInternal.CommonPhaseTiming.TestPhaseAnalysisStart;
                     // A start at or near the end of the recording leaves little or no duration. In
                     // that case the duration is raised to the "1 s" floor and the start is moved
                     // back so that start plus duration still equals the recording duration.
-                    if (settingsInternal.TestPhaseAnalysisDuration < Branelor.Tools.Convert.Time("1 s"))
+                    if (settingsInternal.CommonPhaseTiming.TestPhaseAnalysisDuration < Branelor.Tools.Convert.Time("1 s"))
                     {
-                        settingsInternal.TestPhaseAnalysisDuration = Math.Max(settingsInternal.TestPhaseAnalysisDuration, Branelor.Tools.Convert.Time("1 s"));
-                        settingsInternal.TestPhaseAnalysisStart = settingsInternal.TestPhaseRecordingDuration - settingsInternal.TestPhaseAnalysisDuration;
+                        settingsInternal.CommonPhaseTiming.TestPhaseAnalysisDuration = Math.Max(settingsInternal.CommonPhaseTiming.TestPhaseAnalysisDuration, Branelor.Tools.Convert.Time("1 s"));
+                        settingsInternal.CommonPhaseTiming.TestPhaseAnalysisStart = settingsInternal.CommonPhaseTiming.TestPhaseRecordingDuration - settingsInternal.CommonPhaseTiming.TestPhaseAnalysisDuration;
                         Populate();
                     }
                     else
@@ -621,8 +621,8 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
                 }
                 else
                 {
-                    settingsInternal.TestPhaseAnalysisStart = 0;
-                    settingsInternal.TestPhaseAnalysisDuration = settingsInternal.TestPhaseRecordingDuration;
+                    settingsInternal.CommonPhaseTiming.TestPhaseAnalysisStart = 0;
+                    settingsInternal.CommonPhaseTiming.TestPhaseAnalysisDuration = settingsInternal.CommonPhaseTiming.TestPhaseRecordingDuration;
                     Populate();
                 }
             }
@@ -635,7 +635,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
                 return;
             }
 
-            settingsInternal.AnalysisInTestPhase = checkBoxUseAnalysisPhase.Checked ? ExperimentSettings.enAnalysisInTestPhase.Yes : ExperimentSettings.enAnalysisInTestPhase.No;
+            settingsInternal.CommonPhaseTiming.AnalysisInTestPhase = checkBoxUseAnalysisPhase.Checked ? ExperimentSettings.enAnalysisInTestPhase.Segment : ExperimentSettings.enAnalysisInTestPhase.Full;
             // Turning the restriction on checks that the stored segment still fits the current
             // recording duration.
             if (checkBoxUseAnalysisPhase.Checked)
@@ -677,13 +677,13 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
                 switch (comboBoxValue)
                 {
                     case enTimerUnit.s:
-                        settingsInternal.TestPhaseAnalysisDuration = value * 1000000;
+                        settingsInternal.CommonPhaseTiming.TestPhaseAnalysisDuration = value * 1000000;
                         break;
                     case enTimerUnit.min:
-                        settingsInternal.TestPhaseAnalysisDuration = value * 60 * 1000000;
+                        settingsInternal.CommonPhaseTiming.TestPhaseAnalysisDuration = value * 60 * 1000000;
                         break;
                     case enTimerUnit.h:
-                        settingsInternal.TestPhaseAnalysisDuration = value * 3600 * 1000000;
+                        settingsInternal.CommonPhaseTiming.TestPhaseAnalysisDuration = value * 3600 * 1000000;
                         break;
                     default:
                         break;

@@ -90,15 +90,15 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
 
             commonSettings.ApplyExperimentDefinition(settings, automaticHeadstageBoot);
             
-            // Impedance experiments always use common timing, so the scheduler and its toggle are
+            // SimpleRecording experiments always use common timing, so the scheduler and its toggle are
             // hidden.
-            if (settings.Experiment == ExperimentDefinitionSettings.enExperiment.Impedance)
+            if (settings.Experiment == ExperimentDefinitionSettings.enExperiment.SimpleRecording)
             {
                 ShowScheduler(false);
                 buttonToggleScheduler.Visible = false; 
                 Height = 360;
             }
-            else if (settings.DosingProtocol == ExperimentDefinitionSettings.enDosingProtocol.RepeatableDosing)
+            else if (settings.DosingProtocol == ExperimentDefinitionSettings.enDosingProtocol.None)
                 Height = 600;
         }
 
@@ -154,7 +154,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
         {
             buttonOK.Enabled = true;
             buttonToggleScheduler.Enabled = settingsInternal.CommonPhaseTiming.TestPhaseTimer !=
-                                            ExperimentSettings.enPhaseTimer.Digital;
+                                            ExperimentSettings.enPhaseTimer.DigitalIn;
             schedulerSettings.EnableControls(true);
             commonSettings.EnableControls(true);
         }

@@ -29,7 +29,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
         {
             // The view model raises populate for several instruments; only the 2D analyzer
             // refreshes this panel.
-            if (e.Instrument == enAnalysisInstrument.enHB2D)
+            if (e.Instrument == enAnalysisInstrument.HB2D)
             {
                 this.Populate();
             }

@@ -119,7 +119,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
                 radioButtonGlobalMinMax.Checked = false;
             }
             // local min max mode
-            else if (hbMinMaxMode == enHBMinMaxMode.LocalMinMax) {
+            else if (hbMinMaxMode == enHBMinMaxMode.Local) {
                 radioButtonLocalMinMax.Checked = true;
             }
             // global min max mode
@@ -188,7 +188,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             else {
                 // Shared handler for both min/max radio buttons; the stored mode follows whichever
                 // button is currently checked.
-                var dateIsOk = radioButtonGlobalMinMax.Checked ? enHBMinMaxMode.GlobalMinMax : enHBMinMaxMode.LocalMinMax;
+                var dateIsOk = radioButtonGlobalMinMax.Checked ? enHBMinMaxMode.Global : enHBMinMaxMode.Local;
                 ViewModel.ProcessMinMaxModeResult(dateIsOk);
             }
         }

@@ -65,13 +65,13 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
         {
             switch (e.Instrument)
             {
-                case enAnalysisInstrument.Base:
+                case enAnalysisInstrument.Averager:
                     PopulateAverager();
                     break;
-                case enAnalysisInstrument.TwoD:
+                case enAnalysisInstrument.HB2D:
                     Populate2D();
                     break;
-                case enAnalysisInstrument.QT:
+                case enAnalysisInstrument.QTDetector:
                     PopulateQT();
                     break;
             }
@@ -142,7 +142,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
 
             switch (detectionMode.Value)
             {
-                case enTDetectionTarget.Extremum:
+                case enTDetectionTarget.GlobalExtremum:
                     comboBoxTDetectionTarget.SelectedIndex = comboBoxTDetectionTarget.FindStringExact("Global Extremum");
                     break;
                 case enTDetectionTarget.GlobalMax:
@@ -288,7 +288,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             switch (comboBoxTDetectionTarget.Text)
             {
                 case "Global Extremum":
-                    return enTDetectionTarget.Extremum;
+                    return enTDetectionTarget.GlobalExtremum;
                 case "Global Maximum":
                     return enTDetectionTarget.GlobalMax;
                 case "Global Minimum":

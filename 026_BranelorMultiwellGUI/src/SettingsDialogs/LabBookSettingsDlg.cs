@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
-using Branelor.Multiwell.GUI.Dialogs;
 using Branelor.Multiwell.GUI.Utils;
 using Branelor.Multiwell.Settings;
 using Branelor.Tools;
@@ -146,7 +145,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             textBoxOperator.ReadOnly = !enable;
             // Without the scanner, the plate ID is typed in and follows the enable flag. With the
             // scanner, it is also read-only for file data sources.
-            textBoxPlateID.ReadOnly = disableScanner ? !enable : experimentType == DataSourceSettings.enDataSource.File ||
+            textBoxPlateID.ReadOnly = disableScanner ? !enable : experimentType == DataSourceSettings.enDataSource.ReplayFile ||
                                                       !enable;
             textBoxScientist.ReadOnly = !enable;
             textBoxStudyID.ReadOnly = !enable;
@@ -268,7 +267,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
                     }
                     result = e.Result;
                     break;
-                case enDisOrConnect.Default:
+                case enDisOrConnect.Undefined:
                 default:
                     throw new ArgumentOutOfRangeException();
             }
@@ -439,22 +438,22 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
         #region Event Handlers
 
         /// <summary>
-        /// Only headstage and plate scans change state; file and code scans are just shown. Unknown
+        /// Only headstage and plate scans change state; invalid and undefined scans are just shown. Unknown
         /// types throw.
         /// </summary>
         private void OnEvtScannerDataReceived(object sender, ScannerDataEventArgs e)
         {
             switch (e.DataType)
             {
-                case enScannerDataType.File:
-                case enScannerDataType.Code:
+                case enScannerDataType.Invalid:
+                case enScannerDataType.Undefined:
                     MessageBox.Show($"{e.DataType} scan:\n{e.Data}", $@"{e.DataType} Data", MessageBoxButtons.OK,
                         MessageBoxIcon.Information);
                     break;
-                case enScannerDataType.Headstage:
+                case enScannerDataType.HeadStageId:
                     OnEvtHeadstageDataReceived(e);
                     break;
-                case enScannerDataType.Plate:
+                case enScannerDataType.PlateId:
                     OnEvtPlateDataReceived(e);
                     break;
                 case enScannerDataType.Test:
@@ -571,7 +570,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             if (plateTypeID.StartsWith(@"MWP"))
             {
                 isValidAdapterUsed =
-                    (Settings.Incub8Adapter == PlateSupportInfo.enIncub8Adapter.PDMS);
+                    (Settings.Incub8Adapter == PlateSupportInfo.enIncub8Adapter.Incub8Native);
                 // The type is the text between the prefix and the first '-'; if it cannot be
                 // parsed, trySuccessfully stays false and the ID is rejected.
                 trySuccessfully = int.TryParse(plateTypeID.Substring(@"MWP".Length).Split('-').First(), out type);
@@ -579,8 +578,8 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             else if (plateTypeID.StartsWith(@"MWC"))
             {
                 isValidAdapterUsed =
-                    (Settings.Incub8Adapter == PlateSupportInfo.enIncub8Adapter.PCB ||
-                     Settings.Incub8Adapter == PlateSupportInfo.enIncub8Adapter.PCB_and_PDMS);
+                    (Settings.Incub8Adapter == PlateSupportInfo.enIncub8Adapter.Incub8WithMultiwellAdapter ||
+                     Settings.Incub8Adapter == PlateSupportInfo.enIncub8Adapter.Incub8WithMultiwellAdapter);
                 trySuccessfully = int.TryParse(plateTypeID.Substring(@"MWC".Length).Split('-').First(), out type);
             }
             return (isValidAdapterUsed && trySuccessfully && type == Settings.PlateType);

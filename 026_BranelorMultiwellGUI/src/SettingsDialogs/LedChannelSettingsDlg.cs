@@ -156,7 +156,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
         private void InitializeTChart()
         {
             tChartPreview = new Branelor.TChart.FastLine.TChartWithMutex();
-            tChartPreview.ConvertToClassicStyle();
+            TeeChartStyler.ConvertToClassicStyle(tChartPreview);
 
             tChartPreview.Axes.Bottom.Automatic = false;
             tChartPreview.Axes.Left.Automatic = false;

@@ -437,10 +437,15 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
       {
         components?.Dispose();
         _tChartPreview?.Dispose();
+      }
+      base.Dispose(disposing);
+      // The button images go only after the tool strip, which still lays out with them while it
+      // is disposed.
+      if (disposing)
+      {
         _overlayImage?.Dispose();
         _splitImage?.Dispose();
       }
-      base.Dispose(disposing);
     }
 
     private void InitializeComponent()

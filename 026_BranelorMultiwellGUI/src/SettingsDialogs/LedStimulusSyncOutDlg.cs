@@ -146,7 +146,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
 
 		public void ReadOut()
 		{
-			if (stimulator.SyncChannels == InfoLedStimulator.enSyncChannels.SYNC_OUT_DUPLICATED) // SYNC_OUT_DUPLICATED: all Sync Out ports are in use and clones of each other
+			if (stimulator.SyncChannels == InfoLedStimulator.enSyncChannels.Single) // Single: all Sync Out ports are in use and clones of each other
 			{
 				var item = comboBoxSingleSync.SelectedItem as DigInItem;
 				if (item != null)
@@ -250,7 +250,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
 		{
 			// This handler also runs when a selection is made from code, so filling the combo box
 			// writes straight back into the assignment.
-			if (stimulator.SyncChannels == InfoLedStimulator.enSyncChannels.SYNC_OUT_DUPLICATED) // SYNC_OUT_DUPLICATED: all Sync Out ports are in use and clones of each other
+			if (stimulator.SyncChannels == InfoLedStimulator.enSyncChannels.Single) // Single: all Sync Out ports are in use and clones of each other
 			{
 				ReadOutLed(comboBoxSingleSync, 0);
 			}

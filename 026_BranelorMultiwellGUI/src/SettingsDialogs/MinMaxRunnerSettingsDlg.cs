@@ -39,18 +39,18 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
 
             //add combobox entries for trigger source types
             comboBoxTriggerType.Items.Clear();
-            // The two entries are the Neuro trigger in automatic and in manual mode; the view
+            // The two entries are the Heartbeat trigger in automatic and in manual mode; the view
             // model maps these labels back via GetTriggerTypeFromLabel and
             // GetTriggerAutoFromLabel.
-            comboBoxTriggerType.Items.Add(ViewModel.GetTriggerSourceTypeLabel(AverageMinMaxAlgorithmSettings.enTriggerSource.Neuro, true));
-            comboBoxTriggerType.Items.Add(ViewModel.GetTriggerSourceTypeLabel(AverageMinMaxAlgorithmSettings.enTriggerSource.Neuro, false));
+            comboBoxTriggerType.Items.Add(ViewModel.GetTriggerSourceTypeLabel(AverageMinMaxAlgorithmSettings.enTriggerSource.Heartbeat, true));
+            comboBoxTriggerType.Items.Add(ViewModel.GetTriggerSourceTypeLabel(AverageMinMaxAlgorithmSettings.enTriggerSource.Heartbeat, false));
         }
 
         private void OnPopulate(object sender, BaseRunnerSettingsViewModel.PopulateEventArgs e)
         {
-            // Only NeuroCardio populate requests refresh this panel; other instruments are
+            // Only MinMaxDetector populate requests refresh this panel; other instruments are
             // ignored.
-            if (e.Instrument == enAnalysisInstrument.NeuroCardio)
+            if (e.Instrument == enAnalysisInstrument.MinMaxDetector)
                 Populate();
         }
         private void Populate()
@@ -112,7 +112,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
         private void PopulateTriggerChannel()
         {
             comboBoxTriggerChannel.BeginUpdate();
-            // Items are always cleared, so Microphone, automatic Neuro and a null type all leave
+            // Items are always cleared, so Stimulator, automatic Heartbeat and a null type all leave
             // an empty list.
             comboBoxTriggerChannel.Items.Clear(); //always clear the items, will repopulate conditionally if needed...
 
@@ -128,7 +128,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             bool? triggerChannelAuto;
             switch (TriggerSourceType)
             {
-                case AverageMinMaxAlgorithmSettings.enTriggerSource.Neuro:
+                case AverageMinMaxAlgorithmSettings.enTriggerSource.Heartbeat:
                     triggerChannelAuto = ViewModel.GetTriggerChannelAuto();
                     // A null auto flag is treated like automatic, so no channels are listed.
                     if (triggerChannelAuto != null && triggerChannelAuto.Value == false) // only show entries to select from when the trigger channel ist not set to "automatic"!
@@ -137,10 +137,10 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
                             comboBoxTriggerChannel.Items.Add(label);
                     }
                     break;
-                case AverageMinMaxAlgorithmSettings.enTriggerSource.Microphone:
+                case AverageMinMaxAlgorithmSettings.enTriggerSource.Stimulator:
                     break;
-                case AverageMinMaxAlgorithmSettings.enTriggerSource.TTL:
-                    // TTL offers the fixed channel numbers 0 to 15 as text.
+                case AverageMinMaxAlgorithmSettings.enTriggerSource.DigitalIn:
+                    // DigitalIn offers the fixed channel numbers 0 to 15 as text.
                     for (int i = 0; i < 16; i++)
                         comboBoxTriggerChannel.Items.Add(i.ToString());
                     break;

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using Branelor.Multiwell.GUI.Utils;
 using Branelor.Multiwell.Settings;
 using Branelor.Multiwell.Utilities;
-using ColorPalette = Branelor.Multiwell.Utilities.ColorPalette;
 
 namespace Branelor.Multiwell.GUI.SettingsDialogs
 {
@@ -35,29 +34,29 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
         }
         #region IMPLEMENTED ========================================================
 
-        protected override Xpress.Settings.InfoWell GetWellInfo(WellIdentifier well)
+        protected override GalmeNex.InfoWell GetWellInfo(WellIdentifier well)
         {
             // Several settings entries can share one experiment Guid, so the entry is the first
             // whose plate holds this well ID. First throws if none matches.
-            return ((MultiwellSettings)settings.Where(x => x.Key.ExperimentGuid == well.Experiment).First(x => ((MultiwellSettings)x.Value).Plate.Wells.ContainsKey(well.ID)).Value).Plate.Wells[well.ID];
+            return ((MultiwellSettings)settings.Where(x => x.Key.ExperimentGuid == well.ExperimentGuid).First(x => ((MultiwellSettings)x.Value).Plate.Wells.ContainsKey(well.ID)).Value).Plate.Wells[well.ID];
         }
 
         protected override void SetActivityMap(WellIdentifier well, Bitmap bm)
         {
             // Here the entry is found by its Wells list, not by plate IDs as in GetWellInfo. Both
             // lookups must agree for a well.
-            ExperimentIdentifier exp = settings.Where(x => x.Key.ExperimentGuid == well.Experiment).First(x=> x.Value.Wells.Contains(well)).Key;
+            ExperimentIdentifier exp = settings.Where(x => x.Key.ExperimentGuid == well.ExperimentGuid).First(x=> x.Value.Wells.Contains(well)).Key;
             experimentView.SetActivityMap(exp, well, bm);
         }
 
         private AnalyzerSettings GetSettings(WellIdentifier well)
         {
-            return settings.Where(x => x.Key.ExperimentGuid == well.Experiment).First(x => ((MultiwellSettings)x.Value).Plate.Wells.ContainsKey(well.ID)).Value;
+            return settings.Where(x => x.Key.ExperimentGuid == well.ExperimentGuid).First(x => ((MultiwellSettings)x.Value).Plate.Wells.ContainsKey(well.ID)).Value;
         }
 
         protected override List<WellIdentifier> GetWellsWithSameCompound(WellIdentifier well)
         {
-            ExperimentIdentifier exp = settings.Where(x => x.Key.ExperimentGuid == well.Experiment).First(x => x.Value.Wells.Contains(well)).Key;
+            ExperimentIdentifier exp = settings.Where(x => x.Key.ExperimentGuid == well.ExperimentGuid).First(x => x.Value.Wells.Contains(well)).Key;
             // Wells with the same compound are taken as every well of every settings entry whose
             // key has an equal base to this well's entry. The well itself is included.
             return settings.Where(x => ExperimentIdentifier.HasEqualBase(x.Key, exp)).SelectMany(x => x.Value.Wells).ToList();
@@ -90,15 +89,15 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
         {
             // With no settings, well ID -1 stands for no selection.
             selectedWell = new WellIdentifier(Guid.Empty, -1);
-            Xpress.Settings.InfoPlate plateInfo = new Xpress.Settings.InfoPlate();
+            GalmeNex.InfoPlate plateInfo = new GalmeNex.InfoPlate();
             if(settings.Count > 0)
             {
                 // Assumes the first settings entry has at least one well. Wells[0] throws on an
                 // empty list.
                 selectedWell = settings.Values.First().Wells[0];
-                Xpress.Settings.InfoWell firstWellInfo = GetWellInfo(selectedWell);
+                GalmeNex.InfoWell firstWellInfo = GetWellInfo(selectedWell);
                 plateInfo = ((MultiwellSettings)settings.Values.First()).Plate;
-                List<Xpress.Settings.InfoElectrode> first = ElectrodeType == enElectrodeType.Stimulation ? firstWellInfo.StimulationElectrodes : firstWellInfo.RecordingElectrodes;
+                List<GalmeNex.InfoElectrode> first = ElectrodeType == enElectrodeType.Stimulation ? firstWellInfo.StimulationElectrodes : firstWellInfo.RecordingElectrodes;
 
                 electrodeSelection.Initialize(plateInfo, selectedWell, first);
                 groupBoxElectrode.Text = "Well " + firstWellInfo.Label;
@@ -109,19 +108,19 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             }
 
 
-            SelectedElectrodes = new Dictionary<WellIdentifier, Dictionary<int, List<Xpress.Settings.InfoElectrode>>>();
+            SelectedElectrodes = new Dictionary<WellIdentifier, Dictionary<int, List<GalmeNex.InfoElectrode>>>();
 
             // Default selections are built only from the first entry's plate and experiment. Wells
             // of other entries get a top-left default on first click instead.
-            foreach (Xpress.Settings.InfoWell wellInfo in plateInfo.Wells.Values)
+            foreach (GalmeNex.InfoWell wellInfo in plateInfo.Wells.Values)
             {
-                WellIdentifier wellKey = new WellIdentifier(selectedWell.Experiment, wellInfo.ID);
+                WellIdentifier wellKey = new WellIdentifier(selectedWell.ExperimentGuid, wellInfo.ID);
                 // Plate wells not listed in the first entry's Wells get no default selection.
                 if (settings.Values.First().Wells.Contains(wellKey))
                 {
-                    Dictionary<int, List<Xpress.Settings.InfoElectrode>> sel = new Dictionary<int, List<Xpress.Settings.InfoElectrode>>();
-                    sel.Add(0, new List<Xpress.Settings.InfoElectrode>());
-                    List<Xpress.Settings.InfoElectrode> wellElecs = ElectrodeType == enElectrodeType.Stimulation ? wellInfo.StimulationElectrodes : wellInfo.RecordingElectrodes;
+                    Dictionary<int, List<GalmeNex.InfoElectrode>> sel = new Dictionary<int, List<GalmeNex.InfoElectrode>>();
+                    sel.Add(0, new List<GalmeNex.InfoElectrode>());
+                    List<GalmeNex.InfoElectrode> wellElecs = ElectrodeType == enElectrodeType.Stimulation ? wellInfo.StimulationElectrodes : wellInfo.RecordingElectrodes;
                     // Each new well starts with band 0 holding only its top-left electrode.
                     sel[0].Add(ElectrodeSelection.GetTopLeftElectrode(wellElecs));
                     SelectedElectrodes.Add(wellKey, sel);
@@ -161,9 +160,9 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
         private void OnExperimentViewEvtWellFocused(object sender, ExperimentWellView.WellClickedEventArgs e)
         {
             selectedWell = e.WellID;
-            Xpress.Settings.InfoWell wellInfo = GetWellInfo(selectedWell);
-            List<Xpress.Settings.InfoElectrode> sel = ElectrodeType == enElectrodeType.Stimulation ? wellInfo.StimulationElectrodes : wellInfo.RecordingElectrodes;
-            Xpress.Settings.InfoPlate plateInfo = ((MultiwellSettings)GetSettings(selectedWell)).Plate;
+            GalmeNex.InfoWell wellInfo = GetWellInfo(selectedWell);
+            List<GalmeNex.InfoElectrode> sel = ElectrodeType == enElectrodeType.Stimulation ? wellInfo.StimulationElectrodes : wellInfo.RecordingElectrodes;
+            GalmeNex.InfoPlate plateInfo = ((MultiwellSettings)GetSettings(selectedWell)).Plate;
             if(electrodeSelection.Plate.PlateLayout != plateInfo.PlateLayout)
             {
                 electrodeSelection.Initialize(plateInfo, selectedWell, sel);
@@ -173,15 +172,15 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             // treated as a user edit. It must be set back to true afterwards.
             userInput = false;
 
-            Dictionary<int, List<Xpress.Settings.InfoElectrode>> newSelectedElectrodes = new Dictionary<int, List<Xpress.Settings.InfoElectrode>>();
+            Dictionary<int, List<GalmeNex.InfoElectrode>> newSelectedElectrodes = new Dictionary<int, List<GalmeNex.InfoElectrode>>();
             if (SelectedElectrodes.ContainsKey(selectedWell))
             {
                 // Each band list is copied, so edits in the grid do not alter the stored selection
                 // directly.
                 foreach (int band in SelectedElectrodes[selectedWell].Keys)
                 {
-                    newSelectedElectrodes.Add(band, new List<Xpress.Settings.InfoElectrode>());
-                    foreach (Xpress.Settings.InfoElectrode elec in SelectedElectrodes[selectedWell][band])
+                    newSelectedElectrodes.Add(band, new List<GalmeNex.InfoElectrode>());
+                    foreach (GalmeNex.InfoElectrode elec in SelectedElectrodes[selectedWell][band])
                     {
                         newSelectedElectrodes[band].Add(elec);
                     }
@@ -190,7 +189,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             }
             else
             {
-                newSelectedElectrodes.Add(0, new List<Xpress.Settings.InfoElectrode>());
+                newSelectedElectrodes.Add(0, new List<GalmeNex.InfoElectrode>());
                 newSelectedElectrodes[0].Add(ElectrodeSelection.GetTopLeftElectrode(sel));
                 electrodeSelection.SelectedElectrodes = newSelectedElectrodes;
             }

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using Branelor.Multiwell.GUI.Utils;
 using Branelor.Multiwell.Settings;
 using Branelor.Multiwell.Utilities;
-using ColorPalette = Branelor.Multiwell.Utilities.ColorPalette;
 
 namespace Branelor.Multiwell.GUI.SettingsDialogs
 {
@@ -18,7 +17,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
     public class MultiwellElectrodeSelection : BaseMultiwellElectrodeSelection
     {
         private Guid experiment = Guid.Empty;
-        private Xpress.Settings.InfoPlate plate;
+        private GalmeNex.InfoPlate plate;
         private List<Compound> compounds;
         private BitmapMultiwellSelection multiwellSelection;
 
@@ -39,7 +38,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             groupBoxWell.Controls.Add(multiwellSelection);
         }
 
-        public void Initialize(Xpress.Settings.InfoPlate plateInfo, List<Compound> compoundList, enElectrodeType electrodeType, Dictionary<WellIdentifier, List<int>> reprChannels)
+        public void Initialize(GalmeNex.InfoPlate plateInfo, List<Compound> compoundList, enElectrodeType electrodeType, Dictionary<WellIdentifier, List<int>> reprChannels)
         {
             history = new UndoRedo();
             plate = plateInfo;
@@ -57,7 +56,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
         /// This overload leaves representativeChannels as it was, so the experiment Guid comes from
         /// any earlier value.
         /// </summary>
-        public void Initialize(Xpress.Settings.InfoPlate plateInfo, List<Compound> compoundList, enElectrodeType electrodeType)
+        public void Initialize(GalmeNex.InfoPlate plateInfo, List<Compound> compoundList, enElectrodeType electrodeType)
         {
             history = new UndoRedo();
             plate = plateInfo;
@@ -76,15 +75,15 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             {
                 // Every well key is built with this one Guid. Keys from other experiments will not
                 // match SelectedElectrodes.
-                experiment = representativeChannels.Keys.First().Experiment;
+                experiment = representativeChannels.Keys.First().ExperimentGuid;
             }
             selectedWell = new WellIdentifier(experiment, -1);
             if (plate.WellCount > 0)
             {
                 // The first dictionary key is taken as the initial well, not the lowest well ID.
                 selectedWell = new WellIdentifier(experiment, plate.Wells[plate.Wells.Keys.First()].ID);
-                Xpress.Settings.InfoWell firstWellInfo = GetWellInfo(selectedWell);
-                List<Xpress.Settings.InfoElectrode> first = ElectrodeType == enElectrodeType.Stimulation ? firstWellInfo.StimulationElectrodes : firstWellInfo.RecordingElectrodes;
+                GalmeNex.InfoWell firstWellInfo = GetWellInfo(selectedWell);
+                List<GalmeNex.InfoElectrode> first = ElectrodeType == enElectrodeType.Stimulation ? firstWellInfo.StimulationElectrodes : firstWellInfo.RecordingElectrodes;
 
                 electrodeSelection.Initialize(plate, selectedWell, first);
                 groupBoxElectrode.Text = "Well " + firstWellInfo.Label;
@@ -95,13 +94,13 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             }
 
 
-            SelectedElectrodes = new Dictionary<WellIdentifier, Dictionary<int, List<Xpress.Settings.InfoElectrode>>>();
+            SelectedElectrodes = new Dictionary<WellIdentifier, Dictionary<int, List<GalmeNex.InfoElectrode>>>();
 
-            foreach (Xpress.Settings.InfoWell wellInfo in plate.Wells.Values)
+            foreach (GalmeNex.InfoWell wellInfo in plate.Wells.Values)
             {
-                Dictionary<int, List<Xpress.Settings.InfoElectrode>> sel = new Dictionary<int, List<Xpress.Settings.InfoElectrode>>();
-                sel.Add(0, new List<Xpress.Settings.InfoElectrode>());
-                List<Xpress.Settings.InfoElectrode> first = ElectrodeType == enElectrodeType.Stimulation ? wellInfo.StimulationElectrodes : wellInfo.RecordingElectrodes;
+                Dictionary<int, List<GalmeNex.InfoElectrode>> sel = new Dictionary<int, List<GalmeNex.InfoElectrode>>();
+                sel.Add(0, new List<GalmeNex.InfoElectrode>());
+                List<GalmeNex.InfoElectrode> first = ElectrodeType == enElectrodeType.Stimulation ? wellInfo.StimulationElectrodes : wellInfo.RecordingElectrodes;
                 sel[0].Add(ElectrodeSelection.GetTopLeftElectrode(first));
                 SelectedElectrodes.Add(new WellIdentifier(experiment, wellInfo.ID), sel);
             }
@@ -125,20 +124,20 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
         {
             // e.WellID is a plain int here and is paired with the fixed experiment Guid.
             selectedWell = new WellIdentifier(experiment, e.WellID);
-            Xpress.Settings.InfoWell wellInfo = GetWellInfo(selectedWell);
-            List<Xpress.Settings.InfoElectrode> sel = ElectrodeType == enElectrodeType.Stimulation ? wellInfo.StimulationElectrodes : wellInfo.RecordingElectrodes;
+            GalmeNex.InfoWell wellInfo = GetWellInfo(selectedWell);
+            List<GalmeNex.InfoElectrode> sel = ElectrodeType == enElectrodeType.Stimulation ? wellInfo.StimulationElectrodes : wellInfo.RecordingElectrodes;
             electrodeSelection.SelectWell(selectedWell, sel);
             // The user-input flag is cleared so that assigning the selection from code is not
             // taken for a user edit.
             userInput = false;
 
-            Dictionary<int, List<Xpress.Settings.InfoElectrode>> newSelectedElectrodes = new Dictionary<int, List<Xpress.Settings.InfoElectrode>>();
+            Dictionary<int, List<GalmeNex.InfoElectrode>> newSelectedElectrodes = new Dictionary<int, List<GalmeNex.InfoElectrode>>();
             if (SelectedElectrodes.ContainsKey(selectedWell))
             {
                 foreach (int band in SelectedElectrodes[selectedWell].Keys)
                 {
-                    newSelectedElectrodes.Add(band, new List<Xpress.Settings.InfoElectrode>());
-                    foreach (Xpress.Settings.InfoElectrode elec in SelectedElectrodes[selectedWell][band])
+                    newSelectedElectrodes.Add(band, new List<GalmeNex.InfoElectrode>());
+                    foreach (GalmeNex.InfoElectrode elec in SelectedElectrodes[selectedWell][band])
                     {
                         newSelectedElectrodes[band].Add(elec);
                     }
@@ -147,7 +146,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             }
             else
             {
-                newSelectedElectrodes.Add(0, new List<Xpress.Settings.InfoElectrode>());
+                newSelectedElectrodes.Add(0, new List<GalmeNex.InfoElectrode>());
                 newSelectedElectrodes[0].Add(ElectrodeSelection.GetTopLeftElectrode(sel));
                 electrodeSelection.SelectedElectrodes = newSelectedElectrodes;
             }
@@ -160,7 +159,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
         /// every shown band matches elecs by count and channel IDs. This avoids resetting the grid
         /// for an equal selection.
         /// </summary>
-        public override void SetSelectedElectrodes(WellIdentifier well, Dictionary<int, List<Xpress.Settings.InfoElectrode>> elecs)
+        public override void SetSelectedElectrodes(WellIdentifier well, Dictionary<int, List<GalmeNex.InfoElectrode>> elecs)
         {
             base.SetSelectedElectrodes(well, elecs);
             if (well == selectedWell)
@@ -176,7 +175,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
                         break;
                     }
                     bool foundEqual = true;
-                    foreach (Xpress.Settings.InfoElectrode elec in electrodeSelection.SelectedElectrodes[key])
+                    foreach (GalmeNex.InfoElectrode elec in electrodeSelection.SelectedElectrodes[key])
                     {
                         // Matching is by ChannelID only, so different electrode objects on the
                         // same channels count as equal.
@@ -242,7 +241,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
 
         #region IMPLEMENTED ========================================================
 
-        protected override Xpress.Settings.InfoWell GetWellInfo(WellIdentifier well)
+        protected override GalmeNex.InfoWell GetWellInfo(WellIdentifier well)
         {
             return plate.Wells[well.ID];
         }

@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using Branelor.Multiwell.GUI.Utils;
 using Branelor.Multiwell.GUI.ViewModels;
 using Branelor.Multiwell.Settings;
-using Branelor.NeuroTools.NetworkBurstDetectorAlgorithm;
+using static Branelor.NeuroTools.NetworkBurstDetectorAlgorithm;
 
 namespace Branelor.Multiwell.GUI.SettingsDialogs
 {
@@ -46,8 +46,8 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
         }
         private void Populate()
         {
-            nudNBMinChannelsParticipating.WriteUnitValue(ViewModel.GetMinChannelsActive());
-            nudNBMinSimultaneousChannels.WriteUnitValue(ViewModel.GetMinSimultaneousChannels());
+            nudNBMinChannelsParticipating.WriteUnitValue(ViewModel.GetMinChannelsActive(), string.Empty);
+            nudNBMinSimultaneousChannels.WriteUnitValue(ViewModel.GetMinSimultaneousChannels(), string.Empty);
             // The maximum is set after the values are written, so a written value above the
             // designer maximum of 12 is subject to that limit first.
             nudNBMinChannelsParticipating.Maximum = ViewModel.MaxChannels;
@@ -61,7 +61,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             }
             switch (spikeCountMode.Value)
             {
-                case enSpikeCountMode.ParticipatingBursts:
+                case enSpikeCountMode.ActiveChannels:
                     // These strings must match the designer items and the cases in
                     // GetSpikeCountMode.
                     comboBoxNBSpikeCountMode.SelectedIndex = comboBoxNBSpikeCountMode.FindStringExact("Participating Bursts");
@@ -71,8 +71,8 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
                     break;
                 default:
                     throw new ArgumentOutOfRangeException();
-                // Undefined leaves the current selection as it is.
-                case enSpikeCountMode.Undefined:
+                // Unspecified leaves the current selection as it is.
+                case enSpikeCountMode.Unspecified:
                     break;
             }
         }
@@ -116,11 +116,11 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
                 nud.InitializeState();
                 if (nud == nudNBMinChannelsParticipating)
                 {
-                    ViewModel.ProcessMinParticipatingResult((int?)nudNBMinChannelsParticipating.ReadValue());
+                    ViewModel.ProcessMinParticipatingResult((int?)nudNBMinChannelsParticipating.ReadValue(string.Empty));
                 }
                 else if (nud == nudNBMinSimultaneousChannels)
                 {
-                    ViewModel.ProcessMinSimultaneousResult((int?)nudNBMinSimultaneousChannels.ReadValue());
+                    ViewModel.ProcessMinSimultaneousResult((int?)nudNBMinSimultaneousChannels.ReadValue(string.Empty));
                 }
             }
         }
@@ -139,10 +139,10 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
                 case "All in Duration":
                     return enSpikeCountMode.AllInDuration;
                 case "Participating Bursts":
-                    return enSpikeCountMode.ParticipatingBursts;
+                    return enSpikeCountMode.ActiveChannels;
                 default:
-                    // Any other text maps to Undefined rather than null.
-                    return enSpikeCountMode.Undefined;
+                    // Any other text maps to Unspecified rather than null.
+                    return enSpikeCountMode.Unspecified;
             }
         }
         /// <summary>

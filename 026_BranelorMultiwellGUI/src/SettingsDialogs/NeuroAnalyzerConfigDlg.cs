@@ -240,7 +240,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             node = GenerateTreeNodeList(tree, viewModel.MakeCheckedItemsWithMarkedDifferences(enAnalysisInstrument.BurstDetector));
             node.Text = "Burst Detector";
             root.Nodes.Add(node);
-            node = GenerateTreeNodeList(tree, viewModel.MakeCheckedItemsWithMarkedDifferences(enAnalysisInstrument.ChannelSelection));
+            node = GenerateTreeNodeList(tree, viewModel.MakeCheckedItemsWithMarkedDifferences(enAnalysisInstrument.ChannelSelector));
             node.Text = "Channel Selection";
             root.Nodes.Add(node);
             node = GenerateTreeNodeList(tree, viewModel.MakeCheckedItemsWithMarkedDifferences(enAnalysisInstrument.NetworkBurstDetector));

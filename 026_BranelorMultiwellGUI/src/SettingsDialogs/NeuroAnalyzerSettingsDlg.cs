@@ -1,7 +1,7 @@
 using Branelor.Multiwell.GUI.Utils;
 using Branelor.Multiwell.GUI.ViewModels;
 using Branelor.Multiwell.Settings;
-using Branelor.NeuroTools.SpikeDetectorAlgorithm;
+using static Branelor.NeuroTools.SpikeDetectorAlgorithm;
 using System;
 using System.Windows.Forms;
 
@@ -45,7 +45,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
         /// </summary>
         void OnPopulate(object sender, BaseRunnerSettingsViewModel.PopulateEventArgs e)
         {
-            if (e.Instrument != enAnalysisInstrument.NEURON)
+            if (e.Instrument != enAnalysisInstrument.SpikeDetector)
                 return;
 
             var detectionType = this.ViewModel.GetDetectionType();

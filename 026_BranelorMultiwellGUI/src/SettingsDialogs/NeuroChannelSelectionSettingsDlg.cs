@@ -36,7 +36,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
     private void OnPopulate(object sender, BaseRunnerSettingsViewModel.PopulateEventArgs e)
     {
       // The populate event is shared by every instrument. Only Neuro data belongs in this dialog.
-      if (e.Instrument != enAnalysisInstrument.Neuro)
+      if (e.Instrument != enAnalysisInstrument.ChannelSelector)
       {
         return;
       }
@@ -52,11 +52,11 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
 
       // populate UI with data from view model
 
-      nudMinActiveChannels.WriteUnitValue(ViewModel.GetMinActiveChannelsPerWell());
+      nudMinActiveChannels.WriteUnitValue(ViewModel.GetMinActiveChannelsPerWell(), string.Empty);
       // The amplitude is shown in µV, scaled by the view model's signal exponent. It is read back
       // with the same unit and exponent.
       nudMinAmplitude.WriteUnitValue(ViewModel.GetMinSpikeAmplitude(), "µV", ViewModel.SignalExponent);
-      nudMinSpikesPerMinute.WriteUnitValue(ViewModel.GetMinSpikesPerMinute());
+      nudMinSpikesPerMinute.WriteUnitValue(ViewModel.GetMinSpikesPerMinute(), string.Empty);
 
       // Limits the minimum number of active channels per well to what the view model allows,
       // replacing the designer limit of 12.
@@ -79,8 +79,8 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
       }
       else
       {
-        rbBestChannel.Checked = radioButtonSelection == BaseOfflineChannelSelectionAlgorithmSettings.enChannelSelectionType.BestChannel;
-        rbMultipleChannels.Checked = radioButtonSelection == BaseOfflineChannelSelectionAlgorithmSettings.enChannelSelectionType.MultipleChannels;
+        rbBestChannel.Checked = radioButtonSelection == BaseOfflineChannelSelectionAlgorithmSettings.enChannelSelectionType.Best;
+        rbMultipleChannels.Checked = radioButtonSelection == BaseOfflineChannelSelectionAlgorithmSettings.enChannelSelectionType.AllActive;
       }
 
       // Items are cleared first so that populating again does not add the dose labels twice. Items
@@ -156,7 +156,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
         {
           // Channel counts and spike rates are whole numbers, so the read value is cast to a
           // nullable int.
-          ViewModel.ProcessMinActiveChannelsResult((int?)nudMinActiveChannels.ReadValue());
+          ViewModel.ProcessMinActiveChannelsResult((int?)nudMinActiveChannels.ReadValue(string.Empty));
         }
         else if (nud == nudMinAmplitude)
         {
@@ -164,7 +164,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
         }
         else if (nud == nudMinSpikesPerMinute)
         {
-          ViewModel.ProcessMinSpikesPerMinuteResult((int?)nudMinSpikesPerMinute.ReadValue());
+          ViewModel.ProcessMinSpikesPerMinuteResult((int?)nudMinSpikesPerMinute.ReadValue(string.Empty));
         }
       }
     }
@@ -237,8 +237,8 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
       }
 
       var selectedRadioButton = rbBestChannel.Checked
-        ? BaseOfflineChannelSelectionAlgorithmSettings.enChannelSelectionType.BestChannel
-        : BaseOfflineChannelSelectionAlgorithmSettings.enChannelSelectionType.MultipleChannels;
+        ? BaseOfflineChannelSelectionAlgorithmSettings.enChannelSelectionType.Best
+        : BaseOfflineChannelSelectionAlgorithmSettings.enChannelSelectionType.AllActive;
 
       ViewModel.ProcessChannelSelectionTypeResult(selectedRadioButton);
 

@@ -339,7 +339,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
         {
             // Populate events for other instruments are ignored, so this panel only reloads for QT
             // analysis.
-            if (e.Instrument == enAnalysisInstrument.enQTAnalysis)
+            if (e.Instrument == enAnalysisInstrument.QTDetector)
                 Populate();
         }
 

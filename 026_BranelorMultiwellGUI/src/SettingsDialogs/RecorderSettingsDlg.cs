@@ -35,11 +35,11 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             Location = Control.MousePosition;
             InitializeComponent();
             // Any other application keeps the designer text "Averages".
-            if (application == MultiwellSettings.enApplication.CADreadout)
+            if (application == MultiwellSettings.enApplication.Cardio)
             {
                 cbCutouts.Text = "Averages";
             }
-            else if (application == MultiwellSettings.enApplication.NeuroXpress)
+            else if (application == MultiwellSettings.enApplication.Neuro)
             {
                 cbCutouts.Text = "Cutouts";
             }
@@ -99,7 +99,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             comboBoxPrefix.SelectedIndex = comboBoxPrefix.FindStringExact(externalSettings.AutoFileNamePrefix.ToString());
             comboBoxSuffix.SelectedIndex = comboBoxSuffix.FindStringExact(externalSettings.AutoFileNameSuffix.ToString());
 
-            if (externalSettings.AutoFileNameCore == RecorderSettings.enAutoFileNameCore.Custom)
+            if (externalSettings.AutoFileNameCore == RecorderSettings.enAutoFileNameCore.None)
             {
                 comboBoxCore.SelectedIndex = comboBoxCore.FindStringExact("Custom");
                 labelUserDefinedName.Visible = true;
@@ -128,7 +128,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             externalSettings.AutoFileNameSuffix = (RecorderSettings.enAutoFileNameAffix)Enum.Parse(typeof(RecorderSettings.enAutoFileNameAffix), comboBoxSuffix.Text);
             if (comboBoxCore.Text == "Custom")
             {
-                externalSettings.AutoFileNameCore = RecorderSettings.enAutoFileNameCore.Custom;
+                externalSettings.AutoFileNameCore = RecorderSettings.enAutoFileNameCore.None;
                 externalSettings.FileNameCore = textBoxUserDefinedName.Text;
             }
             else
@@ -202,7 +202,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             {
                 if (comboBoxCore.Text == "Custom")
                 {
-                    internalSettings.AutoFileNameCore = RecorderSettings.enAutoFileNameCore.Custom;
+                    internalSettings.AutoFileNameCore = RecorderSettings.enAutoFileNameCore.None;
                 }
                 else
                 {

@@ -29,9 +29,9 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
 
             settings = set;
             comboBoxStyleStringToDisplayStyle.Add("Mean", DoseResponsePlotSettings.enDisplayStyle.Mean);
-            comboBoxStyleStringToDisplayStyle.Add("Mean +- StdDev", DoseResponsePlotSettings.enDisplayStyle.MeanPlusMinusStdDev);
-            comboBoxStyleStringToDisplayStyle.Add("Mean +- SEM", DoseResponsePlotSettings.enDisplayStyle.MeanPlusMinusSem);
-            comboBoxStyleStringToDisplayStyle.Add("Mean + Scatter", DoseResponsePlotSettings.enDisplayStyle.MeanPlusScatter);
+            comboBoxStyleStringToDisplayStyle.Add("Mean +- StdDev", DoseResponsePlotSettings.enDisplayStyle.MeanStdDev);
+            comboBoxStyleStringToDisplayStyle.Add("Mean +- SEM", DoseResponsePlotSettings.enDisplayStyle.MeanSEM);
+            comboBoxStyleStringToDisplayStyle.Add("Mean + Scatter", DoseResponsePlotSettings.enDisplayStyle.MeanScatter);
             comboBoxStyleStringToDisplayStyle.Add("BoxPlot", DoseResponsePlotSettings.enDisplayStyle.BoxPlot);
             comboBoxStyleStringToDisplayStyle.Add("CV", DoseResponsePlotSettings.enDisplayStyle.CoefficientOfVariation);
 
@@ -44,12 +44,12 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
 
             // Visibility is set after Populate, and ReadOut uses it to store false for options
             // hidden in this application, whatever their checked state.
-            cbNaPeak.Visible = application == MultiwellSettings.enApplication.HeartbeatAnalysis;
-            cbTDetection.Visible = application == MultiwellSettings.enApplication.HeartbeatAnalysis;
-            cbRawData.Visible = application == MultiwellSettings.enApplication.HeartbeatAnalysis;
-            cbInvertSlope.Visible = application == MultiwellSettings.enApplication.HeartbeatAnalysis;
-            cbShowMinMax.Visible = application == MultiwellSettings.enApplication.HeartbeatAnalysis && isAnalyzer;
-            cbShowPSTH.Visible = application == MultiwellSettings.enApplication.NeuronAnalysis && isAnalyzer;
+            cbNaPeak.Visible = application == MultiwellSettings.enApplication.Cardio;
+            cbTDetection.Visible = application == MultiwellSettings.enApplication.Cardio;
+            cbRawData.Visible = application == MultiwellSettings.enApplication.Cardio;
+            cbInvertSlope.Visible = application == MultiwellSettings.enApplication.Cardio;
+            cbShowMinMax.Visible = application == MultiwellSettings.enApplication.Cardio && isAnalyzer;
+            cbShowPSTH.Visible = application == MultiwellSettings.enApplication.Neuro && isAnalyzer;
             // This writes to the settings object itself, so Min-Max is switched off outside the
             // analyzer even if the dialog is cancelled. It runs after Populate, so the checkbox is
             // not changed by it.

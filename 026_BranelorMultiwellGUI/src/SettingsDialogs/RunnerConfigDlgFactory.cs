@@ -30,7 +30,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
       // passes only its panel, view model, titles and, where needed, a height.
       switch (instrument)
       {
-        case enAnalysisInstrument.AveragerV2:
+        case enAnalysisInstrument.Averager:
         {
           // The panel is created before the view model because the view model takes the panel's
           // own ViewModel. The other panel-based cases follow the same order.
@@ -39,7 +39,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
           return dialogCreator(control, viewModel, "Heartbeat Averager Configuration", "Heartbeat Averager");
         }
 
-        case enAnalysisInstrument.HBDetectorV2:
+        case enAnalysisInstrument.HBDetector:
         {
           var control = new HBDetectorSettingsDlg();
           var viewModel = new HBRunnerConfigViewModel(settings, (CardioAnalysisSettingsHandler)settingsHandler, selectedExperiment, selectedWell, control.ViewModel);
@@ -53,17 +53,17 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
           return dialogCreator(control, viewModel, "Heartbeat 2D Analysis Configuration", "Heartbeat 2D");
         }
 
-        case enAnalysisInstrument.QTDetectorV2:
+        case enAnalysisInstrument.QTDetector:
         {
           var control = new QTRunnerSettingsDlg();
           var viewModel = new QTRunnerConfigViewModel(settings, (CardioAnalysisSettingsHandler)settingsHandler, selectedExperiment, selectedWell, control.ViewModel);
           return dialogCreator(control, viewModel, "QT Analysis Configuration", "QT Detector");
         }
 
-        case enAnalysisInstrument.SpikeDetectorV2:
+        case enAnalysisInstrument.SpikeDetector:
         // Both spike instruments share one dedicated dialog type instead of going through the
         // generic creator.
-        case enAnalysisInstrument.SpikeSorter:
+        case enAnalysisInstrument.SpikeAnalyzer:
         {
           // The triggered flag comes from the handler's settings collection, not from the settings
           // argument.
@@ -71,7 +71,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
           return new SpikeRunnerConfigDlg(settings, (NeuroAnalysisSettingsHandler)settingsHandler, selectedExperiment, selectedWell, isRunning, isTriggered);
         }
 
-        case enAnalysisInstrument.BurstDetectorAdv:
+        case enAnalysisInstrument.BurstDetector:
         {
           var control = new BurstRunnerSettingsDlg();
           var viewModel = new BurstRunnerConfigViewModel(settings, (NeuroAnalysisSettingsHandler)settingsHandler, selectedExperiment, selectedWell, control.ViewModel);
@@ -123,7 +123,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
           return dialogCreatorWithHeight(control, viewModel, "Channel Selection Configuration", "Channel Selector", 650);
         }
 
-        case enAnalysisInstrument.MinMaxDetectorV2:
+        case enAnalysisInstrument.MinMaxDetector:
         {
           var control = new MinMaxRunnerSettingsDlg();
           var viewModel = new MinMaxRunnerConfigViewModel(settings, (CardioAnalysisSettingsHandler)settingsHandler, selectedExperiment, selectedWell, control.ViewModel);

@@ -7,6 +7,7 @@ using Branelor.Multiwell.GUI.Utils;
 using Branelor.Multiwell.Settings;
 using Branelor.Multiwell.Utilities;
 using Branelor.Tools;
+using Convert = Branelor.Tools.Convert;
 
 namespace Branelor.Multiwell.GUI.SettingsDialogs
 {
@@ -69,8 +70,8 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             {
                 comboBoxUsePipetColumn.Items.AddRange(
                     "Disabled",
-                    ExperimentSettings.GetPipetPhaseString(ExperimentSettings.enPipetPhase.OnMeaPipetPhase),
-                    ExperimentSettings.GetPipetPhaseString(ExperimentSettings.enPipetPhase.OnPipetBoardPhase));
+                    ExperimentSettings.GetPipetPhaseString(ExperimentSettings.enPipetPhase.Common),
+                    ExperimentSettings.GetPipetPhaseString(ExperimentSettings.enPipetPhase.PerRegion));
             }
             else
             {
@@ -271,7 +272,11 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
 
             if (addRow)
             {
-                dataGridViewScheduler.Rows.Add(rowData);
+                // The row is filled before it is added: Mono's Rows.Add(values) adds it first and
+                // then sets the values one by one, raising CellValueChanged on a half-filled row.
+                var row = new DataGridViewRow();
+                row.CreateCells(dataGridViewScheduler, rowData);
+                dataGridViewScheduler.Rows.Add(row);
                 var rowIndex = dataGridViewScheduler.RowCount - 1;
                 ReactToChangeInRow(rowIndex);
             }
@@ -389,7 +394,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             rowData[testPhaseRecordingColumn] = timing.TestPhaseTimer.ToString();
             rowData[testPhaseRecordingDurationColumn] = TimeToString(timing.TestPhaseRecordingDuration);
             rowData[testAnalysisPhaseColumn] =
-                timing.AnalysisInTestPhase == ExperimentSettings.enAnalysisInTestPhase.Restrict;
+                timing.AnalysisInTestPhase == ExperimentSettings.enAnalysisInTestPhase.Segment;
             rowData[testAnalysisPhaseStartColumn] = TimeToString(timing.TestPhaseAnalysisStart);
             rowData[testAnalysisPhaseDurationColumn] = TimeToString(timing.TestPhaseAnalysisDuration);
 
@@ -761,8 +766,8 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             var analysisCheckBoxRowValue =
                 (bool)row.Cells[testAnalysisPhaseColumn].Value;
             phaseTimingRow.AnalysisInTestPhase = analysisCheckBoxRowValue
-                ? ExperimentSettings.enAnalysisInTestPhase.Restrict
-                : ExperimentSettings.enAnalysisInTestPhase.Defer;
+                ? ExperimentSettings.enAnalysisInTestPhase.Segment
+                : ExperimentSettings.enAnalysisInTestPhase.Full;
             conversionResult = Convert.TryConvertTime(
                 row.Cells[testAnalysisPhaseStartColumn].Value as string,
                 out long analysisPhaseStart);

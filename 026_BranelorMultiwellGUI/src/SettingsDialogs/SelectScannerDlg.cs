@@ -278,10 +278,6 @@ A bluetooth adapter is necessary for this to succeed.", @"Initialize Codescanner
                     }
                     result = e.Result;
                     break;
-                case enDisOrConnect.Timeout:
-                    // Timeouts are handled elsewhere through the disconnect timer event, so no
-                    // message is shown here.
-                    return;
                 default:
                     return;
             }
@@ -435,14 +431,14 @@ A bluetooth adapter is necessary for this to succeed.", @"Initialize Codescanner
         {
             switch (e.DataType)
             {
-                case enScannerDataType.RawQrCode:      
-                case enScannerDataType.RawTextData:
+                case enScannerDataType.Undefined:      
+                case enScannerDataType.Invalid:
                     MessageBox.Show($"{e.DataType} scan:\n{e.Data}", $"{e.DataType} Data", MessageBoxButtons.OK, MessageBoxIcon.Information);
                     break;
-                case enScannerDataType.Headstage:
+                case enScannerDataType.HeadStageId:
                     OnEvtHeadstageDataReceived(e);
                     break;
-                case enScannerDataType.Plate:
+                case enScannerDataType.PlateId:
                     OnEvtPlateDataReceived(e);
                     break;
                 case enScannerDataType.Test: 

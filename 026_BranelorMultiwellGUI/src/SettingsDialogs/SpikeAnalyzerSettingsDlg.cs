@@ -46,7 +46,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
 
         private void OnPopulate(object sender, BaseRunnerSettingsViewModel.PopulateEventArgs e)
         {
-            if (e.Instrument == enAnalysisInstrument.SpikeAnalysis)
+            if (e.Instrument == enAnalysisInstrument.SpikeAnalyzer)
             {
                 Populate();
             }

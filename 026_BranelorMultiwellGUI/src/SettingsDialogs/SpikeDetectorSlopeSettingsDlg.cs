@@ -27,7 +27,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
         /// </summary>
         private void OnPopulate(object sender, BaseRunnerSettingsViewModel.PopulateEventArgs e)
         {
-            if (e.Instrument == Settings.enAnalysisInstrument.eSpikeDetectorSlope)
+            if (e.Instrument == Settings.enAnalysisInstrument.SpikeDetector)
             {
                 this.Populate();
             }

@@ -43,7 +43,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
         {
             // Populate requests for other instruments are ignored, so this panel only reloads for
             // automatic spike detection.
-            if (e.Instrument == enAnalysisInstrument.I_SpikeAutomatic)
+            if (e.Instrument == enAnalysisInstrument.SpikeDetector)
                 this.Populate();
         }
 
@@ -56,13 +56,13 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             this.CheckTimeNudAndTick(this.nudPreTrigger);
             this.CheckTimeNudAndTick(this.nudPostTrigger);
 
-            this.nudRising.WriteUnitValue(this.ViewModel.GetRisingStdDevFactor(), precisionRadix:-12);
-            this.nudFalling.WriteUnitValue(this.ViewModel.GetFallingStdDevFactor(), precisionRadix: -12);
-            this.nudDeadTime.WriteUnitValue(this.ViewModel.GetDeadTime(), "µs", precisionRadix: -12);
-            this.nudPreTrigger.WriteUnitValue(this.ViewModel.GetPreTrigger(), "µs", precisionRadix: -12);
-            this.nudPostTrigger.WriteUnitValue(this.ViewModel.GetPostTrigger(), "µs", precisionRadix: -12);
-            this.nudBaseline.WriteUnitValue(this.ViewModel.GetMeasureTime(), "ms", precisionRadix: -12);
-            this.nudNumberSegments.WriteUnitValue((long?)this.ViewModel.GetBaselineRepetitions(), string.Empty, precisionRadix: -12);
+            this.nudRising.WriteUnitValue(this.ViewModel.GetRisingStdDevFactor(), string.Empty, signalExponent:-12);
+            this.nudFalling.WriteUnitValue(this.ViewModel.GetFallingStdDevFactor(), string.Empty, signalExponent: -12);
+            this.nudDeadTime.WriteUnitValue(this.ViewModel.GetDeadTime(), "µs", signalExponent: -12);
+            this.nudPreTrigger.WriteUnitValue(this.ViewModel.GetPreTrigger(), "µs", signalExponent: -12);
+            this.nudPostTrigger.WriteUnitValue(this.ViewModel.GetPostTrigger(), "µs", signalExponent: -12);
+            this.nudBaseline.WriteUnitValue(this.ViewModel.GetMeasureTime(), "ms", signalExponent: -12);
+            this.nudNumberSegments.WriteUnitValue((long?)this.ViewModel.GetBaselineRepetitions(), string.Empty, signalExponent: -12);
             this.checkBoxRising.SetChecked(this.ViewModel.GetUseRisingEdge());
             this.checkBoxFalling.SetChecked(this.ViewModel.GetUseFallingEdge());
             // A null check state counts as unchecked, so that edge's factor spinner stays
@@ -177,7 +177,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
 
                 if (nud == this.nudDeadTime)
                 {
-                    var newValue = this.nudDeadTime.ReadValue("µs", precisionRadix: -12);
+                    var newValue = this.nudDeadTime.ReadValue("µs", signalExponent: -12);
                     this.ViewModel.ProcessDeadTimeResults(newValue);
                 }
                 else if (nud == this.nudFalling)
@@ -192,23 +192,23 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
                 }
                 else if (nud == this.nudPreTrigger)
                 {
-                    var newValue = this.nudPreTrigger.ReadValue("µs", precisionRadix: -12);
+                    var newValue = this.nudPreTrigger.ReadValue("µs", signalExponent: -12);
                     this.ViewModel.ProcessPreTriggerResult(newValue);
                 }
                 else if (nud == this.nudPostTrigger)
                 {
-                    var newValue = this.nudPostTrigger.ReadValue("µs", precisionRadix: -12);
+                    var newValue = this.nudPostTrigger.ReadValue("µs", signalExponent: -12);
                     this.ViewModel.ProcessPostTriggerResult(newValue);
                 }
                 else if (nud == this.nudBaseline)
                 {
-                    var newValue = this.nudBaseline.ReadValue("ms", precisionRadix: -12);
+                    var newValue = this.nudBaseline.ReadValue("ms", signalExponent: -12);
                     this.ViewModel.ProcessBaselineDurationResult(newValue);
                 }
                 else if (nud == this.nudNumberSegments)
                 {
                     // The designer limits this spinner to 1–50, so the value fits in an int.
-                    int? newValue = (int?) this.nudNumberSegments.ReadValue(string.Empty, precisionRadix: -12);
+                    int? newValue = (int?) this.nudNumberSegments.ReadValue(string.Empty, signalExponent: -12);
                     this.ViewModel.ProcessNumberSegmentsResults(newValue);
                 }
             }

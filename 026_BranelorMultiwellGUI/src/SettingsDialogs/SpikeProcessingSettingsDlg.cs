@@ -30,11 +30,11 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             ViewModel.EvtPopulate += OnPopulate;
             ViewModel.EvtPopulateLeds += OnPopulateLeds;
             ViewModel.EvtUpdatePrePostTriggerIncrement += OnUpdatePrePostTriggerIncrement;
-            // Initial list holds every source except Undefined; OnPopulateLeds later rebuilds it
+            // Initial list holds every source except Disabled; OnPopulateLeds later rebuilds it
             // from IsValidTriggerSource.
             foreach (enAnalysisTriggerSource source in Enum.GetValues(typeof(enAnalysisTriggerSource)))
             {
-                if (source != enAnalysisTriggerSource.Undefined)
+                if (source != enAnalysisTriggerSource.Disabled)
                 { 
                     comboBoxTriggerSource.Items.Add(ViewModel.GetTriggerSourceLabel(source));
                 }
@@ -67,12 +67,10 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             isPopulating = true;
             switch (e.Instrument)
             {
-                case enAnalysisInstrument.NeuronOnline: PopulateAnalyzer(); break;
+                case enAnalysisInstrument.SpikeAnalyzer: PopulateAnalyzer(); break;
                 case enAnalysisInstrument.BurstDetector: PopulateBurst(); break;
                 case enAnalysisInstrument.NetworkBurstDetector: PopulateNetworkBurst(); break;
-                case enAnalysisInstrument.Selection: PopulateSelection(); break;
-                case enAnalysisInstrument.ChartSource: break;
-                    // ChartSource instrument don't show setting page entry
+                case enAnalysisInstrument.ChannelSelector: PopulateSelection(); break;
             }
 
             isPopulating = false;
@@ -82,23 +80,10 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
         {
             // Binning has no meaning without stimulation, so the whole group is hidden; trigger
             // source items are left unchanged in that case.
-            if (settings.Experiment == Settings.ExperimentDefinitionSettings.enExperiment.BatchRecording ||
-                settings.Stimulation == Settings.ExperimentDefinitionSettings.enStimulation.No)
+            if (settings.Experiment == Settings.ExperimentDefinitionSettings.enExperiment.SimpleRecording ||
+                settings.Stimulation == Settings.ExperimentDefinitionSettings.enStimulation.None)
             {
                 groupBoxBinning.Visible = false;
-            }
-            else if (settings.Stimulation == Settings.ExperimentDefinitionSettings.enStimulation.Voltage)
-            {
-                // Removal is by label text, so it relies on GetTriggerSourceLabel returning the
-                // same strings that were added.
-                comboBoxTriggerSource.Items.Remove(ViewModel.GetTriggerSourceLabel(enAnalysisTriggerSource.Hwtp2));
-                comboBoxTriggerSource.Items.Remove(ViewModel.GetTriggerSourceLabel(enAnalysisTriggerSource.NonHwtp1));
-                comboBoxTriggerSource.Items.Remove(ViewModel.GetTriggerSourceLabel(enAnalysisTriggerSource.NonHwtp2));
-                comboBoxTriggerSource.Items.Remove(ViewModel.GetTriggerSourceLabel(enAnalysisTriggerSource.HwtpShared12));
-            }
-            else if (settings.Stimulation == Settings.ExperimentDefinitionSettings.enStimulation.Optogenetic)
-            {
-                comboBoxTriggerSource.Items.Remove(ViewModel.GetTriggerSourceLabel(enAnalysisTriggerSource.EventOnly));
             }
         }
 
@@ -132,7 +117,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
                 radioButtonMaxRate.Checked = false;
                 radioButtonMaxAmplitude.Checked = false;
             }
-            else if (selectionMode == NeuroOnlineChannelSelectionAlgorithmSettings.enSelectionMode.MaximumRate)
+            else if (selectionMode == NeuroOnlineChannelSelectionAlgorithmSettings.enSelectionMode.Rate)
             {
                 radioButtonMaxRate.Checked = true;
             }
@@ -170,7 +155,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
                 // Unspecified leaves the current selection as it is.
                 case NeuroTools.NetworkBurstDetectorAlgorithm.enSpikeCountMode.Unspecified:
                     break;
-                case NeuroTools.NetworkBurstDetectorAlgorithm.enSpikeCountMode.ParticipatingBursts:
+                case NeuroTools.NetworkBurstDetectorAlgorithm.enSpikeCountMode.ActiveChannels:
                     // The mapping depends on these exact item texts, which must match the designer
                     // list and GetSpikeCountMode.
                     comboBoxNBSpikeCountMode.SelectedIndex = comboBoxNBSpikeCountMode.FindStringExact("Participating Bursts");
@@ -342,8 +327,8 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             {
                 NeuroOnlineChannelSelectionAlgorithmSettings.enSelectionMode mode = 
                     radioButtonMaxRate.Checked ? 
-                    NeuroOnlineChannelSelectionAlgorithmSettings.enSelectionMode.MaximumRate : 
-                    NeuroOnlineChannelSelectionAlgorithmSettings.enSelectionMode.MaximumAmplitude;
+                    NeuroOnlineChannelSelectionAlgorithmSettings.enSelectionMode.Rate : 
+                    NeuroOnlineChannelSelectionAlgorithmSettings.enSelectionMode.Amplitude;
                 ViewModel.ProcessSelectionModeResult(mode);
             }
         }
@@ -363,7 +348,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
                 case "All in Duration":
                     return NeuroTools.NetworkBurstDetectorAlgorithm.enSpikeCountMode.AllInDuration;
                 case "Participating Bursts":
-                    return NeuroTools.NetworkBurstDetectorAlgorithm.enSpikeCountMode.ParticipatingBursts;
+                    return NeuroTools.NetworkBurstDetectorAlgorithm.enSpikeCountMode.ActiveChannels;
                 default:
                     // Unknown text maps to Unspecified.
                     return NeuroTools.NetworkBurstDetectorAlgorithm.enSpikeCountMode.Unspecified;

@@ -21,7 +21,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             WellIdentifier selectedWell,
             bool isRunning,
             bool enableTriggered)
-            : base(enAnalysisInstrument.SpikeDetection, settings, selectedExperiment, selectedWell, isRunning)
+            : base(enAnalysisInstrument.SpikeDetector, settings, selectedExperiment, selectedWell, isRunning)
         {
             // The settings control is created first because the view model needs its ViewModel.
             var control = new SpikeRunnerSettingsDlg();

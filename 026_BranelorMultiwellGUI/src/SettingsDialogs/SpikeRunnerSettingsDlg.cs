@@ -45,7 +45,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
 
         private void OnPopulate(object sender, BaseRunnerSettingsViewModel.PopulateEventArgs e)
         {
-            if (e.Instrument == enAnalysisInstrument.SpikeDetection)
+            if (e.Instrument == enAnalysisInstrument.SpikeDetector)
             {
                 Populate();
             }

@@ -8,6 +8,7 @@ using Branelor.Multiwell.Settings.Stimulator;
 using GalmeNex;
 using Branelor.Multiwell.Settings;
 using Branelor.Multiwell.Utilities;
+using StimulatorSettings = Branelor.Multiwell.Settings.Stimulator.StimulatorSettings;
 
 namespace Branelor.Multiwell.GUI.SettingsDialogs
 {
@@ -92,7 +93,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
          // --------------------------------------------
          // plug the electrode selection into the dialog
          // --------------------------------------------
-         multiwellElectrodeSelection.MultiSelect = (set.StimulationMode == StimulatorSettings.enStimulationMode.DacToDac);
+         multiwellElectrodeSelection.MultiSelect = (set.StimulationMode == StimulatorSettings.enStimulationMode.Voltage);
          multiwellElectrodeSelection.EvtSelection += OnElectrodeSelection;
 
          // ---------------------------------------------
@@ -188,7 +189,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
       {
          // Chip-to-chip allows one regular pattern electrode per well, so the inverted group is
          // hidden and extra selections are trimmed.
-         if (localSettingsEdit.StimulationMode == StimulatorSettings.enStimulationMode.ChipToChip)
+         if (localSettingsEdit.StimulationMode == StimulatorSettings.enStimulationMode.Current)
          {
             multiwellElectrodeSelection.MultiSelect = false;
             multiwellElectrodeSelection.SetGroupVisibility((int)enElectrodeGroup.Minus2Plus, false);
@@ -196,7 +197,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             CheckMultipleElectrodesPerWell();
          }
          // DAC-to-DAC Mode
-         else if (localSettingsEdit.StimulationMode == StimulatorSettings.enStimulationMode.DacToDac)
+         else if (localSettingsEdit.StimulationMode == StimulatorSettings.enStimulationMode.Voltage)
          {
             multiwellElectrodeSelection.MultiSelect = true;
             // With a single stimulator ID the inverted pattern cannot be driven separately, so
@@ -416,7 +417,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
          // Make sure the group-2 tab is invisible in case of 
          // - Ch2Ch mode
          // - DiMEA core driver # dac stimulator == 1 only
-         if (localSettingsEdit.StimulationMode == StimulatorSettings.enStimulationMode.ChipToChip
+         if (localSettingsEdit.StimulationMode == StimulatorSettings.enStimulationMode.Current
              || numberOfStimulatorIDs == 1)
          {
             multiwellElectrodeSelection.SetGroupVisibility((int) enElectrodeGroup.Minus2Plus, false);
@@ -491,7 +492,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
       {
          // The shared DAC warning applies only in chip-to-chip mode; in any other mode the text is
          // hidden but earlier well tints are left as they are.
-         if (localSettingsEdit.StimulationMode == StimulatorSettings.enStimulationMode.ChipToChip && multiwellElectrodeSelection.SelectedElectrodes != null)
+         if (localSettingsEdit.StimulationMode == StimulatorSettings.enStimulationMode.Current && multiwellElectrodeSelection.SelectedElectrodes != null)
          {
             var wellsWithSharedDACs = GetWellsWithSharedDACs(multiwellElectrodeSelection.SelectedElectrodes);
             textBoxWarning.Visible = wellsWithSharedDACs.Count > 0;
@@ -524,7 +525,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             var firstKey = selectedElectrodes.Keys.First();
             // Every warning identifier reuses the experiment of the first selected key, so the
             // gold tint targets wells under that experiment only.
-            var expID = firstKey.Experiment;
+            var expID = firstKey.ExperimentGuid;
             foreach (var wellKey in selectedElectrodes.Keys)
             {
                foreach (var electrodeList in selectedElectrodes[wellKey].Values)

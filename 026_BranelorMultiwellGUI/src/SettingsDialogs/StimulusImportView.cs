@@ -230,7 +230,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
         private void SetOutputMode(StimulatorSettings.enStimulationMode mode)
         {
             labelOutputMode.Text = Convert.ToString(mode);
-            if (mode== StimulatorSettings.enStimulationMode.VoltageStimulation)
+            if (mode== StimulatorSettings.enStimulationMode.Voltage)
             {
                 stimulusAxis.Title.Caption = "Voltage [mV]";
             }

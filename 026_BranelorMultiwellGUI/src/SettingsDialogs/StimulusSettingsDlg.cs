@@ -2,7 +2,6 @@ using System.Windows.Forms;
 using Branelor.Multiwell.Settings;
 using Branelor.Multiwell.Settings.Stimulator;
 using Branelor.Multiwell.GUI.Utils;
-using Branelor.Multiwell.FileIO;
 using System;
 using System.Drawing;
 
@@ -89,10 +88,10 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
 
             // Both defaults are prepared once and loaded when the user switches modes.
             defaultPatternVoltage.Initialize(application,
-                StimulatorSettings.enStimulationMode.StimulationMode_Voltage, info.StimulatorSettings.Tick, 
+                StimulatorSettings.enStimulationMode.Voltage, info.StimulatorSettings.Tick, 
                 info.StimulatorSettings.VoltageRange, info.StimulatorSettings.CurrentRange);
             defaultPatternCurrent.Initialize(application,
-                StimulatorSettings.enStimulationMode.StimulationMode_Current, info.StimulatorSettings.Tick,
+                StimulatorSettings.enStimulationMode.Current, info.StimulatorSettings.Tick,
                 info.StimulatorSettings.VoltageRange, info.StimulatorSettings.CurrentRange);
 
             this.settings = set;
@@ -138,20 +137,20 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             if (stimulatorInfo.StimulatorSettings.HasVoltageMode && !stimulatorInfo.StimulatorSettings.HasCurrentMode)
             {
                 // Only voltage mode available
-                settings.StimulationMode = StimulatorSettings.enStimulationMode.StimulationMode_Voltage;
+                settings.StimulationMode = StimulatorSettings.enStimulationMode.Voltage;
                 SwitchToVoltageMode(false);
             }
             else if (!stimulatorInfo.StimulatorSettings.HasVoltageMode && stimulatorInfo.StimulatorSettings.HasCurrentMode)
             {
                 // Only current mode available
-                settings.StimulationMode = StimulatorSettings.enStimulationMode.StimulationMode_Current;
+                settings.StimulationMode = StimulatorSettings.enStimulationMode.Current;
                 SwitchToCurrentMode(false);
             }
-            else if (stimulatorInfo.StimulatorSettings.StimulationMode == GalmeNex.StimulatorSettings.enStimulationMode.StimulationMode_Voltage)
+            else if (stimulatorInfo.StimulatorSettings.StimulationMode == GalmeNex.StimulatorSettings.enStimulationMode.Voltage)
             {
                 SwitchToVoltageMode(false);
             }
-            else if (stimulatorInfo.StimulatorSettings.StimulationMode == GalmeNex.StimulatorSettings.enStimulationMode.StimulationMode_Current)
+            else if (stimulatorInfo.StimulatorSettings.StimulationMode == GalmeNex.StimulatorSettings.enStimulationMode.Current)
             {
                 SwitchToCurrentMode(false);
             }
@@ -163,8 +162,8 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             nudUnitPhase2Duration.Value = stimulusPattern.StimulusPhase2Duration;
 
             // Set stimulation mode
-            radioButtonVoltage.Checked = (settings.StimulationMode == StimulatorSettings.enStimulationMode.StimulationMode_Voltage);
-            radioButtonCurrent.Checked = (settings.StimulationMode != StimulatorSettings.enStimulationMode.StimulationMode_Voltage);
+            radioButtonVoltage.Checked = (settings.StimulationMode == StimulatorSettings.enStimulationMode.Voltage);
+            radioButtonCurrent.Checked = (settings.StimulationMode != StimulatorSettings.enStimulationMode.Voltage);
 
             // The int cast drops fractions, so only whole mV or µA reach the control. An internal
             // 2500 becomes 2.
@@ -191,7 +190,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
 
             // initInProgress is true here only when called from Initialize. This replaces the
             // limits set by SwitchToCurrentMode with a fixed ±500 µA.
-            if (initInProgress && settings.StimulationMode == StimulatorSettings.enStimulationMode.StimulationMode_Current)
+            if (initInProgress && settings.StimulationMode == StimulatorSettings.enStimulationMode.Current)
             {
                 labelPhase1Amplitude.Text = "µA";
                 labelPhase2Amplitude.Text = "µA";
@@ -460,12 +459,12 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             if (radioButtonVoltage.Checked)
             {
                 SwitchToVoltageMode();
-                settings.StimulationMode = StimulatorSettings.enStimulationMode.StimulationMode_Voltage;
+                settings.StimulationMode = StimulatorSettings.enStimulationMode.Voltage;
             }
             else
             {
                 SwitchToCurrentMode();
-                settings.StimulationMode = StimulatorSettings.enStimulationMode.StimulationMode_Current;
+                settings.StimulationMode = StimulatorSettings.enStimulationMode.Current;
             }
              EvtValueChanged?.Invoke(this, new EventArgs());
         }
@@ -751,7 +750,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
         /// </summary>
         private double ConvertFromInternalAmplitude(long value)
         {
-            if (settings.StimulationMode == StimulatorSettings.enStimulationMode.StimulationMode_Voltage)
+            if (settings.StimulationMode == StimulatorSettings.enStimulationMode.Voltage)
             {
                 return value * 0.001; // µV -> mV
             }
@@ -763,7 +762,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
         /// </summary>
         private long ConvertToInternalAmplitude(decimal value)
         {
-            if (settings.StimulationMode == StimulatorSettings.enStimulationMode.StimulationMode_Voltage)
+            if (settings.StimulationMode == StimulatorSettings.enStimulationMode.Voltage)
             {
                 return (long)(value * 1000); // mV -> µV
             }
@@ -778,21 +777,21 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             // The flag keeps the radio handler from loading default patterns while the buttons
             // follow settings.
             initInProgress = true;
-            radioButtonVoltage.Checked = (settings.StimulationMode == StimulatorSettings.enStimulationMode.StimulationMode_Voltage);
-            radioButtonCurrent.Checked = (settings.StimulationMode != StimulatorSettings.enStimulationMode.StimulationMode_Voltage);
+            radioButtonVoltage.Checked = (settings.StimulationMode == StimulatorSettings.enStimulationMode.Voltage);
+            radioButtonCurrent.Checked = (settings.StimulationMode != StimulatorSettings.enStimulationMode.Voltage);
             initInProgress = false;
 
             // If only one mode is supported, select it and disable both radio buttons
             if (stimulatorInfo.StimulatorSettings.HasVoltageMode && !stimulatorInfo.StimulatorSettings.HasCurrentMode)
             {
                 // Only voltage mode available
-                settings.StimulationMode = StimulatorSettings.enStimulationMode.StimulationMode_Voltage;
+                settings.StimulationMode = StimulatorSettings.enStimulationMode.Voltage;
                 SwitchToVoltageMode(false);
             }
             else if (!stimulatorInfo.StimulatorSettings.HasVoltageMode && stimulatorInfo.StimulatorSettings.HasCurrentMode)
             {
                 // Only current mode available
-                settings.StimulationMode = StimulatorSettings.enStimulationMode.StimulationMode_Current;
+                settings.StimulationMode = StimulatorSettings.enStimulationMode.Current;
                 SwitchToCurrentMode(false);
             }
         }

@@ -11,7 +11,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
     public class TimeSegmentRunnerConfigDlg : BaseRunnerConfigDlg
     {
         public TimeSegmentRunnerConfigDlg(AnalyzerSettingsCollection settings, BaseAnalysisSettingsHandler settingsHandler, ExperimentIdentifier selectedExperiment, WellIdentifier selectedWell, bool isRunning)
-            : base(enAnalysisInstrument.MW_SegmentDivider, settings, selectedExperiment, selectedWell, isRunning)
+            : base(enAnalysisInstrument.TimeSegment, settings, selectedExperiment, selectedWell, isRunning)
         {
             TimeSegmentRunnerSettingsDlg form = new TimeSegmentRunnerSettingsDlg();
 

@@ -121,7 +121,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
         private void OnPopulate(object sender, ViewModels.BaseRunnerSettingsViewModel.PopulateEventArgs e)
         {
             // Only populate events for the TimeSeg instrument refresh this panel.
-            if (e.Instrument == Settings.enAnalysisInstrument.TimeSeg) {
+            if (e.Instrument == Settings.enAnalysisInstrument.TimeSegment) {
                 Populate();
             }
         }
@@ -148,7 +148,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             // A stored Custom mode gives no selection when Custom is not allowed, because that
             // item was removed above. A null mode also gives no selection. In all other cases the
             // enum value is used as the index, so the item order must match the order of the enum.
-            comboBoxAnalysisMode.SelectedIndex = mode == TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.Custom && !ViewModel.IsCustomAllowed()
+            comboBoxAnalysisMode.SelectedIndex = mode == TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CustomSegment && !ViewModel.IsCustomAllowed()
                 ? -1
                 : (int?)mode ?? -1;
 
@@ -278,16 +278,16 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             }
             else {
                 switch (mode.Value) {
-                    case TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.Entire:
+                    case TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.Full:
                         groupBoxCommonPhase.Visible = false;
                         groupBoxCustomPhase.Visible = false;
                         break;
-                    case TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CommonStart:
-                    case TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CommonEnd:
+                    case TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CommonStartSegment:
+                    case TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CommonEndSegment:
                         groupBoxCommonPhase.Visible = true;
                         groupBoxCustomPhase.Visible = false;
                         break;
-                    case TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.Custom:
+                    case TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CustomSegment:
                         groupBoxCommonPhase.Visible = false;
                         groupBoxCustomPhase.Visible = true;
                         break;
@@ -300,7 +300,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             // and then only for the two common modes.
             ViewModel.ProcessSegmentModeResult(mode);
 
-            if (mode == TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CommonStart || mode == TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CommonEnd) {
+            if (mode == TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CommonStartSegment || mode == TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CommonEndSegment) {
                 // Passing false lets the duration be adjusted, rather than the start, when the
                 // common fields are checked again after a mode change.
                 ProcessCommonStartDurationResult(false);
@@ -318,13 +318,13 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             // reached.
             switch (comboBoxAnalysisMode.SelectedIndex) {
                 case 0:
-                    return TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.Entire;
+                    return TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.Full;
                 case 1:
-                    return TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CommonStart;
+                    return TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CommonStartSegment;
                 case 2:
-                    return TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CommonEnd;
+                    return TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CommonEndSegment;
                 case 3:
-                    return TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.Custom;
+                    return TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CustomSegment;
                 default:
                     throw new ArgumentOutOfRangeException();
             }

@@ -40,7 +40,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
         private Label labelSeries;
         private Button buttonAutoFill;
 
-        public WellDoseAssignmentDlg(Xpress.Settings.InfoPlate plate, ExperimentAlias aliases)
+        public WellDoseAssignmentDlg(GalmeNex.InfoPlate plate, ExperimentAlias aliases)
         {
             StartPosition = FormStartPosition.Manual;
             // The dialog opens at the mouse pointer.

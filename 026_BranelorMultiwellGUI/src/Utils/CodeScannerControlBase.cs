@@ -107,7 +107,7 @@ namespace Branelor.Multiwell.GUI.Utils
                 // Exact, case-sensitive match after the prefix strip.
                 if (data == TestCodeString)
                 {
-                    returnVal = (enScannerDataType.TestCode, TestCodeString);
+                    returnVal = (enScannerDataType.Test, TestCodeString);
                 }
                 else if (HeadstageIdRegex.IsMatch(data))
                 {
@@ -117,7 +117,7 @@ namespace Branelor.Multiwell.GUI.Utils
                     data = data.Remove(0, HeadstageIdPrefix.Length).Trim();
                     int temp;
                     if (int.TryParse(data, out temp))
-                        returnVal = (enScannerDataType.HeadstageId, data);
+                        returnVal = (enScannerDataType.HeadStageId, data);
                     else
                         returnVal = (enScannerDataType.Undefined, data);
                 }
@@ -135,7 +135,7 @@ namespace Branelor.Multiwell.GUI.Utils
                     // Three and seven digits both fit an int, since the largest is 9,999,999.
                     if (int.TryParse(data.Split('-')[0], out temp) &&
                         int.TryParse(data.Split('-')[1], out temp))
-                        returnVal = (enScannerDataType.Plate, data);
+                        returnVal = (enScannerDataType.PlateId, data);
                     else
                         returnVal = (enScannerDataType.Undefined, data);
                 }

@@ -13,7 +13,7 @@ namespace Branelor.Multiwell.GUI.Utils
         /// Convert a chart to the classic style (mainly fonts and colors).
         /// </summary>
         /// <param name="tChart">The <see cref="TChart"/> to apply the classic style to.</param>
-        public static void ConvertToClassicStyle(TChart tChart)
+        public static void ConvertToClassicStyle(Steema.TeeChart.TChart tChart)
         {
             // Define a font that we will use for the chart
             Font chartTextFont = new Font(new FontFamily("Verdana"), 8);
@@ -40,7 +40,7 @@ namespace Branelor.Multiwell.GUI.Utils
         /// </summary>
         /// <param name="tChart">The parent <see cref="TChart"/> of the axis inside - is used as an additional information for the title font</param>
         /// <param name="axis">The axis to apply the classic style to.</param>
-        public static void ConvertToClassicStyle(TChart tChart, Axis axis)
+        public static void ConvertToClassicStyle(Steema.TeeChart.TChart tChart, Axis axis)
         {
             // Define a font that we will use for the chart
             Font chartTextFont = new Font(new FontFamily("Verdana"), 8);

@@ -1,4 +1,3 @@
-using Branelor.Multiwell.GUI.Annotations;
 using Branelor.Multiwell.Settings;
 using Branelor.Multiwell.Settings.Cardio;
 using Branelor.Multiwell.Utilities;
@@ -9,7 +8,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
     public class AveragerRunnerConfigViewModel : BaseRunnerConfigViewModel<AveragerRunnerConfigList, AveragerRunnerConfig>
     {
         public AveragerRunnerConfigViewModel(AnalyzerSettingsCollection settings, CardioAnalysisSettingsHandler settingsHandler, ExperimentIdentifier selectedExperiment, WellIdentifier selectedWell, BaseRunnerSettingsViewModel settingsVm)
-            : base(enAnalysisInstrument.Cardio, settings, settingsHandler, selectedExperiment, selectedWell, settingsVm)
+            : base(enAnalysisInstrument.Averager, settings, settingsHandler, selectedExperiment, selectedWell, settingsVm)
         {
             // Edits go to this separate collection filled by CloneFrom; ResetLocalSettings refills
             // it from the handler's AveragerSettings.
@@ -21,12 +20,12 @@ namespace Branelor.Multiwell.GUI.ViewModels
 
         private void RegisterCommandTemplates()
         {
-            // nameof ties each template to the view-model property name; both values move between
+            // nameof ties each template to the averager settings field name; both values move between
             // wells as Int64.
-            var tSignalKernelDuration = new CommandTemplate(nameof(AveragerRunnerSettingsViewModel.PreInterval), "Duration Pre", MakeSimpleTransferCommand<Int64>(), MakeSimpleApplyCommand<Int64>());
+            var tSignalKernelDuration = new CommandTemplate(nameof(HBAveragerAlgorithmSettings.PreInterval), "Duration Pre", MakeSimpleTransferCommand<Int64>(), MakeSimpleApplyCommand<Int64>());
             RegisterCommandTemplate(tSignalKernelDuration);
 
-            var tSnrSignalDetectorMaxWidthMs = new CommandTemplate(nameof(AveragerRunnerSettingsViewModel.PostInterval), "Duration Post", MakeSimpleTransferCommand<Int64>(), MakeSimpleApplyCommand<Int64>());
+            var tSnrSignalDetectorMaxWidthMs = new CommandTemplate(nameof(HBAveragerAlgorithmSettings.PostInterval), "Duration Post", MakeSimpleTransferCommand<Int64>(), MakeSimpleApplyCommand<Int64>());
             RegisterCommandTemplate(tSnrSignalDetectorMaxWidthMs);
         }
 

@@ -26,7 +26,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
             this.hasValue = hasValue;
             this.tick = dataSourceSettings.Tick;
 
-            SignalPopulate(enAnalysisInstrument.Cardio);
+            SignalPopulate(enAnalysisInstrument.Averager);
             
             this.userAction = true;
         }
@@ -37,12 +37,12 @@ namespace Branelor.Multiwell.GUI.ViewModels
         /// </summary>
         public void ProcessAveragerPreResult(long? newValue)
         {
-            this.ProcessLongResult(enAnalysisInstrument.Cardio, newValue, nameof(HBAveragerAlgorithmSettings.PreInterval));
+            this.ProcessLongResult(enAnalysisInstrument.Averager, newValue, nameof(HBAveragerAlgorithmSettings.PreInterval));
         }
 
         public void ProcessAveragerPostResult(long? newValue)
         {
-            this.ProcessLongResult(enAnalysisInstrument.Cardio, newValue, nameof(HBAveragerAlgorithmSettings.PostInterval));
+            this.ProcessLongResult(enAnalysisInstrument.Averager, newValue, nameof(HBAveragerAlgorithmSettings.PostInterval));
         }
 
         public long? GetPreInterval()

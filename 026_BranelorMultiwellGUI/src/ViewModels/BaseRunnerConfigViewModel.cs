@@ -110,7 +110,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
             ExperimentIdentifier compoundID = new ExperimentIdentifier();
             foreach (var exp in settings.Keys)
             {
-                if (exp.ExperimentGuid == wellID.Experiment &&
+                if (exp.ExperimentGuid == wellID.ExperimentGuid &&
                     GetWellsForCompound(exp).Contains(wellID.ID))
                 {
                     compoundID = exp;

@@ -38,9 +38,9 @@ namespace Branelor.Multiwell.GUI.ViewModels
         private void RegisterCommandTemplates()
         {
             RegisterCommandTemplate(new CommandTemplate("HBDetectMode", "Detection Threshold Mode",
-                    MakeSimpleTransferCommand<string>(enAnalysisInstrument.CardioAnalyzer),
-                    MakeSimpleApplyCommand<string>(enAnalysisInstrument.CardioAnalyzer)),
-                enAnalysisInstrument.CardioAnalyzer);
+                    MakeSimpleTransferCommand<string>(enAnalysisInstrument.HBDetector),
+                    MakeSimpleApplyCommand<string>(enAnalysisInstrument.HBDetector)),
+                enAnalysisInstrument.HBDetector);
             // Threshold has no single field: a well stores both UserDefinedThreshold and
             // SignalDefinedThreshold, and only the one matching its HBDetectMode is in use. "N/A"
             // marks this template so the custom delegates below pick the field at command time,
@@ -48,71 +48,71 @@ namespace Branelor.Multiwell.GUI.ViewModels
             RegisterCommandTemplate(new CommandTemplate("N/A", "Threshold",
                     MakeThresholdTransferCommand,
                     MakeThresholdTransferApply),
-                enAnalysisInstrument.CardioAnalyzer);
+                enAnalysisInstrument.HBDetector);
             RegisterCommandTemplate(new CommandTemplate("SignalDefinedThresholdDuration", "Duration",
-                    MakeSimpleTransferCommand<long>(enAnalysisInstrument.CardioAnalyzer),
-                    MakeSimpleApplyCommand<long>(enAnalysisInstrument.CardioAnalyzer)),
-                enAnalysisInstrument.CardioAnalyzer);
+                    MakeSimpleTransferCommand<long>(enAnalysisInstrument.HBDetector),
+                    MakeSimpleApplyCommand<long>(enAnalysisInstrument.HBDetector)),
+                enAnalysisInstrument.HBDetector);
             RegisterCommandTemplate(new CommandTemplate("MinRiseTime", "Minimum Rise Time",
-                    MakeSimpleTransferCommand<long>(enAnalysisInstrument.CardioAnalyzer),
-                    MakeSimpleApplyCommand<long>(enAnalysisInstrument.CardioAnalyzer)),
-                enAnalysisInstrument.CardioAnalyzer);
+                    MakeSimpleTransferCommand<long>(enAnalysisInstrument.HBDetector),
+                    MakeSimpleApplyCommand<long>(enAnalysisInstrument.HBDetector)),
+                enAnalysisInstrument.HBDetector);
             RegisterCommandTemplate(new CommandTemplate("MaxRiseTime", "Maximum Rise Time",
-                    MakeSimpleTransferCommand<long>(enAnalysisInstrument.CardioAnalyzer),
-                    MakeSimpleApplyCommand<long>(enAnalysisInstrument.CardioAnalyzer)),
-                enAnalysisInstrument.CardioAnalyzer);
+                    MakeSimpleTransferCommand<long>(enAnalysisInstrument.HBDetector),
+                    MakeSimpleApplyCommand<long>(enAnalysisInstrument.HBDetector)),
+                enAnalysisInstrument.HBDetector);
             RegisterCommandTemplate(new CommandTemplate("HBMinMaxMode", "Min/Max Mode",
-                    MakeSimpleTransferCommand<string>(enAnalysisInstrument.CardioAnalyzer),
-                    MakeSimpleApplyCommand<string>(enAnalysisInstrument.CardioAnalyzer)),
-                enAnalysisInstrument.CardioAnalyzer);
+                    MakeSimpleTransferCommand<string>(enAnalysisInstrument.HBDetector),
+                    MakeSimpleApplyCommand<string>(enAnalysisInstrument.HBDetector)),
+                enAnalysisInstrument.HBDetector);
             RegisterCommandTemplate(new CommandTemplate("DetectSearchInterval", "Search Interval",
-                    MakeSimpleTransferCommand<long>(enAnalysisInstrument.CardioAnalyzer),
-                    MakeSimpleApplyCommand<long>(enAnalysisInstrument.CardioAnalyzer)),
-                enAnalysisInstrument.CardioAnalyzer);
+                    MakeSimpleTransferCommand<long>(enAnalysisInstrument.HBDetector),
+                    MakeSimpleApplyCommand<long>(enAnalysisInstrument.HBDetector)),
+                enAnalysisInstrument.HBDetector);
             RegisterCommandTemplate(new CommandTemplate("DeadTime", "Dead Time",
-                    MakeSimpleTransferCommand<long>(enAnalysisInstrument.CardioAnalyzer),
-                    MakeSimpleApplyCommand<long>(enAnalysisInstrument.CardioAnalyzer)),
-                enAnalysisInstrument.CardioAnalyzer);
+                    MakeSimpleTransferCommand<long>(enAnalysisInstrument.HBDetector),
+                    MakeSimpleApplyCommand<long>(enAnalysisInstrument.HBDetector)),
+                enAnalysisInstrument.HBDetector);
             RegisterCommandTemplate(new CommandTemplate("HBTimeStampType", "Timestamp Type",
-                    MakeSimpleTransferCommand<string>(enAnalysisInstrument.CardioAnalyzer),
-                    MakeSimpleApplyCommand<string>(enAnalysisInstrument.CardioAnalyzer)),
-                enAnalysisInstrument.CardioAnalyzer);
+                    MakeSimpleTransferCommand<string>(enAnalysisInstrument.HBDetector),
+                    MakeSimpleApplyCommand<string>(enAnalysisInstrument.HBDetector)),
+                enAnalysisInstrument.HBDetector);
             RegisterCommandTemplate(new CommandTemplate("PreInterval", "Duration Pre",
-                    MakeSimpleTransferCommand<long>(enAnalysisInstrument.CardioAverager),
-                    MakeSimpleApplyCommand<long>(enAnalysisInstrument.CardioAverager)),
-                enAnalysisInstrument.CardioAverager);
+                    MakeSimpleTransferCommand<long>(enAnalysisInstrument.Averager),
+                    MakeSimpleApplyCommand<long>(enAnalysisInstrument.Averager)),
+                enAnalysisInstrument.Averager);
             RegisterCommandTemplate(new CommandTemplate("PostInterval", "Duration Post",
-                    MakeSimpleTransferCommand<long>(enAnalysisInstrument.CardioAverager),
-                    MakeSimpleApplyCommand<long>(enAnalysisInstrument.CardioAverager)),
-                enAnalysisInstrument.CardioAverager);
+                    MakeSimpleTransferCommand<long>(enAnalysisInstrument.Averager),
+                    MakeSimpleApplyCommand<long>(enAnalysisInstrument.Averager)),
+                enAnalysisInstrument.Averager);
             RegisterCommandTemplate(new CommandTemplate("PropagationTime", "Propagation Time",
-                    MakeSimpleTransferCommand<long>(enAnalysisInstrument.CardioHB2D),
-                    MakeSimpleApplyCommand<long>(enAnalysisInstrument.CardioHB2D)),
-                enAnalysisInstrument.CardioHB2D);
+                    MakeSimpleTransferCommand<long>(enAnalysisInstrument.HB2D),
+                    MakeSimpleApplyCommand<long>(enAnalysisInstrument.HB2D)),
+                enAnalysisInstrument.HB2D);
             RegisterCommandTemplate(new CommandTemplate("MinimumClusterChannels", "Min. Cluster Channels",
-                    MakeSimpleTransferCommand<int>(enAnalysisInstrument.CardioHB2D),
-                    MakeSimpleApplyCommand<int>(enAnalysisInstrument.CardioHB2D)),
-                enAnalysisInstrument.CardioHB2D);
+                    MakeSimpleTransferCommand<int>(enAnalysisInstrument.HB2D),
+                    MakeSimpleApplyCommand<int>(enAnalysisInstrument.HB2D)),
+                enAnalysisInstrument.HB2D);
             RegisterCommandTemplate(new CommandTemplate("SearchIntervalStartOffset", "Search Start Offset",
-                    MakeSimpleTransferCommand<long>(enAnalysisInstrument.CardioQT),
-                    MakeSimpleApplyCommand<long>(enAnalysisInstrument.CardioQT)),
-                enAnalysisInstrument.CardioQT);
+                    MakeSimpleTransferCommand<long>(enAnalysisInstrument.QTDetector),
+                    MakeSimpleApplyCommand<long>(enAnalysisInstrument.QTDetector)),
+                enAnalysisInstrument.QTDetector);
             RegisterCommandTemplate(new CommandTemplate("SearchIntervalStopOffset", "Search Stop Offset",
-                    MakeSimpleTransferCommand<long>(enAnalysisInstrument.CardioQT),
-                    MakeSimpleApplyCommand<long>(enAnalysisInstrument.CardioQT)),
-                enAnalysisInstrument.CardioQT);
+                    MakeSimpleTransferCommand<long>(enAnalysisInstrument.QTDetector),
+                    MakeSimpleApplyCommand<long>(enAnalysisInstrument.QTDetector)),
+                enAnalysisInstrument.QTDetector);
             RegisterCommandTemplate(new CommandTemplate("TDetectionMode", "T Detection Target",
-                    MakeSimpleTransferCommand<string>(enAnalysisInstrument.CardioQT),
-                    MakeSimpleApplyCommand<string>(enAnalysisInstrument.CardioQT)),
-                enAnalysisInstrument.CardioQT);
+                    MakeSimpleTransferCommand<string>(enAnalysisInstrument.QTDetector),
+                    MakeSimpleApplyCommand<string>(enAnalysisInstrument.QTDetector)),
+                enAnalysisInstrument.QTDetector);
             RegisterCommandTemplate(new CommandTemplate("NoiseSuppression", "Noise Suppression",
-                    MakeSimpleTransferCommand<int>(enAnalysisInstrument.CardioQT),
-                    MakeSimpleApplyCommand<int>(enAnalysisInstrument.CardioQT)),
-                enAnalysisInstrument.CardioQT);
+                    MakeSimpleTransferCommand<int>(enAnalysisInstrument.QTDetector),
+                    MakeSimpleApplyCommand<int>(enAnalysisInstrument.QTDetector)),
+                enAnalysisInstrument.QTDetector);
             RegisterCommandTemplate(new CommandTemplate("PeakFactor", "Peak Factor",
-                    MakeSimpleTransferCommand<int>(enAnalysisInstrument.CardioQT),
-                    MakeSimpleApplyCommand<int>(enAnalysisInstrument.CardioQT)),
-                enAnalysisInstrument.CardioQT);
+                    MakeSimpleTransferCommand<int>(enAnalysisInstrument.QTDetector),
+                    MakeSimpleApplyCommand<int>(enAnalysisInstrument.QTDetector)),
+                enAnalysisInstrument.QTDetector);
             // Both underlying threshold fields map to the one display name. Difference and
             // consensus flags for either field therefore land on the single "Threshold" entry the
             // screen shows.
@@ -129,13 +129,13 @@ namespace Branelor.Multiwell.GUI.ViewModels
         {
             // The mode is read from local settings when the command is built. Undoing an earlier
             // mode transfer afterwards does not change which field this command was built for.
-            if (localAnalyzerSettings.HBDetectSettings[transferInfo.FromWell].HBDetectMode == enHBDetectMode.UserDefinedThresholdCrossing)
+            if (localAnalyzerSettings.HBDetectSettings[transferInfo.FromWell].HBDetectMode == enHBDetectMode.UserDefinedThreshold)
             {
-                commands.Add(MakeTransferCommand<long>(enAnalysisInstrument.CardioAnalyzer, "UserDefinedThreshold", transferInfo));
+                commands.Add(MakeTransferCommand<long>(enAnalysisInstrument.HBDetector, "UserDefinedThreshold", transferInfo));
             }
             else
             {
-                commands.Add(MakeTransferCommand<long>(enAnalysisInstrument.CardioAnalyzer, "SignalDefinedThreshold", transferInfo));
+                commands.Add(MakeTransferCommand<long>(enAnalysisInstrument.HBDetector, "SignalDefinedThreshold", transferInfo));
             }
         }
 
@@ -146,13 +146,13 @@ namespace Branelor.Multiwell.GUI.ViewModels
         /// </summary>
         private void MakeThresholdTransferApply(List<ICommand> commands, string fieldName, object value, SettingTransferInfo transferInfo)
         {
-            if (localAnalyzerSettings.HBDetectSettings[transferInfo.FromWell].HBDetectMode == enHBDetectMode.UserDefinedThresholdCrossing)
+            if (localAnalyzerSettings.HBDetectSettings[transferInfo.FromWell].HBDetectMode == enHBDetectMode.UserDefinedThreshold)
             {
-                commands.Add(MakeApplyCommand<long>(enAnalysisInstrument.CardioAnalyzer, "UserDefinedThreshold", (long)value, transferInfo));
+                commands.Add(MakeApplyCommand<long>(enAnalysisInstrument.HBDetector, "UserDefinedThreshold", (long)value, transferInfo));
             }
             else
             {
-                commands.Add(MakeApplyCommand<long>(enAnalysisInstrument.CardioAnalyzer, "SignalDefinedThreshold", (long)value, transferInfo));
+                commands.Add(MakeApplyCommand<long>(enAnalysisInstrument.HBDetector, "SignalDefinedThreshold", (long)value, transferInfo));
             }
         }
 
@@ -341,35 +341,35 @@ namespace Branelor.Multiwell.GUI.ViewModels
         {
             switch (command.SettingState.Instrument)
             {
-                case enAnalysisInstrument.CardioAnalyzer:
+                case enAnalysisInstrument.HBDetector:
                     if (localAnalyzerSettings.HBDetectSettings.ContainsKey(command.WellID))
                     {
                         localAnalyzerSettings.HBDetectSettings[command.WellID].ModifySetting(command.SettingState.FieldName, value);
                     }
 
                     break;
-                case enAnalysisInstrument.CardioHB2D:
+                case enAnalysisInstrument.HB2D:
                     if (localAnalyzerSettings.HB2DSettings.ContainsKey(command.WellID))
                     {
                         localAnalyzerSettings.HB2DSettings[command.WellID].ModifySetting(command.SettingState.FieldName, value);
                     }
 
                     break;
-                case enAnalysisInstrument.CardioAverager:
+                case enAnalysisInstrument.Averager:
                     if (localAnalyzerSettings.HBAveragerSettings.ContainsKey(command.WellID))
                     {
                         localAnalyzerSettings.HBAveragerSettings[command.WellID].ModifySetting(command.SettingState.FieldName, value);
                     }
 
                     break;
-                case enAnalysisInstrument.CardioQT:
+                case enAnalysisInstrument.QTDetector:
                     if (localAnalyzerSettings.QTSettings.ContainsKey(command.WellID))
                     {
                         localAnalyzerSettings.QTSettings[command.WellID].ModifySetting(command.SettingState.FieldName, value);
                     }
 
                     break;
-                case enAnalysisInstrument.CardioChannelSelection:
+                case enAnalysisInstrument.ChannelSelector:
                     if (localAnalyzerSettings.ChannelSelectionSettings.ContainsKey(command.WellID))
                     {
                         localAnalyzerSettings.ChannelSelectionSettings[command.WellID].ModifySetting(command.SettingState.FieldName, value);
@@ -396,13 +396,13 @@ namespace Branelor.Multiwell.GUI.ViewModels
         {
             switch (instrument)
             {
-                case enAnalysisInstrument.CardioAnalyzer:
+                case enAnalysisInstrument.HBDetector:
                     return CompareSettingsAndMarkDifferences(instrument, localAnalyzerSettings.HBDetectSettings[currentWell], storedAnalyzerSettings.HBDetectSettings[currentWell]);
-                case enAnalysisInstrument.CardioAverager:
+                case enAnalysisInstrument.Averager:
                     return CompareSettingsAndMarkDifferences(instrument, localAnalyzerSettings.HBAveragerSettings[currentWell], storedAnalyzerSettings.HBAveragerSettings[currentWell]);
-                case enAnalysisInstrument.CardioHB2D:
+                case enAnalysisInstrument.HB2D:
                     return CompareSettingsAndMarkDifferences(instrument, localAnalyzerSettings.HB2DSettings[currentWell], storedAnalyzerSettings.HB2DSettings[currentWell]);
-                case enAnalysisInstrument.CardioQT:
+                case enAnalysisInstrument.QTDetector:
                     return CompareSettingsAndMarkDifferences(instrument, localAnalyzerSettings.QTSettings[currentWell], storedAnalyzerSettings.QTSettings[currentWell]);
                 default:
                     throw new ArgumentException();
@@ -419,23 +419,23 @@ namespace Branelor.Multiwell.GUI.ViewModels
         {
             switch (instrument)
             {
-                case enAnalysisInstrument.CardioHB2D:
+                case enAnalysisInstrument.HB2D:
                     state.NewValue = (T)localAnalyzerSettings.HB2DSettings[transferInfo.FromWell].GetSetting(state.FieldName);
                     state.OldValue = (T)localAnalyzerSettings.HB2DSettings[transferInfo.ToWell].GetSetting(state.FieldName);
                     break;
-                case enAnalysisInstrument.CardioAverager:
+                case enAnalysisInstrument.Averager:
                     state.NewValue = (T)localAnalyzerSettings.HBAveragerSettings[transferInfo.FromWell].GetSetting(state.FieldName);
                     state.OldValue = (T)localAnalyzerSettings.HBAveragerSettings[transferInfo.ToWell].GetSetting(state.FieldName);
                     break;
-                case enAnalysisInstrument.CardioAnalyzer:
+                case enAnalysisInstrument.HBDetector:
                     state.NewValue = (T)localAnalyzerSettings.HBDetectSettings[transferInfo.FromWell].GetSetting(state.FieldName);
                     state.OldValue = (T)localAnalyzerSettings.HBDetectSettings[transferInfo.ToWell].GetSetting(state.FieldName);
                     break;
-                case enAnalysisInstrument.CardioQT:
+                case enAnalysisInstrument.QTDetector:
                     state.NewValue = (T)localAnalyzerSettings.QTSettings[transferInfo.FromWell].GetSetting(state.FieldName);
                     state.OldValue = (T)localAnalyzerSettings.QTSettings[transferInfo.ToWell].GetSetting(state.FieldName);
                     break;
-                case enAnalysisInstrument.CardioChannelSelection:
+                case enAnalysisInstrument.ChannelSelector:
                     state.NewValue = (T)localAnalyzerSettings.ChannelSelectionSettings[transferInfo.FromWell].GetSetting(state.FieldName);
                     state.OldValue = (T)localAnalyzerSettings.ChannelSelectionSettings[transferInfo.ToWell].GetSetting(state.FieldName);
                     break;
@@ -450,23 +450,23 @@ namespace Branelor.Multiwell.GUI.ViewModels
         {
             switch (instrument)
             {
-                case enAnalysisInstrument.CardioHB2D:
+                case enAnalysisInstrument.HB2D:
                     state.NewValue = value;
                     state.OldValue = (T)localAnalyzerSettings.HB2DSettings[transferInfo.ToWell].GetSetting(state.FieldName);
                     break;
-                case enAnalysisInstrument.CardioAverager:
+                case enAnalysisInstrument.Averager:
                     state.NewValue = value;
                     state.OldValue = (T)localAnalyzerSettings.HBAveragerSettings[transferInfo.ToWell].GetSetting(state.FieldName);
                     break;
-                case enAnalysisInstrument.CardioAnalyzer:
+                case enAnalysisInstrument.HBDetector:
                     state.NewValue = value;
                     state.OldValue = (T)localAnalyzerSettings.HBDetectSettings[transferInfo.ToWell].GetSetting(state.FieldName);
                     break;
-                case enAnalysisInstrument.CardioQT:
+                case enAnalysisInstrument.QTDetector:
                     state.NewValue = value;
                     state.OldValue = (T)localAnalyzerSettings.QTSettings[transferInfo.ToWell].GetSetting(state.FieldName);
                     break;
-                case enAnalysisInstrument.CardioChannelSelection:
+                case enAnalysisInstrument.ChannelSelector:
                     state.NewValue = value;
                     state.OldValue = (T)localAnalyzerSettings.ChannelSelectionSettings[transferInfo.ToWell].GetSetting(state.FieldName);
                     break;
@@ -494,7 +494,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
                     // The mode comes from the local settings only. If the stored mode differs, the
                     // threshold comparison may use a field that the stored settings were not
                     // using.
-                    if (localHBDetectorSettings.HBDetectMode == enHBDetectMode.UserDefinedThresholdCrossing)
+                    if (localHBDetectorSettings.HBDetectMode == enHBDetectMode.UserDefinedThreshold)
                     {
                         isDifferent[template.DisplayName] = localHBDetectorSettings.UserDefinedThreshold != storedHBDetectorSettings.UserDefinedThreshold;
                     }

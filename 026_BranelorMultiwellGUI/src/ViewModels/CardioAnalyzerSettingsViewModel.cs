@@ -26,7 +26,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
             ProcessingViewModel.Populate(settingsAvg, settings2D, settingsQT, maxChannel, hasValue);
             DetectorViewModel.Populate(settingsDetector, settingsDetector.Tick, hasValue);
 
-            SignalPopulate(enAnalysisInstrument.Cardio);
+            SignalPopulate(enAnalysisInstrument.Averager);
             
             userAction = true;
         }

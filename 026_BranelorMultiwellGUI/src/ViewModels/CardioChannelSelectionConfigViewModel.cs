@@ -14,7 +14,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
 
         public CardioChannelSelectionConfigViewModel(AnalyzerSettingsCollection settings, CardioAnalysisSettingsHandler settingsHandler, ExperimentIdentifier selectedExperiment, WellIdentifier selectedWell,
             BaseRunnerSettingsViewModel settingsVm)
-            : base(enAnalysisInstrument.CardioChannelSelection, settings, settingsHandler, selectedExperiment, selectedWell, settingsVm)
+            : base(enAnalysisInstrument.ChannelSelector, settings, settingsHandler, selectedExperiment, selectedWell, settingsVm)
         {
             // Work on a private clone so edits can be discarded; ResetLocalSettings clones from
             // the handler again.
@@ -55,13 +55,13 @@ namespace Branelor.Multiwell.GUI.ViewModels
             // used.
             if(exponentFrom == exponentTo)
             {
-                commands.Add(this.MakeTransferCommand<long>(enAnalysisInstrument.CardioChannelSelection, fieldName, transferInfo));
+                commands.Add(this.MakeTransferCommand<long>(enAnalysisInstrument.ChannelSelector, fieldName, transferInfo));
                 return;
             }
 
             var command = new RunnerSettingsCommand<long>();
             var stateFrom = new SettingStateChange<long>();
-            stateFrom.Instrument = enAnalysisInstrument.CardioChannelSelection;
+            stateFrom.Instrument = enAnalysisInstrument.ChannelSelector;
             stateFrom.FieldName = fieldName;
             // Rescale by 10^(from - to). Example: from exponent -9 to -12 multiplies by 1000, so 5
             // becomes 5000. The result is truncated to long, so scaling down can round small
@@ -91,13 +91,13 @@ namespace Branelor.Multiwell.GUI.ViewModels
             // than using the passed value.
             if(exponentFrom == exponentTo)
             {
-                commands.Add(this.MakeTransferCommand<long>(enAnalysisInstrument.CardioChannelSelection, fieldName, transferInfo));
+                commands.Add(this.MakeTransferCommand<long>(enAnalysisInstrument.ChannelSelector, fieldName, transferInfo));
                 return;
             }
 
             var command = new RunnerSettingsCommand<long>();
             var stateFrom = new SettingStateChange<long>();
-            stateFrom.Instrument = enAnalysisInstrument.CardioChannelSelection;
+            stateFrom.Instrument = enAnalysisInstrument.ChannelSelector;
             stateFrom.FieldName = fieldName;
             // Same scaling as the transfer: a value of 2 at exponent -6 applied to exponent -9
             // becomes 2000.

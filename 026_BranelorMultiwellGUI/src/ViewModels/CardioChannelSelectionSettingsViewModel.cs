@@ -17,7 +17,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
             // Defaults shown before the first Populate call.
             MaxActiveChannels = 12;
             settings = new CardioOfflineChannelSelectionAlgorithmSettings(0);
-            Series = new DilutionSeries("Control", DilutionSeries.enSeriesType.Concentration_nM);
+            Series = new DilutionSeries("Control", DilutionSeries.enSeriesType.Numeric);
             // Default signal exponent until Populate supplies the current experiment's value.
             SignalExponent = -12;
         }
@@ -41,7 +41,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
             this.hasValue = hasValue;
 
             Series = newSeries;
-            SignalPopulate(enAnalysisInstrument.CardioChannelSelection);
+            SignalPopulate(enAnalysisInstrument.ChannelSelector);
             userAction = true;
         }
 
@@ -51,52 +51,52 @@ namespace Branelor.Multiwell.GUI.ViewModels
         /// </summary>
         public void ProcessMinActiveChannelsResult(int? newValue)
         {
-            ProcessIntResult(enAnalysisInstrument.CardioChannelSelection, newValue, "MinActiveChannelsPerWell");
+            ProcessIntResult(enAnalysisInstrument.ChannelSelector, newValue, "MinActiveChannelsPerWell");
         }
 
         public void ProcessMinAmplitudeResult(long? newValue)
         {
-            ProcessLongResult(enAnalysisInstrument.CardioChannelSelection, newValue, "MinNaPeakAmplitude");
+            ProcessLongResult(enAnalysisInstrument.ChannelSelector, newValue, "MinNaPeakAmplitude");
         }
 
         public void ProcessMinBeatsPerMinuteResult(int? newValue)
         {
-            ProcessIntResult(enAnalysisInstrument.CardioChannelSelection, newValue, "MinBeatsPerMinute");
+            ProcessIntResult(enAnalysisInstrument.ChannelSelector, newValue, "MinBeatsPerMinute");
         }
 
         public void ProcessUseMinBeatsPerMinuteResult(bool? newValue)
         {
-            ProcessBoolResult(enAnalysisInstrument.CardioChannelSelection, newValue, "UseMinBeatsPerMinute");
+            ProcessBoolResult(enAnalysisInstrument.ChannelSelector, newValue, "UseMinBeatsPerMinute");
         }
 
         public void ProcessUseMinAmplitudeResult(bool? newValue)
         {
-            ProcessBoolResult(enAnalysisInstrument.CardioChannelSelection, newValue, "UseMinNaPeakAmplitude");
+            ProcessBoolResult(enAnalysisInstrument.ChannelSelector, newValue, "UseMinNaPeakAmplitude");
         }
 
         public void ProcessUseHasTDetectionResult(bool? newValue)
         {
-            ProcessBoolResult(enAnalysisInstrument.CardioChannelSelection, newValue, "UseHasTDetection");
+            ProcessBoolResult(enAnalysisInstrument.ChannelSelector, newValue, "UseHasTDetection");
         }
 
         public void ProcessAutoUpdateSelectionResult(bool? newValue)
         {
-            ProcessBoolResult(enAnalysisInstrument.CardioChannelSelection, newValue, "AutoUpdateSelection");
+            ProcessBoolResult(enAnalysisInstrument.ChannelSelector, newValue, "AutoUpdateSelection");
         }
 
         public void ProcessIncludePreviousDosesResult(bool? newValue)
         {
-            ProcessBoolResult(enAnalysisInstrument.CardioChannelSelection, newValue, "IncludePreviousDoses");
+            ProcessBoolResult(enAnalysisInstrument.ChannelSelector, newValue, "IncludePreviousDoses");
         }
 
         public void ProcessOnlyActiveWellsResult(bool? newValue)
         {
-            ProcessBoolResult(enAnalysisInstrument.CardioChannelSelection, newValue, "OnlyActiveWells");
+            ProcessBoolResult(enAnalysisInstrument.ChannelSelector, newValue, "OnlyActiveWells");
         }
 
         public void ProcessDoseSelectionResult(string newValue)
         {
-            ProcessStringResult(enAnalysisInstrument.CardioChannelSelection, newValue, "SelectionForDose");
+            ProcessStringResult(enAnalysisInstrument.ChannelSelector, newValue, "SelectionForDose");
         }
 
 

@@ -1,5 +1,4 @@
 using Branelor.Multiwell.GUI.Commands;
-using Branelor.Multiwell.GUI.Dialogs;
 using Branelor.Multiwell.Settings;
 using Branelor.Multiwell.Settings.Cardio;
 using Branelor.Multiwell.Utilities;

@@ -9,7 +9,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
 		#region Constructors
 		public HB2DRunnerSettingsViewModel() 
 		{ 
-			settings = new HB2DAlgorithmSettings();
+			settings = new HB2DAlgorithmSettings(-1, 1);
 		}
 		#endregion
 

@@ -11,9 +11,9 @@ namespace Branelor.Multiwell.GUI.ViewModels
 		#region Constructors
 		public HBProcessingSettingsViewModel()
 		{
-			this.settingsAverager = new HBAveragerAlgorithmSettings();
-			this.settings2D = new HB2DAlgorithmSettings();
-			this.settingsQT = new QTDetectorAlgorithmSettings();
+			this.settingsAverager = new HBAveragerAlgorithmSettings(-1, 1, 0);
+			this.settings2D = new HB2DAlgorithmSettings(-1, 1);
+			this.settingsQT = new QTDetectorAlgorithmSettings(-1, 1, 0);
 		}
 		#endregion
 
@@ -40,7 +40,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
 
 			// Each instrument is signalled separately so the controls of all three sections
 			// refresh.
-			SignalPopulate(enAnalysisInstrument.HBAverager);
+			SignalPopulate(enAnalysisInstrument.Averager);
 			SignalPopulate(enAnalysisInstrument.HB2D);
 			SignalPopulate(enAnalysisInstrument.QTDetector);
 
@@ -50,12 +50,12 @@ namespace Branelor.Multiwell.GUI.ViewModels
 
 		public void ProcessAveragerPreResult(long? newValue)
 		{
-			this.ProcessLongResult(enAnalysisInstrument.HBAverager, newValue, "PreInterval", settingsAverager);
+			this.ProcessLongResult(enAnalysisInstrument.Averager, newValue, "PreInterval", settingsAverager);
 		}
 
 		public void ProcessAveragerPostResult(long? newValue)
 		{
-			this.ProcessLongResult(enAnalysisInstrument.HBAverager, newValue, "PostInterval", settingsAverager);
+			this.ProcessLongResult(enAnalysisInstrument.Averager, newValue, "PostInterval", settingsAverager);
 		}
 
 		public void Process2DPropagationTime(long? newValue)

@@ -1,6 +1,5 @@
 using Branelor.CardioTools;
 using Branelor.Multiwell.GUI.Commands;
-using Branelor.Multiwell.GUI.Dialogs;
 using Branelor.Multiwell.Settings;
 using Branelor.Multiwell.Settings.Cardio;
 using Branelor.Multiwell.Utilities;
@@ -20,7 +19,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
 		#region Contructor
 		public HBRunnerConfigViewModel(AnalyzerSettingsCollection settings, CardioAnalysisSettingsHandler settingsHandler, ExperimentIdentifier selectedExperiment, WellIdentifier selectedWell,
 																	 BaseRunnerSettingsViewModel settingsVm) :
-			base(enAnalysisInstrument.HB, settings, settingsHandler, selectedExperiment, selectedWell, settingsVm)
+			base(enAnalysisInstrument.HBDetector, settings, settingsHandler, selectedExperiment, selectedWell, settingsVm)
 		{
 			localSettings = new HBAnalysisSettingsCollection();
 			((HBAnalysisSettingsCollection)localSettings).CloneFrom(settingsHandler.HBSettings);
@@ -51,7 +50,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
 		void MakeThresholdTransferCommand(List<ICommand> commands, string fieldName, SettingTransferInfo transferInfo)
 		{
 			// The detection mode of the source well decides which threshold field is copied.
-			if (((localSettings.Get(transferInfo.FromExperiment, transferInfo.FromWell) as HBDetectorAnalysisSettings) as HBDetectorAlgorithmSettings).HBDetectMode == enHBDetectMode.UserThreshold)
+			if (((localSettings.Get(transferInfo.FromExperiment, transferInfo.FromWell) as HBDetectorAnalysisSettings) as HBDetectorAlgorithmSettings).HBDetectMode == enHBDetectMode.UserDefinedThreshold)
 			{
 				int fromExponent = settings[transferInfo.FromExperiment].DataSourceSettings.SignalExponent;
 				int toExponent = settings[transferInfo.ToExperiment].DataSourceSettings.SignalExponent;
@@ -59,13 +58,13 @@ namespace Branelor.Multiwell.GUI.ViewModels
 				//Check if signal exponents differ between the recordings
 				if (fromExponent == toExponent)
 				{
-					commands.Add(MakeTransferCommand<long>(enAnalysisInstrument.HB, "UserDefinedThreshold", transferInfo));
+					commands.Add(MakeTransferCommand<long>(enAnalysisInstrument.HBDetector, "UserDefinedThreshold", transferInfo));
 				}
 				else
 				{
 					var command = new RunnerSettingsCommand<long>();
 					var settingStateChange = new SettingStateChange<long>();
-					settingStateChange.Instrument = enAnalysisInstrument.HB;
+					settingStateChange.Instrument = enAnalysisInstrument.HBDetector;
 					settingStateChange.FieldName = "UserDefinedThreshold";
 					// The user threshold is rescaled to the target's signal exponent: with 500 at
 					// exponent -6 copied to exponent -9, it becomes 500 × 10^3 = 500000.
@@ -87,7 +86,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
 			}
 			else
 			{
-				commands.Add(MakeTransferCommand<long>(enAnalysisInstrument.HB, "SignalDefinedThreshold", transferInfo));
+				commands.Add(MakeTransferCommand<long>(enAnalysisInstrument.HBDetector, "SignalDefinedThreshold", transferInfo));
 			}
 		}
 
@@ -95,7 +94,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
 		{
 			// Here the target well's mode decides the field, and the value is rescaled from the
 			// source well's stored threshold.
-			if (((localSettings.Get(transferInfo.ToExperiment, transferInfo.ToWell) as HBDetectorAnalysisSettings) as HBDetectorAlgorithmSettings).HBDetectMode == enHBDetectMode.UserThreshold)
+			if (((localSettings.Get(transferInfo.ToExperiment, transferInfo.ToWell) as HBDetectorAnalysisSettings) as HBDetectorAlgorithmSettings).HBDetectMode == enHBDetectMode.UserDefinedThreshold)
 			{
 				int fromExponent = settings[transferInfo.FromExperiment].DataSourceSettings.SignalExponent;
 				int toExponent = settings[transferInfo.ToExperiment].DataSourceSettings.SignalExponent;
@@ -103,13 +102,13 @@ namespace Branelor.Multiwell.GUI.ViewModels
 				//Check if signal exponents differ between the recordings
 				if (fromExponent == toExponent)
 				{
-					commands.Add(MakeApplyCommand<long>(enAnalysisInstrument.HB, "UserDefinedThreshold", (long)value, transferInfo));
+					commands.Add(MakeApplyCommand<long>(enAnalysisInstrument.HBDetector, "UserDefinedThreshold", (long)value, transferInfo));
 				}
 				else
 				{
 					var command = new RunnerSettingsCommand<long>();
 					var settingStateChange = new SettingStateChange<long>();
-					settingStateChange.Instrument = enAnalysisInstrument.HB;
+					settingStateChange.Instrument = enAnalysisInstrument.HBDetector;
 					settingStateChange.FieldName = "UserDefinedThreshold";
 					settingStateChange.NewValue = (long)((long)(localSettings.Get(transferInfo.FromExperiment, transferInfo.FromWell) as IAnalysisSettings).GetSetting(settingStateChange.FieldName) *
 															Math.Pow(10, (fromExponent - toExponent)));
@@ -125,7 +124,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
 			}
 			else
 			{
-				commands.Add(MakeApplyCommand<long>(enAnalysisInstrument.HB, "SignalDefinedThreshold", (long)value, transferInfo));
+				commands.Add(MakeApplyCommand<long>(enAnalysisInstrument.HBDetector, "SignalDefinedThreshold", (long)value, transferInfo));
 			}
 		}
 
@@ -168,7 +167,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
 					if (!detectMode.HasValue)
 						return false;
 
-					var thresholdField = detectMode == enHBDetectMode.SignalThreshold ? "SignalDefinedThreshold" : "UserDefinedThreshold";
+					var thresholdField = detectMode == enHBDetectMode.SignalDefinedThreshold ? "SignalDefinedThreshold" : "UserDefinedThreshold";
 
 					switch (SettingChangeScope)
 					{

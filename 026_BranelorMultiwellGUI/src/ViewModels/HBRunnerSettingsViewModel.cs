@@ -36,14 +36,14 @@ namespace Branelor.Multiwell.GUI.ViewModels
 
             // Raised after settings, tick and hasValue are all assigned, so listeners read a
             // complete state.
-            SignalPopulate(enAnalysisInstrument.CardioHB);
+            SignalPopulate(enAnalysisInstrument.HBDetector);
 
             userAction = true;
         }
 
         public void ProcessThresholdModeResult(enHBDetectMode? newValue)
         {
-            ProcessEnumResult(enAnalysisInstrument.CardioHB, newValue, nameof(HBDetectorAlgorithmSettings.HBDetectMode));
+            ProcessEnumResult(enAnalysisInstrument.HBDetector, newValue, nameof(HBDetectorAlgorithmSettings.HBDetectMode));
         }
 
         /// <summary>
@@ -52,49 +52,49 @@ namespace Branelor.Multiwell.GUI.ViewModels
         /// </summary>
         public void ProcessThresholdResult(long? newValue)
         {
-            if (((HBDetectorAlgorithmSettings)settings).HBDetectMode == enHBDetectMode.SignalDefined)
+            if (((HBDetectorAlgorithmSettings)settings).HBDetectMode == enHBDetectMode.SignalDefinedThreshold)
             {
-                ProcessLongResult(enAnalysisInstrument.CardioHB, newValue, nameof(HBDetectorAlgorithmSettings.SignalDefinedThreshold));
+                ProcessLongResult(enAnalysisInstrument.HBDetector, newValue, nameof(HBDetectorAlgorithmSettings.SignalDefinedThreshold));
             }
             else
             {
-                ProcessLongResult(enAnalysisInstrument.CardioHB, newValue, nameof(HBDetectorAlgorithmSettings.UserDefinedThreshold));
+                ProcessLongResult(enAnalysisInstrument.HBDetector, newValue, nameof(HBDetectorAlgorithmSettings.UserDefinedThreshold));
             }
         }
 
         public void ProcessDurationResult(long? newValue)
         {
-            ProcessLongResult(enAnalysisInstrument.CardioHB, newValue, nameof(HBDetectorAlgorithmSettings.SignalDefinedThresholdDuration));
+            ProcessLongResult(enAnalysisInstrument.HBDetector, newValue, nameof(HBDetectorAlgorithmSettings.SignalDefinedThresholdDuration));
         }
 
         public void ProcessMinRiseTimeResult(long? newValue)
         {
-            ProcessLongResult(enAnalysisInstrument.CardioHB, newValue, nameof(HBDetectorAlgorithmSettings.MinRiseTime));
+            ProcessLongResult(enAnalysisInstrument.HBDetector, newValue, nameof(HBDetectorAlgorithmSettings.MinRiseTime));
         }
 
         public void ProcessMaxRiseTimeResult(long? newValue)
         {
-            ProcessLongResult(enAnalysisInstrument.CardioHB, newValue, nameof(HBDetectorAlgorithmSettings.MaxRiseTime));
+            ProcessLongResult(enAnalysisInstrument.HBDetector, newValue, nameof(HBDetectorAlgorithmSettings.MaxRiseTime));
         }
 
         public void ProcessMinMaxModeResult(enHBMinMaxMode? newValue)
         {
-            ProcessEnumResult(enAnalysisInstrument.CardioHB, newValue, nameof(HBDetectorAlgorithmSettings.HBMinMaxMode));
+            ProcessEnumResult(enAnalysisInstrument.HBDetector, newValue, nameof(HBDetectorAlgorithmSettings.HBMinMaxMode));
         }
 
         public void ProcessSearchIntervalResult(long? newValue)
         {
-            ProcessLongResult(enAnalysisInstrument.CardioHB, newValue, nameof(HBDetectorAlgorithmSettings.DetectSearchInterval));
+            ProcessLongResult(enAnalysisInstrument.HBDetector, newValue, nameof(HBDetectorAlgorithmSettings.DetectSearchInterval));
         }
 
         public void ProcessDeadTimeResult(long? newValue)
         {
-            ProcessLongResult(enAnalysisInstrument.CardioHB, newValue, nameof(HBDetectorAlgorithmSettings.DeadTime));
+            ProcessLongResult(enAnalysisInstrument.HBDetector, newValue, nameof(HBDetectorAlgorithmSettings.DeadTime));
         }
 
         public void ProcessTimeStampTypeResult(enHBTimeStampType? newValue)
         {
-            ProcessEnumResult(enAnalysisInstrument.CardioHB, newValue, nameof(HBDetectorAlgorithmSettings.HBTimeStampType));
+            ProcessEnumResult(enAnalysisInstrument.HBDetector, newValue, nameof(HBDetectorAlgorithmSettings.HBTimeStampType));
         }
 
         /// <summary>
@@ -181,7 +181,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
                     return "Minimum";
                 case enHBTimeStampType.Maximum:
                     return "Maximum";
-                case enHBTimeStampType.MaximumSlope:
+                case enHBTimeStampType.MaxSlope:
                     return "Maximum Slope";
                 default:
                     throw new ArgumentException();
@@ -205,7 +205,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
                 case "Maximum":
                     return enHBTimeStampType.Maximum;
                 case "Maximum Slope":
-                    return enHBTimeStampType.MaximumSlope;
+                    return enHBTimeStampType.MaxSlope;
                 default:
                     throw new ArgumentException();
             }

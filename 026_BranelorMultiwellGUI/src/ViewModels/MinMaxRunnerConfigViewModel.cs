@@ -17,7 +17,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
             ExperimentIdentifier selectedExperiment, 
             WellIdentifier selectedWell,
             BaseRunnerSettingsViewModel settingsVm)
-            : base(enAnalysisInstrument.CardioAverageMinMax, settings, settingsHandler, selectedExperiment, selectedWell, settingsVm)
+            : base(enAnalysisInstrument.MinMaxDetector, settings, settingsHandler, selectedExperiment, selectedWell, settingsVm)
         {
             // Works on a clone so edits in the panel leave the handler's MinMax settings untouched
             // until applied.
@@ -68,7 +68,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
         {
             if (settingsVm is MinMaxRunnerSettingsViewModel vm)
             {
-                vm.Populate(((AverageMinMaxAnalysisSettingsCollection)localSettings).Get(currentExperiment, currentWell), 
+                vm.Populate((AverageMinMaxAnalysisSettings)((AverageMinMaxAnalysisSettingsCollection)localSettings).Get(currentExperiment, currentWell), 
                     settings[currentExperiment].DataSourceSettings,
                     settings[currentExperiment].Plate,
                     GetConsensus());

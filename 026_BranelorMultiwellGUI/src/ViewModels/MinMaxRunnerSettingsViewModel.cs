@@ -19,7 +19,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
         {
             Plate = new InfoPlate();
             // Default plate so GetChannelLabels has wells before the first Populate.
-            Plate.Initialize(InfoPlate.enPlateLayout.MultiWell);
+            Plate.Initialize(InfoPlate.enPlateLayout.Dummy);
 
             // Placeholder settings until Populate supplies the real ones.
             settings = new AverageMinMaxAlgorithmSettings(0, 1, 0, -12, Plate);
@@ -37,7 +37,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
             wellID = settings.ID;
             tick = dataSourceSettings.Tick;
 
-            SignalPopulate(enAnalysisInstrument.CardioAverageMinMax);
+            SignalPopulate(enAnalysisInstrument.MinMaxDetector);
 
             userAction = true;
         }
@@ -74,7 +74,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
                     return !auto.HasValue 
                         ? "Heartbeat" 
                         : $"Heartbeat {(auto.Value ? "(Representative)" : "(Manual)")}";
-                case AverageMinMaxAlgorithmSettings.enTriggerSource.Stimulus:
+                case AverageMinMaxAlgorithmSettings.enTriggerSource.Stimulator:
                     return "Stimulator";
                 case AverageMinMaxAlgorithmSettings.enTriggerSource.DigitalIn:
                     return "Digital-In";
@@ -97,7 +97,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
 
             if (label == "Stimulator")
             {
-                return AverageMinMaxAlgorithmSettings.enTriggerSource.Stimulus;
+                return AverageMinMaxAlgorithmSettings.enTriggerSource.Stimulator;
             }
 
             if (label == "Digital-In")
@@ -162,27 +162,27 @@ namespace Branelor.Multiwell.GUI.ViewModels
 
         public void ProcessPreTriggerResult(long? newValue)
         {
-            ProcessLongResult(enAnalysisInstrument.CardioAverageMinMax, newValue, nameof(AverageMinMaxAlgorithmSettings.PreTriggerInterval));
+            ProcessLongResult(enAnalysisInstrument.MinMaxDetector, newValue, nameof(AverageMinMaxAlgorithmSettings.PreTriggerInterval));
         }
 
         public void ProcessPostTriggerResult(long? newValue)
         {
-            ProcessLongResult(enAnalysisInstrument.CardioAverageMinMax, newValue, nameof(AverageMinMaxAlgorithmSettings.PostTriggerInterval));
+            ProcessLongResult(enAnalysisInstrument.MinMaxDetector, newValue, nameof(AverageMinMaxAlgorithmSettings.PostTriggerInterval));
         }
 
         public void ProcessEnabledResult(bool? newValue)
         {
-            ProcessBoolResult(enAnalysisInstrument.CardioAverageMinMax, newValue, nameof(AverageMinMaxAlgorithmSettings.Enabled));
+            ProcessBoolResult(enAnalysisInstrument.MinMaxDetector, newValue, nameof(AverageMinMaxAlgorithmSettings.Enabled));
         }
 
         public void ProcessRawDataChannelLabelResult(string newValue)
         {
-            ProcessStringResult(enAnalysisInstrument.CardioAverageMinMax, newValue, nameof(AverageMinMaxAlgorithmSettings.RawDataSourceChannelLabel));
+            ProcessStringResult(enAnalysisInstrument.MinMaxDetector, newValue, nameof(AverageMinMaxAlgorithmSettings.RawDataSourceChannelLabel));
         }
 
         public void ProcessTriggerChannelResult(string newValue)
         {
-            ProcessStringResult(enAnalysisInstrument.CardioAverageMinMax, newValue, nameof(AverageMinMaxAlgorithmSettings.TriggerSourceChannelLabel));
+            ProcessStringResult(enAnalysisInstrument.MinMaxDetector, newValue, nameof(AverageMinMaxAlgorithmSettings.TriggerSourceChannelLabel));
         }
 
         /// <summary>
@@ -197,7 +197,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
 
             if (userAction && newValue != oldValue)
             {
-                ProcessEnumResult(enAnalysisInstrument.CardioAverageMinMax, newValue, nameof(AverageMinMaxAlgorithmSettings.TriggerSourceType));
+                ProcessEnumResult(enAnalysisInstrument.MinMaxDetector, newValue, nameof(AverageMinMaxAlgorithmSettings.TriggerSourceType));
             }
 
             if (newValue == Representative)
@@ -206,7 +206,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
 
                 if (userAction && newAuto != oldAuto)
                 {
-                    ProcessBoolResult(enAnalysisInstrument.CardioAverageMinMax, newAuto, nameof(AverageMinMaxAlgorithmSettings.TriggerChannelAuto));
+                    ProcessBoolResult(enAnalysisInstrument.MinMaxDetector, newAuto, nameof(AverageMinMaxAlgorithmSettings.TriggerChannelAuto));
                 }
             }
         }

@@ -69,7 +69,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
                 }
 
                 vm.Populate(
-                    ((NetworkBurstDetectorAnalysisSettingsCollection)localSettings).Get(currentExperiment, currentWell),
+                    (NetworkBurstDetectorAnalysisSettings)((NetworkBurstDetectorAnalysisSettingsCollection)localSettings).Get(currentExperiment, currentWell),
                         maxChannels,
                         GetConsensus());
             }

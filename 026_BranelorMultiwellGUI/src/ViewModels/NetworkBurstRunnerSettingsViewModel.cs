@@ -4,7 +4,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
     
     using Branelor.Multiwell.Settings;
     using Branelor.Multiwell.Settings.Neuro;
-    using Branelor.NeuroTools.NetworkBurstDetectorAlgorithm;
+    using static Branelor.NeuroTools.NetworkBurstDetectorAlgorithm;
 
     /// <summary>
     /// View model for the network burst panel; MaxChannels is the upper limit for the channel

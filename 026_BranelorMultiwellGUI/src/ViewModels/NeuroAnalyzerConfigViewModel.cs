@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Branelor.Multiwell.GUI.Commands;
-using Branelor.Multiwell.GUI.ViewModels.ScreenSettings;
 using Branelor.Multiwell.Settings;
 using Branelor.Multiwell.Settings.Neuro;
 using Branelor.Multiwell.Utilities;
@@ -240,147 +239,147 @@ namespace Branelor.Multiwell.GUI.ViewModels
             // they are changed too.
             this.RegisterCommandTemplate(new CommandTemplate("DetectionType",
                 "Detection Mode",
-                MakeSimpleTransferCommand<string>(enAnalysisInstrument.DetectionSettings),
-                MakeSimpleApplyCommand<string>(enAnalysisInstrument.DetectionSettings)),
-                enAnalysisInstrument.DetectionSettings);
+                MakeSimpleTransferCommand<string>(enAnalysisInstrument.SpikeDetector),
+                MakeSimpleApplyCommand<string>(enAnalysisInstrument.SpikeDetector)),
+                enAnalysisInstrument.SpikeDetector);
 
             this.RegisterCommandTemplate(new CommandTemplate("MinSlopeAmplitude",
                 "Slope Amplitude",
-                MakeSimpleTransferCommand<long>(enAnalysisInstrument.DetectionSettings),
-                MakeSimpleApplyCommand<long>(enAnalysisInstrument.DetectionSettings)),
-                enAnalysisInstrument.DetectionSettings);
+                MakeSimpleTransferCommand<long>(enAnalysisInstrument.SpikeDetector),
+                MakeSimpleApplyCommand<long>(enAnalysisInstrument.SpikeDetector)),
+                enAnalysisInstrument.SpikeDetector);
 
             this.RegisterCommandTemplate(new CommandTemplate("MinSlopeStdDev",
                 "Slope Std.Dev.",
-                MakeSimpleTransferCommand<decimal>(enAnalysisInstrument.DetectionSettings),
-                MakeSimpleApplyCommand<decimal>(enAnalysisInstrument.DetectionSettings)),
-                enAnalysisInstrument.DetectionSettings);
+                MakeSimpleTransferCommand<decimal>(enAnalysisInstrument.SpikeDetector),
+                MakeSimpleApplyCommand<decimal>(enAnalysisInstrument.SpikeDetector)),
+                enAnalysisInstrument.SpikeDetector);
 
             this.RegisterCommandTemplate(new CommandTemplate("RisingThreshold",
                 "Use Rising Edge",
-                MakeSimpleTransferCommand<bool>(enAnalysisInstrument.DetectionSettings),
-                MakeSimpleApplyCommand<bool>(enAnalysisInstrument.DetectionSettings)),
-                enAnalysisInstrument.DetectionSettings);
+                MakeSimpleTransferCommand<bool>(enAnalysisInstrument.SpikeDetector),
+                MakeSimpleApplyCommand<bool>(enAnalysisInstrument.SpikeDetector)),
+                enAnalysisInstrument.SpikeDetector);
 
             this.RegisterCommandTemplate(new CommandTemplate("FallingThreshold",
                 "Use Falling Edge",
-                MakeSimpleTransferCommand<bool>(enAnalysisInstrument.DetectionSettings),
-                MakeSimpleApplyCommand<bool>(enAnalysisInstrument.DetectionSettings)),
-                enAnalysisInstrument.DetectionSettings);
+                MakeSimpleTransferCommand<bool>(enAnalysisInstrument.SpikeDetector),
+                MakeSimpleApplyCommand<bool>(enAnalysisInstrument.SpikeDetector)),
+                enAnalysisInstrument.SpikeDetector);
 
             this.RegisterCommandTemplate(new CommandTemplate("RisingStdDevFactor",
                 "Rising Edge Std.Dev. Factor",
-                MakeSimpleTransferCommand<decimal>(enAnalysisInstrument.DetectionSettings),
-                MakeSimpleApplyCommand<decimal>(enAnalysisInstrument.DetectionSettings)),
-                enAnalysisInstrument.DetectionSettings);
+                MakeSimpleTransferCommand<decimal>(enAnalysisInstrument.SpikeDetector),
+                MakeSimpleApplyCommand<decimal>(enAnalysisInstrument.SpikeDetector)),
+                enAnalysisInstrument.SpikeDetector);
 
             this.RegisterCommandTemplate(new CommandTemplate("FallingStdDevFactor",
                 "Falling Edge Std.Dev. Factor",
-                MakeSimpleTransferCommand<decimal>(enAnalysisInstrument.DetectionSettings),
-                MakeSimpleApplyCommand<decimal>(enAnalysisInstrument.DetectionSettings)),
-                enAnalysisInstrument.DetectionSettings);
+                MakeSimpleTransferCommand<decimal>(enAnalysisInstrument.SpikeDetector),
+                MakeSimpleApplyCommand<decimal>(enAnalysisInstrument.SpikeDetector)),
+                enAnalysisInstrument.SpikeDetector);
 
             this.RegisterCommandTemplate(new CommandTemplate("MaxSlopeRiseTime",
                 "Maximum Rise Time",
-                MakeSimpleTransferCommand<long>(enAnalysisInstrument.DetectionSettings),
-                MakeSimpleApplyCommand<long>(enAnalysisInstrument.DetectionSettings)),
-                enAnalysisInstrument.DetectionSettings);
+                MakeSimpleTransferCommand<long>(enAnalysisInstrument.SpikeDetector),
+                MakeSimpleApplyCommand<long>(enAnalysisInstrument.SpikeDetector)),
+                enAnalysisInstrument.SpikeDetector);
 
             this.RegisterCommandTemplate(new CommandTemplate("MinSlopeRiseTime",
                 "Minimum Rise Time",
-                MakeSimpleTransferCommand<long>(enAnalysisInstrument.DetectionSettings),
-                MakeSimpleApplyCommand<long>(enAnalysisInstrument.DetectionSettings)),
-                enAnalysisInstrument.DetectionSettings);
+                MakeSimpleTransferCommand<long>(enAnalysisInstrument.SpikeDetector),
+                MakeSimpleApplyCommand<long>(enAnalysisInstrument.SpikeDetector)),
+                enAnalysisInstrument.SpikeDetector);
 
             this.RegisterCommandTemplate(new CommandTemplate("SlopeDetection",
                 "Slope Detection",
-                MakeSimpleTransferCommand<string>(enAnalysisInstrument.DetectionSettings),
-                MakeSimpleApplyCommand<string>(enAnalysisInstrument.DetectionSettings)),
-                enAnalysisInstrument.DetectionSettings);
+                MakeSimpleTransferCommand<string>(enAnalysisInstrument.SpikeDetector),
+                MakeSimpleApplyCommand<string>(enAnalysisInstrument.SpikeDetector)),
+                enAnalysisInstrument.SpikeDetector);
 
             this.RegisterCommandTemplate(new CommandTemplate("DeadTime",
                 "Dead Time",
-                MakeSimpleTransferCommand<long>(enAnalysisInstrument.DetectionSettings),
-                MakeSimpleApplyCommand<long>(enAnalysisInstrument.DetectionSettings)),
-                enAnalysisInstrument.DetectionSettings);
+                MakeSimpleTransferCommand<long>(enAnalysisInstrument.SpikeDetector),
+                MakeSimpleApplyCommand<long>(enAnalysisInstrument.SpikeDetector)),
+                enAnalysisInstrument.SpikeDetector);
 
             this.RegisterCommandTemplate(new CommandTemplate("PreTrigger",
                 "Pre Trigger",
-                MakeSimpleTransferCommand<long>(enAnalysisInstrument.DetectionSettings),
-                MakeSimpleApplyCommand<long>(enAnalysisInstrument.DetectionSettings)),
-                enAnalysisInstrument.DetectionSettings);
+                MakeSimpleTransferCommand<long>(enAnalysisInstrument.SpikeDetector),
+                MakeSimpleApplyCommand<long>(enAnalysisInstrument.SpikeDetector)),
+                enAnalysisInstrument.SpikeDetector);
 
             this.RegisterCommandTemplate(new CommandTemplate("PostTrigger",
                 "Post Trigger",
-                MakeSimpleTransferCommand<long>(enAnalysisInstrument.DetectionSettings),
-                MakeSimpleApplyCommand<long>(enAnalysisInstrument.DetectionSettings)),
-                enAnalysisInstrument.DetectionSettings);
+                MakeSimpleTransferCommand<long>(enAnalysisInstrument.SpikeDetector),
+                MakeSimpleApplyCommand<long>(enAnalysisInstrument.SpikeDetector)),
+                enAnalysisInstrument.SpikeDetector);
 
             this.RegisterCommandTemplate(new CommandTemplate("MeasureTime",
                 "Baseline Duration",
-                MakeSimpleTransferCommand<long>(enAnalysisInstrument.DetectionSettings),
-                MakeSimpleApplyCommand<long>(enAnalysisInstrument.DetectionSettings)),
-                enAnalysisInstrument.DetectionSettings);
+                MakeSimpleTransferCommand<long>(enAnalysisInstrument.SpikeDetector),
+                MakeSimpleApplyCommand<long>(enAnalysisInstrument.SpikeDetector)),
+                enAnalysisInstrument.SpikeDetector);
 
             this.RegisterCommandTemplate(new CommandTemplate("BaselineRepetitions",
                 "Number of Segments",
-                MakeSimpleTransferCommand<int>(enAnalysisInstrument.DetectionSettings),
-                MakeSimpleApplyCommand<int>(enAnalysisInstrument.DetectionSettings)),
-                enAnalysisInstrument.DetectionSettings);
+                MakeSimpleTransferCommand<int>(enAnalysisInstrument.SpikeDetector),
+                MakeSimpleApplyCommand<int>(enAnalysisInstrument.SpikeDetector)),
+                enAnalysisInstrument.SpikeDetector);
 
             this.RegisterCommandTemplate(new CommandTemplate("BinWidth",
                 "Bin Width",
-                MakeSimpleTransferCommand<long>(enAnalysisInstrument.SpikeAnalysisSettings),
-                MakeSimpleApplyCommand<long>(enAnalysisInstrument.SpikeAnalysisSettings)),
-                enAnalysisInstrument.SpikeAnalysisSettings);
+                MakeSimpleTransferCommand<long>(enAnalysisInstrument.SpikeAnalyzer),
+                MakeSimpleApplyCommand<long>(enAnalysisInstrument.SpikeAnalyzer)),
+                enAnalysisInstrument.SpikeAnalyzer);
 
             this.RegisterCommandTemplate(new CommandTemplate("TriggerSource",
                 "Trigger Source",
-                MakeSimpleTransferCommand<string>(enAnalysisInstrument.SpikeAnalysisSettings),
-                MakeSimpleApplyCommand<string>(enAnalysisInstrument.SpikeAnalysisSettings)),
-                enAnalysisInstrument.SpikeAnalysisSettings);
+                MakeSimpleTransferCommand<string>(enAnalysisInstrument.SpikeAnalyzer),
+                MakeSimpleApplyCommand<string>(enAnalysisInstrument.SpikeAnalyzer)),
+                enAnalysisInstrument.SpikeAnalyzer);
 
             this.RegisterCommandTemplate(new CommandTemplate("PreTriggerDuration",
                 "Pre Trigger Duration",
-                MakeSimpleTransferCommand<long>(enAnalysisInstrument.SpikeAnalysisSettings),
-                MakeSimpleApplyCommand<long>(enAnalysisInstrument.SpikeAnalysisSettings)),
-                enAnalysisInstrument.SpikeAnalysisSettings);
+                MakeSimpleTransferCommand<long>(enAnalysisInstrument.SpikeAnalyzer),
+                MakeSimpleApplyCommand<long>(enAnalysisInstrument.SpikeAnalyzer)),
+                enAnalysisInstrument.SpikeAnalyzer);
 
             this.RegisterCommandTemplate(new CommandTemplate("PostTriggerDuration",
                 "Post Trigger Duration",
-                MakeSimpleTransferCommand<long>(enAnalysisInstrument.SpikeAnalysisSettings),
-                MakeSimpleApplyCommand<long>(enAnalysisInstrument.SpikeAnalysisSettings)),
-                enAnalysisInstrument.SpikeAnalysisSettings);
+                MakeSimpleTransferCommand<long>(enAnalysisInstrument.SpikeAnalyzer),
+                MakeSimpleApplyCommand<long>(enAnalysisInstrument.SpikeAnalyzer)),
+                enAnalysisInstrument.SpikeAnalyzer);
 
             this.RegisterCommandTemplate(new CommandTemplate("SelectionDuration",
                 "Selection Duration",
-                MakeSimpleTransferCommand<long>(enAnalysisInstrument.ChannelSelectionSettings),
-                MakeSimpleApplyCommand<long>(enAnalysisInstrument.ChannelSelectionSettings)),
-                enAnalysisInstrument.ChannelSelectionSettings);
+                MakeSimpleTransferCommand<long>(enAnalysisInstrument.ChannelSelector),
+                MakeSimpleApplyCommand<long>(enAnalysisInstrument.ChannelSelector)),
+                enAnalysisInstrument.ChannelSelector);
 
             this.RegisterCommandTemplate(new CommandTemplate("SelectionMode",
                 "Selection Mode",
-                MakeSimpleTransferCommand<string>(enAnalysisInstrument.ChannelSelectionSettings),
-                MakeSimpleApplyCommand<string>(enAnalysisInstrument.ChannelSelectionSettings)),
-                enAnalysisInstrument.ChannelSelectionSettings);
+                MakeSimpleTransferCommand<string>(enAnalysisInstrument.ChannelSelector),
+                MakeSimpleApplyCommand<string>(enAnalysisInstrument.ChannelSelector)),
+                enAnalysisInstrument.ChannelSelector);
 
             this.RegisterCommandTemplate(new CommandTemplate("MaxIntervalStart",
                 "Max. Interval to Start Burst",
-                MakeSimpleTransferCommand<long>(enAnalysisInstrument.BurstDetectionSettings),
-                MakeSimpleApplyCommand<long>(enAnalysisInstrument.BurstDetectionSettings)),
-                enAnalysisInstrument.BurstDetectionSettings);
+                MakeSimpleTransferCommand<long>(enAnalysisInstrument.BurstDetector),
+                MakeSimpleApplyCommand<long>(enAnalysisInstrument.BurstDetector)),
+                enAnalysisInstrument.BurstDetector);
 
             this.RegisterCommandTemplate(new CommandTemplate("MaxIntervalEnd",
                 "Max. Interval to End Burst",
-                MakeSimpleTransferCommand<long>(enAnalysisInstrument.BurstDetectionSettings),
-                MakeSimpleApplyCommand<long>(enAnalysisInstrument.BurstDetectionSettings)),
-                enAnalysisInstrument.BurstDetectionSettings);
+                MakeSimpleTransferCommand<long>(enAnalysisInstrument.BurstDetector),
+                MakeSimpleApplyCommand<long>(enAnalysisInstrument.BurstDetector)),
+                enAnalysisInstrument.BurstDetector);
 
             this.RegisterCommandTemplate(new CommandTemplate("MinIntervalBetween",
                 "Min. Interval Between Bursts",
-                MakeSimpleTransferCommand<long>(enAnalysisInstrument.BurstDetectionSettings),
-                MakeSimpleApplyCommand<long>(enAnalysisInstrument.BurstDetectionSettings)),
-                enAnalysisInstrument.BurstDetectionSettings);
+                MakeSimpleTransferCommand<long>(enAnalysisInstrument.BurstDetector),
+                MakeSimpleApplyCommand<long>(enAnalysisInstrument.BurstDetector)),
+                enAnalysisInstrument.BurstDetector);
 
             // Minimum burst duration uses custom makers instead of the simple ones. Every transfer
             // or apply of this field also writes the network burst detector's
@@ -388,31 +387,31 @@ namespace Branelor.Multiwell.GUI.ViewModels
             this.RegisterCommandTemplate(new CommandTemplate("MinDuration",
                 "Min. Duration of Burst",
                 MakeBurstDurationTransferCommand, MakeBurstDurationApplyCommand),
-                enAnalysisInstrument.BurstDetectionSettings);
+                enAnalysisInstrument.BurstDetector);
 
             this.RegisterCommandTemplate(new CommandTemplate("MinSpikeCount",
                  "Min. Spike Count in Burst",
-                 MakeSimpleTransferCommand<int>(enAnalysisInstrument.BurstDetectionSettings),
-                 MakeSimpleApplyCommand<int>(enAnalysisInstrument.BurstDetectionSettings)),
-                 enAnalysisInstrument.BurstDetectionSettings);
+                 MakeSimpleTransferCommand<int>(enAnalysisInstrument.BurstDetector),
+                 MakeSimpleApplyCommand<int>(enAnalysisInstrument.BurstDetector)),
+                 enAnalysisInstrument.BurstDetector);
 
             this.RegisterCommandTemplate(new CommandTemplate("MinChannelsActive",
                 "Min. Participating Channels",
-                MakeSimpleTransferCommand<int>(enAnalysisInstrument.NetworkBurstDetectionSettings),
-                MakeSimpleApplyCommand<int>(enAnalysisInstrument.NetworkBurstDetectionSettings)),
-                enAnalysisInstrument.NetworkBurstDetectionSettings);
+                MakeSimpleTransferCommand<int>(enAnalysisInstrument.NetworkBurstDetector),
+                MakeSimpleApplyCommand<int>(enAnalysisInstrument.NetworkBurstDetector)),
+                enAnalysisInstrument.NetworkBurstDetector);
 
             this.RegisterCommandTemplate(new CommandTemplate("MinSimultaneousChannels",
                 "Min. Simultaneous Channels",
-                MakeSimpleTransferCommand<int>(enAnalysisInstrument.NetworkBurstDetectionSettings),
-                MakeSimpleApplyCommand<int>(enAnalysisInstrument.NetworkBurstDetectionSettings)),
-                enAnalysisInstrument.NetworkBurstDetectionSettings);
+                MakeSimpleTransferCommand<int>(enAnalysisInstrument.NetworkBurstDetector),
+                MakeSimpleApplyCommand<int>(enAnalysisInstrument.NetworkBurstDetector)),
+                enAnalysisInstrument.NetworkBurstDetector);
 
             this.RegisterCommandTemplate(new CommandTemplate("SpikeCountMode",
                 "Spike Count Mode",
-                MakeSimpleTransferCommand<string>(enAnalysisInstrument.NetworkBurstDetectionSettings),
-                MakeSimpleApplyCommand<string>(enAnalysisInstrument.NetworkBurstDetectionSettings)),
-                enAnalysisInstrument.NetworkBurstDetectionSettings);
+                MakeSimpleTransferCommand<string>(enAnalysisInstrument.NetworkBurstDetector),
+                MakeSimpleApplyCommand<string>(enAnalysisInstrument.NetworkBurstDetector)),
+                enAnalysisInstrument.NetworkBurstDetector);
         }
 
         /// <summary>
@@ -421,8 +420,8 @@ namespace Branelor.Multiwell.GUI.ViewModels
         /// </summary>
         private void MakeBurstDurationTransferCommand(List<ICommand> commands, string fieldName, SettingTransferInfo transferInfo)
         {
-            commands.Add(MakeTransferCommand<long>(enAnalysisInstrument.BurstDetectionSettings, fieldName, transferInfo));
-            commands.Add(MakeTransferCommand<long>(enAnalysisInstrument.NetworkBurstDetectionSettings, "MaxSpikeBurstDecisionDelay", transferInfo));
+            commands.Add(MakeTransferCommand<long>(enAnalysisInstrument.BurstDetector, fieldName, transferInfo));
+            commands.Add(MakeTransferCommand<long>(enAnalysisInstrument.NetworkBurstDetector, "MaxSpikeBurstDecisionDelay", transferInfo));
         }
 
         /// <summary>
@@ -431,10 +430,10 @@ namespace Branelor.Multiwell.GUI.ViewModels
         /// </summary>
         private void MakeBurstDurationApplyCommand(List<ICommand> commands, string fieldName, object value, SettingTransferInfo transferInfo)
         {
-            commands.Add(MakeApplyCommand<long>(enAnalysisInstrument.BurstDetectionSettings, fieldName, (long)value, transferInfo));
+            commands.Add(MakeApplyCommand<long>(enAnalysisInstrument.BurstDetector, fieldName, (long)value, transferInfo));
             // The network entry gets the same number as the burst duration. For example, applying
             // 50 sets both MinDuration and MaxSpikeBurstDecisionDelay to 50.
-            commands.Add(MakeApplyCommand<long>(enAnalysisInstrument.NetworkBurstDetectionSettings, "MaxSpikeBurstDecisionDelay", (long)value, transferInfo));
+            commands.Add(MakeApplyCommand<long>(enAnalysisInstrument.NetworkBurstDetector, "MaxSpikeBurstDecisionDelay", (long)value, transferInfo));
         }
         #endregion
 
@@ -537,20 +536,20 @@ namespace Branelor.Multiwell.GUI.ViewModels
             // without error.
             switch (command.SettingState.Instrument)
             {
-                case enAnalysisInstrument.DetectionSettings:
+                case enAnalysisInstrument.SpikeDetector:
                     if (this.localAnalyzerSettings.SpikeDetectorSettings.ContainsKey(command.WellID))
                     {
                         this.localAnalyzerSettings.SpikeDetectorSettings[command.WellID].ModifySetting(command.SettingState.FieldName, value);
                     }
 
                     break;
-                case enAnalysisInstrument.SpikeAnalysisSettings:
+                case enAnalysisInstrument.SpikeAnalyzer:
                     if (this.localAnalyzerSettings.SpikeAnalyzerSettings.ContainsKey(command.WellID))
                     {
                         this.localAnalyzerSettings.SpikeAnalyzerSettings[command.WellID].ModifySetting(command.SettingState.FieldName, value);
                     }
                     break;
-                case enAnalysisInstrument.BurstDetectionSettings:
+                case enAnalysisInstrument.BurstDetector:
                     if (this.localAnalyzerSettings.BurstDetectorSettings.ContainsKey(command.WellID))
                     {
                         // The burst setting must be written before the delay is recomputed,
@@ -571,27 +570,21 @@ namespace Branelor.Multiwell.GUI.ViewModels
                     }
 
                     break;
-                case enAnalysisInstrument.NetworkBurstDetectionSettings:
+                case enAnalysisInstrument.NetworkBurstDetector:
                     if (this.localAnalyzerSettings.NetworkBurstDetectorSettings.ContainsKey(command.WellID))
                     {
                         this.localAnalyzerSettings.NetworkBurstDetectorSettings[command.WellID].ModifySetting(command.SettingState.FieldName, value);
                     }
                     break;
-                case enAnalysisInstrument.ChannelSelectionSettings:
+                case enAnalysisInstrument.ChannelSelector:
                     if (this.localAnalyzerSettings.ChannelSelectionSettings.ContainsKey(command.WellID))
                     {
                         this.localAnalyzerSettings.ChannelSelectionSettings[command.WellID].ModifySetting(command.SettingState.FieldName, value);
                     }
                     break;
-                // Nothing is written to local settings for this instrument. SignalSettingsModified
-                // below is still called.
-                case enAnalysisInstrument.LocalThresholdEstimation:
-                    // Local update only. Update will run on storage settings.
-                    break;
             }
 
-            // The modified signal fires for every command, including skipped wells and
-            // LocalThresholdEstimation.
+            // The modified signal fires for every command, including skipped wells.
             this.SignalSettingsModified();
         }
 
@@ -701,21 +694,21 @@ namespace Branelor.Multiwell.GUI.ViewModels
         {
             switch (instrument)
             {
-                case enAnalysisInstrument.DetectionSettings:
+                case enAnalysisInstrument.SpikeDetector:
                     return CompareSettingsAndMarkDifferences(instrument, this.localAnalyzerSettings.SpikeDetectorSettings[this.currentWell],
                         this.storedAnalyzerSettings.SpikeDetectorSettings[this.currentWell]);
-                case enAnalysisInstrument.SpikeAnalysisSettings:
+                case enAnalysisInstrument.SpikeAnalyzer:
                     return CompareSettingsAndMarkDifferences(instrument, this.localAnalyzerSettings.SpikeAnalyzerSettings[this.currentWell],
                         this.storedAnalyzerSettings.SpikeAnalyzerSettings[this.currentWell]);
-                case enAnalysisInstrument.BurstDetectionSettings:
+                case enAnalysisInstrument.BurstDetector:
                     return CompareSettingsAndMarkDifferences(instrument, this.localAnalyzerSettings.BurstDetectorSettings[this.currentWell],
                         this.storedAnalyzerSettings.BurstDetectorSettings[this.currentWell]);
-                case enAnalysisInstrument.NetworkBurstDetectionSettings:
+                case enAnalysisInstrument.NetworkBurstDetector:
                     return CompareSettingsAndMarkDifferences(instrument, this.localAnalyzerSettings.NetworkBurstDetectorSettings[this.currentWell],
                         this.storedAnalyzerSettings.NetworkBurstDetectorSettings[this.currentWell]);
-                case enAnalysisInstrument.ChannelSelectionSettings:
+                case enAnalysisInstrument.ChannelSelector:
                     return CompareSettingsAndMarkDifferences(instrument, this.localAnalyzerSettings.ChannelSelectionSettings[this.currentWell], this.storedAnalyzerSettings.ChannelSelectionSettings[this.currentWell]);
-                // LocalThresholdEstimation and any other value not listed throw ArgumentException,
+                // Any other value not listed throws ArgumentException,
                 // because there is no stored counterpart to compare.
                 default:
                     throw new ArgumentException();
@@ -726,33 +719,28 @@ namespace Branelor.Multiwell.GUI.ViewModels
         {
             switch (instrument)
             {
-                case enAnalysisInstrument.DetectionSettings:
+                case enAnalysisInstrument.SpikeDetector:
                     // The new value is read from the source well and the old value from the target
                     // well. The cast throws InvalidCastException if T does not match the stored
                     // setting type, for example reading a long setting as int.
                     state.NewValue = (T)this.localAnalyzerSettings.SpikeDetectorSettings[transferInfo.FromWell].GetSetting(state.FieldName);
                     state.OldValue = (T)this.localAnalyzerSettings.SpikeDetectorSettings[transferInfo.ToWell].GetSetting(state.FieldName);
                     break;
-                case enAnalysisInstrument.SpikeAnalysisSettings:
+                case enAnalysisInstrument.SpikeAnalyzer:
                     state.NewValue = (T)this.localAnalyzerSettings.SpikeAnalyzerSettings[transferInfo.FromWell].GetSetting(state.FieldName);
                     state.OldValue = (T)this.localAnalyzerSettings.SpikeAnalyzerSettings[transferInfo.ToWell].GetSetting(state.FieldName);
                     break;
-                case enAnalysisInstrument.ChannelSelectionSettings:
+                case enAnalysisInstrument.ChannelSelector:
                     state.NewValue = (T)this.localAnalyzerSettings.ChannelSelectionSettings[transferInfo.FromWell].GetSetting(state.FieldName);
                     state.OldValue = (T)this.localAnalyzerSettings.ChannelSelectionSettings[transferInfo.ToWell].GetSetting(state.FieldName);
                     break;
-                case enAnalysisInstrument.BurstDetectionSettings:
+                case enAnalysisInstrument.BurstDetector:
                     state.NewValue = (T)this.localAnalyzerSettings.BurstDetectorSettings[transferInfo.FromWell].GetSetting(state.FieldName);
                     state.OldValue = (T)this.localAnalyzerSettings.BurstDetectorSettings[transferInfo.ToWell].GetSetting(state.FieldName);
                     break;
-                case enAnalysisInstrument.NetworkBurstDetectionSettings:
+                case enAnalysisInstrument.NetworkBurstDetector:
                     state.NewValue = (T)this.localAnalyzerSettings.NetworkBurstDetectorSettings[transferInfo.FromWell].GetSetting(state.FieldName);
                     state.OldValue = (T)this.localAnalyzerSettings.NetworkBurstDetectorSettings[transferInfo.ToWell].GetSetting(state.FieldName);
-                    break;
-                // State is left unchanged here, so NewValue and OldValue keep whatever values they
-                // already had.
-                case enAnalysisInstrument.LocalThresholdEstimation:
-                    // Not applicable
                     break;
                 default:
                     break;
@@ -767,27 +755,27 @@ namespace Branelor.Multiwell.GUI.ViewModels
         {
             switch (instrument)
             {
-                case enAnalysisInstrument.DetectionSettings:
+                case enAnalysisInstrument.SpikeDetector:
                     state.NewValue = value;
                     state.OldValue = (T)this.localAnalyzerSettings.SpikeDetectorSettings[transferInfo.ToWell].GetSetting(state.FieldName);
                     break;
-                case enAnalysisInstrument.SpikeAnalysisSettings:
+                case enAnalysisInstrument.SpikeAnalyzer:
                     state.NewValue = value;
                     state.OldValue = (T)this.localAnalyzerSettings.SpikeAnalyzerSettings[transferInfo.ToWell].GetSetting(state.FieldName);
                     break;
-                case enAnalysisInstrument.ChannelSelectionSettings:
+                case enAnalysisInstrument.ChannelSelector:
                     state.NewValue = value;
                     state.OldValue = (T)this.localAnalyzerSettings.ChannelSelectionSettings[transferInfo.ToWell].GetSetting(state.FieldName);
                     break;
-                case enAnalysisInstrument.BurstDetectionSettings:
+                case enAnalysisInstrument.BurstDetector:
                     state.NewValue = value;
                     state.OldValue = (T)this.localAnalyzerSettings.BurstDetectorSettings[transferInfo.ToWell].GetSetting(state.FieldName);
                     break;
-                case enAnalysisInstrument.NetworkBurstDetectionSettings:
+                case enAnalysisInstrument.NetworkBurstDetector:
                     state.NewValue = value;
                     state.OldValue = (T)this.localAnalyzerSettings.NetworkBurstDetectorSettings[transferInfo.ToWell].GetSetting(state.FieldName);
                     break;
-                // LocalThresholdEstimation falls through to the default case and leaves the state
+                // Any other instrument falls through to the default case and leaves the state
                 // unchanged.
                 default:
                     break;

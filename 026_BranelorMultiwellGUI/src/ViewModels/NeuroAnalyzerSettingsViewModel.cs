@@ -42,7 +42,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
             // The base view model is signalled before the children are populated, so
             // SlopeViewModel and ThresholdViewModel must already be set by InitializeViewModels or
             // these calls fail on null.
-            SignalPopulate(enAnalysisInstrument.NeuroAnalyzer);
+            SignalPopulate(enAnalysisInstrument.SpikeDetector);
             SlopeViewModel.Populate(spike, spike.Tick, hasValue);
             ThresholdViewModel.Populate(spike, spike.Tick, hasValue);
             AnalyzerViewModel.Populate(analyzer, burst, network, selection, maxChannels, hasValue);
@@ -85,7 +85,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
 
         public void ProcessSpikeDetectorDetectionType(NeuroTools.SpikeDetectorAlgorithm.enDetectionType? newValue)
         {
-            ProcessEnumResult(enAnalysisInstrument.NeuroAnalyzer, newValue, nameof(SpikeDetectorAlgorithmSettings.DetectionType));
+            ProcessEnumResult(enAnalysisInstrument.SpikeDetector, newValue, nameof(SpikeDetectorAlgorithmSettings.DetectionType));
         }
 
         public NeuroTools.SpikeDetectorAlgorithm.enDetectionType? GetDetectionType()

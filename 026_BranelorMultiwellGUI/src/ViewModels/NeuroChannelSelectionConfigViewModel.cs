@@ -17,7 +17,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
             Utilities.ExperimentIdentifier selectedExperiment,
             Utilities.WellIdentifier selectedWell,
             BaseRunnerSettingsViewModel settingsVm)
-            : base(enAnalysisInstrument.NeuroChannelSelection, settings, settingsHandler, selectedExperiment, selectedWell, settingsVm)
+            : base(enAnalysisInstrument.ChannelSelector, settings, settingsHandler, selectedExperiment, selectedWell, settingsVm)
         {
 
             // Working on a clone keeps edits from reaching the handler's settings until they are

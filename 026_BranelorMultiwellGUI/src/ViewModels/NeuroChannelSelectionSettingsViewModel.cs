@@ -16,14 +16,14 @@ namespace Branelor.Multiwell.GUI.ViewModels
         public int SignalExponent { get; private set; }
 
         /// <summary>
-        /// Defaults that are used until Populate runs: 12 active channels and a logarithmic series
+        /// Defaults that are used until Populate runs: 12 active channels and a numeric series
         /// named Control.
         /// </summary>
         public NeuroChannelSelectionSettingsViewModel()
         {
             MaxActiveChannels = 12;
             settings = new NeuroOfflineChannelSelectionAlgorithmSettings(0);
-            Series = new DilutionSeries("Control", DilutionSeries.enSeriesType.Logarithmic);
+            Series = new DilutionSeries("Control", DilutionSeries.enSeriesType.Numeric);
         }
 
         public void Populate(NeuroOfflineChannelSelectionAlgorithmSettings newSettings, DilutionSeries newSeries, int maxActive, int signalExponent, Dictionary<string, bool> hasValue)
@@ -39,7 +39,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
             this.hasValue = hasValue;
             Series = newSeries;
             SignalExponent = signalExponent;
-            SignalPopulate(enAnalysisInstrument.NeuroChannelSelection);
+            SignalPopulate(enAnalysisInstrument.ChannelSelector);
             userAction = true;
         }
 
@@ -49,44 +49,44 @@ namespace Branelor.Multiwell.GUI.ViewModels
         /// </summary>
         public void ProcessMinActiveChannelsResult(int? newValue)
         {
-            ProcessIntResult(enAnalysisInstrument.NeuroChannelSelection, newValue, nameof(NeuroOfflineChannelSelectionAlgorithmSettings.MinActiveChannelsPerWell));
+            ProcessIntResult(enAnalysisInstrument.ChannelSelector, newValue, nameof(NeuroOfflineChannelSelectionAlgorithmSettings.MinActiveChannelsPerWell));
         }
         public void ProcessMinAmplitudeResult(long? newValue)
         {
-            ProcessLongResult(enAnalysisInstrument.NeuroChannelSelection, newValue, nameof(NeuroOfflineChannelSelectionAlgorithmSettings.MinSpikeAmplitude));
+            ProcessLongResult(enAnalysisInstrument.ChannelSelector, newValue, nameof(NeuroOfflineChannelSelectionAlgorithmSettings.MinSpikeAmplitude));
         }
         public void ProcessMinSpikesPerMinuteResult(int? newValue)
         {
-            ProcessIntResult(enAnalysisInstrument.NeuroChannelSelection, newValue, nameof(NeuroOfflineChannelSelectionAlgorithmSettings.MinSpikesPerMinute));
+            ProcessIntResult(enAnalysisInstrument.ChannelSelector, newValue, nameof(NeuroOfflineChannelSelectionAlgorithmSettings.MinSpikesPerMinute));
         }
         public void ProcessUseMinSpikesPerMinuteResult(bool? newValue)
         {
-            ProcessBoolResult(enAnalysisInstrument.NeuroChannelSelection, newValue, nameof(NeuroOfflineChannelSelectionAlgorithmSettings.UseMinSpikesPerMinute));
+            ProcessBoolResult(enAnalysisInstrument.ChannelSelector, newValue, nameof(NeuroOfflineChannelSelectionAlgorithmSettings.UseMinSpikesPerMinute));
         }
         public void ProcessUseMinAmplitudeResult(bool? newValue)
         {
-            ProcessBoolResult(enAnalysisInstrument.NeuroChannelSelection, newValue, nameof(NeuroOfflineChannelSelectionAlgorithmSettings.UseMinSpikeAmplitude));
+            ProcessBoolResult(enAnalysisInstrument.ChannelSelector, newValue, nameof(NeuroOfflineChannelSelectionAlgorithmSettings.UseMinSpikeAmplitude));
         }
         public void ProcessChannelSelectionTypeResult(NeuroOfflineChannelSelectionAlgorithmSettings.enChannelSelectionType? newValue)
         {
-            ProcessEnumResult(enAnalysisInstrument.NeuroChannelSelection, newValue, nameof(NeuroOfflineChannelSelectionAlgorithmSettings.ChannelSelectionType));
+            ProcessEnumResult(enAnalysisInstrument.ChannelSelector, newValue, nameof(NeuroOfflineChannelSelectionAlgorithmSettings.ChannelSelectionType));
 
         }
         public void ProcessAutoUpdateSelectionResult(bool? newValue)
         {
-            ProcessBoolResult(enAnalysisInstrument.NeuroChannelSelection, newValue, nameof(NeuroOfflineChannelSelectionAlgorithmSettings.AutoUpdateSelection));
+            ProcessBoolResult(enAnalysisInstrument.ChannelSelector, newValue, nameof(NeuroOfflineChannelSelectionAlgorithmSettings.AutoUpdateSelection));
         }
         public void ProcessIncludePreviousDosesResult(bool? newValue)
         {
-            ProcessBoolResult(enAnalysisInstrument.NeuroChannelSelection, newValue, nameof(NeuroOfflineChannelSelectionAlgorithmSettings.IncludePreviousDoses));
+            ProcessBoolResult(enAnalysisInstrument.ChannelSelector, newValue, nameof(NeuroOfflineChannelSelectionAlgorithmSettings.IncludePreviousDoses));
         }
         public void ProcessOnlyActiveWellsResult(bool? newValue)
         {
-            ProcessBoolResult(enAnalysisInstrument.NeuroChannelSelection, newValue, nameof(NeuroOfflineChannelSelectionAlgorithmSettings.OnlyActiveWells));
+            ProcessBoolResult(enAnalysisInstrument.ChannelSelector, newValue, nameof(NeuroOfflineChannelSelectionAlgorithmSettings.OnlyActiveWells));
         }
         public void ProcessDoseSelectionResult(string newValue)
         {
-            ProcessStringResult(enAnalysisInstrument.NeuroChannelSelection, newValue, nameof(NeuroOfflineChannelSelectionAlgorithmSettings.SelectionForDose));
+            ProcessStringResult(enAnalysisInstrument.ChannelSelector, newValue, nameof(NeuroOfflineChannelSelectionAlgorithmSettings.SelectionForDose));
 
         }
 

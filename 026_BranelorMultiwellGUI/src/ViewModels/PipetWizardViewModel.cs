@@ -4,7 +4,6 @@ using Branelor.Multiwell.Pipet.Calibration;
 using Branelor.Multiwell.Pipet.Calibration.Labware;
 using Branelor.Multiwell.Pipet.Commands;
 using Branelor.Multiwell.Remote.Opentrons;
-using Branelor.Multiwell.Remote.Potrace;
 using Branelor.Multiwell.Settings;
 using Branelor.Multiwell.Settings.Pipetting;
 using Branelor.Multiwell.Utilities;
@@ -163,14 +162,14 @@ namespace Branelor.Multiwell.GUI.ViewModels
             // Handlers are called before CurrentDoorState changes, so during the event they still
             // see the previous door state.
             EvtRobotStateChanged?.Invoke(this, state);
-            // A null state resets the door state to Undefined.
+            // A null state resets the door state to Unknown.
             if (state != null)
             {
                 CurrentDoorState = state.State.DoorState;
             }
             else
             {
-                CurrentDoorState = enDoorState.Undefined;
+                CurrentDoorState = enDoorState.Unknown;
             }
         }
         /// <summary>

@@ -17,7 +17,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
 			ExperimentIdentifier selectedExperiment,
 			WellIdentifier selectedWell,
 			BaseRunnerSettingsViewModel settingsVm)
-			: base(enAnalysisInstrument.QTDetection, settings, settingsHandler,
+			: base(enAnalysisInstrument.QTDetector, settings, settingsHandler,
 				selectedExperiment, selectedWell, settingsVm)
 		{
 			localSettings = new QTAnalysisSettingsCollection();
@@ -83,7 +83,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
 			SettingStateChange<T> state,
 			SettingTransferInfo transferInfo)
 		{
-			if(state.Instrument == enAnalysisInstrument.QTDetection)
+			if(state.Instrument == enAnalysisInstrument.QTDetector)
 			{
 				// Transfer reads the value from the source well; the old value is kept from the
 				// target well so the change can be shown against it.
@@ -109,7 +109,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
 			T value,
 			SettingTransferInfo transferInfo)
 		{
-			if(state.Instrument == enAnalysisInstrument.QTDetection)
+			if(state.Instrument == enAnalysisInstrument.QTDetector)
 			{
 				state.NewValue = value;
 				state.OldValue = (T)(localSettings.Get(transferInfo.ToExperiment, transferInfo.ToWell).GetSetting(state.FieldName));

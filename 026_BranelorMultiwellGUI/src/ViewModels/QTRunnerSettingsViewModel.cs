@@ -54,34 +54,34 @@ namespace Branelor.Multiwell.GUI.ViewModels
 
 			Tick = dataSourceSettings.Tick;
 
-			SignalPopulate(enAnalysisInstrument.QTDetection);
+			SignalPopulate(enAnalysisInstrument.QTDetector);
 
 			userAction = true;
 		}
 
 		public void ProcessManualOverwrite(bool? newValue)
 		{
-			ProcessBoolResult(enAnalysisInstrument.QTDetection, newValue, "OverwriteManualQT");
+			ProcessBoolResult(enAnalysisInstrument.QTDetector, newValue, "OverwriteManualQT");
 		}
 
 		public void ProcessQTStartOffset(long? newValue)
 		{
-			ProcessLongResult(enAnalysisInstrument.QTDetection, newValue, "SearchIntervalStartOffset");
+			ProcessLongResult(enAnalysisInstrument.QTDetector, newValue, "SearchIntervalStartOffset");
 		}
 
 		public void ProcessQTStopOffset(long? newValue)
 		{
-			ProcessLongResult(enAnalysisInstrument.QTDetection, newValue, "SearchIntervalStopOffset");
+			ProcessLongResult(enAnalysisInstrument.QTDetector, newValue, "SearchIntervalStopOffset");
 		}
 
 		public void ProcessQTNoiseSuppression(int? newValue)
 		{
-			ProcessIntResult(enAnalysisInstrument.QTDetection, newValue, "NoiseSuppression");
+			ProcessIntResult(enAnalysisInstrument.QTDetector, newValue, "NoiseSuppression");
 		}
 
 		public void ProcessQTPeakFactor(int? newValue)
 		{
-			ProcessIntResult(enAnalysisInstrument.QTDetection, newValue, "PeakFactor");
+			ProcessIntResult(enAnalysisInstrument.QTDetector, newValue, "PeakFactor");
 		}
 
 		public bool? GetOverwriteManualQT()

@@ -17,7 +17,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
 			ExperimentIdentifier selectedExperiment,
 			WellIdentifier selectedWell,
 			BaseRunnerSettingsViewModel settingsVm)
-			: base(enAnalysisInstrument.RawDataFilters, settings, settingsHandler,
+			: base(enAnalysisInstrument.SpectralFilter, settings, settingsHandler,
 				selectedExperiment, selectedWell, settingsVm)
 		{
 			localSettings = new SpectralFilterAnalysisSettingsCollection();

@@ -64,7 +64,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
 
             // Raised only after every field is in place. Moving it above the assignments would let
             // listeners display the previous well's values.
-            SignalPopulate(enAnalysisInstrument.UseSpectralFilter);
+            SignalPopulate(enAnalysisInstrument.SpectralFilter);
 
             // Turns user edits back on. If SignalPopulate throws, this line is skipped and
             // userAction stays false.
@@ -79,7 +79,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
         {
             // All filter edits go to the UseSpectralFilter instrument. The string must match the
             // settings property name and its hasValue key exactly.
-            ProcessBoolResult(enAnalysisInstrument.UseSpectralFilter, newValue, "HighPassActive");
+            ProcessBoolResult(enAnalysisInstrument.SpectralFilter, newValue, "HighPassActive");
         }
         /// <summary>
         /// Process result to change in checkbox that enables/disables low pass filter, 
@@ -88,7 +88,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
         /// <param name="newValue">The new value (null for mixed selections)</param>
         public void ProcessLowPassActiveResult(Boolean? newValue)
         {
-            ProcessBoolResult(enAnalysisInstrument.UseSpectralFilter, newValue, "LowPassActive");
+            ProcessBoolResult(enAnalysisInstrument.SpectralFilter, newValue, "LowPassActive");
         }
         /// <summary>
         /// Process result to change in checkbox that enables/disables the notch filter, 
@@ -97,7 +97,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
         /// <param name="newValue">The new value (null for mixed selections)</param>
         public void ProcessNotchActiveResult(Boolean? newValue)
         {
-            ProcessBoolResult(enAnalysisInstrument.UseSpectralFilter, newValue, "NotchActive");
+            ProcessBoolResult(enAnalysisInstrument.SpectralFilter, newValue, "NotchActive");
         }
         /// <summary>
         /// Process result to selection of high pass filter family, 
@@ -106,7 +106,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
         /// <param name="newValue">The new value (null for mixed selections)</param>
         public void ProcessHighPassFamilyResult(SpectralFilterAlgorithmSettings.enFamilyType? newValue)
         {
-            ProcessEnumResult(enAnalysisInstrument.UseSpectralFilter, newValue, "HighPassFamilyType");
+            ProcessEnumResult(enAnalysisInstrument.SpectralFilter, newValue, "HighPassFamilyType");
         }
         /// <summary>
         /// Process result to change in text box that changes high pass filter frequency, 
@@ -115,7 +115,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
         /// <param name="newValue">The new value (null for mixed selections)</param>
         public void ProcessHighPassFrequencyResult(decimal? newValue)
         {
-            ProcessDecimalResult(enAnalysisInstrument.UseSpectralFilter, newValue, "HighPassFrequency");
+            ProcessDecimalResult(enAnalysisInstrument.SpectralFilter, newValue, "HighPassFrequency");
         }
         /// <summary>
         /// Process result to change in nud control that changes high pass filter order, 
@@ -124,7 +124,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
         /// <param name="newValue">The new value (null for mixed selections)</param>
         public void ProcessHighPassOrderResult(int? newValue)
         {
-            ProcessIntResult(enAnalysisInstrument.UseSpectralFilter, newValue, "HighPassOrder");
+            ProcessIntResult(enAnalysisInstrument.SpectralFilter, newValue, "HighPassOrder");
         }
         /// <summary>
         /// Process result to change in text box that changes high pass filter ripple amount, 
@@ -133,7 +133,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
         /// <param name="newValue">The new value (null for mixed selections)</param>
         public void ProcessHighPassRippleResult(decimal? newValue)
         {
-            ProcessDecimalResult(enAnalysisInstrument.UseSpectralFilter, newValue, "HighPassRippleDb");
+            ProcessDecimalResult(enAnalysisInstrument.SpectralFilter, newValue, "HighPassRippleDb");
         }
         /// <summary>
         /// Process result to change in nud control that changes low pass filter family, 
@@ -142,7 +142,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
         /// <param name="newValue">The new value (null for mixed selections)</param>
         public void ProcessLowPassFamilyResult(SpectralFilterAlgorithmSettings.enFamilyType? newValue)
         {
-            ProcessEnumResult(enAnalysisInstrument.UseSpectralFilter, newValue, "LowPassFamilyType");
+            ProcessEnumResult(enAnalysisInstrument.SpectralFilter, newValue, "LowPassFamilyType");
         }
         /// <summary>
         /// Process result to change in text box that changes low pass filter frequency, 
@@ -151,7 +151,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
         /// <param name="newValue">The new value (null for mixed selections)</param>
         public void ProcessLowPassFrequencyResult(decimal? newValue)
         {
-            ProcessDecimalResult(enAnalysisInstrument.UseSpectralFilter, newValue, "LowPassFrequency");
+            ProcessDecimalResult(enAnalysisInstrument.SpectralFilter, newValue, "LowPassFrequency");
         }
         /// <summary>
         /// Process result to change in nud control that changes low pass filter order, 
@@ -160,7 +160,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
         /// <param name="newValue">The new value (null for mixed selections)</param>
         public void ProcessLowPassOrderResult(int? newValue)
         {
-            ProcessIntResult(enAnalysisInstrument.UseSpectralFilter, newValue, "LowPassOrder");
+            ProcessIntResult(enAnalysisInstrument.SpectralFilter, newValue, "LowPassOrder");
         }
         /// <summary>
         /// Process result to change in text box that changes low pass filter ripple amount, 
@@ -169,7 +169,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
         /// <param name="newValue">The new value (null for mixed selections)</param>
         public void ProcessLowPassRippleResult(decimal? newValue)
         {
-            ProcessDecimalResult(enAnalysisInstrument.UseSpectralFilter, newValue, "LowPassRippleDb");
+            ProcessDecimalResult(enAnalysisInstrument.SpectralFilter, newValue, "LowPassRippleDb");
         }
         /// <summary>
         /// Process result to change in text box that changes notch filter frequency, 
@@ -178,7 +178,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
         /// <param name="newValue">The new value (null for mixed selections)</param>
         public void ProcessNotchFrequencyResult(decimal? newValue)
         {
-            ProcessDecimalResult(enAnalysisInstrument.UseSpectralFilter, newValue, "NotchFrequency");
+            ProcessDecimalResult(enAnalysisInstrument.SpectralFilter, newValue, "NotchFrequency");
         }
 
         #endregion
@@ -353,7 +353,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
         {
             if (!familyType.HasValue)
                 return false;
-            return ((familyType.Value == SpectralFilterAlgorithmSettings.enFamilyType.ChebyshevTypeI)
+            return ((familyType.Value == SpectralFilterAlgorithmSettings.enFamilyType.ChebyshevI)
                         || (familyType.Value == SpectralFilterAlgorithmSettings.enFamilyType.Elliptic));
         }
 
@@ -374,7 +374,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
             else if (text == "Butterworth")
                 return SpectralFilterAlgorithmSettings.enFamilyType.Butterworth;
             else if (text == "Chebyshev Type I")
-                return SpectralFilterAlgorithmSettings.enFamilyType.ChebyshevTypeI;
+                return SpectralFilterAlgorithmSettings.enFamilyType.ChebyshevI;
             else
                 return SpectralFilterAlgorithmSettings.enFamilyType.Unknown;
         }
@@ -471,7 +471,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
         {
             if (family == null)
                 return null;
-            else if (family == SpectralFilterAlgorithmSettings.enFamilyType.ChebyshevTypeI)
+            else if (family == SpectralFilterAlgorithmSettings.enFamilyType.ChebyshevI)
                 return "Chebyshev Type I";
             return family.ToString();
         }
@@ -484,7 +484,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
             new SpectralFilterAlgorithmSettings.enFamilyType[]{
              SpectralFilterAlgorithmSettings.enFamilyType.Bessel,
              SpectralFilterAlgorithmSettings.enFamilyType.Butterworth,
-             SpectralFilterAlgorithmSettings.enFamilyType.ChebyshevTypeI};
+             SpectralFilterAlgorithmSettings.enFamilyType.ChebyshevI};
         /// <summary>
         /// The order choices are 1 to 4 for both the high pass and the low pass filter.
         /// </summary>

@@ -49,7 +49,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
 
             // The slope and threshold detectors both report under the MinimumPeakDuration
             // instrument key.
-            SignalPopulate(enAnalysisInstrument.MinimumPeakDuration);
+            SignalPopulate(enAnalysisInstrument.SpikeDetector);
 
             // Restored only after the controls are filled. If SignalPopulate throws, user edits
             // stay disabled.
@@ -61,7 +61,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
         /// <param name="newValue">The new value (null for mixed selections)</param>
         public void ProcessPostTriggerResult(long? newValue)
         {
-            ProcessLongResult(enAnalysisInstrument.MinimumPeakDuration, newValue, "PostTrigger");
+            ProcessLongResult(enAnalysisInstrument.SpikeDetector, newValue, "PostTrigger");
         }
         /// <summary>
         /// Process result to change in PreTrigger, sending the result back.
@@ -69,7 +69,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
         /// <param name="newValue">The new value (null for mixed selections)</param>
         public void ProcessPreTriggerResult(long? newValue)
         {
-            ProcessLongResult(enAnalysisInstrument.MinimumPeakDuration, newValue, "PreTrigger");
+            ProcessLongResult(enAnalysisInstrument.SpikeDetector, newValue, "PreTrigger");
         }
         /// <summary>
         /// Process result to change in DeadTime, sending the result back.
@@ -77,7 +77,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
         /// <param name="newValue">The new value (null for mixed selections)</param>
         public void ProcessDeadTimeResults(long? newValue)
         {
-            ProcessLongResult(enAnalysisInstrument.MinimumPeakDuration, newValue, "DeadTime");
+            ProcessLongResult(enAnalysisInstrument.SpikeDetector, newValue, "DeadTime");
         }
         /// <summary>
         /// Process result to change in MinSlopeRiseTime, sending the result back.
@@ -85,7 +85,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
         /// <param name="newValue">The new value (null for mixed selections)</param>
         public void ProcessMinRiseTimeResult(long? newValue)
         {
-            ProcessLongResult(enAnalysisInstrument.MinimumPeakDuration, newValue, "MinSlopeRiseTime");
+            ProcessLongResult(enAnalysisInstrument.SpikeDetector, newValue, "MinSlopeRiseTime");
         }
         /// <summary>
         /// Process result to change in MaxSlopeRiseTime, sending the result back.
@@ -93,7 +93,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
         /// <param name="newValue">The new value (null for mixed selections)</param>
         public void ProcessMaxRiseTimeResult(long? newValue)
         {
-            ProcessLongResult(enAnalysisInstrument.MinimumPeakDuration, newValue, "MaxSlopeRiseTime");
+            ProcessLongResult(enAnalysisInstrument.SpikeDetector, newValue, "MaxSlopeRiseTime");
         }
         /// <summary>
         /// Process result to change in MinSlopeAmpl, sending the result back.
@@ -102,7 +102,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
         public void ProcessThresholdResultAmplitude(long? newValue)
         {
             // The amplitude is a long in units of 10^SignalExponent, not a scaled double.
-            ProcessLongResult(enAnalysisInstrument.MinimumPeakDuration, newValue, "MinSlopeAmplitude");
+            ProcessLongResult(enAnalysisInstrument.SpikeDetector, newValue, "MinSlopeAmplitude");
         }
         /// <summary>
         /// Process result to change in MinSlopeStdDev, sending the result back.
@@ -111,7 +111,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
         public void ProcessThresholdResultStdDev(decimal? newValue)
         {
             // The standard-deviation factor is a decimal, unlike the long amplitude threshold.
-            ProcessDecimalResult(enAnalysisInstrument.MinimumPeakDuration, newValue, "MinSlopeStdDev");
+            ProcessDecimalResult(enAnalysisInstrument.SpikeDetector, newValue, "MinSlopeStdDev");
         }
         /// <summary>
         /// Process  result to change in checkbox that enables/disables Slope Detection, 
@@ -122,7 +122,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
         {
             // The slope detection mode is stored under the "SlopeDetection" property, whatever the
             // method name suggests.
-            ProcessEnumResult(enAnalysisInstrument.MinimumPeakDuration, newValue, "SlopeDetection");
+            ProcessEnumResult(enAnalysisInstrument.SpikeDetector, newValue, "SlopeDetection");
         }
         /// <summary>
         /// Process  result to change in duration of noise measurement, sending the result back.
@@ -132,7 +132,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
         {
             // The baseline duration is stored as "MeasureTime". The threshold view model uses the
             // same key.
-            ProcessLongResult(enAnalysisInstrument.MinimumPeakDuration, newValue, "MeasureTime");
+            ProcessLongResult(enAnalysisInstrument.SpikeDetector, newValue, "MeasureTime");
         }
         #endregion
         #region Getting values from algorithm settings

@@ -43,7 +43,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
 
             // Uses the same MinimumPeakDuration instrument key as the slope detector, so edits
             // from either screen go to the same instrument.
-            SignalPopulate(enAnalysisInstrument.MinimumPeakDuration);
+            SignalPopulate(enAnalysisInstrument.SpikeDetector);
 
             this.userAction = true;
         }
@@ -62,7 +62,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
         /// <param name="newValue">The new value (null for mixed selections)</param>
         public void ProcessPostTriggerResult(long? newValue)
         {
-            ProcessLongResult(enAnalysisInstrument.MinimumPeakDuration, newValue, "PostTrigger");
+            ProcessLongResult(enAnalysisInstrument.SpikeDetector, newValue, "PostTrigger");
         }
         /// <summary>
         /// Process result to change in PreTrigger, sending the result back.
@@ -70,7 +70,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
         /// <param name="newValue">The new value (null for mixed selections)</param>
         public void ProcessPreTriggerResult(long? newValue)
         {
-            ProcessLongResult(enAnalysisInstrument.MinimumPeakDuration, newValue, "PreTrigger");
+            ProcessLongResult(enAnalysisInstrument.SpikeDetector, newValue, "PreTrigger");
         }
         /// <summary>
         /// Process result to change in DeadTime, sending the result back.
@@ -78,7 +78,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
         /// <param name="newValue">The new value (null for mixed selections)</param>
         public void ProcessDeadTimeResults(long? newValue)
         {
-            ProcessLongResult(enAnalysisInstrument.MinimumPeakDuration, newValue, "DeadTime");
+            ProcessLongResult(enAnalysisInstrument.SpikeDetector, newValue, "DeadTime");
         }
         /// <summary>
         /// Process  result to change in duration of noise measurement, sending the result back.
@@ -86,7 +86,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
         /// <param name="newValue">The new value (null for mixed selections)</param>
         public void ProcessBaselineDurationResult(long? newValue)
         {
-            ProcessLongResult(enAnalysisInstrument.MinimumPeakDuration, newValue, "MeasureTime");
+            ProcessLongResult(enAnalysisInstrument.SpikeDetector, newValue, "MeasureTime");
         }
         /// <summary>
         /// Process user changing the "Use rising edge" control.
@@ -96,7 +96,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
         {
             // The rising and falling edges are separate booleans, so both can be on at once or
             // both off.
-            ProcessBoolResult(enAnalysisInstrument.MinimumPeakDuration, newValue, "RisingThreshold");
+            ProcessBoolResult(enAnalysisInstrument.SpikeDetector, newValue, "RisingThreshold");
         }
         /// <summary>
         /// Process user changing the "Use falling edge" control.
@@ -104,7 +104,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
         /// <param name="newValue">The new value (null for mixed selections)</param>
         public void ProcessUseFallingEdge(bool? newValue)
         {
-            ProcessBoolResult(enAnalysisInstrument.MinimumPeakDuration, newValue, "FallingThreshold");
+            ProcessBoolResult(enAnalysisInstrument.SpikeDetector, newValue, "FallingThreshold");
         }
         /// <summary>
         /// Process result to change RisingStdDevFactor, sending the result back.
@@ -114,7 +114,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
         {
             // The rising and falling factors are decimals, stored under their own names
             // independently of whether each edge is enabled.
-            ProcessDecimalResult(enAnalysisInstrument.MinimumPeakDuration, newValue, "RisingStdDevFactor");
+            ProcessDecimalResult(enAnalysisInstrument.SpikeDetector, newValue, "RisingStdDevFactor");
         }
         /// <summary>
         /// Process result to change FallingStdDevFactor, sending the result back.
@@ -122,7 +122,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
         /// <param name="newValue">The new value (null for mixed selections)</param>
         public void ProcessFallingEdgeResult(decimal? newValue)
         {
-            ProcessDecimalResult(enAnalysisInstrument.MinimumPeakDuration, newValue, "FallingStdDevFactor");
+            ProcessDecimalResult(enAnalysisInstrument.SpikeDetector, newValue, "FallingStdDevFactor");
         }
         /// <summary>
         /// Process result to change BaselineRepetitions, sending the result back.
@@ -132,7 +132,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
         {
             // Stored as "BaselineRepetitions", an int, even though the method name speaks of
             // segments.
-            ProcessIntResult(enAnalysisInstrument.MinimumPeakDuration, newValue, "BaselineRepetitions");
+            ProcessIntResult(enAnalysisInstrument.SpikeDetector, newValue, "BaselineRepetitions");
         }
         #endregion
         #region Getting values from algorithm settings

@@ -3,12 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using Branelor.Multiwell.Settings;
 using Branelor.Multiwell.Settings.Neuro;
-using Branelor.NeuroTools.NetworkBurstDetectorAlgorithm;
+using static Branelor.NeuroTools.NetworkBurstDetectorAlgorithm;
 using GalmeNex;
 
 namespace Branelor.Multiwell.GUI.ViewModels
 {
-    public class SpikeProcessingSettingsViewModel : BaseRunnerSettingsViewModel
+    public partial class SpikeProcessingSettingsViewModel : BaseRunnerSettingsViewModel
     {
         private SpikeAnalyzerAlgorithmSettings settingsAnalyzer;
         private BurstDetectorAlgorithmSettings settingsBurst;
@@ -53,10 +53,10 @@ namespace Branelor.Multiwell.GUI.ViewModels
             // throw KeyNotFoundException for a key the caller did not supply.
             this.hasValue = hasValue;
             this.NetworkBurstMaxChannels = maxChannels;
-            this.SignalPopulate(enAnalysisInstrument.Analyzer);
-            this.SignalPopulate(enAnalysisInstrument.Burst);
-            this.SignalPopulate(enAnalysisInstrument.NetworkBurst);
-            this.SignalPopulate(enAnalysisInstrument.OnlineChannelSelection);
+            this.SignalPopulate(enAnalysisInstrument.SpikeAnalyzer);
+            this.SignalPopulate(enAnalysisInstrument.BurstDetector);
+            this.SignalPopulate(enAnalysisInstrument.NetworkBurstDetector);
+            this.SignalPopulate(enAnalysisInstrument.ChannelSelector);
             this.userAction = true;
         }
 
@@ -93,19 +93,19 @@ namespace Branelor.Multiwell.GUI.ViewModels
         {
             switch (source)
             {
-                case enAnalysisTriggerSource.Electrical:
+                case enAnalysisTriggerSource.ElectricalStimulation:
                     return true;
 
-                case enAnalysisTriggerSource.Optical:
+                case enAnalysisTriggerSource.LedStimulation:
                     return this.leds.Count > 0;
 
-                case enAnalysisTriggerSource.Red:
+                case enAnalysisTriggerSource.Led0:
                     return this.leds.Any(x => x.ID == 0);
 
-                case enAnalysisTriggerSource.Green:
+                case enAnalysisTriggerSource.Led1:
                     return this.leds.Any(x => x.ID == 1);
 
-                case enAnalysisTriggerSource.Blue:
+                case enAnalysisTriggerSource.Led2:
                     return this.leds.Any(x => x.ID == 2);
 
                 case enAnalysisTriggerSource.Disabled:
@@ -134,42 +134,42 @@ namespace Branelor.Multiwell.GUI.ViewModels
         /// </summary>
         public void ProcessBinWidthResult(long? newValue)
         {
-            this.ProcessLongResult(enAnalysisInstrument.Analyzer, newValue, "BinWidth", this.settingsAnalyzer);
+            this.ProcessLongResult(enAnalysisInstrument.SpikeAnalyzer, newValue, "BinWidth", this.settingsAnalyzer);
         }
 
         public void ProcessPreTriggerResult(long? newValue)
         {
-            this.ProcessLongResult(enAnalysisInstrument.Analyzer, newValue, "PreTriggerDuration", this.settingsAnalyzer);
+            this.ProcessLongResult(enAnalysisInstrument.SpikeAnalyzer, newValue, "PreTriggerDuration", this.settingsAnalyzer);
         }
 
         public void ProcessPostTriggerResult(long? newValue)
         {
-            this.ProcessLongResult(enAnalysisInstrument.Analyzer, newValue, "PostTriggerDuration", this.settingsAnalyzer);
+            this.ProcessLongResult(enAnalysisInstrument.SpikeAnalyzer, newValue, "PostTriggerDuration", this.settingsAnalyzer);
         }
 
         public void ProcessMaxIntervalEndResult(long? newValue)
         {
-            this.ProcessLongResult(enAnalysisInstrument.Burst, newValue, "MaxIntervalEnd", this.settingsBurst);
+            this.ProcessLongResult(enAnalysisInstrument.BurstDetector, newValue, "MaxIntervalEnd", this.settingsBurst);
         }
 
         public void ProcessMaxIntervalStartResult(long? newValue)
         {
-            this.ProcessLongResult(enAnalysisInstrument.Burst, newValue, "MaxIntervalStart", this.settingsBurst);
+            this.ProcessLongResult(enAnalysisInstrument.BurstDetector, newValue, "MaxIntervalStart", this.settingsBurst);
         }
 
         public void ProcessMinDurationResult(long? newValue)
         {
-            this.ProcessLongResult(enAnalysisInstrument.Burst, newValue, "MinDuration", this.settingsBurst);
+            this.ProcessLongResult(enAnalysisInstrument.BurstDetector, newValue, "MinDuration", this.settingsBurst);
         }
 
         public void ProcessMinIntervalBetweenResult(long? newValue)
         {
-            this.ProcessLongResult(enAnalysisInstrument.Burst, newValue, "MinIntervalBetween", this.settingsBurst);
+            this.ProcessLongResult(enAnalysisInstrument.BurstDetector, newValue, "MinIntervalBetween", this.settingsBurst);
         }
 
         public void ProcessMinSpikeCountResult(int? newValue)
         {
-            this.ProcessIntResult(enAnalysisInstrument.Burst, newValue, "MinSpikeCount", this.settingsBurst);
+            this.ProcessIntResult(enAnalysisInstrument.BurstDetector, newValue, "MinSpikeCount", this.settingsBurst);
         }
 
         /// <summary>
@@ -178,32 +178,32 @@ namespace Branelor.Multiwell.GUI.ViewModels
         /// </summary>
         public void ProcessMinParticipatingResult(int? newValue)
         {
-            this.ProcessIntResult(enAnalysisInstrument.NetworkBurst, newValue, "MinChannelsActive", this.settingsNetworkBurst);
+            this.ProcessIntResult(enAnalysisInstrument.NetworkBurstDetector, newValue, "MinChannelsActive", this.settingsNetworkBurst);
         }
 
         public void ProcessMinSimultaneousResult(int? newValue)
         {
-            this.ProcessIntResult(enAnalysisInstrument.NetworkBurst, newValue, "MinSimultaneousChannels", this.settingsNetworkBurst);
+            this.ProcessIntResult(enAnalysisInstrument.NetworkBurstDetector, newValue, "MinSimultaneousChannels", this.settingsNetworkBurst);
         }
 
         public void ProcessSpikeCountModeResult(enSpikeCountMode? newValue)
         {
-            this.ProcessEnumResult(enAnalysisInstrument.NetworkBurst, newValue, "SpikeCountMode", this.settingsNetworkBurst);
+            this.ProcessEnumResult(enAnalysisInstrument.NetworkBurstDetector, newValue, "SpikeCountMode", this.settingsNetworkBurst);
         }
 
         public void ProcessSelectionDurationResult(long? newValue)
         {
-            this.ProcessLongResult(enAnalysisInstrument.OnlineChannelSelection, newValue, "SelectionDuration", this.settingsSelection);
+            this.ProcessLongResult(enAnalysisInstrument.ChannelSelector, newValue, "SelectionDuration", this.settingsSelection);
         }
 
         public void ProcessSelectionModeResult(NeuroOnlineChannelSelectionAlgorithmSettings.enSelectionMode? newValue)
         {
-            this.ProcessEnumResult(enAnalysisInstrument.OnlineChannelSelection, newValue, "SelectionMode", this.settingsSelection);
+            this.ProcessEnumResult(enAnalysisInstrument.ChannelSelector, newValue, "SelectionMode", this.settingsSelection);
         }
 
         public void ProcessTriggerSourceResult(enAnalysisTriggerSource? newValue)
         {
-            this.ProcessEnumResult(enAnalysisInstrument.Analyzer, newValue, "TriggerSource", this.settingsAnalyzer);
+            this.ProcessEnumResult(enAnalysisInstrument.SpikeAnalyzer, newValue, "TriggerSource", this.settingsAnalyzer);
         }
 
         public long? GetBinWidth()
@@ -305,10 +305,10 @@ namespace Branelor.Multiwell.GUI.ViewModels
             switch (text)
             {
                 case "Electrical Stim":
-                    return enAnalysisTriggerSource.Electrical;
+                    return enAnalysisTriggerSource.ElectricalStimulation;
 
                 case "Optical Stim":
-                    return enAnalysisTriggerSource.Optical;
+                    return enAnalysisTriggerSource.LedStimulation;
 
                 case "Disabled":
                     return enAnalysisTriggerSource.Disabled;
@@ -328,13 +328,13 @@ namespace Branelor.Multiwell.GUI.ViewModels
                         switch (led.ID)
                         {
                             case 0:
-                                return enAnalysisTriggerSource.Red;
+                                return enAnalysisTriggerSource.Led0;
 
                             case 1:
-                                return enAnalysisTriggerSource.Green;
+                                return enAnalysisTriggerSource.Led1;
 
                             case 2:
-                                return enAnalysisTriggerSource.Blue;
+                                return enAnalysisTriggerSource.Led2;
                         }
                     }
 
@@ -354,13 +354,13 @@ namespace Branelor.Multiwell.GUI.ViewModels
                 switch (i)
                 {
                     case 0:
-                        return enAnalysisTriggerSource.Red;
+                        return enAnalysisTriggerSource.Led0;
 
                     case 1:
-                        return enAnalysisTriggerSource.Green;
+                        return enAnalysisTriggerSource.Led1;
 
                     case 2:
-                        return enAnalysisTriggerSource.Blue;
+                        return enAnalysisTriggerSource.Led2;
                 }
             }
 
@@ -380,19 +380,19 @@ namespace Branelor.Multiwell.GUI.ViewModels
 
             switch (source.Value)
             {
-                case enAnalysisTriggerSource.Electrical:
+                case enAnalysisTriggerSource.ElectricalStimulation:
                     return "Electrical Stim";
 
-                case enAnalysisTriggerSource.Optical:
+                case enAnalysisTriggerSource.LedStimulation:
                     return "Optical Stim";
 
-                case enAnalysisTriggerSource.Red:
+                case enAnalysisTriggerSource.Led0:
                     return GetLedLabel(0);
 
-                case enAnalysisTriggerSource.Green:
+                case enAnalysisTriggerSource.Led1:
                     return GetLedLabel(1);
 
-                case enAnalysisTriggerSource.Blue:
+                case enAnalysisTriggerSource.Led2:
                     return GetLedLabel(2);
 
                 case enAnalysisTriggerSource.Disabled:

@@ -17,7 +17,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
         private SpikeAnalyzerAnalysisSettingsCollection localAnalyzerSettings;
 
         public SpikeRunnerConfigViewModel(AnalyzerSettingsCollection settings, NeuroAnalysisSettingsHandler settingsHandler, ExperimentIdentifier selectedExperiment, WellIdentifier selectedWell, BaseRunnerSettingsViewModel settingsVm)
-            : base(enAnalysisInstrument.MultiWellSpikeDetect, settings, settingsHandler, selectedExperiment, selectedWell, settingsVm)
+            : base(enAnalysisInstrument.SpikeDetector, settings, settingsHandler, selectedExperiment, selectedWell, settingsVm)
         {
             // The view works on clones of the handler's settings so edits stay local until the
             // runner configs are sent; ResetLocalSettings re-clones from the same sources to
@@ -53,9 +53,9 @@ namespace Branelor.Multiwell.GUI.ViewModels
 
             // Analyzer fields must be tagged with MultiWellSpikeAnalyzer so their commands and
             // consensus checks use the analyzer settings instead of the detector settings.
-            RegisterCommandTemplate(new CommandTemplate("BinWidth", "Bin Width", MakeAnalyzerTransferCommand<long>(), MakeAnalyzerApplyCommand<long>()), enAnalysisInstrument.MultiWellSpikeAnalyzer);
-            RegisterCommandTemplate(new CommandTemplate("PreTriggerDuration", "Pre Trigger Duration", MakeAnalyzerTransferCommand<long>(), MakeAnalyzerApplyCommand<long>()), enAnalysisInstrument.MultiWellSpikeAnalyzer);
-            RegisterCommandTemplate(new CommandTemplate("PostTriggerDuration", "Post Trigger Duration", MakeAnalyzerTransferCommand<long>(), MakeAnalyzerApplyCommand<long>()), enAnalysisInstrument.MultiWellSpikeAnalyzer);
+            RegisterCommandTemplate(new CommandTemplate("BinWidth", "Bin Width", MakeAnalyzerTransferCommand<long>(), MakeAnalyzerApplyCommand<long>()), enAnalysisInstrument.SpikeAnalyzer);
+            RegisterCommandTemplate(new CommandTemplate("PreTriggerDuration", "Pre Trigger Duration", MakeAnalyzerTransferCommand<long>(), MakeAnalyzerApplyCommand<long>()), enAnalysisInstrument.SpikeAnalyzer);
+            RegisterCommandTemplate(new CommandTemplate("PostTriggerDuration", "Post Trigger Duration", MakeAnalyzerTransferCommand<long>(), MakeAnalyzerApplyCommand<long>()), enAnalysisInstrument.SpikeAnalyzer);
         }
 
         /// <summary>
@@ -66,7 +66,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
         {
             return new BaseConfigViewModel.DelegateTransferCommand((commands, field, transferInfo) =>
             {
-                commands.Add(MakeTransferCommand<T>(enAnalysisInstrument.MultiWellSpikeAnalyzer, field, transferInfo));
+                commands.Add(MakeTransferCommand<T>(enAnalysisInstrument.SpikeAnalyzer, field, transferInfo));
             });
         }
 
@@ -76,7 +76,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
             {
                 // The boxed value is cast to T, so the value passed in must already be of the
                 // template's type.
-                commands.Add(MakeApplyCommand(enAnalysisInstrument.MultiWellSpikeAnalyzer, field, (T)value, transferInfo));
+                commands.Add(MakeApplyCommand(enAnalysisInstrument.SpikeAnalyzer, field, (T)value, transferInfo));
             });
         }
 
@@ -86,12 +86,12 @@ namespace Branelor.Multiwell.GUI.ViewModels
             {
                 // These defaults are only placeholders; both branches below replace or overwrite
                 // them from the current well's local settings.
-                SpikeDetectorAlgorithmSettings originalSettings = new SpikeDetectorAlgorithmSettings(enSpikeDetectionMode.PositivePeak, 1, 1);
-                SpikeAnalyzerAlgorithmSettings originalAnalyzerSettings = new SpikeAnalyzerAlgorithmSettings(enSpikeDetectionMode.PositivePeak, 1);
+                SpikeDetectorAlgorithmSettings originalSettings = new SpikeDetectorAlgorithmSettings(0, 1, 1);
+                SpikeAnalyzerAlgorithmSettings originalAnalyzerSettings = new SpikeAnalyzerAlgorithmSettings(0, 1);
 
-                if (SettingChangeScope == enSettingChangeScope.Consensus)
+                if (SettingChangeScope == enSettingChangeScope.Well)
                 {
-                    // In Consensus scope the view model is bound to the live local settings object
+                    // In Well scope the view model is bound to the live local settings object
                     // for the current well, so edits made through it change the local copy
                     // directly.
                     originalSettings = localSpikeSettings[currentExperiment][currentWell];
@@ -99,7 +99,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
                 }
                 else
                 {
-                    // Outside Consensus scope the view model edits a detached copy seeded with
+                    // Outside Well scope the view model edits a detached copy seeded with
                     // default values, so edits to it never reach the stored well settings
                     // directly; they must come back through commands.
                     originalSettings.Copy(localSpikeSettings[currentExperiment][currentWell], true);
@@ -114,7 +114,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
 
         protected override void PushSettingToLocalSettings<T>(RunnerSettingsCommand<T> command, T value)
         {
-            if (command.SettingState.Instrument == enAnalysisInstrument.MultiWellSpikeDetect)
+            if (command.SettingState.Instrument == enAnalysisInstrument.SpikeDetector)
             {
                 // Commands aimed at a well with no entry in the local settings are silently
                 // dropped rather than creating one.
@@ -123,7 +123,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
                     localSpikeSettings[command.ExperimentID][command.WellID].ModifySetting(command.SettingState.FieldName, value);
                 }
             }
-            else if (command.SettingState.Instrument == enAnalysisInstrument.MultiWellSpikeAnalyzer)
+            else if (command.SettingState.Instrument == enAnalysisInstrument.SpikeAnalyzer)
             {
                 // Same rule as the detector branch: a well missing from the analyzer settings is
                 // skipped.
@@ -151,7 +151,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
 
         protected override void SetStateCommandValues<T>(SettingStateChange<T> state, BaseConfigViewModel.SettingTransferInfo transferInfo)
         {
-            if (state.Instrument == enAnalysisInstrument.MultiWellSpikeDetect)
+            if (state.Instrument == enAnalysisInstrument.SpikeDetector)
             {
                 // For a transfer, the new value is read from the source well and the old value
                 // from the destination well, so undo can restore the destination. The cast throws
@@ -159,7 +159,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
                 state.NewValue = (T)localSpikeSettings[transferInfo.FromExperiment][transferInfo.FromWell].GetSetting(state.FieldName);
                 state.OldValue = (T)localSpikeSettings[transferInfo.ToExperiment][transferInfo.ToWell].GetSetting(state.FieldName);
             }
-            else if (state.Instrument == enAnalysisInstrument.MultiWellSpikeAnalyzer)
+            else if (state.Instrument == enAnalysisInstrument.SpikeAnalyzer)
             {
                 state.NewValue = (T)localAnalyzerSettings[transferInfo.FromExperiment][transferInfo.FromWell].GetSetting(state.FieldName);
                 state.OldValue = (T)localAnalyzerSettings[transferInfo.ToExperiment][transferInfo.ToWell].GetSetting(state.FieldName);
@@ -168,14 +168,14 @@ namespace Branelor.Multiwell.GUI.ViewModels
 
         protected override void SetStateCommandValues<T>(SettingStateChange<T> state, T value, BaseConfigViewModel.SettingTransferInfo transferInfo)
         {
-            if (state.Instrument == enAnalysisInstrument.MultiWellSpikeDetect)
+            if (state.Instrument == enAnalysisInstrument.SpikeDetector)
             {
                 // For an apply, the new value is the one supplied; only the old value is read,
                 // from the destination well.
                 state.NewValue = value;
                 state.OldValue = (T)localSpikeSettings[transferInfo.ToExperiment][transferInfo.ToWell].GetSetting(state.FieldName);
             }
-            else if (state.Instrument == enAnalysisInstrument.MultiWellSpikeAnalyzer)
+            else if (state.Instrument == enAnalysisInstrument.SpikeAnalyzer)
             {
                 state.NewValue = value;
                 state.OldValue = (T)localAnalyzerSettings[transferInfo.ToExperiment][transferInfo.ToWell].GetSetting(state.FieldName);
@@ -190,14 +190,14 @@ namespace Branelor.Multiwell.GUI.ViewModels
             // stop the analyzer configs from being sent.
             if (runnerConfig.Count > 0)
             {
-                SignalRunnerConfig(new RunnerConfigEventArgs(enAnalysisInstrument.MultiWellSpikeDetect, runnerConfig));
+                SignalRunnerConfig(new RunnerConfigEventArgs(enAnalysisInstrument.SpikeDetector, runnerConfig));
             }
 
             SpikeAnalyzerRunnerConfigList runnerAnalyzerConfig = GenerateAnalyzerConfigs();
 
             if (runnerAnalyzerConfig.Count > 0)
             {
-                SignalRunnerConfig(new RunnerConfigEventArgs(enAnalysisInstrument.MultiWellSpikeAnalyzer, runnerAnalyzerConfig));
+                SignalRunnerConfig(new RunnerConfigEventArgs(enAnalysisInstrument.SpikeAnalyzer, runnerAnalyzerConfig));
             }
         }
 
@@ -209,7 +209,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
             {
                 // Only wells returned for the experiment's compound get an analyzer config; the
                 // lookup throws if a well has no analyzer entry.
-                int[] wellsForCompound = GetWellsForCompound(experimentID);
+                var wellsForCompound = GetWellsForCompound(experimentID);
 
                 foreach (int wellID in wellsForCompound)
                 {
@@ -235,7 +235,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
             Dictionary<string, bool> checkedLabels = new Dictionary<string, bool>();
 
             foreach (var keyvalue in commandTemplates
-                .Where(x => x.Value.Instrument == enAnalysisInstrument.MultiWellSpikeDetect)
+                .Where(x => x.Value.Instrument == enAnalysisInstrument.SpikeDetector)
                 .Where(x => HasConsensus(x.Value.FieldName, localSpikeSettings))
                 .OrderBy(x => x.Key))
             {
@@ -250,7 +250,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
             Dictionary<string, bool> checkedLabels = new Dictionary<string, bool>();
 
             foreach (var keyvalue in commandTemplates
-                .Where(x => x.Value.Instrument == enAnalysisInstrument.MultiWellSpikeAnalyzer)
+                .Where(x => x.Value.Instrument == enAnalysisInstrument.SpikeAnalyzer)
                 .Where(x => HasConsensus(x.Value.FieldName, localAnalyzerSettings))
                 .OrderBy(x => x.Key))
             {

@@ -108,7 +108,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
             ThresholdViewModel.Populate(settings, tick, hasValue);
             AnalyzerViewModel.Populate(settingsAnalyzer, tick, hasValue);
 
-            SignalPopulate(Multiwell.Settings.enAnalysisInstrument.NeuralAnalyser);
+            SignalPopulate(Multiwell.Settings.enAnalysisInstrument.SpikeDetector);
 
             // Turned back on only after every child is filled and the signal is sent; an exception
             // above would leave it false.
@@ -118,7 +118,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
         #region special setters
         public void ProcessSpikeDetectorDetectionType(Branelor.NeuroTools.SpikeDetectorAlgorithm.enDetectionType? newValue)
         {            
-            ProcessEnumResult(Branelor.Multiwell.Settings.enAnalysisInstrument.NeuralAnalyser,
+            ProcessEnumResult(Branelor.Multiwell.Settings.enAnalysisInstrument.SpikeDetector,
                               newValue,
                               "DetectionType",
                               null);        

@@ -234,9 +234,9 @@ namespace Branelor.Multiwell.GUI.ViewModels
                             // The longest dose duration is used as the limit, despite the variable
                             // name. For example, doses of 300 and 600 give 600.
                             long durationLowest = setting.DilutionSeries.Max((x) => x.Duration);
-                            // FirstVariableSegment keeps the end fixed, so it uses the end-based
+                            // CommonEndSegment keeps the end fixed, so it uses the end-based
                             // adjustment; other modes adjust from the start.
-                            if (setting.SegmentMode != TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.FirstVariableSegment)
+                            if (setting.SegmentMode != TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CommonEndSegment)
                             {
                                 // The trailing true marks that the start was edited; the duration
                                 // branch below passes false.
@@ -260,7 +260,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
                             long? start = setting.DefaultTimeRangeStart;
                             long? duration = Convert.ToInt64(value);
                             long durationLowest = setting.DilutionSeries.Max((x) => x.Duration);
-                            if (setting.SegmentMode != TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.FirstVariableSegment)
+                            if (setting.SegmentMode != TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CommonEndSegment)
                             {
                                 TimeSegmentRunnerSettingsViewModel.AdjustStartDuration(durationLowest, ref start, ref duration, false);
                             }
@@ -302,7 +302,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
                 TimeSegmentFilterAlgorithmSettings currentSetting = localSettings.Get(currentCompoundID, currentWell) as TimeSegmentFilterAlgorithmSettings;
                 if (currentSetting != null)
                 {
-                    return currentSetting.SegmentMode == TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.Custom;
+                    return currentSetting.SegmentMode == TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CustomSegment;
                 }
             }
             return false;
@@ -331,7 +331,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
                 }
 
                 // SegmentMode is compared as a string, so the setting must hold the enum's name.
-                if (all.Select((x) => (string)x.GetSetting("SegmentMode")).Any((x) => x != TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.Custom.ToString()))
+                if (all.Select((x) => (string)x.GetSetting("SegmentMode")).Any((x) => x != TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CustomSegment.ToString()))
                 {
                     return false; //if applicable --> not all modes are custom
                 }

@@ -256,7 +256,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
         private DilutionSeries GetConsensusSeries() // For legacy arb unit support -- consensus series combines differently labeled series together and appends WashOut if all series have one
         {
             if (wellSeries.Count == 0)
-                return new DilutionSeries(DilutionSeries.enSeriesType.Control);
+                return new DilutionSeries(DilutionSeries.enSeriesType.Numeric);
             else
             {
                 DilutionSeries first = wellSeries.Values.First();
@@ -266,7 +266,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
                 if (!IsCustomAllowed())
                     throw new Exception("Can't create consensus series");
 
-                DilutionSeries consensus = new DilutionSeries(DilutionSeries.enSeriesType.Dilution);
+                DilutionSeries consensus = new DilutionSeries(DilutionSeries.enSeriesType.Labelled);
                 // When every well uses the same labels, the first series is copied as is.
                 // Otherwise phases are renamed to Control followed by "Phase 1", "Phase 2" and so
                 // on.
@@ -333,7 +333,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
             bool adjusted;
             if (!segmentMode.HasValue)
                 return false;
-            else if (segmentMode.Value == TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.EndPartOnly)
+            else if (segmentMode.Value == TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CommonEndSegment)
                 adjusted = AdjustEndDuration(maxDuration, ref start, ref duration, adjustDuration);
             else
                 adjusted = AdjustStartDuration(maxDuration, ref start, ref duration, adjustDuration);

@@ -380,7 +380,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
                     var doseIndex = (idx / nRepetitions) + 1;
                     // The initializer replaces the type given to the constructor with that of the
                     // current series.
-                    var wellDS = new DilutionSeries("Control", DilutionSeries.enSeriesType.UseMultiwellSettings)
+                    var wellDS = new DilutionSeries("Control", DilutionSeries.enSeriesType.Numeric)
                     {
                         SeriesType = this.Series.SeriesType
                     };

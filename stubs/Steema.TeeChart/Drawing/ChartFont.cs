@@ -5,13 +5,20 @@ namespace Steema.TeeChart.Drawing
 {
     public class ChartFont
     {
-        private readonly Chart chart;
-        private readonly Font font;
+        public ChartFont()
+        {
+        }
 
         public ChartFont(Chart chart, Font font)
         {
-            this.chart = chart;
-            this.font = font;
+            Name = font.Name;
+            Size = font.SizeInPoints;
         }
+
+        public string Name { get; set; } = "Arial";
+
+        public float Size { get; set; } = 8;
+
+        public ChartBrush Brush { get; } = new ChartBrush { Color = Color.Black };
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for Steema TeeChart (not served): ChartPen, the pen a chart draws lines and borders with.
 using System.Drawing;
+using System.Drawing.Drawing2D;
 
 namespace Steema.TeeChart.Drawing
 {
@@ -10,5 +11,7 @@ namespace Steema.TeeChart.Drawing
         public Color Color { get; set; } = Color.Black;
 
         public int Width { get; set; } = 1;
+
+        public DashStyle Style { get; set; }
     }
 }

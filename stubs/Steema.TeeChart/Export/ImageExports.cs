@@ -19,7 +19,7 @@ namespace Steema.TeeChart.Export
             HTML5 = new ImageExportFormat(chart, null);
             JScript = new ImageExportFormat(chart, null);
             Metafile = new ImageExportFormat(chart, null);
-            PDF = new ImageExportFormat(chart, null);
+            PDF = new ImageExportFormat(chart, null, pdf: true);
             SVG = new ImageExportFormat(chart, null);
         }
 

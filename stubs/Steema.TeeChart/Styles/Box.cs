@@ -1,7 +1,7 @@
-// Stand-in for Steema TeeChart (not served): Box, a box-plot series of its sample values.
+// Stand-in for Steema TeeChart (not served): Box, a box-plot series of its sample values (see CustomBox).
 namespace Steema.TeeChart.Styles
 {
-    public class Box : Series
+    public class Box : CustomBox
     {
     }
 }

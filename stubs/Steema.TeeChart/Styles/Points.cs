@@ -3,5 +3,9 @@ namespace Steema.TeeChart.Styles
 {
     public class Points : Series
     {
+        public SeriesPointer Pointer { get; } = new SeriesPointer();
+
+        /// <summary>Percent, 0 opaque to 100 invisible.</summary>
+        public int Transparency { get; set; }
     }
 }

@@ -3,5 +3,10 @@ namespace Steema.TeeChart.Tools
 {
     public class Annotation : Tool
     {
+        public string Text { get; set; } = "";
+
+        public AnnotationPositions Position { get; set; }
+
+        public TextShape Shape { get; } = new TextShape();
     }
 }
