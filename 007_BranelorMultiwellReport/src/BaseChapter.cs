@@ -58,15 +58,15 @@ namespace Branelor.Multiwell.Report
             // generated. Subclass content always comes before sections, and each section is
             // followed by a blank line.
             section = new Chapter(paragraph, chapterCount);
-            DoGenerateChapter(section, writer);
+            DoGenerateChapter((Chapter)section, writer);
 
             foreach (BaseSection anySection in sections)
             {
-                anySection.GenerateSection(section, writer);
+                anySection.GenerateSection((Chapter)section, writer);
                 section.Add(new Paragraph("\n"));
             }
 
-            return section;
+            return (Chapter)section;
         }
 
         protected abstract void DoGenerateChapter(Chapter chapter, PdfWriter writer);

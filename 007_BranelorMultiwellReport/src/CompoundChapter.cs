@@ -13,6 +13,7 @@ using Branelor.Multiwell.Settings.RawData;
 using Branelor.Multiwell.Utilities;
 using Branelor.Multiwell.Settings;
 using GalmeNex;
+using Branelor.Tools;
 using Image = iTextSharp.text.Image;
 using Rectangle = iTextSharp.text.Rectangle;
 
@@ -62,7 +63,7 @@ namespace Branelor.Multiwell.Report
 
     /// <summary>
     /// Defaults set here apply until the caller overrides the properties. Plots and result tables
-    /// are on, the dosing protocol is cumulative, and the normalized display style is used.
+    /// are on, the dosing protocol is cumulative, and the mean display style is used.
     /// </summary>
     protected CompoundChapter(Compound compound, Dictionary<WellIdentifier,
       InfoWell> wellDict, ResultsCompound results, ExperimentSettings expSettings,
@@ -81,7 +82,7 @@ namespace Branelor.Multiwell.Report
       // The header repeats the compound ID that is also passed to the base constructor as the
       // chapter title.
       HeaderText = this.compound.CompoundID;
-      DoseResponsePlotStyle = DoseResponsePlotSettings.enDisplayStyle.Norm;
+      DoseResponsePlotStyle = DoseResponsePlotSettings.enDisplayStyle.Mean;
       ShowResultTables = true;
       ShowDoseResponsePlots = true;
 
@@ -200,7 +201,7 @@ namespace Branelor.Multiwell.Report
       // Only the raw slope plot can be inverted; the normalized plot is never inverted. This line
       // casts this instance to CompoundChapterCardio, but the cast is only evaluated when the
       // parameter is SPIKE_SLOPE.
-      var invertSlopeYAxis = parameter == Results.Results.enParameter.SPIKE_SLOPE && ((CompoundChapterCardio)this).InvertSlopeYAxis;
+      var invertSlopeYAxis = parameter == Results.Results.enParameter.NaPeakSlope && ((CompoundChapterCardio)this).InvertSlopeYAxis;
 
       var rawPlot = MakeDoseResponsePlot(parameter, DoseResponsePlotStyle, false, writer, plotSize, plotSize, invertSlopeYAxis);
       plotTable.AddCell(rawPlot);
@@ -210,9 +211,9 @@ namespace Branelor.Multiwell.Report
       var cap = "Dose-Response-Curves for " + caption + ". Left: Normalized values, Right: Raw values";
       // The caption addition depends on the display style, so it has to match
       // DoseResponsePlotStyle.
-      if (DoseResponsePlotStyle == DoseResponsePlotSettings.enDisplayStyle.DoubleErrorBars)
+      if (DoseResponsePlotStyle == DoseResponsePlotSettings.enDisplayStyle.MeanScatter)
         cap += ". Black squares: Average result over all wells, Grey Circles: Results of a single well.";
-      else if (DoseResponsePlotStyle == DoseResponsePlotSettings.enDisplayStyle.PlusMinusPercentStddev)
+      else if (DoseResponsePlotStyle == DoseResponsePlotSettings.enDisplayStyle.CoefficientOfVariation)
         cap += ". Black squares: Average CV over all wells, Grey Circles: CV of a single well.";
 
       table.AddCell(MakeFigureCaption(cap));
@@ -279,7 +280,7 @@ namespace Branelor.Multiwell.Report
     {
       switch (plot.Settings.DisplayedParameter)
       {
-        case DoseResponsePlotSettings.enParameter.FP_DURATIONS:
+        case DoseResponsePlotSettings.enParameter.FPDuration:
           plot.Settings.YAxisLabel = "FP Duration";
           plot.Settings.YAxisUnit = "s";
           // Time-based parameters share exponent -6 with unit "s". Counts, rates and percentages
@@ -287,22 +288,22 @@ namespace Branelor.Multiwell.Report
           plot.Settings.YAxisExponent = -6;
           plot.Settings.ScalingAllowed = true;
           break;
-        case DoseResponsePlotSettings.enParameter.SPIKE_MAX_MIN:
+        case DoseResponsePlotSettings.enParameter.PeakToPeak:
           plot.Settings.YAxisLabel = "Peak-to-Peak";
           plot.Settings.YAxisUnit = "V";
           plot.Settings.YAxisExponent = SignalExponent;
           plot.Settings.ScalingAllowed = true;
           break;
-        case DoseResponsePlotSettings.enParameter.SPIKE_SLOPE:
+        case DoseResponsePlotSettings.enParameter.HBSlope:
           plot.Settings.YAxisLabel = "Slope";
           plot.Settings.YAxisUnit = "V/s";
           plot.Settings.YAxisExponent = 0;
           plot.Settings.ScalingAllowed = true;
           break;
-        case DoseResponsePlotSettings.enParameter.RR_INTERVALS:
+        case DoseResponsePlotSettings.enParameter.RRInterval:
           // With the percent-stddev style, the RR plot shows the coefficient of variation, which
           // has no unit, instead of the interval in seconds.
-          if (plot.Settings.DisplayStyle == DoseResponsePlotSettings.enDisplayStyle.PlusMinusPercentStddev)
+          if (plot.Settings.DisplayStyle == DoseResponsePlotSettings.enDisplayStyle.CoefficientOfVariation)
           {
             plot.Settings.YAxisLabel = "RR Coefficient of Variation";
             plot.Settings.YAxisUnit = "";
@@ -317,103 +318,103 @@ namespace Branelor.Multiwell.Report
             plot.Settings.ScalingAllowed = true;
           }
           break;
-        case DoseResponsePlotSettings.enParameter.SPIKE_COUNTS:
+        case DoseResponsePlotSettings.enParameter.SpikeCount:
           plot.Settings.YAxisLabel = "Spike Count";
           plot.Settings.YAxisUnit = "";
           plot.Settings.YAxisExponent = 0;
           plot.Settings.ScalingAllowed = false;
           break;
-        case DoseResponsePlotSettings.enParameter.SPIKE_RATES:
+        case DoseResponsePlotSettings.enParameter.SpikeRate:
           plot.Settings.YAxisLabel = "Spike Rate";
           plot.Settings.YAxisUnit = "Hz";
           plot.Settings.YAxisExponent = 0;
           plot.Settings.ScalingAllowed = false;
           break;
-        case DoseResponsePlotSettings.enParameter.BURST_COUNTS:
+        case DoseResponsePlotSettings.enParameter.BurstCount:
           plot.Settings.YAxisLabel = "Burst Count";
           plot.Settings.YAxisUnit = "";
           plot.Settings.YAxisExponent = 0;
           plot.Settings.ScalingAllowed = false;
           break;
-        case DoseResponsePlotSettings.enParameter.BURST_DURATIONS:
+        case DoseResponsePlotSettings.enParameter.BurstDuration:
           plot.Settings.YAxisLabel = "Burst Duration";
           plot.Settings.YAxisUnit = "s";
           plot.Settings.YAxisExponent = -6;
           plot.Settings.ScalingAllowed = true;
           break;
-        case DoseResponsePlotSettings.enParameter.BURST_SPIKE_COUNTS:
+        case DoseResponsePlotSettings.enParameter.BurstSpikeCount:
           plot.Settings.YAxisLabel = "Burst Spike Count";
           plot.Settings.YAxisUnit = "";
           plot.Settings.YAxisExponent = 0;
           plot.Settings.ScalingAllowed = false;
           break;
-        case DoseResponsePlotSettings.enParameter.BURST_SPIKE_RATES:
+        case DoseResponsePlotSettings.enParameter.BurstSpikeFrequency:
           plot.Settings.YAxisLabel = "Burst Spike Rate";
           plot.Settings.YAxisUnit = "Hz";
           plot.Settings.YAxisExponent = 0;
           plot.Settings.ScalingAllowed = true;
           break;
-        case DoseResponsePlotSettings.enParameter.BURST_SPIKE_PERCENTAGES:
+        case DoseResponsePlotSettings.enParameter.BurstSpikePercentage:
           plot.Settings.YAxisLabel = "Percentage Spikes in Burst";
           plot.Settings.YAxisUnit = "%";
           plot.Settings.YAxisExponent = 0;
           plot.Settings.ScalingAllowed = false;
           break;
-        case DoseResponsePlotSettings.enParameter.BURST_INTERBURST_INTERVALS:
+        case DoseResponsePlotSettings.enParameter.InterBurstInterval:
           plot.Settings.YAxisLabel = "Interburst Interval";
           plot.Settings.YAxisUnit = "s";
           plot.Settings.YAxisExponent = -6;
           plot.Settings.ScalingAllowed = true;
           break;
-        case DoseResponsePlotSettings.enParameter.ACTIVE_ELECTRODES:
+        case DoseResponsePlotSettings.enParameter.ActiveChannels:
           plot.Settings.YAxisLabel = "Active Channels";
           plot.Settings.YAxisUnit = "";
           plot.Settings.YAxisExponent = 0;
           plot.Settings.ScalingAllowed = false;
           break;
-        case DoseResponsePlotSettings.enParameter.SPIKE_MIN_MAX_VALUES:
+        case DoseResponsePlotSettings.enParameter.MinMaxDifference:
           plot.Settings.YAxisLabel = "Min-Max Difference";
           plot.Settings.YAxisUnit = "V";
           plot.Settings.YAxisExponent = SignalExponent;
           plot.Settings.ScalingAllowed = true;
           break;
-        case DoseResponsePlotSettings.enParameter.NETWORK_BURST_COUNTS:
+        case DoseResponsePlotSettings.enParameter.NetworkBurstCount:
           plot.Settings.YAxisLabel = "Network Burst Count";
           plot.Settings.YAxisUnit = "";
           plot.Settings.YAxisExponent = 0;
           plot.Settings.ScalingAllowed = false;
           break;
-        case DoseResponsePlotSettings.enParameter.NETWORK_BURST_DURATIONS:
+        case DoseResponsePlotSettings.enParameter.NetworkBurstDuration:
           plot.Settings.YAxisLabel = "Network Burst Duration";
           plot.Settings.YAxisUnit = "s";
           plot.Settings.YAxisExponent = -6;
           plot.Settings.ScalingAllowed = true;
           break;
-        case DoseResponsePlotSettings.enParameter.NETWORK_BURST_SPIKE_COUNTS:
+        case DoseResponsePlotSettings.enParameter.NetworkBurstSpikeCount:
           plot.Settings.YAxisLabel = "Network Burst Spike Count";
           plot.Settings.YAxisUnit = "";
           plot.Settings.YAxisExponent = 0;
           plot.Settings.ScalingAllowed = false;
           break;
-        case DoseResponsePlotSettings.enParameter.NETWORK_BURST_SPIKE_RATES:
+        case DoseResponsePlotSettings.enParameter.NetworkBurstSpikeFrequency:
           plot.Settings.YAxisLabel = "Network Burst Spike Rate";
           plot.Settings.YAxisUnit = "Hz";
           plot.Settings.YAxisExponent = 0;
           plot.Settings.ScalingAllowed = true;
           break;
-        case DoseResponsePlotSettings.enParameter.NETWORK_BURST_SPIKE_PERCENTAGES:
+        case DoseResponsePlotSettings.enParameter.NetworkBurstSpikePercentage:
           plot.Settings.YAxisLabel = "Percentage Spikes in Network Burst";
           plot.Settings.YAxisUnit = "%";
           plot.Settings.YAxisExponent = 0;
           plot.Settings.ScalingAllowed = false;
           break;
-        case DoseResponsePlotSettings.enParameter.NETWORK_BURST_INTERBURST_INTERVALS:
+        case DoseResponsePlotSettings.enParameter.InterNetworkBurstInterval:
           plot.Settings.YAxisLabel = "Network Interburst Interval";
           plot.Settings.YAxisUnit = "s";
           plot.Settings.YAxisExponent = -6;
           plot.Settings.ScalingAllowed = true;
           break;
-        case DoseResponsePlotSettings.enParameter.CONDUCTION_VELOCITY:
+        case DoseResponsePlotSettings.enParameter.ConductionVelocity:
           plot.Settings.YAxisLabel = "Conduction Velocity";
           plot.Settings.YAxisUnit = "cm/s";
           plot.Settings.YAxisExponent = 0;
@@ -430,67 +431,67 @@ namespace Branelor.Multiwell.Report
     {
       switch (plot.Settings.DisplayedParameter)
       {
-        case DoseResponsePlotSettings.enParameter.FP_DURATIONS:
+        case DoseResponsePlotSettings.enParameter.FPDuration:
           plot.Settings.YAxisLabel = "Normalized FP Duration [%]";
           break;
-        case DoseResponsePlotSettings.enParameter.SPIKE_MAX_MIN:
+        case DoseResponsePlotSettings.enParameter.PeakToPeak:
           plot.Settings.YAxisLabel = "Normalized Peak-to-Peak [%]";
           break;
-        case DoseResponsePlotSettings.enParameter.SPIKE_SLOPE:
+        case DoseResponsePlotSettings.enParameter.HBSlope:
           plot.Settings.YAxisLabel = "Normalized Slope [%]";
           break;
-        case DoseResponsePlotSettings.enParameter.RR_INTERVALS:
+        case DoseResponsePlotSettings.enParameter.RRInterval:
           plot.Settings.YAxisLabel = "Normalized RR Interval [%]";
           break;
-        case DoseResponsePlotSettings.enParameter.SPIKE_COUNTS:
+        case DoseResponsePlotSettings.enParameter.SpikeCount:
           plot.Settings.YAxisLabel = "Normalized Spike Count [%]";
           break;
-        case DoseResponsePlotSettings.enParameter.SPIKE_RATES:
+        case DoseResponsePlotSettings.enParameter.SpikeRate:
           plot.Settings.YAxisLabel = "Normalized Spike Rate [%]";
           break;
-        case DoseResponsePlotSettings.enParameter.BURST_COUNTS:
+        case DoseResponsePlotSettings.enParameter.BurstCount:
           plot.Settings.YAxisLabel = "Normalized Burst Count [%]";
           break;
-        case DoseResponsePlotSettings.enParameter.BURST_DURATIONS:
+        case DoseResponsePlotSettings.enParameter.BurstDuration:
           plot.Settings.YAxisLabel = "Normalized Burst Duration [%]";
           break;
-        case DoseResponsePlotSettings.enParameter.BURST_SPIKE_COUNTS:
+        case DoseResponsePlotSettings.enParameter.BurstSpikeCount:
           plot.Settings.YAxisLabel = "Normalized Burst Spike Count [%]";
           break;
-        case DoseResponsePlotSettings.enParameter.BURST_SPIKE_RATES:
+        case DoseResponsePlotSettings.enParameter.BurstSpikeFrequency:
           plot.Settings.YAxisLabel = "Normalized Burst Spike Rate [%]";
           break;
-        case DoseResponsePlotSettings.enParameter.BURST_SPIKE_PERCENTAGES:
+        case DoseResponsePlotSettings.enParameter.BurstSpikePercentage:
           plot.Settings.YAxisLabel = "Normalized Percentage Spikes in Burst [%]";
           break;
-        case DoseResponsePlotSettings.enParameter.BURST_INTERBURST_INTERVALS:
+        case DoseResponsePlotSettings.enParameter.InterBurstInterval:
           plot.Settings.YAxisLabel = "Normalized Interburst Interval [%]";
           break;
-        case DoseResponsePlotSettings.enParameter.ACTIVE_ELECTRODES:
+        case DoseResponsePlotSettings.enParameter.ActiveChannels:
           plot.Settings.YAxisLabel = "Normalized Active Channels [%]";
           break;
-        case DoseResponsePlotSettings.enParameter.SPIKE_MIN_MAX_VALUES:
+        case DoseResponsePlotSettings.enParameter.MinMaxDifference:
           plot.Settings.YAxisLabel = "Normalized Min-Max [%]";
           break;
-        case DoseResponsePlotSettings.enParameter.NETWORK_BURST_COUNTS:
+        case DoseResponsePlotSettings.enParameter.NetworkBurstCount:
           plot.Settings.YAxisLabel = "Normalized Network Burst Count [%]";
           break;
-        case DoseResponsePlotSettings.enParameter.NETWORK_BURST_DURATIONS:
+        case DoseResponsePlotSettings.enParameter.NetworkBurstDuration:
           plot.Settings.YAxisLabel = "Normalized Network Burst Duration [%]";
           break;
-        case DoseResponsePlotSettings.enParameter.NETWORK_BURST_SPIKE_COUNTS:
+        case DoseResponsePlotSettings.enParameter.NetworkBurstSpikeCount:
           plot.Settings.YAxisLabel = "Normalized Network Burst Spike Count [%]";
           break;
-        case DoseResponsePlotSettings.enParameter.NETWORK_BURST_SPIKE_RATES:
+        case DoseResponsePlotSettings.enParameter.NetworkBurstSpikeFrequency:
           plot.Settings.YAxisLabel = "Normalized Network Burst Spike Rate [%]";
           break;
-        case DoseResponsePlotSettings.enParameter.NETWORK_BURST_SPIKE_PERCENTAGES:
+        case DoseResponsePlotSettings.enParameter.NetworkBurstSpikePercentage:
           plot.Settings.YAxisLabel = "Normalized Percentage Spikes in Network Burst [%]";
           break;
-        case DoseResponsePlotSettings.enParameter.NETWORK_BURST_INTERBURST_INTERVALS:
+        case DoseResponsePlotSettings.enParameter.InterNetworkBurstInterval:
           plot.Settings.YAxisLabel = "Normalized Network Interburst Interval [%]";
           break;
-        case DoseResponsePlotSettings.enParameter.CONDUCTION_VELOCITY:
+        case DoseResponsePlotSettings.enParameter.ConductionVelocity:
           plot.Settings.YAxisLabel = "Normalized Conduction Velocity [%]";
           break;
       }
@@ -529,48 +530,48 @@ namespace Branelor.Multiwell.Report
     {
       switch (param)
       {
-        case DoseResponsePlotSettings.enParameter.FP_DURATIONS:
-          return Results.Results.enParameter.FP_DURATIONS;
-        case DoseResponsePlotSettings.enParameter.SPIKE_MAX_MIN:
-          return Results.Results.enParameter.SPIKE_MAX_MIN;
-        case DoseResponsePlotSettings.enParameter.SPIKE_SLOPE:
-          return Results.Results.enParameter.SPIKE_SLOPE;
-        case DoseResponsePlotSettings.enParameter.RR_INTERVALS:
-          return Results.Results.enParameter.RR_INTERVALS;
-        case DoseResponsePlotSettings.enParameter.SPIKE_COUNTS:
-          return Results.Results.enParameter.SPIKE_COUNTS;
-        case DoseResponsePlotSettings.enParameter.SPIKE_RATES:
-          return Results.Results.enParameter.SPIKE_RATES;
-        case DoseResponsePlotSettings.enParameter.BURST_COUNTS:
-          return Results.Results.enParameter.BURST_COUNTS;
-        case DoseResponsePlotSettings.enParameter.BURST_DURATIONS:
-          return Results.Results.enParameter.BURST_DURATIONS;
-        case DoseResponsePlotSettings.enParameter.BURST_SPIKE_COUNTS:
-          return Results.Results.enParameter.BURST_SPIKE_COUNTS;
-        case DoseResponsePlotSettings.enParameter.BURST_SPIKE_RATES:
-          return Results.Results.enParameter.BURST_SPIKE_RATES;
-        case DoseResponsePlotSettings.enParameter.BURST_SPIKE_PERCENTAGES:
-          return Results.Results.enParameter.BURST_SPIKE_PERCENTAGES;
-        case DoseResponsePlotSettings.enParameter.BURST_INTERBURST_INTERVALS:
-          return Results.Results.enParameter.BURST_INTERBURST_INTERVALS;
-        case DoseResponsePlotSettings.enParameter.ACTIVE_ELECTRODES:
-          return Results.Results.enParameter.ACTIVE_ELECTRODES;
-        case DoseResponsePlotSettings.enParameter.SPIKE_MIN_MAX_VALUES:
-          return Results.Results.enParameter.SPIKE_MIN_MAX_VALUES;
-        case DoseResponsePlotSettings.enParameter.NETWORK_BURST_COUNTS:
-          return Results.Results.enParameter.NETWORK_BURST_COUNTS;
-        case DoseResponsePlotSettings.enParameter.NETWORK_BURST_DURATIONS:
-          return Results.Results.enParameter.NETWORK_BURST_DURATIONS;
-        case DoseResponsePlotSettings.enParameter.NETWORK_BURST_SPIKE_COUNTS:
-          return Results.Results.enParameter.NETWORK_BURST_SPIKE_COUNTS;
-        case DoseResponsePlotSettings.enParameter.NETWORK_BURST_SPIKE_RATES:
-          return Results.Results.enParameter.NETWORK_BURST_SPIKE_RATES;
-        case DoseResponsePlotSettings.enParameter.NETWORK_BURST_SPIKE_PERCENTAGES:
-          return Results.Results.enParameter.NETWORK_BURST_SPIKE_PERCENTAGES;
-        case DoseResponsePlotSettings.enParameter.NETWORK_BURST_INTERBURST_INTERVALS:
-          return Results.Results.enParameter.NETWORK_BURST_INTERBURST_INTERVALS;
-        case DoseResponsePlotSettings.enParameter.CONDUCTION_VELOCITY:
-          return Results.Results.enParameter.CONDUCTION_VELOCITY;
+        case DoseResponsePlotSettings.enParameter.FPDuration:
+          return Results.Results.enParameter.FPDuration;
+        case DoseResponsePlotSettings.enParameter.PeakToPeak:
+          return Results.Results.enParameter.NaPeakToPeak;
+        case DoseResponsePlotSettings.enParameter.HBSlope:
+          return Results.Results.enParameter.NaPeakSlope;
+        case DoseResponsePlotSettings.enParameter.RRInterval:
+          return Results.Results.enParameter.RRInterval;
+        case DoseResponsePlotSettings.enParameter.SpikeCount:
+          return Results.Results.enParameter.SpikeCount;
+        case DoseResponsePlotSettings.enParameter.SpikeRate:
+          return Results.Results.enParameter.SpikeRate;
+        case DoseResponsePlotSettings.enParameter.BurstCount:
+          return Results.Results.enParameter.BurstCount;
+        case DoseResponsePlotSettings.enParameter.BurstDuration:
+          return Results.Results.enParameter.BurstDuration;
+        case DoseResponsePlotSettings.enParameter.BurstSpikeCount:
+          return Results.Results.enParameter.BurstSpikeCount;
+        case DoseResponsePlotSettings.enParameter.BurstSpikeFrequency:
+          return Results.Results.enParameter.BurstSpikeFrequency;
+        case DoseResponsePlotSettings.enParameter.BurstSpikePercentage:
+          return Results.Results.enParameter.BurstSpikePercentage;
+        case DoseResponsePlotSettings.enParameter.InterBurstInterval:
+          return Results.Results.enParameter.InterBurstInterval;
+        case DoseResponsePlotSettings.enParameter.ActiveChannels:
+          return Results.Results.enParameter.ActiveChannels;
+        case DoseResponsePlotSettings.enParameter.MinMaxDifference:
+          return Results.Results.enParameter.MinMaxDifference;
+        case DoseResponsePlotSettings.enParameter.NetworkBurstCount:
+          return Results.Results.enParameter.NetworkBurstCount;
+        case DoseResponsePlotSettings.enParameter.NetworkBurstDuration:
+          return Results.Results.enParameter.NetworkBurstDuration;
+        case DoseResponsePlotSettings.enParameter.NetworkBurstSpikeCount:
+          return Results.Results.enParameter.NetworkBurstSpikeCount;
+        case DoseResponsePlotSettings.enParameter.NetworkBurstSpikeFrequency:
+          return Results.Results.enParameter.NetworkBurstSpikeFrequency;
+        case DoseResponsePlotSettings.enParameter.NetworkBurstSpikePercentage:
+          return Results.Results.enParameter.NetworkBurstSpikePercentage;
+        case DoseResponsePlotSettings.enParameter.InterNetworkBurstInterval:
+          return Results.Results.enParameter.InterNetworkBurstInterval;
+        case DoseResponsePlotSettings.enParameter.ConductionVelocity:
+          return Results.Results.enParameter.ConductionVelocity;
         default:
           throw new ArgumentOutOfRangeException("param", param, null);
       }
@@ -581,48 +582,48 @@ namespace Branelor.Multiwell.Report
     {
       switch (param)
       {
-        case Results.Results.enParameter.FP_DURATIONS:
-          return DoseResponsePlotSettings.enParameter.FP_DURATIONS;
-        case Results.Results.enParameter.SPIKE_MAX_MIN:
-          return DoseResponsePlotSettings.enParameter.SPIKE_MAX_MIN;
-        case Results.Results.enParameter.SPIKE_SLOPE:
-          return DoseResponsePlotSettings.enParameter.SPIKE_SLOPE;
-        case Results.Results.enParameter.RR_INTERVALS:
-          return DoseResponsePlotSettings.enParameter.RR_INTERVALS;
-        case Results.Results.enParameter.SPIKE_COUNTS:
-          return DoseResponsePlotSettings.enParameter.SPIKE_COUNTS;
-        case Results.Results.enParameter.SPIKE_RATES:
-          return DoseResponsePlotSettings.enParameter.SPIKE_RATES;
-        case Results.Results.enParameter.BURST_COUNTS:
-          return DoseResponsePlotSettings.enParameter.BURST_COUNTS;
-        case Results.Results.enParameter.BURST_DURATIONS:
-          return DoseResponsePlotSettings.enParameter.BURST_DURATIONS;
-        case Results.Results.enParameter.BURST_SPIKE_COUNTS:
-          return DoseResponsePlotSettings.enParameter.BURST_SPIKE_COUNTS;
-        case Results.Results.enParameter.BURST_SPIKE_RATES:
-          return DoseResponsePlotSettings.enParameter.BURST_SPIKE_RATES;
-        case Results.Results.enParameter.BURST_SPIKE_PERCENTAGES:
-          return DoseResponsePlotSettings.enParameter.BURST_SPIKE_PERCENTAGES;
-        case Results.Results.enParameter.BURST_INTERBURST_INTERVALS:
-          return DoseResponsePlotSettings.enParameter.BURST_INTERBURST_INTERVALS;
-        case Results.Results.enParameter.ACTIVE_ELECTRODES:
-          return DoseResponsePlotSettings.enParameter.ACTIVE_ELECTRODES;
-        case Results.Results.enParameter.SPIKE_MIN_MAX_VALUES:
-          return DoseResponsePlotSettings.enParameter.SPIKE_MIN_MAX_VALUES;
-        case Results.Results.enParameter.NETWORK_BURST_COUNTS:
-          return DoseResponsePlotSettings.enParameter.NETWORK_BURST_COUNTS;
-        case Results.Results.enParameter.NETWORK_BURST_DURATIONS:
-          return DoseResponsePlotSettings.enParameter.NETWORK_BURST_DURATIONS;
-        case Results.Results.enParameter.NETWORK_BURST_SPIKE_COUNTS:
-          return DoseResponsePlotSettings.enParameter.NETWORK_BURST_SPIKE_COUNTS;
-        case Results.Results.enParameter.NETWORK_BURST_SPIKE_RATES:
-          return DoseResponsePlotSettings.enParameter.NETWORK_BURST_SPIKE_RATES;
-        case Results.Results.enParameter.NETWORK_BURST_SPIKE_PERCENTAGES:
-          return DoseResponsePlotSettings.enParameter.NETWORK_BURST_SPIKE_PERCENTAGES;
-        case Results.Results.enParameter.NETWORK_BURST_INTERBURST_INTERVALS:
-          return DoseResponsePlotSettings.enParameter.NETWORK_BURST_INTERBURST_INTERVALS;
-        case Results.Results.enParameter.CONDUCTION_VELOCITY:
-          return DoseResponsePlotSettings.enParameter.CONDUCTION_VELOCITY;
+        case Results.Results.enParameter.FPDuration:
+          return DoseResponsePlotSettings.enParameter.FPDuration;
+        case Results.Results.enParameter.NaPeakToPeak:
+          return DoseResponsePlotSettings.enParameter.PeakToPeak;
+        case Results.Results.enParameter.NaPeakSlope:
+          return DoseResponsePlotSettings.enParameter.HBSlope;
+        case Results.Results.enParameter.RRInterval:
+          return DoseResponsePlotSettings.enParameter.RRInterval;
+        case Results.Results.enParameter.SpikeCount:
+          return DoseResponsePlotSettings.enParameter.SpikeCount;
+        case Results.Results.enParameter.SpikeRate:
+          return DoseResponsePlotSettings.enParameter.SpikeRate;
+        case Results.Results.enParameter.BurstCount:
+          return DoseResponsePlotSettings.enParameter.BurstCount;
+        case Results.Results.enParameter.BurstDuration:
+          return DoseResponsePlotSettings.enParameter.BurstDuration;
+        case Results.Results.enParameter.BurstSpikeCount:
+          return DoseResponsePlotSettings.enParameter.BurstSpikeCount;
+        case Results.Results.enParameter.BurstSpikeFrequency:
+          return DoseResponsePlotSettings.enParameter.BurstSpikeFrequency;
+        case Results.Results.enParameter.BurstSpikePercentage:
+          return DoseResponsePlotSettings.enParameter.BurstSpikePercentage;
+        case Results.Results.enParameter.InterBurstInterval:
+          return DoseResponsePlotSettings.enParameter.InterBurstInterval;
+        case Results.Results.enParameter.ActiveChannels:
+          return DoseResponsePlotSettings.enParameter.ActiveChannels;
+        case Results.Results.enParameter.MinMaxDifference:
+          return DoseResponsePlotSettings.enParameter.MinMaxDifference;
+        case Results.Results.enParameter.NetworkBurstCount:
+          return DoseResponsePlotSettings.enParameter.NetworkBurstCount;
+        case Results.Results.enParameter.NetworkBurstDuration:
+          return DoseResponsePlotSettings.enParameter.NetworkBurstDuration;
+        case Results.Results.enParameter.NetworkBurstSpikeCount:
+          return DoseResponsePlotSettings.enParameter.NetworkBurstSpikeCount;
+        case Results.Results.enParameter.NetworkBurstSpikeFrequency:
+          return DoseResponsePlotSettings.enParameter.NetworkBurstSpikeFrequency;
+        case Results.Results.enParameter.NetworkBurstSpikePercentage:
+          return DoseResponsePlotSettings.enParameter.NetworkBurstSpikePercentage;
+        case Results.Results.enParameter.InterNetworkBurstInterval:
+          return DoseResponsePlotSettings.enParameter.InterNetworkBurstInterval;
+        case Results.Results.enParameter.ConductionVelocity:
+          return DoseResponsePlotSettings.enParameter.ConductionVelocity;
         default:
           throw new ArgumentOutOfRangeException("param", param, null);
       }
@@ -683,9 +684,9 @@ namespace Branelor.Multiwell.Report
       // SpecificDurationAt, the analysis start differs from the configured start offset plus the
       // dose start, or the duration differs from the configured one. Example: dose.From 600 with
       // TestPhaseAnalysisStart 120 expects From 720. Any other analysis mode returns false.
-      return timing.AnalysisInTestPhase == ExperimentSettings.enAnalysisInTestPhase.FullTestPhaseRecording 
+      return timing.AnalysisInTestPhase == ExperimentSettings.enAnalysisInTestPhase.Full 
         && ((analysisRange.Duration != dose.Duration) || (analysisRange.Duration != timing.TestPhaseRecordingDuration))
-        || timing.AnalysisInTestPhase == ExperimentSettings.enAnalysisInTestPhase.SpecificDurationAt // Check if the settings in the well and common timing match, but not the analysis range
+        || timing.AnalysisInTestPhase == ExperimentSettings.enAnalysisInTestPhase.Segment // Check if the settings in the well and common timing match, but not the analysis range
         && ((analysisRange.From != (timing.TestPhaseAnalysisStart + dose.From))
             || (analysisRange.Duration != timing.TestPhaseAnalysisDuration));
     }

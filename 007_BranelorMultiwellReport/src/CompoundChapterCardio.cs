@@ -3,10 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
-using Branelor.Multiwell.Quantification.Results;
-using Branelor.Multiwell.Quantification.Settings;
-using Branelor.Multiwell.Quantification.Settings.Displays;
-using Branelor.Multiwell.Report.PdfMetaData;
 using Branelor.Multiwell.Results;
 using Branelor.Multiwell.Settings;
 using Branelor.Multiwell.Settings.Displays;
@@ -75,7 +71,7 @@ namespace Branelor.Multiwell.Report
     public bool ShowMinMax { get; set; }
     
 
-    public CompoundChapterCardio(Compound compound, Dictionary<WellIdentifier, Xpress.Settings.InfoWell> wellDict, ResultsCompound results,
+    public CompoundChapterCardio(Compound compound, Dictionary<WellIdentifier, GalmeNex.InfoWell> wellDict, ResultsCompound results,
       ExperimentSettings expSettings, IEnumerable<string> sectionTitles) 
       : base(compound, wellDict, results, expSettings, sectionTitles)
     {
@@ -134,16 +130,16 @@ namespace Branelor.Multiwell.Report
     {
       Paragraph phrase = new Paragraph();
       // The order of these calls sets the order of the plots in the PDF.
-      phrase.Add(MakeNormalizedAndRawPlots(writer, Results.Results.enParameter.FpDuration, "FP Duration"));
+      phrase.Add(MakeNormalizedAndRawPlots(writer, Results.Results.enParameter.FPDuration, "FP Duration"));
       phrase.Add(MakeNormalizedAndRawPlots(writer, Results.Results.enParameter.NaPeakToPeak, "Na Peak-to-Peak Amplitude"));
       phrase.Add(MakeNormalizedAndRawPlots(writer, Results.Results.enParameter.NaPeakSlope, "Na Peak Slope"));
       phrase.Add(MakeNormalizedAndRawPlots(writer, Results.Results.enParameter.RRInterval, "RR Interval"));
-      phrase.Add(MakeNormalizedAndRawPlots(writer, Results.Results.enParameter.CDV, "Conduction Velocity"));
+      phrase.Add(MakeNormalizedAndRawPlots(writer, Results.Results.enParameter.ConductionVelocity, "Conduction Velocity"));
       // Max-Min and active-channel plots depend on their switches. The RR CV plot is always added
       // last.
       if (ShowMinMax)
       {
-        phrase.Add(MakeNormalizedAndRawPlots(writer, Results.Results.enParameter.MaxMinDifference, "Max-Min Difference"));
+        phrase.Add(MakeNormalizedAndRawPlots(writer, Results.Results.enParameter.MinMaxDifference, "Max-Min Difference"));
       }
       if (ShowActiveChannels)
       {
@@ -178,7 +174,7 @@ namespace Branelor.Multiwell.Report
       // LockedWidth makes the fixed 500 pt TotalWidth apply instead of a page-relative width.
       plotTable.LockedWidth = true;
       plotTable.KeepTogether = true;
-      Image cvPlt = MakeDoseResponsePlot(Results.Results.enParameter.RRInterval, DoseResponsePlotSettings.enDisplayStyle.CV, false, writer,
+      var cvPlt = MakeDoseResponsePlot(Results.Results.enParameter.RRInterval, DoseResponsePlotSettings.enDisplayStyle.CoefficientOfVariation, false, writer,
         plotSize, plotSize, false);
       plotTable.AddCell(cvPlt);
       // An empty second cell fills the two-column row. Without it, iTextSharp would not render the

@@ -5,14 +5,9 @@ using System.Linq;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 
-using Branelor.Multiwell.Quantification.Results;
-using Branelor.Multiwell.Quantification.Settings;
-using Branelor.Multiwell.Quantification.Settings.Displays;
-using Branelor.Multiwell.Report.PdfMetaData;
 using Branelor.Multiwell.Results;
 using Branelor.Multiwell.Settings;
 using Branelor.Multiwell.Settings.Neuro;
-using Branelor.Multiwell.Settings.Neuro.BurstDetection;
 using Branelor.Multiwell.Utilities;
 
 namespace Branelor.Multiwell.Report
@@ -27,7 +22,7 @@ namespace Branelor.Multiwell.Report
 
     public bool ShowPSTH { get; set; }
 
-    public CompoundChapterNeuro(Compound compound, Dictionary<WellIdentifier, Xpress.Settings.InfoWell> wellDict, ResultsCompound results,
+    public CompoundChapterNeuro(Compound compound, Dictionary<WellIdentifier, GalmeNex.InfoWell> wellDict, ResultsCompound results,
       MultiwellSettings settings, IEnumerable<string> sectionTitles) :
       base(compound, wellDict, results, settings.ExperimentSettings, sectionTitles)
     {
@@ -88,21 +83,21 @@ namespace Branelor.Multiwell.Report
     {
       Paragraph phrase = new Paragraph();
       // A leading newline separates the plots from the preceding content.
-      phrase.Add("\n");
+      phrase.Add(new Chunk("\n"));
       phrase.Add(MakeNormalizedAndRawPlots(writer, Results.Results.enParameter.SpikeCount, "Spike Count"));
       phrase.Add(MakeNormalizedAndRawPlots(writer, Results.Results.enParameter.SpikeRate, "Spike Rate"));
       phrase.Add(MakeNormalizedAndRawPlots(writer, Results.Results.enParameter.BurstCount, "Burst Count"));
       phrase.Add(MakeNormalizedAndRawPlots(writer, Results.Results.enParameter.BurstDuration, "Burst Duration"));
       phrase.Add(MakeNormalizedAndRawPlots(writer, Results.Results.enParameter.BurstSpikeCount, "Burst Spike Count"));
-      phrase.Add(MakeNormalizedAndRawPlots(writer, Results.Results.enParameter.BurstSpikeRate, "Burst Spike Rate"));
-      phrase.Add(MakeNormalizedAndRawPlots(writer, Results.Results.enParameter.PercentSpikesInBurst, "Percentage Spikes in Burst"));
-      phrase.Add(MakeNormalizedAndRawPlots(writer, Results.Results.enParameter.InterburstInterval, "Interburst Interval"));
+      phrase.Add(MakeNormalizedAndRawPlots(writer, Results.Results.enParameter.BurstSpikeFrequency, "Burst Spike Rate"));
+      phrase.Add(MakeNormalizedAndRawPlots(writer, Results.Results.enParameter.BurstSpikePercentage, "Percentage Spikes in Burst"));
+      phrase.Add(MakeNormalizedAndRawPlots(writer, Results.Results.enParameter.InterBurstInterval, "Interburst Interval"));
       phrase.Add(MakeNormalizedAndRawPlots(writer, Results.Results.enParameter.NetworkBurstCount, "Network Burst Count"));
       phrase.Add(MakeNormalizedAndRawPlots(writer, Results.Results.enParameter.NetworkBurstDuration, "Network Burst Duration"));
       phrase.Add(MakeNormalizedAndRawPlots(writer, Results.Results.enParameter.NetworkBurstSpikeCount, "Network Burst Spike Count"));
-      phrase.Add(MakeNormalizedAndRawPlots(writer, Results.Results.enParameter.NetworkBurstSpikeRate, "Network Burst Spike Rate"));
-      phrase.Add(MakeNormalizedAndRawPlots(writer, Results.Results.enParameter.PercentSpikesInNetworkBurst, "Percentage Spikes in Network Burst"));
-      phrase.Add(MakeNormalizedAndRawPlots(writer, Results.Results.enParameter.NetworkInterburstInterval, "Network Interburst Interval"));
+      phrase.Add(MakeNormalizedAndRawPlots(writer, Results.Results.enParameter.NetworkBurstSpikeFrequency, "Network Burst Spike Rate"));
+      phrase.Add(MakeNormalizedAndRawPlots(writer, Results.Results.enParameter.NetworkBurstSpikePercentage, "Percentage Spikes in Network Burst"));
+      phrase.Add(MakeNormalizedAndRawPlots(writer, Results.Results.enParameter.InterNetworkBurstInterval, "Network Interburst Interval"));
 
       // The active-channel plot is appended only when enabled, always after the fixed list.
       if (ShowActiveChannels)

@@ -126,7 +126,7 @@ namespace Branelor.Multiwell.Report
             PhaseTimingSettings settings = multiwellSettings.ExperimentSettings.CommonPhaseTiming;
 
             table.AddCell(new Phrase("Test Phase Recording Duration", ReportGenerator.TableHeaderFont));
-            if (settings.TestPhaseTimer == ExperimentSettings.enPhaseTimer.Automatic)
+            if (settings.TestPhaseTimer == ExperimentSettings.enPhaseTimer.Timer)
                 table.AddCell(new Phrase(Convert.Time(settings.TestPhaseRecordingDuration), ReportGenerator.NormalFont));
             else
                 table.AddCell(new Phrase("Manual", ReportGenerator.NormalFont));
@@ -136,7 +136,7 @@ namespace Branelor.Multiwell.Report
             if (settings.HasWashInPhase)
             {
                 table.AddCell(new Phrase("Wash-In Phase Duration", ReportGenerator.TableHeaderFont));
-                if (settings.WashInTimer == ExperimentSettings.enPhaseTimer.Automatic)
+                if (settings.WashInTimer == ExperimentSettings.enPhaseTimer.Timer)
                     table.AddCell(new Phrase(Convert.Time(settings.WashInDuration), ReportGenerator.NormalFont));
                 else
                     table.AddCell(new Phrase("Manual", ReportGenerator.NormalFont));
@@ -145,7 +145,7 @@ namespace Branelor.Multiwell.Report
             if (settings.HasPausePhase)
             {
                 table.AddCell(new Phrase("Pause Phase Duration", ReportGenerator.TableHeaderFont));
-                if (settings.PauseTimer == ExperimentSettings.enPhaseTimer.Automatic)
+                if (settings.PauseTimer == ExperimentSettings.enPhaseTimer.Timer)
                     table.AddCell(new Phrase(Convert.Time(settings.PauseDuration), ReportGenerator.NormalFont));
                 else
                     table.AddCell(new Phrase("Manual", ReportGenerator.NormalFont));
@@ -161,7 +161,7 @@ namespace Branelor.Multiwell.Report
             // A column is added when at least one dose uses that phase. Doses without it still
             // need a cell in that column, otherwise every later row would shift.
             bool hasWashInPhase = settings.Any(x => x.HasWashInPhase);
-            bool hasSegmentAnalysis = settings.Any(x => x.AnalysisInTestPhase == ExperimentSettings.enAnalysisInTestPhase.Analyze);
+            bool hasSegmentAnalysis = settings.Any(x => x.AnalysisInTestPhase == ExperimentSettings.enAnalysisInTestPhase.Segment);
             bool hasPausePhase = settings.Any(x => x.HasPausePhase);
 
             // The three fixed columns are the phase label, the test phase duration and one
@@ -240,7 +240,7 @@ namespace Branelor.Multiwell.Report
             // phase is analysed.
             if (hasSegmentAnalysis)
             {
-                if (timing.AnalysisInTestPhase == ExperimentSettings.enAnalysisInTestPhase.Analyze)
+                if (timing.AnalysisInTestPhase == ExperimentSettings.enAnalysisInTestPhase.Segment)
                 {
                     table.AddCell(new Phrase(Convert.Time(timing.TestPhaseAnalysisStart), ReportGenerator.NormalFont));
                     table.AddCell(new Phrase(Convert.Time(timing.TestPhaseAnalysisDuration), ReportGenerator.NormalFont));
@@ -268,7 +268,7 @@ namespace Branelor.Multiwell.Report
         /// </summary>
         private static void AddIndividualDurationCell(PdfPTable table, ExperimentSettings.enPhaseTimer timer, long duration)
         {
-            if (timer == ExperimentSettings.enPhaseTimer.Automatic)
+            if (timer == ExperimentSettings.enPhaseTimer.Timer)
                 table.AddCell(new Phrase(Convert.Time(duration), ReportGenerator.NormalFont));
             else
                 table.AddCell(new Phrase("Manual", ReportGenerator.NormalFont));
@@ -297,22 +297,22 @@ namespace Branelor.Multiwell.Report
 
                 switch (analyzerSettings.TriggeredAnalysis)
                 {
-                    case enAnalysisTriggerSource.ElectricalStimuli:
+                    case enAnalysisTriggerSource.ElectricalStimulation:
                         table.AddCell(new Phrase("Electrical Stimuli", ReportGenerator.NormalFont));
                         break;
-                    case enAnalysisTriggerSource.LedStimuli:
+                    case enAnalysisTriggerSource.LedStimulation:
                         table.AddCell(new Phrase("All LED Stimuli", ReportGenerator.NormalFont));
                         break;
-                    case enAnalysisTriggerSource.Led1Stimuli:
+                    case enAnalysisTriggerSource.Led0:
                         // LED indices 0, 1 and 2 correspond to Led1, Led2 and Led3.
                         InfoLed info1 = multiwellSettings.ApplicationSettings.LedStimulatorSettings.LedStimulator.GetLedInfo(0);
                         table.AddCell(new Phrase(info1.Name + " LED (" + info1.Wavelength + " nm)", ReportGenerator.NormalFont));
                         break;
-                    case enAnalysisTriggerSource.Led2Stimuli:
+                    case enAnalysisTriggerSource.Led1:
                         InfoLed info2 = multiwellSettings.ApplicationSettings.LedStimulatorSettings.LedStimulator.GetLedInfo(1);
                         table.AddCell(new Phrase(info2.Name + " LED (" + info2.Wavelength + " nm)", ReportGenerator.NormalFont));
                         break;
-                    case enAnalysisTriggerSource.Led3Stimuli:
+                    case enAnalysisTriggerSource.Led2:
                         InfoLed info3 = multiwellSettings.ApplicationSettings.LedStimulatorSettings.LedStimulator.GetLedInfo(2);
                         table.AddCell(new Phrase(info3.Name + " LED (" + info3.Wavelength + " nm)", ReportGenerator.NormalFont));
                         break;
@@ -347,7 +347,7 @@ namespace Branelor.Multiwell.Report
             table.AddCell(new Phrase("Analyze Test Phase", ReportGenerator.TableHeaderFont));
             table.AddCell(new Phrase(settings.AnalysisInTestPhase.ToString(), ReportGenerator.NormalFont));
 
-            if (settings.AnalysisInTestPhase == ExperimentSettings.enAnalysisInTestPhase.Analyze)
+            if (settings.AnalysisInTestPhase == ExperimentSettings.enAnalysisInTestPhase.Segment)
             {
                 table.AddCell(new Phrase("Analysis Phase Start", ReportGenerator.TableHeaderFont));
                 if (settings.TestPhaseAnalysisStart != 0)
@@ -385,7 +385,7 @@ namespace Branelor.Multiwell.Report
                 // The iTextSharp image is built from the bitmap before the using block disposes
                 // it. Because it is returned after that disposal, it must not depend on the bitmap
                 // staying alive.
-                Image image = Image.GetInstance(b, iTextSharp.text.Color.WHITE);
+                Image image = Image.GetInstance(b, iTextSharp.text.BaseColor.White);
                 image.ScaleAbsolute(500f, 300f);
 
                 // The control is finished and disposed here because it is never shown on a form.

@@ -37,7 +37,7 @@ namespace Branelor.Multiwell.Report
 			if (plate.WellCount > 0)
 			{
 				BitmapMultiwellSelection multiwell = new BitmapMultiwellSelection();
-				multiwell.Initialize(plate, BitmapMultiwellSelection.enSelectionMode.None, BitmapMultiwellSelection.enBackgroundDrawMode.Scaled);
+				multiwell.Initialize(plate, BitmapMultiwellSelection.enSelectionMode.Groups, BitmapMultiwellSelection.enBackgroundDrawMode.GroupColors);
 				using (Bitmap renderedBitmap = new Bitmap(1000, 600))
 				{
 					multiwell.Width = 1000;
@@ -57,7 +57,7 @@ namespace Branelor.Multiwell.Report
                     multiwell.SetWellStates(states, false);
 					multiwell.SetWellLabels(wellLabels, true);
 					multiwell.DrawToBitmap(renderedBitmap, new Rectangle(0, 0, renderedBitmap.Width, renderedBitmap.Height));
-					Image img = Image.GetInstance(renderedBitmap, iTextSharp.text.Color.WHITE);
+					Image img = Image.GetInstance(renderedBitmap, iTextSharp.text.BaseColor.White);
 					// The 1000 by 600 render is halved to 500 by 300 points, keeping the 5:3
 					// aspect ratio.
 					img.ScaleAbsolute(500, 300);
@@ -82,7 +82,7 @@ namespace Branelor.Multiwell.Report
 				string text = entry.text;
 				PdfPCell cell = new PdfPCell();
 				cell.Phrase = new Phrase(text, ReportGenerator.NormalFont);
-				iTextSharp.text.Color baseColor = new iTextSharp.text.Color(color.R, color.G, color.B);
+				iTextSharp.text.BaseColor baseColor = new iTextSharp.text.BaseColor(color.R, color.G, color.B);
 				cell.BackgroundColor = baseColor;
 				table.AddCell(cell);
 			}
@@ -93,12 +93,12 @@ namespace Branelor.Multiwell.Report
 		{
 			// Every well starts as not in any group. Wells that appear in several groups are
 			// simply set again, and a well ID not returned by the plate is added as a new key.
-			var states = plate.GetWellIDs().ToDictionary(x => x, x => BitmapWellPanel.enState.NotInSelectedGroup);
+			var states = plate.GetWellIDs().ToDictionary(x => x, x => BitmapWellPanel.enState.Deactivated);
             foreach (var entry in wellColors)
 			{
 				foreach (int wellID in entry.wells)
 				{
-					states[wellID] = BitmapWellPanel.enState.MouseOver;
+					states[wellID] = BitmapWellPanel.enState.Active;
 				}
 			}
 

@@ -41,7 +41,7 @@ namespace Branelor.Multiwell.Report
 			}
 			var cb = writer.DirectContent;
 			cb.SetLineWidth(3);
-			cb.SetColorStroke(new iTextSharp.text.Color(System.Drawing.Color.Black));
+			cb.SetColorStroke(new iTextSharp.text.BaseColor(System.Drawing.Color.Black));
 			// The rule is drawn at y 500, between the title at 520 and the subtitle at 470.
 			cb.MoveTo(20, 500);
 			cb.LineTo(report.PageSize.Width - 20, 500);

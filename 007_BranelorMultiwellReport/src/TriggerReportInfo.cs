@@ -40,7 +40,7 @@ namespace Branelor.Multiwell.Report
         public static TriggerReportInfo CreateFromSettings(AnalyzerSettings anaSet, WellIdentifier wellID)
         {
             var info = new TriggerReportInfo(anaSet.TriggeredAnalysis);
-            if (!info.IsTriggeredAnalysis || anaSet.Application != MultiwellSettings.enApplication.NeuroWell)
+            if (!info.IsTriggeredAnalysis || anaSet.Application != MultiwellSettings.enApplication.Neuro)
             {
                 return info;
             }
@@ -50,7 +50,7 @@ namespace Branelor.Multiwell.Report
 
             // This check always passes here, because the early return above already excludes every
             // other application.
-            if (anaSet.Application == MultiwellSettings.enApplication.NeuroWell)
+            if (anaSet.Application == MultiwellSettings.enApplication.Neuro)
             {
                 SpikeAnalyzerSettings spikeSet = ((NeuroSettings)anaSet.ApplicationSettings).AnalyzerSettings.SpikeAnalyzerSettings;
                 // If the well has no spike settings, PreTrigger and PostTrigger stay 0 and the

@@ -7,6 +7,7 @@ using Branelor.Multiwell.Results;
 using Branelor.Multiwell.Settings.RawData;
 using Branelor.Multiwell.Utilities;
 using GalmeNex;
+using Branelor.Tools;
 using Convert = Branelor.Tools.Convert;
 
 namespace Branelor.Multiwell.Report
@@ -242,8 +243,8 @@ namespace Branelor.Multiwell.Report
 
         private bool IsChebyshevFilter(SpectralFilterAlgorithmSettings.enFamilyType family)
         {
-            return family == SpectralFilterAlgorithmSettings.enFamilyType.ChebyshevTypeI ||
-                   family == SpectralFilterAlgorithmSettings.enFamilyType.ChebyshevTypeII;
+            return family == SpectralFilterAlgorithmSettings.enFamilyType.ChebyshevI ||
+                   family == SpectralFilterAlgorithmSettings.enFamilyType.ChebyshevII;
         }
 
         private PdfPTable MakeNotchFilterTable()
@@ -330,7 +331,7 @@ namespace Branelor.Multiwell.Report
 
         private string GetFilterFamilyString(SpectralFilterAlgorithmSettings.enFamilyType family)
         {
-            if (family == SpectralFilterAlgorithmSettings.enFamilyType.ChebyshevTypeI)
+            if (family == SpectralFilterAlgorithmSettings.enFamilyType.ChebyshevI)
             {
                 return "Chebyshev Type I";
             }

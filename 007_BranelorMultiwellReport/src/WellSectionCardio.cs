@@ -1,5 +1,4 @@
 using Branelor.DataStream;
-using Branelor.Multiwell.Report.Resources;
 using Branelor.Multiwell.Results;
 using Branelor.Multiwell.Utilities;
 using Branelor.TChart.FastLine;
@@ -60,7 +59,7 @@ namespace Branelor.Multiwell.Report
             // A copy of the normal font, recoloured red, marks values that were adjusted by hand.
             // Doing this leaves the shared normal font unchanged.
             manualAdjustedFont = new Font(ReportGenerator.NormalFont);
-            manualAdjustedFont.Color = new iTextSharp.text.Color(Color.Red);
+            manualAdjustedFont.Color = new iTextSharp.text.BaseColor(Color.Red);
         }
 
         protected override void DoGenerateSection(Chapter chapter, PdfWriter writer)
@@ -107,7 +106,7 @@ namespace Branelor.Multiwell.Report
                 // releases it afterwards.
                 using (Bitmap plotImage = ReportTraceTool.Export(wellID, 420))
                 {
-                    Image img = iTextSharp.text.Image.GetInstance(plotImage, iTextSharp.text.Color.WHITE);
+                    Image img = iTextSharp.text.Image.GetInstance(plotImage, iTextSharp.text.BaseColor.White);
                     String caption = "Overview of the last 10 seconds of raw data for each dose.\n" +
                     "                   Voltage range: ";
                     caption += Branelor.Tools.Convert.Voltage(ReportTraceTool.YAxisMin[wellID], "µV", SignalExponent) + " - " +
@@ -143,8 +142,8 @@ namespace Branelor.Multiwell.Report
                 table.AddCell(new Phrase("Active Channels", ReportGenerator.TableHeaderFont));
             }
 
-            Dictionary<String, DoseResponseResult> doseResponsePeak2Peak = results.GetDoseResponse(Results.Results.enParameter.Peak2Peak);
-            Dictionary<String, DoseResponseResult> doseResponseSlope = results.GetDoseResponse(Results.Results.enParameter.PeakSlope);
+            Dictionary<String, DoseResponseResult> doseResponsePeak2Peak = results.GetDoseResponse(Results.Results.enParameter.NaPeakToPeak);
+            Dictionary<String, DoseResponseResult> doseResponseSlope = results.GetDoseResponse(Results.Results.enParameter.NaPeakSlope);
             Dictionary<String, DoseResponseResult> doseResponseRR = results.GetDoseResponse(Results.Results.enParameter.RRInterval);
             Dictionary<String, DoseResponseResult> doseResponseFP = results.GetDoseResponse(Results.Results.enParameter.FPDuration);
             Dictionary<String, DoseResponseResult> doseResponseCV = results.GetDoseResponse(Results.Results.enParameter.ConductionVelocity);
@@ -250,10 +249,10 @@ namespace Branelor.Multiwell.Report
             {
                 return (FastLine)UiThreadInvoker.Invoke(new DelegateCreateFastLine(() =>
                 {
-                    return new FastLine(1, FastLine.enStyle.FastDraw);
+                    return new FastLine(1, FastLine.enStyle.Fast);
                 }));
             }
-            return new FastLine(1, FastLine.enStyle.FastDraw);
+            return new FastLine(1, FastLine.enStyle.Fast);
         }
 
         /// <summary>
@@ -269,10 +268,10 @@ namespace Branelor.Multiwell.Report
             {
                 return (System.Drawing.Image)UiThreadInvoker.Invoke(new DelegateCreateImageFromFastLine(() =>
                 {
-                    return tChart.GetImage(FastLine.enImageFormat.Jpeg);
+                    return tChart.GetImage(FastLine.enImageFormat.JPEG);
                 }));
             }
-            return tChart.GetImage(FastLine.enImageFormat.Jpeg);
+            return tChart.GetImage(FastLine.enImageFormat.JPEG);
         }
 
         private void MakeMinMaxAveragePlot(Chapter chapter)
@@ -334,10 +333,10 @@ namespace Branelor.Multiwell.Report
                                 overlay.Markers.AddNewMarkerEntity(-traceIndex, new List<int>() { traceIndex });
 
                                 overlay.Markers.SetMarkerEntityColor(traceIndex, c);
-                                overlay.Markers.SetMarkerEntityPointer(traceIndex, MarkerTool.enPointerStyle.Triangle, new Size(4, 4));
+                                overlay.Markers.SetMarkerEntityPointer(traceIndex, MarkerTool.enPointerStyle.TriangleUp, new Size(4, 4));
                                 overlay.Markers.SetMarkerEntityPosition(traceIndex, MarkerTool.enMarkerPos.Top);
                                 overlay.Markers.SetMarkerEntityColor(-traceIndex, c);
-                                overlay.Markers.SetMarkerEntityPointer(-traceIndex, MarkerTool.enPointerStyle.Triadown, new Size(4, 4));
+                                overlay.Markers.SetMarkerEntityPointer(-traceIndex, MarkerTool.enPointerStyle.TriangleDown, new Size(4, 4));
                                 overlay.Markers.SetMarkerEntityPosition(-traceIndex, MarkerTool.enMarkerPos.Top);
                                 overlay.Markers.SetVisibilityInLegend(traceIndex, false);
                                 overlay.Markers.SetVisibilityInLegend(-traceIndex, false);
@@ -383,7 +382,7 @@ namespace Branelor.Multiwell.Report
                 System.Drawing.Image plotImage = CreateImageFromFastLine(overlay);
 
                 // wrap system image into itext image
-                Image img = iTextSharp.text.Image.GetInstance(plotImage, iTextSharp.text.Color.WHITE);
+                Image img = iTextSharp.text.Image.GetInstance(plotImage, iTextSharp.text.BaseColor.White);
                 // The iText image is built from the bitmap's pixels, so the bitmap can be released
                 // once the iText image exists.
                 plotImage.Dispose();
@@ -583,7 +582,7 @@ namespace Branelor.Multiwell.Report
 
                                     if (pQTIntervalAve.ManuallyChanged)
                                     {
-                                        overlay.Markers.SetMarkerEntityPointer(traceIndex, MarkerTool.enPointerStyle.Triangle, new Size(5, 5));
+                                        overlay.Markers.SetMarkerEntityPointer(traceIndex, MarkerTool.enPointerStyle.TriangleUp, new Size(5, 5));
                                     }
                                     else
                                     {
@@ -618,7 +617,7 @@ namespace Branelor.Multiwell.Report
                     overlay.Width = overlayWidth;
                     overlay.Height = overlayHeight;
                     System.Drawing.Image plotImage = CreateImageFromFastLine(overlay);
-                    Image img = iTextSharp.text.Image.GetInstance(plotImage, iTextSharp.text.Color.WHITE);
+                    Image img = iTextSharp.text.Image.GetInstance(plotImage, iTextSharp.text.BaseColor.White);
                     plotImage.Dispose();
 
                     return img;

@@ -124,9 +124,9 @@ namespace Branelor.Multiwell.Report
             var doseResponseBurstCount = results.GetDoseResponse(Results.Results.enParameter.BurstCount);
             var doseResponseBurstDuration = results.GetDoseResponse(Results.Results.enParameter.BurstDuration);
             var doseResponseBurstSpikeCount = results.GetDoseResponse(Results.Results.enParameter.BurstSpikeCount);
-            var doseResponseBurstSpikePercentage = results.GetDoseResponse(Results.Results.enParameter.BurstPercentageOfSpikes);
-            var doseResponseBurstSpikeRate = results.GetDoseResponse(Results.Results.enParameter.BurstSpikeRate);
-            var doseResponseInterburstInterval = results.GetDoseResponse(Results.Results.enParameter.InterburstInterval);
+            var doseResponseBurstSpikePercentage = results.GetDoseResponse(Results.Results.enParameter.BurstSpikePercentage);
+            var doseResponseBurstSpikeRate = results.GetDoseResponse(Results.Results.enParameter.BurstSpikeFrequency);
+            var doseResponseInterburstInterval = results.GetDoseResponse(Results.Results.enParameter.InterBurstInterval);
             // The dose rows are driven by burst count. Every other burst parameter must hold the
             // same dose keys.
             foreach (var dose in doseResponseBurstCount.Keys)
@@ -169,9 +169,9 @@ namespace Branelor.Multiwell.Report
             var doseResponseBurstCount = results.GetDoseResponse(Results.Results.enParameter.NetworkBurstCount);
             var doseResponseBurstDuration = results.GetDoseResponse(Results.Results.enParameter.NetworkBurstDuration);
             var doseResponseBurstSpikeCount = results.GetDoseResponse(Results.Results.enParameter.NetworkBurstSpikeCount);
-            var doseResponseBurstSpikeRate = results.GetDoseResponse(Results.Results.enParameter.NetworkBurstSpikeRate);
-            var doseResponseBurstSpikePercentage = results.GetDoseResponse(Results.Results.enParameter.NetworkBurstPercentageOfSpikes);
-            var doseResponseInterburstInterval = results.GetDoseResponse(Results.Results.enParameter.NetworkInterburstInterval);
+            var doseResponseBurstSpikeRate = results.GetDoseResponse(Results.Results.enParameter.NetworkBurstSpikeFrequency);
+            var doseResponseBurstSpikePercentage = results.GetDoseResponse(Results.Results.enParameter.NetworkBurstSpikePercentage);
+            var doseResponseInterburstInterval = results.GetDoseResponse(Results.Results.enParameter.InterNetworkBurstInterval);
             foreach (var dose in doseResponseBurstCount.Keys)
             {
                 if (!results.Contains(dose, wellID)) continue;
@@ -401,7 +401,7 @@ namespace Branelor.Multiwell.Report
                     // plot. A channel with no PSTH for any dose gets nothing in the chapter.
                     if (somethingToDraw)
                     {
-                        iTextSharp.text.Image image = iTextSharp.text.Image.GetInstance(bmp, iTextSharp.text.Color.WHITE);
+                        iTextSharp.text.Image image = iTextSharp.text.Image.GetInstance(bmp, iTextSharp.text.BaseColor.White);
                         string text = "PSTH for electrode " + GetChannelLabel(selectedIndex) + ".";
                         chapter.Add(MakeFigure(image, text));
                         chapter.Add(new Paragraph("\n"));
@@ -437,7 +437,7 @@ namespace Branelor.Multiwell.Report
 
         private void ConfigurePlot(PSTHPlot plot)
         {
-            plot.Settings.DisplayMode = PSTHPlotSettings.enDisplayMode.Histogram;
+            plot.Settings.DisplayMode = PSTHPlotSettings.enDisplayMode.Triggered;
             // The plot is constructed with 0, and its ID is used as the selected channel. The
             // channel to plot comes from the bins passed in, not from this setting.
             plot.Settings.SelectedChannel = plot.ID;

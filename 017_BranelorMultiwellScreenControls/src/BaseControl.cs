@@ -2,7 +2,7 @@ using Branelor.DataStream;
 using Branelor.DigitalEventTool;
 using Branelor.Multiwell.FileIO;
 using Branelor.Multiwell.GUI;
-using Branelor.Multiwell.GUI.PanelControls;
+using static Branelor.Multiwell.GUI.PanelControls;
 using Branelor.Multiwell.GUI.SettingsDialogs;
 using Branelor.Multiwell.GUI.Utils;
 using Branelor.Multiwell.Remote.IPC;
@@ -236,16 +236,16 @@ namespace Branelor.Multiwell.ScreenControls
 
             if (velvaVia.IsConnected)
             {
-                if (velvaVia.DataSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.Headstage)
+                if (velvaVia.DataSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.MultiwellMEA)
                 {
                     ExperimentControls.ApplyHeadstageType(
-                        DataSourceSettings.enDataSource.Headstage,
+                        DataSourceSettings.enDataSource.MultiwellMEA,
                         velvaVia.DataSource.Settings.AutomaticHeadstageBoot);
                 }
-                else if (velvaVia.DataSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.Multiwell)
+                else if (velvaVia.DataSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.MultiwellSysavik)
                 {
                     ExperimentControls.ApplyHeadstageType(
-                        DataSourceSettings.enDataSource.Multiwell,
+                        DataSourceSettings.enDataSource.MultiwellSysavik,
                         velvaVia.DataSource.Settings.AutomaticHeadstageBoot);
                 }
             }
@@ -325,7 +325,7 @@ namespace Branelor.Multiwell.ScreenControls
             experimentStateStream = new InfoStreamEvent()
             {
                 StreamType = enStreamType.Event,
-                DataSubType = enEventSubType.Binary,
+                DataSubType = enEventSubType.Digital,
                 Stream = Guid.NewGuid(),
                 SourceStream = Guid.Empty,
                 Label = "Experiment State Changes"
@@ -334,7 +334,7 @@ namespace Branelor.Multiwell.ScreenControls
             doseEventStream = new InfoStreamEvent()
             {
                 StreamType = enStreamType.Event,
-                DataSubType = enEventSubType.Binary,
+                DataSubType = enEventSubType.Digital,
                 Stream = Guid.NewGuid(),
                 SourceStream = Guid.Empty,
                 Label = "Applied Dilution Series"
@@ -343,7 +343,7 @@ namespace Branelor.Multiwell.ScreenControls
             ledStimulationStream = new InfoStreamEvent()
             {
                 StreamType = enStreamType.Event,
-                DataSubType = enEventSubType.LedStimulation,
+                DataSubType = enEventSubType.Trigger,
                 Stream = Guid.NewGuid(),
                 SourceStream = Guid.Empty,
                 Label = "LED Stimulation Events"
@@ -361,25 +361,25 @@ namespace Branelor.Multiwell.ScreenControls
             // Plus1 is the only protocol without a wash-out. Discrete is the only non-cumulative
             // one.
             experimentSettings.WashOutPhase = 
-                !(experimentDefinition.DosingProtocol == ExperimentDefinitionSettings.enDosingProtocol.Plus1);
+                !(experimentDefinition.DosingProtocol == ExperimentDefinitionSettings.enDosingProtocol.None);
 
             // The default 1:3 series is used only for manual dose-response curves that are not
             // Plus1. Every other case starts with the control only.
-            if (experimentDefinition.Experiment == ExperimentDefinitionSettings.enExperiment.DoseResponseCurve &&
-                experimentDefinition.DosingProtocol != ExperimentDefinitionSettings.enDosingProtocol.Plus1 &&
+            if (experimentDefinition.Experiment == ExperimentDefinitionSettings.enExperiment.CompoundTesting &&
+                experimentDefinition.DosingProtocol != ExperimentDefinitionSettings.enDosingProtocol.None &&
                 experimentDefinition.Pipetting == ExperimentDefinitionSettings.enPipetting.Manual)
             {
                 experimentSettings.SetDefaultDilutionSeries(ExperimentSettings.GetDilutionSeriesDefault1To3(experimentSettings.WashOutPhase));
             }
             else
             {
-                experimentSettings.SetDefaultDilutionSeries(DilutionSeries.ControlLabel, DilutionSeries.enSeriesType.Compound);
+                experimentSettings.SetDefaultDilutionSeries(DilutionSeries.ControlLabel, DilutionSeries.enSeriesType.Numeric);
             }
 
             experimentSettings.CumulativeDilutionSeries = 
-                !(experimentDefinition.DosingProtocol == ExperimentDefinitionSettings.enDosingProtocol.Discrete);
+                !(experimentDefinition.DosingProtocol == ExperimentDefinitionSettings.enDosingProtocol.NonCumulative);
 
-            if (experimentDefinition.DosingProtocol == ExperimentDefinitionSettings.enDosingProtocol.Plus1)
+            if (experimentDefinition.DosingProtocol == ExperimentDefinitionSettings.enDosingProtocol.None)
             {
                 experimentSettings.CommonPhaseTiming.HasPipetPhase = false;
                 experimentSettings.CommonPhaseTiming.HasWashInPhase = false;
@@ -417,7 +417,7 @@ namespace Branelor.Multiwell.ScreenControls
             };
 
             MultiwellSettings.ApplicationSettings.ReportSheetSettings.Enabled = 
-                experimentDefinition.Reporting == ExperimentDefinitionSettings.enReporting.Enabled;
+                experimentDefinition.Reporting == ExperimentDefinitionSettings.enReporting.Pdf;
         }
 
         private void InitializeExperimentStateHandler()
@@ -430,19 +430,19 @@ namespace Branelor.Multiwell.ScreenControls
             experimentStateHandler.EvtDownloadDigitalOut += ExperimentStateHandlerOnEvtDownloadDigitalOut;
 
             experimentStateHandler.SetExperimentStateChange(
-                EventStreamCreator.enExperimentStateChange.EndWarmupPhase,
+                EventStreamCreator.enExperimentStateChange.WarmupStart,
                 StartWarmupPhase);
             experimentStateHandler.SetExperimentStateChange(
-                EventStreamCreator.enExperimentStateChange.StartRecordingPhase,
+                EventStreamCreator.enExperimentStateChange.RecordingStart,
                 StartRecordingPhase);
             experimentStateHandler.SetExperimentStateChange(
-                EventStreamCreator.enExperimentStateChange.StartAnalysis,
+                EventStreamCreator.enExperimentStateChange.RecordingAnalysisStart,
                 StartAnalysisPhase);
             experimentStateHandler.SetExperimentStateChange(
-                EventStreamCreator.enExperimentStateChange.StopAnalysis,
+                EventStreamCreator.enExperimentStateChange.RecordingAnalysisStop,
                 StopAnalysisPhase);
             experimentStateHandler.SetExperimentStateChange(
-                EventStreamCreator.enExperimentStateChange.StartPostDoseAnalysis,
+                EventStreamCreator.enExperimentStateChange.PostDoseAnalysisStart,
                 StartPostDoseAnalysisPhase);
         }
 
@@ -451,7 +451,7 @@ namespace Branelor.Multiwell.ScreenControls
         protected void ExperimentStateHandlerOnEvtDownloadDigitalOut(object sender,
             ExperimentStateHandler.DigOutEventArgs e)
         {
-            if (MultiwellSettings.DataSourceSettings.DigitalOutSettings.DigitalOutInfos[enDigitalOutSource.User]
+            if (MultiwellSettings.DataSourceSettings.DigitalOutSettings.DigitalOutInfos[enDigitalOutSource.Experiment]
                 .Enabled && !suppressAdditionalDigOuts)
             {
                 // Set before downloading so that only the first download request after an
@@ -459,7 +459,7 @@ namespace Branelor.Multiwell.ScreenControls
                 // flag again once a start has succeeded.
                 suppressAdditionalDigOuts = true;
                 int bit =
-                    MultiwellSettings.DataSourceSettings.DigitalOutSettings.DigitalOutInfos[enDigitalOutSource.User]
+                    MultiwellSettings.DataSourceSettings.DigitalOutSettings.DigitalOutInfos[enDigitalOutSource.Experiment]
                         .Bit;
                 // The output is stopped, reloaded and then restarted, so the new pattern only runs
                 // once it has been downloaded completely.
@@ -508,25 +508,25 @@ namespace Branelor.Multiwell.ScreenControls
             ApplicationControl.ResetPlateInfo(obj);
             applicationPlateLayoutSetting = obj.PlateLayout;
 
-            if (dataSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.Multiwell)
+            if (dataSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.MultiwellSysavik)
             {
-                if (obj.PlateLayout != InfoPlate.enPlateLayout.Unknown)
+                if (obj.PlateLayout != InfoPlate.enPlateLayout.Undefined)
                 {
                     LabBook.PlateType = velvaVia.PlateHandler.PlateSupportInfo.PlateType;
-                    LabBook.Incub8Adapter = PlateSupportInfo.enIncub8Adapter.Incub8;
+                    LabBook.Incub8Adapter = PlateSupportInfo.enIncub8Adapter.Incub8Native;
                     LabBook.IsSysavik = true;
                 }
             }
-            else if (dataSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.Headstage)
+            else if (dataSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.MultiwellMEA)
             {
-                if (obj.PlateLayout != InfoPlate.enPlateLayout.Unknown)
+                if (obj.PlateLayout != InfoPlate.enPlateLayout.Undefined)
                 {
                     LabBook.PlateType = velvaVia.PlateHandler.PlateSupportInfo.PlateType;
-                    LabBook.Incub8Adapter = PlateSupportInfo.enIncub8Adapter.None;
+                    LabBook.Incub8Adapter = PlateSupportInfo.enIncub8Adapter.NoIncub8;
                     LabBook.IsSysavik = false;
                 }
             }
-            else if (dataSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.ReplayCache ||
+            else if (dataSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.Simulator ||
                      dataSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.ReplayFile)
             {
                 LabBook.PlateType = -1;
@@ -638,7 +638,7 @@ namespace Branelor.Multiwell.ScreenControls
             InfoPlate.enPlateLayout currentPlateLayout = PlateInfo.PlateLayout;
             // Initialising to Unknown and then back to the same layout forces a full rebuild of
             // the plate, even though the layout stays the same.
-            PlateInfo.Initialize(InfoPlate.enPlateLayout.Unknown);
+            PlateInfo.Initialize(InfoPlate.enPlateLayout.Undefined);
             PlateInfo.Initialize(currentPlateLayout);
             ApplicationControl.ResetDisplays();
             ApplicationControl.MapDisplay.Clear();
@@ -687,7 +687,7 @@ namespace Branelor.Multiwell.ScreenControls
 
             // Without a known plate layout, all channels stay unselected and every task that needs
             // data is disabled.
-            if (result && velvaVia.PlateHandler.Plate.PlateLayout != InfoPlate.enPlateLayout.Unknown)
+            if (result && velvaVia.PlateHandler.Plate.PlateLayout != InfoPlate.enPlateLayout.Undefined)
             {
                 dataSource.Settings.SetSelectedElectrodes(dataSource.Settings.AvailableElectrodeDataChannels.Entities
                     .GetIDs());
@@ -787,7 +787,7 @@ namespace Branelor.Multiwell.ScreenControls
                 // digital-in trigger or the user digital-out is configured, and only while the
                 // experiment is waiting for it.
                 if (dataSource.Settings.DigitalInSettings.HasExperimentDigitalTrigger ||
-                    dataSource.Settings.DigitalOutSettings.DigitalOutInfos[enDigitalOutSource.User].Enabled)
+                    dataSource.Settings.DigitalOutSettings.DigitalOutInfos[enDigitalOutSource.Experiment].Enabled)
                 {
                     if (GetTaskState(enTask.Experiment) == enTaskState.WaitingForTrigger)
                     {
@@ -954,7 +954,7 @@ namespace Branelor.Multiwell.ScreenControls
                 }
             }
 
-            if (e.StateChangeType == ExperimentStateHandler.enStateChangeType.BeforeAction)
+            if (e.StateChangeType == ExperimentStateHandler.ExperimentStateChangeEventArgs.enStateChangeType.Start)
             {
                 ExperimentControls.SetTaskState(enTask.Experiment, GetTaskState(enTask.Experiment),
                     e.ExperimentPhase);
@@ -967,9 +967,9 @@ namespace Branelor.Multiwell.ScreenControls
             // Only in common, trigger-timed phase timing with pass-through switching enabled does
             // the start of a pause re-arm the data source for the next start trigger.
             if (MultiwellSettings.ExperimentSettings.HasCommonPhaseTiming &&
-                MultiwellSettings.ExperimentSettings.CommonPhaseTiming.TestPhaseTimer == ExperimentSettings.enPhaseTimer.Trigger &&
+                MultiwellSettings.ExperimentSettings.CommonPhaseTiming.TestPhaseTimer == ExperimentSettings.enPhaseTimer.DigitalIn &&
                 MultiwellSettings.DataSourceSettings.DigitalInSettings.SwitchMeasurementFilterToPassThroughAfterStopTrigger &&
-                e.StateChange == EventStreamCreator.enExperimentStateChange.StartPause)
+                e.StateChange == EventStreamCreator.enExperimentStateChange.PauseStart)
             {
                 dataSource.SwitchFromPassThroughToWaitingForStartTrigger();
             }
@@ -1008,8 +1008,8 @@ namespace Branelor.Multiwell.ScreenControls
                 // enabled user digital-out.
                 if (MultiwellSettings.ExperimentSettings.HasCommonPhaseTiming &&
                     MultiwellSettings.ExperimentSettings.CommonPhaseTiming.TestPhaseTimer ==
-                    ExperimentSettings.enPhaseTimer.Trigger ||
-                    MultiwellSettings.DataSourceSettings.DigitalOutSettings.DigitalOutInfos[enDigitalOutSource.User]
+                    ExperimentSettings.enPhaseTimer.DigitalIn ||
+                    MultiwellSettings.DataSourceSettings.DigitalOutSettings.DigitalOutInfos[enDigitalOutSource.Experiment]
                         .Enabled)
                 {
                     AddLogfileEntry("Waiting for control measurement stop trigger");
@@ -1025,8 +1025,8 @@ namespace Branelor.Multiwell.ScreenControls
 
                 if (MultiwellSettings.ExperimentSettings.HasCommonPhaseTiming &&
                     MultiwellSettings.ExperimentSettings.CommonPhaseTiming.TestPhaseTimer ==
-                    ExperimentSettings.enPhaseTimer.Trigger ||
-                    MultiwellSettings.DataSourceSettings.DigitalOutSettings.DigitalOutInfos[enDigitalOutSource.User]
+                    ExperimentSettings.enPhaseTimer.DigitalIn ||
+                    MultiwellSettings.DataSourceSettings.DigitalOutSettings.DigitalOutInfos[enDigitalOutSource.Experiment]
                         .Enabled)
                 {
                     AddLogfileEntry("Waiting for measurement stop trigger");
@@ -1040,7 +1040,7 @@ namespace Branelor.Multiwell.ScreenControls
             ApplicationControl.SetDoseStartTimeStamp(doseIndex, timeStamp, plateRegionHandler.CurrentPlateRegion);
 
             if (MultiwellSettings.ExperimentSettings.GetPhaseTimingForDoseIndex(doseIndex).AnalysisInTestPhase ==
-                ExperimentSettings.enAnalysisInTestPhase.Analyze)
+                ExperimentSettings.enAnalysisInTestPhase.Segment)
             {
                 string doseLabel = GetDilutionSeriesLabels()[doseIndex];
 
@@ -1067,7 +1067,7 @@ namespace Branelor.Multiwell.ScreenControls
             ApplicationControl.SetDoseStopTimeStamp(doseIndex, timeStamp, plateRegionHandler.CurrentPlateRegion);
 
             if (MultiwellSettings.ExperimentSettings.GetPhaseTimingForDoseIndex(doseIndex).AnalysisInTestPhase ==
-                ExperimentSettings.enAnalysisInTestPhase.Analyze)
+                ExperimentSettings.enAnalysisInTestPhase.Segment)
             {
                 string doseLabel = GetDilutionSeriesLabels()[doseIndex];
 
@@ -1321,30 +1321,30 @@ namespace Branelor.Multiwell.ScreenControls
             }
         }
 
-        private void OnVelvaViaEvtConnectionState(object sender, VelvaVia.ConnectionStateEventArgs e)
+        private void OnVelvaViaEvtConnectionState(object sender, VelvaVia.VelvaVia.ConnectionStateEventArgs e)
         {
-            if (e.ConnectionDevice == VelvaVia.enDeviceType.Multiwell)
+            if (e.ConnectionDevice == VelvaVia.VelvaVia.enDeviceType.MultiwellMEA)
             {
                 HandleMultiwellMeaConnectionState(e);
             }
-            else if (e.ConnectionDevice == VelvaVia.enDeviceType.MultiwellLedStimulator)
+            else if (e.ConnectionDevice == VelvaVia.VelvaVia.enDeviceType.MultiwellLedStim)
             {
                 HandleMultiwellLedStimConnectionState(e);
             }
-            else if (e.ConnectionDevice == VelvaVia.enDeviceType.MultiwellSysavik)
+            else if (e.ConnectionDevice == VelvaVia.VelvaVia.enDeviceType.MultiwellSysavik)
             {
                 HandleMultiwellSysavikConnectionState(e);
             }
         }
 
-        private void HandleMultiwellMeaConnectionState(VelvaVia.ConnectionStateEventArgs e)
+        private void HandleMultiwellMeaConnectionState(VelvaVia.VelvaVia.ConnectionStateEventArgs e)
         {
             if (e.AllComponentsConnected)
             {
                 OnXpressConnect();
                 mainForm.SetStatusString(enStatusItem.MultiwellSystem,
                     "Multiwell-MEA-System: Connected");
-                ExperimentControls.ApplyHeadstageType(DataSourceSettings.enDataSource.Headstage,
+                ExperimentControls.ApplyHeadstageType(DataSourceSettings.enDataSource.MultiwellMEA,
                                          velvaVia.DataSource.Settings.AutomaticHeadstageBoot);
             }
             else
@@ -1357,14 +1357,14 @@ namespace Branelor.Multiwell.ScreenControls
             }
         }
 
-        private void HandleMultiwellSysavikConnectionState(VelvaVia.ConnectionStateEventArgs e)
+        private void HandleMultiwellSysavikConnectionState(VelvaVia.VelvaVia.ConnectionStateEventArgs e)
         {
             if (e.AllComponentsConnected)
             {
                 OnXpressConnect();
                 mainForm.SetStatusString(enStatusItem.MultiwellSystem,
                     "Incub8-System: Connected");
-                ExperimentControls.ApplyHeadstageType(DataSourceSettings.enDataSource.Multiwell,
+                ExperimentControls.ApplyHeadstageType(DataSourceSettings.enDataSource.MultiwellSysavik,
                                          velvaVia.DataSource.Settings.AutomaticHeadstageBoot);
                 IMultiwellDataSource baseDataSource = dataSource as IMultiwellDataSource;
                 if (baseDataSource != null)
@@ -1383,7 +1383,7 @@ namespace Branelor.Multiwell.ScreenControls
             }
         }
 
-        private void HandleMultiwellLedStimConnectionState(VelvaVia.ConnectionStateEventArgs e)
+        private void HandleMultiwellLedStimConnectionState(VelvaVia.VelvaVia.ConnectionStateEventArgs e)
         {
             if (e.AllComponentsConnected)
             {
@@ -1395,17 +1395,17 @@ namespace Branelor.Multiwell.ScreenControls
             }
         }
         
-        private void OnVelvaViaDeviceArrivalRemoval(object sender, VelvaVia.ArrivalRemovalEventArgs e)
+        private void OnVelvaViaDeviceArrivalRemoval(object sender, VelvaVia.VelvaVia.ArrivalRemovalEventArgs e)
         {
-            if (e.Device == VelvaVia.enDeviceType.Multiwell)
+            if (e.Device == VelvaVia.VelvaVia.enDeviceType.MultiwellMEA)
             {
                 HandleMultiwellMeaArrivalRemoval(e.ArrivalRemovalState, e.DeviceSerial);
             }
-            else if (e.Device == VelvaVia.enDeviceType.MultiwellLedStimulator)
+            else if (e.Device == VelvaVia.VelvaVia.enDeviceType.MultiwellLedStim)
             {
                 HandleMultiwellLedStimArrivalRemoval(e.ArrivalRemovalState, e.DeviceSerial);
             }
-            else if (e.Device == VelvaVia.enDeviceType.MultiwellSysavik)
+            else if (e.Device == VelvaVia.VelvaVia.enDeviceType.MultiwellSysavik)
             {
                 HandleMultiwellSysavikArrivalRemoval(e.ArrivalRemovalState, e.DeviceSerial, e.ScuSerial,
                     e.SysavikSerial,
@@ -1418,12 +1418,12 @@ namespace Branelor.Multiwell.ScreenControls
             return true;
         }
 
-        private void HandleMultiwellMeaArrivalRemoval(VelvaVia.enDeviceArrivalRemoval state, string serial)
+        private void HandleMultiwellMeaArrivalRemoval(VelvaVia.VelvaVia.enDeviceArrivalRemoval state, string serial)
         {
             if (this is MultiwellControl)
             {
-                if (state == VelvaVia.enDeviceArrivalRemoval.DeviceArrival ||
-                    state == VelvaVia.enDeviceArrivalRemoval.Init)
+                if (state == VelvaVia.VelvaVia.enDeviceArrivalRemoval.DeviceArrived ||
+                    state == VelvaVia.VelvaVia.enDeviceArrivalRemoval.SelectedDeviceArrived)
                 {
                     // Arrivals before the experiment is initialised are ignored. Connecting then
                     // is left to the Init notification or to a later arrival.
@@ -1442,7 +1442,7 @@ namespace Branelor.Multiwell.ScreenControls
                         ConnectToMultiwellMeaDevice(new InfoHeadstage(serial));
                     }
                 }
-                else if (state == VelvaVia.enDeviceArrivalRemoval.DeviceRemoval)
+                else if (state == VelvaVia.VelvaVia.enDeviceArrivalRemoval.SelectedDeviceRemoved)
                 {
                     // On removal the device is disconnected and every settings entry point is
                     // locked.
@@ -1463,13 +1463,13 @@ namespace Branelor.Multiwell.ScreenControls
             }
         }
         
-        private void HandleMultiwellSysavikArrivalRemoval(VelvaVia.enDeviceArrivalRemoval state, string serial,
+        private void HandleMultiwellSysavikArrivalRemoval(VelvaVia.VelvaVia.enDeviceArrivalRemoval state, string serial,
             string scuSerial, string sysavikSerial, int sysavikConnectorIndex)
         {
             if (this is MultiwellControl)
             {
                 // The sysavik path reacts only to Init, not to a plain DeviceArrival.
-                if (state == VelvaVia.enDeviceArrivalRemoval.Init)
+                if (state == VelvaVia.VelvaVia.enDeviceArrivalRemoval.SelectedDeviceArrived)
                 {
                     if (!mainForm.IsExperimentInitialized)
                     {
@@ -1492,18 +1492,18 @@ namespace Branelor.Multiwell.ScreenControls
                             // it returns a value. Otherwise the state read just before is kept.
                             clampState = ReadIncub8PlateLayout(true) ?? clampState;
 
-                            if (clampState == PlateHandler.enClampState.Ejected)
+                            if (clampState == PlateHandler.enClampState.Open)
                             {
                                 OnPlateEjected();
                             }
-                            else if (clampState == PlateHandler.enClampState.Fixed)
+                            else if (clampState == PlateHandler.enClampState.Closed)
                             {
                                 OnPlateInserted();
                             }
                         }
                     }
                 }
-                else if (state == VelvaVia.enDeviceArrivalRemoval.DeviceRemoval)
+                else if (state == VelvaVia.VelvaVia.enDeviceArrivalRemoval.SelectedDeviceRemoved)
                 {
                     velvaVia.Disconnect(false);
 
@@ -1541,13 +1541,13 @@ namespace Branelor.Multiwell.ScreenControls
             return true;
         }
 
-        private void HandleMultiwellLedStimArrivalRemoval(VelvaVia.enDeviceArrivalRemoval state, string serial)
+        private void HandleMultiwellLedStimArrivalRemoval(VelvaVia.VelvaVia.enDeviceArrivalRemoval state, string serial)
         {
-            if (MultiwellSettings.ExperimentDefinition.Stimulation == ExperimentDefinitionSettings.enStimulation.Led ||
-                MultiwellSettings.ExperimentDefinition.Stimulation == ExperimentDefinitionSettings.enStimulation.ElectricalAndLed)
+            if (MultiwellSettings.ExperimentDefinition.Stimulation == ExperimentDefinitionSettings.enStimulation.LED ||
+                MultiwellSettings.ExperimentDefinition.Stimulation == ExperimentDefinitionSettings.enStimulation.Both)
             {
-                if (state == VelvaVia.enDeviceArrivalRemoval.DeviceArrival || 
-                    state == VelvaVia.enDeviceArrivalRemoval.Init)
+                if (state == VelvaVia.VelvaVia.enDeviceArrivalRemoval.DeviceArrived || 
+                    state == VelvaVia.VelvaVia.enDeviceArrivalRemoval.SelectedDeviceArrived)
                 {
                     if (this is MultiwellControl && IsPreferredLedStimConnection(serial))
                     {
@@ -1558,7 +1558,7 @@ namespace Branelor.Multiwell.ScreenControls
                         mainForm.UpdateLedItemsVisibility();
                     }
                 }
-                else if (state == VelvaVia.enDeviceArrivalRemoval.DeviceRemoval)
+                else if (state == VelvaVia.VelvaVia.enDeviceArrivalRemoval.SelectedDeviceRemoved)
                 {
                     if (this is MultiwellControl && IsPreferredLedStimConnection(serial))
                     {
@@ -1577,17 +1577,17 @@ namespace Branelor.Multiwell.ScreenControls
             }
         }
 
-        private void OnVelvaViaUsbInfo(object sender, VelvaVia.UsbInfoEventArgs e)
+        private void OnVelvaViaUsbInfo(object sender, VelvaVia.VelvaVia.UsbInfoEventArgs e)
         {
             // A warning is shown for any USB host that is not the expected vendor, or for any
             // speed below SuperSpeedPlus. The two checks are independent, so both warnings can
             // appear.
-            if (e.UsbVendorEnum != VelvaVia.UsbInfoEventArgs.enUsbVendorId.MicrosoftIntelCsm)
+            if (e.UsbVendorEnum != VelvaVia.VelvaVia.UsbInfoEventArgs.enUsbVendorId.Intel)
             {
                 mainForm.ShowUsbVendorWarningDialog(e.UsbVendorName);
             }
 
-            if (e.UsbSpeed != VelvaVia.UsbInfoEventArgs.enUsbSpeed.SuperSpeedPlus)
+            if (e.UsbSpeed != VelvaVia.VelvaVia.UsbInfoEventArgs.enUsbSpeed.SuperSpeed)
             {
                 mainForm.ShowUsbSpeedWarningDialog(e.UsbSpeedName);
             }
@@ -1639,7 +1639,7 @@ namespace Branelor.Multiwell.ScreenControls
         /// </summary>
         protected virtual void OnDataSourceEvtAcquisitionState(object sender, DataSource.AcquisitionStateEventArgs e)
         {
-            if (e.State == DataSource.enAcquisitionState.Running)
+            if (e.State == DataSource.enAcquisitionState.Start)
             {
                 if (GetTaskState(enTask.Explore) == enTaskState.Starting)
                 {
@@ -1656,7 +1656,7 @@ namespace Branelor.Multiwell.ScreenControls
                     AddLogfileEntry("Waiting for experiment start trigger");
                 }
             }
-            else if (e.State == DataSource.enAcquisitionState.Stopped)
+            else if (e.State == DataSource.enAcquisitionState.Finished)
             {
                 if (GetTaskState(enTask.Explore) == enTaskState.Stopping)
                 {
@@ -1790,7 +1790,7 @@ namespace Branelor.Multiwell.ScreenControls
                 dlg.EvtSettingModified += OnSettingModified;
                 dlg.ShowDialog();
 
-                if (enabled && PlateInfo.PlateLayout != InfoPlate.enPlateLayout.Unknown)
+                if (enabled && PlateInfo.PlateLayout != InfoPlate.enPlateLayout.Undefined)
                 {
                     UpdateForNewCompoundSettings();
                 }
@@ -1844,27 +1844,27 @@ namespace Branelor.Multiwell.ScreenControls
                         // the stimulator follows the MEA task, and the warm-up and pipetting
                         // stimulator phases are turned off.
                         if (MultiwellSettings.DataSourceSettings.DigitalInSettings.RecordingTriggerSource ==
-                            DigitalInSettings.enRecordingTriggerSource.FromLiquidHandlerSoftware)
+                            DigitalInSettings.enRecordingTriggerSource.DigitalIn)
                         {
                             MultiwellSettings.ExperimentSettings.CommonPhaseTiming.HasPausePhase = true;
                             MultiwellSettings.ExperimentSettings.CommonPhaseTiming.PauseDuration = -1;
                             MultiwellSettings.ApplicationSettings.StimulatorSettings.Timing.StartStopMode =
-                                StimulatorTiming.enStimulatorStartStopMode.WithMEATaskStartStop;
+                                StimulatorTiming.enStimulatorStartStopMode.Protocol;
                             StimulatorPhaseTiming warmUpTiming;
                             if (MultiwellSettings.ApplicationSettings.StimulatorSettings.Timing.PhaseTiming.TryGetValue(
-                                    StimulatorTiming.enStimulatorExperimentPhase.WarmUp, out warmUpTiming))
+                                    StimulatorTiming.enStimulatorExperimentPhase.Undefined, out warmUpTiming))
                             {
                                 warmUpTiming.Enabled = false;
                             }
                             StimulatorPhaseTiming pipetTiming;
                             if (MultiwellSettings.ApplicationSettings.StimulatorSettings.Timing.PhaseTiming.TryGetValue(
-                                    StimulatorTiming.enStimulatorExperimentPhase.PipetPhase, out pipetTiming))
+                                    StimulatorTiming.enStimulatorExperimentPhase.Pipet, out pipetTiming))
                             {
                                 pipetTiming.Enabled = false;
                             }
                         }
                         else if (MultiwellSettings.ExperimentDefinition.DosingProtocol ==
-                                 ExperimentDefinitionSettings.enDosingProtocol.Plus1)
+                                 ExperimentDefinitionSettings.enDosingProtocol.None)
                         {
                             MultiwellSettings.ExperimentSettings.CommonPhaseTiming.HasPausePhase = true;
                             // Plus1 needs a pause phase, so an open-ended pause (-1) becomes 0.
@@ -1999,7 +1999,7 @@ namespace Branelor.Multiwell.ScreenControls
                 {
                     // With a liquid handler, the extra MEAXpress offset is added to the plate
                     // movement offset.
-                    if (MultiwellSettings.ExperimentDefinition.Pipetting == ExperimentDefinitionSettings.enPipetting.LiquidHandler)
+                    if (MultiwellSettings.ExperimentDefinition.Pipetting == ExperimentDefinitionSettings.enPipetting.Robot)
                     {
                         velvaVia.PlateHandler.SetPlateMovementOffset(
                             (int) (MultiwellSettings.DataSourceSettings.PlateMovementOffset +
@@ -2093,7 +2093,7 @@ namespace Branelor.Multiwell.ScreenControls
                 using (var dlg = new RecorderSettingsDlg(rawDataFileRecorder.Settings, application,
                            PlateInfo?.IsMultiplexPlate() ?? false,
                            MultiwellSettings.ExperimentDefinition.Recording ==
-                               ExperimentDefinitionSettings.enRecording.Enabled))
+                               ExperimentDefinitionSettings.enRecording.MultiFile))
                 {
                     dlg.EnableControls(enabled);
                     dlg.EvtSettingModified += OnSettingModified;
@@ -2234,13 +2234,13 @@ namespace Branelor.Multiwell.ScreenControls
 
                 // The user digital-out is stopped before a new experiment, and the suppression
                 // flag is cleared so the next download request can take effect.
-                dataSource.StartStopDigitalOut(dataSource.Settings.DigitalOutSettings.DigitalOutInfos[enDigitalOutSource.User].Bit, false);
+                dataSource.StartStopDigitalOut(dataSource.Settings.DigitalOutSettings.DigitalOutInfos[enDigitalOutSource.Experiment].Bit, false);
                 // Cleared only after a successful start.
                 suppressAdditionalDigOuts = false;
             }
             else if (GetTaskState(enTask.Experiment) == enTaskState.Running)
             {
-                dataSource.StartStopDigitalOut(dataSource.Settings.DigitalOutSettings.DigitalOutInfos[enDigitalOutSource.User].Bit, false);
+                dataSource.StartStopDigitalOut(dataSource.Settings.DigitalOutSettings.DigitalOutInfos[enDigitalOutSource.Experiment].Bit, false);
 
                 // Stopping a running experiment moves it to the report-sheet phase first. The task
                 // state itself changes later, in GenerateReport.
@@ -2273,7 +2273,7 @@ namespace Branelor.Multiwell.ScreenControls
             return (
                        this is MultiwellControl &&
                        (dataSource.Settings.DigitalInSettings.HasExperimentDigitalTrigger
-                        || dataSource.Settings.DigitalOutSettings.DigitalOutInfos[enDigitalOutSource.User].Enabled)
+                        || dataSource.Settings.DigitalOutSettings.DigitalOutInfos[enDigitalOutSource.Experiment].Enabled)
                    );
         }
 
@@ -2388,7 +2388,7 @@ namespace Branelor.Multiwell.ScreenControls
 
         protected bool UsesLiquidHandler()
         {
-            return MultiwellSettings.ExperimentDefinition.Pipetting == ExperimentDefinitionSettings.enPipetting.LiquidHandler;
+            return MultiwellSettings.ExperimentDefinition.Pipetting == ExperimentDefinitionSettings.enPipetting.Robot;
         }
 
         #endregion
@@ -2444,7 +2444,7 @@ namespace Branelor.Multiwell.ScreenControls
             {
                 ID = experimentStateHandler.GetExperimentStateID(state),
                 Label = state.ToString(),
-                RawDataType = enRawDataType.Int,
+                RawDataType = enRawDataType.Int32,
                 SourceChannels = new Dictionary<int, InfoChannel>()
             };
             experimentStateStream.Entities.Add(ev);
@@ -2528,7 +2528,7 @@ namespace Branelor.Multiwell.ScreenControls
             {
                 ID = doseStartEventID[dose],
                 Label = dose + " Start",
-                RawDataType = enRawDataType.Int,
+                RawDataType = enRawDataType.Int32,
                 SourceChannels = new Dictionary<int, InfoChannel>()
             };
             doseEventStream.Entities.Add(ev);
@@ -2540,7 +2540,7 @@ namespace Branelor.Multiwell.ScreenControls
             {
                 ID = doseStopEventID[dose],
                 Label = dose + " Stop",
-                RawDataType = enRawDataType.Int,
+                RawDataType = enRawDataType.Int32,
                 SourceChannels = new Dictionary<int, InfoChannel>()
             };
             doseEventStream.Entities.Add(ev);
@@ -2603,15 +2603,15 @@ namespace Branelor.Multiwell.ScreenControls
             cutoutRecorder.ClearStreams();
 
             int start = experimentStateHandler.GetExperimentStateID(EventStreamCreator.enExperimentStateChange
-                .StartRecordingPhase);
+                .RecordingStart);
             int end =
                 experimentStateHandler.GetExperimentStateID(
-                    EventStreamCreator.enExperimentStateChange.StopRecordingPhase);
+                    EventStreamCreator.enExperimentStateChange.RecordingStop);
             int experimentStart = experimentStateHandler.GetExperimentStateID(EventStreamCreator.enExperimentStateChange
-                .StartExperiment);
+                .ExperimentStart);
             int experimentEnd =
                 experimentStateHandler.GetExperimentStateID(
-                    EventStreamCreator.enExperimentStateChange.EndExperiment);
+                    EventStreamCreator.enExperimentStateChange.ExperimentStop);
 
             // Raw data streams are gated by the recording phase. Event and cutout streams are
             // gated by the whole experiment.
@@ -2716,7 +2716,7 @@ namespace Branelor.Multiwell.ScreenControls
             }
 
             if (MultiwellSettings.DataSourceSettings.SelectedDataSource !=
-                DataSourceSettings.enDataSource.ReplayCache &&
+                DataSourceSettings.enDataSource.Simulator &&
                 MultiwellSettings.DataSourceSettings.SelectedDataSource != fileDataSource)
             {
                 mainForm.ShowMessageBox("The selected data source of the settings file " +
@@ -2812,7 +2812,7 @@ namespace Branelor.Multiwell.ScreenControls
                 config.Plate = false;
                 config.Stimulator &= showStimulatorFlag;
                 config.Report &= MultiwellSettings.ExperimentDefinition.Reporting ==
-                                 ExperimentDefinitionSettings.enReporting.Enabled;
+                                 ExperimentDefinitionSettings.enReporting.Pdf;
 
                 // The file is checked again inside this call.
                 ReadSettingsFromFile(fileName, config, overwriteLabbookSerialNumbers);
@@ -2853,7 +2853,7 @@ namespace Branelor.Multiwell.ScreenControls
         {
             CompoundCollectionConfigurator configurator = new CompoundCollectionConfigurator(MultiwellSettings.ExperimentSettings);
             // Time series experiments keep only the control dose.
-            if (MultiwellSettings.ExperimentDefinition.Experiment == ExperimentDefinitionSettings.enExperiment.TimeSeries)
+            if (MultiwellSettings.ExperimentDefinition.Experiment == ExperimentDefinitionSettings.enExperiment.TimeEffectTesting)
             {
                 foreach (Compound compound in MultiwellSettings.ExperimentSettings.Compounds)
                 {
@@ -2868,7 +2868,7 @@ namespace Branelor.Multiwell.ScreenControls
             // are rebuilt. The flag is then set to match the protocol.
             if (MultiwellSettings.ExperimentSettings.CumulativeDilutionSeries &&
                 MultiwellSettings.ExperimentDefinition.DosingProtocol ==
-                ExperimentDefinitionSettings.enDosingProtocol.Discrete)
+                ExperimentDefinitionSettings.enDosingProtocol.NonCumulative)
             {
                 foreach (Compound compound in MultiwellSettings.ExperimentSettings.Compounds)
                 {
@@ -2878,7 +2878,7 @@ namespace Branelor.Multiwell.ScreenControls
             }
             else if (!MultiwellSettings.ExperimentSettings.CumulativeDilutionSeries &&
                      MultiwellSettings.ExperimentDefinition.DosingProtocol !=
-                     ExperimentDefinitionSettings.enDosingProtocol.Discrete)
+                     ExperimentDefinitionSettings.enDosingProtocol.NonCumulative)
             {
                 foreach (Compound compound in MultiwellSettings.ExperimentSettings.Compounds)
                 {
@@ -2889,10 +2889,10 @@ namespace Branelor.Multiwell.ScreenControls
 
             MultiwellSettings.ExperimentSettings.CumulativeDilutionSeries =
                 !(MultiwellSettings.ExperimentDefinition.DosingProtocol ==
-                  ExperimentDefinitionSettings.enDosingProtocol.Discrete);
+                  ExperimentDefinitionSettings.enDosingProtocol.NonCumulative);
 
             if (MultiwellSettings.ExperimentDefinition.DosingProtocol ==
-                ExperimentDefinitionSettings.enDosingProtocol.Plus1)
+                ExperimentDefinitionSettings.enDosingProtocol.None)
             {
                 MultiwellSettings.ExperimentSettings.CommonPhaseTiming.HasPipetPhase = false;
                 MultiwellSettings.ExperimentSettings.CommonPhaseTiming.HasWashInPhase = false;
@@ -2901,7 +2901,7 @@ namespace Branelor.Multiwell.ScreenControls
             
             MultiwellSettings.ApplicationSettings.ReportSheetSettings.Enabled = 
                 MultiwellSettings.ExperimentDefinition.Reporting ==
-                ExperimentDefinitionSettings.enReporting.Enabled;
+                ExperimentDefinitionSettings.enReporting.Pdf;
         }
         
         public void CheckIfSettingsModified()
@@ -2916,7 +2916,7 @@ namespace Branelor.Multiwell.ScreenControls
 
         public void LoadDefaultConfiguration(bool overwriteLabbookSerialNumbers = false)
         {
-            if (PlateInfo.PlateLayout != InfoPlate.enPlateLayout.Unknown)
+            if (PlateInfo.PlateLayout != InfoPlate.enPlateLayout.Undefined)
             {
                 if (DefaultConfigurationFileExists())
                 {
@@ -3000,7 +3000,7 @@ namespace Branelor.Multiwell.ScreenControls
         
         public void WriteDefaultConfiguration()
         {
-            if (PlateInfo.PlateLayout != InfoPlate.enPlateLayout.Unknown)
+            if (PlateInfo.PlateLayout != InfoPlate.enPlateLayout.Undefined)
             {
                 SaveSettingsToFile(GetDefaultConfigurationFileName(), 0);
             }
@@ -3034,7 +3034,7 @@ namespace Branelor.Multiwell.ScreenControls
                         MwrFileInfoIO.FileInfo fileInfo = new MwrFileInfoIO.FileInfo(
                             new ExperimentIdentifier(ApplicationControl.ExperimentGuid, internalCompoundID, plateRegion),
                             MultiwellSettings.ExperimentDefinition.Recording ==
-                            ExperimentDefinitionSettings.enRecording.Enabled,
+                            ExperimentDefinitionSettings.enRecording.MultiFile,
                             doses,
                             wellIDs);
                         MwrFileInfoIO.Write(w, fileInfo);
@@ -3129,7 +3129,7 @@ namespace Branelor.Multiwell.ScreenControls
 
                     InfoPlate plateInfo = new InfoPlate();
                     // With no plate present, the layout read from the last results file is used.
-                    if (PlateInfo.PlateLayout == InfoPlate.enPlateLayout.Unknown)
+                    if (PlateInfo.PlateLayout == InfoPlate.enPlateLayout.Undefined)
                     {
                         plateInfo.Initialize(resultsFilePlateLayoutSetting);
                     }
@@ -3168,12 +3168,12 @@ namespace Branelor.Multiwell.ScreenControls
                         // FileMode.Create truncates an existing file.
                         using (FileStream fs = fi.Open(FileMode.Create, FileAccess.ReadWrite))
                         {
-                            CardioNeuroBase.enExportFormat format = CardioNeuroBase.enExportFormat.CommaSeparatedValues;
+                            CardioNeuroBase.enExportFormat format = CardioNeuroBase.enExportFormat.CSV;
                             // Filter index 2 is the xlsx entry in the filter string. Every other
                             // index writes CSV.
                             if (savefile.FilterIndex == 2)
                             {
-                                format = CardioNeuroBase.enExportFormat.ExcelWorkbook;
+                                format = CardioNeuroBase.enExportFormat.XLSX;
                             }
 
                             ApplicationControl.ExportResults(fs, e.ExportConfig, format);
@@ -3203,11 +3203,11 @@ namespace Branelor.Multiwell.ScreenControls
 
         protected void OnVelvaViaPlateHandlerClampState(object sender, PlateHandler.ClampStateEventArgs e)
         {
-            if (e.ClampState == PlateHandler.enClampState.Ejected)
+            if (e.ClampState == PlateHandler.enClampState.Open)
             {
                 OnPlateEjected();
             }
-            else if (e.ClampState == PlateHandler.enClampState.Fixed)
+            else if (e.ClampState == PlateHandler.enClampState.Closed)
             {
                 OnPlateInserted();
             }
@@ -3382,33 +3382,33 @@ namespace Branelor.Multiwell.ScreenControls
             int eventID = 0;
             List<EventDefinition> definitions = new List<EventDefinition>();
 
-            if (obj.Settings.SelectedChannels.Contains(DigitalEventConfigurator.digitalInStreamNumber))
+            if (obj.Settings.SelectedChannels.Contains(DataSource.DigitalInChannelID))
             {
                 definitions.AddRange(
                     DigitalEventConfigurator.MakeDigitalInEventDefinitions(ref eventID,
-                        DigitalEventConfigurator.digitalInStreamNumber));
+                        DataSource.DigitalInChannelID));
             }
 
-            if (obj.Settings.SelectedChannels.Contains(DigitalEventConfigurator.digitalOutStreamNumber))
+            if (obj.Settings.SelectedChannels.Contains(DataSource.DigitalOutChannelID))
             {
                 definitions.AddRange(
                     DigitalEventConfigurator.MakeDigitalOutEventDefinitions(ref eventID,
-                        DigitalEventConfigurator.digitalOutStreamNumber));
+                        DataSource.DigitalOutChannelID));
             }
 
 
-            if (obj.Settings.SelectedChannels.Contains(DigitalEventConfigurator.stimulatorStreamNumber))
+            if (obj.Settings.SelectedChannels.Contains(DataSource.STGSidebandChannelID))
             {
                 definitions.AddRange(
                     DigitalEventConfigurator.MakeStgEventDefinitions(ref eventID,
-                        DigitalEventConfigurator.stimulatorStreamNumber));
+                        DataSource.STGSidebandChannelID));
                 // Read after the stimulator definitions have moved eventID forward, so this ID
                 // depends on how many definitions MakeStgEventDefinitions adds. It must be taken
                 // before the marker definitions move eventID again.
                 stimulationTriggerEventID = eventID - 5;
                 definitions.AddRange(
                     DigitalEventConfigurator.MakeStgMarkerEventDefinitions(ref eventID,
-                        DigitalEventConfigurator.stimulatorStreamNumber));
+                        DataSource.STGSidebandChannelID));
             }
 
             return definitions;
@@ -3453,7 +3453,7 @@ namespace Branelor.Multiwell.ScreenControls
                     dataSourceSettingsDlg?.Dispose();
                     stimulatorSettingsDlg?.Dispose();
                     ledStimulatorSettingsDlg?.Dispose();
-                    if (velvaVia is VelvaVia xpress)
+                    if (velvaVia is VelvaVia.VelvaVia xpress)
                     {
                         xpress.Dispose();
                     }

@@ -25,7 +25,7 @@ namespace Branelor.Multiwell.ScreenControls
         public override async Task<ResultTuple> PrepareForStart()
         {
             IMultiwellDataSource multiwellDataSource = dataSource as IMultiwellDataSource;
-            if (multiwellDataSource != null && multiwellDataSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.MEA2100)
+            if (multiwellDataSource != null && multiwellDataSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.MultiwellSysavik)
             {
                 if (!(multiwellDataSource.IsPowered && multiwellDataSource.IsLinked))
                 {

@@ -11,8 +11,6 @@ using Branelor.Tools;
 using GalmeNex;
 using System.Diagnostics;
 using Branelor.Multiwell.Settings;
-using Branelor.Tools.Language;
-using Branelor.Multiwell.Settings.Results;
 
 using Branelor.DataStream;
 using Branelor.Multiwell.Utilities;
@@ -21,6 +19,8 @@ using Branelor.Multiwell.Settings.Displays;
 
 using Branelor.CardioTools;
 using Branelor.Multiwell.Cardio;
+using HBDetector = Branelor.Multiwell.Cardio.HBDetector;
+using HBAverager = Branelor.Multiwell.Cardio.HBAverager;
 using Branelor.InstrumentBase;
 
 using Branelor.Multiwell.GUI;
@@ -171,7 +171,7 @@ namespace Branelor.Multiwell.ScreenControls
             RawDataDisplay.Display.EvtChannelSelectButtonClick += OnChannelSelectButtonClick;
 
             SegmentDisplay = new SegmentDisplay(1, "SegmentDisplay",
-                                                    true, MultiwellSettings.enApplication.Cardio, MeaTraceAndTChartAverages.enOverlayMode.AverageResult);
+                                                    true, MultiwellSettings.enApplication.Cardio, MeaTraceAndTChartAverages.enOverlayMode.SingleAndOverlay);
             SegmentDisplay.Settings.SetInputSegmentStream(hbAverager.Settings.OutputSegmentStream);
             SegmentDisplay.Settings.Plate = plateInfo;
             SegmentDisplay.SetInputTimeStampStream(qtDetector.Settings.OutputTimeStampStream);
@@ -183,7 +183,7 @@ namespace Branelor.Multiwell.ScreenControls
             SegmentDisplay.Settings.EvtWellIDChanged += OnAveragerDisplayMeaIDChanged;
             SegmentDisplay.Display.EvtChannelSelectButtonClick += OnChannelSelectButtonClick;
             SegmentDisplay.EvtRequestStoredSegments += OnRequestStoredSegments;
-            SegmentDisplay.Display.EvtCheckBoxOverlayChecked += OnOverlayButtonChecked;
+            ((MeaTraceAndTChartAverages)SegmentDisplay.Display).EvtCheckBoxOverlayChecked += OnOverlayButtonChecked;
 
             MapDisplay = new MapDisplay();
             MapDisplay.Settings.ShowUpdateAndWidthControls = false;
@@ -202,9 +202,9 @@ namespace Branelor.Multiwell.ScreenControls
             // The exponent scales the unit: -6 with "s" shows microseconds. Peak-to-peak uses the
             // signal exponent so it matches the raw sample scale.
             DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.FPDuration, "FP Duration", "s", -6, "Normalized FP Duration [%]", true);
-            DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.Slope, "Slope", "V/s", 0, "Normalized Slope [%]", true);
+            DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.HBSlope, "Slope", "V/s", 0, "Normalized Slope [%]", true);
             DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.RRInterval, "RR Interval", "s", -6, "Normalized RR Interval [%]", true);
-            DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.PeakToPeakAmplitude, "Peak-to-Peak", "V", DataSourceSettings.SignalExponent, "Normalized Peak-to-Peak [%]", true);
+            DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.PeakToPeak, "Peak-to-Peak", "V", DataSourceSettings.SignalExponent, "Normalized Peak-to-Peak [%]", true);
             // The final argument is false only for conduction velocity, as in the parameter
             // display.
             DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.ConductionVelocity, "Conduction Velocity", "cm/s", 0, "Normalized Velocity [%]", false);
@@ -212,7 +212,7 @@ namespace Branelor.Multiwell.ScreenControls
 
             ParameterDisplay = new ParameterDisplay();
             ParameterDisplay.AddParameter(ParameterDisplaySettings.enParameter.RRInterval, "RR Interval", "s", -6, true);
-            ParameterDisplay.AddParameter(ParameterDisplaySettings.enParameter.PeakToPeakAmplitude, "Peak-to-Peak", "V", DataSourceSettings.SignalExponent, true);
+            ParameterDisplay.AddParameter(ParameterDisplaySettings.enParameter.NaPeakToPeak, "Peak-to-Peak", "V", DataSourceSettings.SignalExponent, true);
             ParameterDisplay.AddParameter(ParameterDisplaySettings.enParameter.ConductionVelocity, "Conduction Velocity", "cm/s", 0, false);
             ParameterDisplay.EvtRequestValues += OnRequestSingleParameterResults;
 
@@ -344,7 +344,7 @@ namespace Branelor.Multiwell.ScreenControls
                 // plate region. UpdatePlateRegion restarts it at each region switch.
                 channelSelector.Start(0, GetCurrentRegionWellIDs(), hbDetector.Settings, false);
 
-                SegmentDisplay.Display.SetOverlayCheckBoxEnabled(false);
+                ((MeaTraceAndTChartAverages)SegmentDisplay.Display).SetOverlayCheckBoxEnabled(false);
                 // -1 means that no channel is selected.
                 if (currentChannelID != -1)
                 {
@@ -527,7 +527,7 @@ namespace Branelor.Multiwell.ScreenControls
 
             if (exploreRunning)
             {
-                SegmentDisplay.Display.SetOverlayCheckBoxEnabled(true);
+                ((MeaTraceAndTChartAverages)SegmentDisplay.Display).SetOverlayCheckBoxEnabled(true);
             }
 
             exploreRunning = false;
@@ -557,7 +557,7 @@ namespace Branelor.Multiwell.ScreenControls
             SegmentDisplay.Settings.EvtWellIDChanged -= OnAveragerDisplayMeaIDChanged;
             SegmentDisplay.Display.EvtChannelSelectButtonClick -= OnChannelSelectButtonClick;
             SegmentDisplay.EvtRequestStoredSegments -= OnRequestStoredSegments;
-            SegmentDisplay.Display.EvtCheckBoxOverlayChecked -= OnOverlayButtonChecked;
+            ((MeaTraceAndTChartAverages)SegmentDisplay.Display).EvtCheckBoxOverlayChecked -= OnOverlayButtonChecked;
 
             RawDataDisplay.Finish();
             SegmentDisplay.Finish();
@@ -754,7 +754,7 @@ namespace Branelor.Multiwell.ScreenControls
 
             // The experiment guid is taken from the first well of the first dose that was read.
             // This throws if the file has no doses or no wells.
-            ExperimentGuid = results.Compounds.Values.First().Doses.Values.First().Wells.Keys.First().Experiment;
+            ExperimentGuid = results.Compounds.Values.First().Doses.Values.First().Wells.Keys.First().ExperimentGuid;
         }
 
         public override void ExportResults(Stream stream, FileIO.ExportConfiguration config, CardioNeuroBase.enExportFormat format)
@@ -988,7 +988,7 @@ namespace Branelor.Multiwell.ScreenControls
             {
                 InfoStreamEvent infoStreamEventNaPeak = new InfoStreamEvent();
                 infoStreamEventNaPeak.StreamType = enStreamType.Event;
-                infoStreamEventNaPeak.DataSubType = enEventSubType.Spike;
+                infoStreamEventNaPeak.DataSubType = enEventSubType.Position;
                 infoStreamEventNaPeak.Label = "Na_Peaks";
                 // Each reset creates a fresh stream guid, so old marker registrations do not match
                 // the new events.
@@ -1369,10 +1369,10 @@ namespace Branelor.Multiwell.ScreenControls
             RawDataDisplay.Display.SetSignalExponent(signalExponent);
             SegmentDisplay.Display.SetSignalExponent(signalExponent);
             OverviewDisplay.SetSignalExponent(signalExponent);
-            DoseResponseDisplay.RemoveParameter(DoseResponsePlotSettings.enParameter.PeakToPeakAmplitude);
-            DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.PeakToPeakAmplitude, "Peak-to-Peak", "V", signalExponent, "Normalized Peak-to-Peak [%]", true);
-            ParameterDisplay.RemoveParameter(ParameterDisplaySettings.enParameter.PeakToPeakAmplitude);
-            ParameterDisplay.AddParameter(ParameterDisplaySettings.enParameter.PeakToPeakAmplitude, "Na Peak-to-peak", "V", signalExponent, true);
+            DoseResponseDisplay.RemoveParameter(DoseResponsePlotSettings.enParameter.PeakToPeak);
+            DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.PeakToPeak, "Peak-to-Peak", "V", signalExponent, "Normalized Peak-to-Peak [%]", true);
+            ParameterDisplay.RemoveParameter(ParameterDisplaySettings.enParameter.NaPeakToPeak);
+            ParameterDisplay.AddParameter(ParameterDisplaySettings.enParameter.NaPeakToPeak, "Na Peak-to-peak", "V", signalExponent, true);
 
             OverviewBitmapTool.Settings.YAxisMin = Branelor.Tools.Convert.Voltage("-100 µV", signalExponent);
             OverviewBitmapTool.Settings.YAxisSpan = Branelor.Tools.Convert.Voltage("200 µV", signalExponent);
@@ -1864,7 +1864,7 @@ namespace Branelor.Multiwell.ScreenControls
         /// </summary>
         private void OnRawDataDisplayEvtChannelClick(object sender, MeaTraceAndTChart.MeaTraceAndTChart.ChannelClickStateEventArgs obj)
         {
-            if (obj.State == MeaTraceAndTChart.MeaTraceAndTChart.ChannelClickStateEventArgs.enState.Selected)
+            if (obj.State == MeaTraceAndTChart.MeaTraceAndTChart.ChannelClickStateEventArgs.enState.Select)
             {
                 if (currentChannelID != obj.ChID)
                 {
@@ -1874,7 +1874,7 @@ namespace Branelor.Multiwell.ScreenControls
                     OverviewDisplay.Display.SelectChannel(obj.ChID);
                 }
             }
-            else if (obj.State == MeaTraceAndTChart.MeaTraceAndTChart.ChannelClickStateEventArgs.enState.Included)
+            else if (obj.State == MeaTraceAndTChart.MeaTraceAndTChart.ChannelClickStateEventArgs.enState.Include)
             {
                 if (false == DataSourceSettings.OutputStreamElectrodeData.Entities.Contains(obj.ChID) && !experimentRunning)
                 {
@@ -1892,7 +1892,7 @@ namespace Branelor.Multiwell.ScreenControls
                     SegmentDisplay.Display.IncludeChannel(obj.ChID, true);
                 }
             }
-            else if (obj.State == MeaTraceAndTChart.MeaTraceAndTChart.ChannelClickStateEventArgs.enState.Excluded)
+            else if (obj.State == MeaTraceAndTChart.MeaTraceAndTChart.ChannelClickStateEventArgs.enState.Exclude)
             {
                 if (DataSourceSettings.OutputStreamElectrodeData.Entities.Contains(obj.ChID) && !experimentRunning)
                 {
@@ -1975,7 +1975,7 @@ namespace Branelor.Multiwell.ScreenControls
 
         private void OnAveragerDisplayEvtChannelClick(object sender, MeaTraceAndTChart.MeaTraceAndTChart.ChannelClickStateEventArgs obj)
         {
-            if (obj.State == MeaTraceAndTChart.MeaTraceAndTChart.ChannelClickStateEventArgs.enState.Selected)
+            if (obj.State == MeaTraceAndTChart.MeaTraceAndTChart.ChannelClickStateEventArgs.enState.Select)
             {
                 if (currentChannelID != obj.ChID)
                 {
@@ -2006,7 +2006,7 @@ namespace Branelor.Multiwell.ScreenControls
                     }
                 }
             }
-            else if (obj.State == MeaTraceAndTChart.MeaTraceAndTChart.ChannelClickStateEventArgs.enState.Included)
+            else if (obj.State == MeaTraceAndTChart.MeaTraceAndTChart.ChannelClickStateEventArgs.enState.Include)
             {
                 if (false == DataSourceSettings.OutputStreamElectrodeData.Entities.Contains(obj.ChID) && !experimentRunning)
                 {
@@ -2017,7 +2017,7 @@ namespace Branelor.Multiwell.ScreenControls
                     RawDataDisplay.Display.IncludeChannel(obj.ChID, true);
                 }
             }
-            else if (obj.State == MeaTraceAndTChart.MeaTraceAndTChart.ChannelClickStateEventArgs.enState.Excluded)
+            else if (obj.State == MeaTraceAndTChart.MeaTraceAndTChart.ChannelClickStateEventArgs.enState.Exclude)
             {
                 if (DataSourceSettings.OutputStreamElectrodeData.Entities.Contains(obj.ChID) && !experimentRunning)
                 {
@@ -2555,7 +2555,7 @@ namespace Branelor.Multiwell.ScreenControls
             double amp = e.NaPeak.MaximumAmplitude - e.NaPeak.MinimumAmplitude;
             if (exploreRunning)
             {
-                ParameterDisplay.AddValue(ParameterDisplaySettings.enParameter.PeakToPeakAmplitude,
+                ParameterDisplay.AddValue(ParameterDisplaySettings.enParameter.NaPeakToPeak,
                                           e.ChannelID, "Explore", amp);
             }
             else
@@ -2564,7 +2564,7 @@ namespace Branelor.Multiwell.ScreenControls
 
                 if (info != null)
                 {
-                    ParameterDisplay.AddValue(ParameterDisplaySettings.enParameter.PeakToPeakAmplitude,
+                    ParameterDisplay.AddValue(ParameterDisplaySettings.enParameter.NaPeakToPeak,
                                               e.ChannelID, info.Dose, amp);
                 }
             }
@@ -2645,8 +2645,8 @@ namespace Branelor.Multiwell.ScreenControls
             switch (e.Parameter)
             {
                 case DoseResponsePlotSettings.enParameter.RRInterval:
-                case DoseResponsePlotSettings.enParameter.PeakToPeakAmplitude:
-                case DoseResponsePlotSettings.enParameter.Slope:
+                case DoseResponsePlotSettings.enParameter.PeakToPeak:
+                case DoseResponsePlotSettings.enParameter.HBSlope:
                 case DoseResponsePlotSettings.enParameter.FPDuration:
                 case DoseResponsePlotSettings.enParameter.ConductionVelocity:
                     {

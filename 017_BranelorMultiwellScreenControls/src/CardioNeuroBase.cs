@@ -171,7 +171,7 @@ namespace Branelor.Multiwell.ScreenControls
         /// </summary>
         protected void SignalNewAverage(Guid stream, enSegmentSubType subType, int chID, Average avg)
         {
-            if (subType == enSegmentSubType.Avg)
+            if (subType == enSegmentSubType.Average)
             {
                 EvtCutout?.Invoke(this, new AverageCutoutEventArgs(stream, subType, chID, avg));
             }
@@ -300,7 +300,7 @@ namespace Branelor.Multiwell.ScreenControls
                     {
                         // A well is kept only if its ID is a group in the electrode output stream,
                         // unless the plate uses wellwise stimulation, which keeps every well.
-                        if (DataSourceSettings.OutputStreamElectrodeData.Entities.GetGroupIDs().Contains(well.ID) || plateInfo.PlateLayout == InfoPlate.enPlateLayout.WellwiseStimulation)
+                        if (DataSourceSettings.OutputStreamElectrodeData.Entities.GetGroupIDs().Contains(well.ID) || plateInfo.PlateLayout == InfoPlate.enPlateLayout.Plate_96W_Optostim_Single)
                         {
                             if (results.Compounds[compound].SelectedChannels.ContainsKey(well))
                             {
@@ -333,7 +333,7 @@ namespace Branelor.Multiwell.ScreenControls
 
         public abstract void ExportResults(System.IO.Stream stream, ExportConfiguration config, enExportFormat format);
 
-        public abstract void ResetResultsStructure(bool reuseSelectedChannels);
+        public abstract void ResetResultsStructure(bool reuseSelectedChannels = false);
 
         public abstract void ResetInstrumentsForRecordingPhaseStart(long timestamp);
 

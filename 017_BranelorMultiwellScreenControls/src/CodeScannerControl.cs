@@ -229,7 +229,7 @@ namespace Branelor.Multiwell.ScreenControls
                 // Every received code is classified first; the data type decides both the
                 // headstage update and which payload object is built.
                 var (dataType, dataForEventArg) = VerifyData(value);
-                if (dataType == enScannerDataType.HeadStageSerialNumber)
+                if (dataType == enScannerDataType.HeadStageId)
                 {
                     // Subscribers are asked to refresh HeadstageSerialNumbers before the Contains
                     // check, so a serial that was just added can still be recognised.
@@ -245,14 +245,14 @@ namespace Branelor.Multiwell.ScreenControls
                 IScannerDataObject scannerDataObject;
                 switch (dataType)
                 {
-                    case enScannerDataType.QueryString:
-                    case enScannerDataType.NotCodedData:
+                    case enScannerDataType.Undefined:
+                    case enScannerDataType.Invalid:
                         scannerDataObject = new ScannerDataUnidentified() { PayloadPlaceholder = dataForEventArg };
                         break;
-                    case enScannerDataType.HeadStageSerialNumber:
+                    case enScannerDataType.HeadStageId:
                         scannerDataObject = new ScannerDataHeadstage() { HeadstageSerialNumber = dataForEventArg };
                         break;
-                    case enScannerDataType.PlateBarcode:
+                    case enScannerDataType.PlateId:
                         // A plate barcode is split at '-': the first part is the plate type ID and
                         // the second is the plate serial number, so "P96-0042" gives "P96" and
                         // "0042".

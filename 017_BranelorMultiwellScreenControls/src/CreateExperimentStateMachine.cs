@@ -1,4 +1,3 @@
-using Branelor.Multiwell.ScreenControls.Automaton;
 using Branelor.Multiwell.Settings;
 using Branelor.Tools;
 using VelvaVia;
@@ -48,7 +47,7 @@ namespace Branelor.Multiwell.ScreenControls
         /// </summary>
         private bool IsSysavikPoweredDown()
         {
-            if (velvaVia.DataSource != null && velvaVia.DataSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.MEA2100)
+            if (velvaVia.DataSource != null && velvaVia.DataSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.MultiwellSysavik)
                 return !(velvaVia.DataSource as IMultiwellDataSource)?.IsLinked ?? false;
 
             return false;
@@ -59,7 +58,7 @@ namespace Branelor.Multiwell.ScreenControls
         /// </summary>
         private bool IsSysavikWithAutoBoot()
         {
-            return velvaVia.DataSource != null && velvaVia.DataSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.MEA2100 &&
+            return velvaVia.DataSource != null && velvaVia.DataSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.MultiwellSysavik &&
                    velvaVia.DataSource.Settings.AutomaticHeadstageBoot;
         }
 
@@ -75,7 +74,7 @@ namespace Branelor.Multiwell.ScreenControls
 
         private bool UsesLiquidHandler()
         {
-            return settings.ExperimentDefinition.Pipetting == ExperimentDefinitionSettings.enPipetting.LiquidHandler;
+            return settings.ExperimentDefinition.Pipetting == ExperimentDefinitionSettings.enPipetting.Robot;
         }
     }
 }

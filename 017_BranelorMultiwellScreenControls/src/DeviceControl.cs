@@ -4,7 +4,7 @@ using Branelor.Multiwell.GUI.Utils;
 using Branelor.Multiwell.GUI.ViewModels;
 using Branelor.Multiwell.Pipet;
 using Branelor.Multiwell.Pipet.Commands;
-using Branelor.Multiwell.Pipet.Commands.RobotStateCheck;
+using static Branelor.Multiwell.Pipet.Commands.RobotStateCheck;
 using Branelor.Multiwell.Pipet.Discovery;
 using Branelor.Multiwell.Remote.Opentrons;
 using Branelor.Multiwell.ScreenControls.Pipetting;
@@ -13,7 +13,7 @@ using Branelor.Multiwell.Settings.Pipetting;
 using Branelor.Multiwell.Utilities;
 using Branelor.Tools;
 using VelvaVia;
-using VelvaVia.PlateHandler;
+using static VelvaVia.PlateHandler;
 using GalmeNex;
 using System;
 using System.Collections.Generic;
@@ -138,13 +138,8 @@ namespace Branelor.Multiwell.ScreenControls
 
 
 
-		private void OnVelvaViaDeviceArrivalRemoval(object sender, VelvaVia.ArrivalRemovalEventArgs e)
+		private void OnVelvaViaDeviceArrivalRemoval(object sender, VelvaVia.VelvaVia.ArrivalRemovalEventArgs e)
 		{
-			//Only send event for plates arrival or leve, because the headstage is not recognized for some reason.
-			if (e.ArrivalRemovalState == VelvaVia.enDeviceArrivalRemoval.CpuReady ||
-				e.ArrivalRemovalState == VelvaVia.enDeviceArrivalRemoval.ScuBoot)
-				return;
-
 			// The state is built on the event's thread, then raised on the thread pool.
 			// Subscribers may therefore be called off the UI thread.
 			var state = GenerateState();
@@ -301,19 +296,19 @@ namespace Branelor.Multiwell.ScreenControls
 		private void UpdateExperimentState(DeviceStates state)
 		{
 			state.LedStimulators.IsNeeded =
-				Experiment.Stimulation == ExperimentDefinitionSettings.enStimulation.OptogeneticAndElectrical ||
-					Experiment.Stimulation == ExperimentDefinitionSettings.enStimulation.Optogenetic;
+				Experiment.Stimulation == ExperimentDefinitionSettings.enStimulation.Both ||
+					Experiment.Stimulation == ExperimentDefinitionSettings.enStimulation.LED;
 
-			// MEA headstages are needed for every experiment type except Neuro and Cardio.
-			state.MultiwellMeaHeadstages.IsNeeded = Experiment.Experiment != ExperimentDefinitionSettings.enExperiment.Neuro
-				&& Experiment.Experiment != ExperimentDefinitionSettings.enExperiment.Cardio;
+			// MEA headstages are needed for every experiment type except LedOnly and PipetOnly.
+			state.MultiwellMeaHeadstages.IsNeeded = Experiment.Experiment != ExperimentDefinitionSettings.enExperiment.LedOnly
+				&& Experiment.Experiment != ExperimentDefinitionSettings.enExperiment.PipetOnly;
 			// Sysavik headstages share the MEA need, so either class can satisfy it.
 			state.MultiwellSysavikHeadstages.IsNeeded = state.MultiwellMeaHeadstages.IsNeeded;
 
-			// A liquid handler is needed for continuous pipetting and always for Cardio, whatever
+			// A liquid handler is needed for robot pipetting and always for PipetOnly, whatever
 			// the pipetting setting.
-			state.LiquidHandlers.IsNeeded = Experiment.Pipetting == ExperimentDefinitionSettings.enPipetting.ContinousPipetting ||
-				Experiment.Experiment == ExperimentDefinitionSettings.enExperiment.Cardio;
+			state.LiquidHandlers.IsNeeded = Experiment.Pipetting == ExperimentDefinitionSettings.enPipetting.Robot ||
+				Experiment.Experiment == ExperimentDefinitionSettings.enExperiment.PipetOnly;
 		}
 
 		/// <summary>
@@ -392,7 +387,7 @@ namespace Branelor.Multiwell.ScreenControls
 				pipet.AutomationSettings.MeaPlateWellCount = plate.WellCount;
 				// Experiment must be set before the wizard is created.
 				pipet.AutomationSettings.CumulativeDilutionSeries = Experiment.DosingProtocol ==
-					ExperimentDefinitionSettings.enDosingProtocol.DilutionSeries;
+					ExperimentDefinitionSettings.enDosingProtocol.Cumulative;
 
 				pipet.AutomationSettings.CompoundsInDatabase.AddRange(CompoundFileIO.ReadCompounds());
 
@@ -415,19 +410,19 @@ namespace Branelor.Multiwell.ScreenControls
 
 				pipetWizardViewModel.EvtSavePlates += OnSavePlates;
 
-				// Apply is disabled for Cardio experiments.
+				// Apply is disabled for PipetOnly experiments.
 				pipetWizardViewModel.AllowApply =
-					(experimentType != ExperimentDefinitionSettings.enExperiment.Cardio); //workaround to not allow (at first) the apply for cardio without headstage and plate
+					(experimentType != ExperimentDefinitionSettings.enExperiment.PipetOnly); //workaround to not allow (at first) the apply for cardio without headstage and plate
 
 				// The wizard starts with the current clamp state. After that, OnPlateClampState
 				// keeps it updated. This requires velvaVia to be set.
-				if (velvaVia.PlateHandler.GetClampState() == enClampState.Clamping)
+				if (velvaVia.PlateHandler.GetClampState() == enClampState.Closed)
 				{
 					pipetWizardViewModel?.SetMeaPlateState(true, velvaVia.PlateHandler.Plate.PlateLayout);
 				}
 				else
 				{
-					pipetWizardViewModel?.SetMeaPlateState(false, InfoPlate.enPlateLayout.Unspecified);
+					pipetWizardViewModel?.SetMeaPlateState(false, InfoPlate.enPlateLayout.Undefined);
 				}
 
 				pipet.EvtUpdateMeaWellAllocation += OnPipetControlUpdateMeaWellAllocation;
@@ -465,7 +460,7 @@ namespace Branelor.Multiwell.ScreenControls
 			{
 				// One command toggles the plate: a clamped plate is ejected, any other clamp state
 				// inserts a plate.
-				if (velvaVia.PlateHandler.GetClampState() == enClampState.Clamping)
+				if (velvaVia.PlateHandler.GetClampState() == enClampState.Closed)
 				{
 					velvaVia.PlateHandler.EjectPlate();
 				}
@@ -588,17 +583,17 @@ namespace Branelor.Multiwell.ScreenControls
 
 		private InfoPlate GetMeaPlate(ExperimentDefinitionSettings.enExperiment experiment, InfoHeadstage headStage)
 		{
-			InfoPlate plate = new InfoPlate(InfoPlate.enPlateLayout.Unspecified);
+			InfoPlate plate = new InfoPlate(InfoPlate.enPlateLayout.Undefined);
 
 			// check if a headstage is connected and initialized
-			if (experiment != ExperimentDefinitionSettings.enExperiment.Cardio && !string.IsNullOrEmpty(headStage.Serial))
+			if (experiment != ExperimentDefinitionSettings.enExperiment.PipetOnly && !string.IsNullOrEmpty(headStage.Serial))
 			{
 				// The device reconnects and reinitializes only when the requested headstage is not
 				// the one already in use.
 				var isSameHeadstage = velvaVia.DataSource.Settings?.SerialNumber == headStage.Serial;
 				if (!isSameHeadstage)
 				{
-					velvaVia.Connect(headStage);
+					velvaVia.Connect(headStage, false);
 					velvaVia.Initialize();
 				}
 
@@ -624,7 +619,7 @@ namespace Branelor.Multiwell.ScreenControls
 			if (velvaVia != null && velvaVia.IsConnected)
 				return velvaVia.PlateHandler.Plate;
 			else
-				return new InfoPlate(InfoPlate.enPlateLayout.Unspecified);
+				return new InfoPlate(InfoPlate.enPlateLayout.Undefined);
 		}
 
 		private ResultTuple CreateScripts(InfoPlate.enPlateLayout layout, bool createPrepareScript)
@@ -643,13 +638,13 @@ namespace Branelor.Multiwell.ScreenControls
 
 		private void OnPlateClampState(object sender, PlateHandler.ClampStateEventArgs e)
 		{
-			if (e.ClampState == enClampState.Clamping)
+			if (e.ClampState == enClampState.Closed)
 			{
 				pipetWizardViewModel?.SetMeaPlateState(true, velvaVia.PlateHandler.Plate.PlateLayout);
 			}
 			else
 			{
-				pipetWizardViewModel?.SetMeaPlateState(false, InfoPlate.enPlateLayout.Unspecified);
+				pipetWizardViewModel?.SetMeaPlateState(false, InfoPlate.enPlateLayout.Undefined);
 			}
 		}
 
@@ -684,7 +679,7 @@ namespace Branelor.Multiwell.ScreenControls
 
 				// Only the concrete VelvaVia is disconnected and disposed here. Other
 				// implementations just lose their event handlers.
-				if (velvaVia is VelvaVia xpress)
+				if (velvaVia is VelvaVia.VelvaVia xpress)
 				{
 					xpress.Disconnect(false);
 					xpress.DisconnectLedStimulator();

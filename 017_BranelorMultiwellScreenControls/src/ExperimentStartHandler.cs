@@ -63,7 +63,7 @@ namespace Branelor.Multiwell.ScreenControls
 
             // With a digital trigger the experiment waits for it; without one it counts as running
             // at once.
-            var finalExperimentState = (this.hasDigitalTrigger == true) ? enTaskState.WaitForTrigger : enTaskState.Running;
+            var finalExperimentState = (this.hasDigitalTrigger == true) ? enTaskState.WaitingForTrigger : enTaskState.Running;
             this.stateHandler.SetState(enTask.Experiment, finalExperimentState);
 
             // The state is set before acquisition starts, so listeners already see the new state

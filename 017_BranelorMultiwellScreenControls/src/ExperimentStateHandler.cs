@@ -208,7 +208,7 @@ namespace Branelor.Multiwell.ScreenControls
             var phaseSettings = settings.GetPhaseTimingForDoseIndex(doseIndex);
 
             if ((CurrentExperimentPhase == enExperimentPhase.Control || CurrentExperimentPhase == enExperimentPhase.Test) && 
-                phaseSettings.AnalysisInTestPhase == ExperimentSettings.enAnalysisInTestPhase.RecordingOn)
+                phaseSettings.AnalysisInTestPhase == ExperimentSettings.enAnalysisInTestPhase.Segment)
             {
                 // Analysis runs while elapsed time is in [start, start + duration). From the end
                 // of that window on, it is stopped. The running flag keeps each event from
@@ -231,7 +231,7 @@ namespace Branelor.Multiwell.ScreenControls
             if (!analysisInTestPhaseIsRunning)
             {
                 analysisInTestPhaseIsRunning = true;
-                SignalStateChangeStart(EventStreamCreator.enExperimentStateChange.DetailedAnalysisStart, timeStamp, true, false);
+                SignalStateChangeStart(EventStreamCreator.enExperimentStateChange.RecordingAnalysisStart, timeStamp, true, false);
             }
         }
 
@@ -240,7 +240,7 @@ namespace Branelor.Multiwell.ScreenControls
             if (analysisInTestPhaseIsRunning)
             {
                 analysisInTestPhaseIsRunning = false;
-                SignalStateChangeStop(EventStreamCreator.enExperimentStateChange.DetailedAnalysisStop, timeStamp, true, false);
+                SignalStateChangeStop(EventStreamCreator.enExperimentStateChange.RecordingAnalysisStop, timeStamp, true, false);
             }
         }
 
@@ -375,7 +375,7 @@ namespace Branelor.Multiwell.ScreenControls
         private void AddTestPhase(ExperimentStateMachineConfig config, int doseIndex)
         {
             var phaseSettings = settings.GetPhaseTimingForDoseIndex(doseIndex);
-            if(phaseSettings.PipetPhase == ExperimentSettings.enPipetPhase.CommonPipet)
+            if(phaseSettings.PipetPhase == ExperimentSettings.enPipetPhase.Common)
                 AddTestPhaseCommonPipet(config, doseIndex);
             else
                 AddTestPhaseRegionPipet(config, doseIndex);
@@ -531,7 +531,7 @@ namespace Branelor.Multiwell.ScreenControls
             if (proceedToNextExperimentPhasePending && IncubatorPlateInserted)
             {
                 proceedToNextExperimentPhasePending = false;
-                if (digitalOutSettings.DigitalOutInfos[Xpress.Settings.enDigitalOutSource.ActiveStimulationTrigger].Enabled)
+                if (digitalOutSettings.DigitalOutInfos[enDigitalOutSource.StimulationPulse].Enabled)
                     StartDigOut();
                 else
                     ProceedToNextExperimentPhase();
@@ -563,9 +563,9 @@ namespace Branelor.Multiwell.ScreenControls
             {
                 // With common phase timing set to SignalOnly for the test phase, a pause counts up
                 // instead of using its own pause timer setting.
-                if (settings.HasCommonPhaseTiming && (settings.CommonPhaseTiming.TestPhaseTimer == ExperimentSettings.enPhaseTimer.SignalOnly))
+                if (settings.HasCommonPhaseTiming && (settings.CommonPhaseTiming.TestPhaseTimer == ExperimentSettings.enPhaseTimer.DigitalIn))
                 {
-                    UpdatePhaseTiming(from, tmpCurrentPhaseStartTimeStamp, tmpCurrentPhaseStopTimeStamp, ExperimentSettings.enPhaseTimer.CountUp);
+                    UpdatePhaseTiming(from, tmpCurrentPhaseStartTimeStamp, tmpCurrentPhaseStopTimeStamp, ExperimentSettings.enPhaseTimer.Manual);
                 }
                 else
                 {
@@ -580,7 +580,7 @@ namespace Branelor.Multiwell.ScreenControls
 
         private void UpdatePhaseTiming(long from, long phaseStart, long phaseStop, ExperimentSettings.enPhaseTimer phaseMode)
         {
-            if (digitalOutSettings.DigitalOutInfos[Xpress.Settings.enDigitalOutSource.ActiveStimulationTrigger].Enabled)
+            if (digitalOutSettings.DigitalOutInfos[enDigitalOutSource.StimulationPulse].Enabled)
             {
                 // Timestamps and elapsed times are in microseconds, so dividing by 1,000,000 gives
                 // seconds, and Ceiling rounds a partial second up. For example, a 30,000,000 µs
@@ -603,7 +603,7 @@ namespace Branelor.Multiwell.ScreenControls
                         StartDigOut();
                 }
             }
-            else if (phaseMode == ExperimentSettings.enPhaseTimer.CountDown)
+            else if (phaseMode == ExperimentSettings.enPhaseTimer.Timer)
             {
                 var remainingSeconds = (int)Math.Ceiling((phaseStop - phaseStart - currentPhaseElapsedTime) / 1000000d);
                 if (remainingSeconds != currentPhaseRemainingSeconds)
@@ -693,28 +693,28 @@ namespace Branelor.Multiwell.ScreenControls
             switch (phase)
             {
                 case enExperimentPhase.Control:
-                    SignalStateChangeStart(EventStreamCreator.enExperimentStateChange.ControlPhaseStarted, timeStamp, true, false);
-                    SignalStateChangeStart(EventStreamCreator.enExperimentStateChange.ManualCardioCueStart, timeStamp, true, false);
+                    SignalStateChangeStart(EventStreamCreator.enExperimentStateChange.ControlStart, timeStamp, true, false);
+                    SignalStateChangeStart(EventStreamCreator.enExperimentStateChange.RecordingStart, timeStamp, true, false);
                     // With recording-based analysis off, or a window starting at 0, detailed
                     // analysis begins with the phase itself. Otherwise CheckAnalysisStartStop
                     // starts it once the window is reached.
-                    if(phaseSettings.AnalysisInTestPhase == ExperimentSettings.enAnalysisInTestPhase.RecordingOff || phaseSettings.TestPhaseAnalysisStart == 0)
+                    if(phaseSettings.AnalysisInTestPhase == ExperimentSettings.enAnalysisInTestPhase.Full || phaseSettings.TestPhaseAnalysisStart == 0)
                         SignalRecordingAnalysisStart(timeStamp);
                     break;
                 case enExperimentPhase.Pipet:
                     // Pipet and wash-in events go to all plate regions only when pipetting is
                     // common to the whole plate.
-                    bool writePipetToAllRegions = (phaseSettings.PipetPhase == ExperimentSettings.enPipetPhase.CommonPipet);
-                    SignalStateChangeStart(EventStreamCreator.enExperimentStateChange.PipetStarted, timeStamp, true, writePipetToAllRegions);
+                    bool writePipetToAllRegions = (phaseSettings.PipetPhase == ExperimentSettings.enPipetPhase.Common);
+                    SignalStateChangeStart(EventStreamCreator.enExperimentStateChange.PipetStart, timeStamp, true, writePipetToAllRegions);
                     break;
                 case enExperimentPhase.WashInTime:
-                    bool writeWashToAllRegions = (phaseSettings.PipetPhase == ExperimentSettings.enPipetPhase.CommonPipet);
-                    SignalStateChangeStart(EventStreamCreator.enExperimentStateChange.WashInTimeStarted, timeStamp, true, writeWashToAllRegions);
+                    bool writeWashToAllRegions = (phaseSettings.PipetPhase == ExperimentSettings.enPipetPhase.Common);
+                    SignalStateChangeStart(EventStreamCreator.enExperimentStateChange.WashInStart, timeStamp, true, writeWashToAllRegions);
                     break;
                 case enExperimentPhase.Test:
-                    SignalStateChangeStart(EventStreamCreator.enExperimentStateChange.DoseAdded, timeStamp, true, false);
-                    SignalStateChangeStart(EventStreamCreator.enExperimentStateChange.ManualCardioCueStart, timeStamp, true, false);
-                    if(phaseSettings.AnalysisInTestPhase == ExperimentSettings.enAnalysisInTestPhase.RecordingOff || phaseSettings.TestPhaseAnalysisStart == 0)
+                    SignalStateChangeStart(EventStreamCreator.enExperimentStateChange.TestStart, timeStamp, true, false);
+                    SignalStateChangeStart(EventStreamCreator.enExperimentStateChange.RecordingStart, timeStamp, true, false);
+                    if(phaseSettings.AnalysisInTestPhase == ExperimentSettings.enAnalysisInTestPhase.Full || phaseSettings.TestPhaseAnalysisStart == 0)
                             SignalRecordingAnalysisStart(timeStamp);
                     break;
                 case enExperimentPhase.AnalyzePostDose:
@@ -735,7 +735,7 @@ namespace Branelor.Multiwell.ScreenControls
                     SignalStateChangeStart(EventStreamCreator.enExperimentStateChange.PauseStart, timeStamp, true, true);
                     break;
                 case enExperimentPhase.WaitForLiquidHandler:
-                    SignalStateChangeStart(EventStreamCreator.enExperimentStateChange.WaitForLiquidHandlerStart, timeStamp, true, true);
+                    SignalStateChangeStart(EventStreamCreator.enExperimentStateChange.LiquidHandlerStart, timeStamp, true, true);
                     break;
                 case enExperimentPhase.HeadstageBoot:
                     SignalStateChangeStart(EventStreamCreator.enExperimentStateChange.HeadstageBootStart, timeStamp, true, true);
@@ -761,26 +761,26 @@ namespace Branelor.Multiwell.ScreenControls
                     // The analysis stop is raised on phase end when analysis is not
                     // recording-based, or when the window reaches at least the elapsed time. The
                     // running flag still suppresses a stop without a preceding start.
-                    if(phaseSettings.AnalysisInTestPhase == ExperimentSettings.enAnalysisInTestPhase.RecordingOff || 
+                    if(phaseSettings.AnalysisInTestPhase == ExperimentSettings.enAnalysisInTestPhase.Full || 
                         phaseSettings.TestPhaseAnalysisStart + phaseSettings.TestPhaseAnalysisDuration >= currentPhaseElapsedTime)
                         SignalRecordingAnalysisStop(timeStamp);
-                    SignalStateChangeStop(EventStreamCreator.enExperimentStateChange.ManualCardioCueStop, timeStamp, true, false);
-                    SignalStateChangeStop(EventStreamCreator.enExperimentStateChange.ControlPhaseStopped, timeStamp, true, false);
+                    SignalStateChangeStop(EventStreamCreator.enExperimentStateChange.RecordingStop, timeStamp, true, false);
+                    SignalStateChangeStop(EventStreamCreator.enExperimentStateChange.ControlStop, timeStamp, true, false);
                     break;
                 case enExperimentPhase.Pipet:
-                    bool writePipetToAllRegions = (phaseSettings.PipetPhase == ExperimentSettings.enPipetPhase.CommonPipet);
-                    SignalStateChangeStop(EventStreamCreator.enExperimentStateChange.PipetStopped, timeStamp, true, writePipetToAllRegions);
+                    bool writePipetToAllRegions = (phaseSettings.PipetPhase == ExperimentSettings.enPipetPhase.Common);
+                    SignalStateChangeStop(EventStreamCreator.enExperimentStateChange.PipetStop, timeStamp, true, writePipetToAllRegions);
                     break;
                 case enExperimentPhase.WashInTime:
-                    bool writeWashToAllRegions = (phaseSettings.PipetPhase == ExperimentSettings.enPipetPhase.CommonPipet);
-                    SignalStateChangeStop(EventStreamCreator.enExperimentStateChange.WashInTimeStopped, timeStamp, true, writeWashToAllRegions);
+                    bool writeWashToAllRegions = (phaseSettings.PipetPhase == ExperimentSettings.enPipetPhase.Common);
+                    SignalStateChangeStop(EventStreamCreator.enExperimentStateChange.WashInStop, timeStamp, true, writeWashToAllRegions);
                     break;
                 case enExperimentPhase.Test:
-                    if (phaseSettings.AnalysisInTestPhase == ExperimentSettings.enAnalysisInTestPhase.RecordingOff || 
+                    if (phaseSettings.AnalysisInTestPhase == ExperimentSettings.enAnalysisInTestPhase.Full || 
                         phaseSettings.TestPhaseAnalysisStart + phaseSettings.TestPhaseAnalysisDuration >= currentPhaseElapsedTime)
                         SignalRecordingAnalysisStop(timeStamp);
-                    SignalStateChangeStop(EventStreamCreator.enExperimentStateChange.ManualCardioCueStop, timeStamp, true, false);
-                    SignalStateChangeStop(EventStreamCreator.enExperimentStateChange.DoseAddedEnded, timeStamp, true, false);
+                    SignalStateChangeStop(EventStreamCreator.enExperimentStateChange.RecordingStop, timeStamp, true, false);
+                    SignalStateChangeStop(EventStreamCreator.enExperimentStateChange.TestStop, timeStamp, true, false);
                     break;
                 case enExperimentPhase.AnalyzePostDose:
                     SignalStateChangeStop(EventStreamCreator.enExperimentStateChange.PostDoseAnalysisStop, timeStamp, true, false);
@@ -795,7 +795,7 @@ namespace Branelor.Multiwell.ScreenControls
                     SignalStateChangeStop(EventStreamCreator.enExperimentStateChange.PauseStop, timeStamp, true, true);
                     break;
                 case enExperimentPhase.WaitForLiquidHandler:
-                    SignalStateChangeStop(EventStreamCreator.enExperimentStateChange.WaitForLiquidHandlerStop, timeStamp, true, true);
+                    SignalStateChangeStop(EventStreamCreator.enExperimentStateChange.LiquidHandlerStop, timeStamp, true, true);
                     break;
                 case enExperimentPhase.HeadstageBoot:
                     SignalStateChangeStop(EventStreamCreator.enExperimentStateChange.HeadstageBootStop, timeStamp, true, true);

@@ -8,9 +8,9 @@ namespace Branelor.Multiwell.ScreenControls
     internal class InitializeDigitalEventDetector : ExperimentPrepareAction
     {
         private readonly DataSourceSettings settings;
-        private readonly DigitalEventTool digitalEventTool;
+        private readonly DigitalEventTool.DigitalEventTool digitalEventTool;
 
-        public InitializeDigitalEventDetector(DataSourceSettings settings, DigitalEventTool digitalEventTool)
+        public InitializeDigitalEventDetector(DataSourceSettings settings, DigitalEventTool.DigitalEventTool digitalEventTool)
         {
             this.settings = settings;
             this.digitalEventTool = digitalEventTool;

@@ -1,4 +1,3 @@
-using Branelor.Multiwell.ScreenControls.Automaton;
 using Branelor.Tools;
 using VelvaVia;
 using GalmeNex;
@@ -22,7 +21,7 @@ namespace Branelor.Multiwell.ScreenControls
         {
             // Passes when nothing is connected or LED stimulation is idle; the well counts are
             // compared only if the stimulator will really be used.
-            if (!velvaVia.IsConnected || !velvaVia.LedStimulator.IsConnected || stateHandler.GetState(enTask.StimulateLed) == ExperimentSequence.enSequenceTaskState.Idle)
+            if (!velvaVia.IsConnected || !velvaVia.LedStimulator.IsConnected || stateHandler.GetState(enTask.StimulateLed) == enTaskState.Idle)
                 return ResultTuple.CreateOkTuple();
 
             if (plate.WellCount != velvaVia.LedStimulator.StimulatorInfo.NumWells)

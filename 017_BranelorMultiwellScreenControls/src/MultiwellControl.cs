@@ -28,9 +28,9 @@ using Branelor.Multiwell.Simulator;
 using Branelor.Multiwell.Utilities;
 using Branelor.Tools;
 using VelvaVia;
-using VelvaVia.PlateHandler;
+using static VelvaVia.PlateHandler;
 using GalmeNex;
-using VelvaVia.TemperatureControl;
+using static VelvaVia.TemperatureControl;
 using AutoDetectionResult = System.ValueTuple<Branelor.Tools.ResultTuple, System.Collections.Generic.Dictionary<int, int>>;
 using LeadDriverAssignment = System.Collections.Generic.Dictionary<int, int>;
 using ImportResult = Branelor.Multiwell.FileIO.StimulationAsciiFileReader.ImportResult;
@@ -102,7 +102,7 @@ namespace Branelor.Multiwell.ScreenControls {
             TemperatureDisplay.EvtEnableChanged += OnTemperatureControllerEnabledChanged;
             velvaVia.TemperatureControl.EvtState += OnTemperatureControllerStateChanged;
             InitializeTemperatureController();
-            if (velvaVia.IsConnected && velvaVia.TemperatureControl.ConnectionState == enConnectionState.CONNECTED)
+            if (velvaVia.IsConnected && velvaVia.TemperatureControl.ConnectionState == enConnectionState.Connected)
                 TemperatureDisplay.IsConnected = true;
             MultiwellSettings.TemperatureControlDisplaySettings = TemperatureDisplay.Settings;
 
@@ -116,61 +116,61 @@ namespace Branelor.Multiwell.ScreenControls {
 
             experimentStateHandler.EvtCountDownUpdate += OnCountDownUpdate;
 
-            // Test and Pause both start stimulation, and Control and Next stop it. The end of
+            // Test and Control both start stimulation, and their stops stop it. The end of
             // every liquid phase also checks the stimulator stop.
             experimentStateHandler.SetExperimentStateChange(
-                EventStreamCreator.enExperimentStateChange.Test,
+                EventStreamCreator.enExperimentStateChange.TestStart,
                 StartTestPhase);
             experimentStateHandler.SetExperimentStateChange(
-                EventStreamCreator.enExperimentStateChange.Control,
+                EventStreamCreator.enExperimentStateChange.ControlStop,
                 StopTestPhase);
             experimentStateHandler.SetExperimentStateChange(
-                EventStreamCreator.enExperimentStateChange.Pause,
+                EventStreamCreator.enExperimentStateChange.ControlStart,
                 StartTestPhase);
             experimentStateHandler.SetExperimentStateChange(
-                EventStreamCreator.enExperimentStateChange.Next,
+                EventStreamCreator.enExperimentStateChange.TestStop,
                 StopTestPhase);
             experimentStateHandler.SetExperimentStateChange(
-                EventStreamCreator.enExperimentStateChange.PipetTime,
+                EventStreamCreator.enExperimentStateChange.PipetStart,
                 StartPipetPhase);
             experimentStateHandler.SetExperimentStateChange(
-                EventStreamCreator.enExperimentStateChange.PipetFinished,
+                EventStreamCreator.enExperimentStateChange.PipetStop,
                 CheckStimulatorStop);
             experimentStateHandler.SetExperimentStateChange(
-                EventStreamCreator.enExperimentStateChange.WashInTime,
+                EventStreamCreator.enExperimentStateChange.WashInStart,
                 StartWashInPhase);
             experimentStateHandler.SetExperimentStateChange(
-                EventStreamCreator.enExperimentStateChange.WashInFinished,
+                EventStreamCreator.enExperimentStateChange.WashInStop,
                 CheckStimulatorStop);
             experimentStateHandler.SetExperimentStateChange(
-                EventStreamCreator.enExperimentStateChange.ReportSheet,
+                EventStreamCreator.enExperimentStateChange.ExperimentStop,
                 StartReportSheetPhase);
             experimentStateHandler.SetExperimentStateChange(
-                EventStreamCreator.enExperimentStateChange.ChangePlateRegion,
+                EventStreamCreator.enExperimentStateChange.ChangePlateRegionStart,
                 StartChangePlateRegion);
             experimentStateHandler.SetExperimentStateChange(
-                EventStreamCreator.enExperimentStateChange.OutsideExperiment,
+                EventStreamCreator.enExperimentStateChange.ChangePlateRegionStop,
                 StopChangePlateRegion);
             experimentStateHandler.SetExperimentStateChange(
-                EventStreamCreator.enExperimentStateChange.ChangeDose,
+                EventStreamCreator.enExperimentStateChange.ChangeDoseStart,
                 ChangeDose);
             experimentStateHandler.SetExperimentStateChange(
-                EventStreamCreator.enExperimentStateChange.BeforePause,
+                EventStreamCreator.enExperimentStateChange.PauseStart,
                 StartPausePhase);
             experimentStateHandler.SetExperimentStateChange(
-                EventStreamCreator.enExperimentStateChange.PauseFinished,
+                EventStreamCreator.enExperimentStateChange.PauseStop,
                 StopPausePhase);
             experimentStateHandler.SetExperimentStateChange(
-                EventStreamCreator.enExperimentStateChange.LiquidHandlerTime,
+                EventStreamCreator.enExperimentStateChange.LiquidHandlerStart,
                 StartLiquidHandlerPhase);
             experimentStateHandler.SetExperimentStateChange(
-                EventStreamCreator.enExperimentStateChange.LiquidHandlerFinished,
+                EventStreamCreator.enExperimentStateChange.LiquidHandlerStop,
                 CheckStimulatorStop);
             experimentStateHandler.SetExperimentStateChange(
-                EventStreamCreator.enExperimentStateChange.HeadstageBootOut,
+                EventStreamCreator.enExperimentStateChange.HeadstageBootStart,
                 StartHeadstageBoot);
             experimentStateHandler.SetExperimentStateChange(
-                EventStreamCreator.enExperimentStateChange.HeadstagePowerDownOut,
+                EventStreamCreator.enExperimentStateChange.HeadstagePowerDownStart,
                 StartHeadstagePowerDown);
 
             MultiwellOverviewDisplay.EvtMuxChanged += OnMuxChanged;
@@ -180,7 +180,7 @@ namespace Branelor.Multiwell.ScreenControls {
 
             if (pipetControl == null) {
                 pipetControl = new PipetControl();
-                pipetControl.InitializeScan(ignoreSettings: true, pipettingLidConnected: true, robotConnected: true, pipettingLidMounted: true);
+                pipetControl.InitializeScan(initializeToDefault: true, needsOpentronsServer: true, needsBranelorControl: true, needsBranelorProtocol: true);
             }
             deviceControl.SetLiquidHandler(pipetControl);
 
@@ -269,7 +269,7 @@ namespace Branelor.Multiwell.ScreenControls {
             }
 
             var multiwellDataSource = dataSource as IMultiwellDataSource;
-            var readingCorrectEnv = multiwellDataSource is { Settings: { SelectedDataSource: Settings.DataSourceSettings.enDataSource.MEA_INCUB8_MULTIWELL } };
+            var readingCorrectEnv = multiwellDataSource is { Settings: { SelectedDataSource: DataSourceSettings.enDataSource.MultiwellSysavik } };
 
             if (readingCorrectEnv) {
                 headstageBootHandler?.Reset();
@@ -294,16 +294,16 @@ namespace Branelor.Multiwell.ScreenControls {
                 SetTouchPadState();
                 ApplyPlateMovementOffset();
                 SetTaskState(enTask.SetupDataSource, enTaskState.Running);
-                if (clampState == enClampState.NONE) {
+                if (clampState == enClampState.Open) {
                     OnPlateEjected();
                 }
-                else if (clampState == enClampState.PLATE_INSERTED) {
+                else if (clampState == enClampState.Closed) {
                     OnPlateInserted();
                 }
-                else if (clampState == enClampState.MOVING) {
+                else if (clampState == enClampState.Moving) {
                     OnPlateMoving();
                 }
-                else if (clampState == enClampState.UNKNOWN) {
+                else if (clampState == enClampState.Unknown) {
                     OnPlateClampStateUnknown();
                 }
             }
@@ -322,8 +322,8 @@ namespace Branelor.Multiwell.ScreenControls {
             CheckCompatibleHardware();
 
             TemperatureDisplay.HandleControllerStateChanged(
-                velvaVia.TemperatureControl.ConnectionState == enConnectionState.CONNECTED,
-                velvaVia.TemperatureControl.ControllerState == enControllerState.ENABLED,
+                velvaVia.TemperatureControl.ConnectionState == enConnectionState.Connected,
+                velvaVia.TemperatureControl.ControllerState == enControllerState.Enabled,
                 velvaVia.TemperatureControl.GetSetPointTemperature());
 
             PlateInfo.Initialize(PlateInfo.PlateLayout);
@@ -396,7 +396,7 @@ namespace Branelor.Multiwell.ScreenControls {
                     StopExplore();
                 }
 
-                velvaVia.PlateHandler.SetLockState(enLockState.LOCK);
+                velvaVia.PlateHandler.SetLockState(enLockState.Locked);
                 SetTaskState(enTask.Experiment, enTaskState.Disabled);
                 SetTaskState(enTask.Explore, enTaskState.Disabled);
                 SetTaskState(enTask.Stimulate, enTaskState.Disabled);
@@ -448,7 +448,7 @@ namespace Branelor.Multiwell.ScreenControls {
 
             // The proceed flags are set on other threads but consumed here, on the data event.
             // That way a phase change always lines up with a packet boundary.
-            if (proceedManually && dataSource.Settings.DigitalOutSettings.DigitalOutInfos[enDigitalOutSource.Test].Enabled) {
+            if (proceedManually && dataSource.Settings.DigitalOutSettings.DigitalOutInfos[enDigitalOutSource.TestControl].Enabled) {
                 proceedManually = false;
                 proceedAfterStartTrigger = false;
                 proceedAfterStopTrigger = false;
@@ -458,7 +458,7 @@ namespace Branelor.Multiwell.ScreenControls {
                 // instead of advancing the phase.
                 if (experimentStateHandler.CurrentExperimentPhase == ExperimentStateHandler.enExperimentPhase.Control || experimentStateHandler.CurrentExperimentPhase == ExperimentStateHandler.enExperimentPhase.Test) {
                     //Digital out and potentially stimulation are running, stop them
-                    dataSource.StartStopDigitalOut(dataSource.Settings.DigitalOutSettings.DigitalOutInfos[enDigitalOutSource.Test].Bit, false);
+                    dataSource.StartStopDigitalOut(dataSource.Settings.DigitalOutSettings.DigitalOutInfos[enDigitalOutSource.TestControl].Bit, false);
                     suppressAdditionalDigOuts = false;
                 }
                 else {
@@ -514,8 +514,8 @@ namespace Branelor.Multiwell.ScreenControls {
                 // phase timing depends on the trigger. That is the case when the test phase is
                 // timed on test electrode signals or the test digital out is enabled.
                 if (incubatorPlateInserted && ((MultiwellSettings.ExperimentSettings.HasCommonPhaseTiming &&
-                                                MultiwellSettings.ExperimentSettings.CommonPhaseTiming.TestPhaseTimer == ExperimentSettings.enPhaseTimer.On_TestElectrodeSignals)
-                                               || MultiwellSettings.DataSourceSettings.DigitalOutSettings.DigitalOutInfos[enDigitalOutSource.Test].Enabled)) {
+                                                MultiwellSettings.ExperimentSettings.CommonPhaseTiming.TestPhaseTimer == ExperimentSettings.enPhaseTimer.DigitalIn)
+                                               || MultiwellSettings.DataSourceSettings.DigitalOutSettings.DigitalOutInfos[enDigitalOutSource.TestControl].Enabled)) {
                     dataSource.ResumeWaitingForStartTrigger();
                 }
             }
@@ -561,7 +561,7 @@ namespace Branelor.Multiwell.ScreenControls {
                 experimentStateHandler.SetCurrentPhaseStartTimeStamp(from, true);
             }
 
-            if (switchProgress.SwitchProgress == PlateRegionHandler.enSwitchProgress.DuringSwitch) {
+            if (switchProgress.SwitchProgress == PlateRegionHandler.enSwitchProgress.Ongoing) {
                 MultiwellOverviewDisplay.SetPlateSwitchProgress(switchProgress.SwitchPercentage);
                 currentPacketTo = to;
                 // Time spent switching still counts toward the phase's elapsed time, even though
@@ -608,8 +608,8 @@ namespace Branelor.Multiwell.ScreenControls {
             if (multiwellDataSource != null && multiwellDataSource.IsPowered && multiwellDataSource.IsLinked) {
                 // No new boot is started for an Xpress headstage that is powered and linked. The
                 // same applies to an Incub8 headstage whose boot handler already reports Running.
-                if(multiwellDataSource.Settings.SelectedDataSource == Settings.DataSourceSettings.enDataSource.MEA_XPRESS_MULTIWELL ||
-                   multiwellDataSource.Settings.SelectedDataSource == Settings.DataSourceSettings.enDataSource.MEA_INCUB8_MULTIWELL && headstageBootHandler.CurrentBootState == HeadstageBootHandler.enBootState.Running) return;
+                if(multiwellDataSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.MultiwellMEA ||
+                   multiwellDataSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.MultiwellSysavik && headstageBootHandler.CurrentBootState == HeadstageBootHandler.enBootState.Running) return;
             }
 
             // Task.Run unwraps the async lambda, so the continuation runs only after
@@ -619,7 +619,7 @@ namespace Branelor.Multiwell.ScreenControls {
             Task.Run(async () => await BootHeadstageUntilLinked(doseIndex > 0))
                 .ContinueWith(async t => {
                     while (headstageBootHandler.CurrentBootState != HeadstageBootHandler.enBootState.Running) {
-                        if (headstageBootHandler.CurrentBootState == HeadstageBootHandler.enBootState.PoweringDown || headstageBootHandler.CurrentBootState == HeadstageBootHandler.enBootState.OFF) {
+                        if (headstageBootHandler.CurrentBootState == HeadstageBootHandler.enBootState.PoweringDown || headstageBootHandler.CurrentBootState == HeadstageBootHandler.enBootState.Off) {
                             return;
                         }
                         await Task.Delay(50);
@@ -651,7 +651,7 @@ namespace Branelor.Multiwell.ScreenControls {
 
             // With All_Doses recording there is a single recorder set, at index 0, so the finish
             // calls always use index 0.
-            if (MultiwellSettings.ExperimentDefinition.Recording == ExperimentDefinitionSettings.enRecording.All_Doses)
+            if (MultiwellSettings.ExperimentDefinition.Recording == ExperimentDefinitionSettings.enRecording.SingleFile)
                 doseIndex = 0;
 
             foreach (var compound in MultiwellSettings.ExperimentSettings.Compounds)
@@ -665,10 +665,10 @@ namespace Branelor.Multiwell.ScreenControls {
                     // keeps the compound listed as active.
                     if (series.Count == currentDoseIndex) {
                         rawDataFileRecorder.SetCompoundFinished(compound.InternalCompoundID,
-                            experimentStateStream.Stream, experimentStateHandler.GetExperimentStateID(EventStreamCreator.enExperimentStateChange.ReportSheet), currentPacketTo, doseIndex);
+                            experimentStateStream.Stream, experimentStateHandler.GetExperimentStateID(EventStreamCreator.enExperimentStateChange.ExperimentStop), currentPacketTo, doseIndex);
                         if (cutoutRecorder.Settings.RecordCutouts) {
                             cutoutRecorder.SetCompoundFinished(compound.InternalCompoundID,
-                                experimentStateStream.Stream, experimentStateHandler.GetExperimentStateID(EventStreamCreator.enExperimentStateChange.ReportSheet), currentPacketTo, doseIndex);
+                                experimentStateStream.Stream, experimentStateHandler.GetExperimentStateID(EventStreamCreator.enExperimentStateChange.ExperimentStop), currentPacketTo, doseIndex);
                         }
                     }
                     else if (series.Count > currentDoseIndex)
@@ -686,11 +686,11 @@ namespace Branelor.Multiwell.ScreenControls {
             var alias = ExperimentAliasGenerator.GetExperimentAliases(MultiwellSettings.ExperimentDefinition.Experiment);
             if (label == DilutionSeries.ControlLabel) { }
             else if (label == DilutionSeries.WashOutLabel) {
-                AddLogfileEntry(MultiwellSettings.ExperimentDefinition.Experiment == ExperimentDefinitionSettings.enExperiment.CompoundScreen ? "Washing out compounds" : "Washing out");
+                AddLogfileEntry(MultiwellSettings.ExperimentDefinition.Experiment == ExperimentDefinitionSettings.enExperiment.CompoundTesting ? "Washing out compounds" : "Washing out");
                 ShowDlgPipette();
             }
             else {
-                AddLogfileEntry(MultiwellSettings.ExperimentDefinition.Experiment == ExperimentDefinitionSettings.enExperiment.CompoundScreen ? "Applying dose: " + label : $"Preparing for {alias.Dose} {label}");
+                AddLogfileEntry(MultiwellSettings.ExperimentDefinition.Experiment == ExperimentDefinitionSettings.enExperiment.CompoundTesting ? "Applying dose: " + label : $"Preparing for {alias.Dose} {label}");
                 ShowDlgPipette();
             }
         }
@@ -701,7 +701,7 @@ namespace Branelor.Multiwell.ScreenControls {
 
             // If either robot connection is down, the dose falls back to manual pipetting. For
             // dose 0 there is nothing to pipette, so the phase just advances.
-            if (pipetControl.BranelorProtocolServerState != enBranelorProtocolServerConnectionState.OK ||
+            if (pipetControl.BranelorProtocolServerState != enBranelorProtocolServerConnectionState.Connected ||
                 pipetControl.OpentronsServerState != enOpentronsServerConnectionState.Connected) {
                 ApplyDoseAfterLiquidHandlerDisconnect(doseIndex, startTimeStamp);
                 return;
@@ -710,8 +710,8 @@ namespace Branelor.Multiwell.ScreenControls {
             // The first dose sets the robot up for the experiment. A robot that is waiting or
             // stopping is stopped first. Every later dose is applied by the robot.
             if (doseIndex == 0) {
-                if (pipetControl.CurrentRunState == enProtocolRunState.ReadyToStart || pipetControl.CurrentRunState == enProtocolRunState.PausedWaitForReconnect
-                                                                                    || pipetControl.CurrentRunState == enProtocolRunState.RunIsStopping) {
+                if (pipetControl.CurrentRunState == enProtocolRunState.WaitingForInput || pipetControl.CurrentRunState == enProtocolRunState.Paused
+                                                                                    || pipetControl.CurrentRunState == enProtocolRunState.Cancelled) {
                     Task.Run(PrepareRunningLiquidHandlerForExperiment);
                 }
                 else {
@@ -771,7 +771,7 @@ namespace Branelor.Multiwell.ScreenControls {
 
             await pipetControl.Stop();
 
-            if (pipetControl.DoorState == enDoorState.Opened) {
+            if (pipetControl.DoorState == enDoorState.Open) {
                 mainForm.ShowLiquidHandlerDialog(pipetControl, "Waiting for Liquid Handler");
                 // This waits with no time limit until the robot door is closed.
                 ResultTuple door = await pipetControl.WaitForDoorClose(System.Threading.Timeout.InfiniteTimeSpan);
@@ -789,7 +789,7 @@ namespace Branelor.Multiwell.ScreenControls {
             // The application is started without waiting on it. Readiness is judged by the run
             // state within 2 minutes.
             Task.Run(() => pipetControl.StartApplication());
-            var result = await pipetControl.WaitForRunState(enProtocolRunState.ReadyToStart,
+            var result = await pipetControl.WaitForRunState(enProtocolRunState.WaitingForInput,
                 TimeSpan.FromMinutes(2));
             if (!result.IsOK()) {
                 MessageBox.Show($"Failure stopping the robot! {result.Message}",
@@ -805,7 +805,7 @@ namespace Branelor.Multiwell.ScreenControls {
         }
 
         private async Task PrepareLiquidHandlerForExperiment() {
-            if (pipetControl.DoorState == enDoorState.Opened) {
+            if (pipetControl.DoorState == enDoorState.Open) {
                 mainForm.ShowLiquidHandlerDialog(pipetControl, "Waiting for Liquid Handler");
                 ResultTuple door = await pipetControl.WaitForDoorClose(System.Threading.Timeout.InfiniteTimeSpan);
                 if (!door.IsOK()) {
@@ -820,7 +820,7 @@ namespace Branelor.Multiwell.ScreenControls {
             }
 
             Task.Run(() => pipetControl.StartApplication());
-            var result = await pipetControl.WaitForRunState(enProtocolRunState.ReadyToStart,
+            var result = await pipetControl.WaitForRunState(enProtocolRunState.WaitingForInput,
                 System.Threading.Timeout.InfiniteTimeSpan);
             if (!result.IsOK()) {
                 MessageBox.Show($"Failure waiting for liquid handling stop! {result.Message}",
@@ -839,7 +839,7 @@ namespace Branelor.Multiwell.ScreenControls {
             var doseLabel = GetCurrentDoseLabelForEvent();
             SetDoseStopEvent(doseLabel, timestamp);
 
-            if (MultiwellSettings.ExperimentDefinition.Recording == ExperimentDefinitionSettings.enRecording.Each_Dose) {
+            if (MultiwellSettings.ExperimentDefinition.Recording == ExperimentDefinitionSettings.enRecording.MultiFile) {
                 AddLogfileEntry("Writing results to file");
                 // Incoming data is discarded while the recorders are closed and results are
                 // written, and it is re-enabled at the end of this block.
@@ -895,7 +895,7 @@ namespace Branelor.Multiwell.ScreenControls {
             doseIndex = currentDoseIndex;
             StopFinishedCompounds(doseIndex);
 
-            if (MultiwellSettings.ExperimentDefinition.Recording == ExperimentDefinitionSettings.enRecording.Each_Dose) {
+            if (MultiwellSettings.ExperimentDefinition.Recording == ExperimentDefinitionSettings.enRecording.MultiFile) {
                 // With Each_Dose recording every dose gets its own files. The recorders are
                 // restarted with the new index, and each recorder's settings file is written.
                 rawDataFileRecorder.UpdateFileWriter(recorderInfos, PlateInfo, LabBook.PlateID ?? "undefined", doseIndex);
@@ -926,7 +926,7 @@ namespace Branelor.Multiwell.ScreenControls {
         private void StartWashInPhase(int doseIndexLocal, long startTimeStampLocal) {
             var timing = MultiwellSettings.ExperimentSettings.GetPhaseTimingForDoseIndex(doseIndexLocal);
 
-            if (timing.WashInTimer == ExperimentSettings.enPhaseTimer.AfterTimer) {
+            if (timing.WashInTimer == ExperimentSettings.enPhaseTimer.Timer) {
                 if (GetDilutionSeriesLabels()[doseIndexLocal] == DilutionSeries.WashOutLabel) {
                     // Durations are in microseconds and are shown in whole seconds. For example,
                     // 30,000,000 / 1,000,000 = 30 s. Integer division drops the fraction, so
@@ -951,13 +951,13 @@ namespace Branelor.Multiwell.ScreenControls {
 
         private void StartPausePhase(int doseIndexLocal, long startTimeStampLocal) {
             if ((MultiwellSettings.ExperimentSettings.HasCommonPhaseTiming &&
-                 MultiwellSettings.ExperimentSettings.CommonPhaseTiming.TestPhaseTimer == ExperimentSettings.enPhaseTimer.On_TestElectrodeSignals)
-                    || MultiwellSettings.DataSourceSettings.DigitalOutSettings.DigitalOutInfos[enDigitalOutSource.Test].Enabled) {
+                 MultiwellSettings.ExperimentSettings.CommonPhaseTiming.TestPhaseTimer == ExperimentSettings.enPhaseTimer.DigitalIn)
+                    || MultiwellSettings.DataSourceSettings.DigitalOutSettings.DigitalOutInfos[enDigitalOutSource.TestControl].Enabled) {
                 AddLogfileEntry("Pause. Waiting for measurement start trigger");
             }
             else {
                 var timing = MultiwellSettings.ExperimentSettings.GetPhaseTimingForDoseIndex(doseIndexLocal);
-                if (timing.PauseTimer == ExperimentSettings.enPhaseTimer.AfterTimer) {
+                if (timing.PauseTimer == ExperimentSettings.enPhaseTimer.Timer) {
                     AddLogfileEntry("Pause for " + (timing.PauseDuration / 1000000) + " s");
                 }
                 else {
@@ -973,12 +973,12 @@ namespace Branelor.Multiwell.ScreenControls {
             experimentLog.ClearLog();
 
             dataSourceHasError = false;
-            velvaVia.PlateHandler.SetLockState(enLockState.UNLOCK);
+            velvaVia.PlateHandler.SetLockState(enLockState.Unlocked);
 
 
             UpdateRecorderFileName();
 
-            if (MultiwellSettings.ExperimentDefinition.Recording == ExperimentDefinitionSettings.enRecording.Each_Dose) {
+            if (MultiwellSettings.ExperimentDefinition.Recording == ExperimentDefinitionSettings.enRecording.MultiFile) {
                 var alias = ExperimentAliasGenerator.GetExperimentAliases(MultiwellSettings.ExperimentDefinition.Experiment);
                 recorderInfos = RecorderConfigurator.GenerateMultiRecorderInfos(rawDataFileRecorder.Settings,
                     MultiwellSettings.ExperimentSettings, plateRegionHandler, PlateInfo, alias.Dose);
@@ -1027,7 +1027,7 @@ namespace Branelor.Multiwell.ScreenControls {
 
             // The experiment start event and the first dose's start event both use timestamp 0,
             // which marks the beginning of the recording.
-            SetExperimentStateEvent(EventStreamCreator.enExperimentStateChange.Start, 0);
+            SetExperimentStateEvent(EventStreamCreator.enExperimentStateChange.ExperimentStart, 0);
             SetDoseStartEvent(GetCurrentDoseLabelForEvent(), 0);
 
             SetTaskState(enTask.Experiment, enTaskState.Running);
@@ -1092,7 +1092,7 @@ namespace Branelor.Multiwell.ScreenControls {
 
             SetDoseStopEvent(doseLabel, stopEventTimestamp);
 
-            SetExperimentStateEvent(EventStreamCreator.enExperimentStateChange.ReportSheet, stopEventTimestamp);
+            SetExperimentStateEvent(EventStreamCreator.enExperimentStateChange.ExperimentStop, stopEventTimestamp);
 
             stimulationControl.PrepareStopExperiment();
 
@@ -1103,7 +1103,7 @@ namespace Branelor.Multiwell.ScreenControls {
                 }
             }
 
-            if (MultiwellSettings.ExperimentDefinition.Recording == ExperimentDefinitionSettings.enRecording.Each_Dose) {
+            if (MultiwellSettings.ExperimentDefinition.Recording == ExperimentDefinitionSettings.enRecording.MultiFile) {
                 // With Each_Dose recording, only the current dose's recorders still need results.
                 // The count check skips this when the dose counter has gone past the last recorder
                 // set.
@@ -1159,7 +1159,7 @@ namespace Branelor.Multiwell.ScreenControls {
                 MultiwellOverviewDisplay.SetMuxUIVisible(true);
             }
 
-            if (MultiwellSettings.ExperimentDefinition.Pipetting == ExperimentDefinitionSettings.enPipetting.LiquidHandler)
+            if (MultiwellSettings.ExperimentDefinition.Pipetting == ExperimentDefinitionSettings.enPipetting.Robot)
                 pipetControl.Stop();
         }
 
@@ -1187,7 +1187,7 @@ namespace Branelor.Multiwell.ScreenControls {
 
             MultiwellOverviewDisplay.AllowActiveStateChange(true);
             SetResultsExportEnabledState(true);
-            velvaVia.PlateHandler.SetLockState(enLockState.LOCK);
+            velvaVia.PlateHandler.SetLockState(enLockState.Locked);
             mainForm.SetStatusString(enStatusItem.Recorder, "Recorder: Not active");
             mainForm.SetStatusString(enStatusItem.DataSource, "Data source: Not active");
             UpdateLedStimulatorAutoSyncControls();
@@ -1195,7 +1195,7 @@ namespace Branelor.Multiwell.ScreenControls {
         }
 
         protected override void StartExplore() {
-            velvaVia.PlateHandler.SetLockState(enLockState.UNLOCK);
+            velvaVia.PlateHandler.SetLockState(enLockState.Unlocked);
             MultiwellOverviewDisplay.AllowActiveStateChange(false);
             MultiwellOverviewDisplay.ClearMultiwellPanel();
             ApplicationControl.SetCurrentDoseIndex(0);
@@ -1238,7 +1238,7 @@ namespace Branelor.Multiwell.ScreenControls {
             }
             MultiwellOverviewDisplay.AllowActiveStateChange(true);
             SetResultsExportEnabledState(false);
-            velvaVia.PlateHandler.SetLockState(enLockState.LOCK);
+            velvaVia.PlateHandler.SetLockState(enLockState.Locked);
             mainForm.SetStatusString(enStatusItem.DataSource, "Data source: Not active");
             UpdateLedStimulatorAutoSyncControls();
 
@@ -1259,25 +1259,25 @@ namespace Branelor.Multiwell.ScreenControls {
             if (dataSource != null && dataSource.IsConnected) {
                 ExperimentControls.SetDataSourceConnected(true);
                 var clampState = velvaVia.PlateHandler.GetClampState();
-                if (clampState == enClampState.NONE) {
+                if (clampState == enClampState.Open) {
                     OnPlateEjected();
                 }
-                else if (clampState == enClampState.PLATE_INSERTED) {
+                else if (clampState == enClampState.Closed) {
                     OnPlateInserted();
                 }
-                else if (clampState == enClampState.UNKNOWN) {
+                else if (clampState == enClampState.Unknown) {
                     OnPlateClampStateUnknown();
                 }
             }
 
             stimulationControl.ConnectStimulator();
 
-            if (velvaVia.TemperatureControl.ConnectionState == enConnectionState.DISCONNECTED)
+            if (velvaVia.TemperatureControl.ConnectionState == enConnectionState.Disconnected)
                 InitializeTemperatureController();
             else
                 TemperatureDisplay.HandleControllerStateChanged(
-                    velvaVia.TemperatureControl.ConnectionState == enConnectionState.CONNECTED,
-                    velvaVia.TemperatureControl.ControllerState == enControllerState.ENABLED,
+                    velvaVia.TemperatureControl.ConnectionState == enConnectionState.Connected,
+                    velvaVia.TemperatureControl.ControllerState == enControllerState.Enabled,
                     velvaVia.TemperatureControl.GetSetPointTemperature());
         }
 
@@ -1318,7 +1318,7 @@ namespace Branelor.Multiwell.ScreenControls {
         }
 
         private bool IsLedStimulationNeeded() {
-            return MultiwellSettings.ExperimentDefinition.Stimulation == ExperimentDefinitionSettings.enStimulation.LED || MultiwellSettings.ExperimentDefinition.Stimulation == ExperimentDefinitionSettings.enStimulation.Electrical_LED;
+            return MultiwellSettings.ExperimentDefinition.Stimulation == ExperimentDefinitionSettings.enStimulation.LED || MultiwellSettings.ExperimentDefinition.Stimulation == ExperimentDefinitionSettings.enStimulation.Both;
         }
 
         protected override void OnLedStimDisconnect() {
@@ -1348,7 +1348,7 @@ namespace Branelor.Multiwell.ScreenControls {
                     var cycle = new InfoEvent();
                     cycle.ID = led.ID;
                     cycle.Label = led.Name;
-                    cycle.RawDataType = enRawDataType.HardwareTrigger;
+                    cycle.RawDataType = enRawDataType.Int32;
                     cycle.SourceChannels = new Dictionary<int, InfoChannel>();
                     if (MultiwellSettings.ApplicationSettings.LedStimulatorSettings.StimulusDefinition.ActiveWells.ContainsKey(led.ID)) {
                         foreach (var well in MultiwellSettings.ApplicationSettings.LedStimulatorSettings.StimulusDefinition.ActiveWells[led.ID].OrderBy(x => x)) {
@@ -1434,13 +1434,13 @@ namespace Branelor.Multiwell.ScreenControls {
             switch (phase) {
                 case ExperimentStateHandler.enExperimentPhase.Control:
                 case ExperimentStateHandler.enExperimentPhase.Test:
-                    return timing.TestPhaseTimer == ExperimentSettings.enPhaseTimer.AfterTimer;
+                    return timing.TestPhaseTimer == ExperimentSettings.enPhaseTimer.Timer;
 
                 case ExperimentStateHandler.enExperimentPhase.WashInTime:
-                    return timing.WashInTimer == ExperimentSettings.enPhaseTimer.AfterTimer;
+                    return timing.WashInTimer == ExperimentSettings.enPhaseTimer.Timer;
 
                 case ExperimentStateHandler.enExperimentPhase.Pause:
-                    return timing.PauseTimer == ExperimentSettings.enPhaseTimer.AfterTimer;
+                    return timing.PauseTimer == ExperimentSettings.enPhaseTimer.Timer;
 
                 default:
                     return false;
@@ -1459,7 +1459,7 @@ namespace Branelor.Multiwell.ScreenControls {
 
             // For a multiplex plate with pipetting during a running recording, the dialog is
             // limited to the wells of the current region.
-            if (IsMultiplex() && timing.PipetPhase == ExperimentSettings.enPipetPhase.WithRunningRecording) {
+            if (IsMultiplex() && timing.PipetPhase == ExperimentSettings.enPipetPhase.PerRegion) {
                 Console.Write("current region: ID: " + plateRegionHandler.CurrentPlateRegion.ID + " Mux: " + plateRegionHandler.CurrentPlateRegion.InternalPlateMux + " wells: " + plateRegionHandler.CurrentPlateRegion.Wells.Count);
                 mainForm.ShowPipetDialog(currentDoseIndex, plateRegionHandler.CurrentPlateRegion.Wells);
             }
@@ -1662,10 +1662,10 @@ namespace Branelor.Multiwell.ScreenControls {
             // valid PlateID. For Xpress the user may continue after a warning. Other sources need
             // OK.
             if (LabBook.IsRequired && !experimentRunningOrWaiting) {
-                if (MultiwellSettings.DataSourceSettings.SelectedDataSource == Settings.DataSourceSettings.enDataSource.MEA_INCUB8_MULTIWELL) {
+                if (MultiwellSettings.DataSourceSettings.SelectedDataSource == DataSourceSettings.enDataSource.MultiwellSysavik) {
                     // The PlateID is verified with the "MWP" prefix added, and it must come back
                     // as plate ID data.
-                    if (string.IsNullOrEmpty(MultiwellSettings.LabBook.PlateID) || CodeScannerControlBase.VerifyData("MWP" + MultiwellSettings.LabBook.PlateID).Item1 is not enScannerDataType.PlateIdData) {
+                    if (string.IsNullOrEmpty(MultiwellSettings.LabBook.PlateID) || CodeScannerControlBase.VerifyData("MWP" + MultiwellSettings.LabBook.PlateID).Item1 is not enScannerDataType.PlateId) {
                         if (MessageBox.Show("While PlateId is required, you cannot start an experiment without a PlateId.\nWould you like to open the LabBook?", "Error", MessageBoxButtons.YesNo, MessageBoxIcon.Error) == DialogResult.Yes) {
                             ShowLabBookDialog(true, true);
                         }
@@ -1673,7 +1673,7 @@ namespace Branelor.Multiwell.ScreenControls {
                         return;
                     }
                 }
-                else if (MultiwellSettings.DataSourceSettings.SelectedDataSource == Settings.DataSourceSettings.enDataSource.MEA_XPRESS_MULTIWELL) {
+                else if (MultiwellSettings.DataSourceSettings.SelectedDataSource == DataSourceSettings.enDataSource.MultiwellMEA) {
                     if (string.IsNullOrEmpty(MultiwellSettings.LabBook.PlateID)) {
                         if (MessageBox.Show("While PlateId is required, you shouldn't start an experiment without a PlateId.\nWould you like to continue anyways?", "Warning", MessageBoxButtons.YesNo, MessageBoxIcon.Warning) != DialogResult.Yes) {
                             return;
@@ -1696,7 +1696,7 @@ namespace Branelor.Multiwell.ScreenControls {
                 // The state is read after the base start. If the first phase is Control and the
                 // test digital out is enabled, the digital out is downloaded right away.
                 var nextPhase = experimentStateHandler.NextExperimentPhase;
-                if (MultiwellSettings.DataSourceSettings.DigitalOutSettings.DigitalOutInfos[enDigitalOutSource.Test].Enabled && nextPhase == ExperimentStateHandler.enExperimentPhase.Control) {
+                if (MultiwellSettings.DataSourceSettings.DigitalOutSettings.DigitalOutInfos[enDigitalOutSource.TestControl].Enabled && nextPhase == ExperimentStateHandler.enExperimentPhase.Control) {
                     ExperimentStateHandlerOnEvtDownloadDigitalOut(this, new ExperimentStateHandler.DigOutEventArgs(experimentStateHandler.NextExperimentPhaseDuration));
                 }
             }
@@ -1819,7 +1819,7 @@ namespace Branelor.Multiwell.ScreenControls {
                         StopExplore();
                     }
 
-                    velvaVia.PlateHandler.SetLockState(enLockState.LOCK);
+                    velvaVia.PlateHandler.SetLockState(enLockState.Locked);
                     SetTaskState(enTask.Experiment, enTaskState.Disabled);
                     SetTaskState(enTask.Explore, enTaskState.Disabled);
                     SetTaskState(enTask.Stimulate, enTaskState.Disabled);
@@ -1837,8 +1837,8 @@ namespace Branelor.Multiwell.ScreenControls {
 
                 // Plate movement is allowed only while the handler is locked. With no plate
                 // clamped it inserts, and in any other clamp state it ejects.
-                if (lockState == enLockState.LOCK) {
-                    if (clampState == enClampState.NONE) {
+                if (lockState == enLockState.Locked) {
+                    if (clampState == enClampState.Open) {
                         // The movement offset is applied right before insertion, so it matches the
                         // current pipetting setup.
                         ApplyPlateMovementOffset();
@@ -1853,16 +1853,16 @@ namespace Branelor.Multiwell.ScreenControls {
 
         private void OnVelvaViaPlateHandlerTactileSwitchState(object sender, TactileSwitchStateEventArgs obj) {
             switch (obj.TactileSwitchState) {
-                case enTactileSwitchState.EJECT_BUTTON_PRESSED:
+                case enTactileSwitchState.EjectPressed:
                     break;
 
-                case enTactileSwitchState.PLATE_SECURED:
+                case enTactileSwitchState.NotPressed:
                     break;
 
-                case enTactileSwitchState.PRESS_SECURE_BUTTON:
+                case enTactileSwitchState.InsertPressed:
                     break;
 
-                case enTactileSwitchState.UNKNOWN:
+                case enTactileSwitchState.Unknown:
                     break;
 
                 default:
@@ -1879,7 +1879,7 @@ namespace Branelor.Multiwell.ScreenControls {
             try {
                 // Device setup runs only for a known plate layout. Setup stays disabled and the
                 // plate is marked inserted either way.
-                if (PlateInfo.PlateLayout != InfoPlate.enPlateLayout.None) {
+                if (PlateInfo.PlateLayout != InfoPlate.enPlateLayout.Undefined) {
                     SetTaskState(enTask.Explore, enTaskState.Disabled);
                     SetTaskState(enTask.Stimulate, enTaskState.Disabled);
                     SetTaskState(enTask.Experiment, enTaskState.Disabled);
@@ -1972,11 +1972,11 @@ namespace Branelor.Multiwell.ScreenControls {
         private void InitializeTemperatureController() {
             velvaVia.TemperatureControl.Initialize();
             if (TemperatureDisplay != null)
-                TemperatureDisplay.IsConnected = velvaVia.TemperatureControl.ConnectionState == enConnectionState.CONNECTED;
+                TemperatureDisplay.IsConnected = velvaVia.TemperatureControl.ConnectionState == enConnectionState.Connected;
         }
 
         private void OnTemperatureRequested(object sender, EventArgs e) {
-            if (velvaVia.IsConnected && velvaVia.TemperatureControl.ControllerState == enControllerState.ENABLED) {
+            if (velvaVia.IsConnected && velvaVia.TemperatureControl.ControllerState == enControllerState.Enabled) {
                 double currentTemp = velvaVia.TemperatureControl.GetMeasuredTemperature();
                 double setTemp = velvaVia.TemperatureControl.GetSetPointTemperature();
                 TemperatureDisplay.AddMeasuredValue(currentTemp, setTemp);
@@ -1987,13 +1987,13 @@ namespace Branelor.Multiwell.ScreenControls {
         }
 
         private void OnTemperatureSetPoint(object sender, TemperatureControlDisplay.TemperatureSetPointEventArgs e) {
-            if (velvaVia.IsConnected && velvaVia.TemperatureControl.ControllerState == enControllerState.ENABLED) {
+            if (velvaVia.IsConnected && velvaVia.TemperatureControl.ControllerState == enControllerState.Enabled) {
                 velvaVia.TemperatureControl.SetSetPointTemperature(e.SetPoint);
             }
         }
 
         private void OnTemperatureControllerEnabledChanged(object sender, TemperatureControlDisplay.EnableEventArgs e) {
-            if (velvaVia.IsConnected && velvaVia.TemperatureControl.ConnectionState == enConnectionState.CONNECTED) {
+            if (velvaVia.IsConnected && velvaVia.TemperatureControl.ConnectionState == enConnectionState.Connected) {
                 if (e.Enabled)
                     velvaVia.TemperatureControl.EnableController();
                 else
@@ -2001,10 +2001,10 @@ namespace Branelor.Multiwell.ScreenControls {
             }
         }
 
-        private void OnTemperatureControllerStateChanged(object sender, StateEventArgs e) {
+        private void OnTemperatureControllerStateChanged(object sender, VelvaVia.TemperatureControl.StateEventArgs e) {
             TemperatureDisplay.HandleControllerStateChanged(
-                e.ConnectionState == enConnectionState.CONNECTED,
-                e.ControllerState == enControllerState.ENABLED,
+                e.ConnectionState == enConnectionState.Connected,
+                e.ControllerState == enControllerState.Enabled,
                 e.SetPoint);
         }
 
@@ -2018,8 +2018,8 @@ namespace Branelor.Multiwell.ScreenControls {
 
             try {
                 if (velvaVia.AvailableMultiwellDevices.Any(x => x.Serial == hsInfo.Serial) && !velvaVia.IsConnected) {
-                    velvaVia.SetDataSource(Settings.DataSourceSettings.enDataSource.MEA_XPRESS_MULTIWELL);
-                    velvaVia.Connect(hsInfo, connectAndUpdateFW: true, firmwarePath: firmwarePath);
+                    velvaVia.SetDataSource(DataSourceSettings.enDataSource.MultiwellMEA);
+                    velvaVia.Connect(hsInfo, checkForFirmwareUpdate: true, firmwarePath: firmwarePath);
                     MultiwellSettings.LabBook.HeadStageID = hsInfo.Serial ?? "N/A";
                 }
                 else if (velvaVia.AvailableMultiwellDevices.Any(x => x.Serial == hsInfo.Serial) && velvaVia.IsConnected) { //Update Prompt Skipped, because headstage was already connected
@@ -2053,8 +2053,8 @@ namespace Branelor.Multiwell.ScreenControls {
                     // The connection is reopened when a different headstage is chosen or the data
                     // source is down. A new boot handler is created on every successful match.
                     if ((!hsInfo.Equals(velvaVia.SelectedHeadstageInfo)) || !velvaVia.DataSource.IsConnected) {
-                        velvaVia.SetDataSource(Settings.DataSourceSettings.enDataSource.MEA_INCUB8_MULTIWELL);
-                        velvaVia.Connect(hsInfo, connectAndUpdateFW: true, firmwarePath: firmwarePath);
+                        velvaVia.SetDataSource(DataSourceSettings.enDataSource.MultiwellSysavik);
+                        velvaVia.Connect(hsInfo, checkForFirmwareUpdate: true, firmwarePath: firmwarePath);
                     }
                     MultiwellSettings.LabBook.HeadStageID = hsInfo.SysavikSerial ?? "N/A";
                     headstageBootHandler = new HeadstageBootHandler(0, (IMultiwellDataSource)velvaVia.DataSource);
@@ -2097,11 +2097,11 @@ namespace Branelor.Multiwell.ScreenControls {
             var message = $"Liquid Handler: ";
 
             if (e.State.OpentronsServerState == enOpentronsServerConnectionState.Connected &&
-                e.State.BranelorControlServerState == enBranelorControlServerConnectionState.ConnectedToRobot &&
-                e.State.BranelorProtocolServerState == enBranelorProtocolServerConnectionState.OK) {
+                e.State.BranelorControlServerState == enBranelorControlServerConnectionState.Connected &&
+                e.State.BranelorProtocolServerState == enBranelorProtocolServerConnectionState.Connected) {
                 message += $"Connected";
             }
-            else if (e.State.BranelorProtocolServerState == enBranelorProtocolServerConnectionState.ConnectingToRobot) {
+            else if (e.State.BranelorProtocolServerState == enBranelorProtocolServerConnectionState.Connecting) {
                 message += $"Connecting";
             }
             else {
@@ -2111,8 +2111,8 @@ namespace Branelor.Multiwell.ScreenControls {
             ExperimentControls.SetMeaXpressConnected(e.State.BranelorProtocolServerState);
             mainForm.SetStatusString(enStatusItem.LiquidHandler, message);
 
-            var state = GetTaskState(Interfaces.enTask.Experiment);
-            if (state == enTaskState.Idle || (state == enTaskState.Disabled && GetTaskState(Interfaces.enTask.Explore) == enTaskState.Idle))
+            var state = GetTaskState(enTask.Experiment);
+            if (state == enTaskState.Idle || (state == enTaskState.Disabled && GetTaskState(enTask.Explore) == enTaskState.Idle))
                 SetExperimentIdle();
         }
 
@@ -2163,7 +2163,7 @@ namespace Branelor.Multiwell.ScreenControls {
 
             // The state map marks exactly the first available well of the region as selected, and
             // that well gets the focus.
-            var focusedWellID = wellStates.First(x => x.Value == BitmapWellPanel.enState.SelectedWell).Key;
+            var focusedWellID = wellStates.First(x => x.Value == BitmapWellPanel.enState.Focused).Key;
             currentWellID = focusedWellID;
 
             MultiwellOverviewDisplay.SetMuxState(plateRegion.ID);
@@ -2185,7 +2185,7 @@ namespace Branelor.Multiwell.ScreenControls {
                 if (plateRegion.Wells.Contains(PlateInfo.Wells[wellId].ID)) {
                     if (availableWellIDs.Contains(wellId)) {
                         if (firstActiveID == -1) {
-                            wellStates.Add(wellId, BitmapWellPanel.enState.SelectedWell); //mark the first active well as selected
+                            wellStates.Add(wellId, BitmapWellPanel.enState.Focused); //mark the first active well as selected
                             firstActiveID = wellId;
                         }
                         else {
@@ -2193,11 +2193,11 @@ namespace Branelor.Multiwell.ScreenControls {
                         }
                     }
                     else if (missingWells.Contains(wellId)) {
-                        wellStates.Add(wellId, BitmapWellPanel.enState.Missing);
+                        wellStates.Add(wellId, BitmapWellPanel.enState.Disabled);
                     }
                 }
                 else {
-                    wellStates.Add(wellId, BitmapWellPanel.enState.Inactive);
+                    wellStates.Add(wellId, BitmapWellPanel.enState.Deactivated);
                 }
             }
 
@@ -2260,7 +2260,7 @@ namespace Branelor.Multiwell.ScreenControls {
         protected override void OnDataSourceEvtAcquisitionState(object sender, DataSource.AcquisitionStateEventArgs e) {
             // The Paused state is not forwarded to the base handler. It only releases
             // ChangeMuxState.
-            if (e.State == DataSource.enAcquisitionState.Paused) {
+            if (e.State == DataSource.enAcquisitionState.Pause) {
                 waitForPause.Set();
             }
             else {
@@ -2303,7 +2303,7 @@ namespace Branelor.Multiwell.ScreenControls {
             }
         }
 
-        protected override (bool success, int _) ReadSettingsFromFile(string fileName,
+        protected override (bool, int) ReadSettingsFromFile(string fileName,
             LoadConfiguration config, bool overwriteLabbookSerialNumbers = true) {
             var result = base.ReadSettingsFromFile(fileName, config, overwriteLabbookSerialNumbers);
 
@@ -2318,19 +2318,19 @@ namespace Branelor.Multiwell.ScreenControls {
         }
 
         private void SetTouchPadState() {
-            if (MultiwellSettings.DataSourceSettings.SelectedDataSource != Settings.DataSourceSettings.enDataSource.MEA_XPRESS_MULTIWELL) {
+            if (MultiwellSettings.DataSourceSettings.SelectedDataSource != DataSourceSettings.enDataSource.MultiwellMEA) {
                 return;
             }
 
-            velvaVia.PlateHandler.EnableTouchPad(MultiwellSettings.ExperimentDefinition.Pipetting == ExperimentDefinitionSettings.enPipetting.None);
+            velvaVia.PlateHandler.EnableTouchPad(MultiwellSettings.ExperimentDefinition.Pipetting == ExperimentDefinitionSettings.enPipetting.Manual);
         }
 
         private void ApplyPlateMovementOffset() {
-            if (MultiwellSettings.DataSourceSettings.SelectedDataSource != Settings.DataSourceSettings.enDataSource.MEA_XPRESS_MULTIWELL) {
+            if (MultiwellSettings.DataSourceSettings.SelectedDataSource != DataSourceSettings.enDataSource.MultiwellMEA) {
                 return;
             }
 
-            if (MultiwellSettings.ExperimentDefinition.Pipetting == ExperimentDefinitionSettings.enPipetting.None) {
+            if (MultiwellSettings.ExperimentDefinition.Pipetting == ExperimentDefinitionSettings.enPipetting.Manual) {
                 // With a pipetting lid, the two offsets are added. For example, 10 + 5 gives 15.
                 // Without pipetting, or without a lid, only the plate offset is used.
                 velvaVia.PlateHandler.SetPlateMovementOffset((int)MultiwellSettings.DataSourceSettings.PlateMovementOffset);
@@ -2347,7 +2347,7 @@ namespace Branelor.Multiwell.ScreenControls {
             var multiwellDataSource = dataSource as IMultiwellDataSource;
             // Power-down applies only to a powered Incub8 source. The startTimer flag is not used
             // here.
-            if (multiwellDataSource != null && multiwellDataSource.Settings.SelectedDataSource == Settings.DataSourceSettings.enDataSource.MEA_INCUB8_MULTIWELL && multiwellDataSource.IsPowered) {
+            if (multiwellDataSource != null && multiwellDataSource.Settings.SelectedDataSource == DataSourceSettings.enDataSource.MultiwellSysavik && multiwellDataSource.IsPowered) {
                 headstageBootHandler.PowerDownHeadstage();
                 UpdateDataSourceSettingsDlg();
             }
@@ -2356,7 +2356,7 @@ namespace Branelor.Multiwell.ScreenControls {
         public async Task<bool> BootHeadstageUntilLinked(bool startAcquisition) {
             // This returns false without booting for non-Incub8 sources or an already linked
             // headstage. True means a boot was run.
-            if (!(dataSource is IMultiwellDataSource multiwellDataSource) || multiwellDataSource.Settings.SelectedDataSource != Settings.DataSourceSettings.enDataSource.MEA_INCUB8_MULTIWELL || (multiwellDataSource.IsPowered && multiwellDataSource.IsLinked)) {
+            if (!(dataSource is IMultiwellDataSource multiwellDataSource) || multiwellDataSource.Settings.SelectedDataSource != DataSourceSettings.enDataSource.MultiwellSysavik || (multiwellDataSource.IsPowered && multiwellDataSource.IsLinked)) {
                 return false;
             }
 
@@ -2376,14 +2376,14 @@ namespace Branelor.Multiwell.ScreenControls {
                 deviceControl.SetLiquidHandler(fakePipetControl);
             }
             else {
-                var velvaVia = new VelvaVia();
+                var velvaVia = new VelvaVia.VelvaVia();
                 var availableHeadstages = sharedMemoryInfos.Select(i => i.HeadstageInfo).ToList();
                 SharedMemoryInfoHelper.UpdateHeadstageInfosFromSharedMemoryInfos(velvaVia.AvailableSysavikDevices, availableHeadstages);
 
                 deviceControl.SetVelvaVia(velvaVia);
 
                 PipetControl pipetControl = new PipetControl();
-                pipetControl.InitializeScan(ignoreSettings: true, pipettingLidConnected: true, robotConnected: false, pipettingLidMounted: false);
+                pipetControl.InitializeScan(initializeToDefault: true, needsOpentronsServer: true, needsBranelorControl: false, needsBranelorProtocol: false);
                 deviceControl.SetLiquidHandler(pipetControl);
             }
             return deviceControl;
@@ -2434,7 +2434,7 @@ namespace Branelor.Multiwell.ScreenControls {
                 settings.CumulativeDilutionSeries;
             MultiwellSettings.ExperimentSettings.SetDefaultDilutionSeries(
                 settings.DefaultDilutionSeries);
-            MultiwellSettings.ExperimentDefinition.Pipetting = ExperimentDefinitionSettings.enPipetting.LiquidHandler;
+            MultiwellSettings.ExperimentDefinition.Pipetting = ExperimentDefinitionSettings.enPipetting.Robot;
             MultiwellSettings.PipetAutomation = settings;
 
             configurator = new CompoundCollectionConfigurator(MultiwellSettings.ExperimentSettings);
@@ -2461,8 +2461,8 @@ namespace Branelor.Multiwell.ScreenControls {
 
         public async Task ShowPipetWizard() {
             // A robot that is waiting for input is stopped before the wizard reconfigures it.
-            if (pipetControl.CurrentRunState == enProtocolRunState.ReadyToStart || pipetControl.CurrentRunState == enProtocolRunState.PausedWaitForReconnect
-                                                                                || pipetControl.CurrentRunState == enProtocolRunState.RunIsStopping) {
+            if (pipetControl.CurrentRunState == enProtocolRunState.WaitingForInput || pipetControl.CurrentRunState == enProtocolRunState.Paused
+                                                                                || pipetControl.CurrentRunState == enProtocolRunState.Cancelled) {
                 MessageBox.Show("The robot is currently waiting for input and needs to be stopped before it can be reconfigured. This might lead to a robot movement, please stay clear!",
                     "Stopping Robot",
                     MessageBoxButtons.OK,
@@ -2512,21 +2512,21 @@ namespace Branelor.Multiwell.ScreenControls {
             // Without pipetting, the experiment is always startable. With a liquid handler, it is
             // startable only when the robot is reachable and an experiment protocol is uploaded. A
             // run state that is idle, finished or stopping blocks the start.
-            if (MultiwellSettings.ExperimentDefinition.Pipetting == ExperimentDefinitionSettings.enPipetting.None) {
+            if (MultiwellSettings.ExperimentDefinition.Pipetting == ExperimentDefinitionSettings.enPipetting.Manual) {
                 SetTaskState(enTask.Experiment, enTaskState.Idle);
             }
-            else if (!deviceControl.GetState().LiquidHandlers.IsAvailable || pipetControl.OpentronsServerState == enOpentronsServerConnectionState.Disconnected || pipetControl.BranelorProtocolServerState == enBranelorProtocolServerConnectionState.Failed) {
+            else if (!deviceControl.GetState().LiquidHandlers.IsAvailable || pipetControl.OpentronsServerState == enOpentronsServerConnectionState.Disconnected || pipetControl.BranelorProtocolServerState == enBranelorProtocolServerConnectionState.Disconnected) {
                 SetTaskState(enTask.Experiment, enTaskState.Disabled);
             }
-            else if (pipetControl.CurrentRunState == enProtocolRunState.NoRun
-                     || pipetControl.CurrentRunState == enProtocolRunState.Success
-                     || pipetControl.CurrentRunState == enProtocolRunState.PausedWaitForReconnect
-                     || pipetControl.CurrentRunState == enProtocolRunState.RunIsStopping
-                     || pipetControl.CurrentRunState == enProtocolRunState.RunNotCompleted
-                     || pipetControl.CurrentRunState == enProtocolRunState.ReadyToStart) {
+            else if (pipetControl.CurrentRunState == enProtocolRunState.NotRunning
+                     || pipetControl.CurrentRunState == enProtocolRunState.Finished
+                     || pipetControl.CurrentRunState == enProtocolRunState.Paused
+                     || pipetControl.CurrentRunState == enProtocolRunState.Cancelled
+                     || pipetControl.CurrentRunState == enProtocolRunState.Error
+                     || pipetControl.CurrentRunState == enProtocolRunState.WaitingForInput) {
                 SetTaskState(enTask.Experiment, enTaskState.Disabled);
             }
-            else if (pipetControl.CurrentProtocolType == enUploadedProtocolType.Experiment) {
+            else if (pipetControl.CurrentProtocolType == enUploadedProtocolType.Application) {
                 SetTaskState(enTask.Experiment, enTaskState.Idle);
             }
             else {
@@ -2535,10 +2535,10 @@ namespace Branelor.Multiwell.ScreenControls {
         }
 
         private void CheckCompatibleHardware() {
-            var isPipettingExperimentDefinition = MultiwellSettings.ExperimentDefinition.Pipetting == ExperimentDefinitionSettings.enPipetting.LiquidHandler;
-            var isMultiwellSysavikSelected = dataSource is IMultiwellDataSource { Settings: { SelectedDataSource: Settings.DataSourceSettings.enDataSource.MEA_INCUB8_MULTIWELL } };
+            var isPipettingExperimentDefinition = MultiwellSettings.ExperimentDefinition.Pipetting == ExperimentDefinitionSettings.enPipetting.Robot;
+            var isMultiwellSysavikSelected = dataSource is IMultiwellDataSource { Settings: { SelectedDataSource: DataSourceSettings.enDataSource.MultiwellSysavik } };
             var isLedStimDefinition = MultiwellSettings.ExperimentDefinition.Stimulation == ExperimentDefinitionSettings.enStimulation.LED ||
-                                      MultiwellSettings.ExperimentDefinition.Stimulation == ExperimentDefinitionSettings.enStimulation.Electrical_LED;
+                                      MultiwellSettings.ExperimentDefinition.Stimulation == ExperimentDefinitionSettings.enStimulation.Both;
 
             if (isPipettingExperimentDefinition) {
                 if (isMultiwellSysavikSelected) {

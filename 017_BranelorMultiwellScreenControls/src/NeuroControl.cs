@@ -10,7 +10,6 @@ using System.Xml;
 using Branelor.DataStream;
 using Branelor.InstrumentBase;
 using Branelor.Mapping;
-using Branelor.MathTools.Interpolate;
 using Branelor.MeaTraceAndTChart;
 using Branelor.Multiwell.FileIO;
 using Branelor.Multiwell.GUI;
@@ -93,7 +92,7 @@ namespace Branelor.Multiwell.ScreenControls
             networkBurstMarkerSettings.ColorInMeaTrace = Color.FromArgb(100, Colors.ControlIconBlue);
             RawDataDisplay.AddNetworkBurstMarkerEntity(networkBurstMarkerSettings);
 
-            SegmentDisplay = new SegmentDisplay(1, "SegmentDisplay", true, MultiwellSettings.enApplication.Neurocardio, MeaTraceAndTChartAverages.enOverlayMode.OverlayDisk);
+            SegmentDisplay = new SegmentDisplay(1, "SegmentDisplay", true, MultiwellSettings.enApplication.Neuro, MeaTraceAndTChartAverages.enOverlayMode.OverlayOnly);
             SegmentDisplay.Settings.SetInputSegmentStream(spikeDetector.Settings.OutputSegmentStream);
             SegmentDisplay.Settings.Plate = plateInfo;
             // This is the initial cutout window. It is replaced by the detector's per-well
@@ -118,7 +117,7 @@ namespace Branelor.Multiwell.ScreenControls
                 DoseResponseDisplay.SetDilutionSeries(compound.InternalCompoundID, compound.DilutionSeries);
             }
             DoseResponseDisplay.Settings.Plate = plateInfo;
-            DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.SpikeNumber, "Spike Count", "", 0,
+            DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.SpikeCount, "Spike Count", "", 0,
                 "Normalized Spike Count [%]", false);
             DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.SpikeRate, "Spike Rate", "Hz", 0,
                 "Normalized Spike Rate [%]", false);
@@ -126,11 +125,11 @@ namespace Branelor.Multiwell.ScreenControls
                 "Normalized Burst Count [%]", false);
             DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.BurstDuration, "Burst Duration", "s",
                 -6, "Normalized Burst Duration [%]", true);
-            DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.BurstSpikeNumber,
+            DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.BurstSpikeCount,
                 "Burst Spike Count", "", 0, "Normalized Burst Spike Count [%]", false);
-            DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.BurstSpikeRate, "Burst Spike Rate",
+            DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.BurstSpikeFrequency, "Burst Spike Rate",
                 "Hz", 0, "Normalized Burst Spike Rate [%]", true);
-            DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.SpikesInBurst,
+            DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.BurstSpikePercentage,
                 "Percentage Spikes in Burst", "%", 0, "Normalized Percentage Spikes in Burst [%]", false);
             DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.InterBurstInterval,
                 "Interburst Interval", "s", -6, "Normalized Interburst Interval [%]", true);
@@ -138,14 +137,14 @@ namespace Branelor.Multiwell.ScreenControls
                 "Network Burst Count", "", 0, "Normalized Network Burst Count [%]", false);
             DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.NetworkBurstDuration,
                 "Network Burst Duration", "s", -6, "Normalized Network Burst Duration [%]", true);
-            DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.NetworkBurstSpikeNumber,
+            DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.NetworkBurstSpikeCount,
                 "Network Burst Spike Count", "", 0, "Normalized Network Spike Count [%]", false);
-            DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.NetworkBurstSpikeRate,
+            DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.NetworkBurstSpikeFrequency,
                 "Network Burst Spike Rate", "Hz", 0, "Normalized Network Burst Spike Rate [%]", true);
-            DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.NetworkSpikeInBurst,
+            DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.NetworkBurstSpikePercentage,
                 "Percentage Spikes in Network Burst", "%", 0,
                 "Normalized Percentage Spikes in Network Burst [%]", false);
-            DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.NetworkInterBurstInterval,
+            DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.InterNetworkBurstInterval,
                 "Network Interburst Interval", "s", -6, "Normalized Network Interburst Interval [%]", true);
             DoseResponseDisplay.BuildDisplay();
 
@@ -153,10 +152,10 @@ namespace Branelor.Multiwell.ScreenControls
 
             ParameterDisplay.AddParameter(ParameterDisplaySettings.enParameter.BurstDuration, "Burst Duration", "s", -6, true);
             ParameterDisplay.AddParameter(ParameterDisplaySettings.enParameter.BurstSpikeRate, "Burst Spike Rate", "Hz", 0, false);
-            ParameterDisplay.AddParameter(ParameterDisplaySettings.enParameter.InterBurstInterval, "Interburst Interval", "s", -6, true);
+            ParameterDisplay.AddParameter(ParameterDisplaySettings.enParameter.InterburstInterval, "Interburst Interval", "s", -6, true);
             ParameterDisplay.AddParameter(ParameterDisplaySettings.enParameter.NetworkBurstDuration, "Network Burst Duration", "s", -6, true);
             ParameterDisplay.AddParameter(ParameterDisplaySettings.enParameter.NetworkBurstSpikeRate, "Network Burst Spike Rate", "Hz", 0, false);
-            ParameterDisplay.AddParameter(ParameterDisplaySettings.enParameter.NetworkInterBurstInterval, "Network Interburst Interval", "s", -6, true);
+            ParameterDisplay.AddParameter(ParameterDisplaySettings.enParameter.NetworkInterburstInterval, "Network Interburst Interval", "s", -6, true);
             ParameterDisplay.EvtRequestValues += OnRequestSingleParameterResults;
 
             PSTHDisplay = new PSTHDisplayControl(2, "PSTHDisplay", true);
@@ -219,7 +218,7 @@ namespace Branelor.Multiwell.ScreenControls
             networkBurstDetector.EvtRequestSpikeCount += OnNetworkBurstRequestSpikeCount;
 
             //prepare mapping tool for selected well
-            mappingToolSelectedWell = new MappingTool(2, "MappingTool for selected well", true, MultiwellSettings.enApplication.Neurocardio);
+            mappingToolSelectedWell = new MappingTool(2, "MappingTool for selected well", true, MultiwellSettings.enApplication.Neuro);
             mappingToolSelectedWell.Settings.MapCreatorSettings.DrawOuterRegion = true;
             mappingToolSelectedWell.Settings.Plate = plateInfo;
             mappingToolSelectedWell.Settings.MaxSize = 1000;
@@ -242,7 +241,7 @@ namespace Branelor.Multiwell.ScreenControls
             mappingToolSelectedWell.EvtNewMap += OnMappingToolSelectedWellEvtNewMap;
 
             //prepare overview bitmap tool
-            OverviewBitmapTool = new OverviewBitmapTool(MultiwellSettings.enApplication.Neurocardio);
+            OverviewBitmapTool = new OverviewBitmapTool(MultiwellSettings.enApplication.Neuro);
             OverviewBitmapTool.Settings.Plate = plateInfo;
             OverviewBitmapTool.Settings.SetInputTimeStampStream(spikeDetector.Settings.OutputTimeStampStream);
             OverviewBitmapTool.SetCurrentParameter(OverviewBitmapTool.enParameter.MeanSpikeFrequency);
@@ -272,7 +271,7 @@ namespace Branelor.Multiwell.ScreenControls
         {
             exploreRunning = startProcess == enStart.Explore;
             experimentRunning = startProcess == enStart.Experiment;
-            if (startProcess == enStart.Preview)
+            if (startProcess == enStart.Explore)
             {
                 ConnectParameterDisplayWithChannel(currentChannelID);
 
@@ -502,7 +501,7 @@ namespace Branelor.Multiwell.ScreenControls
                 analyzerSettingsDlg.ApplyExperimentDefinition(settings);
                 analyzerSettingsDlg.Show();
                 analyzerSettingsDlg.EnableControls(!experimentRunning &&
-                                                   plateInfo.PlateLayout != InfoPlate.enPlateLayout.Unspecific);
+                                                   plateInfo.PlateLayout != InfoPlate.enPlateLayout.Undefined);
 
                 analyzerSettingsDlg.EvtEstimateThreshold += OnSpikeDetectorEstimateThreshold;
                 analyzerSettingsDlg.EvtSelectChannel += OnButtonRunAutomaticChannelSelectionClicked;
@@ -619,7 +618,7 @@ namespace Branelor.Multiwell.ScreenControls
 
             // The experiment is taken from the first well of the first dose, so the loaded results
             // must hold at least one well.
-            ExperimentGuid = results.Compounds.Values.First().Doses.Values.First().Wells.Keys.First().Experiment;
+            ExperimentGuid = results.Compounds.Values.First().Doses.Values.First().Wells.Keys.First().ExperimentGuid;
         }
 
         public override void ExportResults(Stream stream, ExportConfiguration config, enExportFormat format)
@@ -726,7 +725,7 @@ namespace Branelor.Multiwell.ScreenControls
                 }
             }
 
-            if (plateInfo.PlateLayout != InfoPlate.enPlateLayout.Unspecific)
+            if (plateInfo.PlateLayout != InfoPlate.enPlateLayout.Undefined)
             {
                 results.Compounds[compound.InternalCompoundID].SetDilutionSeries(compound.DilutionSeries);
             }
@@ -827,7 +826,7 @@ namespace Branelor.Multiwell.ScreenControls
 
         public override void ResetDisplays()
         {
-            if (plateInfo.PlateLayout != InfoPlate.enPlateLayout.Unspecific)
+            if (plateInfo.PlateLayout != InfoPlate.enPlateLayout.Undefined)
             {
                 InfoStreamEvent outputEventStream = burstDetector.Settings.OutputEventStream;
 
@@ -884,7 +883,7 @@ namespace Branelor.Multiwell.ScreenControls
                 PSTHDisplay.Initialize();
                 // Plates with 24 wells and the two detached layouts show at most 20 PSTH traces.
                 // All other plates show 40.
-                if (plateInfo.WellCount == 24 || plateInfo.PlateLayout == InfoPlate.enPlateLayout.PlateWith16WellsAnd4Detached || plateInfo.PlateLayout == InfoPlate.enPlateLayout.PlateWith24WellsAnd36Detached)
+                if (plateInfo.WellCount == 24 || plateInfo.PlateLayout == InfoPlate.enPlateLayout.Plate_96W300_80_1152FMA || plateInfo.PlateLayout == InfoPlate.enPlateLayout.Plate_96W400_80_1152FMB)
                 {
                     PSTHDisplay.Display.Settings.MaxNumberOfTraces = 20;
                 }
@@ -913,7 +912,7 @@ namespace Branelor.Multiwell.ScreenControls
             EnableStreamNotify(true);
 
             ResetResultsStructure(false);
-            if (plateInfo.PlateLayout != InfoPlate.enPlateLayout.Unspecific && plateInfo.Wells.ContainsKey(currentWellID.ID))
+            if (plateInfo.PlateLayout != InfoPlate.enPlateLayout.Undefined && plateInfo.Wells.ContainsKey(currentWellID.ID))
             {
                 // After a plate change, the first recording electrode of the current well becomes
                 // the current channel.
@@ -1170,8 +1169,8 @@ namespace Branelor.Multiwell.ScreenControls
                 foreach (WellIdentifier wellID in stimulatedWells)
                 {
                     if (spikeAnalyzer.GetAnalysisMode(plateInfo.Wells[wellID.ID].RecordingElectrodes.First().ChannelID)
-                        != SpikeAnalyzerAlgorithm.enAnalysisMode.Sequential &&
-                        spikeAnalyzer.Settings.AlgorithmSettings[wellID].TriggerSource == enAnalysisTriggerSource.Stimulator)
+                        != SpikeAnalyzerAlgorithm.enAnalysisMode.Continuous &&
+                        spikeAnalyzer.Settings.AlgorithmSettings[wellID].TriggerSource == enAnalysisTriggerSource.ElectricalStimulation)
                     {
                         // In non-sequential mode, pre and post trigger durations are clipped to
                         // the stimulus inter-pulse interval. Otherwise windows from consecutive
@@ -1193,12 +1192,12 @@ namespace Branelor.Multiwell.ScreenControls
                 {
                     // Only wells whose trigger source is the electrical stimulator are triggered
                     // here.
-                    TriggerSpikeAnalyzer(stimulusStartTimeStamp, stimulatedWells, enAnalysisTriggerSource.Stimulator);
+                    TriggerSpikeAnalyzer(stimulusStartTimeStamp, stimulatedWells, enAnalysisTriggerSource.ElectricalStimulation);
 
                     if (stimulatedWells.Contains(currentWellID))
                     {
                         if (spikeAnalyzer.Settings.AlgorithmSettings[currentWellID]
-                                .TriggerSource == enAnalysisTriggerSource.Stimulator)
+                                .TriggerSource == enAnalysisTriggerSource.ElectricalStimulation)
                         {
                             PSTHDisplay.SetStimulationTrigger(stimulusStartTimeStamp,
                                 -1 * spikeAnalyzer.Settings.AlgorithmSettings[currentWellID].PreTriggerDuration,
@@ -1233,10 +1232,10 @@ namespace Branelor.Multiwell.ScreenControls
                 foreach (WellIdentifier wellID in stimulatedWells)
                 {
                     if (spikeAnalyzer.GetAnalysisMode(plateInfo.Wells[wellID.ID].RecordingElectrodes.First().ChannelID) !=
-                        SpikeAnalyzerAlgorithm.enAnalysisMode.Sequential)
+                        SpikeAnalyzerAlgorithm.enAnalysisMode.Continuous)
                     {
                         if (spikeAnalyzer.Settings.AlgorithmSettings[wellID].TriggerSource ==
-                            enAnalysisTriggerSource.StimulatorRepeats ||
+                            enAnalysisTriggerSource.LedStimulation ||
                             spikeAnalyzer.Settings.AlgorithmSettings[wellID].TriggerSource ==
                             GetTriggerSourceForLed(led))
                         {
@@ -1256,7 +1255,7 @@ namespace Branelor.Multiwell.ScreenControls
 
                 if (AnalyzeData)
                 {
-                    TriggerSpikeAnalyzer(timeStamp, stimulatedWells, enAnalysisTriggerSource.StimulatorRepeats);
+                    TriggerSpikeAnalyzer(timeStamp, stimulatedWells, enAnalysisTriggerSource.LedStimulation);
                     // Two trigger calls are needed because a well may follow the LED repeats or
                     // the specific LED. TriggerSpikeAnalyzer acts only where the trigger source
                     // matches, so each well reacts to one of the two calls.
@@ -1264,7 +1263,7 @@ namespace Branelor.Multiwell.ScreenControls
                     if (stimulatedWells.Contains(currentWellID))
                     {
                         if (spikeAnalyzer.Settings.AlgorithmSettings[currentWellID]
-                                .TriggerSource == enAnalysisTriggerSource.StimulatorRepeats ||
+                                .TriggerSource == enAnalysisTriggerSource.LedStimulation ||
                             spikeAnalyzer.Settings.AlgorithmSettings[currentWellID]
                                 .TriggerSource == GetTriggerSourceForLed(led))
                         {
@@ -1300,15 +1299,15 @@ namespace Branelor.Multiwell.ScreenControls
                 switch (led.ID)
                 {
                     case 0:
-                        return enAnalysisTriggerSource.StimulatorLed1;
+                        return enAnalysisTriggerSource.Led0;
                     case 1:
-                        return enAnalysisTriggerSource.StimulatorLed2;
+                        return enAnalysisTriggerSource.Led1;
                     case 2:
-                        return enAnalysisTriggerSource.StimulatorLed3;
+                        return enAnalysisTriggerSource.Led2;
                 }
             }
 
-            return enAnalysisTriggerSource.None;
+            return enAnalysisTriggerSource.Disabled;
         }
 
         protected override void UpdatePlateRegion(long timeStamp)
@@ -1412,12 +1411,12 @@ namespace Branelor.Multiwell.ScreenControls
                     foreach (InfoElectrode electrode in plateInfo.Wells[wellID.ID].RecordingElectrodes)
                     {
                         if (spikeAnalyzer.GetAnalysisMode(electrode.ChannelID) !=
-                            SpikeAnalyzerAlgorithm.enAnalysisMode.Sequential)
+                            SpikeAnalyzerAlgorithm.enAnalysisMode.Continuous)
                         {
                             // The first trigger switches the channel into sequential mode, seeded
                             // with this timestamp. Later triggers only open a new repeat.
                             spikeAnalyzer.SetAnalysisMode(electrode.ChannelID, new List<long> { timeStamp },
-                                SpikeAnalyzerAlgorithm.enAnalysisMode.Sequential);
+                                SpikeAnalyzerAlgorithm.enAnalysisMode.Continuous);
                         }
                         else
                         {
@@ -1446,7 +1445,7 @@ namespace Branelor.Multiwell.ScreenControls
 
         private void AddAllInstruments()
         {
-            if (plateInfo.PlateLayout != InfoPlate.enPlateLayout.Unspecific)
+            if (plateInfo.PlateLayout != InfoPlate.enPlateLayout.Undefined)
             {
                 foreach (int groupID in DataSourceSettings.OutputStreamElectrodeData.Entities.GetGroupIDs())
                 {
@@ -1551,7 +1550,7 @@ namespace Branelor.Multiwell.ScreenControls
 
             // The default identifier stays in place when the channel cannot be resolved to a
             // result well. The PSTH and channel selector calls below then receive this default.
-            WellIdentifier wellID = new WellIdentifier();
+            WellIdentifier wellID = new WellIdentifier(Guid.Empty, 0);
             if (spikeTimeStamps.Count > 0 &&
                 DataSourceSettings.OutputStreamElectrodeData.Entities.Contains(chID))
             {
@@ -1685,7 +1684,7 @@ namespace Branelor.Multiwell.ScreenControls
                     {
                         // Only stored cutouts are cleared. Live display of other wells is
                         // unaffected.
-                        SegmentDisplay.Display.ClearStoredSegments(electrode.ChannelID);
+                        ((MeaTraceAndTChartCutouts)SegmentDisplay.Display).ClearStoredSegments(electrode.ChannelID);
                     }
                 }
             }
@@ -1891,7 +1890,7 @@ namespace Branelor.Multiwell.ScreenControls
 
 
             //adjust pre/post trigger 
-            if (PSTHDisplay.Display.Settings.DisplayMode == PSTHPlotSettings.enDisplayMode.Burst)
+            if (PSTHDisplay.Display.Settings.DisplayMode == PSTHPlotSettings.enDisplayMode.Triggered)
             {
                 PSTHDisplay.SetXAxisLimits(
                     -1 * spikeAnalyzer.Settings.AlgorithmSettings[currentWellID].PreTriggerDuration,
@@ -1917,7 +1916,7 @@ namespace Branelor.Multiwell.ScreenControls
 
                 if (spikeAnalyzer.GetAnalyzerIDs().Contains(firstChID))
                 {
-                    if (spikeAnalyzer.GetAnalysisMode(firstChID) == SpikeAnalyzerAlgorithm.enAnalysisMode.RepeatedInterval)
+                    if (spikeAnalyzer.GetAnalysisMode(firstChID) == SpikeAnalyzerAlgorithm.enAnalysisMode.Continuous)
                     {
                         PSTHDisplay.Display.Settings.DisplayMode = PSTHPlotSettings.enDisplayMode.Continuous;
 
@@ -1934,7 +1933,7 @@ namespace Branelor.Multiwell.ScreenControls
                     else
                     {
                         PSTHDisplay.Display.Settings.DisplayMode =
-                            PSTHPlotSettings.enDisplayMode.Burst;
+                            PSTHPlotSettings.enDisplayMode.Triggered;
                     }
 
                     RecomputePSTH(wellID);
@@ -1946,7 +1945,7 @@ namespace Branelor.Multiwell.ScreenControls
             Branelor.MeaTraceAndTChart.MeaTraceAndTChart.ChannelClickStateEventArgs obj)
         {
             // A plain click acts only when it picks a different channel.
-            if (obj.State == Branelor.MeaTraceAndTChart.MeaTraceAndTChart.ChannelClickStateEventArgs.enState.LeftMouseClick && currentChannelID != obj.ChID)
+            if (obj.State == Branelor.MeaTraceAndTChart.MeaTraceAndTChart.ChannelClickStateEventArgs.enState.Select && currentChannelID != obj.ChID)
             {
                 SetCurrentChannel(obj.ChID);
                 SegmentDisplay.Display.SelectChannel(obj.ChID, true);
@@ -1954,7 +1953,7 @@ namespace Branelor.Multiwell.ScreenControls
                 ParameterDisplaySetChannel(obj.ChID);
                 OverviewDisplay.Display.SelectChannel(obj.ChID);
             }
-            else if (obj.State == Branelor.MeaTraceAndTChart.MeaTraceAndTChart.ChannelClickStateEventArgs.enState.ShiftLeftMouseClick)
+            else if (obj.State == Branelor.MeaTraceAndTChart.MeaTraceAndTChart.ChannelClickStateEventArgs.enState.Include)
             {
                 // Shift-click adds a channel to recording and Ctrl-click removes it. Both are
                 // ignored during an experiment.
@@ -1968,7 +1967,7 @@ namespace Branelor.Multiwell.ScreenControls
                     SegmentDisplay.Display.IncludeChannel(obj.ChID, true);
                 }
             }
-            else if (obj.State == Branelor.MeaTraceAndTChart.MeaTraceAndTChart.ChannelClickStateEventArgs.enState.CtrlLeftMouseClick)
+            else if (obj.State == Branelor.MeaTraceAndTChart.MeaTraceAndTChart.ChannelClickStateEventArgs.enState.Exclude)
             {
                 if (DataSourceSettings.OutputStreamElectrodeData.Entities.Contains(obj.ChID) && !experimentRunning)
                 {
@@ -2221,7 +2220,7 @@ namespace Branelor.Multiwell.ScreenControls
 
         private void OnSegmentDisplayEvtChannelClick(object sender, Branelor.MeaTraceAndTChart.MeaTraceAndTChart.ChannelClickStateEventArgs obj)
         {
-            if (obj.State == Branelor.MeaTraceAndTChart.MeaTraceAndTChart.ChannelClickStateEventArgs.enState.LeftMouseClick
+            if (obj.State == Branelor.MeaTraceAndTChart.MeaTraceAndTChart.ChannelClickStateEventArgs.enState.Select
                 && currentChannelID != obj.ChID)
             {
                 SetCurrentChannel(obj.ChID);
@@ -2563,20 +2562,20 @@ namespace Branelor.Multiwell.ScreenControls
 
             switch (e.Parameter)
             {
-                case DoseResponsePlotSettings.enParameter.SpikeNumber:
+                case DoseResponsePlotSettings.enParameter.SpikeCount:
                 case DoseResponsePlotSettings.enParameter.SpikeRate:
                 case DoseResponsePlotSettings.enParameter.BurstCount:
                 case DoseResponsePlotSettings.enParameter.BurstDuration:
-                case DoseResponsePlotSettings.enParameter.BurstSpikeNumber:
-                case DoseResponsePlotSettings.enParameter.BurstSpikeRate:
-                case DoseResponsePlotSettings.enParameter.SpikesInBurst:
+                case DoseResponsePlotSettings.enParameter.BurstSpikeCount:
+                case DoseResponsePlotSettings.enParameter.BurstSpikeFrequency:
+                case DoseResponsePlotSettings.enParameter.BurstSpikePercentage:
                 case DoseResponsePlotSettings.enParameter.InterBurstInterval:
                 case DoseResponsePlotSettings.enParameter.NetworkBurstCount:
                 case DoseResponsePlotSettings.enParameter.NetworkBurstDuration:
-                case DoseResponsePlotSettings.enParameter.NetworkBurstSpikeNumber:
-                case DoseResponsePlotSettings.enParameter.NetworkBurstSpikeRate:
-                case DoseResponsePlotSettings.enParameter.NetworkSpikeInBurst:
-                case DoseResponsePlotSettings.enParameter.NetworkInterBurstInterval:
+                case DoseResponsePlotSettings.enParameter.NetworkBurstSpikeCount:
+                case DoseResponsePlotSettings.enParameter.NetworkBurstSpikeFrequency:
+                case DoseResponsePlotSettings.enParameter.NetworkBurstSpikePercentage:
+                case DoseResponsePlotSettings.enParameter.InterNetworkBurstInterval:
                     // Every listed parameter is filled the same way, from the stored dose-response
                     // of the compound. Other parameters are ignored.
                     Results.Results.enParameter resultParameter = DoseResponseDisplay.GetResultParameter(e.Parameter);
@@ -2705,7 +2704,7 @@ namespace Branelor.Multiwell.ScreenControls
         private void DisconnectParameterDisplayFromChannel(int chID)
         {
             // -1 means no channel. Unspecific plates have no results to detach from.
-            if (chID == -1 || plateInfo.PlateLayout == InfoPlate.enPlateLayout.Unspecific)
+            if (chID == -1 || plateInfo.PlateLayout == InfoPlate.enPlateLayout.Undefined)
             {
                 return;
             }
@@ -2734,7 +2733,7 @@ namespace Branelor.Multiwell.ScreenControls
 
         private void ConnectParameterDisplayWithChannel(int chID)
         {
-            if (chID == -1 || plateInfo.PlateLayout == InfoPlate.enPlateLayout.Unspecific || Compounds.Count == 0)
+            if (chID == -1 || plateInfo.PlateLayout == InfoPlate.enPlateLayout.Undefined || Compounds.Count == 0)
             {
                 return;
             }
@@ -2811,7 +2810,7 @@ namespace Branelor.Multiwell.ScreenControls
         {
             if (exploreRunning)
             {
-                ParameterDisplay.AddValue(ParameterDisplaySettings.enParameter.InterBurstInterval, e.ChannelID, "Explore", e.InterBurstInterval);
+                ParameterDisplay.AddValue(ParameterDisplaySettings.enParameter.InterburstInterval, e.ChannelID, "Explore", e.InterBurstInterval);
             }
             else
             {
@@ -2819,7 +2818,7 @@ namespace Branelor.Multiwell.ScreenControls
                     GetResultsAccessInfo(e.WellID.ID, currentDoseIndex);
                 if (accessInfo != null)
                 {
-                    ParameterDisplay.AddValue(ParameterDisplaySettings.enParameter.InterBurstInterval, e.ChannelID, accessInfo.Dose, e.InterBurstInterval);
+                    ParameterDisplay.AddValue(ParameterDisplaySettings.enParameter.InterburstInterval, e.ChannelID, accessInfo.Dose, e.InterBurstInterval);
                 }
             }
         }
@@ -2869,7 +2868,7 @@ namespace Branelor.Multiwell.ScreenControls
 
             if (exploreRunning)
             {
-                ParameterDisplay.AddValue(ParameterDisplaySettings.enParameter.NetworkInterBurstInterval, ParameterDisplay.Settings.SelectedChannel, "Explore",
+                ParameterDisplay.AddValue(ParameterDisplaySettings.enParameter.NetworkInterburstInterval, ParameterDisplay.Settings.SelectedChannel, "Explore",
                     e.Interval);
             }
             else
@@ -2878,7 +2877,7 @@ namespace Branelor.Multiwell.ScreenControls
                     GetResultsAccessInfo(e.WellID.ID, currentDoseIndex);
                 if (accessInfo != null)
                 {
-                    ParameterDisplay.AddValue(ParameterDisplaySettings.enParameter.NetworkInterBurstInterval,
+                    ParameterDisplay.AddValue(ParameterDisplaySettings.enParameter.NetworkInterburstInterval,
                         ParameterDisplay.Settings.SelectedChannel, accessInfo.Dose,
                         e.Interval);
                 }

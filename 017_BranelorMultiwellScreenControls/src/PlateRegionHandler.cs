@@ -65,7 +65,7 @@ namespace Branelor.Multiwell.ScreenControls
         private void InitializePlateRegions()
         {
             this.PlateRegions.Clear();
-            if (this.plateHandler.Plate.PlateLayout == InfoPlate.enPlateLayout.NoLayout)
+            if (this.plateHandler.Plate.PlateLayout == InfoPlate.enPlateLayout.Undefined)
             {
                 // A plate with no layout has no regions; CurrentPlateRegion keeps its previous
                 // value.

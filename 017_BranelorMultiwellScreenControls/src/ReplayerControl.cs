@@ -5,14 +5,9 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 
-using Branelor.Cardio;
-using Branelor.Cardio.Display;
-using Branelor.Cardio.Settings;
 using Branelor.DataStream;
 using WelviNia;
 using Branelor.DigitalEventTool;
-using Branelor.DigitalEventTool.Clients;
-using Branelor.Utilities;
 using VelvaVia;
 using Branelor.Multiwell.FileIO;
 using Branelor.Multiwell.GUI;
@@ -34,10 +29,10 @@ namespace Branelor.Multiwell.ScreenControls
 		{
 			// The control always starts with an empty definition and no shared memory, because
 			// replay reads only from a file.
-			this.Initialize(application, new ExperimentDefinitionSettings(), null, new Xpress.VelvaVia());
+			this.Initialize(application, new ExperimentDefinitionSettings(), null, new VelvaVia.VelvaVia());
 		}
 
-		protected sealed override void Initialize(MultiwellSettings.enApplication application, ExperimentDefinitionSettings definition, Remote.IPC.SharedMemoryInfo[] sharedMemoryInfos, Xpress.IVelvaVia xPress)
+		protected sealed override void Initialize(MultiwellSettings.enApplication application, ExperimentDefinitionSettings definition, Remote.IPC.SharedMemoryInfo[] sharedMemoryInfos, IVelvaVia xPress)
 		{
 			base.Initialize(application, definition, sharedMemoryInfos, xPress);
 
@@ -47,7 +42,7 @@ namespace Branelor.Multiwell.ScreenControls
 
 			// The file data source must be selected before its settings are shared with the
 			// application and the digital event tool.
-			this.velvaVia.SetDataSource(Xpress.Settings.DataSourceSettings.enDataSource.File);
+			this.velvaVia.SetDataSource(GalmeNex.DataSourceSettings.enDataSource.ReplayFile);
 			dataSource = this.velvaVia.DataSource;
 			ApplicationControl.DataSourceSettings = dataSource.Settings;
 			MultiwellSettings.DataSourceSettings = dataSource.Settings;
@@ -63,15 +58,15 @@ namespace Branelor.Multiwell.ScreenControls
 				EventStreamCreator.enExperimentStateChange.TestStart, StartTestPhase);
 
 			this.experimentStateHandler.SetExperimentStateChange(
-				EventStreamCreator.enExperimentStateChange.ExperimentFinished, StartReportSheetPhase);
+				EventStreamCreator.enExperimentStateChange.ExperimentStop, StartReportSheetPhase);
 
 			this.experimentStateHandler.SetExperimentStateChange(
-				EventStreamCreator.enExperimentStateChange.DoseFinished, StartAnalysisPhaseCorrectTimestamp);
+				EventStreamCreator.enExperimentStateChange.RecordingAnalysisStart, StartAnalysisPhaseCorrectTimestamp);
 
 			this.experimentStateHandler.SetExperimentStateChange(
-				EventStreamCreator.enExperimentStateChange.DoseRestart, StartRecordingPhaseCorrectTimestamp);
+				EventStreamCreator.enExperimentStateChange.RecordingStart, StartRecordingPhaseCorrectTimestamp);
 
-			this.velvaVia.Connect(new Xpress.Settings.InfoHeadstage("Replayer"), false, "");
+			this.velvaVia.Connect(new GalmeNex.InfoHeadstage("Replayer"), false, "");
 
 			ConnectDataSource();
 
@@ -150,25 +145,25 @@ namespace Branelor.Multiwell.ScreenControls
 					}
 					break;
 
-				case EventStreamCreator.enExperimentStateChange.ControlEnd:
-				case EventStreamCreator.enExperimentStateChange.TestEnd:
-				case EventStreamCreator.enExperimentStateChange.DoseStop:
+				case EventStreamCreator.enExperimentStateChange.ControlStop:
+				case EventStreamCreator.enExperimentStateChange.TestStop:
+				case EventStreamCreator.enExperimentStateChange.RecordingStop:
 					DispatcherBase.RegionOfInterest segmentPrePost = GetReplayerSegment(this.currentDoseIndex);
 					return segmentPrePost.To;
 
 				// DoseFinished and AnalysisFinished use the analysis window inside the segment,
 				// not the full segment. This has to match the window that is given to the replayer
 				// when recording restarts after the analysis.
-				case EventStreamCreator.enExperimentStateChange.DoseFinished:
+				case EventStreamCreator.enExperimentStateChange.RecordingAnalysisStart:
 					DispatcherBase.RegionOfInterest segmentAnalysisStart = GetReplayerSegment(this.currentDoseIndex);
 					segmentAnalysisStart = ApplyAnalysisSegmentToReplayDose(segmentAnalysisStart);
 					return segmentAnalysisStart.From;
 
-				case EventStreamCreator.enExperimentStateChange.AnalysisFinished:
+				case EventStreamCreator.enExperimentStateChange.RecordingAnalysisStop:
 					DispatcherBase.RegionOfInterest segmentAnalysisStop = GetReplayerSegment(this.currentDoseIndex);
 					segmentAnalysisStop = ApplyAnalysisSegmentToReplayDose(segmentAnalysisStop);
 					return segmentAnalysisStop.To;
-				case EventStreamCreator.enExperimentStateChange.DoseRestart:
+				case EventStreamCreator.enExperimentStateChange.RecordingStart:
 					DispatcherBase.RegionOfInterest segmentRestart = GetReplayerSegment(this.currentDoseIndex);
 					return segmentRestart.From;
 			}
@@ -224,7 +219,7 @@ namespace Branelor.Multiwell.ScreenControls
 				this.MultiwellSettings.ExperimentSettings.Compounds, this.plateRegionHandler, this.PlateInfo);
 
 			var analysisSettings = MultiwellSettings.ExperimentSettings.GetPhaseTimingForDoseIndex(0);
-			if (this.application == MultiwellSettings.enApplication.Neuro && analysisSettings.TestPhaseTimer == ExperimentSettings.enPhaseTimer.Trigger)
+			if (this.application == MultiwellSettings.enApplication.Neuro && analysisSettings.TestPhaseTimer == ExperimentSettings.enPhaseTimer.DigitalIn)
 			{
 				((NeuroControl)ApplicationControl).PSTHDisplay.Display.Settings.Duration = analysisSettings.TestPhaseAnalysisDuration;
 			}
@@ -251,12 +246,12 @@ namespace Branelor.Multiwell.ScreenControls
 
 			if (this.cutoutRecorder.Settings.RecordCutouts)
 			{
-				this.cutoutRecorder.UpdateFileWriter(recorderInfos, PlateInfo, this.LabBook.PlateID ?? "undefined");
+				this.cutoutRecorder.UpdateFileWriter(recorderInfos, PlateInfo, this.LabBook.PlateID ?? "undefined", 0);
 
-				this.cutoutRecorder.Start(this.ApplicationControl.ExperimentGuid);
+				this.cutoutRecorder.Start(this.ApplicationControl.ExperimentGuid, 0);
 			}
 
-			SetExperimentStateEvent(EventStreamCreator.enExperimentStateChange.ExperimentStart);
+			SetExperimentStateEvent(EventStreamCreator.enExperimentStateChange.ExperimentStart, 0);
 			// The first dose starts at time 0 in the event stream. Later doses use segment-based
 			// timestamps.
 			SetDoseStartEvent(GetCurrentDoseLabelForEvent(), 0);
@@ -285,7 +280,7 @@ namespace Branelor.Multiwell.ScreenControls
             experimentStateHandler.StopCurrentExperimentPhase(timeStamp);
 
 			SetDoseStopEvent(GetCurrentDoseLabelForEvent(), timeStamp);
-			SetExperimentStateEvent(EventStreamCreator.enExperimentStateChange.ExperimentFinished, timeStamp);
+			SetExperimentStateEvent(EventStreamCreator.enExperimentStateChange.ExperimentStop, timeStamp);
 
 			SetTaskState(enTask.Experiment, enTaskState.Stopping);
 
@@ -352,7 +347,7 @@ namespace Branelor.Multiwell.ScreenControls
 
 			this.ApplicationControl.AnalyzeData = false;
 			// Post-dose analysis covers only the wells present in the recording.
-			List<int> wellIDs = ((FileReplayerDataSource)this.dataSource).AvailableChannels.Values.Select(x => ((InfoBase)x).GroupID).Distinct().ToList();
+			List<int> wellIDs = ((FileReplayerDataSource)this.dataSource).AvailableChannels.Values.Select(x => ((InfoEntity)x).GroupID).Distinct().ToList();
 			ApplicationControl.PerformPostDoseAnalysis(wellIDs,true);
 
 			mainForm.SetStatusString(enStatusItem.DataSource, "Data source: Not active");
@@ -424,7 +419,7 @@ namespace Branelor.Multiwell.ScreenControls
 			// AcquisitionFinished.
 			if (GetTaskState(enTask.Explore) == enTaskState.Starting && velvaVia.IsConnected)
 			{
-				((FileReplayerDataSource)dataSource).ReplayMode = FileReplayerDataSource.enReplayMode.Once;
+				((FileReplayerDataSource)dataSource).ReplayMode = FileReplayerDataSource.enReplayMode.Dispatch;
 				this.dataSource.StartManual();
 			}
 			else if (GetTaskState(enTask.Explore) == enTaskState.Stopping)
@@ -437,7 +432,7 @@ namespace Branelor.Multiwell.ScreenControls
 		private DispatcherBase.RegionOfInterest ApplyAnalysisSegmentToReplayDose(DispatcherBase.RegionOfInterest replaySegment)
 		{
 			PhaseTimingSettings analysisSettings = MultiwellSettings.ExperimentSettings.GetPhaseTimingForDoseIndex(this.currentDoseIndex);
-			if (analysisSettings.AnalysisInTestPhase == ExperimentSettings.enAnalysisInTestPhase.Enabled)
+			if (analysisSettings.AnalysisInTestPhase == ExperimentSettings.enAnalysisInTestPhase.Segment)
 			{
 				// The analysis window starts at a fixed offset from the dose segment start and is
 				// clipped to the segment end. For example, with From = 1000, To = 1500, start
@@ -552,7 +547,7 @@ namespace Branelor.Multiwell.ScreenControls
 				// The end of a file segment drives the experiment forward. The data source is
 				// stopped and the next phase is entered. The first-packet flag is re-armed so that
 				// the next segment aligns its phase start again.
-				case FileReplayerDataSource.enDispatcherState.AcquisitionFinished:
+				case FileReplayerDataSource.enDispatcherState.Finished:
 					if (IsExploreActive() && GetTaskState(enTask.Explore) != enTaskState.Stopping)
 					{
 						// Finish explore preemptively by restarting the replayer
@@ -566,11 +561,11 @@ namespace Branelor.Multiwell.ScreenControls
 					}
 					break;
 
-				case FileReplayerDataSource.enDispatcherState.Idle:
-				case FileReplayerDataSource.enDispatcherState.Playing:
-				case FileReplayerDataSource.enDispatcherState.Paused:
-				case FileReplayerDataSource.enDispatcherState.Recording:
-				case FileReplayerDataSource.enDispatcherState.Disconnecting:
+				case FileReplayerDataSource.enDispatcherState.Start:
+				case FileReplayerDataSource.enDispatcherState.NextRecording:
+				case FileReplayerDataSource.enDispatcherState.NextROI:
+				case FileReplayerDataSource.enDispatcherState.FinishROI:
+				case FileReplayerDataSource.enDispatcherState.FinishRecording:
 					// disregard from these states
 					break;
 
@@ -626,7 +621,7 @@ namespace Branelor.Multiwell.ScreenControls
 
 			(bool isSetByLabbook, int plateRegion) = ReadSettingsFromFile(settingsFileName, loadConfig);
 
-			MultiwellSettings.DataSourceSettings.SelectedDataSource = Xpress.Settings.DataSourceSettings.enDataSource.File;
+			MultiwellSettings.DataSourceSettings.SelectedDataSource = GalmeNex.DataSourceSettings.enDataSource.ReplayFile;
 
 			if (this.plateRegionHandler.PlateRegions.Any(x => x.Value.ID == plateRegion))
 				plateRegionHandler.CurrentPlateRegion = plateRegionHandler.PlateRegions.Values.First(x => x.ID == plateRegion);
@@ -694,7 +689,7 @@ namespace Branelor.Multiwell.ScreenControls
 		{
 			// With one recording per well plate, every plate's entries are saved. Otherwise only
 			// the entries of the first plate are used.
-			if (this.MultiwellSettings.ExperimentDefinition.Recording == ExperimentDefinitionSettings.enRecording.WellPlates)
+			if (this.MultiwellSettings.ExperimentDefinition.Recording == ExperimentDefinitionSettings.enRecording.MultiFile)
 			{
 				foreach (var platePairs in this.recorderInfos)
 				{
@@ -750,7 +745,7 @@ namespace Branelor.Multiwell.ScreenControls
 			Compound replayerCompound = null;
 
 			// Wells are the distinct group IDs of the channels present in the recording.
-			List<int> replayerStreamWells = ((FileReplayerDataSource)dataSource).AvailableChannels.Values.Select(x => ((InfoBase)x).GroupID).Distinct().ToList();
+			List<int> replayerStreamWells = ((FileReplayerDataSource)dataSource).AvailableChannels.Values.Select(x => ((InfoEntity)x).GroupID).Distinct().ToList();
 			foreach (Compound compound in MultiwellSettings.ExperimentSettings.Compounds)
 			{
 				// The wells are copied into a list first, so that RemoveWell does not change the
@@ -818,13 +813,13 @@ namespace Branelor.Multiwell.ScreenControls
 					if (wellIndex == currentWellID || (currentWellID == -1 && wellIndex == 0)) // Also set first well if no well is selected
 						wellStatesToSet.Add(wellIndex, BitmapWellPanel.enState.Active);
 					else
-						wellStatesToSet.Add(wellIndex, BitmapWellPanel.enState.Inactive);
+						wellStatesToSet.Add(wellIndex, BitmapWellPanel.enState.Deactivated);
 				}
 				else
-					wellStatesToSet.Add(wellIndex, BitmapWellPanel.enState.OutOfCompound);
+					wellStatesToSet.Add(wellIndex, BitmapWellPanel.enState.Disabled);
 			}
 
-			MultiwellOverviewDisplay.SetWellStates(wellStatesToSet);
+			MultiwellOverviewDisplay.SetWellStates(wellStatesToSet, false);
 			// streamWells must not be empty here, because Min throws on an empty list.
 			MultiwellOverviewDisplay.SetFocusedWell(streamWells.Min(), true);
 			ApplicationControl.SetCurrentWell(streamWells.Min());
@@ -864,7 +859,12 @@ namespace Branelor.Multiwell.ScreenControls
 
 			if (versionFields.Length == 4 && versionFields[0] == "1" && (Convert.ToInt32(versionFields[1]) < 3))
 			{
-				return DigitalEventConfigurator.MakeDigitalEventDefinitionsPreV1_3_1(out this.stimulationTriggerEventID);
+				int eventIDPreV131 = 0;
+				List<EventDefinition> eventDefinitionsPreV131 = DigitalEventConfigurator.MakeDigitalOutEventDefinitionsPreV131(ref eventIDPreV131, 0);
+				eventDefinitionsPreV131.AddRange(DigitalEventConfigurator.MakeStgEventDefinitionsPreV131(ref eventIDPreV131, 0));
+				this.stimulationTriggerEventID = eventIDPreV131 - 5;
+				eventDefinitionsPreV131.AddRange(DigitalEventConfigurator.MakeStgMarkerEventDefinitionsPreV131(ref eventIDPreV131, 0));
+				return eventDefinitionsPreV131;
 			}
 
 			if (versionFields.Length == 4 && versionFields[0] == "1")
@@ -872,18 +872,20 @@ namespace Branelor.Multiwell.ScreenControls
 				if (Convert.ToInt32(versionFields[1]) < 11 || (Convert.ToInt32(versionFields[1]) == 11 && Convert.ToInt32(versionFields[2]) <= 5))
 				{
 					List<EventDefinition> eventDefinitionsPreV11910 = new List<EventDefinition>();
+					int eventIDPreV11910 = 0;
 					// Digital channel 0 carries the in and out definitions. Channel 1 carries the
 					// stimulator definitions, and only these set stimulationTriggerEventID.
 					if (obj.Settings.SelectedChannels.Contains(0))
 					{
-						eventDefinitionsPreV11910.AddRange(DigitalEventConfigurator.MakeDigitalInEventDefinitionsPreV111910(0));
-						eventDefinitionsPreV11910.AddRange(DigitalEventConfigurator.MakeDigitalOutEventDefinitionsPreV111910(0));
+						eventDefinitionsPreV11910.AddRange(DigitalEventConfigurator.MakeDigitalInEventDefinitionsPreV11190(ref eventIDPreV11910, 0));
+						eventDefinitionsPreV11910.AddRange(DigitalEventConfigurator.MakeDigitalOutEventDefinitionsPreV11190(ref eventIDPreV11910, 0));
 					}
 
 					if (obj.Settings.SelectedChannels.Contains(1))
 					{
-						eventDefinitionsPreV11910.AddRange(DigitalEventConfigurator.MakeStgEventDefinitionsPreV111910(1,out this.stimulationTriggerEventID));
-						eventDefinitionsPreV11910.AddRange(DigitalEventConfigurator.MakeStgMarkerEventDefinitionsPreV111910(1));
+						eventDefinitionsPreV11910.AddRange(DigitalEventConfigurator.MakeStgEventDefinitionsPreV11190(ref eventIDPreV11910, 1));
+						this.stimulationTriggerEventID = eventIDPreV11910 - 5;
+						eventDefinitionsPreV11910.AddRange(DigitalEventConfigurator.MakeStgMarkerEventDefinitionsPreV11190(ref eventIDPreV11910, 1));
 					}
 					return eventDefinitionsPreV11910;
 				}

@@ -65,7 +65,7 @@ namespace Branelor.Multiwell.ScreenControls
                 // Raised on a SerialPort worker thread, so EvtData handlers are called off the UI
                 // thread.
                 var str = port.ReadExisting();
-                EvtData?.Invoke(this, new ScannerDataEventArgs(str, enScannerDataType.AUTO));
+                EvtData?.Invoke(this, new ScannerDataEventArgs(str, enScannerDataType.Undefined, null));
             }
         }
     }

@@ -32,9 +32,9 @@ namespace Branelor.Multiwell.ScreenControls
             // Loops the segment when the replayer option is present; otherwise it plays in tick
             // mode.
             if (ReplayerControl.HasReplayerOption())
-                dataSource.ReplayMode = FileReplayerDataSource.enReplayMode.Loop;
+                dataSource.ReplayMode = FileReplayerDataSource.enReplayMode.Replay;
             else
-                dataSource.ReplayMode = FileReplayerDataSource.enReplayMode.Ticks;
+                dataSource.ReplayMode = FileReplayerDataSource.enReplayMode.Dispatch;
 
             return System.Threading.Tasks.Task.FromResult(ResultTuple.CreateOkTuple());
         }
@@ -52,7 +52,7 @@ namespace Branelor.Multiwell.ScreenControls
         private DispatcherBase.RegionOfInterest ApplyAnalysisSegmentToReplayDose(DispatcherBase.RegionOfInterest replaySegment)
         {
             PhaseTimingSettings phaseTiming = settings.ExperimentSettings.GetPhaseTimingForDoseIndex(0);
-            if (phaseTiming.AnalysisInTestPhase == ExperimentSettings.enAnalysisInTestPhase.Active)
+            if (phaseTiming.AnalysisInTestPhase == ExperimentSettings.enAnalysisInTestPhase.Segment)
             {
                 long analysisStart = replaySegment.From + phaseTiming.TestPhaseAnalysisStart;
                 long analysisEnd = analysisStart + phaseTiming.TestPhaseAnalysisDuration;

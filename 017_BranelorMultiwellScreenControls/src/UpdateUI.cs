@@ -43,7 +43,7 @@ namespace Branelor.Multiwell.ScreenControls
 
         private bool UsesLiquidHandler()
         {
-            return settings.ExperimentDefinition.Pipetting == ExperimentDefinitionSettings.enPipetting.LiquidHandler;
+            return settings.ExperimentDefinition.Pipetting == ExperimentDefinitionSettings.enPipetting.Robot;
         }
     }
 }

@@ -11,7 +11,7 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using Branelor.Multiwell.GUI.SettingsDialogs;
 using Branelor.Multiwell.GUI.Utils;
-using Branelor.Multiwell.GUI.WellPanel;
+using static Branelor.Multiwell.GUI.WellPanel;
 using Branelor.Multiwell.Pipet;
 using Branelor.Multiwell.Remote.IPC;
 using Branelor.Multiwell.ScreenControls;
@@ -264,7 +264,7 @@ namespace Branelor.MultiwellScreen
     {
       initializationRunning = true;
       Application = startupInfo.Application;
-      if (Application != MultiwellSettings.enApplication.Unknown)
+      if (Application != MultiwellSettings.enApplication.Undefined)
       {
         LoadWaitDlg loadWaitDialog = new ();
         loadWaitDialog.Show();
@@ -422,7 +422,7 @@ namespace Branelor.MultiwellScreen
 
       // This can be overridden right away by UpdateLiquidHandlerItemsVisibility below, which uses
       // actual device presence.
-      menuItemConfigureMEAXpress.Visible = startupInfo.Experiment.Pipetting == ExperimentDefinitionSettings.enPipetting.PipetController;
+      menuItemConfigureMEAXpress.Visible = startupInfo.Experiment.Pipetting == ExperimentDefinitionSettings.enPipetting.Robot;
 
       UpdateLedItemsVisibility();
       UpdateLiquidHandlerItemsVisibility();
@@ -508,16 +508,16 @@ namespace Branelor.MultiwellScreen
       }
       else
       {
-        menuItemLoadReplayerFile.Enabled = e.TaskStateHandler.GetState(enTask.Load) != enTaskState.Disabled;
-        menuItemSaveResults.Enabled = e.TaskStateHandler.GetState(enTask.Save) != enTaskState.Disabled;
+        menuItemLoadReplayerFile.Enabled = e.TaskStateHandler.GetState(enTask.LoadReplayerFile) != enTaskState.Disabled;
+        menuItemSaveResults.Enabled = e.TaskStateHandler.GetState(enTask.SaveReplayerResults) != enTaskState.Disabled;
 
         // Load Results is only enabled while ExportResults is in the Running state.
-        menuItemLoadResults.Enabled = e.TaskStateHandler.GetState(enTask.ExportResults) == enTaskState.Running;
+        menuItemLoadResults.Enabled = e.TaskStateHandler.GetState(enTask.SaveReplayerResults) == enTaskState.Running;
 
         SetExploreMenuState(e.TaskStateHandler.GetState(enTask.Explore));
         SetExperimentMenuState(e.TaskStateHandler.GetState(enTask.Experiment));
-        SetStimulationMenuState(e.TaskStateHandler.GetState(enTask.Stimulation));
-        SetLedStimulationMenuState(e.TaskStateHandler.GetState(enTask.LedStimulation));
+        SetStimulationMenuState(e.TaskStateHandler.GetState(enTask.Stimulate));
+        SetLedStimulationMenuState(e.TaskStateHandler.GetState(enTask.StimulateLed));
 
         SetLoadSaveMenuState(e.TaskStateHandler);
         SetApplicationModeMenuState(e.TaskStateHandler);
@@ -578,8 +578,8 @@ namespace Branelor.MultiwellScreen
     {
       enTaskState stateExperiment = stateHandler.GetState(enTask.Experiment);
       enTaskState stateExplore = stateHandler.GetState(enTask.Explore);
-      enTaskState stateStimulation = stateHandler.GetState(enTask.Stimulation);
-      enTaskState stateExportResults = stateHandler.GetState(enTask.ExportResults);
+      enTaskState stateStimulation = stateHandler.GetState(enTask.Stimulate);
+      enTaskState stateExportResults = stateHandler.GetState(enTask.SaveReplayerResults);
 
       bool state
         = stateExplore != enTaskState.Running &&
@@ -604,8 +604,8 @@ namespace Branelor.MultiwellScreen
     {
       enTaskState stateExperiment = stateHandler.GetState(enTask.Experiment);
       enTaskState stateExplore = stateHandler.GetState(enTask.Explore);
-      enTaskState stateStimulation = stateHandler.GetState(enTask.Stimulation);
-      enTaskState stateExportResults = stateHandler.GetState(enTask.ExportResults);
+      enTaskState stateStimulation = stateHandler.GetState(enTask.Stimulate);
+      enTaskState stateExportResults = stateHandler.GetState(enTask.SaveReplayerResults);
 
       menuItemOverridePlateType.Enabled = stateExplore != enTaskState.Running &&
                                           stateExperiment != enTaskState.Running &&
@@ -778,10 +778,10 @@ namespace Branelor.MultiwellScreen
       menuItemDigInDigOutSettings.Image = ControlIcons.DigInDigOutSmall;
       switch (startupInfo.Experiment.Experiment)
       {
-        case ExperimentDefinitionSettings.enExperiment.OrganChip:
+        case ExperimentDefinitionSettings.enExperiment.CompoundTesting:
           menuItemCompounds.Image = ControlIcons.CompoundsSmall;
           break;
-        case ExperimentDefinitionSettings.enExperiment.CellComparison:
+        case ExperimentDefinitionSettings.enExperiment.CellTesting:
           menuItemCompounds.Image = ControlIcons.CellsSmall;
           break;
         default:
@@ -811,9 +811,9 @@ namespace Branelor.MultiwellScreen
                                              startupInfo.Experiment.Stimulation == ExperimentDefinitionSettings.enStimulation.Both;
       menuItemLedStimulatorSettings.Visible = startupInfo.Experiment.Stimulation == ExperimentDefinitionSettings.enStimulation.LED ||
                                               startupInfo.Experiment.Stimulation == ExperimentDefinitionSettings.enStimulation.Both;
-      menuItemReportSheetSettings.Visible = startupInfo.Experiment.Reporting == ExperimentDefinitionSettings.enReporting.On;
-      menuItemConfigureMEAXpress.Visible = startupInfo.Experiment.Pipetting == ExperimentDefinitionSettings.enPipetting.PipetController;
-      menuItemConfigureMEAXpress.Enabled = startupInfo.Experiment.Pipetting == ExperimentDefinitionSettings.enPipetting.PipetController;
+      menuItemReportSheetSettings.Visible = startupInfo.Experiment.Reporting == ExperimentDefinitionSettings.enReporting.Pdf;
+      menuItemConfigureMEAXpress.Visible = startupInfo.Experiment.Pipetting == ExperimentDefinitionSettings.enPipetting.Robot;
+      menuItemConfigureMEAXpress.Enabled = startupInfo.Experiment.Pipetting == ExperimentDefinitionSettings.enPipetting.Robot;
     
       menuItemExportResults.Enabled = false;
       menuItemDefineExperiment.Visible = control is MultiwellControl;
@@ -897,7 +897,7 @@ namespace Branelor.MultiwellScreen
 
       dockData.DockingManager.SetEnableDocking(control.ApplicationControl.SegmentDisplay.Display, true);
       lockedDataDisplayControls.Add(control.ApplicationControl.SegmentDisplay.Display.Name);
-      if (Application == MultiwellSettings.enApplication.Cardiomyocyte)
+      if (Application == MultiwellSettings.enApplication.Cardio)
       {
         dockData.DockingManager.SetDockLabel(control.ApplicationControl.SegmentDisplay.Display, "Averages");
       }
@@ -916,7 +916,7 @@ namespace Branelor.MultiwellScreen
       dockData.DockingManager.SetCloseButtonVisibility(control.ApplicationControl.OverviewDisplay.Display, false);
       lockedDataDisplayControls.Add(control.ApplicationControl.OverviewDisplay.Display.Name);
 
-      if (Application == MultiwellSettings.enApplication.Cardiomyocyte)
+      if (Application == MultiwellSettings.enApplication.Cardio)
       {
         dockData.DockingManager.SetEnableDocking(control.ApplicationControl.MapDisplay, true);
         dockData.DockingManager.SetDockLabel(control.ApplicationControl.MapDisplay, "2D Latency");
@@ -943,7 +943,7 @@ namespace Branelor.MultiwellScreen
 
       // CellChip experiments have no dose-response display. The map and parameter displays are
       // placed directly instead, so they still have a visible place.
-      if (startupInfo.Experiment.Experiment != ExperimentDefinitionSettings.enExperiment.CellChip)
+      if (startupInfo.Experiment.Experiment != ExperimentDefinitionSettings.enExperiment.SimpleRecording)
       {
         dockData.DockingManager.SetEnableDocking(control.ApplicationControl.DoseResponseDisplay, true);
         dockData.DockingManager.SetDockLabel(control.ApplicationControl.DoseResponseDisplay, alias.DoseResponse);
@@ -987,7 +987,7 @@ namespace Branelor.MultiwellScreen
       lockedDockingControls.Add(control.LogfileTextBox.Name);
       dockControl.DockingManager.DockControl(control.LogfileTextBox, dockControl, DockingStyle.Bottom, dockControl.Height / 4);
 
-      if (control is MultiwellControl mwControl && mwControl.MultiwellSettings.DataSourceSettings.SelectedDataSource == DataSourceSettings.enDataSource.Sysavik8)
+      if (control is MultiwellControl mwControl && mwControl.MultiwellSettings.DataSourceSettings.SelectedDataSource == DataSourceSettings.enDataSource.MultiwellSysavik)
       {
         dockControl.DockingManager.SetEnableDocking(mwControl.TemperatureDisplay, true);
         dockControl.DockingManager.SetDockLabel(mwControl.TemperatureDisplay, "Temperature Control");
@@ -1012,7 +1012,7 @@ namespace Branelor.MultiwellScreen
       {
         LoadDockState(lockedDockingControls, lockedDataDisplayControls);
 
-        if (startupInfo.Experiment.Experiment != ExperimentDefinitionSettings.enExperiment.CellChip)
+        if (startupInfo.Experiment.Experiment != ExperimentDefinitionSettings.enExperiment.SimpleRecording)
         {
           // A restored layout also brings back its saved captions. The dose-response label is set
           // again so it matches the current experiment alias.
@@ -1051,7 +1051,7 @@ namespace Branelor.MultiwellScreen
           MessageBox.Show("Please stop the explore phase before closing " + ProductName + "!");
           showWarning = true;
         }
-        else if (control.GetTaskState(enTask.Stimulation) == enTaskState.Running)
+        else if (control.GetTaskState(enTask.Stimulate) == enTaskState.Running)
         {
           MessageBox.Show("Please stop the stimulation before closing " + ProductName);
           showWarning = true;
@@ -1426,7 +1426,7 @@ namespace Branelor.MultiwellScreen
 
       dockData.DockingManager.SetDockLabel(control.ApplicationControl.RawDataDisplay.Display, $"Raw Data (Well {wellLabel})");
 
-      if (Application == MultiwellSettings.enApplication.Cardiomyocyte)
+      if (Application == MultiwellSettings.enApplication.Cardio)
       {
         if (control.ApplicationControl is CardioControl cardioControl)
         {
@@ -1562,20 +1562,20 @@ namespace Branelor.MultiwellScreen
 
         switch (experimentSelectionDlg.SelectedApplication)
         {
-          case MultiwellSettings.enApplication.Cardiomyocyte:
+          case MultiwellSettings.enApplication.Cardio:
             Settings.Default.Application = "Cardio";
             break;
           case MultiwellSettings.enApplication.Neuro:
             Settings.Default.Application = "Neuro";
             break;
-          case MultiwellSettings.enApplication.Unknown:
+          case MultiwellSettings.enApplication.Undefined:
             break;
           default:
             // Only Cardiomyocyte, Neuro and Unknown are expected from the dialog.
             throw new ArgumentOutOfRangeException();
         }
 
-        if (experimentSelectionDlg.SelectedApplication != MultiwellSettings.enApplication.Unknown)
+        if (experimentSelectionDlg.SelectedApplication != MultiwellSettings.enApplication.Undefined)
         {
           // initializationRunning stays set for the whole rebuild. Device-selection
           // reinitializations raised during it are queued and applied by the check at the end.
@@ -1586,8 +1586,8 @@ namespace Branelor.MultiwellScreen
           {
             // A saved layout is only restored when neither the old nor the new experiment is
             // CellChip, because CellChip docks a different set of displays.
-            bool loadDockState = experimentSelectionDlg.SelectedExperiment.Experiment != ExperimentDefinitionSettings.enExperiment.CellChip &&
-                                startupInfo.Experiment.Experiment != ExperimentDefinitionSettings.enExperiment.CellChip;
+            bool loadDockState = experimentSelectionDlg.SelectedExperiment.Experiment != ExperimentDefinitionSettings.enExperiment.SimpleRecording &&
+                                startupInfo.Experiment.Experiment != ExperimentDefinitionSettings.enExperiment.SimpleRecording;
             startupInfo.Experiment = experimentSelectionDlg.SelectedExperiment;
             // The layout is saved under the old Application before it is switched, so the old
             // application's file receives the current arrangement.
@@ -1790,7 +1790,7 @@ namespace Branelor.MultiwellScreen
       {
         switch (item)
         {
-          case enStatusItem.Hardware:
+          case enStatusItem.MultiwellSystem:
             toolStripStatusLabelHardware.Text = text;
             break;
           case enStatusItem.DataSource:
@@ -1940,7 +1940,7 @@ namespace Branelor.MultiwellScreen
         }
         else
         {
-          unidentifiedPlateDlg = new (AllowOverwritePlateType);
+          unidentifiedPlateDlg = new ();
           unidentifiedPlateDlg.FormClosed += OnUnidentifiedPlateDialogClosed;
           unidentifiedPlateDlg.TopMost = true;
           unidentifiedPlateDlg.Show();
@@ -2230,7 +2230,7 @@ namespace Branelor.MultiwellScreen
     /// GetReplayerFileName
     /// </summary>
     /// <returns></returns>
-    public (bool success, string newFileName, string newFileName2) GetReplayerFileName()
+    public (bool ok, string filePath, string directory) GetReplayerFileName()
     {
       using (LoadReplayerFileDlg dlg = new LoadReplayerFileDlg())
       {
@@ -2286,7 +2286,7 @@ namespace Branelor.MultiwellScreen
       try
       {
         // "Incub8Screen" is the update channel name. The version passed is the assembly version.
-        WebUpdate webUpdate = new WebUpdate(new WebUpdateSettings("Incub8Screen"), GetVersionString(), true);
+        Branelor.WebUpdate.WebUpdate webUpdate = new Branelor.WebUpdate.WebUpdate(new WebUpdateSettings("Incub8Screen"), GetVersionString(), true);
         webUpdate.EvtDownloadFinished += OnDownloadUpdateFinished;
         webUpdate.ShowDialogAndCheck(null);
       }
@@ -2306,7 +2306,7 @@ namespace Branelor.MultiwellScreen
       try
       {
         WebUpdateSettings webUpdateSettings = new WebUpdateSettings("Incub8Screen");
-        WebUpdate update = new WebUpdate(webUpdateSettings, GetVersionString(), false);
+        Branelor.WebUpdate.WebUpdate update = new Branelor.WebUpdate.WebUpdate(webUpdateSettings, GetVersionString(), false);
         UpdateInfo updateInfo = await update.CheckForUpdate();
 
         if (updateInfo.HasNewerVersion())
@@ -2532,14 +2532,14 @@ namespace Branelor.MultiwellScreen
             startupInfo.LedSerial = deviceSelectionDlg.ViewModel.SelectedLedStimulator?.SerialNumber;
             startupInfo.RobotAddress = deviceSelectionDlg.ViewModel.SelectedLiquidHandler;
             startupInfo.Experiment = deviceSelectionDlg.ViewModel.SelectedExperiment;
-            bool loadDockState = backUp.Experiment != ExperimentDefinitionSettings.enExperiment.CellChip && startupInfo.Experiment.Experiment != ExperimentDefinitionSettings.enExperiment.CellChip;
+            bool loadDockState = backUp.Experiment != ExperimentDefinitionSettings.enExperiment.SimpleRecording && startupInfo.Experiment.Experiment != ExperimentDefinitionSettings.enExperiment.SimpleRecording;
             ReinitializeAfterExperimentChange(deviceSelectionDlg.ViewModel.SelectedExperiment, true, loadDockState);
           }
           else if (!backUp.Equals(deviceSelectionDlg.ViewModel.SelectedExperiment))
           {
             startupInfo.Experiment = deviceSelectionDlg.ViewModel.SelectedExperiment;
             bool fullInit = backUp.DosingProtocol != startupInfo.Experiment.DosingProtocol || backUp.Pipetting != startupInfo.Experiment.Pipetting;
-            bool loadDockState = backUp.Experiment != ExperimentDefinitionSettings.enExperiment.CellChip && startupInfo.Experiment.Experiment != ExperimentDefinitionSettings.enExperiment.CellChip;
+            bool loadDockState = backUp.Experiment != ExperimentDefinitionSettings.enExperiment.SimpleRecording && startupInfo.Experiment.Experiment != ExperimentDefinitionSettings.enExperiment.SimpleRecording;
 
             // If control not yet defined, then defer the experiment update until it is defined. The experiment is updated at end of SetUpExperiment method through ApplyExperimentDefinition
             if (control != null)

@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
 using Branelor.Multiwell.GUI;
-using Branelor.Multiwell.GUI.PanelControls;
+using static Branelor.Multiwell.GUI.PanelControls;
 using Branelor.MultiwellScreen.Properties;
 
 namespace Branelor.MultiwellScreen
@@ -21,29 +21,29 @@ namespace Branelor.MultiwellScreen
 		/// returning null. A new enPanelControlItem member needs an arm here and a builder below.
 		/// The method is virtual so a derived factory can swap or add items.
 		/// </summary>
-		public virtual IPanelControlItem CreateItem(enPanelControlItem item, Point location, bool showText)
+		public virtual IPanelControlItem CreateItem(enPanelControlItem item, Point location, bool showText = false)
 		{
 			return item switch
 			{
-				enPanelControlItem.ExperimentStartStop => CreateExperimentStartStop(location, showText), 
-				enPanelControlItem.ExploreStartStop => CreateExploreStartStop(location, showText), 
-				enPanelControlItem.StimulatorStartStop => CreateStimulatorStartStop(location, showText), 
-				enPanelControlItem.PlateInsertEject => CreatePlateInsertEject(location, showText), 
-				enPanelControlItem.OpenFile => CreateOpenFile(location, showText), 
-				enPanelControlItem.SaveResults => CreateSaveResults(location, showText), 
-				enPanelControlItem.SettingsCompounds => CreateSettingsCompounds(location, showText), 
-				enPanelControlItem.SettingsExperimentFlow => CreateSettingsExperimentFlow(location, showText), 
+				enPanelControlItem.StartMeasurement => CreateExperimentStartStop(location, showText), 
+				enPanelControlItem.InsertPlateAndReset => CreateExploreStartStop(location, showText), 
+				enPanelControlItem.Stimulate1 => CreateStimulatorStartStop(location, showText), 
+				enPanelControlItem.EjectPlate => CreatePlateInsertEject(location, showText), 
+				enPanelControlItem.OpenFileButton => CreateOpenFile(location, showText), 
+				enPanelControlItem.SaveData => CreateSaveResults(location, showText), 
+				enPanelControlItem.Definitions => CreateSettingsCompounds(location, showText), 
+				enPanelControlItem.SystemSettings => CreateSettingsExperimentFlow(location, showText), 
 				enPanelControlItem.SettingsDataSource => CreateSettingsDataSource(location, showText), 
-				enPanelControlItem.SettingsLabbook => CreateSettingsLabbook(location, showText), 
+				enPanelControlItem.TestInterface => CreateSettingsLabbook(location, showText), 
 				enPanelControlItem.SettingsRecorder => CreateSettingsRecorder(location, showText), 
-				enPanelControlItem.SettingsStimulator => CreateSettingsStimulator(location, showText), 
-				enPanelControlItem.SettingsAnalyzer => CreateSettingsAnalyzer(location, showText), 
-				enPanelControlItem.SettingsReport => CreateSettingsReport(location, showText), 
-				enPanelControlItem.OptoStimulatorStartStop => CreateOptoStimulatorStartStop(location, showText), 
-				enPanelControlItem.SettingsLedStimulator => CreateSettingsLedStimulator(location, showText), 
-				enPanelControlItem.HeadstagePower => CreateHeadstagePower(location, showText), 
-				enPanelControlItem.RemoveInsertIncubatorPlate => CreateRemoveInsertIncubatorPlate(location, showText), 
-				enPanelControlItem.MeaXpress => CreateMeaXpress(location, showText), 
+				enPanelControlItem.ElectricalStim => CreateSettingsStimulator(location, showText), 
+				enPanelControlItem.LedLib => CreateSettingsAnalyzer(location, showText), 
+				enPanelControlItem.NetworkSubsystem => CreateSettingsReport(location, showText), 
+				enPanelControlItem.Stimulate2 => CreateOptoStimulatorStartStop(location, showText), 
+				enPanelControlItem.LedStimulation => CreateSettingsLedStimulator(location, showText), 
+				enPanelControlItem.PowerUpDown => CreateHeadstagePower(location, showText), 
+				enPanelControlItem.PlateLocationAutomatic => CreateRemoveInsertIncubatorPlate(location, showText), 
+				enPanelControlItem.MEAXpress => CreateMeaXpress(location, showText), 
 				_ => throw new ArgumentOutOfRangeException("item", item, null), 
 			};
 		}
@@ -76,7 +76,7 @@ namespace Branelor.MultiwellScreen
 			};
 			// The enum value passed here must match the arm that called this builder, since the
 			// item carries it as its identity.
-			return new PanelControlItem(enPanelControlItem.ExperimentStartStop, location, showText, configuration);
+			return new PanelControlItem(enPanelControlItem.StartMeasurement, location, showText, configuration);
 		}
 
 		/// <summary>
@@ -102,7 +102,7 @@ namespace Branelor.MultiwellScreen
 				CanRun = true,
 				CanClick = true
 			};
-			return new PanelControlItem(enPanelControlItem.ExploreStartStop, location, showText, configuration);
+			return new PanelControlItem(enPanelControlItem.InsertPlateAndReset, location, showText, configuration);
 		}
 
 		/// <summary>
@@ -130,7 +130,7 @@ namespace Branelor.MultiwellScreen
 				DigitalIn = true,
 				ItemWidth = 120
 			};
-			return new PanelControlItem(enPanelControlItem.StimulatorStartStop, location, showText, configuration);
+			return new PanelControlItem(enPanelControlItem.Stimulate1, location, showText, configuration);
 		}
 
 		/// <summary>
@@ -157,7 +157,7 @@ namespace Branelor.MultiwellScreen
 				CanRun = true,
 				CanClick = true
 			};
-			return new PanelControlItem(enPanelControlItem.PlateInsertEject, location, showText, configuration);
+			return new PanelControlItem(enPanelControlItem.EjectPlate, location, showText, configuration);
 		}
 
 		/// <summary>
@@ -183,7 +183,7 @@ namespace Branelor.MultiwellScreen
 				CanRun = true,
 				CanClick = true
 			};
-			return new PanelControlItem(enPanelControlItem.OpenFile, location, showText, configuration);
+			return new PanelControlItem(enPanelControlItem.OpenFileButton, location, showText, configuration);
 		}
 
 		/// <summary>
@@ -210,7 +210,7 @@ namespace Branelor.MultiwellScreen
 				CanClick = true,
 				ItemWidth = 120
 			};
-			return new PanelControlItem(enPanelControlItem.SaveResults, location, showText, configuration);
+			return new PanelControlItem(enPanelControlItem.SaveData, location, showText, configuration);
 		}
 
 		/// <summary>
@@ -233,7 +233,7 @@ namespace Branelor.MultiwellScreen
 				CanRun = false,
 				CanClick = true
 			};
-			return new PanelControlItem(enPanelControlItem.SettingsCompounds, location, showText, configuration);
+			return new PanelControlItem(enPanelControlItem.Compounds, location, showText, configuration);
 		}
 
 		/// <summary>
@@ -255,7 +255,7 @@ namespace Branelor.MultiwellScreen
 				CanRun = false,
 				CanClick = true
 			};
-			return new PanelControlItem(enPanelControlItem.SettingsExperimentFlow, location, showText, configuration);
+			return new PanelControlItem(enPanelControlItem.ExperimentalFlow, location, showText, configuration);
 		}
 
 		/// <summary>
@@ -298,7 +298,7 @@ namespace Branelor.MultiwellScreen
 				CanRun = false,
 				CanClick = true
 			};
-			return new PanelControlItem(enPanelControlItem.SettingsLabbook, location, showText, configuration);
+			return new PanelControlItem(enPanelControlItem.LabBook, location, showText, configuration);
 		}
 
 		/// <summary>
@@ -341,7 +341,7 @@ namespace Branelor.MultiwellScreen
 				CanRun = false,
 				CanClick = true
 			};
-			return new PanelControlItem(enPanelControlItem.SettingsStimulator, location, showText, configuration);
+			return new PanelControlItem(enPanelControlItem.Stimulator, location, showText, configuration);
 		}
 
 		/// <summary>
@@ -362,7 +362,7 @@ namespace Branelor.MultiwellScreen
 				CanRun = false,
 				CanClick = true
 			};
-			return new PanelControlItem(enPanelControlItem.SettingsAnalyzer, location, showText, configuration);
+			return new PanelControlItem(enPanelControlItem.Analyzer, location, showText, configuration);
 		}
 
 		/// <summary>
@@ -383,7 +383,7 @@ namespace Branelor.MultiwellScreen
 				CanRun = false,
 				CanClick = true
 			};
-			return new PanelControlItem(enPanelControlItem.SettingsReport, location, showText, configuration);
+			return new PanelControlItem(enPanelControlItem.Report, location, showText, configuration);
 		}
 
 		/// <summary>
@@ -409,7 +409,7 @@ namespace Branelor.MultiwellScreen
 				CanRun = true,
 				CanClick = true
 			};
-			return new PanelControlItem(enPanelControlItem.OptoStimulatorStartStop, location, showText, configuration);
+			return new PanelControlItem(enPanelControlItem.Stimulate2, location, showText, configuration);
 		}
 
 		/// <summary>
@@ -430,7 +430,7 @@ namespace Branelor.MultiwellScreen
 				CanRun = false,
 				CanClick = true
 			};
-			return new PanelControlItem(enPanelControlItem.SettingsLedStimulator, location, showText, configuration);
+			return new PanelControlItem(enPanelControlItem.LightStimulator, location, showText, configuration);
 		}
 
 		/// <summary>
@@ -458,7 +458,7 @@ namespace Branelor.MultiwellScreen
 				CanRun = true,
 				CanClick = true
 			};
-			return new PanelControlItem(enPanelControlItem.HeadstagePower, location, showText, configuration);
+			return new PanelControlItem(enPanelControlItem.PowerUpDown, location, showText, configuration);
 		}
 
 		/// <summary>
@@ -485,7 +485,7 @@ namespace Branelor.MultiwellScreen
 				CanRun = true,
 				CanClick = true
 			};
-			return new PanelControlItem(enPanelControlItem.RemoveInsertIncubatorPlate, location, showText, configuration);
+			return new PanelControlItem(enPanelControlItem.PlateLocationAutomatic, location, showText, configuration);
 		}
 
 		/// <summary>
@@ -513,7 +513,7 @@ namespace Branelor.MultiwellScreen
 				CanClick = true,
 				ItemWidth = 120
 			};
-			return new PanelControlItem(enPanelControlItem.MeaXpress, location, showText, configuration);
+			return new PanelControlItem(enPanelControlItem.MEAXpress, location, showText, configuration);
 		}
 	}
 }

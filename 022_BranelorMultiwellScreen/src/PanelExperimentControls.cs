@@ -48,7 +48,7 @@ namespace Branelor.MultiwellScreen
         private bool showWarmup = true;
         private bool showPause = true;
         private bool showReport = true;
-        private MultiwellSettings.enApplication application = MultiwellSettings.enApplication.Heart;
+        private MultiwellSettings.enApplication application = MultiwellSettings.enApplication.Cardio;
 
         private enControlMode controlMode;
         private readonly PanelControlItemFactory itemFactory;
@@ -116,7 +116,7 @@ namespace Branelor.MultiwellScreen
                 return;
             }
 
-            SetTaskState(task, state, ExperimentStateHandler.enExperimentPhase.None);
+            SetTaskState(task, state, ExperimentStateHandler.enExperimentPhase.Undefined);
         }
 
         /// <summary>
@@ -138,17 +138,17 @@ namespace Branelor.MultiwellScreen
             UpdateEnabledTasks(task, state);
             UpdateWaitingTasks(task, state);
 
-            if (runningTasks.Contains(enTask.Measurement))
+            if (runningTasks.Contains(enTask.Experiment))
                 this.experimentPhase = phase;
             else
-                this.experimentPhase = ExperimentStateHandler.enExperimentPhase.None;
+                this.experimentPhase = ExperimentStateHandler.enExperimentPhase.Undefined;
 
             UpdateLabelsForExperimentPhase();
             UpdateControlItemStates();
 
             // When no measurement is running, the dose bar is reset to dose 0 in its idle,
             // non-running look.
-            if (!runningTasks.Contains(enTask.Measurement))
+            if (!runningTasks.Contains(enTask.Experiment))
                 SetActiveDose(0, false);
         }
 
@@ -158,7 +158,7 @@ namespace Branelor.MultiwellScreen
         /// </summary>
         private void UpdateRunningTasks(enTask task, enTaskState state)
         {
-            if (state == enTaskState.Running || state == enTaskState.Waiting)
+            if (state == enTaskState.Running || state == enTaskState.WaitingForTrigger)
             {
                 if (false == runningTasks.Contains(task))
                     runningTasks.Add(task);
@@ -173,7 +173,7 @@ namespace Branelor.MultiwellScreen
         private void UpdateEnabledTasks(enTask task, enTaskState state)
         {
             // A task is enabled in any of Idle, Running or Waiting. Any other state disables it.
-            if (state == enTaskState.Idle || state == enTaskState.Running || state == enTaskState.Waiting)
+            if (state == enTaskState.Idle || state == enTaskState.Running || state == enTaskState.WaitingForTrigger)
             {
                 if (false == enabledTasks.Contains(task))
                     enabledTasks.Add(task);
@@ -187,7 +187,7 @@ namespace Branelor.MultiwellScreen
 
         private void UpdateWaitingTasks(enTask task, enTaskState state)
         {
-            if(state == enTaskState.Waiting)
+            if(state == enTaskState.WaitingForTrigger)
             {
                 if (false == waitingTasks.Contains(task))
                     waitingTasks.Add(task);
@@ -207,7 +207,7 @@ namespace Branelor.MultiwellScreen
         {
             // Entering PlateIncubation sets all four dose slots to the enabled image, which shows
             // every dose as done.
-            if (this.experimentPhase == ExperimentStateHandler.enExperimentPhase.PlateIncubation)
+            if (this.experimentPhase == ExperimentStateHandler.enExperimentPhase.ReportSheet)
             {
                 this.labelDoseLeft.Image = Resources.Multiwell_dose_progress_en;
                 this.labelDoseMidLeft.Image = Resources.Multiwell_dose_progress_en;
@@ -215,17 +215,17 @@ namespace Branelor.MultiwellScreen
                 this.labelDoseRight.Image = Resources.Multiwell_dose_progress_en;
             }
 
-            if (this.experimentPhase != ExperimentStateHandler.enExperimentPhase.WashIn)
+            if (this.experimentPhase != ExperimentStateHandler.enExperimentPhase.WashInTime)
                 this.labelCountDownWashIn.Visible = false;
-            if (this.experimentPhase != ExperimentStateHandler.enExperimentPhase.WarmUp)
+            if (this.experimentPhase != ExperimentStateHandler.enExperimentPhase.Warmup)
                 this.labelCountDownWarmup.Visible = false;
-            if (this.experimentPhase != ExperimentStateHandler.enExperimentPhase.Total &&
-                this.experimentPhase != ExperimentStateHandler.enExperimentPhase.TotalWithoutAnalysis)
+            if (this.experimentPhase != ExperimentStateHandler.enExperimentPhase.Test &&
+                this.experimentPhase != ExperimentStateHandler.enExperimentPhase.Control)
             {
                 this.labelCountDownTest.Visible = false;
             }
 
-            if (this.experimentPhase == ExperimentStateHandler.enExperimentPhase.None)
+            if (this.experimentPhase == ExperimentStateHandler.enExperimentPhase.Undefined)
             {
                 this.labelCountDownTest.Visible = false;
                 this.labelCountDownWarmup.Visible = false;
@@ -282,14 +282,14 @@ namespace Branelor.MultiwellScreen
                 case ExperimentStateHandler.enExperimentPhase.Pause:
                     label = this.labelCountDownPause;
                     break;
-                case ExperimentStateHandler.enExperimentPhase.WashIn:
+                case ExperimentStateHandler.enExperimentPhase.WashInTime:
                     label = this.labelCountDownWashIn;
                     break;
-                case ExperimentStateHandler.enExperimentPhase.WarmUp:
+                case ExperimentStateHandler.enExperimentPhase.Warmup:
                     label = this.labelCountDownWarmup;
                     break;
-                case ExperimentStateHandler.enExperimentPhase.Total:
-                case ExperimentStateHandler.enExperimentPhase.TotalWithoutAnalysis:
+                case ExperimentStateHandler.enExperimentPhase.Test:
+                case ExperimentStateHandler.enExperimentPhase.Control:
                     label = this.labelCountDownTest;
                     break;
                 default:
@@ -317,20 +317,20 @@ namespace Branelor.MultiwellScreen
         /// </summary>
         private void UpdateMeasurementControlItemState()
         {
-            bool dosesEnabled = enabledTasks.Contains(enTask.Measurement) && plateInserted;
-            bool plateEnabled = enabledTasks.Contains(enTask.InsertPlate) && plateInserted;
-            bool headstageEnabled = enabledTasks.Contains(enTask.ManageHeadstage) && plateInserted && headstagePowered;
+            bool dosesEnabled = enabledTasks.Contains(enTask.Experiment) && plateInserted;
+            bool plateEnabled = enabledTasks.Contains(enTask.Explore) && plateInserted;
+            bool headstageEnabled = enabledTasks.Contains(enTask.Stimulate) && plateInserted && headstagePowered;
 
-            bool measurementRunning = runningTasks.Contains(enTask.Measurement);
-            bool plateRunning = runningTasks.Contains(enTask.InsertPlate);
-            bool headstageRunning = runningTasks.Contains(enTask.ManageHeadstage);
+            bool measurementRunning = runningTasks.Contains(enTask.Experiment);
+            bool plateRunning = runningTasks.Contains(enTask.Explore);
+            bool headstageRunning = runningTasks.Contains(enTask.Stimulate);
 
             // The EjectPlate button is locked while a measurement or plate task runs or the plate
             // is moving. Its on-state mirrors plateInserted.
             bool startButtonEnabled = !measurementRunning && !plateRunning && !plateMoving && dataSourceConnected;
 
-            bool stimulatorEnabled = ledStimulatorConnected && enabledTasks.Contains(enTask.Stimulus2);
-            bool stimulatorRunning = runningTasks.Contains(enTask.Stimulus2);
+            bool stimulatorEnabled = ledStimulatorConnected && enabledTasks.Contains(enTask.StimulateLed);
+            bool stimulatorRunning = runningTasks.Contains(enTask.StimulateLed);
 
             bool headstageButtonEnabled = !measurementRunning && !plateRunning && !headstageRunning && dataSourceConnected;
             bool headstageButtonShowsOn = headstagePowered && dataSourceConnected;
@@ -345,20 +345,20 @@ namespace Branelor.MultiwellScreen
             controlItems[enPanelControlItem.Stimulate2].SetVisible(ledStimulatorConnected);
             controlItems[enPanelControlItem.PowerUpDown].SetState(headstageButtonEnabled, headstageButtonShowsOn);
 
-            bool pipetting = this.experimentPhase == ExperimentStateHandler.enExperimentPhase.Pipetting ||
-                             this.experimentPhase == ExperimentStateHandler.enExperimentPhase.PipettingWithoutWash;
-            bool washingIn = this.experimentPhase == ExperimentStateHandler.enExperimentPhase.WashIn;
-            bool plateIncubation = this.experimentPhase == ExperimentStateHandler.enExperimentPhase.PlateIncubation;
-            bool plateTransfer = this.experimentPhase == ExperimentStateHandler.enExperimentPhase.PlateTransfer;
-            bool warmingUp = this.experimentPhase == ExperimentStateHandler.enExperimentPhase.WarmUp;
-            bool testing = this.experimentPhase == ExperimentStateHandler.enExperimentPhase.Total ||
-                             this.experimentPhase == ExperimentStateHandler.enExperimentPhase.TotalWithoutAnalysis ||
-                             this.experimentPhase == ExperimentStateHandler.enExperimentPhase.ExternalTest;
-            bool analyzing = this.experimentPhase == ExperimentStateHandler.enExperimentPhase.Analyze ||
-                             this.experimentPhase == ExperimentStateHandler.enExperimentPhase.AnalyzeWithoutReport;
+            bool pipetting = this.experimentPhase == ExperimentStateHandler.enExperimentPhase.Pipet ||
+                             this.experimentPhase == ExperimentStateHandler.enExperimentPhase.WaitForLiquidHandler;
+            bool washingIn = this.experimentPhase == ExperimentStateHandler.enExperimentPhase.WashInTime;
+            bool plateIncubation = this.experimentPhase == ExperimentStateHandler.enExperimentPhase.ReportSheet;
+            bool plateTransfer = this.experimentPhase == ExperimentStateHandler.enExperimentPhase.ChangePlateRegion;
+            bool warmingUp = this.experimentPhase == ExperimentStateHandler.enExperimentPhase.Warmup;
+            bool testing = this.experimentPhase == ExperimentStateHandler.enExperimentPhase.Test ||
+                             this.experimentPhase == ExperimentStateHandler.enExperimentPhase.Control ||
+                             this.experimentPhase == ExperimentStateHandler.enExperimentPhase.TestPause;
+            bool analyzing = this.experimentPhase == ExperimentStateHandler.enExperimentPhase.AnalyzePostDose ||
+                             this.experimentPhase == ExperimentStateHandler.enExperimentPhase.AnalyzePostExperiment;
             bool pausing = this.experimentPhase == ExperimentStateHandler.enExperimentPhase.Pause;
             bool dataSourceOk = meaXpressConnected == PipetCommands.enBranelorProtocolServerConnectionState.Connected;
-            bool waiting = this.waitingTasks.Contains(enTask.Measurement);
+            bool waiting = this.waitingTasks.Contains(enTask.Experiment);
             // The incubator plate button is allowed only when the Explore task is not enabled, the
             // Go task is enabled, and the phase is not test, transfer or warm-up.
             controlItems[enPanelControlItem.PlateLocationAutomatic].SetState(!plateEnabled && dosesEnabled && !testing && !plateTransfer && !warmingUp, incubatorPlateInserted);
@@ -370,7 +370,7 @@ namespace Branelor.MultiwellScreen
                 this.pictureBoxPipet.Image = showPipet?Resources.Multiwell_status_pipette_dis:null;
                 this.pictureBoxWait.Image = showWashIn?Resources.Multiwell_status_wash_dis:null;
                 this.pictureBoxWarmup.Image = showWarmup?Resources.Multiwell_status_warmup_dis:null;
-                this.pictureBoxTest.Image = application == MultiwellSettings.enApplication.Heart ? Resources.Multiwell_status_rec_heart_dis : Resources.Multiwell_status_rec_neuro_dis;
+                this.pictureBoxTest.Image = application == MultiwellSettings.enApplication.Cardio ? Resources.Multiwell_status_rec_heart_dis : Resources.Multiwell_status_rec_neuro_dis;
                 this.pictureBoxAnalyze.Image = showPause?Resources.Multiwell_status_analyze_pause_dis:Resources.Multiwell_status_analyze_dis;
                 this.pictureBoxReport.Image = showReport?Resources.Multiwell_status_report_dis:null;
                 this.pictureBoxPause.Image = showPause?Resources.Multiwell_status_pause_dis:null;
@@ -391,7 +391,7 @@ namespace Branelor.MultiwellScreen
                     this.pictureBoxWarmup.Image = warmingUp ? Resources.Multiwell_status_warmup_active : Resources.Multiwell_status_warmup_en;
                 else
                     this.pictureBoxWarmup.Image = null;
-                this.pictureBoxTest.Image = application == MultiwellSettings.enApplication.Heart ?
+                this.pictureBoxTest.Image = application == MultiwellSettings.enApplication.Cardio ?
                     testing ? Resources.Multiwell_status_rec_heart_active : Resources.Multiwell_status_rec_heart_en :
                     testing ? Resources.Multiwell_status_rec_neuro_active : Resources.Multiwell_status_rec_neuro_en;
                 if(showPause)
@@ -427,14 +427,14 @@ namespace Branelor.MultiwellScreen
         /// </summary>
         private void UpdateReplayerControlItemState()
         {
-            bool loadSourceEnabled = enabledTasks.Contains(enTask.Measurement);
-            bool dosesEnabled = enabledTasks.Contains(enTask.InsertPlate);
+            bool loadSourceEnabled = enabledTasks.Contains(enTask.Experiment);
+            bool dosesEnabled = enabledTasks.Contains(enTask.Explore);
 
-            bool loadSourceRunning = runningTasks.Contains(enTask.Measurement);
-            bool dosesRunning = runningTasks.Contains(enTask.InsertPlate);
+            bool loadSourceRunning = runningTasks.Contains(enTask.Experiment);
+            bool dosesRunning = runningTasks.Contains(enTask.Explore);
 
-            bool clearDataEnabled = enabledTasks.Contains(enTask.ClearData);
-            bool saveDataEnabled = enabledTasks.Contains(enTask.SaveData);
+            bool clearDataEnabled = enabledTasks.Contains(enTask.LoadReplayerFile);
+            bool saveDataEnabled = enabledTasks.Contains(enTask.SaveReplayerResults);
 
             controlItems[enPanelControlItem.StartMeasurement].SetState(loadSourceEnabled, loadSourceRunning);
             controlItems[enPanelControlItem.InsertPlateAndReset].SetState(dosesEnabled, dosesRunning);
@@ -748,7 +748,7 @@ namespace Branelor.MultiwellScreen
                 return;
             }
 
-            if ((false == runningTasks.Contains(enTask.Measurement)) ||
+            if ((false == runningTasks.Contains(enTask.Experiment)) ||
                 doseIndex < 0 || doseIndex >= this.doseLabels.Count)
                 return;
 
@@ -874,34 +874,34 @@ namespace Branelor.MultiwellScreen
             switch (obj.GuiItemID)
             {
                 case enPanelControlItem.StartMeasurement:
-                    EvtCommand?.Invoke(this, new CommandEventArgs(enCommand.StartMeasurement));
+                    EvtCommand?.Invoke(this, new CommandEventArgs(enCommand.ExperimentStartStop));
                     break;
                 case enPanelControlItem.InsertPlateAndReset:
-                    EvtCommand?.Invoke(this, new CommandEventArgs(enCommand.InsertPlate));
+                    EvtCommand?.Invoke(this, new CommandEventArgs(enCommand.ExplorerStartStop));
                     break;
                 case enPanelControlItem.Stimulate1:
-                    EvtCommand?.Invoke(this, new CommandEventArgs(enCommand.Stimulate1));
+                    EvtCommand?.Invoke(this, new CommandEventArgs(enCommand.StimulationStartStop));
                     break;
                 case enPanelControlItem.Stimulate2:
-                    EvtCommand?.Invoke(this, new CommandEventArgs(enCommand.Stimulate2));
+                    EvtCommand?.Invoke(this, new CommandEventArgs(enCommand.LedStimulationStartStop));
                     break;
                 case enPanelControlItem.EjectPlate:
-                    EvtCommand?.Invoke(this, new CommandEventArgs(enCommand.EjectPlate));
+                    EvtCommand?.Invoke(this, new CommandEventArgs(enCommand.PlateInsertEject));
                     break;
                 case enPanelControlItem.PowerUpDown:
-                    EvtCommand?.Invoke(this, new CommandEventArgs(enCommand.ReinitHeadstage));
+                    EvtCommand?.Invoke(this, new CommandEventArgs(enCommand.HeadstagePower));
                     break;
                 case enPanelControlItem.PlateLocationAutomatic:
-                    EvtCommand?.Invoke(this, new CommandEventArgs(enCommand.PlateLocationAutomatic));
+                    EvtCommand?.Invoke(this, new CommandEventArgs(enCommand.RemoveInsertIncubatorPlate));
                     break;
                 case enPanelControlItem.OpenFileButton:
                     EvtCommand?.Invoke(this, new CommandEventArgs(enCommand.OpenFile));
                     break;
                 case enPanelControlItem.SaveData:
-                    EvtCommand?.Invoke(this, new CommandEventArgs(enCommand.SaveData));
+                    EvtCommand?.Invoke(this, new CommandEventArgs(enCommand.SaveResults));
                     break;
                 case enPanelControlItem.MEAXpress:
-                    EvtCommand?.Invoke(this, new CommandEventArgs(enCommand.OpenMeaXpress));
+                    EvtCommand?.Invoke(this, new CommandEventArgs(enCommand.MeaXpress));
                     break;
             }
         }
@@ -909,7 +909,7 @@ namespace Branelor.MultiwellScreen
         {
             this.application = application;
             //use the design resource, which has the correct size, but overwrite rescaling changes if the form itself was scaled
-            if (application == MultiwellSettings.enApplication.Heart)
+            if (application == MultiwellSettings.enApplication.Cardio)
             {
                 this.BackgroundImage = Resources.Multiwell_experiment_cardio_background;
             }
@@ -955,25 +955,25 @@ namespace Branelor.MultiwellScreen
             // left padding.
             this.pictureBoxReport = new PictureBox();
             CreatePictureBox(this.Controls, this.pictureBoxReport, 
-                ExperimentStateHandler.enExperimentPhase.PlateIncubation);
+                ExperimentStateHandler.enExperimentPhase.ReportSheet);
             this.pictureBoxPause = new PictureBox();
             CreatePictureBox(this.pictureBoxReport.Controls, this.pictureBoxPause,
                 ExperimentStateHandler.enExperimentPhase.Pause);
             this.pictureBoxAnalyze = new PictureBox();
             CreatePictureBox(this.pictureBoxPause.Controls, this.pictureBoxAnalyze,
-                ExperimentStateHandler.enExperimentPhase.Analyze);
+                ExperimentStateHandler.enExperimentPhase.AnalyzePostDose);
             this.pictureBoxTest = new PictureBox();
             CreatePictureBox(this.pictureBoxAnalyze.Controls, this.pictureBoxTest,
-                ExperimentStateHandler.enExperimentPhase.Total);
+                ExperimentStateHandler.enExperimentPhase.Test);
             this.pictureBoxWarmup = new PictureBox();
             CreatePictureBox(this.pictureBoxTest.Controls, this.pictureBoxWarmup,
-                ExperimentStateHandler.enExperimentPhase.WarmUp);
+                ExperimentStateHandler.enExperimentPhase.Warmup);
             this.pictureBoxWait = new PictureBox();
             CreatePictureBox(this.pictureBoxWarmup.Controls, this.pictureBoxWait,
-                ExperimentStateHandler.enExperimentPhase.WashIn);
+                ExperimentStateHandler.enExperimentPhase.WashInTime);
             this.pictureBoxPipet = new PictureBox();
             CreatePictureBox(this.pictureBoxWait.Controls, this.pictureBoxPipet,
-                ExperimentStateHandler.enExperimentPhase.Pipetting);
+                ExperimentStateHandler.enExperimentPhase.Pipet);
 
             // Raising the boxes in this order keeps the earlier phases on top, so each overlapping
             // 16-pixel strip shows the earlier phase's image.
@@ -1070,13 +1070,13 @@ namespace Branelor.MultiwellScreen
             // GetPadding, or images and boxes drift apart.
             ExperimentStateHandler.enExperimentPhase[] phases = new ExperimentStateHandler.enExperimentPhase[]
             {
-                ExperimentStateHandler.enExperimentPhase.Pipetting,
-                ExperimentStateHandler.enExperimentPhase.WashIn,
-                ExperimentStateHandler.enExperimentPhase.WarmUp,
-                ExperimentStateHandler.enExperimentPhase.Total,
-                ExperimentStateHandler.enExperimentPhase.Analyze,
+                ExperimentStateHandler.enExperimentPhase.Pipet,
+                ExperimentStateHandler.enExperimentPhase.WashInTime,
+                ExperimentStateHandler.enExperimentPhase.Warmup,
+                ExperimentStateHandler.enExperimentPhase.Test,
+                ExperimentStateHandler.enExperimentPhase.AnalyzePostDose,
                 ExperimentStateHandler.enExperimentPhase.Pause,
-                ExperimentStateHandler.enExperimentPhase.PlateIncubation
+                ExperimentStateHandler.enExperimentPhase.ReportSheet
             };
 
             var widthDict = this.GetWidths();
@@ -1105,13 +1105,13 @@ namespace Branelor.MultiwellScreen
         {
             ExperimentStateHandler.enExperimentPhase[] phases = new ExperimentStateHandler.enExperimentPhase[]
             {
-                ExperimentStateHandler.enExperimentPhase.Pipetting,
-                ExperimentStateHandler.enExperimentPhase.WashIn,
-                ExperimentStateHandler.enExperimentPhase.WarmUp,
-                ExperimentStateHandler.enExperimentPhase.Total,
-                ExperimentStateHandler.enExperimentPhase.Analyze,
+                ExperimentStateHandler.enExperimentPhase.Pipet,
+                ExperimentStateHandler.enExperimentPhase.WashInTime,
+                ExperimentStateHandler.enExperimentPhase.Warmup,
+                ExperimentStateHandler.enExperimentPhase.Test,
+                ExperimentStateHandler.enExperimentPhase.AnalyzePostDose,
                 ExperimentStateHandler.enExperimentPhase.Pause,
-                ExperimentStateHandler.enExperimentPhase.PlateIncubation
+                ExperimentStateHandler.enExperimentPhase.ReportSheet
             };
 
             var widthDict = this.GetWidths();
@@ -1135,7 +1135,7 @@ namespace Branelor.MultiwellScreen
         {
             switch (phase)
             {
-                case ExperimentStateHandler.enExperimentPhase.PlateIncubation:
+                case ExperimentStateHandler.enExperimentPhase.ReportSheet:
                     this.pictureBoxReport.Image = this.showReport?Resources.Multiwell_status_report_dis:null;
                     this.toolTip.SetToolTip(pictureBoxReport, 
                         showReport?"Report Sheet Generation":null);
@@ -1145,25 +1145,25 @@ namespace Branelor.MultiwellScreen
                     if(false == this.experimentControlledByDigitalIn)
                         this.toolTip.SetToolTip(pictureBoxPause, "Pause\n(Click to immediately proceed to next phase)");
                     break;
-                case ExperimentStateHandler.enExperimentPhase.Analyze:
+                case ExperimentStateHandler.enExperimentPhase.AnalyzePostDose:
                     this.pictureBoxAnalyze.Image = this.showPause?Resources.Multiwell_status_analyze_pause_dis:Resources.Multiwell_status_analyze_dis;
                     this.toolTip.SetToolTip(pictureBoxAnalyze, "Analysis");
                     break;
-                case ExperimentStateHandler.enExperimentPhase.Total:
-                    this.pictureBoxTest.Image = application == MultiwellSettings.enApplication.Heart ? Resources.Multiwell_status_rec_heart_dis : Resources.Multiwell_status_rec_neuro_dis;
+                case ExperimentStateHandler.enExperimentPhase.Test:
+                    this.pictureBoxTest.Image = application == MultiwellSettings.enApplication.Cardio ? Resources.Multiwell_status_rec_heart_dis : Resources.Multiwell_status_rec_neuro_dis;
                     if(false == this.experimentControlledByDigitalIn)
                         this.toolTip.SetToolTip(pictureBoxTest, "Test Phase\n(Click to immediately proceed to next phase)");
                     break;
-                case ExperimentStateHandler.enExperimentPhase.WarmUp:
+                case ExperimentStateHandler.enExperimentPhase.Warmup:
                     this.pictureBoxWarmup.Image = showWarmup?Resources.Multiwell_status_warmup_dis:null;
                     this.toolTip.SetToolTip(pictureBoxWarmup, showWarmup?"Warmup Phase":null);
                     break;
-                case ExperimentStateHandler.enExperimentPhase.WashIn:
+                case ExperimentStateHandler.enExperimentPhase.WashInTime:
                     this.pictureBoxWait.Image = showWashIn?Resources.Multiwell_status_wash_dis:null;
                     if(false == this.experimentControlledByDigitalIn)
                         this.toolTip.SetToolTip(pictureBoxWait, showWashIn?"Wash In\n(Click to immediately proceed to next phase)":null);
                     break;
-                case ExperimentStateHandler.enExperimentPhase.Pipetting:
+                case ExperimentStateHandler.enExperimentPhase.Pipet:
                     this.pictureBoxPipet.Image = this.showPipet?Resources.Multiwell_status_pipette_dis:null;
                     this.toolTip.SetToolTip(pictureBoxPipet, this.showPipet?$"Pipetting":null);
                     break;
@@ -1179,13 +1179,13 @@ namespace Branelor.MultiwellScreen
         {
             Dictionary<ExperimentStateHandler.enExperimentPhase, int> d = new Dictionary<ExperimentStateHandler.enExperimentPhase, int>()
             {
-                [ExperimentStateHandler.enExperimentPhase.PlateIncubation] = this.showReport?64:0,
+                [ExperimentStateHandler.enExperimentPhase.ReportSheet] = this.showReport?64:0,
                 [ExperimentStateHandler.enExperimentPhase.Pause] = this.showPause?68:0,
-                [ExperimentStateHandler.enExperimentPhase.Analyze] = this.showPause?64:68,
-                [ExperimentStateHandler.enExperimentPhase.Total] = 64,
-                [ExperimentStateHandler.enExperimentPhase.WarmUp] = this.showWarmup?64:0,
-                [ExperimentStateHandler.enExperimentPhase.WashIn] = this.showWashIn?64:0,
-                [ExperimentStateHandler.enExperimentPhase.Pipetting] = this.showPipet?48:0
+                [ExperimentStateHandler.enExperimentPhase.AnalyzePostDose] = this.showPause?64:68,
+                [ExperimentStateHandler.enExperimentPhase.Test] = 64,
+                [ExperimentStateHandler.enExperimentPhase.Warmup] = this.showWarmup?64:0,
+                [ExperimentStateHandler.enExperimentPhase.WashInTime] = this.showWashIn?64:0,
+                [ExperimentStateHandler.enExperimentPhase.Pipet] = this.showPipet?48:0
             };
             return d;
         }
@@ -1201,18 +1201,18 @@ namespace Branelor.MultiwellScreen
                 this.incubatorPlateInserted &&
                 false == experimentControlledByDigitalIn)
             {
-                EvtCommand?.Invoke(this, new CommandEventArgs(enCommand.NextPhase));
+                EvtCommand?.Invoke(this, new CommandEventArgs(enCommand.SkipCurrentExperimentPhase));
             }
         }
 
         private void OnPictureBoxWaitClick(object sender, MouseEventArgs e)
         {
-            if (this.experimentPhase == ExperimentStateHandler.enExperimentPhase.WashIn &&
+            if (this.experimentPhase == ExperimentStateHandler.enExperimentPhase.WashInTime &&
                 e.Button == MouseButtons.Left &&
                 this.incubatorPlateInserted &&
                 false == experimentControlledByDigitalIn)
             {
-                EvtCommand?.Invoke(this, new CommandEventArgs(enCommand.NextPhase));
+                EvtCommand?.Invoke(this, new CommandEventArgs(enCommand.SkipCurrentExperimentPhase));
             }
         }
 
@@ -1222,13 +1222,13 @@ namespace Branelor.MultiwellScreen
         /// </summary>
         private void OnPictureBoxTestClick(object sender, MouseEventArgs e)
         {
-            if (this.experimentPhase == ExperimentStateHandler.enExperimentPhase.Total ||
-                this.experimentPhase == ExperimentStateHandler.enExperimentPhase.TotalWithoutAnalysis)
+            if (this.experimentPhase == ExperimentStateHandler.enExperimentPhase.Test ||
+                this.experimentPhase == ExperimentStateHandler.enExperimentPhase.Control)
             {
                 if (e.Button == MouseButtons.Left &&
                     false == experimentControlledByDigitalIn)
                 {
-                    EvtCommand?.Invoke(this, new CommandEventArgs(enCommand.NextPhase));
+                    EvtCommand?.Invoke(this, new CommandEventArgs(enCommand.SkipCurrentExperimentPhase));
                 }
             }
         }
@@ -1421,10 +1421,10 @@ namespace Branelor.MultiwellScreen
                                                    experimentSettings.CommonPhaseTiming.TestPhaseTimer ==
                                                    ExperimentSettings.enPhaseTimer.DigitalIn;
             
-            bool measurementRunning = runningTasks.Contains(enTask.Measurement);
+            bool measurementRunning = runningTasks.Contains(enTask.Experiment);
 
-            bool headstageEnabled = enabledTasks.Contains(enTask.ManageHeadstage) && this.plateInserted && this.headstagePowered;
-            bool headstageRunning = runningTasks.Contains(enTask.ManageHeadstage);
+            bool headstageEnabled = enabledTasks.Contains(enTask.Stimulate) && this.plateInserted && this.headstagePowered;
+            bool headstageRunning = runningTasks.Contains(enTask.Stimulate);
             // Stimulate1 exists only in Measurement mode, hence the key check.
             if(controlItems.ContainsKey(enPanelControlItem.Stimulate1))
                 controlItems[enPanelControlItem.Stimulate1].SetState(headstageEnabled, headstageRunning, experimentControlledByDigitalIn && measurementRunning);
@@ -1449,7 +1449,7 @@ namespace Branelor.MultiwellScreen
                 this.showPause = experimentSettings.PhaseTimings.Any(x => x.HasPausePhase);
             }
 
-            this.showReport = definition.Reporting != ExperimentDefinitionSettings.enReport.NoReporting;
+            this.showReport = definition.Reporting != ExperimentDefinitionSettings.enReporting.None;
 
             this.PlaceStimulationButtons(definition);
 
@@ -1465,7 +1465,7 @@ namespace Branelor.MultiwellScreen
             // With pipetting, the dose bar moves up beside the MEA Xpress button and the progress
             // bar sits beside Go. Otherwise the dose bar goes 15 pixels below the progress bar.
             // The Go button must be placed before this runs.
-            if (definition.Pipetting == ExperimentDefinitionSettings.enPipetting.Pipetting && this.controlMode == enControlMode.Measurement)
+            if (definition.Pipetting == ExperimentDefinitionSettings.enPipetting.Robot && this.controlMode == enControlMode.Measurement)
             {
                 var p = controlItems[enPanelControlItem.MEAXpress].Location;
                 p.Y += 2;
@@ -1494,11 +1494,11 @@ namespace Branelor.MultiwellScreen
         /// </summary>
         private void PlaceExperimentButton(ExperimentDefinitionSettings definition)
         {
-            if (definition.Pipetting == ExperimentDefinitionSettings.enPipetting.Pipetting && this.controlMode == enControlMode.Measurement)
+            if (definition.Pipetting == ExperimentDefinitionSettings.enPipetting.Robot && this.controlMode == enControlMode.Measurement)
             {
                 this.PlaceBelow(enPanelControlItem.MEAXpress, enPanelControlItem.StartMeasurement);
             }
-            else if(definition.Stimulation == ExperimentDefinitionSettings.enStimulation.NoStimulation ||
+            else if(definition.Stimulation == ExperimentDefinitionSettings.enStimulation.None ||
                 this.controlMode == enControlMode.Replayer)
             {
                 this.PlaceBelow(enPanelControlItem.InsertPlateAndReset, enPanelControlItem.StartMeasurement);
@@ -1514,10 +1514,10 @@ namespace Branelor.MultiwellScreen
             if(this.controlMode == enControlMode.Replayer)
                 return;
 
-            if (definition.Pipetting == ExperimentDefinitionSettings.enPipetting.Pipetting)
+            if (definition.Pipetting == ExperimentDefinitionSettings.enPipetting.Robot)
             {
                 this.controlItems[enPanelControlItem.MEAXpress].SetVisible(true);
-                if (definition.Stimulation == ExperimentDefinitionSettings.enStimulation.NoStimulation)
+                if (definition.Stimulation == ExperimentDefinitionSettings.enStimulation.None)
                 {
                     // The MEA Xpress button takes the row below the last visible button above it,
                     // which is Explore when there is no stimulation.
@@ -1541,15 +1541,15 @@ namespace Branelor.MultiwellScreen
 
             switch (definition.Stimulation)
             {
-                case ExperimentDefinitionSettings.enStimulation.NoStimulation:
+                case ExperimentDefinitionSettings.enStimulation.None:
                     this.controlItems[enPanelControlItem.Stimulate1].SetVisible(false);
                     this.controlItems[enPanelControlItem.Stimulate2].SetVisible(false);
                     break;
-                case ExperimentDefinitionSettings.enStimulation.VoltageStimulation:
+                case ExperimentDefinitionSettings.enStimulation.Electrical:
                     this.controlItems[enPanelControlItem.Stimulate1].SetVisible(true);
                     this.controlItems[enPanelControlItem.Stimulate2].SetVisible(false);
                     break;
-                case ExperimentDefinitionSettings.enStimulation.LedStimulation:
+                case ExperimentDefinitionSettings.enStimulation.LED:
                     this.controlItems[enPanelControlItem.Stimulate1].SetVisible(false);
                     this.controlItems[enPanelControlItem.Stimulate2].SetVisible(true);
                     // With only LED stimulation, Stimulate2 moves to the left margin to fill the
@@ -1557,7 +1557,7 @@ namespace Branelor.MultiwellScreen
                     this.controlItems[enPanelControlItem.Stimulate2].Location =
                         new Point(20, this.controlItems[enPanelControlItem.Stimulate2].Location.Y);
                     break;
-                case ExperimentDefinitionSettings.enStimulation.VoltageAndLedStimulation:
+                case ExperimentDefinitionSettings.enStimulation.Both:
                     this.controlItems[enPanelControlItem.Stimulate1].SetVisible(true);
                     this.controlItems[enPanelControlItem.Stimulate2].SetVisible(true);
                     this.PlaceRightOf(enPanelControlItem.Stimulate1, enPanelControlItem.Stimulate2);
@@ -1640,7 +1640,7 @@ namespace Branelor.MultiwellScreen
                         base.Controls.Remove(this.controlItems[enPanelControlItem.PowerUpDown].Control);
                         base.Controls.Remove(this.controlItems[enPanelControlItem.PlateLocationAutomatic].Control);
                         break;
-                    case DataSourceSettings.enDataSource.Headstage60:
+                    case DataSourceSettings.enDataSource.MultiwellSysavik:
                         base.Controls.Remove(this.controlItems[enPanelControlItem.PowerUpDown].Control);
                         base.Controls.Remove(this.controlItems[enPanelControlItem.EjectPlate].Control);
                         break;
@@ -1682,22 +1682,22 @@ namespace Branelor.MultiwellScreen
                 return;
             }
             this.meaXpressConnected = connected;
-            if (this.meaXpressConnected == PipetCommands.enBranelorProtocolServerConnectionState.AttemptingConnection)
+            if (this.meaXpressConnected == PipetCommands.enBranelorProtocolServerConnectionState.Connecting)
             {
                 this.controlItems[enPanelControlItem.MEAXpress].CustomizeItemStateText(
-                    PanelControlItem.enGUIItemState.Off,
+                    PanelControlItem.enGUIItemState.Disabled,
                     "Connecting...", Color.Black);
                 this.controlItems[enPanelControlItem.MEAXpress].CustomizeItemStateImage(
-                    PanelControlItem.enGUIItemState.Off,
+                    PanelControlItem.enGUIItemState.Disabled,
                     Resources.MEA_Xpress_connect_48);
             }
             else
             {
                 this.controlItems[enPanelControlItem.MEAXpress].CustomizeItemStateText(
-                    PanelControlItem.enGUIItemState.Off,
+                    PanelControlItem.enGUIItemState.Disabled,
                     "MEA Xpress", Color.Black);
                 this.controlItems[enPanelControlItem.MEAXpress].CustomizeItemStateImage(
-                    PanelControlItem.enGUIItemState.Off,
+                    PanelControlItem.enGUIItemState.Disabled,
                     Resources.MW_MEA_Xpress_en_48);
             }
             this.UpdateControlItemStates();

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Windows.Forms;
 
 using Branelor.Multiwell.GUI;
-using Branelor.Multiwell.GUI.PanelControls;
+using static Branelor.Multiwell.GUI.PanelControls;
 using Branelor.Multiwell.ScreenControls.Interfaces;
 using Branelor.MultiwellScreen.Properties;
 using Branelor.Multiwell.Settings;
@@ -98,7 +98,7 @@ namespace Branelor.MultiwellScreen
             // Unknown items are ignored rather than throwing.
             if (controlItems.ContainsKey(guiItemID))
             {
-                controlItems[guiItemID].SetState(enable);
+                controlItems[guiItemID].SetState(enable, false);
             }
         }
 
@@ -114,49 +114,49 @@ namespace Branelor.MultiwellScreen
             IPanelControlItem testInterface = this.itemFactory.CreateItem(enPanelControlItem.TestInterface, position);
             testInterface.SetLayout(0, this.controlButtonSize, 10);
             testInterface.Size = this.controlButtonSize;
-            testInterface.SetState(true);
+            testInterface.SetState(true, false);
             testInterface.Margin = this.spacerWithoutLedStim;
             testInterface.EvtMouseClick += this.OnPanelControlItemEvtClick;
 
             IPanelControlItem definitions = this.itemFactory.CreateItem(enPanelControlItem.Definitions, position);
             definitions.SetLayout(0, this.controlButtonSize, 10);
             definitions.Size = this.controlButtonSize;
-            definitions.SetState(true);
+            definitions.SetState(true, false);
             definitions.Margin = this.spacerWithoutLedStim;
             definitions.EvtMouseClick += this.OnPanelControlItemEvtClick;
 
             IPanelControlItem systemSettings = this.itemFactory.CreateItem(enPanelControlItem.SystemSettings, position);
             systemSettings.SetLayout(0, this.controlButtonSize, 10);
             systemSettings.Size = this.controlButtonSize;
-            systemSettings.SetState(true);
+            systemSettings.SetState(true, false);
             systemSettings.Margin = this.spacerWithoutLedStim;
             systemSettings.EvtMouseClick += this.OnPanelControlItemEvtClick;
 
             IPanelControlItem ledLib = this.itemFactory.CreateItem(enPanelControlItem.LedLib, position);
             ledLib.SetLayout(0, this.controlButtonSize, 10);
             ledLib.Size = this.controlButtonSize;
-            ledLib.SetState(true);
+            ledLib.SetState(true, false);
             ledLib.Margin = this.spacerWithoutLedStim;
             ledLib.EvtMouseClick += this.OnPanelControlItemEvtClick;
 
             IPanelControlItem electrical = this.itemFactory.CreateItem(enPanelControlItem.ElectricalStim, position);
             electrical.SetLayout(0, this.controlButtonSize, 10);
             electrical.Size = this.controlButtonSize;
-            electrical.SetState(true);
+            electrical.SetState(true, false);
             electrical.Margin = this.spacerWithoutLedStim;
             electrical.EvtMouseClick += this.OnPanelControlItemEvtClick;
 
             IPanelControlItem networkSubsystem = this.itemFactory.CreateItem(enPanelControlItem.NetworkSubsystem, position);
             networkSubsystem.SetLayout(0, this.controlButtonSize, 10);
             networkSubsystem.Size = this.controlButtonSize;
-            networkSubsystem.SetState(true);
+            networkSubsystem.SetState(true, false);
             networkSubsystem.Margin = this.spacerWithoutLedStim;
             networkSubsystem.EvtMouseClick += this.OnPanelControlItemEvtClick;
 
             IPanelControlItem light = this.itemFactory.CreateItem(enPanelControlItem.LedStimulation, position);
             light.SetLayout(0, this.controlButtonSize, 10);
             light.Size = this.controlButtonSize;
-            light.SetState(true);
+            light.SetState(true, false);
             light.Margin = this.spacerWithoutLedStim;
             // The LED stimulation item stays hidden until ShowLedStimItems or an experiment
             // definition shows it.
@@ -193,7 +193,7 @@ namespace Branelor.MultiwellScreen
         {
             // NoAssay hides all three assay items whatever the stimulation and reporting settings
             // say.
-            if (definition.Experiment == ExperimentDefinitionSettings.enExperiment.NoAssay)
+            if (definition.Experiment == ExperimentDefinitionSettings.enExperiment.SimpleRecording)
             {
                 this.controlItems[enPanelControlItem.ElectricalStim].SetVisible(false);
                 this.controlItems[enPanelControlItem.LedStimulation].SetVisible(false);
@@ -202,7 +202,7 @@ namespace Branelor.MultiwellScreen
             else
             {
                 bool showElectricalStimItem =
-                    (definition.Stimulation == ExperimentDefinitionSettings.enStimulation.ElectricalStimulation)
+                    (definition.Stimulation == ExperimentDefinitionSettings.enStimulation.Electrical)
                     || (definition.Stimulation == ExperimentDefinitionSettings.enStimulation.Both);
                 this.controlItems[enPanelControlItem.ElectricalStim].SetVisible(showElectricalStimItem);
 
@@ -210,7 +210,7 @@ namespace Branelor.MultiwellScreen
                 // ShowLedStimItems or by the definition) and a stimulation type of LedStimulation
                 // or Both.
                 bool showLedStimItem = (this.ledStimulationVisible || definition.LedStimulationAvailable)
-                    && ((definition.Stimulation == ExperimentDefinitionSettings.enStimulation.LedStimulation)
+                    && ((definition.Stimulation == ExperimentDefinitionSettings.enStimulation.LED)
                     || (definition.Stimulation == ExperimentDefinitionSettings.enStimulation.Both));
                 this.controlItems[enPanelControlItem.LedStimulation].SetVisible(showLedStimItem);
 
@@ -221,34 +221,34 @@ namespace Branelor.MultiwellScreen
 
             // Any experiment that is neither Compounds nor Cells, NoAssay included, shows the
             // Definitions item as well groups.
-            if (definition.Experiment == ExperimentDefinitionSettings.enExperiment.Compounds)
+            if (definition.Experiment == ExperimentDefinitionSettings.enExperiment.CompoundTesting)
             {
                 this.controlItems[enPanelControlItem.Definitions].CustomizeItemStateImage(PanelControlItem.enGUIItemState.Disabled, Resources.Compound_dis_32);
                 this.controlItems[enPanelControlItem.Definitions].CustomizeItemStateImage(PanelControlItem.enGUIItemState.Enabled, Resources.Compound_en_32);
-                this.controlItems[enPanelControlItem.Definitions].CustomizeItemStateImage(PanelControlItem.enGUIItemState.Active, Resources.Compound_en_active_32);
+                this.controlItems[enPanelControlItem.Definitions].CustomizeItemStateImage(PanelControlItem.enGUIItemState.Running, Resources.Compound_en_active_32);
                 this.controlItems[enPanelControlItem.Definitions].CustomizeItemStateText(PanelControlItem.enGUIItemState.Disabled, "Compounds", Color.Black);
                 this.controlItems[enPanelControlItem.Definitions].CustomizeItemStateText(PanelControlItem.enGUIItemState.Enabled, "Compounds", Color.Black);
-                this.controlItems[enPanelControlItem.Definitions].CustomizeItemStateText(PanelControlItem.enGUIItemState.Active, "Compounds", Color.Black);
+                this.controlItems[enPanelControlItem.Definitions].CustomizeItemStateText(PanelControlItem.enGUIItemState.Running, "Compounds", Color.Black);
                 this.controlItems[enPanelControlItem.Definitions].CustomizeToolTipText("Define Compounds");
             }
-            else if (definition.Experiment == ExperimentDefinitionSettings.enExperiment.Cells)
+            else if (definition.Experiment == ExperimentDefinitionSettings.enExperiment.CellTesting)
             {
                 this.controlItems[enPanelControlItem.Definitions].CustomizeItemStateImage(PanelControlItem.enGUIItemState.Disabled, Resources.Cell_dis_32);
                 this.controlItems[enPanelControlItem.Definitions].CustomizeItemStateImage(PanelControlItem.enGUIItemState.Enabled, Resources.Cell_en_32);
-                this.controlItems[enPanelControlItem.Definitions].CustomizeItemStateImage(PanelControlItem.enGUIItemState.Active, Resources.Cell_en_active_32);
+                this.controlItems[enPanelControlItem.Definitions].CustomizeItemStateImage(PanelControlItem.enGUIItemState.Running, Resources.Cell_en_active_32);
                 this.controlItems[enPanelControlItem.Definitions].CustomizeItemStateText(PanelControlItem.enGUIItemState.Disabled, "Cell Types", Color.Black);
                 this.controlItems[enPanelControlItem.Definitions].CustomizeItemStateText(PanelControlItem.enGUIItemState.Enabled, "Cell Types", Color.Black);
-                this.controlItems[enPanelControlItem.Definitions].CustomizeItemStateText(PanelControlItem.enGUIItemState.Active, "Cell Types", Color.Black);
+                this.controlItems[enPanelControlItem.Definitions].CustomizeItemStateText(PanelControlItem.enGUIItemState.Running, "Cell Types", Color.Black);
                 this.controlItems[enPanelControlItem.Definitions].CustomizeToolTipText("Define Cell Types");
             }
             else
             {
                 this.controlItems[enPanelControlItem.Definitions].CustomizeItemStateImage(PanelControlItem.enGUIItemState.Disabled, Resources.Group_dis_32);
                 this.controlItems[enPanelControlItem.Definitions].CustomizeItemStateImage(PanelControlItem.enGUIItemState.Enabled, Resources.Group_en_32);
-                this.controlItems[enPanelControlItem.Definitions].CustomizeItemStateImage(PanelControlItem.enGUIItemState.Active, Resources.Group_en_active_32);
+                this.controlItems[enPanelControlItem.Definitions].CustomizeItemStateImage(PanelControlItem.enGUIItemState.Running, Resources.Group_en_active_32);
                 this.controlItems[enPanelControlItem.Definitions].CustomizeItemStateText(PanelControlItem.enGUIItemState.Disabled, "Well Groups", Color.Black);
                 this.controlItems[enPanelControlItem.Definitions].CustomizeItemStateText(PanelControlItem.enGUIItemState.Enabled, "Well Groups", Color.Black);
-                this.controlItems[enPanelControlItem.Definitions].CustomizeItemStateText(PanelControlItem.enGUIItemState.Active, "Well Groups", Color.Black);
+                this.controlItems[enPanelControlItem.Definitions].CustomizeItemStateText(PanelControlItem.enGUIItemState.Running, "Well Groups", Color.Black);
                 this.controlItems[enPanelControlItem.Definitions].CustomizeToolTipText("Define Well Groups");
             }
 

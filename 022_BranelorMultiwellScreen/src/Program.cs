@@ -23,7 +23,15 @@ namespace Branelor.MultiwellScreen
         {
             // Both thresholds are 10, the level at which the runtime raises the approach and
             // complete notifications that WaitForFullGCProc waits for.
-            GC.RegisterForFullGCNotification(10, 10);
+            try
+            {
+                GC.RegisterForFullGCNotification(10, 10);
+            }
+            catch (NotImplementedException)
+            {
+                // Mono has no full GC notifications; the waits in WaitForFullGCProc then fail and
+                // are retried until the end of Main.
+            }
             // This foreground thread loops until fireGCEvent is cleared at the end of Main.
             var notificationThread = new Thread(WaitForFullGCProc);
             notificationThread.Start();
@@ -84,7 +92,13 @@ namespace Branelor.MultiwellScreen
             // Clearing the flag and cancelling the notification let the wait calls return so the
             // GC thread can end and the process can exit.
             fireGCEvent = false;
-            GC.CancelFullGCNotification();
+            try
+            {
+                GC.CancelFullGCNotification();
+            }
+            catch (NotImplementedException)
+            {
+            }
         }
 
         //----------------------------------------------------------------------------------

@@ -3,9 +3,11 @@ using System;
 using System.Collections.Generic;
 using System.Configuration;
 using System.Diagnostics;
+using System.Drawing;
 using System.Linq;
 using System.Xml.Serialization;
 using System.IO;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 
@@ -24,6 +26,7 @@ using GalmeNex;
 using Branelor.Multiwell.Settings.Pipetting;
 using Branelor.Multiwell.Pipet;
 using Branelor.Multiwell.Pipet.ProtocolGeneration.Templates;
+using Branelor.Multiwell.Simulator;
 using Branelor.Multiwell.GUI.ViewModels;
 using Branelor.Multiwell.GUI.PipetWizard;
 using VelvaVia;
@@ -107,14 +110,14 @@ namespace Branelor.MultiwellScreen
             if (Properties.Settings.Default.FirstRun)
             {
                 Properties.Settings.Default.FirstRun = false;
-                DeleteDockState(GetDataDockStatePath(MultiwellSettings.enApplication.MeaXpressScreen, true));
-                DeleteDockState(GetDataDockStatePath(MultiwellSettings.enApplication.MeaXpressScreen, false));
-                DeleteDockState(GetControlDockStatePath(MultiwellSettings.enApplication.MeaXpressScreen, true));
-                DeleteDockState(GetControlDockStatePath(MultiwellSettings.enApplication.MeaXpressScreen, false));
-                DeleteDockState(GetDataDockStatePath(MultiwellSettings.enApplication.PharmaScreen, true));
-                DeleteDockState(GetDataDockStatePath(MultiwellSettings.enApplication.PharmaScreen, false));
-                DeleteDockState(GetControlDockStatePath(MultiwellSettings.enApplication.PharmaScreen, true));
-                DeleteDockState(GetControlDockStatePath(MultiwellSettings.enApplication.PharmaScreen, false));
+                DeleteDockState(GetDataDockStatePath(MultiwellSettings.enApplication.Neuro, true));
+                DeleteDockState(GetDataDockStatePath(MultiwellSettings.enApplication.Neuro, false));
+                DeleteDockState(GetControlDockStatePath(MultiwellSettings.enApplication.Neuro, true));
+                DeleteDockState(GetControlDockStatePath(MultiwellSettings.enApplication.Neuro, false));
+                DeleteDockState(GetDataDockStatePath(MultiwellSettings.enApplication.Cardio, true));
+                DeleteDockState(GetDataDockStatePath(MultiwellSettings.enApplication.Cardio, false));
+                DeleteDockState(GetControlDockStatePath(MultiwellSettings.enApplication.Cardio, true));
+                DeleteDockState(GetControlDockStatePath(MultiwellSettings.enApplication.Cardio, false));
                 // Save is needed so FirstRun stays false at the next start.
                 Properties.Settings.Default.Save();
             }
@@ -242,10 +245,19 @@ namespace Branelor.MultiwellScreen
             // The shared-memory infos let this instance see devices that other running instances
             // already hold.
             DeviceControl deviceControl = MultiwellControl.GetDeviceControl(programInstanceHandler.GetSharedMemoryInfos());
+            // With -simulate, the simulated devices are the ones added in the simulator's window.
+            // It runs on a thread of its own, so the modal dialogs of this thread that follow do
+            // not disable it (under Mono they do: there it can be used while none is open).
+            if (deviceControl.GetVelvaVia() is FakeXpress fakeXpress && deviceControl.GetLiquidHandler() is FakePipetControl fakeRobot)
+            {
+                Thread simulationThread = new Thread(() => Application.Run(new HardwareSimulationDlg(fakeXpress, fakeRobot, Point.Empty))) { IsBackground = true };
+                simulationThread.SetApartmentState(ApartmentState.STA);
+                simulationThread.Start();
+            }
             // With no stored experiment, the device control is asked about devices for a pipetting
             // experiment, so liquid handlers count as needed during detection; info.Experiment
             // itself stays null.
-            deviceControl.Experiment = info.Experiment ?? new ExperimentDefinitionSettings() { Pipetting = ExperimentDefinitionSettings.enPipetting.Yes };
+            deviceControl.Experiment = info.Experiment ?? new ExperimentDefinitionSettings() { Pipetting = ExperimentDefinitionSettings.enPipetting.Robot };
 
             DeviceControl.DeviceStates state = deviceControl.GetState();
             bool anyAvailableMea = state.MultiwellMeaHeadstages.IsAvailable;
@@ -269,7 +281,7 @@ namespace Branelor.MultiwellScreen
                 ShowStartupDialog(info, deviceControl);
                 return;
             }
-            if (info.Experiment.Pipetting == ExperimentDefinitionSettings.enPipetting.Yes)
+            if (info.Experiment.Pipetting == ExperimentDefinitionSettings.enPipetting.Robot)
             {
                 if (state.MultiwellSysavikHeadstages.IsNeeded || state.MultiwellMeaHeadstages.IsNeeded)
                 {
@@ -443,7 +455,7 @@ namespace Branelor.MultiwellScreen
         private static void StartStandalonePipet(StartupInfo info, DeviceControl deviceControl, DeviceControl.DeviceStates deviceStates)
         {
             info.Experiment = info.Experiment ?? new ExperimentDefinitionSettings();
-            info.Experiment.Experiment = ExperimentDefinitionSettings.enExperiment.Labchip;
+            info.Experiment.Experiment = ExperimentDefinitionSettings.enExperiment.PipetOnly;
             deviceControl.Experiment = info.Experiment;
             // Index 0 throws if no liquid handler is available, so this task needs at least one
             // robot.
@@ -469,7 +481,7 @@ namespace Branelor.MultiwellScreen
                 }
             }
             // Must be run in separate thread, otherwise => Deadlock
-            Task<PipetWizardViewModel> taskPipetWizard = Task.Run(() => deviceControl.CreateViewModelForPipetWizard(info.Experiment.Experiment, connectTarget));
+            Task<PipetWizardViewModel> taskPipetWizard = Task.Run(() => deviceControl.CreateViewModelForPipetWizard(info.Experiment.Experiment, connectTarget, info.MultiwellSerial?.Serial));
             // Wait rethrows any failure from the task wrapped in an AggregateException.
             taskPipetWizard.Wait();
             PipetWizardViewModel pipetWVm = taskPipetWizard.Result;
@@ -496,8 +508,8 @@ namespace Branelor.MultiwellScreen
         private static void StartStandaloneLed(StartupInfo info, DeviceControl deviceControl, DeviceControl.DeviceStates deviceStates)
         {
             info.Experiment = info.Experiment ?? new ExperimentDefinitionSettings();
-            info.Experiment.Experiment = ExperimentDefinitionSettings.enExperiment.NeuronalActivity;
-            info.Experiment.Stimulation = ExperimentDefinitionSettings.enStimulation.Yes;
+            info.Experiment.Experiment = ExperimentDefinitionSettings.enExperiment.LedOnly;
+            info.Experiment.Stimulation = ExperimentDefinitionSettings.enStimulation.LED;
 
             deviceControl.Experiment = info.Experiment;
             if (deviceStates.LedStimulators.Available.Count > 1)
@@ -561,9 +573,9 @@ namespace Branelor.MultiwellScreen
             {
                 info.Experiment = new ExperimentDefinitionSettings
                 {
-                    Experiment = ExperimentDefinitionSettings.enExperiment.Standard,
-                    Pipetting = ExperimentDefinitionSettings.enPipetting.Yes,
-                    Stimulation = ExperimentDefinitionSettings.enStimulation.No
+                    Experiment = ExperimentDefinitionSettings.enExperiment.CompoundTesting,
+                    Pipetting = ExperimentDefinitionSettings.enPipetting.Robot,
+                    Stimulation = ExperimentDefinitionSettings.enStimulation.None
                 };
                 // Enum.Parse throws if the stored setting names no member of enApplication.
                 info.Experiment.Application = (MultiwellSettings.enApplication)Enum.Parse(typeof(MultiwellSettings.enApplication), Properties.Settings.Default.Application);
@@ -587,7 +599,7 @@ namespace Branelor.MultiwellScreen
             }
 
             // This path always pipettes, whatever the chosen experiment said.
-            info.Experiment.Pipetting = ExperimentDefinitionSettings.enPipetting.Yes;
+            info.Experiment.Pipetting = ExperimentDefinitionSettings.enPipetting.Robot;
             deviceControl.Experiment = info.Experiment;
 
             // One MEA headstage is taken automatically only if it is the sole headstage of any
@@ -680,7 +692,7 @@ namespace Branelor.MultiwellScreen
             }
 
             // This path never pipettes, even if the stored experiment did.
-            info.Experiment.Pipetting = ExperimentDefinitionSettings.enPipetting.No;
+            info.Experiment.Pipetting = ExperimentDefinitionSettings.enPipetting.Manual;
             if (deviceStates.TotalAvailableHeadstageCount == 1)
             {
                 // With one headstage in total, an incubator is preferred over an MEA headstage.

@@ -40,7 +40,7 @@ namespace Branelor.Multiwell.ScreenControls.Interfaces
         /// </summary>
         void SetTaskState(enTask task, enTaskState state, ExperimentStateHandler.enExperimentPhase phase);
 
-        void ApplyHeadstageType(Xpress.Settings.DataSourceSettings.enDataSource dataSource, bool automaticHeadstageBoot);
+        void ApplyHeadstageType(GalmeNex.DataSourceSettings.enDataSource dataSource, bool automaticHeadstageBoot);
         void SetHeadstagePowered(bool powered);
         void SetSysavikPlateInserted(bool incubatorPlateInserted);
 

@@ -1,5 +1,5 @@
 using System;
-using Branelor.Multiwell.GUI.PanelControls;
+using static Branelor.Multiwell.GUI.PanelControls;
 
 namespace Branelor.Multiwell.ScreenControls.Interfaces
 {

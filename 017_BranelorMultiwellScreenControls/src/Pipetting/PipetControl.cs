@@ -249,9 +249,9 @@ namespace Branelor.Multiwell.ScreenControls.Pipetting
                     // or two compound holders; that exception is not caught inside this task.
                     foreach (KeyValuePair<int, InfoLabware> slotLabwarePair in AutomationSettings.PreparationLabwareAllocation)
                     {
-                        if (slotLabwarePair.Value.Type == InfoLabware.enLabwareType.SourcePlate)
+                        if (slotLabwarePair.Value.Type == InfoLabware.enLabwareType.Reservoir)
                         {
-                            overrideLabwareAllocation.Add(InfoLabware.enLabwareType.SourcePlate, slotLabwarePair.Key);
+                            overrideLabwareAllocation.Add(InfoLabware.enLabwareType.Reservoir, slotLabwarePair.Key);
                         }
                         else if (slotLabwarePair.Value.Type == InfoLabware.enLabwareType.CompoundHolder)
                         {
@@ -350,7 +350,7 @@ namespace Branelor.Multiwell.ScreenControls.Pipetting
 
             int minVol = int.MaxValue;
 
-            if (meaPlate.PlateLayout == InfoPlate.enPlateLayout.Single)
+            if (meaPlate.PlateLayout == InfoPlate.enPlateLayout.Undefined)
             {
                 if (multiPipette != null)
                 {
@@ -483,13 +483,13 @@ namespace Branelor.Multiwell.ScreenControls.Pipetting
             {
                 return (true, ResultTuple.CreateFailTuple($"Liquid Handler protocol stopped due to error: {CurrentRunMessage}"));
             }
-            else if (CurrentRunState == enProtocolRunState.Canceled)
+            else if (CurrentRunState == enProtocolRunState.Cancelled)
             {
                 return (true, ResultTuple.CreateFailTuple("Liquid Handler protocol cancelled"));
             }
 
             // Check success
-            else if ((CurrentRunState == enProtocolRunState.Automating ||
+            else if ((CurrentRunState == enProtocolRunState.Running ||
                      CurrentRunState == enProtocolRunState.Paused) &&
                      stateCheck.PhaseIndex == oldPhaseIndex + 1)
             {
@@ -508,7 +508,7 @@ namespace Branelor.Multiwell.ScreenControls.Pipetting
             {
                 // Report the protocol server as restarting while the connection is established
                 RobotState state = e.State;
-                state.BranelorProtocolServerState = enBranelorProtocolServerConnectionState.Restarting;
+                state.BranelorProtocolServerState = enBranelorProtocolServerConnectionState.Connecting;
                 SignalRobotStateChanged(state);
             }
             else
@@ -533,24 +533,24 @@ namespace Branelor.Multiwell.ScreenControls.Pipetting
             {
                 return ResultTuple.CreateOkTuple();
             }
-            else if (OpentronsServerState != enOpentronsServerConnectionState.Running)
+            else if (OpentronsServerState != enOpentronsServerConnectionState.Connected)
             {
                 return ResultTuple.CreateFailTuple("Opentrons Server not connected!");
             }
-            else if (BranelorControlServerState != enBranelorControlServerConnectionState.Running)
+            else if (BranelorControlServerState != enBranelorControlServerConnectionState.Connected)
             {
                 return ResultTuple.CreateFailTuple("BRANELOR Control Server not connected!");
             }
-            else if (BranelorProtocolServerState != enBranelorProtocolServerConnectionState.Running)
+            else if (BranelorProtocolServerState != enBranelorProtocolServerConnectionState.Connected)
             {
                 return ResultTuple.CreateFailTuple("BRANELOR Protocol Server not connected!");
             }
 
             DateTime start = DateTime.Now;
             while (CurrentRunState != state &&
-                   OpentronsServerState == enOpentronsServerConnectionState.Running &&
-                   BranelorControlServerState == enBranelorControlServerConnectionState.Running &&
-                   BranelorProtocolServerState == enBranelorProtocolServerConnectionState.Running)
+                   OpentronsServerState == enOpentronsServerConnectionState.Connected &&
+                   BranelorControlServerState == enBranelorControlServerConnectionState.Connected &&
+                   BranelorProtocolServerState == enBranelorProtocolServerConnectionState.Connected)
             {
                 await Task.Delay(500);
                 TimeSpan passedTime = DateTime.Now - start;
@@ -564,15 +564,15 @@ namespace Branelor.Multiwell.ScreenControls.Pipetting
 
             // The loop can also end because a server stopped running; these checks distinguish
             // that from reaching the requested state.
-            if (OpentronsServerState != enOpentronsServerConnectionState.Running)
+            if (OpentronsServerState != enOpentronsServerConnectionState.Connected)
             {
                 return ResultTuple.CreateFailTuple("Opentrons Server not connected!");
             }
-            else if (BranelorControlServerState != enBranelorControlServerConnectionState.Running)
+            else if (BranelorControlServerState != enBranelorControlServerConnectionState.Connected)
             {
                 return ResultTuple.CreateFailTuple("BRANELOR Control Server not connected!");
             }
-            else if (BranelorProtocolServerState != enBranelorProtocolServerConnectionState.Running)
+            else if (BranelorProtocolServerState != enBranelorProtocolServerConnectionState.Connected)
             {
                 return ResultTuple.CreateFailTuple("BRANELOR Protocol Server not connected!");
             }
@@ -586,22 +586,22 @@ namespace Branelor.Multiwell.ScreenControls.Pipetting
         /// </summary>
         private async Task<ResultTuple> WaitForProtocolServerConnect(TimeSpan timeOut)
         {
-            if (BranelorProtocolServerState == enBranelorProtocolServerConnectionState.Running)
+            if (BranelorProtocolServerState == enBranelorProtocolServerConnectionState.Connected)
             {
                 return ResultTuple.CreateOkTuple();
             }
-            else if (OpentronsServerState != enOpentronsServerConnectionState.Running)
+            else if (OpentronsServerState != enOpentronsServerConnectionState.Connected)
             {
                 return ResultTuple.CreateFailTuple("Opentrons Server not connected!");
             }
-            else if (BranelorControlServerState != enBranelorControlServerConnectionState.Running)
+            else if (BranelorControlServerState != enBranelorControlServerConnectionState.Connected)
             {
                 return ResultTuple.CreateFailTuple("BRANELOR Control Server not connected!");
             }
 
             DateTime start = DateTime.Now;
-            while (OpentronsServerState == enOpentronsServerConnectionState.Running &&
-                   BranelorControlServerState == enBranelorControlServerConnectionState.Running &&
+            while (OpentronsServerState == enOpentronsServerConnectionState.Connected &&
+                   BranelorControlServerState == enBranelorControlServerConnectionState.Connected &&
                    BranelorProtocolServerState == enBranelorProtocolServerConnectionState.Disconnected)
             {
                 await Task.Delay(500);
@@ -612,11 +612,11 @@ namespace Branelor.Multiwell.ScreenControls.Pipetting
                 }
             }
 
-            if (OpentronsServerState != enOpentronsServerConnectionState.Running)
+            if (OpentronsServerState != enOpentronsServerConnectionState.Connected)
             {
                 return ResultTuple.CreateFailTuple("Opentrons Server not connected!");
             }
-            else if (BranelorControlServerState != enBranelorControlServerConnectionState.Running)
+            else if (BranelorControlServerState != enBranelorControlServerConnectionState.Connected)
             {
                 return ResultTuple.CreateFailTuple("BRANELOR Control Server not connected!");
             }
@@ -630,13 +630,13 @@ namespace Branelor.Multiwell.ScreenControls.Pipetting
         /// </summary>
         public override async Task<ResultTuple> WaitForDoorClose(TimeSpan timeOut)
         {
-            if (BranelorProtocolServerState != enBranelorProtocolServerConnectionState.Running)
+            if (BranelorProtocolServerState != enBranelorProtocolServerConnectionState.Connected)
             {
                 return ResultTuple.CreateFailTuple("BRANELOR Protocol Server not connected!");
             }
 
             DateTime start = DateTime.Now;
-            while (BranelorProtocolServerState == enBranelorProtocolServerConnectionState.Running &&
+            while (BranelorProtocolServerState == enBranelorProtocolServerConnectionState.Connected &&
                    DoorState == enDoorState.Open)
             {
                 await Task.Delay(500);
@@ -647,7 +647,7 @@ namespace Branelor.Multiwell.ScreenControls.Pipetting
                 }
             }
 
-            if (BranelorProtocolServerState != enBranelorProtocolServerConnectionState.Running)
+            if (BranelorProtocolServerState != enBranelorProtocolServerConnectionState.Connected)
             {
                 return ResultTuple.CreateFailTuple("BRANELOR Protocol Server not connected!");
             }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Branelor.Multiwell.Settings.Stimulator;
 using GalmeNex;
+using StimulatorSettings = GalmeNex.StimulatorSettings;
 
 namespace Branelor.Multiwell.ScreenControls.Stimulation
 {
@@ -72,17 +73,17 @@ namespace Branelor.Multiwell.ScreenControls.Stimulation
                 case ExperimentStateHandler.enExperimentPhase.HeadstageBoot:
                 case ExperimentStateHandler.enExperimentPhase.HeadstagePowerDown:
                 case ExperimentStateHandler.enExperimentPhase.Warmup:
-                    return StimulatorTiming.enStimulatorExperimentPhase.Standalone;
+                    return StimulatorTiming.enStimulatorExperimentPhase.Undefined;
                 case ExperimentStateHandler.enExperimentPhase.Control:
                 case ExperimentStateHandler.enExperimentPhase.Test:
-                    return StimulatorTiming.enStimulatorExperimentPhase.Recording;
+                    return StimulatorTiming.enStimulatorExperimentPhase.Test;
                 case ExperimentStateHandler.enExperimentPhase.Pipet:
                 case ExperimentStateHandler.enExperimentPhase.WaitForLiquidHandler:
-                    return StimulatorTiming.enStimulatorExperimentPhase.Pipetting;
+                    return StimulatorTiming.enStimulatorExperimentPhase.Pipet;
                 case ExperimentStateHandler.enExperimentPhase.WashInTime:
-                    return StimulatorTiming.enStimulatorExperimentPhase.Wash;
+                    return StimulatorTiming.enStimulatorExperimentPhase.WashIn;
                 case ExperimentStateHandler.enExperimentPhase.Pause:
-                    return StimulatorTiming.enStimulatorExperimentPhase.Pausing;
+                    return StimulatorTiming.enStimulatorExperimentPhase.Pause;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(phase), phase, null);
             }
@@ -108,8 +109,8 @@ namespace Branelor.Multiwell.ScreenControls.Stimulation
         {
             if (!timing.PhaseTiming.ContainsKey(phase)) return 0L;
             if (!timing.PhaseTiming[phase].Enabled) return 0L;
-            if (timing.PhaseTiming[phase].Timing == StimulatorTiming.enStimulatorTiming.TimedActive ||
-                timing.PhaseTiming[phase].Timing == StimulatorTiming.enStimulatorTiming.PatternByStimulusPlanActive)
+            if (timing.PhaseTiming[phase].Timing == StimulatorTiming.enStimulatorTiming.Timer ||
+                timing.PhaseTiming[phase].Timing == StimulatorTiming.enStimulatorTiming.Once)
                 return timing.PhaseTiming[phase].StartOffset;
             return 0L;
         }
@@ -134,10 +135,10 @@ namespace Branelor.Multiwell.ScreenControls.Stimulation
         {
             if (!settings.Timing.PhaseTiming.ContainsKey(phase)) return -1L;
             if (settings.Timing.PhaseTiming[phase].Enabled &&
-                settings.Timing.PhaseTiming[phase].Timing == StimulatorTiming.enStimulatorTiming.TimedActive)
+                settings.Timing.PhaseTiming[phase].Timing == StimulatorTiming.enStimulatorTiming.Timer)
                 return settings.Timing.PhaseTiming[phase].Duration;
             if (settings.Timing.PhaseTiming[phase].Enabled &&
-                settings.Timing.PhaseTiming[phase].Timing == StimulatorTiming.enStimulatorTiming.PatternByStimulusPlanActive)
+                settings.Timing.PhaseTiming[phase].Timing == StimulatorTiming.enStimulatorTiming.Once)
                 return settings.GetPatternDuration();
             return -1L;
         }
@@ -150,7 +151,7 @@ namespace Branelor.Multiwell.ScreenControls.Stimulation
         {
             StimulatorTiming.enStimulatorExperimentPhase stimulatorPhase = GetStimulatorPhaseForExperimentPhase(phase);
 
-            if (stimulatorPhase == StimulatorTiming.enStimulatorExperimentPhase.Standalone)
+            if (stimulatorPhase == StimulatorTiming.enStimulatorExperimentPhase.Undefined)
             {
                 return false;
             }

@@ -53,12 +53,12 @@ namespace Branelor.Multiwell.ScreenControls.Stimulation
         {
             switch (e.Stimulate)
             {
-                case enStimulatorState.NotAvailable:
+                case enStimulatorState.Disabled:
                     HandleDisabledStateChange();
                     SetState(enTaskState.Disabled);
                     break;
 
-                case enStimulatorState.Deactivate:
+                case enStimulatorState.Idle:
                     if (IsProgrammed)
                     {
                         if (taskHandler.IsExperimentActive() && IsStimulatorInProtocolMode() && !UserStoppedProtocol)
@@ -188,7 +188,7 @@ namespace Branelor.Multiwell.ScreenControls.Stimulation
                 return;
             }
 
-            if (settings.Timing.StartStopMode == StimulatorTiming.enStimulatorStartStopMode.StartOnly)
+            if (settings.Timing.StartStopMode == StimulatorTiming.enStimulatorStartStopMode.Manual)
             {
                 if (GetState() == enTaskState.Running)
                 {
@@ -331,14 +331,14 @@ namespace Branelor.Multiwell.ScreenControls.Stimulation
         private bool StimulationHasStoppedInCurrentPhase()
         {
             if (!stimulator.IsConnected || !IsProgrammed || UserStoppedProtocol ||
-                settings.Timing.StartStopMode == StimulatorTiming.enStimulatorStartStopMode.StartOnly)
+                settings.Timing.StartStopMode == StimulatorTiming.enStimulatorStartStopMode.Manual)
             {
                 return false;
             }
 
             StimulatorTiming.enStimulatorExperimentPhase phase =
                 BaseStimulatorConfigurator.GetStimulatorPhaseForExperimentPhase(experimentStateHandler.CurrentExperimentPhase);
-            if (phase == StimulatorTiming.enStimulatorExperimentPhase.Standalone)
+            if (phase == StimulatorTiming.enStimulatorExperimentPhase.Undefined)
             {
                 return false;
             }
@@ -352,7 +352,7 @@ namespace Branelor.Multiwell.ScreenControls.Stimulation
         /// </summary>
         private bool StopStimulatorInPhase(StimulatorTiming.enStimulatorExperimentPhase phase)
         {
-            return settings.Timing.PhaseTiming[phase].Enabled && settings.Timing.PhaseTiming[phase].Timing == StimulatorTiming.enStimulatorTiming.TimedActive
+            return settings.Timing.PhaseTiming[phase].Enabled && settings.Timing.PhaseTiming[phase].Timing == StimulatorTiming.enStimulatorTiming.Timer
                    && experimentStateHandler.CurrentPhaseElapsedTime >= (settings.Timing.PhaseTiming[phase].StartOffset + settings.Timing.PhaseTiming[phase].Duration);
         }
 
@@ -374,7 +374,7 @@ namespace Branelor.Multiwell.ScreenControls.Stimulation
 
         private bool IsStimulatorInProtocolMode()
         {
-            return IsProgrammed && settings.Timing.StartStopMode == StimulatorTiming.enStimulatorStartStopMode.StartStop;
+            return IsProgrammed && settings.Timing.StartStopMode == StimulatorTiming.enStimulatorStartStopMode.Protocol;
         }
 
         /// <summary>
@@ -384,14 +384,14 @@ namespace Branelor.Multiwell.ScreenControls.Stimulation
         private bool CurrentPhaseHasActiveStimulationProtocol()
         {
             if (!stimulator.IsConnected || !IsProgrammed || UserStoppedProtocol ||
-                settings.Timing.StartStopMode == StimulatorTiming.enStimulatorStartStopMode.StartOnly)
+                settings.Timing.StartStopMode == StimulatorTiming.enStimulatorStartStopMode.Manual)
             {
                 return false;
             }
 
             StimulatorTiming.enStimulatorExperimentPhase phase =
                 BaseStimulatorConfigurator.GetStimulatorPhaseForExperimentPhase(experimentStateHandler.CurrentExperimentPhase);
-            if (phase == StimulatorTiming.enStimulatorExperimentPhase.Standalone)
+            if (phase == StimulatorTiming.enStimulatorExperimentPhase.Undefined)
             {
                 return false;
             }

@@ -7,10 +7,10 @@ namespace Branelor.Multiwell.ScreenControls.Stimulation
     /// and this class only keeps IsProgrammed and the task state in step with plate insert and
     /// eject.
     /// </summary>
-    internal class ElectricalStimulatorHandler : BaseStimulatorHandler<Xpress.IStimulator,
+    internal class ElectricalStimulatorHandler : BaseStimulatorHandler<VelvaVia.IStimulator,
         Multiwell.Settings.Stimulator.StimulatorSettings>
     {
-        public ElectricalStimulatorHandler(Xpress.IStimulator stimulator, Xpress.IDataSource dataSource)
+        public ElectricalStimulatorHandler(VelvaVia.IStimulator stimulator, VelvaVia.IDataSource dataSource)
             : base(stimulator, enTask.Stimulate, dataSource)
         { }
 

@@ -143,7 +143,7 @@ namespace Branelor.Multiwell.ScreenControls.Stimulation
         {
             // With one sync line per LED, sync follows that LED's own pattern; otherwise all LEDs
             // share one per-repeat sync pulse.
-            if (stimulator.StimulatorInfo.SyncChannels == InfoLedStimulator.enSyncChannels.IndependentSyncBlankingPerLED)
+            if (stimulator.StimulatorInfo.SyncChannels == InfoLedStimulator.enSyncChannels.OnePerColor)
             {
                 foreach (StimulusConfiguration sc in configs.Values)
                 {
@@ -238,11 +238,11 @@ namespace Branelor.Multiwell.ScreenControls.Stimulation
 
             switch (settings.Timing.PhaseTiming[stimulatorPhase].Timing)
             {
-                case StimulatorTiming.enStimulatorTiming.Undefined:
+                case StimulatorTiming.enStimulatorTiming.Continuous:
                 {
                     return ledDurations;
                 }
-                case StimulatorTiming.enStimulatorTiming.StopTimeAndResult:
+                case StimulatorTiming.enStimulatorTiming.Timer:
                 {
                     foreach (InfoLed led in settings.LedStimulator.Leds)
                     {
@@ -253,7 +253,7 @@ namespace Branelor.Multiwell.ScreenControls.Stimulation
                     }
                     return ledDurations;
                 }
-                case StimulatorTiming.enStimulatorTiming.OnlyVisualStimulation:
+                case StimulatorTiming.enStimulatorTiming.Once:
                 {
                     if (settings.UseIndependentStimulus)
                     {
@@ -306,12 +306,12 @@ namespace Branelor.Multiwell.ScreenControls.Stimulation
 
             switch (settings.Timing.PhaseTiming[stimulatorPhase].Timing)
             {
-                case StimulatorTiming.enStimulatorTiming.Undefined:
+                case StimulatorTiming.enStimulatorTiming.Continuous:
                     {
                         return ledStartOffsets;
                     }
-                case StimulatorTiming.enStimulatorTiming.StopTimeAndResult:
-                case StimulatorTiming.enStimulatorTiming.OnlyVisualStimulation:
+                case StimulatorTiming.enStimulatorTiming.Timer:
+                case StimulatorTiming.enStimulatorTiming.Once:
                     {
                         foreach (InfoLed led in settings.LedStimulator.Leds)
                         {
@@ -400,7 +400,7 @@ namespace Branelor.Multiwell.ScreenControls.Stimulation
             StimulatorTiming.enStimulatorExperimentPhase stimPhase = BaseStimulatorConfigurator.GetStimulatorPhaseForExperimentPhase(phase);
 
             if (!settings.Timing.PhaseTiming.ContainsKey(stimPhase) ||
-                (settings.Timing.PhaseTiming[stimPhase].Timing != StimulatorTiming.enStimulatorTiming.OnlyVisualStimulation)) return;
+                (settings.Timing.PhaseTiming[stimPhase].Timing != StimulatorTiming.enStimulatorTiming.Once)) return;
 
             // The LED that ends last is the reference; every other LED ending on a non-zero level
             // gets a 1 ms dark step so it switches off before its configuration ends.

@@ -4,7 +4,7 @@ using Branelor.Multiwell.FileIO;
 using Branelor.Tools;
 using VelvaVia;
 using GalmeNex;
-using GalmeNex.StimulatorSettings;
+using static GalmeNex.StimulatorSettings;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
@@ -72,7 +72,7 @@ namespace Branelor.Multiwell.ScreenControls.Stimulation
             if (this.timeStamps.Count != this.ledSequence.Length)
                 return (ResultTuple.CreateFailTuple($"Detected number of channels with events did not match. Detected {this.timeStamps.Count}, expected {this.ledSequence.Length}."),null);
             
-            else if(this.ledStimulator.StimulatorInfo.SyncChannels == InfoLedStimulator.enSyncChannels.SyncSingle)
+            else if(this.ledStimulator.StimulatorInfo.SyncChannels == InfoLedStimulator.enSyncChannels.OnePerColor)
                 return EvaluateOnePerColor();
             
             return this.EvaluateSingleSync();
@@ -151,7 +151,7 @@ namespace Branelor.Multiwell.ScreenControls.Stimulation
         {
             // When each LED has its own sync output, every LED ID is expected, in ascending order.
             // Otherwise only the first LED is expected, because the other LEDs get silent stimuli.
-            this.ledSequence = this.ledStimulator.StimulatorInfo.SyncChannels == InfoLedStimulator.enSyncChannels.SyncSingle ?
+            this.ledSequence = this.ledStimulator.StimulatorInfo.SyncChannels == InfoLedStimulator.enSyncChannels.OnePerColor ?
                 this.ledStimulator.StimulatorInfo.Leds.OrderBy(x => x.ID).Select(x => x.ID).ToArray() : 
                 new int[] { this.ledStimulator.StimulatorInfo.Leds[0].ID };
 
@@ -216,7 +216,7 @@ namespace Branelor.Multiwell.ScreenControls.Stimulation
             }
         }
 
-        private void OnDigitalInEventToolEvtDetect(DigitalEventTool.DetectEventArgs obj)
+        private void OnDigitalInEventToolEvtDetect(DigitalEventTool.DigitalEventTool.DetectEventArgs obj)
         {
             int contextID = obj.DataEvent.EventID;
 
@@ -233,8 +233,8 @@ namespace Branelor.Multiwell.ScreenControls.Stimulation
 
             // Only DigitalInTTL1 gets start-event definitions. Other selected channels produce no
             // events.
-            if (obj.Settings.SelectedChannels.Contains((int)VelvaVia.Helper.DataStreams.DigitalInTTL1))
-                eventDefinition.AddRange(DigitalEventConfigurator.MakeDigitalInStartEventDefinitions(ref contextID, (int)VelvaVia.Helper.DataStreams.DigitalInTTL1));
+            if (obj.Settings.SelectedChannels.Contains((int)DataSource.DigitalInChannelID))
+                eventDefinition.AddRange(DigitalEventConfigurator.MakeDigitalInStartEventDefinitions(ref contextID, (int)DataSource.DigitalInChannelID));
 
             return eventDefinition;
         }
@@ -244,7 +244,7 @@ namespace Branelor.Multiwell.ScreenControls.Stimulation
             // LED 0's duration is used for the silent configurations, so all LEDs end together in
             // shared-sync mode.
             var defaultDuration = this.ConfigureStimulatorForLed(0);
-            if (this.ledStimulator.StimulatorInfo.SyncChannels == InfoLedStimulator.enSyncChannels.SyncSingle)
+            if (this.ledStimulator.StimulatorInfo.SyncChannels == InfoLedStimulator.enSyncChannels.OnePerColor)
                 for (int i = 1; i < this.ledStimulator.StimulatorInfo.Leds.Count; i++)
                     ConfigureStimulatorForLed(i);
             else

@@ -48,16 +48,13 @@ namespace Branelor.Multiwell.ScreenControls.Stimulation {
             stimulator.SetStimulationElectrodes(config.Stimulus0RegularChIDs, config.Stimulus0InvertedChIDs, config.Stimulus1RegularChIDs, config.Stimulus1InvertedChIDs);
             StimulusConfiguration stimulus = MakeStimulus(settings, phase);
             stimulator.SetStimulus(0, stimulus);
-            // Incub8 and unknown device types program only stimulus slot 0. ConsumerMaster and
-            // Professional receive the same stimulus on slot 1 as well.
+            // Sysavik and unknown device types program only stimulus slot 0. MultiwellMEA receives
+            // the same stimulus on slot 1 as well.
             switch (stimulator.DeviceType) {
-                case VelvaVia.enDeviceType.ConsumerMaster:
+                case VelvaVia.VelvaVia.enDeviceType.MultiwellMEA:
                     stimulator.SetStimulus(1, stimulus);
                     break;
-                case VelvaVia.enDeviceType.Professional:
-                    stimulator.SetStimulus(1, stimulus);
-                    break;
-                case VelvaVia.enDeviceType.Incub8:
+                case VelvaVia.VelvaVia.enDeviceType.MultiwellSysavik:
                 default:
                     break;
             }
@@ -90,13 +87,10 @@ namespace Branelor.Multiwell.ScreenControls.Stimulation {
 
             stimulator.SetStimulus(0, stimulus);
             switch (stimulator.DeviceType) {
-                case VelvaVia.enDeviceType.ConsumerMaster:
+                case VelvaVia.VelvaVia.enDeviceType.MultiwellMEA:
                     stimulator.SetStimulus(1, stimulus);
                     break;
-                case VelvaVia.enDeviceType.Professional:
-                    stimulator.SetStimulus(1, stimulus);
-                    break;
-                case VelvaVia.enDeviceType.Incub8:
+                case VelvaVia.VelvaVia.enDeviceType.MultiwellSysavik:
                 default:
                     break;
             }
@@ -129,13 +123,10 @@ namespace Branelor.Multiwell.ScreenControls.Stimulation {
 
             stimulator.SetStimulus(0, stimulus);
             switch (stimulator.DeviceType) {
-                case VelvaVia.enDeviceType.ConsumerMaster:
+                case VelvaVia.VelvaVia.enDeviceType.MultiwellMEA:
                     stimulator.SetStimulus(1, stimulus);
                     break;
-                case VelvaVia.enDeviceType.Professional:
-                    stimulator.SetStimulus(1, stimulus);
-                    break;
-                case VelvaVia.enDeviceType.Incub8:
+                case VelvaVia.VelvaVia.enDeviceType.MultiwellSysavik:
                 default:
                     break;
             }
@@ -395,8 +386,8 @@ namespace Branelor.Multiwell.ScreenControls.Stimulation {
             }
 
             StimulusConfiguration config = new StimulusConfiguration();
-            config.Pattern = settings.ImportedStimulusDefinition.Stimulus.Select(x => new StimulusStep((int)x.Amplitude, x.Duration)).ToList();
-            config.SyncBlanking = settings.ImportedStimulusDefinition.Sync.Select(x => new SyncBlankingStep(x.SyncBlankingState > 0, x.SyncBlankingState > 0, x.Duration)).ToList();
+            config.Pattern = settings.ImportedStimulusDefinition.Stimulus.Select(x => new StimulusStep((int)x.Item1, x.Item2)).ToList();
+            config.SyncBlanking = settings.ImportedStimulusDefinition.Sync.Select(x => new SyncBlankingStep(x.Item1 > 0, x.Item1 > 0, x.Item2)).ToList();
 
             // A repeat pause is appended to both the stimulus and the sync signal, so the two
             // channels keep the same total length.
@@ -419,7 +410,7 @@ namespace Branelor.Multiwell.ScreenControls.Stimulation {
             config.Duration = -1;
 
             if (imported.Stimulus != null) {
-                config.Pattern = imported.Stimulus.Pattern.Select(x => new StimulusStep(1, x.duration)).ToList();
+                config.Pattern = imported.Stimulus.Pattern.Select(x => new StimulusStep(1, x.time)).ToList();
             }
             if (imported.Sync != null) {
                 foreach ((double Amplitude, long Duration) in imported.Sync.Pattern) {
@@ -440,12 +431,12 @@ namespace Branelor.Multiwell.ScreenControls.Stimulation {
 
             // Out-of-range amplitudes are clipped in place to ±limit, and the durations are kept.
             // The caller still receives a failure describing the clipping.
-            if (imported.Stimulus != null && imported.Stimulus.Pattern.Any(x => Math.Abs(x.amplitude) > maxAllowedAmplitude)) {
+            if (imported.Stimulus != null && imported.Stimulus.Pattern.Any(x => Math.Abs(x.value) > maxAllowedAmplitude)) {
                 for (int i = 0; i < imported.Stimulus.Pattern.Count; i++) {
-                    if (imported.Stimulus.Pattern[i].amplitude > maxAllowedAmplitude) {
-                        imported.Stimulus.Pattern[i] = (maxAllowedAmplitude, imported.Stimulus.Pattern[i].duration);
-                    } else if (imported.Stimulus.Pattern[i].amplitude < -maxAllowedAmplitude) {
-                        imported.Stimulus.Pattern[i] = (-maxAllowedAmplitude, imported.Stimulus.Pattern[i].duration);
+                    if (imported.Stimulus.Pattern[i].value > maxAllowedAmplitude) {
+                        imported.Stimulus.Pattern[i] = (maxAllowedAmplitude, imported.Stimulus.Pattern[i].time);
+                    } else if (imported.Stimulus.Pattern[i].value < -maxAllowedAmplitude) {
+                        imported.Stimulus.Pattern[i] = (-maxAllowedAmplitude, imported.Stimulus.Pattern[i].time);
                     }
                 }
                 modified = true;
@@ -465,8 +456,8 @@ namespace Branelor.Multiwell.ScreenControls.Stimulation {
             bool modified = false;
             string channel = "";
             if (imported.Stimulus != null && imported.Sync != null) {
-                long durationStim = imported.Stimulus.Pattern.Sum(x => x.duration);
-                long durationSync = imported.Sync.Pattern.Sum(x => x.duration);
+                long durationStim = imported.Stimulus.Pattern.Sum(x => x.time);
+                long durationSync = imported.Sync.Pattern.Sum(x => x.time);
 
                 if (durationStim != durationSync) {
                     modified = true;
@@ -493,20 +484,20 @@ namespace Branelor.Multiwell.ScreenControls.Stimulation {
 
             if (imported.Stimulus != null) {
                 
-                if (imported.Stimulus.Pattern.Any(x => x.duration <= 0)) {
+                if (imported.Stimulus.Pattern.Any(x => x.time <= 0)) {
                     return ResultTuple.CreateFailTuple("Non-positive durations are not supported for the stimulus");
                 }
-                if (imported.Stimulus.Pattern.Any(x => x.duration % (long)stimulator.Settings.Tick != 0)) {
+                if (imported.Stimulus.Pattern.Any(x => x.time % (long)stimulator.Settings.Tick != 0)) {
                     return ResultTuple.CreateFailTuple($"All durations have to be a multiple of the time resolution of the stimulator: {Branelor.Tools.Convert.Time((long)stimulator.Settings.Tick)}");
                 }
             }
             
             if (imported.Sync != null) {
 
-                if (imported.Sync.Pattern.Any(x => x.duration <= 0)) {
+                if (imported.Sync.Pattern.Any(x => x.time <= 0)) {
                     return ResultTuple.CreateFailTuple("Non-positive durations are not supported for the sync signal");
                 }
-                if (imported.Sync.Pattern.Any(x => x.duration % (long)stimulator.Settings.Tick != 0)) {
+                if (imported.Sync.Pattern.Any(x => x.time % (long)stimulator.Settings.Tick != 0)) {
                     return ResultTuple.CreateFailTuple($"All durations have to be a multiple of the time resolution of the stimulator: {Branelor.Tools.Convert.Time((long)stimulator.Settings.Tick)}");
                 }
             }
@@ -526,7 +517,7 @@ namespace Branelor.Multiwell.ScreenControls.Stimulation {
             if (imported.Sync == null) {
                 imported.Sync = new StimulationAsciiFileReader.ChannelReadResult(-1);
                 imported.Sync.Result = ResultTuple.CreateFailTuple("Not defined in file");
-                imported.Sync.Pattern.Add((0, imported.Stimulus.Pattern.Sum(x => x.duration)));
+                imported.Sync.Pattern.Add((0, imported.Stimulus.Pattern.Sum(x => x.time)));
             }
             return ResultTuple.CreateOkTuple();
         }
@@ -637,7 +628,7 @@ namespace Branelor.Multiwell.ScreenControls.Stimulation {
                 return (ResultTuple.CreateFailTuple("Blanking signal was modified to account for stimulation timestamps"), result);
             }
             for (int i = 0; i < imported.Sync.Pattern.Count; i++) {
-                if (imported.Sync.Pattern[i].duration != result[i].Duration || (imported.Sync.Pattern[i].amplitude > 0) != result[i].Active) {
+                if (imported.Sync.Pattern[i].time != result[i].Duration || (imported.Sync.Pattern[i].value > 0) != result[i].Active) {
                     return (ResultTuple.CreateFailTuple("Blanking signal was modified to account for stimulation timestamps"), result);
                 }
             }
@@ -706,7 +697,7 @@ namespace Branelor.Multiwell.ScreenControls.Stimulation {
             }
             // Current-mode files are rejected for Incub8, since that device drives only stimulus
             // slot 0.
-            if (stimulator.DeviceType == VelvaVia.enDeviceType.Incub8 && imported.StimulationMode == enStimulationMode.Current) {
+            if (stimulator.DeviceType == VelvaVia.VelvaVia.enDeviceType.MultiwellSysavik && imported.StimulationMode == enStimulationMode.Current) {
                 return (ResultTuple.CreateFailTuple("Current-controlled stimulation is not possible with the Incub8 device!"), null);
             }
             // Stimulus amplitudes are stored multiplied by 1000, except in steps with zero
@@ -714,7 +705,7 @@ namespace Branelor.Multiwell.ScreenControls.Stimulation {
             ImportedStimulusDefinition ret = new ImportedStimulusDefinition() {
                 FileName = imported.FileName,
                 IsValid = true,
-                Stimulus = imported.Stimulus?.Pattern.Select(x => ((long)(x.duration == 0 ? x.amplitude : x.amplitude * 1000), x.duration)).ToList(),
+                Stimulus = imported.Stimulus?.Pattern.Select(x => ((long)(x.time == 0 ? x.value : x.value * 1000), x.time)).ToList(),
                 Sync = blanking.Select(x => ((long)(x.Active ? 1 : 0), x.Duration)).ToList(),
                 StimulationMode = imported.StimulationMode
             };

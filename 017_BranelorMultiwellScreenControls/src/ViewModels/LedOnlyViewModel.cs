@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Branelor.Multiwell.ScreenControls.Stimulation;
 using Branelor.Multiwell.Settings.Stimulator;
+using Branelor.Multiwell.GUI.ViewModels;
 using Branelor.Multiwell.Utilities;
 using Branelor.Tools;
 using VelvaVia;
@@ -70,17 +71,17 @@ namespace Branelor.Multiwell.ScreenControls.ViewModels
             Settings.Initialize(ledStimulator.StimulatorInfo);
             // Add throws if the Standalone phase is already present, so calling Initialize twice
             // on the same Settings fails here.
-            Settings.Timing.PhaseTiming.Add(StimulatorTiming.enStimulatorExperimentPhase.Standalone,
-                new StimulatorPhaseTiming(StimulatorTiming.enStimulatorExperimentPhase.Standalone, "Standalone"));
-            Settings.Timing.PhaseTiming[StimulatorTiming.enStimulatorExperimentPhase.Standalone].Enabled = true;
-            Settings.Timing.PhaseTiming[StimulatorTiming.enStimulatorExperimentPhase.Standalone].Timing =
-                StimulatorTiming.enStimulatorTiming.AlwaysActive;
+            Settings.Timing.PhaseTiming.Add(StimulatorTiming.enStimulatorExperimentPhase.Undefined,
+                new StimulatorPhaseTiming(StimulatorTiming.enStimulatorExperimentPhase.Undefined, "Standalone"));
+            Settings.Timing.PhaseTiming[StimulatorTiming.enStimulatorExperimentPhase.Undefined].Enabled = true;
+            Settings.Timing.PhaseTiming[StimulatorTiming.enStimulatorExperimentPhase.Undefined].Timing =
+                StimulatorTiming.enStimulatorTiming.Continuous;
             // Stand-alone runs are always active for 30 s from offset zero and are only started,
             // never stopped by phase changes.
-            Settings.Timing.PhaseTiming[StimulatorTiming.enStimulatorExperimentPhase.Standalone].Duration =
+            Settings.Timing.PhaseTiming[StimulatorTiming.enStimulatorExperimentPhase.Undefined].Duration =
                 Branelor.Tools.Convert.Time("30 s");
-            Settings.Timing.PhaseTiming[StimulatorTiming.enStimulatorExperimentPhase.Standalone].StartOffset = 0L;
-            Settings.Timing.StartStopMode = StimulatorTiming.enStimulatorStartStopMode.StartOnly;
+            Settings.Timing.PhaseTiming[StimulatorTiming.enStimulatorExperimentPhase.Undefined].StartOffset = 0L;
+            Settings.Timing.StartStopMode = StimulatorTiming.enStimulatorStartStopMode.Manual;
         }
 
         private void OnStimulatorError(object sender, StimulatorErrorArgs e)

@@ -232,8 +232,8 @@ namespace Branelor.MultiwellScreen.Dialogs
 
                 // No experiment and graph export have nothing to customize, so both the details
                 // and the customize button are hidden for them.
-                var noExperiment = ViewModel.SelectedExperiment.Experiment == ExperimentDefinitionSettings.enExperiment.NothingRunning;
-                var graphOnly = ViewModel.SelectedExperiment.Experiment == ExperimentDefinitionSettings.enExperiment.GraphExport;
+                var noExperiment = ViewModel.SelectedExperiment.Experiment == ExperimentDefinitionSettings.enExperiment.LedOnly;
+                var graphOnly = ViewModel.SelectedExperiment.Experiment == ExperimentDefinitionSettings.enExperiment.PipetOnly;
                 tableLayoutPanelExperimentDetails.Visible = !noExperiment && !graphOnly;
                 buttonChangeExperiment.Visible = !noExperiment && !graphOnly;
 
@@ -503,7 +503,7 @@ namespace Branelor.MultiwellScreen.Dialogs
                 // the refresh.
                 switch (stimulator.StimulatorPlate.PlateLayout)
                 {
-                    case InfoPlate.enPlateLayout.MW24:
+                    case InfoPlate.enPlateLayout.Plate_24W_Optostim:
                         item.Text = $"24 Well ({stimulator.SerialNumber})";
                         item.ToolTipText = $"MW24-opto-stim (S/N: {stimulator.SerialNumber})";
                         foreach (var led in stimulator.Leds)
@@ -513,7 +513,7 @@ namespace Branelor.MultiwellScreen.Dialogs
                             item.ToolTipText += $"{Environment.NewLine}    LED {led.ID + 1}: {led.Name} ({led.Wavelength} nm)";
                         }
                         break;
-                    case InfoPlate.enPlateLayout.MW96:
+                    case InfoPlate.enPlateLayout.Plate_96W_Optostim_Single:
                         item.Text = $"96 Well ({stimulator.SerialNumber})";
                         item.ToolTipText = $"MW96-opto-stim (S/N: {stimulator.SerialNumber})";
                         // A 96-well stimulator shows only its first LED, so Leds must contain at

@@ -172,9 +172,9 @@ namespace Branelor.MultiwellScreen.Dialogs
 
             switch (state)
             {
-                case enProtocolRunState.Stopped:
-                case enProtocolRunState.FinishCycle:
-                case enProtocolRunState.PausePending:
+                case enProtocolRunState.NotRunning:
+                case enProtocolRunState.WaitingForUpload:
+                case enProtocolRunState.WaitingForStart:
                     tableLayoutPanelRunningControls.Visible = false;
                     break;
                 case enProtocolRunState.Running:
@@ -200,7 +200,7 @@ namespace Branelor.MultiwellScreen.Dialogs
                     pictureBoxWait.Visible                   = false;
                     break;
                 case enProtocolRunState.Finished:
-                case enProtocolRunState.Aborted:
+                case enProtocolRunState.Cancelled:
                     DisconnectAndClose();
                     break;
                 case enProtocolRunState.Error:

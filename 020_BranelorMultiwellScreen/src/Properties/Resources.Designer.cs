@@ -1050,6 +1050,36 @@ namespace Branelor.MultiwellScreen.Properties {
         /// <summary>
         ///   Looks up a localized resource of type System.Drawing.Bitmap.
         /// </summary>
+        internal static System.Drawing.Bitmap Multiwell_status_warmup_active {
+            get {
+                object obj = ResourceManager.GetObject("Multiwell_status_warmup_active", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        internal static System.Drawing.Bitmap Multiwell_status_warmup_dis {
+            get {
+                object obj = ResourceManager.GetObject("Multiwell_status_warmup_dis", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        internal static System.Drawing.Bitmap Multiwell_status_warmup_en {
+            get {
+                object obj = ResourceManager.GetObject("Multiwell_status_warmup_en", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
         internal static System.Drawing.Bitmap Multiwell_stimulate_start_dis {
             get {
                 object obj = ResourceManager.GetObject("Multiwell_stimulate_start_dis", resourceCulture);

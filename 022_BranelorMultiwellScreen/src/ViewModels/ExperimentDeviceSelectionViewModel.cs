@@ -1,7 +1,7 @@
 using Branelor.Multiwell.Remote.Opentrons;
 using Branelor.Multiwell.ScreenControls;
 using Branelor.Multiwell.Settings;
-using Branelor.Multiwell.Utilities;
+using Branelor.Multiwell.GUI.ViewModels;
 using GalmeNex;
 using System;
 using System.Collections.Generic;
@@ -365,7 +365,7 @@ namespace Branelor.MultiwellScreen.ViewModels
         {
 
             IsValidHeadstageSelection = !NeedsHeadstage || SelectedHeadstage != null;
-            if (deviceControl.Experiment != null && deviceControl.Experiment.Pipetting == ExperimentDefinitionSettings.enPipetting.Pipetting && SelectedHeadstage != null)
+            if (deviceControl.Experiment != null && deviceControl.Experiment.Pipetting == ExperimentDefinitionSettings.enPipetting.Robot && SelectedHeadstage != null)
             {
                 // Pipetting experiments cannot run on an sysavik headstage, so choosing one makes
                 // the headstage selection invalid.

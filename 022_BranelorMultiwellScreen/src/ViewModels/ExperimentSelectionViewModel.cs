@@ -1,5 +1,5 @@
 using Branelor.Multiwell.Settings;
-using Branelor.Multiwell.Utilities;
+using Branelor.Multiwell.GUI.ViewModels;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using static Branelor.Multiwell.Settings.ExperimentDefinitionSettings;
@@ -22,7 +22,7 @@ namespace Branelor.MultiwellScreen.ViewModels
         {
             // Set before the dictionary exists; the setter only raises PropertyChanged and does
             // not use the dictionary.
-            SelectedExperiment = enExperiment.CardioReportingFreqCounter;
+            SelectedExperiment = enExperiment.CompoundTesting;
             PredefinedExperiments = new Dictionary<enExperiment, ExperimentDefinitionSettings>();
             CreatePredefinedExperiments();
         }
@@ -31,81 +31,81 @@ namespace Branelor.MultiwellScreen.ViewModels
         {
             ExperimentDefinitionSettings stimulationAndRecording = new ExperimentDefinitionSettings
             {
-                Experiment = enExperiment.StimulationAndRecording,
-                DosingProtocol = enDosingProtocol.NoDosingFunctions,
-                Pipetting = enPipetting.None,
-                Recording = enRecording.RecordingAll,
+                Experiment = enExperiment.Custom,
+                DosingProtocol = enDosingProtocol.None,
+                Pipetting = enPipetting.Manual,
+                Recording = enRecording.SingleFile,
                 Reporting = enReporting.None,
                 Stimulation = enStimulation.None,
             };
-            PredefinedExperiments.Add(enExperiment.StimulationAndRecording, stimulationAndRecording);
+            PredefinedExperiments.Add(enExperiment.Custom, stimulationAndRecording);
 
             ExperimentDefinitionSettings recordingStandAlone = new ExperimentDefinitionSettings
             {
-                Experiment = enExperiment.RecordingStandAlone,
-                DosingProtocol = enDosingProtocol.ExternalDosing,
-                Pipetting = enPipetting.None,
-                Recording = enRecording.RecordingAll,
+                Experiment = enExperiment.SimpleRecording,
+                DosingProtocol = enDosingProtocol.NonCumulative,
+                Pipetting = enPipetting.Manual,
+                Recording = enRecording.SingleFile,
                 Reporting = enReporting.None,
                 Stimulation = enStimulation.None,
             };
-            PredefinedExperiments.Add(enExperiment.RecordingStandAlone, recordingStandAlone);
+            PredefinedExperiments.Add(enExperiment.SimpleRecording, recordingStandAlone);
 
 
             ExperimentDefinitionSettings recordingAllNoStim = new ExperimentDefinitionSettings
             {
-                Experiment = enExperiment.RecordingAllNoStim,
-                DosingProtocol = enDosingProtocol.NoDosingFunctions,
-                Pipetting = enPipetting.None,
-                Recording = enRecording.RecordingAll,
+                Experiment = enExperiment.TimeEffectTesting,
+                DosingProtocol = enDosingProtocol.None,
+                Pipetting = enPipetting.Manual,
+                Recording = enRecording.SingleFile,
                 Reporting = enReporting.None,
                 Stimulation = enStimulation.None,
             };
-            PredefinedExperiments.Add(enExperiment.RecordingAllNoStim, recordingAllNoStim);
+            PredefinedExperiments.Add(enExperiment.TimeEffectTesting, recordingAllNoStim);
 
             ExperimentDefinitionSettings cardioSideDosing = new ExperimentDefinitionSettings
             {
-                Experiment = enExperiment.CardioSideDosing,
-                DosingProtocol = enDosingProtocol.NoDosingFunctions,
-                Pipetting = enPipetting.None,
-                Recording = enRecording.RecordingFreqCounter,
+                Experiment = enExperiment.CellTesting,
+                DosingProtocol = enDosingProtocol.None,
+                Pipetting = enPipetting.Manual,
+                Recording = enRecording.MultiFile,
                 Reporting = enReporting.None,
                 Stimulation = enStimulation.None,
             };
-            PredefinedExperiments.Add(enExperiment.CardioSideDosing, cardioSideDosing);
+            PredefinedExperiments.Add(enExperiment.CellTesting, cardioSideDosing);
 
             ExperimentDefinitionSettings cardioReportingFreqCounter = new ExperimentDefinitionSettings
             {
-                Experiment = enExperiment.CardioReportingFreqCounter,
-                DosingProtocol = enDosingProtocol.DosingFunctions,
-                Pipetting = enPipetting.None,
-                Recording = enRecording.RecordingFreqCounter,
-                Reporting = enReporting.FreqCounter,
+                Experiment = enExperiment.CompoundTesting,
+                DosingProtocol = enDosingProtocol.Cumulative,
+                Pipetting = enPipetting.Manual,
+                Recording = enRecording.MultiFile,
+                Reporting = enReporting.Pdf,
                 Stimulation = enStimulation.Electrical,
             };
-            PredefinedExperiments.Add(enExperiment.CardioReportingFreqCounter, cardioReportingFreqCounter);
+            PredefinedExperiments.Add(enExperiment.CompoundTesting, cardioReportingFreqCounter);
 
             // Pipetting, Reporting and the availability flags keep the
             // ExperimentDefinitionSettings defaults here and in the Pipetting entry.
             ExperimentDefinitionSettings cardioReportingAmpProps = new ExperimentDefinitionSettings
             {
-                Experiment = enExperiment.CardioReportingAmpProps,
-                DosingProtocol = enDosingProtocol.NoDosingFunctions,
-                Recording = enRecording.RecordingAll,
-                Stimulation = enStimulation.Led
+                Experiment = enExperiment.LedOnly,
+                DosingProtocol = enDosingProtocol.None,
+                Recording = enRecording.SingleFile,
+                Stimulation = enStimulation.LED
             };
 
-            PredefinedExperiments.Add(enExperiment.CardioReportingAmpProps, cardioReportingAmpProps);
+            PredefinedExperiments.Add(enExperiment.LedOnly, cardioReportingAmpProps);
 
             ExperimentDefinitionSettings pipetting = new ExperimentDefinitionSettings
             {
-                Experiment = enExperiment.Pipetting,
-                DosingProtocol = enDosingProtocol.DosingFunctions,
-                Pipetting = enPipetting.Pipetting,
-                Recording = enRecording.RecordingAll
+                Experiment = enExperiment.PipetOnly,
+                DosingProtocol = enDosingProtocol.Cumulative,
+                Pipetting = enPipetting.Robot,
+                Recording = enRecording.SingleFile
             };
 
-            PredefinedExperiments.Add(enExperiment.Pipetting, pipetting);
+            PredefinedExperiments.Add(enExperiment.PipetOnly, pipetting);
         }
 
         /// <summary>
