@@ -144,7 +144,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
                 wells = ExperimentWellSet.Except(wells, missingFiles);
             }
 
-            analysisConfig.SourceInstrument = enAnalysisInstrument.RawDataInstrument;
+            analysisConfig.SourceInstrument = enAnalysisInstrument.RawData;
             analysisConfig.NeedsRawData = true;
             analysisConfig.Wells = wells;
             analysisConfig.Runner = MakeRawDataRunner(results, settings, settingsHandler.GetSettingsCollection(), subTree, wells);
@@ -235,7 +235,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
                 }
 
                 // check whether electrode stream is available if raw data source is DAT
-                if (settings[exp].RawDataSource == AnalyzerSettings.enDataSource.RawDataDAT)
+                if (settings[exp].RawDataSource == AnalyzerSettings.enDataSource.Multiwell)
                 {
                     // Opening the file also catches unreadable files, which the existence check
                     // above cannot.

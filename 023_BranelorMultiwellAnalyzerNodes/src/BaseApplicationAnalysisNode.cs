@@ -164,7 +164,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
 		{
 			// The provider is told whether any instrument is currently in the Running state before
 			// it handles the interaction.
-			this.runnerConfigProvider.AnalysisIsRunning = this.treeStateHandler.GetInstrumentStates().Values.Any(x => x == BaseAnalysisSettingsHandler.enInstrumentState.Running);
+			this.runnerConfigProvider.AnalysisIsRunning = this.treeStateHandler.GetInstrumentStates().Values.Any(x => x == BaseAnalysisSettingsHandler.enInstrumentState.Active);
 			this.runnerConfigProvider.ConfigureInstrument(instrument, currentExperiment, currentWell);
 		}
 
@@ -177,7 +177,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
 		{
 			switch (e.Command)
 			{
-				case BaseAnalysisSettingsHandler.enAnalysisState.Run:
+				case BaseAnalysisSettingsHandler.enAnalysisState.Start:
 					{
 						this.userSelectedWells = this.runnerConfigProvider.SelectWells();
 						// With no selected wells, nothing starts and no finish event is raised.
@@ -247,7 +247,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
 			{
 				// Add throws if the traversal yields the same instrument twice. Each instrument in
 				// the subtree must appear only once.
-				settingsStates.Add((node as AnalysisInstrumentNode).Instrument, BaseAnalysisSettingsHandler.enInstrumentState.Running);
+				settingsStates.Add((node as AnalysisInstrumentNode).Instrument, BaseAnalysisSettingsHandler.enInstrumentState.Active);
 			}, false, true);
 
 			this.treeStateHandler.SetInternalInstrumentStates(settingsStates);
@@ -506,7 +506,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
 					config.AnalysisSettings.Copy(templateSettings, false);
 					config.AnalysisSettings.DilutionSeries = currentSeries;
 
-					if (templateSettings.SegmentMode == TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.UseSegmentsPerWell)
+					if (templateSettings.SegmentMode == TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CustomSegment)
 					{
 						config.AnalysisSettings.Copy(templateSettings, false);
 						if (!SegmentedTimeRangeUtils.IsSegmentTransferPossible(

@@ -9,6 +9,7 @@ using Branelor.Multiwell.Results;
 using Branelor.Multiwell.Settings;
 using Branelor.Multiwell.Settings.RawData;
 using Branelor.Multiwell.Utilities;
+using Branelor.Tools;
 
 namespace Branelor.Multiwell.AnalyzerNodes
 {
@@ -55,8 +56,8 @@ namespace Branelor.Multiwell.AnalyzerNodes
             /// Reanalysis is needed only when the target trigger source differs from the original;
             /// it then counts as continuous or triggered depending on the target.
             /// </summary>
-            public bool NeedsTriggeredReanalysis => (TargetTriggerSource != enAnalysisTriggerSource.Continuous) && NeedsReanalysis;
-            public bool NeedsContinuousReanalysis => (TargetTriggerSource == enAnalysisTriggerSource.Continuous) && NeedsReanalysis;
+            public bool NeedsTriggeredReanalysis => (TargetTriggerSource != enAnalysisTriggerSource.Disabled) && NeedsReanalysis;
+            public bool NeedsContinuousReanalysis => (TargetTriggerSource == enAnalysisTriggerSource.Disabled) && NeedsReanalysis;
 
             /// <summary>
             /// Only TargetTriggerSource can change after construction, so this turns true once the
@@ -143,7 +144,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
                 // Without explicit wells, every well of this experiment found in any dose is
                 // reported; Distinct drops the repeats that come from one well appearing in
                 // several doses.
-                var affectedWells = results.Doses.Values.SelectMany(x => x.Wells.Keys).Where(x => x.Experiment == compoundID.ExperimentGuid).Distinct().ToList();    
+                var affectedWells = results.Doses.Values.SelectMany(x => x.Wells.Keys).Where(x => x.ExperimentGuid == compoundID.ExperimentGuid).Distinct().ToList();    
                 handler(this, new FileImportEventArgs(resultsFileName, compoundID, affectedWells));
             }
         }
@@ -163,14 +164,14 @@ namespace Branelor.Multiwell.AnalyzerNodes
             // Data sources other than these two leave the settings unchanged.
             if (settings[compID].RawDataSource == AnalyzerSettings.enDataSource.Multiwell)
                 GetDataSourceInfoFromMultiwellRawDataFile(fileName, compID, readDilutionSeries);
-            else if (settings[compID].RawDataSource == AnalyzerSettings.enDataSource.MCCardio2DOrCustom)
+            else if (settings[compID].RawDataSource == AnalyzerSettings.enDataSource.Cardio2D)
                 GetDataSourceInfoFromCardio2DRawDataFile(fileName, compID);
         }
 
         private void GetDataSourceInfoFromMultiwellRawDataFile(string fileName, ExperimentIdentifier compID, bool readDilutionSeries = true)
         {
             var reader = new AnalogFileReader();
-            _ = reader.FileOpen(fileName);
+            reader.FileOpen(fileName);
 
             // Without electrode data there is nothing to read, so the file is closed and the
             // settings stay unchanged.
@@ -227,7 +228,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
             // InfoSegment
             var segInfo = DilutionSeriesReaderFactory.MakeDilutionSeriesReader(reader, settings[compID].ExperimentSettings);
             segInfo.ReadRecordingSeries(readDilutionSeries);
-            _ = reader.FileClose();
+            reader.FileClose();
         }
 
         private void GetDataSourceInfoFromCardio2DRawDataFile(string fileName, ExperimentIdentifier compID)
@@ -240,7 +241,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
             var well = settings[compID].Wells[0].ID;
 
             var reader = new AnalogFileReaderCardio2D(settings[compID].Plate.Wells[well], dilutionSeries) { RecordingID = dilutionSeries.DoseAtIndex(0).RecordingID };
-            _ = reader.FileOpen(fileName);
+            reader.FileOpen(fileName);
 
             settings[compID].DataSourceSettings.SetConversionFactor(reader.GetConversionFactor());
             settings[compID].DataSourceSettings.SignalExponent = reader.GetSignalExponent();
@@ -278,7 +279,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
                 {
                     // The dose's well map is shared across experiments, so only wells of this
                     // experiment are updated.
-                    if (doseWell.Key.Experiment != compID.ExperimentGuid)
+                    if (doseWell.Key.ExperimentGuid != compID.ExperimentGuid)
                         continue;
                     doseWell.Value.DoseTimeRange = new TimeRange(doseStart, doseStart + doseDuration);
                     var wellSeries = settings[compID].ExperimentSettings.Compounds[0].WellSeries(doseWell.Value.ID.ID);
@@ -290,7 +291,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
             }
 
 
-            _ = reader.FileClose();
+            reader.FileClose();
 
             // initialize the time segment filter if it isn't initialized yet
             var filt = settings[compID].RawDataSettings.TimeSegmentFilterSettings.AlgorithmSettings;

@@ -72,11 +72,11 @@ namespace Branelor.Multiwell.AnalyzerNodes
 			// runner as null instead of failing here.
 			switch (instrument)
 			{
-				case enAnalysisInstrument.CardioAverager:
+				case enAnalysisInstrument.Averager:
                    return new CardioAverageChannelRunner(results, analysisSettings as AveragerAnalysisSettings, well, chID);
-                case enAnalysisInstrument.CardioQT:
+                case enAnalysisInstrument.QTDetector:
                     return new CardioQTChannelRunner(results, analysisSettings as QTAnalysisSettings, well, chID);
-				case enAnalysisInstrument.NeuroBurstDetector:
+				case enAnalysisInstrument.BurstDetector:
 					return new NeuroBurstChannelRunner(results, analysisSettings as BurstDetectorAnalysisSettings, well, chID);
 				default:
 					throw new ArgumentOutOfRangeException(nameof(instrument));

@@ -74,7 +74,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
       if (cutoutFileName != null && File.Exists(cutoutFileName) && !skipCutoutFile)
       {
         await Task.Factory.StartNew(() => ImportCutoutFile(cutoutFileName, compoundID));
-        importInfo.MissingAnalysis.Add(Results.Results.enResultsInput.Cutout);
+        importInfo.MissingAnalysis.Add(Results.Results.enResultsInput.SpikeCutouts);
       }
 
       if (rawDataFileName != null && File.Exists(rawDataFileName))
@@ -100,8 +100,8 @@ namespace Branelor.Multiwell.AnalyzerNodes
       {
         foreach (var well in settings[compoundID].Wells)
         {
-          // For Multiwell 1.X offline analysis the default trigger should be Channel
-          ((NeuroSettings)settings[compoundID].ApplicationSettings).AnalyzerSettings.SpikeAnalyzerSettings.AlgorithmSettings[well].TriggerSource = enAnalysisTriggerSource.Channel;
+          // For Multiwell 1.X offline analysis the default trigger should be electrical stimulation
+          ((NeuroSettings)settings[compoundID].ApplicationSettings).AnalyzerSettings.SpikeAnalyzerSettings.AlgorithmSettings[well].TriggerSource = enAnalysisTriggerSource.ElectricalStimulation;
         }
       }
 
@@ -161,7 +161,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
       if (cutoutFileName != null && File.Exists(cutoutFileName) && !skipCutoutFile)
       {
         await Task.Factory.StartNew(() => ImportCutoutFile(cutoutFileName, compoundID, false));
-        importInfo.MissingAnalysis.Add(Results.Results.enResultsInput.Cutout);
+        importInfo.MissingAnalysis.Add(Results.Results.enResultsInput.SpikeCutouts);
       }
 
       if (rawDataFileName != null && File.Exists(rawDataFileName))
@@ -186,8 +186,8 @@ namespace Branelor.Multiwell.AnalyzerNodes
       {
         foreach (var well in settings[compoundID].Wells)
         {
-          // For Multiwell 1.X offline analysis the default trigger should be Channel
-          ((NeuroSettings)settings[compoundID].ApplicationSettings).AnalyzerSettings.SpikeAnalyzerSettings.AlgorithmSettings[well].TriggerSource = enAnalysisTriggerSource.Channel;
+          // For Multiwell 1.X offline analysis the default trigger should be electrical stimulation
+          ((NeuroSettings)settings[compoundID].ApplicationSettings).AnalyzerSettings.SpikeAnalyzerSettings.AlgorithmSettings[well].TriggerSource = enAnalysisTriggerSource.ElectricalStimulation;
         }
       }
 
@@ -627,7 +627,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
       foreach (var well in settings[expID].Wells)
       {
         // get a new dilution series and time ranges
-        var series = new DilutionSeries(DilutionSeries.enSeriesType.Dose);
+        var series = new DilutionSeries(DilutionSeries.enSeriesType.Numeric);
         series.Copy(settings[expID].ExperimentSettings.Compounds[0].WellSeries(well.ID));
 
         var timeRanges = new List<TimeRange>();
@@ -650,7 +650,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
           // timing therefore follows the position among the remaining doses.
           var phase = settings[expID].ExperimentSettings.GetPhaseTimingForDoseIndex(series.IndexOf(dose));
 
-          if (phase.AnalysisInTestPhase == ExperimentSettings.enAnalysisInTestPhase.No)
+          if (phase.AnalysisInTestPhase == ExperimentSettings.enAnalysisInTestPhase.Full)
           {
             var doseRange = new TimeRange(dose.From, dose.To);
 
@@ -746,7 +746,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
     {
       // If no dose analyses a test phase, the whole dose is used. The default range then runs from
       // 0 over the shortest dose.
-      if (settings[expID].ExperimentSettings.PhaseTimings.All(x => x.AnalysisInTestPhase == ExperimentSettings.enAnalysisInTestPhase.No))
+      if (settings[expID].ExperimentSettings.PhaseTimings.All(x => x.AnalysisInTestPhase == ExperimentSettings.enAnalysisInTestPhase.Full))
       {
         setTimeSegment.SegmentMode = TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.Full;
         setTimeSegment.DefaultTimeRangeStart = 0;
@@ -754,13 +754,13 @@ namespace Branelor.Multiwell.AnalyzerNodes
       }
       else
       {
-        setTimeSegment.SegmentMode = TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.Segmented;
+        setTimeSegment.SegmentMode = TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CustomSegment;
 
         foreach (var dose in series)
         {
           var phase = settings[expID].ExperimentSettings.GetPhaseTimingForDoseIndex(series.IndexOf(dose));
 
-          if (phase.AnalysisInTestPhase == ExperimentSettings.enAnalysisInTestPhase.No)
+          if (phase.AnalysisInTestPhase == ExperimentSettings.enAnalysisInTestPhase.Full)
           {
             // include the full dose
             var doseRange = new TimeRange(dose.From, dose.To);
@@ -797,7 +797,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
 
     private void SetCommonPhaseTimingSegmentFilter(ExperimentIdentifier expID, TimeSegmentFilterAlgorithmSettings setTimeSegment, long minDuration)
     {
-      if (settings[expID].ExperimentSettings.CommonPhaseTiming.AnalysisInTestPhase == ExperimentSettings.enAnalysisInTestPhase.No)
+      if (settings[expID].ExperimentSettings.CommonPhaseTiming.AnalysisInTestPhase == ExperimentSettings.enAnalysisInTestPhase.Full)
       {
         setTimeSegment.SegmentMode = TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.Full;
         setTimeSegment.DefaultTimeRangeStart = 0;
@@ -805,7 +805,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
         return;
       }
 
-      setTimeSegment.SegmentMode = TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.Common;
+      setTimeSegment.SegmentMode = TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CommonStartSegment;
       setTimeSegment.DefaultTimeRangeStart = settings[expID].ExperimentSettings.CommonPhaseTiming.TestPhaseAnalysisStart;
 
       // Here minDuration is the shortest dose of this well's series, so a common window never runs
@@ -862,14 +862,14 @@ namespace Branelor.Multiwell.AnalyzerNodes
         filterSettings.HighPassOrder = electrodeInfo.HighPassFilterOrder;
 
         // The filter type text is parsed case-insensitively. An unknown or empty text falls back
-        // to None instead of failing the import.
+        // to Unknown instead of failing the import.
         if (Enum.TryParse(electrodeInfo.HighPassFilterType, true, out SpectralFilterAlgorithmSettings.enFamilyType highFamily))
         {
           filterSettings.HighPassFamilyType = highFamily;
         }
         else
         {
-          filterSettings.HighPassFamilyType = SpectralFilterAlgorithmSettings.enFamilyType.None;
+          filterSettings.HighPassFamilyType = SpectralFilterAlgorithmSettings.enFamilyType.Unknown;
         }
 
         filterSettings.HighPassRippleDb = 0.1M;
@@ -883,7 +883,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
         }
         else
         {
-          filterSettings.LowPassFamilyType = SpectralFilterAlgorithmSettings.enFamilyType.None;
+          filterSettings.LowPassFamilyType = SpectralFilterAlgorithmSettings.enFamilyType.Unknown;
         }
 
         filterSettings.LowPassRippleDb = 0.1M;
@@ -918,7 +918,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
               // This mirrors the check in ImportResultsFile. The experiment is accepted if it is
               // new, or if it is a multi-recording whose algorithm settings equal the stored ones.
               // Everything else throws, which aborts the whole analyzer file.
-              if (!settings.ContainsKey(expID) || localSettings[expID].ExperimentDefinition.Recording == ExperimentDefinitionSettings.enRecording.MultiRecording && !IsDistinctFromExisting(localSettings[expID]))
+              if (!settings.ContainsKey(expID) || localSettings[expID].ExperimentDefinition.Recording == ExperimentDefinitionSettings.enRecording.MultiFile && !IsDistinctFromExisting(localSettings[expID]))
               {
                 // Once any experiment is loaded, the trigger source already in use wins over the
                 // one stored in the file. That keeps all loaded experiments on one trigger source.
@@ -1056,8 +1056,8 @@ namespace Branelor.Multiwell.AnalyzerNodes
       var localSettings = new AnalyzerSettings(application);
       var plateRegion = 0;
 
-      var triggeredAnalysis = settings.Count == 0 ? enAnalysisTriggerSource.Channel : settings.GetTriggeredAnalysis();
-      var importInfo = new ImportAnalysisInfos(enAnalysisTriggerSource.Channel, triggeredAnalysis);
+      var triggeredAnalysis = settings.Count == 0 ? enAnalysisTriggerSource.Disabled : settings.GetTriggeredAnalysis();
+      var importInfo = new ImportAnalysisInfos(enAnalysisTriggerSource.Disabled, triggeredAnalysis);
 
       var tempResults = new ResultsCompound(0, results.SignalExponent);
 
@@ -1093,7 +1093,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
               // Only a multi-recording experiment may appear more than once, each time
               // contributing further doses, and only while its algorithm settings match the ones
               // already stored. Any other repeat of an experiment ID is rejected.
-              if (settings.ContainsKey(localSettings.ExperimentID) && (localSettings.ExperimentDefinition.Recording != ExperimentDefinitionSettings.enRecording.MultiRecording || IsDistinctFromExisting(localSettings)))
+              if (settings.ContainsKey(localSettings.ExperimentID) && (localSettings.ExperimentDefinition.Recording != ExperimentDefinitionSettings.enRecording.MultiFile || IsDistinctFromExisting(localSettings)))
               {
                 throw new InvalidFileException(fileName, "Can't import file because a modified version of this experiment has already been imported!");
               }
@@ -1142,7 +1142,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
         localSettings.Wells.AddRange(wellIDs);
 
         // use experiment id from first well and compound id from results
-        compID = new ExperimentIdentifier(wellIDs.First().Experiment, tempResults.CompoundID, plateRegion);
+        compID = new ExperimentIdentifier(wellIDs.First().ExperimentGuid, tempResults.CompoundID, plateRegion);
 
         // check if doses already exist for current settings
         if (settings.ContainsKey(compID) && localSettings.Wells.Any(x => settings[compID].Wells.Contains(x)))
@@ -1171,7 +1171,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
         localSettings.Wells.AddRange(wellIDs);
 
         // use experiment id from first well and compound id from results
-        compID = new ExperimentIdentifier(results.Doses.Values.SelectMany(x => x.Wells.Keys).First().Experiment, results.CompoundID, plateRegion);
+        compID = new ExperimentIdentifier(results.Doses.Values.SelectMany(x => x.Wells.Keys).First().ExperimentGuid, results.CompoundID, plateRegion);
 
         importDoses = results.Doses.Keys.ToList();
       }
@@ -1485,7 +1485,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
     internal void ReadStimulationTimestampsFromRawDataFile(string fileName, AnalyzerSettings set)
     {
       // if stimulation timestamps should only be read from the header there is no need to open the raw data file
-      if (set.RawDataSource == AnalyzerSettings.enDataSource.Results)
+      if (set.RawDataSource == AnalyzerSettings.enDataSource.Cardio2D)
       {
         return;
       }
@@ -1509,21 +1509,21 @@ namespace Branelor.Multiwell.AnalyzerNodes
       if (GetWellsWithElectricalStimulation(set).Intersect(set.Wells.Select(x => x.ID)).Any())
       {
         // The reader's list replaces the stored electrical timestamps rather than being appended.
-        set.TriggerTimeStamps[enAnalysisTriggerSource.Electrical] = rawDataReader.StimulationTimestamps;
+        set.TriggerTimeStamps[enAnalysisTriggerSource.ElectricalStimulation] = rawDataReader.StimulationTimestamps;
       }
       // otherwise ignore electical stimulation timestamps in spike raster analysis
       else
       {
-        if (!set.TriggerTimeStamps.ContainsKey(enAnalysisTriggerSource.Electrical))
+        if (!set.TriggerTimeStamps.ContainsKey(enAnalysisTriggerSource.ElectricalStimulation))
         {
-          set.TriggerTimeStamps[enAnalysisTriggerSource.Electrical] = new List<long>();
+          set.TriggerTimeStamps[enAnalysisTriggerSource.ElectricalStimulation] = new List<long>();
         }
       }
 
       // update led trigger timestamps
-      if (!set.TriggerTimeStamps.ContainsKey(enAnalysisTriggerSource.LED))
+      if (!set.TriggerTimeStamps.ContainsKey(enAnalysisTriggerSource.LedStimulation))
       {
-        set.TriggerTimeStamps[enAnalysisTriggerSource.LED] = new List<long>();
+        set.TriggerTimeStamps[enAnalysisTriggerSource.LedStimulation] = new List<long>();
       }
 
       foreach (var led in set.ApplicationSettings.LedStimulatorSettings.LedStimulator.Leds)
@@ -1547,7 +1547,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
 
             // Several LEDs append here in turn, so the combined list is sorted once after the
             // loop.
-            set.TriggerTimeStamps[enAnalysisTriggerSource.LED].AddRange(set.TriggerTimeStamps[triggerSource]);
+            set.TriggerTimeStamps[enAnalysisTriggerSource.LedStimulation].AddRange(set.TriggerTimeStamps[triggerSource]);
           }
         }
 
@@ -1558,7 +1558,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
         }
       }
 
-      set.TriggerTimeStamps[enAnalysisTriggerSource.LED].Sort();
+      set.TriggerTimeStamps[enAnalysisTriggerSource.LedStimulation].Sort();
 
       rawDataReader.Dispose();
       fr.FileClose();
@@ -1586,13 +1586,13 @@ namespace Branelor.Multiwell.AnalyzerNodes
         // falls back to the combined LED source.
         switch (led.ID)
         {
-          case 0: return enAnalysisTriggerSource.LED1Stimulated;
-          case 1: return enAnalysisTriggerSource.LED2Stimulated;
-          case 2: return enAnalysisTriggerSource.LED3Stimulated;
+          case 0: return enAnalysisTriggerSource.Led0;
+          case 1: return enAnalysisTriggerSource.Led1;
+          case 2: return enAnalysisTriggerSource.Led2;
         }
       }
 
-      return enAnalysisTriggerSource.LED;
+      return enAnalysisTriggerSource.LedStimulation;
     }
 
     // Remove electrodes not available from Plate layout when rawData(offline analysis) is used.
@@ -1600,7 +1600,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
     {
       // Only raw-data-sourced experiments are pruned, because only they need the plate to match
       // the stream.
-      if (settings[compID].RawDataSource != AnalyzerSettings.enDataSource.RawData)
+      if (settings[compID].RawDataSource != AnalyzerSettings.enDataSource.Multiwell)
       {
         return;
       }

@@ -98,14 +98,14 @@ namespace Branelor.Multiwell.AnalyzerNodes
             HashSet<int> selChannels = new HashSet<int>();
 
             // Any other selection type returns an empty set.
-            if (ChannelSelectionType == enChannelSelectionType.OneBestByCriteriaResult) {
+            if (ChannelSelectionType == enChannelSelectionType.Best) {
                 int bestChannel = SelectBestChannel();
 
                 if (bestChannel != -1) {
                     selChannels.Add(bestChannel);
                 }
             }
-            else if (ChannelSelectionType == enChannelSelectionType.AllActiveChannelsOfCurrentDose) {
+            else if (ChannelSelectionType == enChannelSelectionType.AllActive) {
                 selChannels = SelectMultipleChannels();
             }
 

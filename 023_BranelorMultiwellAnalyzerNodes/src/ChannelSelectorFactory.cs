@@ -19,7 +19,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
                 foreach (WellIdentifier well in wells[exp]) {
                     // The cast assumes the OfflineChannelSelection settings for this application
                     // are of the Cardio type; any other type throws InvalidCastException.
-                    CardioOfflineChannelSelectionAnalysisSettings offlineSelectionSettings = (CardioOfflineChannelSelectionAnalysisSettings)settings[enAnalysisInstrument.OfflineChannelSelection].Get(exp, well);
+                    CardioOfflineChannelSelectionAnalysisSettings offlineSelectionSettings = (CardioOfflineChannelSelectionAnalysisSettings)settings[enAnalysisInstrument.ChannelSelector].Get(exp, well);
                     cardioSelector.Settings.Add(well, offlineSelectionSettings);
 
                     BaseChannelSelectionAlgorithmSettings method = ((CardioSettings)globalSettings.ApplicationSettings).AnalyzerSettings.ChannelSelectionSettings.AlgorithmSettings[well];
@@ -37,7 +37,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
             NeuroOfflineChannelSelector neuroSelector =new NeuroOfflineChannelSelector(results, exp, compound, true);
 
             foreach (WellIdentifier well in wells[exp]) {
-                NeuroOfflineChannelSelectionAnalysisSettings offlineSelectionSettings = (NeuroOfflineChannelSelectionAnalysisSettings)settings[enAnalysisInstrument.OfflineChannelSelection].Get(exp, well);
+                NeuroOfflineChannelSelectionAnalysisSettings offlineSelectionSettings = (NeuroOfflineChannelSelectionAnalysisSettings)settings[enAnalysisInstrument.ChannelSelector].Get(exp, well);
                 neuroSelector.Settings.Add(well, offlineSelectionSettings);
 
                 BaseChannelSelectionAlgorithmSettings method = ((NeuroSettings)globalSettings.ApplicationSettings).AnalyzerSettings.ChannelSelectionSettings.AlgorithmSettings[well];

@@ -3,7 +3,6 @@ namespace Branelor.Multiwell.AnalyzerNodes
 	using System;
 	using Branelor.Multiwell.Results;
 	using Branelor.Multiwell.RawData;
-	using Branelor.Multiwell.Report;
 	using Branelor.Multiwell.Settings;
 	using Branelor.Multiwell.Utilities;
 

@@ -59,7 +59,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
 			// application. For other applications the set is empty.
 			if (globalSettings.Application == enApplication.Neuro)
 			{
-				inputs.Add(Results.Results.enResultsInput.ElectrodeRawData);
+				inputs.Add(Results.Results.enResultsInput.ActiveChannels);
 			}
 			return inputs;
 		}

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using Branelor.Tools;
 using Ch = Branelor.DataStream.InfoChannel;
 using InfoDose = Branelor.Multiwell.Utilities.InfoDose;
 using InfoStreamAnalog = Branelor.DataStream.InfoStreamAnalog;
@@ -47,8 +48,8 @@ namespace Branelor.Multiwell.AnalyzerNodes
         private void InitializeStream()
         {
             OutputStreamElectrodeData = new InfoStreamAnalog();
-            OutputStreamElectrodeData.StreamType = DataStream.enStreamType.ST_ANALOG;
-            OutputStreamElectrodeData.DataSubType = DataStream.enAnalogSubType.STAT_DEFAULT;
+            OutputStreamElectrodeData.StreamType = DataStream.enStreamType.Analog;
+            OutputStreamElectrodeData.DataSubType = DataStream.enAnalogSubType.Electrode;
             OutputStreamElectrodeData.SourceStream = Guid.Empty;
             OutputStreamElectrodeData.Stream = Guid.NewGuid();
             OutputStreamElectrodeData.Label = "Electrode Data";
@@ -70,9 +71,9 @@ namespace Branelor.Multiwell.AnalyzerNodes
                     channel.ADZero = 0;
                     channel.ConversionFactor = settings.DataSourceSettings.ConversionFactor;
                     channel.Tick = settings.DataSourceSettings.Tick;
-                    channel.RawDataType = DataStream.enRawDataType.RDT_INT;
+                    channel.RawDataType = DataStream.enRawDataType.Int32_t;
                     channel.ADCBits = settings.DataSourceSettings.ADCBits;
-                    channel.Unit = new DataStream.Unit(DataStream.enUnit.EU_UV, settings.DataSourceSettings.SignalExponent);
+                    channel.Unit = new DataStream.Unit(DataStream.enUnit.Volt, settings.DataSourceSettings.SignalExponent);
                     OutputStreamElectrodeData.Entities.Add(channel);
                 }
             }
@@ -130,7 +131,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
                 var analogStreams = reader.GetAnalogStreams();
                 // Filter settings are taken from the first analog stream with the default subtype;
                 // First throws if the file has none.
-                electrodeStream = analogStreams.Values.First(x => x.DataSubType == DataStream.enAnalogSubType.STAT_DEFAULT);
+                electrodeStream = analogStreams.Values.First(x => x.DataSubType == DataStream.enAnalogSubType.Electrode);
                 CopyFilterSettings();
 
                 var timeRanges = new Dictionary<int, SegmentedTimeRange>();
@@ -189,7 +190,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
                 reader.FileOpen(GetRawDataFileName());
 
                 var analogStreams = reader.GetAnalogStreams();
-                electrodeStream = analogStreams.Values.First(x => x.DataSubType == DataStream.enAnalogSubType.STAT_DEFAULT);
+                electrodeStream = analogStreams.Values.First(x => x.DataSubType == DataStream.enAnalogSubType.Electrode);
                 CopyFilterSettings();
 
                 var timeRanges = new Dictionary<int, SegmentedTimeRange>();
@@ -257,11 +258,11 @@ namespace Branelor.Multiwell.AnalyzerNodes
             }
         }
 
-        private void OnReaderState(object sender, Dispatcher.DispatcherBase.StateEventArgs e)
+        private void OnReaderState(object sender, WelviNia.DispatcherBase.StateEventArgs e)
         {
-            if (e.State == Dispatcher.DispatcherBase.enState.Idle)
+            if (e.State == WelviNia.DispatcherBase.enState.FinishRecording)
             {
-                // Idle marks the end of reading, whether the data ran out or Stop was called.
+                // FinishRecording marks the end of reading, whether the data ran out or Stop was called.
                 reader.FileClose();
                 if (lastPacket != null)
                 {

@@ -15,6 +15,7 @@ using Branelor.Multiwell.Settings.RawData;
 using Branelor.Multiwell.Settings.Stimulator;
 using Branelor.Multiwell.Utilities;
 using GalmeNex;
+using Branelor.Tools;
 
 namespace Branelor.Multiwell.AnalyzerNodes
 {
@@ -136,7 +137,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
             List<int> selection = results.SelectedChannels[currentWell];
             // In channel mode the toggled channel is the current channel rather than the one the
             // event reports.
-            int newSelection = rawDataManager.AccessMode == RawDataManager.enAccessMode.ChannelMode ? CurrentChannel : e.Selection[0];
+            int newSelection = rawDataManager.AccessMode == RawDataManager.enAccessMode.Channel ? CurrentChannel : e.Selection[0];
 
             // With multiple selection the clicked channel is toggled; otherwise clicking the
             // selected channel clears the selection and any other channel replaces it.
@@ -240,7 +241,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
                 rawDataManager.Finish();
                 rawDataManager.Clear();
                 rawDataManager.Settings = settings[currentExperiment];
-                rawDataManager.ReadDilutionSeries(settings[currentExperiment].RawDataSource == AnalyzerSettings.enDataSource.Electrodes);
+                rawDataManager.ReadDilutionSeries(settings[currentExperiment].RawDataSource == AnalyzerSettings.enDataSource.Multiwell);
                 rawDataManager.ReadStimulationTimestamps();
 
                 SetCurrentWell(currentExperiment, currentWell);
@@ -263,7 +264,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
             // Returns -1 when the label matches no recording electrode of the well.
             CurrentChannel = GetChannelIDFromLabel(e.Well.ID, e.ChannelLabel);
 
-            if (rawDataManager.AccessMode == RawDataManager.enAccessMode.ChannelMode)
+            if (rawDataManager.AccessMode == RawDataManager.enAccessMode.Channel)
             {
                 UpdateDisplays();
                 rawDataManager.SetCurrentChannel(CurrentChannel);
@@ -277,7 +278,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
 
         private int GetChannelIDFromLabel(int wellID, string channelLabel)
         {
-            InfoElectrode[] electrodes = settings[currentExperiment].Plate.Wells[wellID].RecordingElectrodes;
+            List<InfoElectrode> electrodes = settings[currentExperiment].Plate.Wells[wellID].RecordingElectrodes;
             foreach (InfoElectrode electrode in electrodes)
             {
                 if (electrode.Label == channelLabel) return electrode.ChannelID;
@@ -316,7 +317,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
         {
             // The channel is read from the explorer while still in dose mode, before the mode
             // changes, so the same channel stays selected in the new mode.
-            if (rawDataManager.AccessMode == RawDataManager.enAccessMode.DoseMode)
+            if (rawDataManager.AccessMode == RawDataManager.enAccessMode.Dose)
             {
                 CurrentChannel = RawDataExplorer.GetCurrentChannel();
             }
@@ -325,7 +326,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
             // Outstanding reads for the old mode are cancelled before the views are rebuilt.
             rawDataManager.CancelReader();
 
-            if (accessMode == RawDataManager.enAccessMode.ChannelMode)
+            if (accessMode == RawDataManager.enAccessMode.Channel)
             {
                 // Channel mode always starts at the control dose.
                 currentDose = DilutionSeries.ControlLabel;
@@ -381,7 +382,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
         {
             // In channel mode without a segment cache no file request is made, whatever the cache
             // state.
-            bool channelModeNotPrefetching = rawDataManager.AccessMode == RawDataManager.enAccessMode.ChannelMode &&
+            bool channelModeNotPrefetching = rawDataManager.AccessMode == RawDataManager.enAccessMode.Channel &&
                                              !rawDataManager.HasSegmentCache;
             if (channelModeNotPrefetching) return false;
             // A request is needed only when the range is missing from the cache and the caller did
@@ -396,7 +397,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
 
             RawDataExplorer.SignalDataAvailable(e.Dose.Label, e.Channel, e.From, e.To);
 
-            if (rawDataManager.AccessMode == RawDataManager.enAccessMode.DoseMode)
+            if (rawDataManager.AccessMode == RawDataManager.enAccessMode.Dose)
             {
                 TimeRange rangeInCache = rawDataManager.RangeInCache(currentWell, e.Dose);
                 long doseDuration = e.Dose.Duration;
@@ -421,7 +422,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
             if (e.Well != currentWell) return;
             // Cache removal does not change the indicator in channel mode, where added data always
             // marks the full 0..4000 range.
-            if (rawDataManager.AccessMode == RawDataManager.enAccessMode.ChannelMode) return;
+            if (rawDataManager.AccessMode == RawDataManager.enAccessMode.Channel) return;
 
             TimeRange rangeInCache = rawDataManager.RangeInCache(currentWell, e.Dose);
             // From == long.MaxValue with To == long.MinValue is treated as the empty range,
@@ -489,7 +490,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
             // The reader and manager are rebuilt only when the experiment changes, which is
             // detected by comparing the new experiment GUID with the experiment of the current
             // well.
-            if (enabled && compID.ExperimentGuid != currentWell.Experiment)
+            if (enabled && compID.ExperimentGuid != currentWell.ExperimentGuid)
             {
                 // Pending work is finished and the cache cleared before the settings are swapped,
                 // so cached data from the previous experiment is never shown under the new one.
@@ -497,7 +498,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
                 rawDataManager.Clear();
                 rawDataManager.Settings = settings[compID];
 
-                if (settings[compID].RawDataSource == AnalyzerSettings.enDataSource.Electrodes)
+                if (settings[compID].RawDataSource == AnalyzerSettings.enDataSource.Multiwell)
                 {
                     AnalogFileReader analogReader = new AnalogFileReader();
                     RawDataReader rawDataReader = new RawDataReader(settings, analogReader);
@@ -507,7 +508,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
 
                     hasRawData = rawDataReader.HasElectrodeStream();
                 }
-                else if (settings[compID].RawDataSource == AnalyzerSettings.enDataSource.DiscretePlot)
+                else if (settings[compID].RawDataSource == AnalyzerSettings.enDataSource.Cardio2D)
                 {
                     // The discrete-plot reader is built from the first well of the experiment and
                     // the dilution series of the first compound.
@@ -555,7 +556,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
                 currentDose = series.DoseAtIndex(0).Label;
             }
 
-            if (rawDataManager.AccessMode == RawDataManager.enAccessMode.DoseMode)
+            if (rawDataManager.AccessMode == RawDataManager.enAccessMode.Dose)
             {
                 rawDataManager.SetCurrentDose(series[currentDose]);
                 rawDataManager.Settings = settings[compID];
@@ -706,7 +707,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
             }
 
             DilutionSeries doses = GetDilutionSeriesForWell(currentWell);
-            if (rawDataManager.AccessMode == RawDataManager.enAccessMode.DoseMode)
+            if (rawDataManager.AccessMode == RawDataManager.enAccessMode.Dose)
             {
                 foreach (InfoDose dose in doses)
                 {
@@ -759,7 +760,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
 
             RawDataExplorer.SetStartTimestamp(dose, CurrentChannel);
 
-            if (rawDataManager.AccessMode == RawDataManager.enAccessMode.DoseMode)
+            if (rawDataManager.AccessMode == RawDataManager.enAccessMode.Dose)
             {
                 rawDataManager.RequestDataFullDose(currentWell, dose);
 
@@ -849,7 +850,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
                 CurrentChannel = channelID;
                 RawDataExplorer.SetCurrentChannel(channelID);
 
-                if (rawDataManager.AccessMode == RawDataManager.enAccessMode.ChannelMode)
+                if (rawDataManager.AccessMode == RawDataManager.enAccessMode.Channel)
                 {
                     rawDataManager.SetCurrentChannel(CurrentChannel);
                 }
@@ -868,7 +869,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
                 externalSelection = true;
                 currentDose = dose;
                 RawDataExplorer.SelectDose(dose);
-                if (rawDataManager.AccessMode == RawDataManager.enAccessMode.DoseMode)
+                if (rawDataManager.AccessMode == RawDataManager.enAccessMode.Dose)
                 {
                     rawDataManager.SetCurrentDose(doses[dose]);
                 }
@@ -917,7 +918,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
         protected DilutionSeries GetDilutionSeriesForWell(WellIdentifier well)
         {
             if (!settings.ContainsKey(currentExperiment))
-                return new DilutionSeries(DilutionSeries.enSeriesType.Controls);
+                return new DilutionSeries(DilutionSeries.enSeriesType.Numeric);
 
             try
             {
@@ -925,11 +926,11 @@ namespace Branelor.Multiwell.AnalyzerNodes
                 if (series != null)
                     return series;
 
-                return new DilutionSeries(DilutionSeries.enSeriesType.Controls);
+                return new DilutionSeries(DilutionSeries.enSeriesType.Numeric);
             }
             catch (Exception)
             {
-                return new DilutionSeries(DilutionSeries.enSeriesType.Controls);
+                return new DilutionSeries(DilutionSeries.enSeriesType.Numeric);
             }
         }
 
@@ -938,9 +939,9 @@ namespace Branelor.Multiwell.AnalyzerNodes
             UpdateAnalysisRunning(true);
 
             RawDataExplorer.UpdateRois();
-            // Only spike/LFP and neuro analyses cause the cache and displays to be rebuilt once
+            // Only filter and time segment analyses cause the cache and displays to be rebuilt once
             // the analysis stops.
-            if (rootInstrument == enAnalysisInstrument.spikeLfpAnalysis || rootInstrument == enAnalysisInstrument.neuroAnalysis)
+            if (rootInstrument == enAnalysisInstrument.SpectralFilter || rootInstrument == enAnalysisInstrument.TimeSegment)
                 updateDisplaysWhenAnalysisFinished = true;
         }
 
@@ -990,8 +991,8 @@ namespace Branelor.Multiwell.AnalyzerNodes
         {
             try
             {
-                if ((settings.GetTriggeredAnalysis() == enAnalysisTriggerSource.None)) return false;
-                if (rawDataManager.AccessMode == RawDataManager.enAccessMode.ChannelMode) return false;
+                if ((settings.GetTriggeredAnalysis() == enAnalysisTriggerSource.Disabled)) return false;
+                if (rawDataManager.AccessMode == RawDataManager.enAccessMode.Channel) return false;
 
                 foreach (string key in results.Doses.Keys)
                 {

@@ -118,12 +118,12 @@ namespace Branelor.Multiwell.AnalyzerNodes
 				if (results.SelectedChannels[well].Count > 0)
 				{
 					wellSubset.Add(well);
-					if (settings[exp].RawDataSource == AnalyzerSettings.enDataSource.RawData)
+					if (settings[exp].RawDataSource == AnalyzerSettings.enDataSource.Multiwell)
 					{
 						//Read all channels selected
 						electrodeIDs.AddRange(results.SelectedChannels[well]);
 					}
-					else if (settings[exp].RawDataSource == AnalyzerSettings.enDataSource.RawTrace)
+					else if (settings[exp].RawDataSource == AnalyzerSettings.enDataSource.Cardio2D)
 					{
 						//We only need the First channel to make the trace
 						int electrodeID = settings[exp].Plate.GetElectrode(results.SelectedChannels[well][0]).ID;

@@ -1,6 +1,5 @@
 using Branelor.Multiwell.Settings;
 using Branelor.Multiwell.Utilities;
-using BranelorAnalysisTree;
 using System.Collections.Generic;
 using System.Threading;
 using System;
@@ -62,20 +61,20 @@ namespace Branelor.Multiwell.AnalyzerNodes
 
 			if (globalSettings.Application == enApplication.Neuro)
 			{
-				inputs.Add(Results.Results.enResultsInput.WellInspectionResults); 
-				inputs.Add(Results.Results.enResultsInput.WellInspectionHostRawData);
-				inputs.Add(Results.Results.enResultsInput.ElectrodeRawData);
-				inputs.Add(Results.Results.enResultsInput.OffsetCalculationResults);
-				inputs.Add(Results.Results.enResultsInput.Wells);
-				inputs.Add(Results.Results.enResultsInput.Subwells);
+				inputs.Add(Results.Results.enResultsInput.SpikeCutouts); 
+				inputs.Add(Results.Results.enResultsInput.SpikeCount);
+				inputs.Add(Results.Results.enResultsInput.ActiveChannels);
+				inputs.Add(Results.Results.enResultsInput.Burst);
+				inputs.Add(Results.Results.enResultsInput.NetworkBurst);
+				inputs.Add(Results.Results.enResultsInput.PSTH);
 			}
 			else if(globalSettings.Application == enApplication.Cardio)
 			{
-				inputs.Add(Results.Results.enResultsInput.Wells);
-				inputs.Add(Results.Results.enResultsInput.ElectrodeSelection);
-				inputs.Add(Results.Results.enResultsInput.DVTrace);
-				inputs.Add(Results.Results.enResultsInput.ChannelStatistics);
-				inputs.Add(Results.Results.enResultsInput.HardwareSettings);
+				inputs.Add(Results.Results.enResultsInput.Average);
+				inputs.Add(Results.Results.enResultsInput.ActiveChannels);
+				inputs.Add(Results.Results.enResultsInput.NaPeak);
+				inputs.Add(Results.Results.enResultsInput.QTInterval);
+				inputs.Add(Results.Results.enResultsInput.NaPeaks2D);
 			}
 
 			return inputs;

@@ -18,7 +18,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
     public abstract class SegmentDisplayNode : BaseAnalysisNode
     {
         protected WellIdentifier?               currentWell;
-        protected ExperimentIdentifier?         currentExperimentIdentifier;
+        protected ExperimentIdentifier          currentExperimentIdentifier;
         protected DilutionSeries?               dilutionSeries;
         protected readonly object               updateLock = new();
         protected long                          tick = 0;
@@ -128,7 +128,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
         /// </summary>
         private void OnChannelClick(object? sender, MeaTraceAndTChart.MeaTraceAndTChart.ChannelClickStateEventArgs e)
         {
-            if(!externalChannelSelection && e.State == MeaTraceAndTChart.MeaTraceAndTChart.ChannelClickStateEventArgs.enState.LClick)
+            if(!externalChannelSelection && e.State == MeaTraceAndTChart.MeaTraceAndTChart.ChannelClickStateEventArgs.enState.Select)
             {
                 SignalChannelChanged(e.ChID);
             }
@@ -186,8 +186,8 @@ namespace Branelor.Multiwell.AnalyzerNodes
         private void ClearSegmentDisplay(ExperimentIdentifier compID)
         {
             segmentDisplay.Display.Suspend();
-            // The keepSettings flag is true when the experiment changes.
-            segmentDisplay.Clear(keepSettings: compID != currentExperimentIdentifier);
+            // Stored segments are cleared when the experiment changes.
+            segmentDisplay.Clear(clearStoredSegments: compID != currentExperimentIdentifier);
         }
 
         protected void MarkSelectedChannel(WellIdentifier well)
@@ -203,7 +203,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
         {
             foreach(var channelID in GetCurrentChannels())
             {
-                segmentDisplay.Display.SetChannelBorder(channelID, Color.Black);
+                segmentDisplay.Display.SetChannelBorder(channelID, Color.Black, 1);
             }
         }
 

@@ -96,19 +96,19 @@ namespace Branelor.Multiwell.AnalyzerNodes
             {
                 // Min-max and frequency results count for the whole well, so any change in a well
                 // with selected channels qualifies without checking the channel.
-                if ((e.Parameter == enResultsInput.MinMaxResult && DoseResponseDisplay.Settings.DisplayedParameter == DoseResponsePlotSettings.enParameter.MinMaxDifference) ||
-                    (e.Parameter == enResultsInput.FrequencyResult && DoseResponseDisplay.Settings.DisplayedParameter == DoseResponsePlotSettings.enParameter.ConductionVelocity))
+                if ((e.Parameter == enResultsInput.MinMax && DoseResponseDisplay.Settings.DisplayedParameter == DoseResponsePlotSettings.enParameter.MinMaxDifference) ||
+                    (e.Parameter == enResultsInput.NaPeaks2D && DoseResponseDisplay.Settings.DisplayedParameter == DoseResponsePlotSettings.enParameter.ConductionVelocity))
                     if (results.SelectedChannels.ContainsKey(e.WellID))
                         return true;
 
 
                 // Per-channel cardio results only qualify when the changed channel is among the
                 // well's selected channels.
-                if ((e.Parameter == enResultsInput.PeakResult && DoseResponseDisplay.Settings.DisplayedParameter == DoseResponsePlotSettings.enParameter.PeakToPeak) ||
-                    (e.Parameter == enResultsInput.PeakResult && DoseResponseDisplay.Settings.DisplayedParameter == DoseResponsePlotSettings.enParameter.Slope) ||
-                    (e.Parameter == enResultsInput.RrIntervalResult && DoseResponseDisplay.Settings.DisplayedParameter == DoseResponsePlotSettings.enParameter.RRInterval) ||
-                    (e.Parameter == enResultsInput.FpTimeResult && DoseResponseDisplay.Settings.DisplayedParameter == DoseResponsePlotSettings.enParameter.FPDuration) ||
-                    (e.Parameter == enResultsInput.ActiveChannelsResult && DoseResponseDisplay.Settings.DisplayedParameter == DoseResponsePlotSettings.enParameter.ActiveChannels))
+                if ((e.Parameter == enResultsInput.NaPeak && DoseResponseDisplay.Settings.DisplayedParameter == DoseResponsePlotSettings.enParameter.PeakToPeak) ||
+                    (e.Parameter == enResultsInput.NaPeak && DoseResponseDisplay.Settings.DisplayedParameter == DoseResponsePlotSettings.enParameter.HBSlope) ||
+                    (e.Parameter == enResultsInput.RRInterval && DoseResponseDisplay.Settings.DisplayedParameter == DoseResponsePlotSettings.enParameter.RRInterval) ||
+                    (e.Parameter == enResultsInput.QTInterval && DoseResponseDisplay.Settings.DisplayedParameter == DoseResponsePlotSettings.enParameter.FPDuration) ||
+                    (e.Parameter == enResultsInput.ActiveChannels && DoseResponseDisplay.Settings.DisplayedParameter == DoseResponsePlotSettings.enParameter.ActiveChannels))
                     if (results.SelectedChannels.ContainsKey(e.WellID))
                         return results.SelectedChannels[e.WellID].Contains(e.ChannelID);
 
@@ -119,22 +119,22 @@ namespace Branelor.Multiwell.AnalyzerNodes
 
             // Network burst results are well-level, so only the well needs selected channels, not
             // the channel itself.
-            if (e.Parameter == enResultsInput.NetworkBurstEvents)
+            if (e.Parameter == enResultsInput.NetworkBurst)
                 if (DoseResponseDisplay.Settings.DisplayedParameter == DoseResponsePlotSettings.enParameter.NetworkBurstCount ||
                     DoseResponseDisplay.Settings.DisplayedParameter == DoseResponsePlotSettings.enParameter.NetworkBurstDuration ||
                     DoseResponseDisplay.Settings.DisplayedParameter == DoseResponsePlotSettings.enParameter.NetworkBurstSpikeCount ||
-                    DoseResponseDisplay.Settings.DisplayedParameter == DoseResponsePlotSettings.enParameter.NetworkBurstSpikeRate ||
-                    DoseResponseDisplay.Settings.DisplayedParameter == DoseResponsePlotSettings.enParameter.PercentageSpikesInNetworkBurst ||
-                    DoseResponseDisplay.Settings.DisplayedParameter == DoseResponsePlotSettings.enParameter.NetworkInterburstInterval)
+                    DoseResponseDisplay.Settings.DisplayedParameter == DoseResponsePlotSettings.enParameter.NetworkBurstSpikeFrequency ||
+                    DoseResponseDisplay.Settings.DisplayedParameter == DoseResponsePlotSettings.enParameter.NetworkBurstSpikePercentage ||
+                    DoseResponseDisplay.Settings.DisplayedParameter == DoseResponsePlotSettings.enParameter.InterNetworkBurstInterval)
                     if (results.SelectedChannels.ContainsKey(e.WellID))
                         return true;
 
             // The SpikeRate term does not test e.Parameter, so while spike rate is shown any
             // result type from a selected channel qualifies.
-            if ((e.Parameter == enResultsInput.SpikeEvents && DoseResponseDisplay.Settings.DisplayedParameter == DoseResponsePlotSettings.enParameter.SpikeCount) ||
+            if ((e.Parameter == enResultsInput.SpikeCount && DoseResponseDisplay.Settings.DisplayedParameter == DoseResponsePlotSettings.enParameter.SpikeCount) ||
                 DoseResponseDisplay.Settings.DisplayedParameter == DoseResponsePlotSettings.enParameter.SpikeRate ||
-                (e.Parameter == enResultsInput.BurstEvents && (DoseResponseDisplay.Settings.DisplayedParameter == DoseResponsePlotSettings.enParameter.BurstCount || DoseResponseDisplay.Settings.DisplayedParameter == DoseResponsePlotSettings.enParameter.BurstDuration || DoseResponseDisplay.Settings.DisplayedParameter == DoseResponsePlotSettings.enParameter.BurstSpikeCount || DoseResponseDisplay.Settings.DisplayedParameter == DoseResponsePlotSettings.enParameter.BurstSpikeRate || DoseResponseDisplay.Settings.DisplayedParameter == DoseResponsePlotSettings.enParameter.PercentageSpikesInBurst || DoseResponseDisplay.Settings.DisplayedParameter == DoseResponsePlotSettings.enParameter.InterburstInterval)) ||
-                (e.Parameter == enResultsInput.ActiveChannelsResult && DoseResponseDisplay.Settings.DisplayedParameter == DoseResponsePlotSettings.enParameter.ActiveChannels))
+                (e.Parameter == enResultsInput.Burst && (DoseResponseDisplay.Settings.DisplayedParameter == DoseResponsePlotSettings.enParameter.BurstCount || DoseResponseDisplay.Settings.DisplayedParameter == DoseResponsePlotSettings.enParameter.BurstDuration || DoseResponseDisplay.Settings.DisplayedParameter == DoseResponsePlotSettings.enParameter.BurstSpikeCount || DoseResponseDisplay.Settings.DisplayedParameter == DoseResponsePlotSettings.enParameter.BurstSpikeFrequency || DoseResponseDisplay.Settings.DisplayedParameter == DoseResponsePlotSettings.enParameter.BurstSpikePercentage || DoseResponseDisplay.Settings.DisplayedParameter == DoseResponsePlotSettings.enParameter.InterBurstInterval)) ||
+                (e.Parameter == enResultsInput.ActiveChannels && DoseResponseDisplay.Settings.DisplayedParameter == DoseResponsePlotSettings.enParameter.ActiveChannels))
                 if (results.SelectedChannels.ContainsKey(e.WellID))
                     return results.SelectedChannels[e.WellID].Contains(e.ChannelID);
             return false;
@@ -209,7 +209,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
                 // The fourth argument is the raw unit exponent, e.g. -6 for times stored in
                 // microseconds; the last flag differs per parameter.
                 DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.FPDuration, "FP Duration", "s", -6, "Normalized FP Duration [%]", true);
-                DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.Slope, "Slope", "V/s", 0, "Normalized Slope [%]", true);
+                DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.HBSlope, "Slope", "V/s", 0, "Normalized Slope [%]", true);
                 DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.RRInterval, "RR Interval", "s", -6, "Normalized RR Interval [%]", true);
                 DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.PeakToPeak, "Peak-to-Peak", "V", results.SignalExponent, "Normalized Peak-to-Peak [%]", true);
                 DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.ConductionVelocity, "Conduction Velocity", "cm/s", 0, "Normalized Velocity [%]", false);
@@ -223,15 +223,15 @@ namespace Branelor.Multiwell.AnalyzerNodes
                 DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.BurstCount, "Burst Count", "", 0, "Normalized Burst Count [%]", false);
                 DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.BurstDuration, "Burst Duration", "s", -6, "Normalized Burst Duration [%]", true);
                 DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.BurstSpikeCount, "Burst Spike Count", "", 0, "Normalized Burst Spike Count [%]", false);
-                DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.BurstSpikeRate, "Burst Spike Rate", "Hz", 0, "Normalized Burst Spike Rate [%]", true);
-                DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.PercentageSpikesInBurst, "Percentage Spikes in Burst", "%", 0, "Normalized Percentage Spikes in Burst [%]", false);
-                DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.InterburstInterval, "Interburst Interval", "s", -6, "Normalized Interburst Interval [%]", true);
+                DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.BurstSpikeFrequency, "Burst Spike Rate", "Hz", 0, "Normalized Burst Spike Rate [%]", true);
+                DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.BurstSpikePercentage, "Percentage Spikes in Burst", "%", 0, "Normalized Percentage Spikes in Burst [%]", false);
+                DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.InterBurstInterval, "Interburst Interval", "s", -6, "Normalized Interburst Interval [%]", true);
                 DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.NetworkBurstCount, "Network Burst Count", "", 0, "Normalized Network Burst Count [%]", false);
                 DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.NetworkBurstDuration, "Network Burst Duration", "s", -6, "Normalized Network Burst Duration [%]", true);
                 DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.NetworkBurstSpikeCount, "Network Burst Spike Count", "", 0, "Normalized Network Spike Count [%]", false);
-                DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.NetworkBurstSpikeRate, "Network Burst Spike Rate", "Hz", 0, "Normalized Network Burst Spike Rate [%]", true);
-                DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.PercentageSpikesInNetworkBurst, "Percentage Spikes in Network Burst", "%", 0, "Normalized Percentage Spikes in Network Burst [%]", false);
-                DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.NetworkInterburstInterval, "Network Interburst Interval", "s", -6, "Normalized Network Interburst Interval [%]", true);
+                DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.NetworkBurstSpikeFrequency, "Network Burst Spike Rate", "Hz", 0, "Normalized Network Burst Spike Rate [%]", true);
+                DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.NetworkBurstSpikePercentage, "Percentage Spikes in Network Burst", "%", 0, "Normalized Percentage Spikes in Network Burst [%]", false);
+                DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.InterNetworkBurstInterval, "Network Interburst Interval", "s", -6, "Normalized Network Interburst Interval [%]", true);
                 DoseResponseDisplay.AddParameter(DoseResponsePlotSettings.enParameter.ActiveChannels, "Active Channels", "", 0, "Normalized Active Channels [%]", false);
             }
 

@@ -120,19 +120,18 @@ namespace Branelor.Multiwell.AnalyzerNodes
         {
             switch (instrument)
             {
-                case enAnalysisInstrument.Cardio2DSpikes:
+                case enAnalysisInstrument.HB2D:
                     var wellInfo = settings.Plate.Wells[well.ID];
                     return new Cardio2DWellRunner(results, analysisSettings[instrument] as HB2DAnalysisSettings, well, channels, wellInfo);
-                case enAnalysisInstrument.BurstAnalyzer:
-                case enAnalysisInstrument.FPTimeExtrAnalyzer:
-                case enAnalysisInstrument.FrequencyImpulseRespAnalyzer:
-                case enAnalysisInstrument.PeakDetector:
+                case enAnalysisInstrument.BurstDetector:
+                case enAnalysisInstrument.QTDetector:
+                case enAnalysisInstrument.Averager:
                     return new ChannelWiseWellRunner(results, analysisSettings[instrument], well, channels, instrument, numChannelGroups);
-                case enAnalysisInstrument.OfflineChannelSelector:
+                case enAnalysisInstrument.ChannelSelector:
                     return MakeChannelSelectorRunner(analysisSettings[instrument], channels);
-                case enAnalysisInstrument.AverageMinMaxAnalyzer:
+                case enAnalysisInstrument.MinMaxDetector:
                     return new CardioMinMaxWellRunner(results, analysisSettings[instrument] as AverageMinMaxAnalysisSettings, well, channels);
-                case enAnalysisInstrument.NetworkBurstAnalyzer:
+                case enAnalysisInstrument.NetworkBurstDetector:
                     return new NeuroNetworkBurstWellRunner(results, analysisSettings[instrument] as NetworkBurstDetectorAnalysisSettings, well, channels);
                 default:
                     // Instruments without their own runner get a placeholder, so each tree node
@@ -163,7 +162,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
         /// </summary>
         private bool IsChannelSelectorActive(BaseOfflineChannelSelectionAlgorithmSettings set)
         {
-            return (rootNode.IsInstrument(enAnalysisInstrument.OfflineChannelSelector) || set.AutoUpdateSelection) && !set.RunOnlyActiveChannelUpdate;
+            return (rootNode.IsInstrument(enAnalysisInstrument.ChannelSelector) || set.AutoUpdateSelection) && !set.RunOnlyActiveChannelUpdate;
         }
     }
 }

@@ -982,6 +982,19 @@ namespace Branelor.Multiwell.GUI
             }
         }
 
+        public void SetStimulationTimestamps(List<long> timestamps)
+        {
+            lock (explorerAccessLock)
+            {
+                foreach (var explorer in doseExplorers.Values)
+                {
+                    explorer.SetStimulationTimestamps(currentMode == RawDataManager.enAccessMode.Dose
+                        ? timestamps.Where(t => explorer.Dose.Contains(t)).ToList()
+                        : timestamps);
+                }
+            }
+        }
+
         public void SetLedStimulationTimestamps(InfoLed led, List<(long from, long to)> timestamps)
         {
             lock (explorerAccessLock)

@@ -23,7 +23,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
         /// </summary>
         private readonly long maxClusterSize = Convert.Time("100 ms");
 
-        public Cardio2DWellRunner(ResultsCompound results, HB2DAnalysisSettings settings, WellIdentifier well, List<int> channels, Xpress.Settings.InfoWell wellInfo) : base(results, settings, well, channels)
+        public Cardio2DWellRunner(ResultsCompound results, HB2DAnalysisSettings settings, WellIdentifier well, List<int> channels, GalmeNex.InfoWell wellInfo) : base(results, settings, well, channels)
         {
             hb2DDetector = new Branelor.CardioTools.ClusterAnalyzer(well.ID);
             hb2DDetector.EvtNaPeak2D += OnNaPeak2D;
@@ -59,8 +59,8 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
             hb2DDetector.PropagationTime = settings.PropagationTime;
             hb2DDetector.MinimumClusterChannels = settings.MinimumClusterChannels;
 
-            pathAnalyzer.PropagationPath = enPropagationPath.Standard;
-            pathAnalyzer.MultipleHitHandling = enPropagationMultipleHitHandling.AllowSingle;
+            pathAnalyzer.PropagationPath = enPropagationPath.MinMax;
+            pathAnalyzer.MultipleHitHandling = enPropagationMultipleHitHandling.DetermineAverage;
         }
 
         /// <summary>

@@ -15,14 +15,14 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
 
         protected override enAnalysisInstrument GetResultStructAnalysisSource(enAnalysisInstrument root)
         {
-            // Features and Averager read stored averager results; every other root reads stored
-            // spike results.
-            if ((root == enAnalysisInstrument.Features) || (root == enAnalysisInstrument.Averager))
+            // QT detector and Averager read stored averager results; every other root reads stored
+            // heartbeat results.
+            if ((root == enAnalysisInstrument.QTDetector) || (root == enAnalysisInstrument.Averager))
             {
                 return enAnalysisInstrument.Averager;
             }
 
-            return enAnalysisInstrument.Spikes;
+            return enAnalysisInstrument.HBDetector;
         }
 
         /// <summary>
@@ -32,9 +32,9 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
         protected override void ResetMissingRawDataWells(ExperimentWellSet missingWells)
         {
             settingsHandler.ResetConfig(enAnalysisInstrument.Averager, missingWells);
-            settingsHandler.ResetConfig(enAnalysisInstrument.Spikes, missingWells);
-            settingsHandler.ResetConfig(enAnalysisInstrument.Cardiotoxicity, missingWells);
-            settingsHandler.ResetConfig(enAnalysisInstrument.Field, missingWells);
+            settingsHandler.ResetConfig(enAnalysisInstrument.HBDetector, missingWells);
+            settingsHandler.ResetConfig(enAnalysisInstrument.TimeSegment, missingWells);
+            settingsHandler.ResetConfig(enAnalysisInstrument.SpectralFilter, missingWells);
         }
 
         protected override bool IsRawDataNeeded(AnalysisInstrumentNode analysisRoot, ExperimentWellSet wells)
@@ -46,15 +46,15 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
             }
 
             // AP Amplitude MinMax may or may not need raw data, depending on user settings
-            if (analysisRoot.IsInstrument(enAnalysisInstrument.MinMax))
+            if (analysisRoot.IsInstrument(enAnalysisInstrument.MinMaxDetector))
             {
                 return IsRawDataNeededForMinMax(wells);
             }
 
             // These instruments work on existing results and do not need raw data
-            if (analysisRoot.IsInstrument(enAnalysisInstrument.Features) ||
-                analysisRoot.IsInstrument(enAnalysisInstrument.ResultsBrowser) ||
-                analysisRoot.IsInstrument(enAnalysisInstrument.Burstanalysis))
+            if (analysisRoot.IsInstrument(enAnalysisInstrument.QTDetector) ||
+                analysisRoot.IsInstrument(enAnalysisInstrument.Results) ||
+                analysisRoot.IsInstrument(enAnalysisInstrument.ChannelSelector))
             {
                 return false;
             }

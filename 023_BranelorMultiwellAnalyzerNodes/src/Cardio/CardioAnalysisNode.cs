@@ -42,12 +42,12 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
                 [enAnalysisInstrument.Averager] = settingsHandler.GetInstrumentState(enAnalysisInstrument.Averager),
                 [enAnalysisInstrument.SpectralFilter] = settingsHandler.GetInstrumentState(enAnalysisInstrument.SpectralFilter),
                 [enAnalysisInstrument.HB2D] = settingsHandler.GetInstrumentState(enAnalysisInstrument.HB2D),
-                [enAnalysisInstrument.HB] = settingsHandler.GetInstrumentState(enAnalysisInstrument.HB),
-                [enAnalysisInstrument.QT] = settingsHandler.GetInstrumentState(enAnalysisInstrument.QT),
+                [enAnalysisInstrument.HBDetector] = settingsHandler.GetInstrumentState(enAnalysisInstrument.HBDetector),
+                [enAnalysisInstrument.QTDetector] = settingsHandler.GetInstrumentState(enAnalysisInstrument.QTDetector),
                 [enAnalysisInstrument.TimeSegment] = settingsHandler.GetInstrumentState(enAnalysisInstrument.TimeSegment),
-                [enAnalysisInstrument.DoxyOfflineChannelSelector] = settingsHandler.GetInstrumentState(enAnalysisInstrument.DoxyOfflineChannelSelector),
-                [enAnalysisInstrument.CardiacBeat] = settingsHandler.GetInstrumentState(enAnalysisInstrument.CardiacBeat),
-                [enAnalysisInstrument.CardioOfflineChannelSelector] = settingsHandler.GetInstrumentState(enAnalysisInstrument.CardioOfflineChannelSelector),
+                [enAnalysisInstrument.RawData] = settingsHandler.GetInstrumentState(enAnalysisInstrument.RawData),
+                [enAnalysisInstrument.Results] = settingsHandler.GetInstrumentState(enAnalysisInstrument.Results),
+                [enAnalysisInstrument.ChannelSelector] = settingsHandler.GetInstrumentState(enAnalysisInstrument.ChannelSelector),
                 [enAnalysisInstrument.MinMaxDetector] = settingsHandler.GetInstrumentState(enAnalysisInstrument.MinMaxDetector)
             };
         }
@@ -118,7 +118,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
             }
 
             runnerList.Add(runner);
-            Configure(enAnalysisInstrument.QT, runnerList);
+            Configure(enAnalysisInstrument.QTDetector, runnerList);
         }
 
 
@@ -131,7 +131,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
             subset.Add(exp, new HashSet<WellIdentifier>());
             subset[exp].Add(well);
 
-            PrepareAndStartAnalysis(enAnalysisInstrument.QT, subset, true);
+            PrepareAndStartAnalysis(enAnalysisInstrument.QTDetector, subset, true);
         }
 
         /// <summary>
@@ -155,7 +155,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
                         // Indexes experiments without a ContainsKey check, unlike the HB2D branch
                         // below, so an experiment absent from the import dictionary throws here
                         // when the well has selector settings.
-                        if (experiments[expTmp].MissingAnalysis.Contains(Results.Results.enResultsInput.SelectedChannels))
+                        if (experiments[expTmp].MissingAnalysis.Contains(Results.Results.enResultsInput.ActiveChannels))
                         {
                             var runnerConfig = new CardioOfflineChannelSelectorRunnerConfig();
                             runnerConfig.ExperimentID = expTmp;
@@ -171,7 +171,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
 
                     //configure heartbeat 2d
                     //only configure if open error missing (meaning 2d score not yet calculated) because big change in user behavior
-                    if (experiments.ContainsKey(expTmp) && experiments[expTmp].MissingAnalysis.Contains(Results.Results.enResultsInput.HB2D))
+                    if (experiments.ContainsKey(expTmp) && experiments[expTmp].MissingAnalysis.Contains(Results.Results.enResultsInput.NaPeaks2D))
                     {
                         HB2DAnalysisSettingsCollection hb2dCollection = ((CardioAnalysisSettingsHandler)settingsHandler).HB2DSettings;
                         if (hb2dCollection.ContainsKey(expTmp) && hb2dCollection[expTmp].ContainsKey(wellTmp))
@@ -189,7 +189,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
 
             // The selector is configured even with an empty list, whereas HB2D is configured only
             // when at least one runner exists.
-            settingsHandler.Configure(enAnalysisInstrument.CardioOfflineChannelSelector, selectorList);
+            settingsHandler.Configure(enAnalysisInstrument.ChannelSelector, selectorList);
 
             if (hb2dList.Count > 0)
             {
@@ -197,7 +197,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
                 return enAnalysisInstrument.HB2D;
             }
 
-            return enAnalysisInstrument.CardioOfflineChannelSelector;
+            return enAnalysisInstrument.ChannelSelector;
         }
 
         /// <summary>
@@ -210,15 +210,15 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
             AverageMinMaxAnalysisSettingsCollection minMaxCollection = ((CardioAnalysisSettingsHandler)settingsHandler).MinMaxSettings;
             // The experiment key is rebuilt from the well's experiment and the compound ID with 0
             // as third part; lookup fails silently if the collection is keyed differently.
-            ExperimentIdentifier expTmp = new ExperimentIdentifier(e.WellID.Experiment, e.CompoundID, 0);
+            ExperimentIdentifier expTmp = new ExperimentIdentifier(e.WellID.ExperimentGuid, e.CompoundID, 0);
             if (minMaxCollection.ContainsKey(expTmp) && minMaxCollection[expTmp].ContainsKey(e.WellID))
             {
                 var settings = minMaxCollection[expTmp][e.WellID];
-                if (settings.TriggerSourceType == AverageMinMaxAlgorithmSettings.enTriggerSource.Single && settings.TriggerChannelAuto)
+                if (settings.TriggerSourceType == AverageMinMaxAlgorithmSettings.enTriggerSource.Heartbeat && settings.TriggerChannelAuto)
                 {
                     MinMaxDetectorRunnerConfigList configList = new MinMaxDetectorRunnerConfigList();
                     MinMaxDetectorRunnerConfig runnerConfig = new MinMaxDetectorRunnerConfig();
-                    runnerConfig.ExperimentID = new ExperimentIdentifier(e.WellID.Experiment, e.CompoundID, 0);
+                    runnerConfig.ExperimentID = new ExperimentIdentifier(e.WellID.ExperimentGuid, e.CompoundID, 0);
                     runnerConfig.WellID = e.WellID;
                     // Constructor values are placeholders; Copy on the next line takes over the
                     // stored settings for the well.
@@ -340,12 +340,12 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
                 // leaves no instrument changed except through the time segment check.
                 Configure(enAnalysisInstrument.TimeSegment, filterRunnerList);
                 Configure(enAnalysisInstrument.SpectralFilter, psfRunnerList);
-                Configure(enAnalysisInstrument.HB, hbRunnerList);
+                Configure(enAnalysisInstrument.HBDetector, hbRunnerList);
                 Configure(enAnalysisInstrument.HB2D, hb2dRunnerList);
                 Configure(enAnalysisInstrument.Averager, averagerRunnerList);
-                Configure(enAnalysisInstrument.QT, qtRunnerList);
+                Configure(enAnalysisInstrument.QTDetector, qtRunnerList);
                 Configure(enAnalysisInstrument.MinMaxDetector, minMaxRunnerList);
-                Configure(enAnalysisInstrument.CardioOfflineChannelSelector, selectorRunnerList);
+                Configure(enAnalysisInstrument.ChannelSelector, selectorRunnerList);
                 return ResultTuple.CreateOkTuple();
             }
             catch (System.Exception ex)

@@ -47,7 +47,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
                 {
                     if (globalSettings.Values.Any(x => x.Wells.Contains(well.Key)))
                     {
-                        localResults.Doses[dose].AddCardioWell(well.Key.Experiment, well.Key.ID, well.Value.WellInfo);
+                        localResults.Doses[dose].AddCardioWell(well.Key.ExperimentGuid, well.Key.ID, well.Value.WellInfo);
                         localResults.Doses[dose].Wells[well.Key].DoseTimeRange =
                             new TimeRange(well.Value.DoseTimeRange.From, well.Value.DoseTimeRange.To);
                         // The default segment has to exist before channels are added, since the
@@ -91,20 +91,20 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
 
             var resultAddress = ch.GetResultAddress();
 
-            if (resultsToTransfer.Contains(Results.Results.enResultsInput.Averages))
+            if (resultsToTransfer.Contains(Results.Results.enResultsInput.Average))
             {
                 var ave = globalResults.GetAverage(resultAddress);
                 localResults.SetAverage(resultAddress, ave);
             }
-            if (resultsToTransfer.Contains(Results.Results.enResultsInput.NaPeaks))
+            if (resultsToTransfer.Contains(Results.Results.enResultsInput.NaPeak))
             {
                 var naPeaks = globalResults.GetNaPeaks(resultAddress);
                 // The timestamp type comes from the per-well detector settings, so the local peaks
                 // use the same convention as the global settings.
-                var timetamp = settings.ApplicationSettings.AnalyzerSettings.HBDetectorSettings.AlgorithmSettings[well.Key].HBTimeStampType;
+                var timetamp = ((CardioSettings)settings.ApplicationSettings).AnalyzerSettings.HBDetectorSettings.AlgorithmSettings[well.Key].HBTimeStampType;
                 localResults.SetNaPeaks(resultAddress, naPeaks, timetamp);
             }
-            if (resultsToTransfer.Contains(Results.Results.enResultsInput.QTIntervalCandidates))
+            if (resultsToTransfer.Contains(Results.Results.enResultsInput.QTInterval))
             {
                 var selectedQT = globalResults.GetSelectedQTInterval(resultAddress);
                 // No selected QT interval means nothing is set locally; a fresh object built from
@@ -121,10 +121,10 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
                 var naPeaks = globalResults.GetNaPeaks2D(resultAddress);
                 localResults.SetNaPeaks2D(resultAddress, naPeaks);
             }
-            if (resultsToTransfer.Contains(Results.Results.enResultsInput.MinMaxValues))
+            if (resultsToTransfer.Contains(Results.Results.enResultsInput.MinMax))
             {
                 var avgResults = globalResults.GetMinMax(resultAddress);
-                localResults.SetMinMax(resultAddress, avgResults.minMax, avgResults.average);
+                localResults.SetMinMax(resultAddress, avgResults.Item1, avgResults.Item2);
             }
             if (resultsToTransfer.Contains(Results.Results.enResultsInput.ActiveChannels))
             {
@@ -143,36 +143,36 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
             {
                 switch (instrument)
                 {
-                    case enAnalysisInstrument.NaPeaks:
+                    case enAnalysisInstrument.HBDetector:
                         {
                             var analysisSetting = (HBDetectorAnalysisSettings)localSettings[instrument].Get(exp, well);
                             // The signal exponent is set explicitly before Copy, so the global
                             // entry takes the local exponent whether or not Copy carries it.
-                            globalSettings[exp].ApplicationSettings.AnalyzerSettings
+                            ((CardioSettings)globalSettings[exp].ApplicationSettings).AnalyzerSettings
                                 .HBDetectorSettings.AlgorithmSettings[well].SignalExponent =
                                 analysisSetting.SignalExponent;
-                            globalSettings[exp].ApplicationSettings.AnalyzerSettings
+                            ((CardioSettings)globalSettings[exp].ApplicationSettings).AnalyzerSettings
                                 .HBDetectorSettings.AlgorithmSettings[well].Copy(analysisSetting);
                             break;
                         }
-                    case enAnalysisInstrument.NaPeaks2D:
+                    case enAnalysisInstrument.HB2D:
                         {
                             var analysisSetting = (HB2DAnalysisSettings)localSettings[instrument].Get(exp, well);
-                            globalSettings[exp].ApplicationSettings.AnalyzerSettings.HB2DSettings
+                            ((CardioSettings)globalSettings[exp].ApplicationSettings).AnalyzerSettings.HB2DSettings
                                 .AlgorithmSettings[well].Copy(analysisSetting);
                             break;
                         }
-                    case enAnalysisInstrument.ActivityAverages:
+                    case enAnalysisInstrument.Averager:
                         {
                             var analysisSetting = (AveragerAnalysisSettings)localSettings[instrument].Get(exp, well);
-                            globalSettings[exp].ApplicationSettings.AnalyzerSettings.HBAveragerSettings
+                            ((CardioSettings)globalSettings[exp].ApplicationSettings).AnalyzerSettings.HBAveragerSettings
                                 .AlgorithmSettings[well].Copy(analysisSetting);
                             break;
                         }
-                    case enAnalysisInstrument.QTIntervals:
+                    case enAnalysisInstrument.QTDetector:
                         {
                             var analysisSetting = (QTAnalysisSettings)localSettings[instrument].Get(exp, well);
-                            globalSettings[exp].ApplicationSettings.AnalyzerSettings.QTDetectorSettings
+                            ((CardioSettings)globalSettings[exp].ApplicationSettings).AnalyzerSettings.QTDetectorSettings
                                 .AlgorithmSettings[well].Copy(analysisSetting);
                             // The flag is cleared on the local settings object after its values
                             // are copied out, so the global copy keeps the value it had at copy
@@ -180,7 +180,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
                             analysisSetting.OverwriteManualQT = false;
                             break;
                         }
-                    case enAnalysisInstrument.TimeSegmentFilter:
+                    case enAnalysisInstrument.TimeSegment:
                         {
                             var analysisSetting = (TimeSegmentAnalysisSettings)localSettings[instrument].Get(exp, well);
                             globalSettings[exp].RawDataSettings.TimeSegmentFilterSettings.AlgorithmSettings[well]
@@ -194,25 +194,25 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
                                 .Copy(analysisSetting);
                             break;
                         }
-                    case enAnalysisInstrument.OfflineChannelSelection:
+                    case enAnalysisInstrument.ChannelSelector:
                         {
                             var analysisSetting = (CardioOfflineChannelSelectionAlgorithmSettings)localSettings[instrument].Get(exp, well);
                             // Cleared on the local object before Copy, so the global settings
                             // receive false for this flag.
                             analysisSetting.RunOnlyActiveChannelUpdate = false;
-                            ((CardioOfflineChannelSelectionAlgorithmSettings) globalSettings[exp].ApplicationSettings
+                            ((CardioOfflineChannelSelectionAlgorithmSettings) ((CardioSettings)globalSettings[exp].ApplicationSettings)
                                     .AnalyzerSettings
                                     .ChannelSelectionSettings
                                     .AlgorithmSettings[well])
                                 .SignalExponent = analysisSetting.SignalExponent;
-                            globalSettings[exp].ApplicationSettings.AnalyzerSettings
+                            ((CardioSettings)globalSettings[exp].ApplicationSettings).AnalyzerSettings
                                 .ChannelSelectionSettings.AlgorithmSettings[well].Copy(analysisSetting);
                             break;
                         }
-                    case enAnalysisInstrument.AverageMinMaxDetector:
+                    case enAnalysisInstrument.MinMaxDetector:
                         {
                             var analysisSetting = (AverageMinMaxAnalysisSettings)localSettings[instrument].Get(exp, well);
-                            globalSettings[exp].ApplicationSettings.AnalyzerSettings.MinMaxDetectorSettings
+                            ((CardioSettings)globalSettings[exp].ApplicationSettings).AnalyzerSettings.MinMaxDetectorSettings
                                 .AlgorithmSettings[well].Copy(analysisSetting);
                             break;
                         }
@@ -251,27 +251,27 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
                             {
                                 switch (instrument)
                                 {
-                                    case enAnalysisInstrument.NaPeaks:
+                                    case enAnalysisInstrument.HBDetector:
                                         {
                                             var naPeaks = localResults.GetNaPeaks(resultAddress);
-                                            var analysisSettings = localSettings[enAnalysisInstrument.NaPeaks].Get(exp, well) as HBDetectorAnalysisSettings;
+                                            var analysisSettings = localSettings[enAnalysisInstrument.HBDetector].Get(exp, well) as HBDetectorAnalysisSettings;
                                             globalResults.SetNaPeaks(resultAddress, naPeaks,
                                                 analysisSettings.HBTimeStampType);
                                             break;
                                         }
-                                    case enAnalysisInstrument.NaPeaks2D:
+                                    case enAnalysisInstrument.HB2D:
                                         {
                                             var naPeaks = localResults.GetNaPeaks2D(resultAddress);
                                             globalResults.SetNaPeaks2D(resultAddress, naPeaks);
                                             break;
                                         }
-                                    case enAnalysisInstrument.ActivityAverages:
+                                    case enAnalysisInstrument.Averager:
                                         {
                                             var qt = localResults.GetAverage(resultAddress);
                                             globalResults.SetAverage(resultAddress, qt);
                                             break;
                                         }
-                                    case enAnalysisInstrument.QTIntervals:
+                                    case enAnalysisInstrument.QTDetector:
                                         {
                                             var qtEach = localResults.GetQTIntervalCandidates(resultAddress);
                                             if (qtEach != null)
@@ -283,7 +283,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
                                             globalResults.SetSelectedQTInterval(resultAddress, aveQt);
                                             break;
                                         }
-                                    case enAnalysisInstrument.TimeSegmentFilter:
+                                    case enAnalysisInstrument.TimeSegment:
                                         {
                                             // The dose time range is per well, so it is written
                                             // once per channel and segment with the same value;
@@ -297,7 +297,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
 
                                             break;
                                         }
-                                    case enAnalysisInstrument.OfflineChannelSelection:
+                                    case enAnalysisInstrument.ChannelSelector:
                                         {
                                             // Channel selection is per well, so it is written
                                             // once: only on the control dose and the first
@@ -312,10 +312,10 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
 
                                             break;
                                         }
-                                    case enAnalysisInstrument.AverageMinMaxDetector:
+                                    case enAnalysisInstrument.MinMaxDetector:
                                         {
                                             var avgResults = localResults.GetMinMax(resultAddress);
-                                            globalResults.SetMinMax(resultAddress, avgResults.minMax, avgResults.average);
+                                            globalResults.SetMinMax(resultAddress, avgResults.Item1, avgResults.Item2);
                                             break;
                                         }
                                     case enAnalysisInstrument.SpectralFilter:

@@ -11,6 +11,7 @@ using Branelor.Multiwell.Settings;
 using Branelor.Multiwell.Settings.Cardio;
 using Branelor.Multiwell.Settings.RawData;
 using Branelor.Multiwell.Utilities;
+using Branelor.Tools;
 
 namespace Branelor.Multiwell.AnalyzerNodes.Cardio
 {
@@ -91,15 +92,15 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
         /// </summary>
         internal void InitializeSettings()
         {
-            var tsSettingsCollection = (TimeSegmentAnalysisSettingsCollection)analysisSettings[enAnalysisInstrument.cTimeSegmentSelector];
-            var sfSettingsCollection = (SpectralFilterAnalysisSettingsCollection)analysisSettings[enAnalysisInstrument.cSpectralFilter];
+            var tsSettingsCollection = (TimeSegmentAnalysisSettingsCollection)analysisSettings[enAnalysisInstrument.TimeSegment];
+            var sfSettingsCollection = (SpectralFilterAnalysisSettingsCollection)analysisSettings[enAnalysisInstrument.SpectralFilter];
 
-            var hbSettingsCollection = (HBAnalysisSettingsCollection)analysisSettings[enAnalysisInstrument.cHBDetector];
-            var hb2dSettingsCollection = (HB2DAnalysisSettingsCollection)analysisSettings[enAnalysisInstrument.cHB2D];
-            var avgSettingsCollection = (AveragerAnalysisSettingsCollection)analysisSettings[enAnalysisInstrument.cAverager];
-            var qtSettingsCollection = (QTAnalysisSettingsCollection)analysisSettings[enAnalysisInstrument.cQTDetector];
+            var hbSettingsCollection = (HBAnalysisSettingsCollection)analysisSettings[enAnalysisInstrument.HBDetector];
+            var hb2dSettingsCollection = (HB2DAnalysisSettingsCollection)analysisSettings[enAnalysisInstrument.HB2D];
+            var avgSettingsCollection = (AveragerAnalysisSettingsCollection)analysisSettings[enAnalysisInstrument.Averager];
+            var qtSettingsCollection = (QTAnalysisSettingsCollection)analysisSettings[enAnalysisInstrument.QTDetector];
 
-            var minMaxSettingsCollection = (AverageMinMaxAnalysisSettingsCollection)analysisSettings[enAnalysisInstrument.cAverageMinMax];
+            var minMaxSettingsCollection = (AverageMinMaxAnalysisSettingsCollection)analysisSettings[enAnalysisInstrument.MinMaxDetector];
 
             foreach (var well in wellSet[exp])
             {
@@ -136,9 +137,9 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
                 // The pre-recording thresholds are already estimated at this point, so the
                 // detector itself runs in real-time mode on the dose data.
                 if (hbSettingsCollection[exp][well].HBDetectMode ==
-                    CardioTools.enHBDetectMode.cPreRecording) { 
+                    CardioTools.enHBDetectMode.SignalDefinedThreshold) { 
                     HBDetector.Settings.AlgorithmSettings[well].HBDetectMode =
-                        CardioTools.enHBDetectMode.cRealTime;
+                        CardioTools.enHBDetectMode.UserDefinedThreshold;
                 }
 
                 HB2DAnalyzer.Settings.Add(well,
@@ -375,7 +376,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
         private void OnHBDetected(object sender, HBDetector.HBDetectEventArgs e)
         {
             HBAverager.AddTimeStamps(e.TimeStamps);
-            minMaxDetector.AddTimeStamps(AverageMinMaxAlgorithmSettings.enTriggerSource.cHBDetection, e.TimeStamps);
+            minMaxDetector.AddTimeStamps(AverageMinMaxAlgorithmSettings.enTriggerSource.Heartbeat, e.TimeStamps);
 
             var dataPackets = WrapHBInRawDataPacket(e.WellID, e.TimeStamps);
 
@@ -513,7 +514,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
         {
             // The settings collection is shared by all channels, so it is read once here for each
             // event.
-            var qtSettings = (QTAnalysisSettingsCollection)analysisSettings[enAnalysisInstrument.cQTDetector]; // all wells are the same, so read settings once for all ch
+            var qtSettings = (QTAnalysisSettingsCollection)analysisSettings[enAnalysisInstrument.QTDetector]; // all wells are the same, so read settings once for all ch
             var well = settings.Plate.GetWell(e.ChID).ID;
             var accessInfo = GetResultsAccessInfo(well);
             if (!qtSettings.ContainsKey(exp))
@@ -559,18 +560,18 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
         {
             switch (algo)
             {
-                case enQTSelectionAlgorithm.cQTRateCorrected:
-                    return CardioTools.enTDetectionTarget.cQTRateCorrectedT;
-                case enQTSelectionAlgorithm.cQTFridericiaCorrected:
-                    return CardioTools.enTDetectionTarget.cQTRateCorrectedTFridericia;
-                case enQTSelectionAlgorithm.cQTTangent_maxMin:
-                    return CardioTools.enTDetectionTarget.cQTTangent;
-                case enQTSelectionAlgorithm.cQTTriangle:
-                    return CardioTools.enTDetectionTarget.cQTTriangle;
-                case enQTSelectionAlgorithm.cQTTangent_Triangle:
-                    return CardioTools.enTDetectionTarget.cQTTangentBRANELOR;
-                case enQTSelectionAlgorithm.cQTManual:
-                    return CardioTools.enTDetectionTarget.cQTManual;
+                case enQTSelectionAlgorithm.GlobalExtremum:
+                    return CardioTools.enTDetectionTarget.GlobalExtremum;
+                case enQTSelectionAlgorithm.GlobalMinimum:
+                    return CardioTools.enTDetectionTarget.GlobalMin;
+                case enQTSelectionAlgorithm.GlobalMaximum:
+                    return CardioTools.enTDetectionTarget.GlobalMax;
+                case enQTSelectionAlgorithm.LatestDetection:
+                    return CardioTools.enTDetectionTarget.LatestDetection;
+                case enQTSelectionAlgorithm.LatestMinimum:
+                    return CardioTools.enTDetectionTarget.LatestMin;
+                case enQTSelectionAlgorithm.LatestMaximum:
+                    return CardioTools.enTDetectionTarget.LatestMax;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(algo), algo, null);
             }
@@ -697,11 +698,11 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
 
             ResetAllInstruments();
 
-            var hbSettingsCollection = (HBAnalysisSettingsCollection)analysisSettings[enAnalysisInstrument.cHBDetector];
+            var hbSettingsCollection = (HBAnalysisSettingsCollection)analysisSettings[enAnalysisInstrument.HBDetector];
             foreach (var wellRef in wellSet[exp])
             {
                 if (hbSettingsCollection[exp][wellRef].HBDetectMode
-                    == CardioTools.enHBDetectMode.cPreRecording)
+                    == CardioTools.enHBDetectMode.SignalDefinedThreshold)
                 {
                     // The thresholds found during estimation are in the settings collection, and
                     // here they are passed to the detector for each channel.
@@ -784,7 +785,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
             // The flag is set when any node in the tree is a QT detector.
             analysisRoot.Traverse((x) =>
             {
-                if (((AnalysisInstrumentNode)x).IsInstrument(enAnalysisInstrument.cQTDetector))
+                if (((AnalysisInstrumentNode)x).IsInstrument(enAnalysisInstrument.QTDetector))
                 {
                     analysisIncludesQTAnalysis = true;
                 }
@@ -799,8 +800,8 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
             {
                 //detect is called before QT recording begins. we determine the thresholds
                 //by recording the first xx seconds of data.
-                return ((HBAnalysisSettingsCollection)analysisSettings[enAnalysisInstrument.cHBDetector])[exp].Values
-                    .Any((x) => x.HBDetectMode == CardioTools.enHBDetectMode.cPreRecording);
+                return ((HBAnalysisSettingsCollection)analysisSettings[enAnalysisInstrument.HBDetector])[exp].Values
+                    .Any((x) => x.HBDetectMode == CardioTools.enHBDetectMode.SignalDefinedThreshold);
             }
             // don't estimate thresholds for other doses
             return false;
@@ -812,9 +813,9 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
         /// </summary>
         private void EstimateThresholds(CancellationToken token)
         {
-            var setHB = ((HBAnalysisSettingsCollection)analysisSettings[enAnalysisInstrument.cHBDetector])[exp];
+            var setHB = ((HBAnalysisSettingsCollection)analysisSettings[enAnalysisInstrument.HBDetector])[exp];
             var wellsNeedingThresholds = new HashSet<WellIdentifier>(
-                wellSet[exp].Where((x) => setHB[x].HBDetectMode == CardioTools.enHBDetectMode.cPreRecording));
+                wellSet[exp].Where((x) => setHB[x].HBDetectMode == CardioTools.enHBDetectMode.SignalDefinedThreshold));
 
             if (wellsNeedingThresholds.Count > 0)
             {
@@ -843,7 +844,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
                 // A reader that has stopped is not reused; the new reader starts the dose data
                 // from the beginning for the main analysis.
                 reader.Stop();
-                reader = new RawDataDoseReaderInstrument(settings, doseIndex, wellSet[exp], (TimeSegmentAnalysisSettingsCollection)analysisSettings[enAnalysisInstrument.cTimeSegmentSelector]);
+                reader = new RawDataDoseReaderInstrument(settings, doseIndex, wellSet[exp], (TimeSegmentAnalysisSettingsCollection)analysisSettings[enAnalysisInstrument.TimeSegment]);
                 reader.EvtElectrodeData += OnElectrodeData;
                 reader.EvtFinished += OnReaderFinished;
 
@@ -867,8 +868,8 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
             HashSet<WellIdentifier> wellsNeedingThresholds,
             Dictionary<WellIdentifier, HBDetectorAnalysisSettings> setHB)
         {
-            var tsSettings = (TimeSegmentAnalysisSettingsCollection)analysisSettings[enAnalysisInstrument.cTimeSegmentSelector];
-            var sfSettings = (SpectralFilterAnalysisSettingsCollection)analysisSettings[enAnalysisInstrument.cSpectralFilter];
+            var tsSettings = (TimeSegmentAnalysisSettingsCollection)analysisSettings[enAnalysisInstrument.TimeSegment];
+            var sfSettings = (SpectralFilterAnalysisSettingsCollection)analysisSettings[enAnalysisInstrument.SpectralFilter];
             foreach (var well in wellsNeedingThresholds)
             {
                 TimeSegmentSelector.Settings.Add(well, new TimeSegmentFilterAlgorithmSettings(
@@ -916,7 +917,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
             WellIdentifier well,
             HBDetectorAnalysisSettings setHb)
         {
-            if (setHb.HBDetectMode != CardioTools.enHBDetectMode.cPreRecording)
+            if (setHb.HBDetectMode != CardioTools.enHBDetectMode.SignalDefinedThreshold)
             {
                 return;
             }
@@ -941,14 +942,14 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
 
         private void SetQTGlobalExtremumType()
         {
-            // For the first dose there is no earlier result, so every channel is set to positive.
+            // For the first dose there is no earlier result, so every channel compares all extrema.
             if (doseIndex == 0)
             {
                 foreach (var wellRef in wellSet[exp])
                 {
                     foreach (var chan in settings.Plate.Wells[wellRef.ID].RecordingElectrodes)
                     {
-                        globalExtremumType[chan.ChannelID] = enGlobalExtremumType.cPositive;
+                        globalExtremumType[chan.ChannelID] = enGlobalExtremumType.All;
                     }
                 }
             }
@@ -959,8 +960,8 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
                 {
                     foreach (var chan in settings.Plate.Wells[wellRef.ID].RecordingElectrodes)
                     {
-                        // Positive is the default when no control result exists for the channel.
-                        globalExtremumType[chan.ChannelID] = enGlobalExtremumType.cPositive;
+                        // All is the default when no control result exists for the channel.
+                        globalExtremumType[chan.ChannelID] = enGlobalExtremumType.All;
                         var accessInfo = GetResultsAccessInfo(wellRef.ID);
                         if (accessInfo == null)
                         {
@@ -982,15 +983,14 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
                                 if (selectedInterval != null)
                                 {
                                     // A maximum in the control makes this channel prefer a
-                                    // negative extremum, and a minimum makes it prefer a positive
-                                    // one.
-                                    if (selectedInterval.DetectionType == CardioTools.enTDetectionType.cMaximum)
+                                    // maximum, and a minimum makes it prefer a minimum.
+                                    if (selectedInterval.DetectionType == CardioTools.enTDetectionType.Maximum)
                                     {
-                                        globalExtremumType[chan.ChannelID] = enGlobalExtremumType.cNegative;
+                                        globalExtremumType[chan.ChannelID] = enGlobalExtremumType.Maximum;
                                     }
-                                    else if (selectedInterval.DetectionType == CardioTools.enTDetectionType.cMinimum)
+                                    else if (selectedInterval.DetectionType == CardioTools.enTDetectionType.Minimum)
                                     {
-                                        globalExtremumType[chan.ChannelID] = enGlobalExtremumType.cPreferPositive;
+                                        globalExtremumType[chan.ChannelID] = enGlobalExtremumType.Minimum;
                                     }
                                 }
                             }

@@ -43,13 +43,13 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
 			if (this.UseMinBeatsPerMinute)
 			{
 				this.SelectionCriteria.Add(
-					BaseOfflineChannelSelectionAlgorithmSettings.enChannelSelectionCriterion.BeatsPerMinute,
+					BaseOfflineChannelSelectionAlgorithmSettings.enChannelSelectionCriterion.MinBeatsPerMinute,
 					MinBeatsPerMinuteCriterion);
 			}
 			if (this.UseMinNaPeakAmplitude)
 			{
 				this.SelectionCriteria.Add(
-					BaseOfflineChannelSelectionAlgorithmSettings.enChannelSelectionCriterion.NaPeakAmplitude,
+					BaseOfflineChannelSelectionAlgorithmSettings.enChannelSelectionCriterion.MinNaPeakAmplitude,
 					MinNaPeakAmplitudeCriterion);
 			}
 			if (UseHasTDetection)
@@ -68,9 +68,9 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
 		{
 			switch (criterion)
 			{
-				case BaseOfflineChannelSelectionAlgorithmSettings.enChannelSelectionCriterion.BeatsPerMinute:
+				case BaseOfflineChannelSelectionAlgorithmSettings.enChannelSelectionCriterion.MinBeatsPerMinute:
 					return this.MinBeatsPerMinute;
-				case BaseOfflineChannelSelectionAlgorithmSettings.enChannelSelectionCriterion.NaPeakAmplitude:
+				case BaseOfflineChannelSelectionAlgorithmSettings.enChannelSelectionCriterion.MinNaPeakAmplitude:
 					return this.MinNaPeakAmplitude;
 				case BaseOfflineChannelSelectionAlgorithmSettings.enChannelSelectionCriterion.HasTDetection:
 					return 0.0;
@@ -90,7 +90,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
 			{
 				ChannelID = results.ID,
 				SegmentID = results.ParentSegment.ID,
-				Criterion = BaseOfflineChannelSelectionAlgorithmSettings.enChannelSelectionCriterion.BeatsPerMinute,
+				Criterion = BaseOfflineChannelSelectionAlgorithmSettings.enChannelSelectionCriterion.MinBeatsPerMinute,
 				IsFlag = false,
 				Maximize = true,
 				RawResult = naPeaks.Count / ((well.DoseTimeRange.Duration * 1E-6) / 60)
@@ -109,7 +109,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
 
 			criterionResult.ChannelID = results.ID;
 			criterionResult.SegmentID = results.ParentSegment.ID;
-			criterionResult.Criterion = BaseOfflineChannelSelectionAlgorithmSettings.enChannelSelectionCriterion.NaPeakAmplitude;
+			criterionResult.Criterion = BaseOfflineChannelSelectionAlgorithmSettings.enChannelSelectionCriterion.MinNaPeakAmplitude;
 			criterionResult.IsFlag = false;
 			criterionResult.Maximize = true;
 
@@ -141,7 +141,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
 
 			criterionResult.ChannelID = results.ID;
 			criterionResult.SegmentID = results.ParentSegment.ID;
-			criterionResult.Criterion = BaseOfflineChannelSelectionAlgorithmSettings.enChannelSelectionCriterion.CVLogBeatRate;
+			criterionResult.Criterion = BaseOfflineChannelSelectionAlgorithmSettings.enChannelSelectionCriterion.MaxBeatRateCV;
 			criterionResult.IsFlag = false;
 			criterionResult.Maximize = false;
 

@@ -49,7 +49,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
       channelSelectors = new Dictionary<WellIdentifier, CardioOfflineChannelSelectionAlgorithm>();
       performSelection = new Dictionary<WellIdentifier, bool>();
 
-      var cas = new ChannelSelectionAlgorithmSettingsFactory(MultiwellSettings.enApplication.Analyzer, true);
+      var cas = new ChannelSelectionAlgorithmSettingsFactory(MultiwellSettings.enApplication.Cardio, true);
       Settings = new ChannelSelectionSettings(cas);
       Settings.SetExperimentGuid(exp.ExperimentGuid);
       Settings.EvtReset += OnSettingsReset;
@@ -137,6 +137,14 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
     {
       foreach (var kvp in Settings.AlgorithmSettings.Get())
         UpdateSelectorSettings(kvp.Key, kvp.Value);
+    }
+
+    /// <summary>
+    /// A changed well setting is copied to its selector, all of the well's values at once.
+    /// </summary>
+    private void OnSelectorSettingsChanged(object sender, BaseInstrumentSettings<BaseChannelSelectionAlgorithmSettings>.WellResetEventArgs e)
+    {
+      UpdateSelectorSettings(e.Well, e.Settings);
     }
 
     /// <summary>

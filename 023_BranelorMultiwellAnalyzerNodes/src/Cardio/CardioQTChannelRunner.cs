@@ -78,18 +78,18 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
         private enTDetectionTarget TranslateQTSelectionEnum(enQTSelectionAlgorithm algo) {
             switch (algo) {
 
-                case enQTSelectionAlgorithm.MaxTqt:
-                    return enTDetectionTarget.MaxTqt;
-                case enQTSelectionAlgorithm.QTMax:
-                    return enTDetectionTarget.LongestQT;
-                case enQTSelectionAlgorithm.First_QT:
-                    return enTDetectionTarget.FirstQT;
-                case enQTSelectionAlgorithm.TQTogether:
-                    return enTDetectionTarget.MeanFiltered;
-                case enQTSelectionAlgorithm.MaxAbsAmplitude_Tqt:
-                    return enTDetectionTarget.MaxAbsAmplitudeTqt;
-                case enQTSelectionAlgorithm.RawQT:
-                    return enTDetectionTarget.RawQT;
+                case enQTSelectionAlgorithm.GlobalExtremum:
+                    return enTDetectionTarget.GlobalExtremum;
+                case enQTSelectionAlgorithm.GlobalMinimum:
+                    return enTDetectionTarget.GlobalMin;
+                case enQTSelectionAlgorithm.GlobalMaximum:
+                    return enTDetectionTarget.GlobalMax;
+                case enQTSelectionAlgorithm.LatestDetection:
+                    return enTDetectionTarget.LatestDetection;
+                case enQTSelectionAlgorithm.LatestMinimum:
+                    return enTDetectionTarget.LatestMin;
+                case enQTSelectionAlgorithm.LatestMaximum:
+                    return enTDetectionTarget.LatestMax;
                 default:
                     // Throws for any new enQTSelectionAlgorithm value that has no matching
                     // detection target.
@@ -182,21 +182,21 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
         {
             // The extremum type is set only once per channel runner and is never reset, even
             // across doses.
-            if (globalExtremumType == enGlobalExtremumType.Unknown)
+            if (globalExtremumType == enGlobalExtremumType.All)
             {
                 // set global extremum with first signal of algo 0 == MAX_TQT
-                if (lastQTSelection.ContainsKey(enQTSelectionAlgorithm.MaxTqt))
+                if (lastQTSelection.ContainsKey(enQTSelectionAlgorithm.GlobalExtremum))
                 {
-                    QTIntervalAve ave = lastQTSelection[enQTSelectionAlgorithm.MaxTqt];
+                    QTIntervalAve ave = lastQTSelection[enQTSelectionAlgorithm.GlobalExtremum];
                     if (ave != null)
                     {
-                        if (ave.DetectionType == enTDetectionType.Max)
+                        if (ave.DetectionType == enTDetectionType.Maximum)
                         {
-                            globalExtremumType = enGlobalExtremumType.MaxFirst;
+                            globalExtremumType = enGlobalExtremumType.Maximum;
                         }
-                        else if (ave.DetectionType == enTDetectionType.Min)
+                        else if (ave.DetectionType == enTDetectionType.Minimum)
                         {
-                            globalExtremumType = enGlobalExtremumType.MinFirst;
+                            globalExtremumType = enGlobalExtremumType.Minimum;
                         }
                     }
                 }

@@ -9,7 +9,6 @@ using Branelor.Multiwell.Settings;
 using Branelor.Multiwell.Settings.Cardio;
 using Branelor.Multiwell.Settings.RawData;
 using Branelor.Multiwell.Utilities;
-using Branelor.MathTools.Filter;
 
 namespace Branelor.Multiwell.AnalyzerNodes.Cardio
 {
@@ -56,7 +55,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
       RawDataExplorer.BeginAddExplorerViews();
       // Dose-based access makes one view per dose, otherwise one per channel; either way each dose
       // and channel pair gets its own event-raster update.
-      if (rawDataManager.AccessMode == RawDataManager.enAccessMode.DoseBased)
+      if (rawDataManager.AccessMode == RawDataManager.enAccessMode.Dose)
       {
         foreach (var dose in dilutionSeries)
         {
@@ -117,7 +116,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
 
     protected override bool IsRelevantResultChange(BaseResults.ResultsChangedEventArgs e)
     {
-      return e.WellID == currentWell && e.Parameter == Results.enResultsInput.Data;
+      return e.WellID == currentWell && e.Parameter == Results.Results.enResultsInput.NaPeak;
     }
 
     protected override void UpdateDetectionsInNavPanel(string dose, WellIdentifier well, int channel)

@@ -37,12 +37,12 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
             // Ids 4 and 7 are never used; GetInstrumentNode looks nodes up by instrument type, not
             // by id.
             AnalysisInstrumentNode root = new
-                AnalysisInstrumentNode(0, enAnalysisInstrument.Import);
+                AnalysisInstrumentNode(0, enAnalysisInstrument.RawData);
             root.RelativePosition = new System.Drawing.Point(0, 2);
             root.NodeState = NodeSettings.enState.Pass;
 
             AnalysisInstrumentNode filtering =
-                new AnalysisInstrumentNode(1, enAnalysisInstrument.Filter);
+                new AnalysisInstrumentNode(1, enAnalysisInstrument.TimeSegment);
             filtering.RelativePosition = new System.Drawing.Point(1, 2);
             filtering.NodeState = NodeSettings.enState.Pass;
             // add filtering node as a child
@@ -50,7 +50,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
             root.Children.Add(filtering);
 
             AnalysisInstrumentNode average =
-              new AnalysisInstrumentNode(2, enAnalysisInstrument.Average);
+              new AnalysisInstrumentNode(2, enAnalysisInstrument.SpectralFilter);
             average.RelativePosition = new System.Drawing.Point(2, 2);
             average.NodeState = NodeSettings.enState.Pass;
 
@@ -58,7 +58,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
             filtering.Children.Add(average);
 
             AnalysisInstrumentNode processing =
-                new AnalysisInstrumentNode(3, enAnalysisInstrument.Processing);
+                new AnalysisInstrumentNode(3, enAnalysisInstrument.HBDetector);
             processing.RelativePosition = new System.Drawing.Point(3, 2);
             processing.NodeState = NodeSettings.enState.Pass;
             // Processing, QIPP, Classification and QT are marked Blocking, while Burst, BDTP and
@@ -69,7 +69,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
             average.Children.Add(processing);
 
             AnalysisInstrumentNode qipp =
-                new AnalysisInstrumentNode(5, enAnalysisInstrument.QIPP);
+                new AnalysisInstrumentNode(5, enAnalysisInstrument.Averager);
             qipp.RelativePosition = new System.Drawing.Point(4, 2);
             qipp.NodeState = NodeSettings.enState.Pass;
             qipp.Blocking = true;
@@ -77,7 +77,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
             processing.Children.Add(qipp);
 
             AnalysisInstrumentNode clustering =
-                new AnalysisInstrumentNode(6, enAnalysisInstrument.Classification);
+                new AnalysisInstrumentNode(6, enAnalysisInstrument.QTDetector);
             clustering.RelativePosition = new System.Drawing.Point(5, 2);
             clustering.NodeState = NodeSettings.enState.Pass;
             clustering.Blocking = true;
@@ -86,7 +86,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
 
 
             AnalysisInstrumentNode statistics =
-                new AnalysisInstrumentNode(8, enAnalysisInstrument.QT);
+                new AnalysisInstrumentNode(8, enAnalysisInstrument.HB2D);
             // QT, Burst and BDTP share column 6 and differ only in row (1, 2, 3), so they are
             // drawn side by side as parallel branches.
             statistics.RelativePosition = new System.Drawing.Point(6, 1);
@@ -98,7 +98,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
 
 
             AnalysisInstrumentNode burst =
-                new AnalysisInstrumentNode(9, enAnalysisInstrument.Burst);
+                new AnalysisInstrumentNode(9, enAnalysisInstrument.ChannelSelector);
             burst.RelativePosition = new System.Drawing.Point(6, 2);
             burst.NodeState = NodeSettings.enState.Pass;
             burst.Blocking = false;
@@ -107,7 +107,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
 
 
             AnalysisInstrumentNode bdtp =
-                new AnalysisInstrumentNode(10, enAnalysisInstrument.BDTP);
+                new AnalysisInstrumentNode(10, enAnalysisInstrument.MinMaxDetector);
             bdtp.RelativePosition = new System.Drawing.Point(6, 3);
             bdtp.NodeState = NodeSettings.enState.Pass;
             bdtp.Blocking = false;
@@ -116,7 +116,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
 
 
             AnalysisInstrumentNode exportQipp =
-                new AnalysisInstrumentNode(11, enAnalysisInstrument.ExportResults);
+                new AnalysisInstrumentNode(11, enAnalysisInstrument.Results);
             exportQipp.RelativePosition = new System.Drawing.Point(7, 2);
             exportQipp.NodeState = NodeSettings.enState.Pass;
             exportQipp.Blocking = false;
@@ -182,16 +182,16 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
                 {
                     switch (states[key])
                     {
-                        case BaseAnalysisSettingsHandler.enInstrumentState.Active:
+                        case BaseAnalysisSettingsHandler.enInstrumentState.Idle:
                             node.NodeState = NodeSettings.enState.Pass;
                             break;
                         case BaseAnalysisSettingsHandler.enInstrumentState.Disabled:
                             node.NodeState = NodeSettings.enState.Skip;
                             break;
-                        case BaseAnalysisSettingsHandler.enInstrumentState.Target:
+                        case BaseAnalysisSettingsHandler.enInstrumentState.Modified:
                             node.NodeState = NodeSettings.enState.Target;
                             break;
-                        case BaseAnalysisSettingsHandler.enInstrumentState.OutputRecalculation:
+                        case BaseAnalysisSettingsHandler.enInstrumentState.Active:
                             node.NodeState = NodeSettings.enState.RecalculateOutput;
                             break;
                         default:
@@ -215,16 +215,16 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
                 switch (node.NodeState)
                 {
                     case NodeSettings.enState.Pass:
-                        ret.Add(instrument, BaseAnalysisSettingsHandler.enInstrumentState.Active);
+                        ret.Add(instrument, BaseAnalysisSettingsHandler.enInstrumentState.Idle);
                         break;
                     case NodeSettings.enState.Skip:
                         ret.Add(instrument, BaseAnalysisSettingsHandler.enInstrumentState.Disabled);
                         break;
                     case NodeSettings.enState.Target:
-                        ret.Add(instrument, BaseAnalysisSettingsHandler.enInstrumentState.Target);
+                        ret.Add(instrument, BaseAnalysisSettingsHandler.enInstrumentState.Modified);
                         break;
                     case NodeSettings.enState.RecalculateOutput:
-                        ret.Add(instrument, BaseAnalysisSettingsHandler.enInstrumentState.OutputRecalculation);
+                        ret.Add(instrument, BaseAnalysisSettingsHandler.enInstrumentState.Active);
                         break;
                     default:
                         // This switch must stay the exact inverse of the mapping in

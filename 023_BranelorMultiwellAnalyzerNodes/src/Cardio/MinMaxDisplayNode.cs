@@ -112,7 +112,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
 
 			SegmentResultAddress address = new SegmentResultAddress(doseLabel, this.currentWell, 0);
 			// The existing average is stored again so only the min/max part changes.
-			this.results.SetMinMax(address, newMinMax, this.results.GetMinMax(address).avg);
+			this.results.SetMinMax(address, newMinMax, this.results.GetMinMax(address).Item2);
 
 			HighlightTrace(this.dilutionSeries.DoseAtIndex(e.DoseIndex).Label);
 		}
@@ -126,7 +126,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
 			MinMax newMinMax = currentMinMaxAverage.minMax;
 			newMinMax.ManuallyChanged = true;
 
-			if (markerType == MinMaxEditDisplay.enMinMaxType.Min)
+			if (markerType == MinMaxEditDisplay.enMinMaxType.Minimum)
 			{
 				// The time is clamped to [PreInterval, PostInterval - tick] so the marker cannot
 				// leave the averaged window.
@@ -206,11 +206,11 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
 		    // Only average changes of the current well matter; the flag makes the next Update
 		    // rebuild the overlay traces.
 		    if (e.WellID == this.currentWell &&
-		        e.Parameter == Results.Results.enResultsInput.AVERAGE)
+		        e.Parameter == Results.Results.enResultsInput.MinMax)
 				this.averagesHaveChanged = true;
 
 		    return e.WellID == this.currentWell && 
-		           e.Parameter == Results.Results.enResultsInput.AVERAGE;
+		           e.Parameter == Results.Results.enResultsInput.MinMax;
 		}
 
 	    protected override void Update()
@@ -353,7 +353,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
 			foreach (InfoDose dose in this.dilutionSeries)
 			{
 			    SegmentResultAddress address = new SegmentResultAddress(dose.Label, this.currentWell, 0);
-                Average avg = this.results.GetMinMax(address).avg;
+                Average avg = this.results.GetMinMax(address).Item2;
 
 				if (avg != null && avg.Samples > 0)
 				{

@@ -41,9 +41,9 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
     {
       // A change to the averages of this well forces the next Update to redraw the traces, not
       // just the QT markers; the flag is cleared only by Update.
-      if (e.WellID == currentWell && e.Parameter == Results.Results.enResultsInput.Averages) { averagesHaveChanged = true; }
+      if (e.WellID == currentWell && e.Parameter == Results.Results.enResultsInput.Average) { averagesHaveChanged = true; }
       return e.WellID == currentWell &&
-        (e.Parameter == Results.Results.enResultsInput.Averages || e.Parameter == Results.Results.enResultsInput.Extrema);
+        (e.Parameter == Results.Results.enResultsInput.Average || e.Parameter == Results.Results.enResultsInput.QTInterval);
     }
 
     protected override void Update()
@@ -113,7 +113,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
       {
         if (segmentDisplay.Display.SelectedChannelIDs.Count != 0 && ch == segmentDisplay.Display.SelectedChannelIDs[0])
         {
-          ClearAllTimeStampMarkers();
+          segmentDisplay.ClearAllTimeStampMarkers();
         }
       }
     }
@@ -167,7 +167,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
 
         if (segmentDisplay.Display.SelectedChannelIDs.Count != 0 && ch == segmentDisplay.Display.SelectedChannelIDs[0])
         {
-          ClearAllTimeStampMarkers();
+          segmentDisplay.ClearAllTimeStampMarkers();
         }
       }
     }
@@ -239,7 +239,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
     /// </summary>
     private void SetQTIntervalsInSegmentDisplay(int chID)
     {
-      ClearAllTimeStampMarkers();
+      segmentDisplay.ClearAllTimeStampMarkers();
 
       var channelVisibility = new Dictionary<string, QTEditDisplay.QTIntervalVisibility>();
       foreach (var dose in dilutionSeries)
@@ -264,7 +264,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
           interval.TTimeStamp = segmentDisplay.Settings.PostInterval;
 
           interval.TAmplitude = average.Mean.Last() * conversionFactor;
-          interval.DetectionType = enTDetectionType.TDetectionApex;
+          interval.DetectionType = enTDetectionType.Undefined;
         }
 
         channelVisibility.Add(dose.Label, new QTEditDisplay.QTIntervalVisibility(interval, visibility));
@@ -327,7 +327,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
       idx = Math.Min(average.Mean.Length - 1, idx);
       newInterval.TAmplitude = average.Mean[idx] * conversionFactor;
       newInterval.Index = 0;
-      newInterval.DetectionType = enTDetectionType.TDetectionApex;
+      newInterval.DetectionType = enTDetectionType.Undefined;
 
       return newInterval;
     }
@@ -369,7 +369,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
           // bounds two lines above keep the index from going negative.
           var idx = Math.Min(average.Mean.Length - 1, (int)((interval.TTimeStamp - average.PreInterval) / tick));
           interval.TAmplitude = average.Mean[idx] * conversionFactor;
-          interval.DetectionType = enTDetectionType.TDetectionApex;
+          interval.DetectionType = enTDetectionType.Undefined;
           results.SetSelectedQTInterval(chAdr, interval);
         }
 

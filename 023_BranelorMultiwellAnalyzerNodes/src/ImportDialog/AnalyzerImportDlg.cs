@@ -620,7 +620,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.ImportDialog
             scanInProgress.WaitOne();
             try
             {
-                if (scanState.State == FileScanState.enState.Start)
+                if (scanState.State == FileScanState.enState.NotStarted)
                 {
                     scanState.FoldersToScan = new List<string>() { Settings.InputPath };
                     if (Settings.SearchInputPathRecursively)

@@ -10,7 +10,6 @@ using Branelor.Multiwell.AnalyzerNodes.Neuro;
 using Branelor.Multiwell.FileIO;
 using Branelor.Multiwell.Results;
 using Branelor.Multiwell.Settings;
-using Branelor.Multiwell.Settings.Extensions;
 using Branelor.Multiwell.Utilities;
 using GalmeNex;
 
@@ -486,7 +485,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.ImportDialog
 
             foreach (var exp in analyzerSettingsCollection.Keys)
             {
-                if (analyzerSettingsCollection[exp].ExperimentDefinition.Recording == ExperimentDefinitionSettings.enRecording.Continuous)
+                if (analyzerSettingsCollection[exp].ExperimentDefinition.Recording == ExperimentDefinitionSettings.enRecording.SingleFile)
                 {
                     var info = new ExperimentInfo();
                     info.FileType = ExperimentInfo.enFileType.Mwa;
@@ -633,7 +632,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.ImportDialog
                 // With several triggers the analog stimulation is dropped from the list, so only
                 // named triggers are joined, e.g. "Electrical & LED (470 nm)".
                 return string.Join(" & ",
-                    triggerNames.Where(x => x != enAnalysisTriggerSource.AnalogStimulation).Select(x =>
+                    triggerNames.Where(x => x != enAnalysisTriggerSource.LedStimulation).Select(x =>
                         GetStimulationName(set, x)));
             }
 
@@ -650,22 +649,22 @@ namespace Branelor.Multiwell.AnalyzerNodes.ImportDialog
         {
             switch (trigger)
             {
-                case enAnalysisTriggerSource.TTL:
+                case enAnalysisTriggerSource.ElectricalStimulation:
                     return "Electrical";
 
-                case enAnalysisTriggerSource.AnalogStimulation:
+                case enAnalysisTriggerSource.LedStimulation:
                     return "";
 
-                case enAnalysisTriggerSource.LED0:
+                case enAnalysisTriggerSource.Led0:
                     return GetLedName(set, 0);
 
-                case enAnalysisTriggerSource.LED1:
+                case enAnalysisTriggerSource.Led1:
                     return GetLedName(set, 1);
 
-                case enAnalysisTriggerSource.LED2:
+                case enAnalysisTriggerSource.Led2:
                     return GetLedName(set, 2);
                 
-                case enAnalysisTriggerSource.NoTTL:
+                case enAnalysisTriggerSource.Disabled:
                     return "Disabled";
 
                 default:

@@ -123,7 +123,7 @@ public class CutoutDisplayControl : UserControl
     {
         if (!displays.ContainsKey(dose))
         {
-            var d = new SegmentDisplay(0, dose, true, MultiwellSettings.enApplication.NeuroAnalyzer);
+            var d = new SegmentDisplay(0, dose, true, MultiwellSettings.enApplication.Neuro, default(MeaTraceAndTChartAverages.enOverlayMode));
             d.Initialize();
             displays.Add(dose, d);
 
@@ -158,7 +158,7 @@ public class CutoutDisplayControl : UserControl
             long postTrigger = ((NeuroSettings)settings.ApplicationSettings).AnalyzerSettings.SpikeDetectorSettings.AlgorithmSettings[well].PostTrigger;
             d.SetPrePostInterval(preTrigger, postTrigger);
 
-            if (settings.TriggeredAnalysis != enAnalysisTriggerSource.None)
+            if (settings.TriggeredAnalysis != enAnalysisTriggerSource.Disabled)
             {
                 // This reads currentWell, not the well argument, so SetCurrentWell must be called
                 // before AddDisplay.
@@ -211,12 +211,12 @@ public class CutoutDisplayControl : UserControl
     }
 
     /// <summary>
-    /// Only Mark clicks act here. All spikes count toward MaxNumberOfTraces, but at most 500 are
+    /// Only Select clicks act here. All spikes count toward MaxNumberOfTraces, but at most 500 are
     /// drawn. For example, 1200 spikes give max 1200 and 500 displayed.
     /// </summary>
     private void OnChannelClick(object sender, MeaTraceAndTChart.MeaTraceAndTChart.ChannelClickStateEventArgs e)
     {
-        if (e.State == MeaTraceAndTChart.MeaTraceAndTChart.ChannelClickStateEventArgs.enState.Mark && displays.ContainsKey(currentDose))
+        if (e.State == MeaTraceAndTChart.MeaTraceAndTChart.ChannelClickStateEventArgs.enState.Select && displays.ContainsKey(currentDose))
         {
             currentChannel = e.ChID;
 
@@ -445,7 +445,7 @@ public class CutoutDisplayControl : UserControl
         string retVal = "N/A";
         if (results.Contains(dose, currentWell))
         {
-            ResultsWellSegmented well = results.Doses[dose].Wells[currentWell];
+            ResultsWell well = results.Doses[dose].Wells[currentWell];
             Dictionary<int, ResultsSegment> segments = well.Segments;
 
             if (segments.ContainsKey(trigger))
@@ -467,7 +467,7 @@ public class CutoutDisplayControl : UserControl
     public void UpdateTriggeredAnalysis()
     {
         bool activateTriggerChanging = false;
-        if (currentSettings.TriggeredAnalysis != enAnalysisTriggerSource.None)
+        if (currentSettings.TriggeredAnalysis != enAnalysisTriggerSource.Disabled)
         {
             if (results.Contains(currentDose, currentWell))
             {

@@ -98,7 +98,7 @@ public class CutoutDisplayMultiViewNode : SegmentDisplayNode
 
     protected override bool IsRelevantResultChange(BaseResults.ResultsChangedEventArgs e)
     {
-        return e.WellID == currentWell && e.Parameter == Results.Results.enResultsInput.SpikeCutout;
+        return e.WellID == currentWell && e.Parameter == Results.Results.enResultsInput.SpikeCutouts;
     }
 
     /// <summary>
@@ -183,7 +183,7 @@ public class CutoutDisplayMultiViewNode : SegmentDisplayNode
 
         displayControl.BeginAddDisplays();
         // Tabs come from the first compound's dose series for this well, one per dose label.
-        List<InfoDose> trajectory = ((MultiwellSettings)settings[compID]).ExperimentSettings.Compounds[0].WellSeries(well.ID);
+        List<InfoDose> trajectory = ((MultiwellSettings)settings[compID]).ExperimentSettings.Compounds[0].WellSeries(well.ID).ToList();
         foreach (var dose in trajectory)
         {
             displayControl.AddDisplay(dose.Label, well, settings[compID]);

@@ -17,6 +17,8 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
 {
 	public class CutoutDisplayNode : SegmentDisplayNodeSingleView
 	{
+		private InfoPlate.enPlateLayout currentPlateLayout;
+
 		public CutoutDisplayNode(ResultsCompound results, AnalyzerSettingsCollection settings) : base("Spike Cutouts", results, settings)
 		{
 			segmentDisplay = new SegmentDisplay(0, "CutoutDisplay", false, MultiwellSettings.enApplication.Neuro, default(MeaTraceAndTChartAverages.enOverlayMode));
@@ -59,8 +61,8 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
 			if (!settings.ContainsKey(currentExperimentIdentifier))
 				return;
 
-			long preInterval  = ((NeuroSettings) settings[currentExperimentIdentifier].ApplicationSettings).AnalyzerSettings.SpikeDetectorSettings.AlgorithmSettings[currentWell.ID].PreTrigger;
-			long postInterval = ((NeuroSettings) settings[currentExperimentIdentifier].ApplicationSettings).AnalyzerSettings.SpikeDetectorSettings.AlgorithmSettings[currentWell.ID].PostTrigger;
+			long preInterval  = ((NeuroSettings) settings[currentExperimentIdentifier].ApplicationSettings).AnalyzerSettings.SpikeDetectorSettings.AlgorithmSettings[currentWell].PreTrigger;
+			long postInterval = ((NeuroSettings) settings[currentExperimentIdentifier].ApplicationSettings).AnalyzerSettings.SpikeDetectorSettings.AlgorithmSettings[currentWell].PostTrigger;
 
 			// The display is cleared and reset only when a window differs, so an unchanged
 			// detector setting keeps existing traces and markers.
@@ -81,8 +83,8 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
 			currentPlateLayout = settings[compID].Plate.PlateLayout;
 			MakeDisplayLayout();
 
-			long preInterval  = ((NeuroSettings) settings[compID].ApplicationSettings).AnalyzerSettings.SpikeDetectorSettings.AlgorithmSettings[well.ID].PreTrigger;
-			long postInterval = ((NeuroSettings) settings[compID].ApplicationSettings).AnalyzerSettings.SpikeDetectorSettings.AlgorithmSettings[well.ID].PostTrigger;
+			long preInterval  = ((NeuroSettings) settings[compID].ApplicationSettings).AnalyzerSettings.SpikeDetectorSettings.AlgorithmSettings[well].PreTrigger;
+			long postInterval = ((NeuroSettings) settings[compID].ApplicationSettings).AnalyzerSettings.SpikeDetectorSettings.AlgorithmSettings[well].PostTrigger;
 			segmentDisplay.SetPrePostInterval(preInterval, postInterval);
 
             ((MeaTraceAndTChart.MeaTraceAndTChart) segmentDisplay.Display).Resume(false);
@@ -116,7 +118,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
             foreach (int id in settings[currentExperimentIdentifier].Plate.Wells[wellID].RecordingElectrodes.Select(x => (int)(x.ChannelID)))
 			{
                 ((MeaTraceAndTChartCutouts) segmentDisplay.Display).ClearStoredSegments(id);
-				List<Spike> spikes = results.GetSpikeCutouts(dose.Label, well, id);
+				List<Spike> spikes = results.GetSpikeCutouts(dose.Label, well, id, dose.From, dose.To);
 
                 // At most 500 cutouts per electrode are shown, matching NumberOfTracesDisplayed;
                 // the first 500 in list order are taken.

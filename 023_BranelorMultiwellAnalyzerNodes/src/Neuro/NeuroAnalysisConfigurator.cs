@@ -13,25 +13,25 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
 
 		protected override enAnalysisInstrument GetResultStructAnalysisSource(enAnalysisInstrument root)
 		{
-			// Whatever the root instrument, structured-result runs are attributed to neuro
-			// raw-data analysis, so the root argument is ignored.
-			return enAnalysisInstrument.enInstNeuroRawDataAnalysis;
+			// Whatever the root instrument, structured-result runs are attributed to the spike
+			// detector, whose results they read, so the root argument is ignored.
+			return enAnalysisInstrument.SpikeDetector;
 		}
 
 		protected override void ResetMissingRawDataWells(ExperimentWellSet missingWells)
 		{
-			// The same wells are cleared for all three neuro instruments; clearing only one would
+			// The same wells are cleared for all three raw-data instruments; clearing only one would
 			// leave the others configured for wells that have no recordings.
-			settingsHandler.ResetConfig(enAnalysisInstrument.enInstNeuroRawDataAnalysis, missingWells);
-			settingsHandler.ResetConfig(enAnalysisInstrument.enInstNeuroHDResultsAnalysis, missingWells);
-			settingsHandler.ResetConfig(enAnalysisInstrument.enInstNeuroStructuredResultsAnalysis, missingWells);
+			settingsHandler.ResetConfig(enAnalysisInstrument.SpikeDetector, missingWells);
+			settingsHandler.ResetConfig(enAnalysisInstrument.TimeSegment, missingWells);
+			settingsHandler.ResetConfig(enAnalysisInstrument.SpectralFilter, missingWells);
 		}
 
 		protected override bool IsRawDataNeeded(AnalysisInstrumentNode analysisRoot, ExperimentWellSet wells)
 		{
 			// The wells argument is not consulted; raw recordings are needed whenever the root is
-			// any of the three neuro instruments, even the structured-results one.
-			return analysisRoot.IsInstrument(enAnalysisInstrument.enInstNeuroRawDataAnalysis) || analysisRoot.IsInstrument(enAnalysisInstrument.enInstNeuroHDResultsAnalysis) || analysisRoot.IsInstrument(enAnalysisInstrument.enInstNeuroStructuredResultsAnalysis);
+			// any of the three instruments that read the recordings.
+			return analysisRoot.IsInstrument(enAnalysisInstrument.SpikeDetector) || analysisRoot.IsInstrument(enAnalysisInstrument.TimeSegment) || analysisRoot.IsInstrument(enAnalysisInstrument.SpectralFilter);
 		}
 
 		protected override BaseAnalysisRunner MakeRawDataRunner(ResultsCompound res, AnalyzerSettingsCollection globalSettings, LocalAnalysisSettingsCollection localSettings, AnalysisInstrumentNode analysisRoot, ExperimentWellSet wells)

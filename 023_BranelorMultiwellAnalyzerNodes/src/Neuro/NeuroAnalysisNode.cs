@@ -36,15 +36,15 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
         {
             return new InstrumentStateDict
             {
-                [enAnalysisInstrument.OfflineBurstAlgorithm] = settingsHandler.GetInstrumentState(enAnalysisInstrument.OfflineBurstAlgorithm),
-                [enAnalysisInstrument.SpectralFilterAlgorithm] = settingsHandler.GetInstrumentState(enAnalysisInstrument.SpectralFilterAlgorithm),
-                [enAnalysisInstrument.SpikeDetectorAlgorithm] = settingsHandler.GetInstrumentState(enAnalysisInstrument.SpikeDetectorAlgorithm),
-                [enAnalysisInstrument.RawDecoder] = settingsHandler.GetInstrumentState(enAnalysisInstrument.RawDecoder),
-                [enAnalysisInstrument.BurstDetectorAlgorithm] = settingsHandler.GetInstrumentState(enAnalysisInstrument.BurstDetectorAlgorithm),
-                [enAnalysisInstrument.NetworkBurstDetectorAlgorithm] = settingsHandler.GetInstrumentState(enAnalysisInstrument.NetworkBurstDetectorAlgorithm),
-                [enAnalysisInstrument.OfflineChannelSelectorAlgorithm] = settingsHandler.GetInstrumentState(enAnalysisInstrument.OfflineChannelSelectorAlgorithm),
-                [enAnalysisInstrument.OfflineNetworkBurstAlgorithm] = settingsHandler.GetInstrumentState(enAnalysisInstrument.OfflineNetworkBurstAlgorithm),
-                [enAnalysisInstrument.SpikeAnalyzerAlgorithm] = settingsHandler.GetInstrumentState(enAnalysisInstrument.SpikeAnalyzerAlgorithm),
+                [enAnalysisInstrument.BurstDetector] = settingsHandler.GetInstrumentState(enAnalysisInstrument.BurstDetector),
+                [enAnalysisInstrument.SpectralFilter] = settingsHandler.GetInstrumentState(enAnalysisInstrument.SpectralFilter),
+                [enAnalysisInstrument.SpikeDetector] = settingsHandler.GetInstrumentState(enAnalysisInstrument.SpikeDetector),
+                [enAnalysisInstrument.TimeSegment] = settingsHandler.GetInstrumentState(enAnalysisInstrument.TimeSegment),
+                [enAnalysisInstrument.RawData] = settingsHandler.GetInstrumentState(enAnalysisInstrument.RawData),
+                [enAnalysisInstrument.Results] = settingsHandler.GetInstrumentState(enAnalysisInstrument.Results),
+                [enAnalysisInstrument.ChannelSelector] = settingsHandler.GetInstrumentState(enAnalysisInstrument.ChannelSelector),
+                [enAnalysisInstrument.NetworkBurstDetector] = settingsHandler.GetInstrumentState(enAnalysisInstrument.NetworkBurstDetector),
+                [enAnalysisInstrument.SpikeAnalyzer] = settingsHandler.GetInstrumentState(enAnalysisInstrument.SpikeAnalyzer),
             };
         }
 
@@ -102,7 +102,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
             // an estimate.
             parameters.EstimateThresholds = false;
             allEvents.Add(parameters);
-            Configure(enAnalysisInstrument.SpikeDetectorAlgorithm, allEvents);
+            Configure(enAnalysisInstrument.SpikeDetector, allEvents);
 
             var set = new ExperimentWellSet();
             set.Add(exp, new HashSet<WellIdentifier>());
@@ -116,7 +116,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
 
             // Only this one well is run again. onlyModifiedWells limits the run to the settings
             // that were just changed.
-            PrepareAndStartAnalysis(enAnalysisInstrument.SpikeDetectorAlgorithm, set, onlyModifiedWells: true);
+            PrepareAndStartAnalysis(enAnalysisInstrument.SpikeDetector, set, onlyModifiedWells: true);
         }
 
         /// <summary>
@@ -140,7 +140,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
                     // network burst check below. Every exp in wells must therefore be a key of
                     // experiments.
                     if (channelSelection.ContainsKey(exp) && channelSelection[exp].ContainsKey(well) &&
-                        experiments[exp].MissingAnalysis.Contains(Results.Results.enResultsInput.OfflineChannelSelection))
+                        experiments[exp].MissingAnalysis.Contains(Results.Results.enResultsInput.ActiveChannels))
                     {
                         NeuroOfflineChannelSelectorRunnerConfig anotherOne = new NeuroOfflineChannelSelectorRunnerConfig();
                         anotherOne.ExperimentID = exp;
@@ -154,7 +154,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
                         allChannels.Add(anotherOne);
                     }
 
-                    if (experiments.ContainsKey(exp) && experiments[exp].MissingAnalysis.Contains(Results.Results.enResultsInput.BurstAndNetworkBurst))
+                    if (experiments.ContainsKey(exp) && experiments[exp].MissingAnalysis.Contains(Results.Results.enResultsInput.NetworkBurst))
                     {
                         NetworkBurstRunnerConfig anotherOne = new NetworkBurstRunnerConfig();
                         anotherOne.ExperimentID = exp;
@@ -171,15 +171,15 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
 
             // This is always configured, even with an empty list, so a rerun that needs no channel
             // selection still clears the earlier selector setup.
-            settingsHandler.Configure(enAnalysisInstrument.OfflineChannelSelectorAlgorithm, allChannels);
+            settingsHandler.Configure(enAnalysisInstrument.ChannelSelector, allChannels);
 
             if (allNetworkBursts.Count > 0)
             {
-                settingsHandler.Configure(enAnalysisInstrument.OfflineNetworkBurstAlgorithm, allNetworkBursts);
-                return enAnalysisInstrument.OfflineNetworkBurstAlgorithm;
+                settingsHandler.Configure(enAnalysisInstrument.NetworkBurstDetector, allNetworkBursts);
+                return enAnalysisInstrument.NetworkBurstDetector;
             }
 
-            return enAnalysisInstrument.OfflineChannelSelectorAlgorithm;
+            return enAnalysisInstrument.ChannelSelector;
         }
 
         public override void PrepareAndStartAnalysis(enAnalysisInstrument instrument, ExperimentWellSet wells, bool onlyModifiedWells)
@@ -225,7 +225,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
                 }
                 parameters.EstimateThresholds = false;
                 allEvents.Add(parameters);
-                Configure(enAnalysisInstrument.SpikeDetectorAlgorithm, allEvents);
+                Configure(enAnalysisInstrument.SpikeDetector, allEvents);
             }
         }
 
@@ -256,7 +256,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
                 }
             }
 
-            Configure(enAnalysisInstrument.SpikeAnalyzerAlgorithm, all);
+            Configure(enAnalysisInstrument.SpikeAnalyzer, all);
         }
 
         public void SetContinuousAnalysis()
@@ -266,7 +266,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
 
         private void SetContinuousAnalysis(ExperimentWellSet wells)
         {
-            ((NeuroAnalysisSettingsHandler)settingsHandler).TriggeredAnalysis = enAnalysisTriggerSource.FileImport;
+            ((NeuroAnalysisSettingsHandler)settingsHandler).TriggeredAnalysis = enAnalysisTriggerSource.Disabled;
 
             var all = new SpikeAnalyzerRunnerConfigList();
             foreach (ExperimentIdentifier exp in wells.Keys)
@@ -283,13 +283,13 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
                         anotherOne.AnalysisSettings = new SpikeAnalyzerAnalysisSettings(well.ID, 1L);
 
                         anotherOne.AnalysisSettings.Copy(analyzerSettings[exp][well], true);
-                        anotherOne.AnalysisSettings.TriggerSource = enAnalysisTriggerSource.FileImport;
+                        anotherOne.AnalysisSettings.TriggerSource = enAnalysisTriggerSource.Disabled;
                         all.Add(anotherOne);
                     }
                 }
             }
 
-            Configure(enAnalysisInstrument.SpikeAnalyzerAlgorithm, all);
+            Configure(enAnalysisInstrument.SpikeAnalyzer, all);
         }
 
         /// <summary>
@@ -319,7 +319,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
                 neuroSettings.TriggeredAnalysis = triggerSource;
             }
 
-            if (triggerSource == enAnalysisTriggerSource.FileImport)
+            if (triggerSource == enAnalysisTriggerSource.Disabled)
             {
                 SetContinuousAnalysis(wells);
             }
@@ -445,13 +445,13 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
 
                 // Every instrument is configured only after all wells are built. An exception
                 // inside the loop therefore leaves the configuration from before untouched.
-                Configure(enAnalysisInstrument.RawDecoder, timesega);
-                Configure(enAnalysisInstrument.SpectralFilterAlgorithm, filterEvents);
-                Configure(enAnalysisInstrument.SpikeDetectorAlgorithm, allEvents);
-                Configure(enAnalysisInstrument.SpikeAnalyzerAlgorithm, allActivityMaps);
-                Configure(enAnalysisInstrument.OfflineBurstAlgorithm, allBursts);
-                Configure(enAnalysisInstrument.OfflineNetworkBurstAlgorithm, allNetworkBursts);
-                Configure(enAnalysisInstrument.OfflineChannelSelectorAlgorithm, allChannels);
+                Configure(enAnalysisInstrument.TimeSegment, timesega);
+                Configure(enAnalysisInstrument.SpectralFilter, filterEvents);
+                Configure(enAnalysisInstrument.SpikeDetector, allEvents);
+                Configure(enAnalysisInstrument.SpikeAnalyzer, allActivityMaps);
+                Configure(enAnalysisInstrument.BurstDetector, allBursts);
+                Configure(enAnalysisInstrument.NetworkBurstDetector, allNetworkBursts);
+                Configure(enAnalysisInstrument.ChannelSelector, allChannels);
                 return ResultTuple.CreateOkTuple();
             }
             catch (Exception e)

@@ -6,6 +6,7 @@ using Branelor.Multiwell.Settings;
 using Branelor.Multiwell.Settings.Neuro;
 using Branelor.Multiwell.Settings.RawData;
 using Branelor.Multiwell.Utilities;
+using Branelor.Tools;
 using static Branelor.Multiwell.Settings.AnalyzerSettingsCollection; 
 using static Branelor.Multiwell.Settings.LocalAnalysisSettingsCollection; 
 
@@ -40,7 +41,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
                     // are left out of the local structure.
                     if (this.globalSettings.Values.Any(x => x.Wells.Contains(well.Key)))
                     {
-                        this.localResults.Doses[dose].AddNeuroWell(well.Key.Experiment, well.Key.ID, well.Value.WellInfo);
+                        this.localResults.Doses[dose].AddNeuroWell(well.Key.ExperimentGuid, well.Key.ID, well.Value.WellInfo);
                         this.localResults.Doses[dose].Wells[well.Key].DoseTimeRange = new TimeRange(well.Value.DoseTimeRange.From, well.Value.DoseTimeRange.To);
                         this.CreateLocalSegmentStructure(this.localResults.Doses[dose].Wells[well.Key]);
 
@@ -71,36 +72,36 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
                 return;
             }
 
-            if (resultsToTransfer.Contains(Results.Results.enResultsInput.SpikeDetector))
+            if (resultsToTransfer.Contains(Results.Results.enResultsInput.SpikeCutouts))
             {
                 var spikeCutouts = this.globalResults.GetSpikeCutouts(resultAddress);
                 this.localResults.SetSpikeCutouts(resultAddress, spikeCutouts);
             }
 
-            if (resultsToTransfer.Contains(Results.Results.enResultsInput.Bursts))
+            if (resultsToTransfer.Contains(Results.Results.enResultsInput.SpikeCount))
             {
                 var spikeTimeStamps = this.globalResults.GetSpikeTimeStamps(resultAddress);
                 this.localResults.SetSpikeTimeStamps(resultAddress, spikeTimeStamps);
             }
 
-            if (resultsToTransfer.Contains(Results.Results.enResultsInput.OfflineChannelSelection))
+            if (resultsToTransfer.Contains(Results.Results.enResultsInput.ActiveChannels))
             {
                 this.localResults.SetChannelActive(dose, well.Key, ch.Key, this.globalResults.IsChannelActive(dose, well.Key, ch.Key));
             }
 
-            if (resultsToTransfer.Contains(Results.Results.enResultsInput.BurstDetector))
+            if (resultsToTransfer.Contains(Results.Results.enResultsInput.Burst))
             {
                 var bursts = this.globalResults.GetSpikeBursts(resultAddress);
                 this.localResults.SetSpikeBursts(resultAddress, bursts);
             }
 
-            if (resultsToTransfer.Contains(Results.Results.enResultsInput.NetworkBurstDetector))
+            if (resultsToTransfer.Contains(Results.Results.enResultsInput.NetworkBurst))
             {
                 var bursts = this.globalResults.GetNetworkBursts(resultAddress);
                 this.localResults.SetNetworkBursts(resultAddress, bursts);
             }
 
-            if (resultsToTransfer.Contains(Results.Results.enResultsInput.SpikeAnalyzer))
+            if (resultsToTransfer.Contains(Results.Results.enResultsInput.PSTH))
             {
                 var spikeAnalyzerResult = this.globalResults.GetPSTH(resultAddress.Dose, resultAddress.WellID, resultAddress.ChannelID);
                 this.localResults.SetPSTH(resultAddress.Dose, resultAddress.WellID, resultAddress.ChannelID, spikeAnalyzerResult);
@@ -124,7 +125,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
                         var burstDetectorSettings = (BurstDetectorAnalysisSettings)this.localSettings[analysisInstrument].Get(exp, well);
                         ((NeuroSettings)this.globalSettings[exp].ApplicationSettings).AnalyzerSettings.BurstDetectorSettings.AlgorithmSettings[well].Copy(burstDetectorSettings, false);
                         break;
-                    case enAnalysisInstrument.TimeSegmentFilter:
+                    case enAnalysisInstrument.TimeSegment:
                         var timeSegmentApplyFilterSettings = (TimeSegmentAnalysisSettings)this.localSettings[analysisInstrument].Get(exp, well);
                         this.globalSettings[exp].RawDataSettings.TimeSegmentFilterSettings.AlgorithmSettings[well].Copy(timeSegmentApplyFilterSettings, false);
                         break;
@@ -132,12 +133,12 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
                         var spectralFilterSettings = (SpectralFilterAnalysisSettings)this.localSettings[analysisInstrument].Get(exp, well);
                         this.globalSettings[exp].RawDataSettings.SpectralFilterSettings.AlgorithmSettings[well].Copy(spectralFilterSettings, false);
                         break;
-                    case enAnalysisInstrument.OfflineChannelSelection:
+                    case enAnalysisInstrument.ChannelSelector:
                         var offlineChannelSelectionSettings = (NeuroOfflineChannelSelectionAnalysisSettings)this.localSettings[analysisInstrument].Get(exp, well);
                         // The flag is cleared on the local settings object before it is copied, so
                         // the global settings never take a run limited to active channels.
                         offlineChannelSelectionSettings.RunOnlyActiveChannelUpdate = false;
-                        ((NeuroSettings)this.globalSettings[exp].ApplicationSettings).AnalyzerSettings.ChannelSelectionSettings.AlgorithmSettings[well].SignalExponent = offlineChannelSelectionSettings.SignalExponent;
+                        ((NeuroOfflineChannelSelectionAlgorithmSettings)((NeuroSettings)this.globalSettings[exp].ApplicationSettings).AnalyzerSettings.ChannelSelectionSettings.AlgorithmSettings[well]).SignalExponent = offlineChannelSelectionSettings.SignalExponent;
                         ((NeuroSettings)this.globalSettings[exp].ApplicationSettings).AnalyzerSettings.ChannelSelectionSettings.AlgorithmSettings[well].Copy(offlineChannelSelectionSettings, false);
                         break;
                     case enAnalysisInstrument.NetworkBurstDetector:
@@ -213,7 +214,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
                                         var spikeBursts = this.localResults.GetSpikeBursts(channelResultAddress);
                                         this.globalResults.SetSpikeBursts(channelResultAddress, spikeBursts);
                                         break;
-                                    case enAnalysisInstrument.TimeSegmentFilter:
+                                    case enAnalysisInstrument.TimeSegment:
                                         // Only the dose time range is copied here; it is written
                                         // once per channel and segment but always gets the same
                                         // value.
@@ -231,7 +232,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
                                     // after all doses.
                                     case enAnalysisInstrument.SpectralFilter:
                                         break;
-                                    case enAnalysisInstrument.OfflineChannelSelection:
+                                    case enAnalysisInstrument.ChannelSelector:
                                         break;
                                     case enAnalysisInstrument.SpikeAnalyzer:
                                         break;
@@ -262,7 +263,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
 
             // The selected channels are written back only when at least one segment was copied and
             // channel selection was part of the local analysis.
-            if (transferringResults && this.localSettings.ContainsKey(enAnalysisInstrument.OfflineChannelSelection))
+            if (transferringResults && this.localSettings.ContainsKey(enAnalysisInstrument.ChannelSelector))
             {
                 var selectedChannels = this.localResults.SelectedChannels[well];
                 this.globalResults.SetResultChannelsForWell(well, selectedChannels);
@@ -336,7 +337,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
             // single default segment; without it, the global layout is copied.
             if (this.localSettings.ContainsKey(enAnalysisInstrument.SpikeAnalyzer) && this.localSettings[enAnalysisInstrument.SpikeAnalyzer].Contains(exp, local.ID))
             {
-                if (this.localSettings.TriggeredAnalysis == enAnalysisTriggerSource.NoTrigger)
+                if (this.localSettings.TriggeredAnalysis == enAnalysisTriggerSource.Disabled)
                 {
                     CreateDefaultSegmentLocally(chans, local);
                 }
@@ -351,7 +352,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
                     {
                         // Assumes TimeSegmentFilter settings exist for this well whenever the
                         // SpikeAnalyzer runs triggered; a missing key throws here.
-                        var timeSegments = (TimeSegmentAnalysisSettings)this.localSettings[enAnalysisInstrument.TimeSegmentFilter].Get(exp, local.ID);
+                        var timeSegments = (TimeSegmentAnalysisSettings)this.localSettings[enAnalysisInstrument.TimeSegment].Get(exp, local.ID);
 
                         var segmentsInDose = timeSegments.SegmentedTimeRange.GetTimeRangeWithin(timeSegments.DilutionSeries[local.ParentDose.Dose]).GetSegments();
                         var allTriggers = wellSettings.TriggerTimeStamps[this.localSettings.TriggeredAnalysis];
@@ -410,17 +411,17 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
         {
             switch (source)
             {
-                case enAnalysisTriggerSource.Stimulator:
+                case enAnalysisTriggerSource.ElectricalStimulation:
                     return this.WellHasStimulation(exp, well);
-                case enAnalysisTriggerSource.LedStimulator:
+                case enAnalysisTriggerSource.LedStimulation:
                     return this.WellHasLedStimulation(exp, well);
-                case enAnalysisTriggerSource.LedStimulator0:
+                case enAnalysisTriggerSource.Led0:
                     return this.WellHasLedStimulation(exp, well, 0);
-                case enAnalysisTriggerSource.LedStimulator1:
+                case enAnalysisTriggerSource.Led1:
                     return this.WellHasLedStimulation(exp, well, 1);
-                case enAnalysisTriggerSource.LedStimulator2:
+                case enAnalysisTriggerSource.Led2:
                     return this.WellHasLedStimulation(exp, well, 2);
-                case enAnalysisTriggerSource.NoTrigger:
+                case enAnalysisTriggerSource.Disabled:
                     // With no trigger source no well counts as stimulated.
                     return false;
                 default:

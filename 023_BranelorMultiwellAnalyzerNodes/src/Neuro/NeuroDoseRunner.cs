@@ -14,6 +14,7 @@ using Branelor.Multiwell.Settings.RawData;
 using Branelor.Multiwell.Utilities;
 using Branelor.NeuroTools;
 using GalmeNex;
+using Branelor.Tools;
 
 namespace Branelor.Multiwell.AnalyzerNodes.Neuro
 {
@@ -60,7 +61,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
 
         internal void InitializeSettings(bool estimateThreshold = false)
         {
-            var settingsSegmentSelector = (TimeSegmentAnalysisSettingsCollection) analysisSettings[enAnalysisInstrument.TimeSegmentSelector];
+            var settingsSegmentSelector = (TimeSegmentAnalysisSettingsCollection) analysisSettings[enAnalysisInstrument.TimeSegment];
             var settingsSpectralFilter = (SpectralFilterAnalysisSettingsCollection) analysisSettings[enAnalysisInstrument.SpectralFilter];
             var settingsSpikeDetector = (SpikeAnalysisSettingsCollection) analysisSettings[enAnalysisInstrument.SpikeDetector];
             var settingsBurstDetector = (BurstAnalysisSettingsCollection) analysisSettings[enAnalysisInstrument.BurstDetector];
@@ -110,10 +111,10 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
         private void CreateTriggerSegmentSelectorSettings(WellIdentifier well, SpikeAnalyzerAlgorithmSettings set, bool estimateThresholds)
         {
             // Triggered analysis excludes everything except the trigger windows. During
-            // estimation, or without triggers, Include mode with an empty range is used instead.
-            if (analysisSettings.TriggeredAnalysis != enAnalysisTriggerSource.None && !estimateThresholds)
+            // estimation, or without triggers, Full mode (the whole doses) is used instead.
+            if (analysisSettings.TriggeredAnalysis != enAnalysisTriggerSource.Disabled && !estimateThresholds)
             {
-                TriggerSegmentSelector.Settings.AlgorithmSettings[well].SegmentMode = TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.Exclude;
+                TriggerSegmentSelector.Settings.AlgorithmSettings[well].SegmentMode = TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CustomSegment;
                 TriggerSegmentSelector.Settings.AlgorithmSettings[well].SegmentedTimeRange.Clear();
 
                 if (!settings.TriggerTimeStamps.ContainsKey(set.TriggerSource))
@@ -142,7 +143,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
             }
             else
             {
-                TriggerSegmentSelector.Settings.AlgorithmSettings[well].SegmentMode = TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.Include;
+                TriggerSegmentSelector.Settings.AlgorithmSettings[well].SegmentMode = TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.Full;
             }
         }
 
@@ -161,7 +162,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
                     SpikeDetector.SetFallingThreshold(ch, setSpike.FallingThresholdValues[ch]);
                     BurstDetector.AddDetector(ch);
 
-                    if (analysisSettings.TriggeredAnalysis != enAnalysisTriggerSource.None)
+                    if (analysisSettings.TriggeredAnalysis != enAnalysisTriggerSource.Disabled)
                     {
                         SpikeAnalyzer.AddAnalyzer(ch);
 
@@ -175,7 +176,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
                                 stimulusOnsetTimeStamps.AddRange(settings.TriggerTimeStamps[SpikeAnalyzer.Settings.AlgorithmSettings[well].TriggerSource].Where(x => x >= from && x < to));
                         }
 
-                        SpikeAnalyzer.SetAnalysisMode(ch, stimulusOnsetTimeStamps, SpikeAnalyzerAlgorithm.enAnalysisMode.AutomaticallyDelayedSpikeCurrentBinStimulusOwnPSTH);
+                        SpikeAnalyzer.SetAnalysisMode(ch, stimulusOnsetTimeStamps, SpikeAnalyzerAlgorithm.enAnalysisMode.Triggered);
                     }
                 }
                 NetworkBurstDetector.AddDetector(well);
@@ -184,7 +185,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
 
         private (long from, long to) GetAnalysisRangeForTriggeredAnalysis(WellIdentifier well)
         {
-            var triggerSet = ((TimeSegmentAnalysisSettingsCollection) analysisSettings[enAnalysisInstrument.TimeSegmentSelector])[exp][well];
+            var triggerSet = ((TimeSegmentAnalysisSettingsCollection) analysisSettings[enAnalysisInstrument.TimeSegment])[exp][well];
             var systemTriggeredSet = SpikeAnalyzer.Settings.AlgorithmSettings[well];
             var doseInfo = settings.ExperimentSettings.Compounds[0].WellSeries(well.ID).DoseAtIndex(doseIndex);
             var activeSegments = triggerSet.SegmentedTimeRange.GetTimeRangeWithin(doseInfo);
@@ -524,7 +525,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
                 reader.Stop();
 
                 reader = new RawDataDoseReaderInstrument(settings, doseIndex,wellSet[exp],
-                        (TimeSegmentAnalysisSettingsCollection) analysisSettings[enAnalysisInstrument.TimeSegmentSelector]);
+                        (TimeSegmentAnalysisSettingsCollection) analysisSettings[enAnalysisInstrument.TimeSegment]);
 
                 // Reconnect event handlers
                 reader.EvtElectrodeData += OnElectrodeData;
@@ -585,7 +586,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
             var triggerTimes = settings.TriggerTimeStamps[analysisSettings.TriggeredAnalysis].Where(x => x >= 0 && x < settings.ExperimentSettings.GetPhaseTimingForDoseIndex(0).TestPhaseRecordingDuration).ToList();
             foreach (var well in wellSet[exp])
             {
-                TriggerSegmentSelector.Settings.AlgorithmSettings[well].SegmentMode = TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.Exclude;
+                TriggerSegmentSelector.Settings.AlgorithmSettings[well].SegmentMode = TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CustomSegment;
                 var doseInfo = settings.ExperimentSettings.Compounds[0].WellSeries(well.ID).DoseAtIndex(doseIndex);
                 var timeSegments = TimeSegmentSelector.Settings.AlgorithmSettings[well].SegmentedTimeRange.GetTimeRangeWithin(doseInfo);
 

@@ -78,7 +78,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
                     }
                     else
                     {
-                        ((InfoBase)settings[compID].DataSourceSettings.OutputStreamElectrodeData.Entities.GetItem(
+                        ((InfoChannel)settings[compID].DataSourceSettings.OutputStreamElectrodeData.Entities.GetItem(
                             infoSegment.Value.ID)).Copy(infoSegment.Value.SourceChannels.Values.First());
                     }
                 }

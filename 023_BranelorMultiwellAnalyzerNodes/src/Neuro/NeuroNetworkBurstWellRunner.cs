@@ -59,7 +59,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
                     int spikeCount = GetSpikeCountInNetworkBurstTotalRange(e.From, e.To);
                     e.SetSpikeCountCallback(spikeCount, channels.Count);
                     break;
-                case enSpikeCountMode.NotUsed:
+                case enSpikeCountMode.None:
                     // No callback is made in this mode, so the detector gets no spike count.
                     return;
                 default:

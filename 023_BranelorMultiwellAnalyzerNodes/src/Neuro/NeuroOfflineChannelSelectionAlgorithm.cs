@@ -34,11 +34,11 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
 
             if (UseMinSpikesPerMinute)
             {
-                SelectionCriteria.Add(BaseOfflineChannelSelectionAlgorithmSettings.enChannelSelectionCriterion.NeuroMinSpikesPerMinute, MinSpikesPerMinuteCriterion);
+                SelectionCriteria.Add(BaseOfflineChannelSelectionAlgorithmSettings.enChannelSelectionCriterion.MinSpikesPerMinute, MinSpikesPerMinuteCriterion);
             }
             if (UseMinSpikeAmplitude)
             {
-                SelectionCriteria.Add(BaseOfflineChannelSelectionAlgorithmSettings.enChannelSelectionCriterion.NeuroMinSpikeAmplitude, MinSpikeAmplitudeCriterion);
+                SelectionCriteria.Add(BaseOfflineChannelSelectionAlgorithmSettings.enChannelSelectionCriterion.MinSpikeAmplitude, MinSpikeAmplitudeCriterion);
             }
         }
 
@@ -46,8 +46,8 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
         {
             switch (criterion)
             {
-                case BaseOfflineChannelSelectionAlgorithmSettings.enChannelSelectionCriterion.NeuroMinSpikesPerMinute: return MinSpikesPerMinute;
-                case BaseOfflineChannelSelectionAlgorithmSettings.enChannelSelectionCriterion.NeuroMinSpikeAmplitude:
+                case BaseOfflineChannelSelectionAlgorithmSettings.enChannelSelectionCriterion.MinSpikesPerMinute: return MinSpikesPerMinute;
+                case BaseOfflineChannelSelectionAlgorithmSettings.enChannelSelectionCriterion.MinSpikeAmplitude:
                     // The amplitude threshold is divided by ConversionFactor so that it compares
                     // against the raw peak-to-peak cutout values.
                     return MinSpikeAmplitude / ConversionFactor;
@@ -68,7 +68,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
             {
                 ChannelID = results.ID,
                 SegmentID = results.ParentSegment.ID,
-                Criterion = BaseOfflineChannelSelectionAlgorithmSettings.enChannelSelectionCriterion.NeuroMinSpikesPerMinute,
+                Criterion = BaseOfflineChannelSelectionAlgorithmSettings.enChannelSelectionCriterion.MinSpikesPerMinute,
                 IsFlag = false,
                 Maximize = true,
                 RawResult = spikeTimestamps.Count / (well.DoseTimeRange.Duration * 1e-6 / 60.0),
@@ -86,7 +86,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
             {
                 ChannelID = results.ID,
                 SegmentID = results.ParentSegment.ID,
-                Criterion = BaseOfflineChannelSelectionAlgorithmSettings.enChannelSelectionCriterion.NeuroMinSpikeAmplitude,
+                Criterion = BaseOfflineChannelSelectionAlgorithmSettings.enChannelSelectionCriterion.MinSpikeAmplitude,
                 IsFlag = false,
                 Maximize = true
             };

@@ -13,6 +13,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
     using System.Linq;
     using System.Threading.Tasks;
     using System.Xml.XPath;
+    using Branelor.Tools;
 
     /// <summary>
     /// Class NeuroRawDataNode.
@@ -268,7 +269,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
             RawDataExplorer.BeginAddExplorerViews();
             // In DoseForAll mode there is one view per dose; otherwise there is one view per
             // channel with all doses inside it.
-            if (this.rawDataManager.AccessMode == RawDataManager.enAccessMode.DoseForAll)
+            if (this.rawDataManager.AccessMode == RawDataManager.enAccessMode.Dose)
             {
                 var dilutionSeries = this.GetDilutionSeriesForWell(this.currentWell);
                 foreach (var dose in dilutionSeries)
@@ -520,9 +521,9 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
             // Only spike, burst and network-burst changes for the current well trigger a redraw;
             // changes to other wells or other parameters are ignored.
             return e.WellID == this.currentWell
-                && (e.Parameter == Results.enResultsInput.Spikes
-                 || e.Parameter == Results.enResultsInput.Bursts
-                 || e.Parameter == Results.enResultsInput.NetworkBursts);
+                && (e.Parameter == Results.enResultsInput.SpikeCount
+                 || e.Parameter == Results.enResultsInput.Burst
+                 || e.Parameter == Results.enResultsInput.NetworkBurst);
         }
     }
 }

@@ -14,7 +14,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
     /// </summary>
     public class NeuroTreeStateHandler : ITreeStateHandler, IDisposable
     {
-        private AnalysisTree analysisTree = new AnalysisTree();
+        private AnalysisTree.AnalysisTree analysisTree = new AnalysisTree.AnalysisTree();
         private bool disposed = false;
 
         public NeuroTreeStateHandler()
@@ -29,18 +29,18 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
         /// </summary>
         private void MakeTree()
         {
-            analysisTree = new AnalysisTree();
+            analysisTree = new AnalysisTree.AnalysisTree();
 
-            var filter = new AnalysisInstrumentNode(0, enAnalysisInstrument.Filter);
+            var filter = new AnalysisInstrumentNode(0, enAnalysisInstrument.RawData);
             filter.RelativePosition = new Point(0, 1);
             filter.NodeState = NodeSettings.enState.Enabled;
 
-            var sort = new AnalysisInstrumentNode(1, enAnalysisInstrument.Sort);
+            var sort = new AnalysisInstrumentNode(1, enAnalysisInstrument.TimeSegment);
             sort.RelativePosition = new Point(1, 1);
             sort.NodeState = NodeSettings.enState.Enabled;
             filter.Children.Add(sort);
 
-            var latencies = new AnalysisInstrumentNode(2, enAnalysisInstrument.Latencies);
+            var latencies = new AnalysisInstrumentNode(2, enAnalysisInstrument.SpectralFilter);
             latencies.RelativePosition = new Point(2, 1);
             latencies.NodeState = NodeSettings.enState.Enabled;
             sort.Children.Add(latencies);
@@ -48,31 +48,31 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
             // One node holds two instruments, so their states are merged in
             // SetInternalInstrumentStates.
             var multiNode = new AnalysisMultiInstrumentNode(3, new List<enAnalysisInstrument>() 
-            {enAnalysisInstrument.BurstDetector, enAnalysisInstrument.SpikeStatistics } );
+            {enAnalysisInstrument.SpikeDetector, enAnalysisInstrument.SpikeAnalyzer } );
             multiNode.RelativePosition = new Point(3, 1);
             multiNode.NodeState = NodeSettings.enState.Enabled;
             multiNode.Blocking = true;
             latencies.Children.Add(multiNode);
 
-            var burstStats = new AnalysisInstrumentNode(5, enAnalysisInstrument.BurstStatistics);
+            var burstStats = new AnalysisInstrumentNode(5, enAnalysisInstrument.BurstDetector);
             burstStats.RelativePosition = new Point(4, 1);
             burstStats.NodeState = NodeSettings.enState.Enabled;
             burstStats.Blocking = true;
             multiNode.Children.Add(burstStats);
 
-            var networkStats = new AnalysisInstrumentNode(6, enAnalysisInstrument.NetworkStatistics);
+            var networkStats = new AnalysisInstrumentNode(6, enAnalysisInstrument.NetworkBurstDetector);
             networkStats.RelativePosition = new Point(5, 1);
             networkStats.NodeState = NodeSettings.enState.Enabled;
             networkStats.Blocking = true;
             burstStats.Children.Add(networkStats);
 
-            var synchroResults = new AnalysisInstrumentNode(9, enAnalysisInstrument.SynchronizationResults);
+            var synchroResults = new AnalysisInstrumentNode(9, enAnalysisInstrument.ChannelSelector);
             synchroResults.RelativePosition = new Point(6, 1);
             synchroResults.NodeState = NodeSettings.enState.Enabled;
             synchroResults.Blocking = false;
             networkStats.Children.Add(synchroResults);
 
-            var doseResponse = new AnalysisInstrumentNode(10, enAnalysisInstrument.DoseResponse);
+            var doseResponse = new AnalysisInstrumentNode(10, enAnalysisInstrument.Results);
             doseResponse.RelativePosition = new Point(7, 1);
             doseResponse.NodeState = NodeSettings.enState.Enabled;
             doseResponse.Blocking = false;
@@ -125,24 +125,24 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
                             statesInNode.Add(states[instrument]);
                         }
                     }
-                    // Merge priority for the combined node: all Enabled or none given gives
-                    // Enabled, then Disabled wins, then StartAtHere, then Bypassed. Example:
-                    // Enabled with Bypassed gives Bypassed.
-                    if (statesInNode.Count == 0 || statesInNode.All(x => x == BaseAnalysisSettingsHandler.enInstrumentState.Enabled))
+                    // Merge priority for the combined node: all Idle or none given gives
+                    // Idle, then Disabled wins, then Modified, then Active. Example:
+                    // Idle with Active gives Active.
+                    if (statesInNode.Count == 0 || statesInNode.All(x => x == BaseAnalysisSettingsHandler.enInstrumentState.Idle))
                     {
-                        SetNodeState(multiNode, BaseAnalysisSettingsHandler.enInstrumentState.Enabled);
+                        SetNodeState(multiNode, BaseAnalysisSettingsHandler.enInstrumentState.Idle);
                     }
                     else if(statesInNode.Any(x => x == BaseAnalysisSettingsHandler.enInstrumentState.Disabled))
                     {
                         SetNodeState(multiNode, BaseAnalysisSettingsHandler.enInstrumentState.Disabled);
                     }
-                    else if(statesInNode.Any(x => x == BaseAnalysisSettingsHandler.enInstrumentState.StartAtHere))
+                    else if(statesInNode.Any(x => x == BaseAnalysisSettingsHandler.enInstrumentState.Modified))
                     {
-                        SetNodeState(multiNode, BaseAnalysisSettingsHandler.enInstrumentState.StartAtHere);
+                        SetNodeState(multiNode, BaseAnalysisSettingsHandler.enInstrumentState.Modified);
                     }
-                    else if(statesInNode.Any(x => x == BaseAnalysisSettingsHandler.enInstrumentState.Bypassed))
+                    else if(statesInNode.Any(x => x == BaseAnalysisSettingsHandler.enInstrumentState.Active))
                     {
-                        SetNodeState(multiNode, BaseAnalysisSettingsHandler.enInstrumentState.Bypassed);
+                        SetNodeState(multiNode, BaseAnalysisSettingsHandler.enInstrumentState.Active);
                     }
                 }
                 else if (node is AnalysisInstrumentNode instrumentNode &&
@@ -160,16 +160,16 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
         {
             switch (state)
             {
-                case BaseAnalysisSettingsHandler.enInstrumentState.Enabled:
+                case BaseAnalysisSettingsHandler.enInstrumentState.Idle:
                     node.NodeState = NodeSettings.enState.Enabled;
                     break;
                 case BaseAnalysisSettingsHandler.enInstrumentState.Disabled:
                     node.NodeState = NodeSettings.enState.Disabled;
                     break;
-                case BaseAnalysisSettingsHandler.enInstrumentState.Bypassed:
+                case BaseAnalysisSettingsHandler.enInstrumentState.Active:
                     node.NodeState = NodeSettings.enState.Bypassed;
                     break;
-                case BaseAnalysisSettingsHandler.enInstrumentState.StartAtHere:
+                case BaseAnalysisSettingsHandler.enInstrumentState.Modified:
                     node.NodeState = NodeSettings.enState.StartAtNode;
                     break;
                 default:
@@ -191,16 +191,16 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
                 {
                     case NodeSettings.enState.Enabled:
                         // Add throws if two nodes report the same instrument key.
-                        ret.Add(key, BaseAnalysisSettingsHandler.enInstrumentState.Enabled);
+                        ret.Add(key, BaseAnalysisSettingsHandler.enInstrumentState.Idle);
                         break;
                     case NodeSettings.enState.Disabled:
                         ret.Add(key, BaseAnalysisSettingsHandler.enInstrumentState.Disabled);
                         break;
                     case NodeSettings.enState.Bypassed:
-                        ret.Add(key, BaseAnalysisSettingsHandler.enInstrumentState.Bypassed);
+                        ret.Add(key, BaseAnalysisSettingsHandler.enInstrumentState.Active);
                         break;
                     case NodeSettings.enState.StartAtNode:
-                        ret.Add(key, BaseAnalysisSettingsHandler.enInstrumentState.StartAtHere);
+                        ret.Add(key, BaseAnalysisSettingsHandler.enInstrumentState.Modified);
                         break;
                     default:
                         throw new ArgumentOutOfRangeException();

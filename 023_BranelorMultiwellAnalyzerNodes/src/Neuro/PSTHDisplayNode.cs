@@ -134,7 +134,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
             // An empty selection is cleared explicitly instead of stored as an empty list.
             if (resultChannels.Count > 0)
             {
-                _ = results.SetResultChannelsForWell(currentWell, resultChannels);
+                results.SetResultChannelsForWell(currentWell, resultChannels);
             }
             else
             {
@@ -179,7 +179,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
             }
             catch (Exception)
             { }
-            return new DilutionSeries(DilutionSeries.enSeriesType.Dosage);
+            return new DilutionSeries(DilutionSeries.enSeriesType.Numeric);
         }
 
         private List<int> GetChannelsForWell(WellIdentifier well)

@@ -1,0 +1,115 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using Branelor.DataStream;
+using Branelor.Multiwell.AnalyzerNodes.Neuro;
+using Branelor.Multiwell.FileIO;
+using Branelor.Multiwell.Results;
+using Branelor.Multiwell.Settings;
+using Branelor.Multiwell.Settings.Neuro;
+using Branelor.Multiwell.Utilities;
+using Branelor.RawDataFileIO;
+using GalmeNex;
+using Xunit;
+
+namespace Multiwell.Tests
+{
+    public class BranelorMultiwellAnalyzerNodesTests
+    {
+        /// <summary>
+        /// A Screen results file whose recording holds the electrodes of only one of the plate's two
+        /// wells: the import node takes tick, conversion factor, exponent and channels of the
+        /// experiment from the recording, keeps only the recorded well, and reports the experiment.
+        /// </summary>
+        [Fact]
+        public void ImportTakesTheDataSourceAndWellsOfTheExperimentFromItsRecording()
+        {
+            // Two wells of two electrodes each: channels 1 and 2 lie in well 0, channels 0 and 3 in well 1 (the layout of
+            // GalmeNexTests, since InfoPlate keeps a layout once read).
+            string dir = Path.Combine(Environment.CurrentDirectory, "PlateLayouts") + Path.DirectorySeparatorChar;
+            string layout = InfoPlate.enPlateLayout.Plate_Linear.ToString();
+            string ch(int id, int well, int el) => $"<Channel><ID>{id}</ID><ArrayIndex>{well}</ArrayIndex><ElectrodeID>{el}</ElectrodeID></Channel>";
+            string el(int id, int col) => $"<Electrode><ID>{id}</ID><Name>E{id}</Name><DisplayGridColumn>{col}</DisplayGridColumn><DisplayGridRow>0</DisplayGridRow><PosX>{col * 100}</PosX><PosY>0</PosY><Diameter>30</Diameter><ElectrodeType>{(id == 12 ? "RecordingStimulation" : "Recording")}</ElectrodeType></Electrode>";
+            string arr(int id, string name) => $"<Array><ArrayIndex>{id}</ArrayIndex><ArrayGridColumn>{id}</ArrayGridColumn><ArrayGridRow>0</ArrayGridRow><ArrayName>{name}</ArrayName></Array>";
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(dir + "Routing_" + layout + ".xml", "<BranelorMeaChannelRouting><Channels>" + ch(0, 1, 12) + ch(1, 0, 11) + ch(2, 0, 12) + ch(3, 1, 11) + "</Channels></BranelorMeaChannelRouting>");
+            File.WriteAllText(dir + layout + ".xml", "<BranelorMeaLayout><ElectrodeLayout><DisplayGridColumns>2</DisplayGridColumns><DisplayGridRows>1</DisplayGridRows><Electrodes>"
+                + el(11, 0) + el(12, 1) + "</Electrodes></ElectrodeLayout><Multiwell><NumberOfArrays>2</NumberOfArrays><ArrayGridRows>1</ArrayGridRows><ArrayGridColumns>2</ArrayGridColumns><ElectrodeArrays>"
+                + arr(0, "A1") + arr(1, "B1") + "</ElectrodeArrays></Multiwell></BranelorMeaLayout>");
+
+            var exp = new ExperimentIdentifier(Guid.NewGuid(), 0, 0);
+            string mwr = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".mwr");
+            var screen = new MultiwellSettings(MultiwellSettings.enApplication.Neuro, false) { Plate = new InfoPlate(InfoPlate.enPlateLayout.Plate_Linear) };
+            var compound = new Compound(0) { CompoundID = "C-1" };
+            compound.AddWells(new[] { 0, 1 }, new DilutionSeries(new List<long>(), true, false));
+            screen.ExperimentSettings.Compounds.Add(compound);
+            var wells = new List<WellIdentifier> { new WellIdentifier(exp.ExperimentGuid, 0), new WellIdentifier(exp.ExperimentGuid, 1) };
+            screen.ApplicationSettings.SetExperimentGuid(exp.ExperimentGuid);
+            var neuro = ((NeuroSettings)screen.ApplicationSettings).AnalyzerSettings;
+            foreach (var well in wells)
+            {
+                neuro.SpikeDetectorSettings.Add(well, new SpikeDetectorAlgorithmSettings(well.ID, 100, 59605));
+                neuro.SpikeAnalyzerSettings.Add(well, new SpikeAnalyzerAlgorithmSettings(well.ID, 100));
+                neuro.BurstDetectorSettings.Add(well, new BurstDetectorAlgorithmSettings(well.ID));
+                neuro.ChannelSelectionSettings.Add(well, new NeuroOnlineChannelSelectionAlgorithmSettings(well.ID));
+            }
+            var results = new ResultsCompound(0, -12);
+            results.AddDose(DilutionSeries.ControlLabel);
+            foreach (var well in wells)
+                results.Doses[DilutionSeries.ControlLabel].AddNeuroWell(exp.ExperimentGuid, well.ID, screen.Plate.Wells[well.ID]);
+            using (var w = XmlWriter.Create(mwr, new XmlWriterSettings { Indent = true }))
+            {
+                w.WriteStartElement("MultiwellResults");
+                MwrFileInfoIO.Write(w, new MwrFileInfoIO.FileInfo(exp, false, new List<string> { DilutionSeries.ControlLabel }, new List<int> { 0, 1 }));
+                w.WriteStartElement("Settings");
+                screen.Write(w, true, 0, true);
+                w.WriteEndElement();
+                w.WriteStartElement("Results");
+                results.Write(w, wells, new List<string> { DilutionSeries.ControlLabel });
+                w.WriteEndElement();
+                w.WriteEndElement();
+            }
+
+            // The recording: electrodes of well 0 only, 100 µs apart, one control dose of 10 ms.
+            var electrodes = new InfoStreamAnalog { Stream = Guid.NewGuid(), StreamType = enStreamType.Analog, DataSubType = enAnalogSubType.Electrode, Label = "Electrode Data" };
+            foreach (int id in new[] { 1, 2 })
+                electrodes.Entities.Add(new InfoChannel { ID = id, GroupID = 0, Label = "E" + id, Tick = 100, ConversionFactor = 59605, RawDataType = enRawDataType.Int32_t, Unit = new Unit(enUnit.Volt, -12) });
+            var doses = EventStreamCreator.CreateDoseEventStream(compound.DilutionSeries);
+            var phases = EventStreamCreator.CreatePhaseEventStream();
+            var header = new RecordingHeader();
+            header.AnalogStreams.Add(electrodes.Stream, electrodes);
+            header.EventStreams.Add(doses.eventStream.Stream, doses.eventStream);
+            header.EventStreams.Add(phases.Stream, phases);
+            var writer = new Writer { Magic = "Multiwell" };
+            writer.Open(Path.ChangeExtension(mwr, ".mwd"));
+            writer.WriteFileHdr(new FileHeader());
+            writer.WriteRecordingHdr(header);
+            foreach (int id in new[] { 1, 2 })
+                writer.WriteAnalog(electrodes.Stream, id, 0, Enumerable.Range(0, 100).ToArray(), 4);
+            var (start, stop) = doses.doseIds[DilutionSeries.ControlLabel];
+            writer.WriteEvent(doses.eventStream.Stream, start, 0, 0, new long[0], 8);
+            writer.WriteEvent(doses.eventStream.Stream, stop, 10000, 0, new long[0], 8);
+            writer.WriteEvent(phases.Stream, EventStreamCreator.GetExperimentStateID(EventStreamCreator.enExperimentStateChange.RecordingStart), 0, 0, new long[0], 8);
+            writer.WriteEvent(phases.Stream, EventStreamCreator.GetExperimentStateID(EventStreamCreator.enExperimentStateChange.RecordingStop), 10000, 0, new long[0], 8);
+            writer.FinishRecording(10000);
+            writer.Close();
+
+            var imported = new AnalyzerSettingsCollection();
+            var node = new NeuroImportNode(new ResultsCompound(0, -12), imported, new CutoutReader(new SegmentFileReader()));
+            var reported = new List<ExperimentIdentifier>();
+            node.EvtFileImported += (s, e) => reported.Add(e.ExperimentID);
+            node.ImportFilesAsync(new[] { mwr }).Wait();
+            foreach (var file in new[] { mwr, Path.ChangeExtension(mwr, ".mwd") })
+                File.Delete(file);
+
+            Assert.Equal(new[] { exp }, reported);
+            Assert.Equal(new[] { 0 }, imported[exp].Wells.Select(x => x.ID));
+            Assert.Equal(100, imported[exp].DataSourceSettings.Tick);
+            Assert.Equal(59605, imported[exp].DataSourceSettings.ConversionFactor);
+            Assert.Equal(-12, imported[exp].DataSourceSettings.SignalExponent);
+            Assert.Equal(new[] { 1, 2 }, imported[exp].DataSourceSettings.OutputStreamElectrodeData.Entities.GetIDs().OrderBy(x => x));
+        }
+    }
+}
