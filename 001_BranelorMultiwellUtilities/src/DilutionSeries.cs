@@ -554,6 +554,7 @@ namespace Branelor.Multiwell.Utilities
                 case enSeriesType.Numeric:
                     return CheckAsNumericSeries(doses);
                 case enSeriesType.Labelled:
+                case enSeriesType.None:
                     return CheckAsLabeledSeries(doses);
                 default:
                     throw new ArgumentOutOfRangeException("type", type, null);

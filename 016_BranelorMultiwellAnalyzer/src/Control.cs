@@ -371,7 +371,7 @@ namespace Branelor.MultiwellAnalyzer
 				{
 					// With a single file, First() is exactly that file.
 					var src = importInfos.Values.First().OriginalTriggerSource;
-					message = src == enAnalysisTriggerSource.NonTriggered
+					message = src == enAnalysisTriggerSource.Disabled
 						? "The imported file contains results from a non-triggered analysis, but the current analysis is triggered. "
 						: "The imported file contains results from a triggered analysis, but the trigger does not match the current analysis trigger. ";
 				}
@@ -389,7 +389,7 @@ namespace Branelor.MultiwellAnalyzer
 				else if (numWrongTriggerSource == 1)
 				{
 					var src = importInfos.Values.First(x => x.NeedsTriggeredReanalysis).OriginalTriggerSource;
-					message = src == enAnalysisTriggerSource.NonTriggered
+					message = src == enAnalysisTriggerSource.Disabled
 						? "One of the imported files contains results from a non-triggered analysis, but the current analysis is triggered. "
 						: "One of the imported files contains results from a triggered analysis, but the trigger does not match the current analysis trigger. ";
 					message += "In order to merge the imported file with the current analysis, it will be reanalyzed.";
@@ -428,15 +428,15 @@ namespace Branelor.MultiwellAnalyzer
 					// them.
 					var triggerSource = this.settings.First().Value.TriggeredAnalysis;
 
-					if (triggerSource == enAnalysisTriggerSource.NonTriggered)
+					if (triggerSource == enAnalysisTriggerSource.Disabled)
 					{
 						nan.SetContinuousAnalysis();
 						nag.DisableAllTriggers();
 					}
-					else if (triggerSource == enAnalysisTriggerSource.Incub8Stimulus)
+					else if (triggerSource == enAnalysisTriggerSource.ElectricalStimulation)
 					{
 						nan.SetTriggeredAnalysis(triggerSource);
-						nag.EnableTrigger(enAnalysisTriggerSource.Incub8Stimulus, true);
+						nag.EnableTrigger(enAnalysisTriggerSource.ElectricalStimulation, true);
 					}
 					else
 					{
@@ -445,13 +445,13 @@ namespace Branelor.MultiwellAnalyzer
 						{
 							// LED A, B and C map to LED indices 0, 1 and 2, the same mapping
 							// GetTriggerSource uses in reverse.
-							case enAnalysisTriggerSource.LedA:
+							case enAnalysisTriggerSource.Led0:
 								used.AddRange(this.settings.GetAll().Select(x => x.ApplicationSettings.LedStimulatorSettings.LedStimulator.GetLedInfo(0)));
 								break;
-							case enAnalysisTriggerSource.LedB:
+							case enAnalysisTriggerSource.Led1:
 								used.AddRange(this.settings.GetAll().Select(x => x.ApplicationSettings.LedStimulatorSettings.LedStimulator.GetLedInfo(1)));
 								break;
-							case enAnalysisTriggerSource.LedC:
+							case enAnalysisTriggerSource.Led2:
 								used.AddRange(this.settings.GetAll().Select(x => x.ApplicationSettings.LedStimulatorSettings.LedStimulator.GetLedInfo(2)));
 								break;
 						}
@@ -550,7 +550,7 @@ namespace Branelor.MultiwellAnalyzer
 			if (cancelled)
 				this.analysisNode.Cancel();
 			else
-				this.analysisNode.PrepareAndStartAnalysis(enAnalysisInstrument.All);
+				this.analysisNode.PrepareAndStartAnalysis(enAnalysisInstrument.Results, null, true);
 		}
 
 		private async Task OnFileImportCommand(bool cancelled)
@@ -790,10 +790,10 @@ namespace Branelor.MultiwellAnalyzer
 
 			// The Analyze button state is changed only while no analysis runs, so a running
 			// analysis keeps its cancel state. It is enabled when at least one instrument is
-			// Ready.
+			// Modified.
 			if (!this.analysisIsRunning)
 			{
-				if (e.InstrumentStates.Values.Any(x => x == BaseAnalysisSettingsHandler.enInstrumentState.Ready))
+				if (e.InstrumentStates.Values.Any(x => x == BaseAnalysisSettingsHandler.enInstrumentState.Modified))
 					this.PanelFileControls.SetTaskState(UIStateHandler.enTask.Analyze, UIStateHandler.enTaskState.Idle);
 				else
 					this.PanelFileControls.SetTaskState(UIStateHandler.enTask.Analyze, UIStateHandler.enTaskState.Disabled);
@@ -950,7 +950,7 @@ namespace Branelor.MultiwellAnalyzer
 				resultsExporter.ExportConfig = config;
 				resultsExporter.Plate = new InfoPlate();
 				// The plate layout is always 24-well here, whatever the loaded experiments used.
-				resultsExporter.Plate.Initialize(InfoPlate.enPlateLayout.Format_24);
+				resultsExporter.Plate.Initialize(InfoPlate.enPlateLayout.Plate_24W300_30GMA);
 				resultsExporter.ExportEngine = writer;
 
 				var result = resultsExporter.Write();
@@ -971,7 +971,7 @@ namespace Branelor.MultiwellAnalyzer
 				resultsExporter.Compounds = this.settings.Values.First().ExperimentSettings.Compounds;
 				resultsExporter.ExportConfig = config;
 				resultsExporter.Plate = new InfoPlate();
-				resultsExporter.Plate.Initialize(InfoPlate.enPlateLayout.Format_24);
+				resultsExporter.Plate.Initialize(InfoPlate.enPlateLayout.Plate_24W300_30GMA);
 				resultsExporter.ExportEngine = writer;
 
 				var result = resultsExporter.Write();
@@ -1220,21 +1220,21 @@ namespace Branelor.MultiwellAnalyzer
 
 		private enAnalysisTriggerSource GetTriggerSource(TriggeredAnalysisControl.SelectedTrigger selectedTrigger)
 		{
-			// The default is Incub8Stimulus. LED IDs 0 to 2 map to LED A to C, and any other LED
+			// The default is ElectricalStimulation. LED IDs 0 to 2 map to LED A to C, and any other LED
 			// ID keeps the default.
-			var triggerSource = enAnalysisTriggerSource.Incub8Stimulus;
+			var triggerSource = enAnalysisTriggerSource.ElectricalStimulation;
 			if (selectedTrigger.TriggerType == TriggeredAnalysisControl.SelectedTrigger.enTriggerType.LED)
 			{
 				switch ((selectedTrigger as TriggeredAnalysisControl.SelectedLEDTrigger).Led.ID)
 				{
 					case 0:
-						triggerSource = enAnalysisTriggerSource.LedA;
+						triggerSource = enAnalysisTriggerSource.Led0;
 						break;
 					case 1:
-						triggerSource = enAnalysisTriggerSource.LedB;
+						triggerSource = enAnalysisTriggerSource.Led1;
 						break;
 					case 2:
-						triggerSource = enAnalysisTriggerSource.LedC;
+						triggerSource = enAnalysisTriggerSource.Led2;
 						break;
 				}
 			}

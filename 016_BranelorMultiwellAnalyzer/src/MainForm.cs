@@ -10,7 +10,6 @@ namespace Branelor.MultiwellAnalyzer {
     using Multiwell.GUI.Utils;
     using Multiwell.Settings;
     using Multiwell.Utilities;
-    using Multiwell.Utilities.Extensions;
     using global::Multiwell.License;
     using Branelor.WebUpdate;
     using Branelor.WebUpdate.Dialog;
@@ -450,7 +449,7 @@ namespace Branelor.MultiwellAnalyzer {
         private void OnToolStripMenuItemCheckForUpdatesClick(object sender, EventArgs e) {
             try {
                 WebUpdateSettings wuSettings = new WebUpdateSettings("Incub8Analyzer");
-                WebUpdate.WebUpdate wu = new WebUpdate.WebUpdate(wuSettings, this.GetVersionString(), true);
+                Branelor.WebUpdate.WebUpdate wu = new Branelor.WebUpdate.WebUpdate(wuSettings, this.GetVersionString(), true);
                 wu.EvtDownloadFinished += this.OnDownloadUpdateFinished;
                 wu.ShowDialogAndCheck(null);
             }
@@ -462,7 +461,7 @@ namespace Branelor.MultiwellAnalyzer {
         private async Task CheckForUpdate() {
             try {
                 WebUpdateSettings settings = new WebUpdateSettings("Incub8Analyzer");
-                WebUpdate.WebUpdate update = new WebUpdate.WebUpdate(settings, this.GetVersionString(), false);
+                Branelor.WebUpdate.WebUpdate update = new Branelor.WebUpdate.WebUpdate(settings, this.GetVersionString(), false);
                 UpdateInfo info = await update.CheckForUpdate();
                 // When there is no newer version, nothing is shown.
                 if (info.HasNewerVersion()) {

@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
 using Branelor.Multiwell.GUI;
-using Branelor.Multiwell.GUI.PanelControls;
+using static Branelor.Multiwell.GUI.PanelControls;
 
 namespace Branelor.MultiwellAnalyzer
 {
@@ -19,19 +19,16 @@ namespace Branelor.MultiwellAnalyzer
         {
             switch (item)
             {
-                case enPanelControlItem.ImportFile:
+                case enPanelControlItem.btnImportOf:
                     return CreateImportFile(location, showText);
 
-                case enPanelControlItem.ClearItem:
+                case enPanelControlItem.btnClearOf:
                     return CreateClear(location, showText);
 
-                case enPanelControlItem.SaveResults:
+                case enPanelControlItem.btnSaveOf:
                     return CreateSaveResults(location, showText);
 
-                // The enum member is named StartStopRecording but this factory maps it to the
-                // Start/Stop Analysis button; renaming it here alone would break callers that pass
-                // it.
-                case enPanelControlItem.StartStopRecording:
+                case enPanelControlItem.btnAnalyzeOf:
                     return CreateStartStopAnalysis(location, showText);
 
                 // Any enPanelControlItem value without a case here fails fast, so a new button
@@ -63,7 +60,7 @@ namespace Branelor.MultiwellAnalyzer
                 ToolTipEnabled = true,
                 CanRun = true, CanClick = true
             };
-            return new PanelControlProgressItem(enPanelControlItem.ImportFile, location, showText, configuration);
+            return new PanelControlProgressItem(enPanelControlItem.btnImportOf, location, showText, configuration);
         }
 
         /// <summary>
@@ -85,7 +82,7 @@ namespace Branelor.MultiwellAnalyzer
                 CanRun = false,
                 CanClick = true
             };            
-            return new PanelControlProgressItem(enPanelControlItem.ClearItem, location, showText, configuration);
+            return new PanelControlProgressItem(enPanelControlItem.btnClearOf, location, showText, configuration);
         }
 
         /// <summary>
@@ -110,7 +107,7 @@ namespace Branelor.MultiwellAnalyzer
                 ToolTipEnabled = true,
                 CanRun = true, CanClick = true
             };
-            return new PanelControlProgressItem(enPanelControlItem.SaveResults, location, showText, configuration);
+            return new PanelControlProgressItem(enPanelControlItem.btnSaveOf, location, showText, configuration);
         }
 
         /// <summary>
@@ -135,7 +132,7 @@ namespace Branelor.MultiwellAnalyzer
                 ToolTipEnabled = true,
                 CanRun = true, CanClick = true
             };
-            return new PanelControlProgressItem(enPanelControlItem.StartStopRecording, location, showText, configuration);
+            return new PanelControlProgressItem(enPanelControlItem.btnAnalyzeOf, location, showText, configuration);
         }
     }
 }

@@ -120,46 +120,46 @@ namespace Branelor.MultiwellAnalyzer
             enTask task;
             switch (instrument)
             {
-                case enAnalysisInstrument.Heartbeat:
+                case enAnalysisInstrument.HBDetector:
                     task = enTask.HBAnalysis;
                     break;
-                case enAnalysisInstrument.Heartbeat2D:
+                case enAnalysisInstrument.HB2D:
                     task = enTask.HB2DAnalysis;
                     break;
-                case enAnalysisInstrument.Averages:
+                case enAnalysisInstrument.Averager:
                     task = enTask.AvgAnalysis;
                     break;
-                case enAnalysisInstrument.QTDetection:
+                case enAnalysisInstrument.QTDetector:
                     task = enTask.QTAnalysis;
                     break;
-                case enAnalysisInstrument.Filter:
+                case enAnalysisInstrument.SpectralFilter:
                     task = enTask.Filter;
                     break;
-                case enAnalysisInstrument.RoiSelection:
+                case enAnalysisInstrument.TimeSegment:
                     task = enTask.ROISelection;
                     break;
-                case enAnalysisInstrument.RawDataReading:
+                case enAnalysisInstrument.RawData:
                     task = enTask.RawDataReading;
                     break;
                 case enAnalysisInstrument.Results:
                     task = enTask.Results;
                     break;
-                case enAnalysisInstrument.BurstDetection:
+                case enAnalysisInstrument.BurstDetector:
                     task = enTask.BurstAnalysis;
                     break;
-                case enAnalysisInstrument.SpikeDetection:
+                case enAnalysisInstrument.SpikeDetector:
                     task = enTask.SpikeAnalysis;
                     break;
-                case enAnalysisInstrument.ChannelSelection:
+                case enAnalysisInstrument.ChannelSelector:
                     task = enTask.ChannelSelection;
                     break;
-                case enAnalysisInstrument.MinMaxDetection:
+                case enAnalysisInstrument.MinMaxDetector:
                     task = enTask.MinMaxDetection;
                     break;
-                case enAnalysisInstrument.NetworkBurst:
+                case enAnalysisInstrument.NetworkBurstDetector:
                     task = enTask.NetworkBurstAnalysis;
                     break;
-                case enAnalysisInstrument.SpikeTriggeredAnalysis:
+                case enAnalysisInstrument.SpikeAnalyzer:
                     task = enTask.SpikeTriggeredAnalysis;
                     break;
                 default:

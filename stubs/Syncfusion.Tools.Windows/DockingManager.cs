@@ -1,8 +1,10 @@
 // Stand-in for Syncfusion.Tools.Windows (commercial, not served): DockingManager, which docks controls with a caption
-// into a host, side by side or as tabs, and saves/loads their sides and sizes. No dragging, floating or auto-hide.
+// into a host, side by side or as tabs, with splitters to resize them, and saves/loads their sides and shares of the host. No dragging, floating or auto-hide.
+using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
 using Syncfusion.Drawing;
@@ -19,6 +21,8 @@ namespace Syncfusion.Windows.Forms.Tools
             public DockingStyle Style;
             public Panel Window;
             public Label Caption;
+            public Splitter Splitter;
+            public double Share;
         }
 
         private readonly Dictionary<Control, DockInfo> docked = new Dictionary<Control, DockInfo>();
@@ -60,7 +64,10 @@ namespace Syncfusion.Windows.Forms.Tools
                 docked.Remove(control);
                 control.Parent?.Controls.Remove(control);
                 if (info.Window != null && !docked.Values.Any(x => x.Window == info.Window))
+                {
+                    info.Splitter?.Parent?.Controls.Remove(info.Splitter);
                     info.Window.Parent?.Controls.Remove(info.Window);
+                }
             }
         }
 
@@ -139,9 +146,22 @@ namespace Syncfusion.Windows.Forms.Tools
             SetSize(window, style, size);
 
             var host = docked.TryGetValue(parent, out var parentInfo) && parentInfo.Window != null ? parentInfo.Window : parent;
+            // A splitter on the window's inner edge lets the user resize it.
+            if (style != DockingStyle.Fill)
+            {
+                info.Splitter = new Splitter { Dock = window.Dock };
+                host.Controls.Add(info.Splitter);
+                info.Splitter.SendToBack();
+            }
             host.Controls.Add(window);
             // Docking lays out from the back of the z-order, so the window sent back takes the outer edge.
             window.SendToBack();
+            // The window keeps its share of the host (its size against the host's size now) as the host
+            // is resized, until the user moves its splitter.
+            info.Share = size / (double)Math.Max(1, Extent(host, style));
+            host.Resize += (s, e) => SetSize(window, info.Style, (int)(info.Share * Extent(host, info.Style)));
+            if (info.Splitter != null)
+                info.Splitter.SplitterMoved += (s, e) => info.Share = Extent(window, info.Style) / (double)Math.Max(1, Extent(host, info.Style));
             return true;
         }
 
@@ -170,6 +190,11 @@ namespace Syncfusion.Windows.Forms.Tools
                 case DockingStyle.Right: return DockStyle.Right;
                 default: return DockStyle.Fill;
             }
+        }
+
+        private static int Extent(Control control, DockingStyle style)
+        {
+            return style == DockingStyle.Left || style == DockingStyle.Right ? control.Width : control.Height;
         }
 
         private static void SetSize(Control window, DockingStyle style, int size)
@@ -210,17 +235,16 @@ namespace Syncfusion.Windows.Forms.Tools
                 window.ResumeLayout();
         }
 
-        /// <summary>Keeps side and size of each docked window under its label.</summary>
+        /// <summary>Keeps side and share of the host of each docked window under its label.</summary>
         public void SaveDockState(AppStateSerializer serializer)
         {
             foreach (var info in docked.Values.Where(x => x.Window != null && x.Style != DockingStyle.Tabbed))
             {
-                var size = info.Style == DockingStyle.Left || info.Style == DockingStyle.Right ? info.Window.Width : info.Window.Height;
-                serializer.SerializeObject("DockState." + info.Label, info.Style + ";" + size);
+                serializer.SerializeObject("DockState." + info.Label, info.Style + ";" + info.Share.ToString(CultureInfo.InvariantCulture));
             }
         }
 
-        /// <summary>Gives each docked window the side and size saved under its label; false when nothing was saved.</summary>
+        /// <summary>Gives each docked window the side and share of the host saved under its label; false when nothing was saved.</summary>
         public bool LoadDockState(AppStateSerializer serializer)
         {
             var loaded = false;
@@ -229,11 +253,14 @@ namespace Syncfusion.Windows.Forms.Tools
                 if (!(serializer.DeserializeObject("DockState." + info.Label) is string value))
                     continue;
                 var parts = value.Split(';');
-                if (parts.Length == 2 && System.Enum.TryParse(parts[0], out DockingStyle style) && style != DockingStyle.Tabbed && int.TryParse(parts[1], out var size))
+                if (parts.Length == 2 && System.Enum.TryParse(parts[0], out DockingStyle style) && style != DockingStyle.Tabbed && double.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var share))
                 {
                     info.Style = style;
                     info.Window.Dock = ToDockStyle(style);
-                    SetSize(info.Window, style, size);
+                    if (info.Splitter != null)
+                        info.Splitter.Dock = info.Window.Dock;
+                    info.Share = share;
+                    SetSize(info.Window, style, (int)(share * Extent(info.Window.Parent, style)));
                     loaded = true;
                 }
             }

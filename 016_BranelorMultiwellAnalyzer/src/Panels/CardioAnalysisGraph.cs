@@ -167,16 +167,16 @@ namespace Branelor.MultiwellAnalyzer.Panels
         {
             switch (node.ID)
             {
-                case (int)CardioNodes.Raw: { SignalClick(enAnalysisInstrument.Analysis_Data); } break;
-                case (int)CardioNodes.ROI: { SignalClick(enAnalysisInstrument.Analysis_ROI); } break;
-                case (int)CardioNodes.Filter: { SignalClick(enAnalysisInstrument.Analysis_Filter); } break;
-                case (int)CardioNodes.HB: { SignalClick(enAnalysisInstrument.Analysis_HB); } break;
-                case (int)CardioNodes.ChanSel: { SignalClick(enAnalysisInstrument.Analysis_ChanSel); } break;
-                case (int)CardioNodes.Avg: { SignalClick(enAnalysisInstrument.Analysis_Avg); } break;
-                case (int)CardioNodes.QT: { SignalClick(enAnalysisInstrument.Analysis_QT); } break;
-                case (int)CardioNodes.HB2D: { SignalClick(enAnalysisInstrument.Analysis_HB2D); } break;
-                case (int)CardioNodes.Results: { SignalClick(enAnalysisInstrument.Analysis_Results); } break;
-                case (int)CardioNodes.MinMax: { SignalClick(enAnalysisInstrument.Analysis_MinMax); } break;
+                case (int)CardioNodes.Raw: { SignalClick(enAnalysisInstrument.RawData); } break;
+                case (int)CardioNodes.ROI: { SignalClick(enAnalysisInstrument.TimeSegment); } break;
+                case (int)CardioNodes.Filter: { SignalClick(enAnalysisInstrument.SpectralFilter); } break;
+                case (int)CardioNodes.HB: { SignalClick(enAnalysisInstrument.HBDetector); } break;
+                case (int)CardioNodes.ChanSel: { SignalClick(enAnalysisInstrument.ChannelSelector); } break;
+                case (int)CardioNodes.Avg: { SignalClick(enAnalysisInstrument.Averager); } break;
+                case (int)CardioNodes.QT: { SignalClick(enAnalysisInstrument.QTDetector); } break;
+                case (int)CardioNodes.HB2D: { SignalClick(enAnalysisInstrument.HB2D); } break;
+                case (int)CardioNodes.Results: { SignalClick(enAnalysisInstrument.Results); } break;
+                case (int)CardioNodes.MinMax: { SignalClick(enAnalysisInstrument.MinMaxDetector); } break;
                 default: break;
             }
         }

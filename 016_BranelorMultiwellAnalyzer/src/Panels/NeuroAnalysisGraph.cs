@@ -184,35 +184,35 @@ namespace Branelor.MultiwellAnalyzer.Panels
             switch (node.ID)
             {
                 case (int)MainAnalyzer.enTaskIDs.Raw:
-                    instrument = enAnalysisInstrument.analysisRaw;
+                    instrument = enAnalysisInstrument.RawData;
                     break;
 
                 case (int)MainAnalyzer.enTaskIDs.ROI:
-                    instrument = enAnalysisInstrument.analysisROI;
+                    instrument = enAnalysisInstrument.TimeSegment;
                     break;
 
                 case (int)MainAnalyzer.enTaskIDs.Filter:
-                    instrument = enAnalysisInstrument.analysisFilter;
+                    instrument = enAnalysisInstrument.SpectralFilter;
                     break;
 
                 case (int)MainAnalyzer.enTaskIDs.SpikeDetection:
-                    instrument = enAnalysisInstrument.analysisSpikeDetect;
+                    instrument = enAnalysisInstrument.SpikeDetector;
                     break;
 
                 case (int)MainAnalyzer.enTaskIDs.ChannelSelection:
-                    instrument = enAnalysisInstrument.analysisChannelSelect;
+                    instrument = enAnalysisInstrument.ChannelSelector;
                     break;
 
                 case (int)MainAnalyzer.enTaskIDs.BurstDetection:
-                    instrument = enAnalysisInstrument.analysisBurstDetect;
+                    instrument = enAnalysisInstrument.BurstDetector;
                     break;
 
                 case (int)MainAnalyzer.enTaskIDs.Results:
-                    instrument = enAnalysisInstrument.analysisStatistics;
+                    instrument = enAnalysisInstrument.Results;
                     break;
 
                 case (int)MainAnalyzer.enTaskIDs.NeuralNetworkBursting:
-                    instrument = enAnalysisInstrument.analysisNBDetect;
+                    instrument = enAnalysisInstrument.NetworkBurstDetector;
                     break;
 
                 default:
@@ -299,13 +299,13 @@ namespace Branelor.MultiwellAnalyzer.Panels
                 switch (source)
                 {
                     // Well-side triggers have timestamps but add no entry to the strip.
-                    case enAnalysisTriggerSource.trigSrcMeaQwells:
+                    case enAnalysisTriggerSource.LedStimulation:
                         break;
 
-                    case enAnalysisTriggerSource.trigSrcXpressElectrErrOut:
+                    case enAnalysisTriggerSource.ElectricalStimulation:
                         triggeredControl.AddElectricalTrigger();
                         break;
-                    case enAnalysisTriggerSource.trigSrcXpressLEDPinD0:
+                    case enAnalysisTriggerSource.Led0:
                     {
                         // The LED cases cast the settings to MultiwellSettings, so any other
                         // AnalyzerSettings type throws InvalidCastException here. Pins D0, D1 and
@@ -319,7 +319,7 @@ namespace Branelor.MultiwellAnalyzer.Panels
                         }
                         break;
                     }
-                    case enAnalysisTriggerSource.trigSrcXpressLEDPinD1:
+                    case enAnalysisTriggerSource.Led1:
                     {
                         InfoLed info = ((MultiwellSettings)settings).ApplicationSettings.LedStimulatorSettings.LedStimulator.GetLedInfo(1);
                         if (info != null)
@@ -328,7 +328,7 @@ namespace Branelor.MultiwellAnalyzer.Panels
                         }
                         break;
                     }
-                    case enAnalysisTriggerSource.trigSrcXpressLEDPinD2:
+                    case enAnalysisTriggerSource.Led2:
                     {
                         InfoLed info = ((MultiwellSettings)settings).ApplicationSettings.LedStimulatorSettings.LedStimulator.GetLedInfo(2);
                         if (info != null)

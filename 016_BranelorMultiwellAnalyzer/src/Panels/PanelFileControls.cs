@@ -133,7 +133,7 @@ namespace Branelor.MultiwellAnalyzer.Panels
         {
             PanelControlItem.enGUIItemState state = controlItems[id].GetState();
 
-            return state == PanelControlItem.enGUIItemState.isWorking || state == PanelControlItem.enGUIItemState.isCancelling;
+            return state == PanelControlItem.enGUIItemState.Running || state == PanelControlItem.enGUIItemState.RunningMouseOver;
         }
 
         #endregion Events

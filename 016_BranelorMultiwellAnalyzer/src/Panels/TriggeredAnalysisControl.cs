@@ -272,7 +272,7 @@ namespace Branelor.MultiwellAnalyzer.Panels
 
             notify = false;
 
-            if (!enable || source == enAnalysisTriggerSource.None)
+            if (!enable || source == enAnalysisTriggerSource.Disabled)
             {
                 if (Selected.TriggerType == SelectedTrigger.enTriggerType.Electrical)
                 {
@@ -289,20 +289,20 @@ namespace Branelor.MultiwellAnalyzer.Panels
 
             switch (source)
             {
-                case enAnalysisTriggerSource.Electrical:
+                case enAnalysisTriggerSource.ElectricalStimulation:
                     if (visibleTriggers.ContainsKey(electricalID))
                     {
                         visibleTriggers[electricalID].button.Checked = true;
                     }
                     break;
                 // Stimulus1 to Stimulus3 map to LED IDs 0 to 2.
-                case enAnalysisTriggerSource.Stimulus1:
+                case enAnalysisTriggerSource.Led0:
                     ActivateLedTrigger(0);
                     break;
-                case enAnalysisTriggerSource.Stimulus2:
+                case enAnalysisTriggerSource.Led1:
                     ActivateLedTrigger(1);
                     break;
-                case enAnalysisTriggerSource.Stimulus3:
+                case enAnalysisTriggerSource.Led2:
                     ActivateLedTrigger(2);
                     break;
                 default:
