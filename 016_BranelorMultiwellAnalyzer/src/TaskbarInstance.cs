@@ -1,3 +1,4 @@
+// Stand-in for the Windows shell's taskbar list COM class, which TaskbarProgress creates and Mono does not have.
 using System;
 
 namespace Branelor.MultiwellAnalyzer
