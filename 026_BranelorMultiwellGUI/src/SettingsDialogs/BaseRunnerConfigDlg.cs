@@ -84,7 +84,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
         /// <summary>
         /// Checked labels are shown bold. The unnamed parent is checked only if every child is.
         /// </summary>
-        protected TreeNode GenerateTreeNodeList(TreeView tree, Dictionary<string, bool> checkedLabels)
+        protected internal static TreeNode GenerateTreeNodeList(TreeView tree, Dictionary<string, bool> checkedLabels)
         {
             List<TreeNode> nodes = new List<TreeNode>();
             bool allChecked = true;

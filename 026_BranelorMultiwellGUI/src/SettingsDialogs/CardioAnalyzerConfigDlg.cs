@@ -190,49 +190,19 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
         private void FillTree(TreeView tree)
         {
             TreeNode root = new TreeNode("All settings");
-            TreeNode node = GenerateTreeNodeList(tree, viewModel.MakeCheckedItemsWithMarkedDifferences(enAnalysisInstrument.HBDetector));
+            TreeNode node = BaseRunnerConfigDlg.GenerateTreeNodeList(tree, viewModel.MakeCheckedItemsWithMarkedDifferences(enAnalysisInstrument.HBDetector));
             node.Text = "Heartbeat Detector";
             root.Nodes.Add(node);
-            node = GenerateTreeNodeList(tree, viewModel.MakeCheckedItemsWithMarkedDifferences(enAnalysisInstrument.Averager));
+            node = BaseRunnerConfigDlg.GenerateTreeNodeList(tree, viewModel.MakeCheckedItemsWithMarkedDifferences(enAnalysisInstrument.Averager));
             node.Text = "Averager";
             root.Nodes.Add(node);
-            node = GenerateTreeNodeList(tree, viewModel.MakeCheckedItemsWithMarkedDifferences(enAnalysisInstrument.HB2D));
+            node = BaseRunnerConfigDlg.GenerateTreeNodeList(tree, viewModel.MakeCheckedItemsWithMarkedDifferences(enAnalysisInstrument.HB2D));
             node.Text = "2D Analysis";
             root.Nodes.Add(node);
-            node = GenerateTreeNodeList(tree, viewModel.MakeCheckedItemsWithMarkedDifferences(enAnalysisInstrument.QTDetector));
+            node = BaseRunnerConfigDlg.GenerateTreeNodeList(tree, viewModel.MakeCheckedItemsWithMarkedDifferences(enAnalysisInstrument.QTDetector));
             node.Text = "QT Detector";
             root.Nodes.Add(node);
             tree.Nodes.Add(root);
-        }
-
-        /// <summary>
-        /// Settings marked as differing are shown bold and pre-checked. The unnamed parent is
-        /// checked only if every child is marked. A dictionary with no entries leaves the parent
-        /// checked with no children.
-        /// </summary>
-        private TreeNode GenerateTreeNodeList(TreeView tree, Dictionary<string, bool> propertiesWithDifferingMarked)
-        {
-            List<TreeNode> nodes = new List<TreeNode>();
-            bool allMarked = true;
-            foreach (string label in propertiesWithDifferingMarked.Keys)
-            {
-                TreeNode node = new TreeNode(label);
-                if (propertiesWithDifferingMarked[label])
-                {
-                    // A new Font is created for each marked node.
-                    node.NodeFont = new System.Drawing.Font(tree.Font, System.Drawing.FontStyle.Bold);
-                    node.Checked = true;
-                }
-                else
-                {
-                    node.Checked = false;
-                    allMarked = false;
-                }
-                nodes.Add(node);
-            }
-            TreeNode root = new TreeNode("", nodes.ToArray());
-            root.Checked = allMarked;
-            return root;
         }
 
         private void OnScopeChanged(object sender, BaseConfigChangeScopeViewModel.ScopeChangeEventArgs e)
