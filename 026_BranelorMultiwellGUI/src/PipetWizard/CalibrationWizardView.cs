@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Branelor.Multiwell.Pipet.Calibration;
 using Branelor.Multiwell.Pipet.Commands;
+using Branelor.Tools;
 
 namespace Branelor.Multiwell.GUI.PipetWizard
 {
@@ -124,6 +125,34 @@ namespace Branelor.Multiwell.GUI.PipetWizard
                 return;
             }
             Enabled = enabled;
+        }
+
+        /// <summary>
+        /// Starts the attached handler and runs its steps, showing each, until the handler has
+        /// finished (OK) or a step is cancelled.
+        /// </summary>
+        protected async System.Threading.Tasks.Task<ResultTuple> RunSteps(Action showCurrentStep)
+        {
+            if (!await currentHandler.Start())
+            {
+                return ResultTuple.CreateFailTuple("Calibration was cancelled!");
+            }
+
+            while (true)
+            {
+                currentHandler.InitializeNextStep();
+                showCurrentStep();
+                if (!await ExecuteStep())
+                {
+                    if (hasFinished)
+                    {
+                        break;
+                    }
+                    return ResultTuple.CreateFailTuple("Calibration was cancelled!");
+                }
+            }
+
+            return ResultTuple.CreateOkTuple();
         }
 
         /// <summary>

@@ -28,26 +28,7 @@ namespace Branelor.Multiwell.GUI.PipetWizard
             labelTitle.Text = "Calibrating " + calibration.Labware.Name + " in Slot " + calibration.Slot;
             UpdateUIForNextStep(LabwareCalibrationStep.enLabwareCalibrationStep.Start);
 
-            if (!await handler.Start())
-            {
-                return ResultTuple.CreateFailTuple("Calibration was cancelled!");
-            }
-
-            while (true)
-            {
-                handler.InitializeNextStep();
-                UpdateUIForNextStep(handler.CurrentStepType);
-                if (!await ExecuteStep())
-                {
-                    if (hasFinished)
-                    {
-                        break;
-                    }
-                    return ResultTuple.CreateFailTuple("Calibration was cancelled!");
-                }
-            }
-
-            return ResultTuple.CreateOkTuple();
+            return await RunSteps(() => UpdateUIForNextStep(handler.CurrentStepType));
         }
 
         private void UpdateUIForNextStep(LabwareCalibrationStep.enLabwareCalibrationStep stepType)
