@@ -26,22 +26,12 @@ namespace Multiwell.Tests
         [Fact]
         public void ImportTakesTheDataSourceAndWellsOfTheExperimentFromItsRecording()
         {
-            // Two wells of two electrodes each: channels 1 and 2 lie in well 0, channels 0 and 3 in well 1 (the layout of
-            // GalmeNexTests, since InfoPlate keeps a layout once read).
-            string dir = Path.Combine(Environment.CurrentDirectory, "PlateLayouts") + Path.DirectorySeparatorChar;
-            string layout = InfoPlate.enPlateLayout.Plate_Linear.ToString();
-            string ch(int id, int well, int el) => $"<Channel><ID>{id}</ID><ArrayIndex>{well}</ArrayIndex><ElectrodeID>{el}</ElectrodeID></Channel>";
-            string el(int id, int col) => $"<Electrode><ID>{id}</ID><Name>E{id}</Name><DisplayGridColumn>{col}</DisplayGridColumn><DisplayGridRow>0</DisplayGridRow><PosX>{col * 100}</PosX><PosY>0</PosY><Diameter>30</Diameter><ElectrodeType>{(id == 12 ? "RecordingStimulation" : "Recording")}</ElectrodeType></Electrode>";
-            string arr(int id, string name) => $"<Array><ArrayIndex>{id}</ArrayIndex><ArrayGridColumn>{id}</ArrayGridColumn><ArrayGridRow>0</ArrayGridRow><ArrayName>{name}</ArrayName></Array>";
-            Directory.CreateDirectory(dir);
-            File.WriteAllText(dir + "Routing_" + layout + ".xml", "<BranelorMeaChannelRouting><Channels>" + ch(0, 1, 12) + ch(1, 0, 11) + ch(2, 0, 12) + ch(3, 1, 11) + "</Channels></BranelorMeaChannelRouting>");
-            File.WriteAllText(dir + layout + ".xml", "<BranelorMeaLayout><ElectrodeLayout><DisplayGridColumns>2</DisplayGridColumns><DisplayGridRows>1</DisplayGridRows><Electrodes>"
-                + el(11, 0) + el(12, 1) + "</Electrodes></ElectrodeLayout><Multiwell><NumberOfArrays>2</NumberOfArrays><ArrayGridRows>1</ArrayGridRows><ArrayGridColumns>2</ArrayGridColumns><ElectrodeArrays>"
-                + arr(0, "A1") + arr(1, "B1") + "</ElectrodeArrays></Multiwell></BranelorMeaLayout>");
+            // Two wells of two electrodes each: channels 1 and 2 lie in well 0, channels 0 and 3 in well 1.
+            InfoPlate plate = TestPlates.TwoWells();
 
             var exp = new ExperimentIdentifier(Guid.NewGuid(), 0, 0);
             string mwr = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".mwr");
-            var screen = new MultiwellSettings(MultiwellSettings.enApplication.Neuro, false) { Plate = new InfoPlate(InfoPlate.enPlateLayout.Plate_Linear) };
+            var screen = new MultiwellSettings(MultiwellSettings.enApplication.Neuro, false) { Plate = plate };
             var compound = new Compound(0) { CompoundID = "C-1" };
             compound.AddWells(new[] { 0, 1 }, new DilutionSeries(new List<long>(), true, false));
             screen.ExperimentSettings.Compounds.Add(compound);

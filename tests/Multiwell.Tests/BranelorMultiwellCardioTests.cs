@@ -15,18 +15,7 @@ namespace Multiwell.Tests
         public void AWellWithASilentChannelWaitsPacketsToWaitThenSendsWindowsThatJoin()
         {
             // One well (A1) whose electrodes 11 and 12 carry channels 0 and 1, in that order.
-            string dir = Path.Combine(Environment.CurrentDirectory, "PlateLayouts") + Path.DirectorySeparatorChar;
-            string layout = InfoPlate.enPlateLayout.Plate_ICB8_Linear.ToString();
-            string el(int id, int col) => $"<Electrode><ID>{id}</ID><Name>E{id}</Name><DisplayGridColumn>{col}</DisplayGridColumn><DisplayGridRow>0</DisplayGridRow><PosX>{col * 100}</PosX><PosY>0</PosY><Diameter>30</Diameter><ElectrodeType>Recording</ElectrodeType></Electrode>";
-            Directory.CreateDirectory(dir);
-            File.WriteAllText(dir + "Routing_" + layout + ".xml", "<BranelorMeaChannelRouting><Channels><Channel><ID>0</ID><ArrayIndex>0</ArrayIndex><ElectrodeID>11</ElectrodeID></Channel>"
-                + "<Channel><ID>1</ID><ArrayIndex>0</ArrayIndex><ElectrodeID>12</ElectrodeID></Channel></Channels></BranelorMeaChannelRouting>");
-            File.WriteAllText(dir + layout + ".xml", "<BranelorMeaLayout><ElectrodeLayout><DisplayGridColumns>2</DisplayGridColumns><DisplayGridRows>1</DisplayGridRows><Electrodes>" + el(11, 0) + el(12, 1)
-                + "</Electrodes></ElectrodeLayout><Multiwell><NumberOfArrays>1</NumberOfArrays><ArrayGridRows>1</ArrayGridRows><ArrayGridColumns>1</ArrayGridColumns><ElectrodeArrays>"
-                + "<Array><ArrayIndex>0</ArrayIndex><ArrayGridColumn>0</ArrayGridColumn><ArrayGridRow>0</ArrayGridRow><ArrayName>A1</ArrayName></Array></ElectrodeArrays></Multiwell></BranelorMeaLayout>");
-            InfoPlate plate;
-            try { plate = new InfoPlate(InfoPlate.enPlateLayout.Plate_ICB8_Linear); }
-            finally { File.Delete(dir + "Routing_" + layout + ".xml"); File.Delete(dir + layout + ".xml"); }
+            InfoPlate plate = TestPlates.OneWell();
 
             const long tick = 100; // µs
             var detector = new HBDetector(1, "HB", false);
