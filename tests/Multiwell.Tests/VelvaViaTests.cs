@@ -29,15 +29,7 @@ namespace Multiwell.Tests
         [Fact]
         public void RecordingStopTriggerSplitsThePacketAndStreamsEachSampleOnce()
         {
-            // The LED stimulator of VelvaVia loads its plate layouts on construction; empty ones do here.
-            string dir = Path.Combine(Environment.CurrentDirectory, "PlateLayouts") + Path.DirectorySeparatorChar;
-            Directory.CreateDirectory(dir);
-            foreach (var layout in new[] { InfoPlate.enPlateLayout.Plate_24W_Optostim, InfoPlate.enPlateLayout.Plate_96W_Optostim })
-            {
-                File.WriteAllText(dir + "Routing_" + layout + ".xml", "<BranelorMeaChannelRouting><Channels/></BranelorMeaChannelRouting>");
-                File.WriteAllText(dir + layout + ".xml", "<BranelorMeaLayout><ElectrodeLayout><DisplayGridColumns>0</DisplayGridColumns><DisplayGridRows>0</DisplayGridRows><Electrodes/></ElectrodeLayout>"
-                    + "<Multiwell><NumberOfArrays>0</NumberOfArrays><ArrayGridRows>0</ArrayGridRows><ArrayGridColumns>0</ArrayGridColumns><ElectrodeArrays/></Multiwell></BranelorMeaLayout>");
-            }
+            // The LED stimulator of VelvaVia loads its plate layouts, shipped in PlateLayouts, on construction.
             var xpress = new VelvaVia.VelvaVia();
             // A replayed file needs no device, so this connects without hardware.
             xpress.SetDataSource(DataSourceSettings.enDataSource.ReplayFile);
