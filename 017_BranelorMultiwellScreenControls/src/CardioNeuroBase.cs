@@ -29,7 +29,7 @@ namespace Branelor.Multiwell.ScreenControls
 
         protected int currentDoseIndex;
 
-        protected WellIdentifier currentWellID;
+        protected WellIdentifier currentWellID = new WellIdentifier(Guid.Empty, 0);
 
         /// <summary>
         /// A value of -1 means no channel has been selected yet.

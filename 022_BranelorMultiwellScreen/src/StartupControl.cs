@@ -7,7 +7,6 @@ using System.Drawing;
 using System.Linq;
 using System.Xml.Serialization;
 using System.IO;
-using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 
@@ -246,13 +245,13 @@ namespace Branelor.MultiwellScreen
             // already hold.
             DeviceControl deviceControl = MultiwellControl.GetDeviceControl(programInstanceHandler.GetSharedMemoryInfos());
             // With -simulate, the simulated devices are the ones added in the simulator's window.
-            // It runs on a thread of its own, so the modal dialogs of this thread that follow do
-            // not disable it (under Mono they do: there it can be used while none is open).
+            // It is shown modally first, so they can be added before the dialogs that need them
+            // (under Mono a modal dialog disables every other form), and stays open once closed.
             if (deviceControl.GetVelvaVia() is FakeXpress fakeXpress && deviceControl.GetLiquidHandler() is FakePipetControl fakeRobot)
             {
-                Thread simulationThread = new Thread(() => Application.Run(new HardwareSimulationDlg(fakeXpress, fakeRobot, Point.Empty))) { IsBackground = true };
-                simulationThread.SetApartmentState(ApartmentState.STA);
-                simulationThread.Start();
+                HardwareSimulationDlg simulationDlg = new HardwareSimulationDlg(fakeXpress, fakeRobot, Point.Empty);
+                simulationDlg.ShowDialog();
+                simulationDlg.Show();
             }
             // With no stored experiment, the device control is asked about devices for a pipetting
             // experiment, so liquid handlers count as needed during detection; info.Experiment

@@ -13,7 +13,8 @@ namespace Branelor.Multiwell.Remote.IPC
     /// Lets up to maxInstanceCount running instances of the program share one table of slots, one
     /// per instance: which headstage each uses and its plate ID. The table is a file in the temp
     /// folder, locked while it is read or written; a slot whose process has ended counts as free.
-    /// Changes made by any instance are reported to all of them.
+    /// Changes made by any instance are reported to all of them by the poll timer, never on the
+    /// thread that made the change.
     /// </summary>
     public class ProgramInstanceHandler
     {
@@ -104,7 +105,6 @@ namespace Branelor.Multiwell.Remote.IPC
                 slot.Enabled = enabled;
                 return true;
             });
-            Poll();
         }
 
         public void CloseDownInstance(int instanceIndex)
