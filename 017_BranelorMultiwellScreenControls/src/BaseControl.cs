@@ -2704,8 +2704,8 @@ namespace Branelor.Multiwell.ScreenControls
             InfoPlate.enPlateLayout plateSetting = MultiwellSettings.ReadPlateLayoutFromFile(fileName);
             DataSourceSettings.enDataSource fileDataSource = MultiwellSettings.ReadSelectedDataSourceFromFile(fileName);
 
-            // Plate layout, data source and application of the file must all match. Replay-cache
-            // mode does not check the data source.
+            // Plate layout, data source and application of the file must all match. The replayer
+            // does not check the data source.
             if (plateWellCount != PlateInfo.WellCount ||
                 PlateInfo.IsMultiplexPlate() != InfoPlate.IsMultiplexPlate(plateSetting))
             {
@@ -2716,7 +2716,7 @@ namespace Branelor.Multiwell.ScreenControls
             }
 
             if (MultiwellSettings.DataSourceSettings.SelectedDataSource !=
-                DataSourceSettings.enDataSource.Simulator &&
+                DataSourceSettings.enDataSource.ReplayFile &&
                 MultiwellSettings.DataSourceSettings.SelectedDataSource != fileDataSource)
             {
                 mainForm.ShowMessageBox("The selected data source of the settings file " +

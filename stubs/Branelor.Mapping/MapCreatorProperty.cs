@@ -1,5 +1,5 @@
 // Stand-in for Branelor.Mapping (the maker's library, not served): MapCreatorProperty, the settings of a map
-// (grid, value range and its auto scaling, scale, markers, time stamp), kept in its own XML element "Map" + parameter.
+// (grid, value range and its auto scaling, scale, markers, time stamp), kept in its own XML element "Map".
 using System;
 using System.Xml;
 
@@ -61,7 +61,7 @@ namespace Branelor.Mapping
         public int Columns { get; private set; }
         public int Rows { get; private set; }
 
-        private string Name => "Map" + mapParameter;
+        private const string Name = "Map";
 
         public MapCreatorProperty(enMapParameter parameter)
         {
