@@ -174,6 +174,8 @@ namespace Branelor.Multiwell.Simulator
         private void SignalRobotState()
         {
             // The message is always empty, and the address is whatever robot was last connected.
+            // The communicator's state query reports the same state, door included.
+            communicator.SetRunState(CurrentRunState, CurrentProtocolType, CurrentPhaseIndex, DoorState);
             SignalRobotStateChanged(new RobotState(
                 ConnectedRobotAddress,
                 OpentronsServerState,

@@ -1,7 +1,13 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using Branelor.Multiwell.GUI;
+using Branelor.Multiwell.GUI.PipetWizard;
 using Branelor.Multiwell.Pipet.ProtocolGeneration;
 using Branelor.Multiwell.Settings;
 using Branelor.Multiwell.Settings.Pipetting;
 using Branelor.Multiwell.Utilities;
+using GalmeNex;
 using Xunit;
 
 namespace Multiwell.Tests
@@ -26,6 +32,47 @@ namespace Multiwell.Tests
             // Applied lowest first: 20 µl of each mix onto 200 µl at the previous dose gives the next dose.
             Assert.Equal(1000000L, (0L * 200 + steps[1].TargetConcentration * 20) / 220);
             Assert.Equal(10000000L, (1000000L * 200 + steps[0].TargetConcentration * 20) / 220);
+        }
+
+        /// <summary>
+        /// The preparation plan draws the mix plates that the generated preparation allocates and
+        /// describes every well its steps fill.
+        /// </summary>
+        [Fact]
+        public void PreparationPlanShowsTheAllocatedMixPlates()
+        {
+            var settings = new PipetAutomationSettings();
+            settings.Pipettor.SetPipette(InfoPipette.enPipetteModel.P300_Single_Gen2, InfoPipettor.enMount.Left);
+            foreach (var (id, series) in new[] { ("C1", "Control, 1 µM, 10 µM, 100 µM"), ("C2", "Control, 1 µM, 3 µM, 9 µM") })
+            {
+                var compound = new Compound(settings.Compounds.Count) { CompoundID = id, StockConcentration = 1000000000 };
+                compound.AddWells(new[] { settings.Compounds.Count }, new DilutionSeries(series));
+                settings.Compounds.Add(compound);
+            }
+            var layout = InfoPlate.enPlateLayout.Plate_96W700_100GMA;
+            settings.WellAllocation = PipetMeaWellAllocator.AllocateWells(settings, new List<int> { 0, 1 }, new List<int> { 0, 1 }, 2, new InfoPlate(layout));
+            new PipetScriptGenerator(settings, new PipetScriptSnippetHandler()).GeneratePreparationScript(new InfoPlate(layout));
+            Assert.Contains(settings.PreparationLabwareAllocation.Values, x => x.Type == InfoLabware.enLabwareType.MixPlate);
+
+            using (var form = new Form())
+            {
+                var plan = new PipetWizardPrepAllocation { Dock = DockStyle.Fill };
+                form.Controls.Add(plan);
+                plan.Populate(settings, layout);
+                form.Show();
+                Application.DoEvents();
+
+                // Each step's target well on its mix plate tells what it is filled with.
+                IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(x => All(x).Prepend(x));
+                var details = All(form).OfType<RichTextBox>().Single();
+                foreach (var step in settings.PrepareSteps.SelectMany(x => x.Item2))
+                {
+                    details.Clear();
+                    var mixPlate = All(form).OfType<BitmapMultiwellSelection>().Single(x => (string)x.Tag == step.TargetPlateID.ToString());
+                    mixPlate.SetFocusedWell(step.TargetPlateWellBranelorID, true);
+                    Assert.Contains("Target Concentration", details.Text);
+                }
+            }
         }
     }
 }

@@ -66,7 +66,7 @@ namespace Branelor.Multiwell.GUI.PipetWizard
             tableLayoutPanelInner.Controls.Add(jogControl, 0, 0);
             tableLayoutPanelInner.Controls.Add(pictureBoxStepImage, 1, 0);
 
-            var panelButtons = new Panel { Dock = DockStyle.Fill };
+            var panelButtons = new Panel { Dock = DockStyle.Fill, Size = new Size(533, 44) };
             buttonExtra = new Button { Location = new Point(210, 7), Size = new Size(97, 34), Anchor = AnchorStyles.Top | AnchorStyles.Right, Visible = false };
             buttonCancel = new Button { Text = "Cancel", Location = new Point(313, 7), Size = new Size(97, 34), Anchor = AnchorStyles.Top | AnchorStyles.Right };
             buttonOK = new Button { Text = "OK", Location = new Point(416, 7), Size = new Size(97, 34), Anchor = AnchorStyles.Top | AnchorStyles.Right };

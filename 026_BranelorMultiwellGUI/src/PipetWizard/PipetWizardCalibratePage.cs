@@ -52,9 +52,9 @@ namespace Branelor.Multiwell.GUI.PipetWizard
 
         public void EvaluateCanContinue()
         {
-            // Both conditions are required. A finished calibration with the door closed, or an
-            // open door without a finished step, keeps the page blocked.
-            CanContinue = CurrentDoorState == enDoorState.Open && HasSuccessfullyFinished;
+            // Both conditions are required. A finished calibration with the door open, or a
+            // closed door without a finished step, keeps the page blocked.
+            CanContinue = CurrentDoorState == enDoorState.Closed && HasSuccessfullyFinished;
         }
 
         public event EventHandler<WizardCanContinueEventArgs> EvtCanContinue;

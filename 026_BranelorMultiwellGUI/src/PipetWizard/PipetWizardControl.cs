@@ -773,7 +773,7 @@ namespace Branelor.Multiwell.GUI.PipetWizard
                 {
                     if (calibratePage.HasSuccessfullyFinished)
                     {
-                        this.labelCloseDoor.Visible = this.vm.CurrentDoorState == enDoorState.Closed;
+                        this.labelCloseDoor.Visible = this.vm.CurrentDoorState == enDoorState.Open;
                     }
                     else
                     {

@@ -208,9 +208,10 @@ $"Total Diluent Volume:\t{totalDiluentVolume}" + " µl"
             foreach (var plateID in plateNumbers)
             {
                 BitmapMultiwellSelection preparationPlateSelection = new BitmapMultiwellSelection();
-                // Mix plates are always drawn with the 6-well layout. Every well gets a details
-                // entry, so any target well on a mix plate can be looked up.
-                InfoPlate mixPlate = new InfoPlate(InfoPlate.enPlateLayout.MEA_6Well_60MEA);
+                // Mix plates are drawn with the 96-well layout of the generated steps (as in
+                // PipetPlateAnalyzer). Every well gets a details entry, so any target well on a
+                // mix plate can be looked up.
+                InfoPlate mixPlate = new InfoPlate(InfoPlate.enPlateLayout.Plate_96W700_100GMA);
                 preparationPlateSelection.Initialize(mixPlate, BitmapMultiwellSelection.enSelectionMode.Single, BitmapMultiwellSelection.enBackgroundDrawMode.GroupColors);
                 preparationPlateSelection.AllowActiveStateChange = false;
                 preparationPlateSelection.Tag = plateID.ToString();
