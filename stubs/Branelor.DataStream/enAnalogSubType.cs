@@ -9,12 +9,12 @@ namespace Branelor.DataStream
         LongDataVoltage,
         ElectrodeRaw,
         US,
-        Raw,
         Voltage,
-        ADC,
         STG,
         AA = Auxiliary,
         DIG = Digital,
-        WaveformData = Electrode
+        WaveformData = Electrode,
+        Raw = Electrode,
+        ADC = Electrode
     }
 }

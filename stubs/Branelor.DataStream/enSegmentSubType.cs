@@ -5,7 +5,6 @@ namespace Branelor.DataStream
     {
         Average,
         AverageMinMax,
-        AnalogSgmtVoltage32BitLittleEndian,
         ASIC2_ASIC3_ElAvg,
         US,
         AnalogDataSegment,
@@ -15,6 +14,7 @@ namespace Branelor.DataStream
         DataTypeSpike = Spike,
         INSPECT_DATASUBTYPE_3DSPIKE = Spike,
         Averages = Average,
+        AnalogSgmtVoltage32BitLittleEndian = Average,
         INSPECT_DATASUBTYPE_1DSTATEVECTOR = Average,
         WaveformAvgMinMax = AverageMinMax
     }

@@ -3,8 +3,8 @@ namespace Branelor.DataStream
 {
     public enum enStreamType
     {
-        Channel,
         Analog,
+        Channel = Analog,
         StreamAnalog = Analog,
         TimeStamp,
         StreamTimeStamp = TimeStamp,

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using Branelor.DataStream;
 using Branelor.CardioTools;
 using Branelor.Multiwell.FileIO;
 using Branelor.Multiwell.Results;
@@ -56,6 +58,49 @@ namespace Multiwell.Tests
             Assert.Equal(new[] { "1", plate.GetElectrode(1).Label, "0", "A1", "C-1", "Nifedipine", "1000000", dose, "100000", "5000", "" }, Row(1));
             Assert.Equal(new[] { "1", plate.GetElectrode(1).Label, "0", "A1", "C-1", "Nifedipine", "1000000", dose, "900000", "7000", "800000" }, Row(2));
             Assert.Null(sheet.GetRow(3));
+        }
+
+        [Fact]
+        public void RecorderWritesTheDataSourcesElectrodeChannelsOfItsWellToTheRawDataAndHdf5Files()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Directory.CreateDirectory(dir);
+            // The data source's electrode stream: channels 0 and 1 in well 0, channel 2 in well 1; the recorder takes well 0.
+            var electrodes = new DataSourceSettings().OutputStreamElectrodeData;
+            for (int ch = 0; ch < 3; ch++)
+                electrodes.Entities.Add(new InfoChannel { ID = ch, GroupID = ch / 2, Tick = 100, RawDataType = enRawDataType.Int32, Unit = new Unit(enUnit.Volt, -12) });
+            var states = new InfoStreamEvent { StreamType = enStreamType.Event, Stream = Guid.NewGuid(), Label = "States" };
+            for (int id = 1; id <= 2; id++)
+                states.Entities.Add(new InfoEvent { ID = id, RawDataType = enRawDataType.Int32 });
+            var recorder = new Recorder(Recorder.enFileType.RawData, Guid.NewGuid()) { LabBook = new LabBook("LabBook", Guid.NewGuid()) };
+            recorder.Settings.SaveHdf5File = true;
+            var files = new FileNameCreator.MultiwellFileName { RawDataFile = Path.Combine(dir, "r.mwr"), RawDataFileH5 = Path.Combine(dir, "r.h5") };
+            var infos = new RecorderInfoCollection { new RecorderInfo { ID = 0, CompoundID = "C-1", WellIDs = new List<int> { 0 }, ChannelIDs = new List<int> { 0, 1 }, FileNames = files } };
+            recorder.UpdateFileWriter(infos, TestPlates.OneWell(), "P1", 0);
+            // As the control does: the electrode data is recorded between the state events 1 and 2.
+            recorder.AddStream(electrodes, states, 1, 2);
+            recorder.AddStream(states, states, 1, 2);
+            recorder.Start(Guid.NewGuid(), 0);
+            recorder.EventStream(states.Stream, 1, 0, 0, new long[0]);
+            var chunks = new Dictionary<int, DataChunk<int>>();
+            for (int ch = 0; ch < 3; ch++)
+                chunks[ch] = new DataChunk<int>(ch, 0, false, new[] { ch, 10 + ch, 20 + ch });
+            recorder.AnalogStream(electrodes.Stream, new RawDataPacket<int>(0, 300, chunks));
+            recorder.EventStream(states.Stream, 2, 300, 0, new long[0]);
+            recorder.Stop();
+
+            var raw = new Branelor.RawDataFileIO.Reader();
+            raw.FileOpen(files.RawDataFile);
+            Assert.Equal(new[] { 0, 1 }, raw.RecordingHdr[0].AnalogStreams[electrodes.Stream].Entities.GetIDs());
+            Assert.Equal(new[] { 1, 11, 21 }, raw.GetChannelData<int>(0, electrodes.Stream, 1, 0, 300)[0]);
+            raw.FileClose();
+            var h5 = new Branelor.Hdf5.FileIO.Reader();
+            Assert.True(h5.Open(files.RawDataFileH5));
+            var h5Data = h5.ReadChannelDataAsync<int>(electrodes.Stream, 0).Result;
+            h5.Close();
+            Directory.Delete(dir, true);
+            Assert.Equal(new[] { 0, 1 }, h5Data.Keys.OrderBy(k => k));
+            Assert.Equal(new[] { 1, 11, 21 }, h5Data[1]);
         }
     }
 }
