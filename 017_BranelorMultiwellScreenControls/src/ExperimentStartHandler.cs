@@ -61,9 +61,9 @@ namespace Branelor.Multiwell.ScreenControls
                 return prepareResult;
             }
 
-            // With a digital trigger the experiment waits for it; without one it counts as running
-            // at once.
-            var finalExperimentState = (this.hasDigitalTrigger == true) ? enTaskState.WaitingForTrigger : enTaskState.Running;
+            // With a digital trigger the experiment waits for it; without one it is starting, and
+            // the control starts it (and sets it running) when the data source reports its start.
+            var finalExperimentState = (this.hasDigitalTrigger == true) ? enTaskState.WaitingForTrigger : enTaskState.Starting;
             this.stateHandler.SetState(enTask.Experiment, finalExperimentState);
 
             // The state is set before acquisition starts, so listeners already see the new state

@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using Branelor.Multiwell.ScreenControls;
 using Branelor.Multiwell.Simulator;
 using GalmeNex;
@@ -30,6 +31,23 @@ namespace Multiwell.Tests
             xpress.AddAvailableMultiwellHeadstage(new FakeHeadstageState(settings, true, InfoPlate.enPlateLayout.Plate_24W700_100FMC, 24));
 
             Assert.True(reported.Wait(10000));
+        }
+
+        [Fact]
+        public async Task StartHandlerLeavesTheExperimentStartingUntilTheDataSourceReportsItsStart()
+        {
+            var states = new TaskStateHandler();
+            states.SetState(enTask.Experiment, enTaskState.Idle);
+            var dataSource = new FakeXpress().DataSource;
+            var stateAtStart = enTaskState.Disabled;
+            dataSource.EvtAcquisitionState += (s, e) => stateAtStart = states.GetState(enTask.Experiment);
+
+            var result = await new ExperimentStartHandler(states, dataSource, false).StartExperiment(false);
+            dataSource.Stop();
+
+            Assert.True(result.IsOK());
+            // The control starts the experiment (recorder, phases) from Starting only.
+            Assert.Equal(enTaskState.Starting, stateAtStart);
         }
     }
 }
