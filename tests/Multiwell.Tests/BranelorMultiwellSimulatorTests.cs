@@ -3,6 +3,8 @@ using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using Branelor.DataStream;
+using Branelor.Multiwell.Cardio;
+using Branelor.Multiwell.Neuro;
 using Branelor.Multiwell.Simulator;
 using GalmeNex;
 using Xunit;
@@ -14,31 +16,75 @@ namespace Multiwell.Tests
         [Fact]
         public void StartedDataSourceSendsConsecutiveChunksForEveryElectrodeOfTheInsertedPlate()
         {
+            var xpress = ConnectedSimulator();
+            var electrodes = xpress.DataSource.Settings.OutputStreamElectrodeData.Entities.GetIDs();
+
+            var packets = Acquire(xpress, 3);
+
+            Assert.NotEmpty(electrodes);
+            Assert.True(packets.Count >= 3);
+            // 100 ms a packet, each starting where the last one ended, one chunk of 100 ms / tick samples per electrode.
+            Assert.Equal(new long[] { 0, 100_000, 200_000 }, packets.Take(3).Select(p => p.From));
+            Assert.All(packets, p => Assert.Equal(p.From + 100_000, p.To));
+            Assert.All(packets, p => Assert.Equal(electrodes, p.Data.Keys.OrderBy(k => k)));
+            Assert.All(packets.SelectMany(p => p.Data.Values), c => Assert.Equal(100_000 / xpress.DataSource.Settings.Tick, c.Data.Length));
+        }
+
+        [Fact]
+        public void SpikeAndBeatDetectorsFindThePeaksOfTheSimulatorsData()
+        {
+            var xpress = ConnectedSimulator();
+            var channel = xpress.DataSource.Settings.OutputStreamElectrodeData.Entities.GetItems().Values.First();
+
+            // The Neuro spike detector at ±5 SD of the channel's own signal, the Cardio beat detector at its defaults (-10 SD).
+            var spikeDetector = new SpikeDetector(1, "Spikes", false);
+            spikeDetector.Settings.InputAnalogStream.Entities.Add(channel);
+            spikeDetector.AddDetector(channel.ID);
+            spikeDetector.EstimateAbsoluteThresholdsFromStatistics();
+            var beatDetector = new HBDetector(2, "HB", false);
+            beatDetector.Settings.Plate = xpress.PlateHandler.Plate;
+            beatDetector.Settings.InputAnalogStream.Entities.Add(channel);
+            beatDetector.AddDetector(channel.ID);
+            beatDetector.Reset();
+            var spikes = new List<long>();
+            var beats = new List<long>();
+            spikeDetector.EvtSpikeTimeStamps += (s, e) => spikes.AddRange(e.TimeStamps);
+            beatDetector.EvtHBParameters += (s, e) => beats.Add(e.HBTimeStamp);
+
+            foreach (var p in Acquire(xpress, 25))
+            {
+                var work = new Dictionary<int, RawDataPacket<int>> { { 0, new RawDataPacket<int>(p.From, p.To, new Dictionary<int, DataChunk<int>> { { channel.ID, p.Data[channel.ID] } }) } };
+                spikeDetector.DoWork(work);
+                beatDetector.DoWork(work);
+            }
+
+            // After the first second (thresholds), spikes and beats are found.
+            Assert.True(spikes.Count >= 10, spikes.Count + " spikes");
+            Assert.True(beats.Count >= 5, beats.Count + " beats");
+        }
+
+        private static FakeXpress ConnectedSimulator()
+        {
             var xpress = new FakeXpress();
             var settings = new DataSourceSettings { SerialNumber = "12345", SelectedDataSource = DataSourceSettings.enDataSource.MultiwellMEA };
             xpress.AddAvailableMultiwellHeadstage(new FakeHeadstageState(settings, true, InfoPlate.enPlateLayout.Plate_24W700_100FMC, 24));
             // Connecting inserts the headstage's plate, which gives the data source its electrodes.
             xpress.Connect(new InfoHeadstage("12345"), false);
-            var electrodes = xpress.DataSource.Settings.OutputStreamElectrodeData.Entities.GetIDs();
+            return xpress;
+        }
 
+        /// <summary>The electrode packets of a run of the data source until it has sent count of them (or 20 s).</summary>
+        private static List<RawDataPacket<int>> Acquire(FakeXpress xpress, int count)
+        {
             var packets = new List<RawDataPacket<int>>();
             xpress.DataSource.EvtElectrodeData += (s, e) => { lock (packets) packets.Add(e.DataPacket); };
             xpress.DataSource.Start();
             var watch = Stopwatch.StartNew();
-            while (packets.Count < 3 && watch.ElapsedMilliseconds < 10000)
+            while (packets.Count < count && watch.ElapsedMilliseconds < 20000)
                 Thread.Sleep(50);
             xpress.DataSource.Stop();
-
-            Assert.NotEmpty(electrodes);
-            Assert.True(packets.Count >= 3);
             lock (packets)
-            {
-                // 100 ms a packet, each starting where the last one ended, one chunk of 100 ms / tick samples per electrode.
-                Assert.Equal(new long[] { 0, 100_000, 200_000 }, packets.Take(3).Select(p => p.From));
-                Assert.All(packets, p => Assert.Equal(p.From + 100_000, p.To));
-                Assert.All(packets, p => Assert.Equal(electrodes, p.Data.Keys.OrderBy(k => k)));
-                Assert.All(packets.SelectMany(p => p.Data.Values), c => Assert.Equal(100_000 / xpress.DataSource.Settings.Tick, c.Data.Length));
-            }
+                return packets.ToList();
         }
     }
 }
