@@ -57,7 +57,7 @@ namespace Branelor.MultiwellAnalyzer {
         }
 
         private void GetApplication() {
-            if (Settings.Default.Application == "Undefined") {
+            if (Settings.Default.Application != "Cardio" && Settings.Default.Application != "Neuro") {
                 CardioNeuroSelectionDlg selDlg = new CardioNeuroSelectionDlg();
                 selDlg.ShowDialog();
                 switch (selDlg.Application) {
@@ -79,8 +79,8 @@ namespace Branelor.MultiwellAnalyzer {
             }
 
             // The mode comes from the stored string, not from the dialog. If the dialog returned
-            // Undefined, the setting still reads "Undefined" and Application keeps its default, so
-            // the form closes. Any string other than "Cardio" or "Neuro" has the same effect.
+            // Undefined, the setting keeps its other value and Application keeps its default, so
+            // the form closes.
             if (Settings.Default.Application == "Cardio") {
                 this.Application = MultiwellSettings.enApplication.Cardio;
             }
