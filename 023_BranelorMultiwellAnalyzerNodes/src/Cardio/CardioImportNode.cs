@@ -88,7 +88,10 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
             averageReader.FileOpen(fileName);
 
             averageReader.RecordingID = settings[ID].CutoutRecordingID;
-            averageReader.InitializeAndReadDilutionSeries(settings[ID].ExperimentSettings, readDilutionSeries);
+            if (!averageReader.InitializeAndReadDilutionSeries(settings[ID].ExperimentSettings, readDilutionSeries)) {
+                averageReader.FileClose();
+                return;
+            }
             settings[ID].DataSourceSettings.SetConversionFactor(averageReader.GetConversionFactor());
             settings[ID].DataSourceSettings.SignalExponent = averageReader.GetSignalExponent();
             settings[ID].DataSourceSettings.SetTick(averageReader.GetTick());
