@@ -489,8 +489,8 @@ namespace Branelor.Multiwell.AnalyzerNodes
 
             // The reader and manager are rebuilt only when the experiment changes, which is
             // detected by comparing the new experiment GUID with the experiment of the current
-            // well.
-            if (enabled && compID.ExperimentGuid != currentWell.ExperimentGuid)
+            // well (none before the first well).
+            if (enabled && compID.ExperimentGuid != currentWell?.ExperimentGuid)
             {
                 // Pending work is finished and the cache cleared before the settings are swapped,
                 // so cached data from the previous experiment is never shown under the new one.
