@@ -52,6 +52,8 @@ namespace Branelor.MultiwellAnalyzer.Panels
             BackgroundImage = Resources.Multiwell_settings_background;
             BackgroundImageLayout = System.Windows.Forms.ImageLayout.None;
             BackColor = System.Drawing.Color.White;
+            // The buttons stand in one row, wider than the docked panel: scroll to reach them.
+            AutoScroll = true;
 
             InitControlItems();
         }
