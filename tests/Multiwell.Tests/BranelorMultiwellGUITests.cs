@@ -1,4 +1,8 @@
+using System.Drawing;
+using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
+using Branelor.Multiwell.GUI;
 using Branelor.Multiwell.GUI.SettingsDialogs;
 using Branelor.Multiwell.Settings;
 using Branelor.Multiwell.Settings.Displays;
@@ -36,6 +40,30 @@ namespace Multiwell.Tests
             Assert.Equal(DoseResponsePlotSettings.enDisplayStyle.BoxPlot, settings.DoseResponsePlotStyle);
             Assert.True(settings.ShowResultTables);
             Assert.True(settings.Enabled);
+        }
+
+        // A click on a well in the compound's wells dialog assigns the well to the compound and
+        // shows it in the compound's colour.
+        [Fact]
+        public void ClickOnAWellAssignsItToTheCompound()
+        {
+            var plate = TestPlates.TwoWells();
+            var compound = new Compound(1) { Color = Color.Red };
+            using (var dlg = new CompoundWellsDlg(plate, ExperimentAliasGenerator.GetExperimentAliases(ExperimentDefinitionSettings.enExperiment.CompoundTesting)))
+            {
+                dlg.Initialize(plate.Wells.Keys.ToList(), compound);
+                dlg.Show();
+                Application.DoEvents();
+                var wells = Find<PictureBox>(dlg, "pictureBoxPlateRegion");
+                var wellA1 = new Point(wells.Width / 4, wells.Height / 2);
+                Cursor.Position = wells.PointToScreen(wellA1);
+                var click = new MouseEventArgs(MouseButtons.Left, 1, wellA1.X, wellA1.Y, 0);
+                foreach (string handler in new[] { "OnMouseDown", "OnMouseUp" })
+                    typeof(Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(wells, new object[] { click });
+                Assert.Equal(new[] { 0 }, compound.WellIDs);
+                Assert.True(Find<Button>(dlg, "buttonNext").Enabled);
+                Assert.Equal(Color.Red.ToArgb(), ((Bitmap)wells.Image).GetPixel(wellA1.X, wellA1.Y).ToArgb());
+            }
         }
     }
 }
