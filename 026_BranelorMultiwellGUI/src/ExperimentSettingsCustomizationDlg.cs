@@ -88,7 +88,7 @@ namespace Branelor.Multiwell.GUI
 		private void InitializeBinding()
 		{
 			// Binding for label showing the experiment name for which this setting applies
-			labelExperimentName.DataBindings.Add("Text", viewModel, nameof(ExperimentDefinitionSettingsViewModel.Experiment), false, DataSourceUpdateMode.OnPropertyChanged);
+			labelExperimentName.DataBindings.Add("Text", viewModel, nameof(ExperimentDefinitionSettingsViewModel.Experiment), false, DataSourceUpdateMode.Never);
 			// The label's Text binding formats the Experiment value through the converter instead
 			// of showing it as it is.
 			labelExperimentName.DataBindings[0].Format += (s, e) => { e.Value = ExperimentSettingsCustomizationConverter.ExperimentToString(e.Value); } ;

@@ -1,6 +1,8 @@
+using System;
 using System.Drawing;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using Branelor.Multiwell.GUI;
 using Branelor.Multiwell.GUI.SettingsDialogs;
@@ -40,6 +42,29 @@ namespace Multiwell.Tests
             Assert.Equal(DoseResponsePlotSettings.enDisplayStyle.BoxPlot, settings.DoseResponsePlotStyle);
             Assert.True(settings.ShowResultTables);
             Assert.True(settings.Enabled);
+        }
+
+        // The customization dialog shows the experiment's name and writes each clicked choice
+        // into the settings, leaving the other choices of the group unchanged.
+        [Fact]
+        public void CustomizationDialogShowsTheExperimentAndWritesTheClickedChoices()
+        {
+            var settings = new ExperimentDefinitionSettings { Experiment = ExperimentDefinitionSettings.enExperiment.TimeEffectTesting };
+            Exception error = null;
+            ThreadExceptionEventHandler onError = (s, e) => error = e.Exception;
+            Application.ThreadException += onError;
+            using (var dlg = new ExperimentSettingsCustomizationDlg(settings))
+            {
+                dlg.Show();
+                Assert.Equal("Time-dependent Effects", Find<Label>(dlg, "labelExperimentName").Text);
+                Find<RadioButton>(dlg, "radioButtonStimElectrical").PerformClick();
+                Find<RadioButton>(dlg, "radioButtonRecordMultiple").PerformClick();
+            }
+            Application.ThreadException -= onError;
+            Assert.Null(error);
+            Assert.Equal(ExperimentDefinitionSettings.enStimulation.Electrical, settings.Stimulation);
+            Assert.Equal(ExperimentDefinitionSettings.enRecording.MultiFile, settings.Recording);
+            Assert.Equal(ExperimentDefinitionSettings.enExperiment.TimeEffectTesting, settings.Experiment);
         }
 
         // A click on a well in the compound's wells dialog assigns the well to the compound and

@@ -66,14 +66,15 @@ namespace Branelor.Multiwell.GUI.Converter
       {
         var input = e.Value as bool?;
 
-        // A false or non-bool value leaves e.Value unchanged.
+        // A false or non-bool value hands back null, which the viewmodel's setters ignore, so
+        // only the button that becomes checked writes its value.
         if (input != null && input.Value)
         {
           e.Value = trueValue;
           return;
         }
 
-        Console.WriteLine("asf");
+        e.Value = null;
       };
     }
   }
