@@ -32,8 +32,9 @@ namespace Branelor.MultiwellScreen.Dialogs
         public ExperimentSelectionDlg()
         {
             InitializeComponent();
+            ExperimentDefinitionSettings.enExperiment selected = viewModel.SelectedExperiment;
             listBoxExperiments.DataSource = viewModel.PredefinedExperiments.Keys.ToList();
-            listBoxExperiments.SelectedItem = viewModel.SelectedExperiment;
+            listBoxExperiments.SelectedItem = selected;
         }
 
         /// <summary>
