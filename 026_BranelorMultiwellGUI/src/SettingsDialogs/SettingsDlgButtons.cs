@@ -14,7 +14,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
         /// </summary>
         public static Button AddOkCancel(Form form, EventHandler onOk, string okText = "OK", string cancelText = "Cancel")
         {
-            var panel = new Panel { Dock = DockStyle.Bottom, Height = 40 };
+            var panel = new Panel { Dock = DockStyle.Bottom, Width = form.ClientSize.Width, Height = 40 };
             var buttonOK = new Button { Text = okText, Size = new System.Drawing.Size(93, 30), UseVisualStyleBackColor = true };
             var buttonCancel = new Button { Text = cancelText, Size = buttonOK.Size, DialogResult = DialogResult.Cancel, UseVisualStyleBackColor = true };
             buttonCancel.Location = new System.Drawing.Point(form.ClientSize.Width - buttonCancel.Width - 6, 5);
