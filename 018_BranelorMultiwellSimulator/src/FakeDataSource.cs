@@ -6,7 +6,6 @@ using GalmeNex;
 using MathNet.Numerics;
 using System;
 using System.Collections.Generic;
-using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Timers;
@@ -70,12 +69,7 @@ namespace Branelor.Multiwell.Simulator
         public int ChannelOffset { get; set; }
         public bool HasIFBIOLevel { get; set; }
 
-        [ExcludeFromCodeCoverage]
-        public bool PowerStateAtStartup
-        {
-            get => throw new NotSupportedException();
-            set => throw new NotSupportedException();
-        }
+        public bool PowerStateAtStartup { get; set; }
 
         public FakeDataSource()
         {
