@@ -542,6 +542,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
 
         private void SaveCurrentCompound()
         {
+            if (currentCompoundID == -1) return;
             foreach (var currentCompound in settingsInternal.Compounds)
             {
                 if (currentCompound.InternalCompoundID == currentCompoundID)
