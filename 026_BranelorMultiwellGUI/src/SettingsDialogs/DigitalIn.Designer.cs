@@ -157,7 +157,6 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             // numericUpDownExperimentStartBit
             // 
             this.numericUpDownExperimentStartBit.Anchor = System.Windows.Forms.AnchorStyles.None;
-            this.numericUpDownExperimentStartBit.AutoSize = true;
             this.numericUpDownExperimentStartBit.Location = new System.Drawing.Point(246, 70);
             this.numericUpDownExperimentStartBit.Margin = new System.Windows.Forms.Padding(6);
             this.numericUpDownExperimentStartBit.Maximum = new decimal(new int[] { 16, 0, 0, 0 });
@@ -171,7 +170,6 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             // numericUpDownExperimentStopBit
             // 
             this.numericUpDownExperimentStopBit.Anchor = System.Windows.Forms.AnchorStyles.None;
-            this.numericUpDownExperimentStopBit.AutoSize = true;
             this.numericUpDownExperimentStopBit.Location = new System.Drawing.Point(345, 70);
             this.numericUpDownExperimentStopBit.Margin = new System.Windows.Forms.Padding(6);
             this.numericUpDownExperimentStopBit.Maximum = new decimal(new int[] { 16, 0, 0, 0 });
@@ -185,7 +183,6 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             // numericUpDownTestControlStartBit
             // 
             this.numericUpDownTestControlStartBit.Anchor = System.Windows.Forms.AnchorStyles.None;
-            this.numericUpDownTestControlStartBit.AutoSize = true;
             this.numericUpDownTestControlStartBit.Location = new System.Drawing.Point(246, 113);
             this.numericUpDownTestControlStartBit.Margin = new System.Windows.Forms.Padding(6);
             this.numericUpDownTestControlStartBit.Maximum = new decimal(new int[] { 16, 0, 0, 0 });
@@ -199,7 +196,6 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             // numericUpDownTestControlStopBit
             // 
             this.numericUpDownTestControlStopBit.Anchor = System.Windows.Forms.AnchorStyles.None;
-            this.numericUpDownTestControlStopBit.AutoSize = true;
             this.numericUpDownTestControlStopBit.Location = new System.Drawing.Point(345, 113);
             this.numericUpDownTestControlStopBit.Margin = new System.Windows.Forms.Padding(6);
             this.numericUpDownTestControlStopBit.Maximum = new decimal(new int[] { 16, 0, 0, 0 });
@@ -213,7 +209,6 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             // numericUpDownStimulationPulseStartBit
             // 
             this.numericUpDownStimulationPulseStartBit.Anchor = System.Windows.Forms.AnchorStyles.None;
-            this.numericUpDownStimulationPulseStartBit.AutoSize = true;
             this.numericUpDownStimulationPulseStartBit.Location = new System.Drawing.Point(246, 156);
             this.numericUpDownStimulationPulseStartBit.Margin = new System.Windows.Forms.Padding(6);
             this.numericUpDownStimulationPulseStartBit.Maximum = new decimal(new int[] { 16, 0, 0, 0 });
@@ -227,7 +222,6 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             // numericUpDownStimulationPulseStopBit
             // 
             this.numericUpDownStimulationPulseStopBit.Anchor = System.Windows.Forms.AnchorStyles.None;
-            this.numericUpDownStimulationPulseStopBit.AutoSize = true;
             this.numericUpDownStimulationPulseStopBit.Location = new System.Drawing.Point(345, 156);
             this.numericUpDownStimulationPulseStopBit.Margin = new System.Windows.Forms.Padding(6);
             this.numericUpDownStimulationPulseStopBit.Maximum = new decimal(new int[] { 16, 0, 0, 0 });

@@ -129,7 +129,6 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             // numericUpDownExperimentStartBit
             // 
             this.numericUpDownExperimentStartBit.Anchor = System.Windows.Forms.AnchorStyles.None;
-            this.numericUpDownExperimentStartBit.AutoSize = true;
             this.numericUpDownExperimentStartBit.Location = new System.Drawing.Point(117, 36);
             this.numericUpDownExperimentStartBit.Maximum = new decimal(new int[] { 16, 0, 0, 0 });
             this.numericUpDownExperimentStartBit.Minimum = new decimal(new int[] { 1, 0, 0, 0 });
@@ -143,7 +142,6 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             // numericUpDownTestControlStartBit
             // 
             this.numericUpDownTestControlStartBit.Anchor = System.Windows.Forms.AnchorStyles.None;
-            this.numericUpDownTestControlStartBit.AutoSize = true;
             this.numericUpDownTestControlStartBit.Location = new System.Drawing.Point(117, 62);
             this.numericUpDownTestControlStartBit.Maximum = new decimal(new int[] { 16, 0, 0, 0 });
             this.numericUpDownTestControlStartBit.Minimum = new decimal(new int[] { 1, 0, 0, 0 });
@@ -156,7 +154,6 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             // numericUpDownStimulationPulseStartBit
             // 
             this.numericUpDownStimulationPulseStartBit.Anchor = System.Windows.Forms.AnchorStyles.None;
-            this.numericUpDownStimulationPulseStartBit.AutoSize = true;
             this.numericUpDownStimulationPulseStartBit.Location = new System.Drawing.Point(117, 88);
             this.numericUpDownStimulationPulseStartBit.Maximum = new decimal(new int[] { 16, 0, 0, 0 });
             this.numericUpDownStimulationPulseStartBit.Minimum = new decimal(new int[] { 1, 0, 0, 0 });
