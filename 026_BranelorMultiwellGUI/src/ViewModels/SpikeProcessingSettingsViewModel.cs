@@ -8,7 +8,7 @@ using GalmeNex;
 
 namespace Branelor.Multiwell.GUI.ViewModels
 {
-    public partial class SpikeProcessingSettingsViewModel : BaseRunnerSettingsViewModel
+    public class SpikeProcessingSettingsViewModel : BaseRunnerSettingsViewModel
     {
         private SpikeAnalyzerAlgorithmSettings settingsAnalyzer;
         private BurstDetectorAlgorithmSettings settingsBurst;
