@@ -33,6 +33,7 @@ namespace Branelor.Multiwell.ScreenControls
 		private bool notify;
 		private ExperimentDefinitionSettings experiment;
 		private PipetWizardViewModel pipetWizardViewModel;
+		private static readonly object generateStateLock = new object();
 
 		public ExperimentDefinitionSettings Experiment
 		{
@@ -169,23 +170,30 @@ namespace Branelor.Multiwell.ScreenControls
 
 		#region private methods
 
+		/// <summary>
+		/// Runs on the UI thread and from device events on the thread pool, and the device controls
+		/// share one device, whose infos it copies: one state is generated at a time.
+		/// </summary>
 		private DeviceStates GenerateState()
 		{
-			var state = new DeviceStates();
+			lock (generateStateLock)
+			{
+				var state = new DeviceStates();
 
-			if (velvaVia != null)
-				UpdateVelvaViaState(state);
+				if (velvaVia != null)
+					UpdateVelvaViaState(state);
 
-			if (pipet != null)
-				UpdatePipetControlState(state);
+				if (pipet != null)
+					UpdatePipetControlState(state);
 
-			if (lastSelected != null)
-				UpdateLastSelectedState(state);
+				if (lastSelected != null)
+					UpdateLastSelectedState(state);
 
-			if (Experiment != null)
-				UpdateExperimentState(state);
+				if (Experiment != null)
+					UpdateExperimentState(state);
 
-			return state;
+				return state;
+			}
 		}
 
 		private void UpdateVelvaViaState(DeviceStates state)
