@@ -1,8 +1,15 @@
+using System;
 using System.Diagnostics;
+using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using System.Threading;
+using Branelor.Multiwell.Remote.IPC;
 using Branelor.Multiwell.ScreenControls;
+using Branelor.Multiwell.ScreenControls.Interfaces;
 using Branelor.Multiwell.Settings;
 using Branelor.Multiwell.Simulator;
+using Branelor.MultiwellScreen;
 using Branelor.MultiwellScreen.ViewModels;
 using GalmeNex;
 using Xunit;
@@ -39,6 +46,47 @@ namespace Multiwell.Tests
             Assert.True(viewModel.IsValid);
             Assert.Equal("12345", viewModel.SelectedHeadstage.Serial);
             Assert.Equal("Everything okay, you may return to the experiment", viewModel.ProblemDescription);
+        }
+
+        /// <summary>The main form's part for the control: it prefers the given headstage and answers the rest with defaults.</summary>
+        private class Screen : RealProxy
+        {
+            private readonly InfoHeadstage headstage;
+            public Screen(InfoHeadstage headstage) : base(typeof(IMultiwellScreen)) { this.headstage = headstage; }
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                Type type = ((MethodInfo)call.MethodBase).ReturnType;
+                object result = call.MethodName == nameof(IMultiwellScreen.GetPreferredMultiwellDevice) ? headstage
+                    : type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
+                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
+            }
+        }
+
+        [Fact]
+        public void MultiwellControlBuildsACardioExperimentOnTheSimulatedHeadstage()
+        {
+            // As MainForm builds its control after the start with -simulate and one simulated headstage.
+            var xpress = new FakeXpress();
+            var settings = new DataSourceSettings { SerialNumber = "12345", SelectedDataSource = DataSourceSettings.enDataSource.MultiwellMEA };
+            xpress.AddAvailableMultiwellHeadstage(new FakeHeadstageState(settings, true, InfoPlate.enPlateLayout.Plate_24W700_100FMC, 24));
+            var instances = new ProgramInstanceHandler(4, "MultiwellControlTest" + Guid.NewGuid());
+            int index = -1;
+            Assert.True(instances.InitInstanceIndex(ref index).IsOK());
+            // MainForm waits in its handler while it builds the control: the control's own change must not come back on this thread.
+            int builder = Thread.CurrentThread.ManagedThreadId;
+            bool raisedWhileBuilding = false;
+            instances.EvtDeviceChanged += (s, e) => raisedWhileBuilding |= Thread.CurrentThread.ManagedThreadId == builder;
+            var experiment = new ExperimentDefinitionSettings { Application = MultiwellSettings.enApplication.Cardio, Experiment = ExperimentDefinitionSettings.enExperiment.Custom };
+            var factory = new PanelControlItemFactory();
+
+            var control = new MultiwellControl((IMultiwellScreen)new Screen(new InfoHeadstage("12345")).GetTransparentProxy(),
+                new PanelSettingsControls(factory), new PanelExperimentControls(PanelExperimentControls.enControlMode.Measurement, factory),
+                MultiwellSettings.enApplication.Cardio, experiment, new FakePipetControl(), instances, xpress);
+            instances.CloseDownInstance(index);
+
+            Assert.IsType<CardioControl>(control.ApplicationControl);
+            Assert.False(raisedWhileBuilding);
         }
     }
 }
