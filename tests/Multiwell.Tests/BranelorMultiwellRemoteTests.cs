@@ -1,7 +1,9 @@
+using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
+using Branelor.Multiwell.Pipet.Commands;
 using Branelor.Multiwell.Remote.Opentrons;
 using Branelor.Multiwell.Settings.Pipetting;
 using Xunit;
@@ -45,6 +47,39 @@ namespace Multiwell.Tests
             {
                 listener.Close();
             }
+        }
+
+        /// <summary>
+        /// A protocol goes to the robot's protocol server through 025's client: the upload answers
+        /// the pipettes and labware the protocol loads, and the state that the server reports
+        /// follows the upload and the start.
+        /// </summary>
+        [Fact]
+        public async Task UploadedProtocolIsReportedAndRunByTheProtocolServer()
+        {
+            var robot = new LoopbackRobot.Robot("p300_single_gen2", "none");
+            robot.Start();
+            var info = new RobotCommunicationInfo { Address = IPAddress.Loopback.ToString(), Port = 31950 };
+            using (var communicator = new OpentronsCommunicator(info))
+            using (var state = new RobotStateCheck("test"))
+            {
+                string protocol = "    for slot in ['3', '6']:\n        mix_plate[slot] = protocol.load_labware('nest_96_wellplate_2ml_deep', slot)\n" +
+                    "    pipette_single = protocol.load_instrument('p300_single_gen2', 'left', tip_racks=tip_racks)\n";
+                var (result, uploaded, _) = await new UploadCommand().Upload(communicator, "Preparation", protocol, new List<string>());
+                Assert.True(result.IsOK(), result.Message);
+                Assert.Equal(InfoPipette.enPipetteModel.P300_Single_Gen2, uploaded.LeftPipette.Model);
+                Assert.Equal(new[] { 3, 6 }, uploaded.Labware.Keys);
+                Assert.Equal(uploaded.LeftPipette, uploaded.PipettesUsingLabware[6][0]);
+
+                state.Start(info, communicator);
+                await state.CheckState();
+                Assert.Equal((enProtocolRunState.WaitingForStart, enUploadedProtocolType.Preparation, enDoorState.Closed), (state.ProtocolRunState, state.ProtocolType, state.DoorState));
+                await new StartCommand().Start(communicator);
+                await state.CheckState();
+                Assert.Equal(enProtocolRunState.Running, state.ProtocolRunState);
+                state.Finish();
+            }
+            robot.Stop();
         }
     }
 }
