@@ -1,4 +1,5 @@
 // Stand-in for HDF.PInvoke (not served here): H5F, creating, opening, flushing and closing files.
+using System.IO;
 using System.Runtime.InteropServices;
 
 namespace HDF.PInvoke
@@ -16,11 +17,19 @@ namespace HDF.PInvoke
             GLOBAL = 1
         }
 
-        [DllImport(Constants.DLLFileName, EntryPoint = "H5Fcreate", CharSet = CharSet.Ansi)]
-        public static extern long create(string filename, uint flags, long create_plist = H5P.DEFAULT, long access_plist = H5P.DEFAULT);
+        // The programs name their files with Windows' separator (\), which HDF5 takes as one on Windows only;
+        // here the name goes to the library with this system's separator, as Mono's IOMAP does for its own file calls.
+        public static long create(string filename, uint flags, long create_plist = H5P.DEFAULT, long access_plist = H5P.DEFAULT) =>
+            H5Fcreate(filename.Replace('\\', Path.DirectorySeparatorChar), flags, create_plist, access_plist);
 
-        [DllImport(Constants.DLLFileName, EntryPoint = "H5Fopen", CharSet = CharSet.Ansi)]
-        public static extern long open(string filename, uint flags, long plist = H5P.DEFAULT);
+        public static long open(string filename, uint flags, long plist = H5P.DEFAULT) =>
+            H5Fopen(filename.Replace('\\', Path.DirectorySeparatorChar), flags, plist);
+
+        [DllImport(Constants.DLLFileName, CharSet = CharSet.Ansi)]
+        private static extern long H5Fcreate(string filename, uint flags, long create_plist, long access_plist);
+
+        [DllImport(Constants.DLLFileName, CharSet = CharSet.Ansi)]
+        private static extern long H5Fopen(string filename, uint flags, long plist);
 
         [DllImport(Constants.DLLFileName, EntryPoint = "H5Fflush")]
         public static extern int flush(long object_id, scope_t scope);
