@@ -2497,6 +2497,7 @@ namespace Branelor.MultiwellScreen
         {
           deviceSelectionDlg.Initialize(deviceControl);
           deviceSelectionDlg.ShowDialog();
+          retry = false;
           if (deviceSelectionDlg.DialogResult == DialogResult.OK)
           {
             if (upgradeFirmware != null && deviceSelectionDlg.ViewModel.SelectedHeadstage != null)
@@ -2512,18 +2513,15 @@ namespace Branelor.MultiwellScreen
               }
             }
           }
-          else
-          {
-            retry = false;
-          }
         }
 
         if (deviceSelectionDlg.DialogResult == DialogResult.OK)
         {
-          DataSourceConnected(deviceSelectionDlg.ViewModel.SelectedHeadstage);
+          if (deviceSelectionDlg.ViewModel.SelectedHeadstage != null)
+            DataSourceConnected(deviceSelectionDlg.ViewModel.SelectedHeadstage);
 
           if (
-            !deviceSelectionDlg.ViewModel.SelectedHeadstage.Equals(startupInfo.MultiwellSerial) ||
+            !Equals(deviceSelectionDlg.ViewModel.SelectedHeadstage, startupInfo.MultiwellSerial) ||
             deviceSelectionDlg.ViewModel.SelectedLedStimulator?.SerialNumber != startupInfo.LedSerial ||
             deviceSelectionDlg.ViewModel.SelectedLiquidHandler?.Address != startupInfo.RobotAddress?.Address
           )
