@@ -308,7 +308,7 @@ namespace Branelor.Multiwell.Simulator
                 ADZero = 0,
                 ConversionFactor = 1,
                 Tick = Settings.Tick,
-                RawDataType = enRawDataType.Int32,
+                RawDataType = enRawDataType.Int32_t,
                 ADCBits = -1,
                 Unit = new Unit(enUnit.None, 0),
             };
@@ -335,7 +335,7 @@ namespace Branelor.Multiwell.Simulator
                     ADZero = 0,
                     ConversionFactor = Settings.ConversionFactor,
                     Tick = Settings.Tick,
-                    RawDataType = enRawDataType.Int32,
+                    RawDataType = enRawDataType.Int32_t,
                     ADCBits = 24,
                     Unit = new Unit(enUnit.Volt, Settings.SignalExponent),
                 };
