@@ -2,7 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Branelor.DataStream;
+using Branelor.Multiwell.FileIO;
+using Branelor.Multiwell.Settings;
+using Branelor.Multiwell.Simulator;
+using Branelor.Multiwell.Utilities;
 using GalmeNex;
 using VelvaVia;
 using Xunit;
@@ -52,6 +57,71 @@ namespace Multiwell.Tests
             Assert.Equal(1, stops);
             Assert.Equal(Enumerable.Range(0, 8), streamed.SelectMany(p => p.Data[0].Data));
             Assert.Equal(new long[] { 0, 4, 7 }, streamed.Select(p => p.From / source.Settings.Tick));
+        }
+
+        [Fact]
+        public void ReplayerDataSourceStreamsTheSamplesTheRecorderWroteFromTheSimulator()
+        {
+            // Five packets of the simulator's electrode, auxiliary and digital streams, as the Screen records them.
+            var xpress = new FakeXpress();
+            xpress.AddAvailableMultiwellHeadstage(new FakeHeadstageState(new DataSourceSettings { SerialNumber = "12345", SelectedDataSource = DataSourceSettings.enDataSource.MultiwellMEA },
+                true, InfoPlate.enPlateLayout.Plate_24W700_100FMC, 24));
+            xpress.Connect(new InfoHeadstage("12345"), false);
+            DataSourceSettings live = xpress.DataSource.Settings;
+            var packets = new List<(Guid Stream, RawDataPacket<int> Packet)>();
+            EventHandler<DataEventArgs> collect = (s, e) => { lock (packets) packets.Add((e.Stream, e.DataPacket)); };
+            xpress.DataSource.EvtElectrodeData += collect;
+            xpress.DataSource.EvtAuxiliaryData += collect;
+            xpress.DataSource.EvtDigitalData += collect;
+            xpress.DataSource.Start();
+            SpinWait.SpinUntil(() => { lock (packets) return packets.Count >= 15; }, 10000);
+            xpress.DataSource.Stop();
+
+            string path = Path.GetTempFileName();
+            var recorder = new Recorder(Recorder.enFileType.RawData, Guid.NewGuid()) { LabBook = new LabBook() };
+            var infos = new RecorderInfoCollection();
+            infos.Add(new RecorderInfo { CompoundID = "C-1", WellIDs = live.OutputStreamElectrodeData.Entities.GetGroupIDs(),
+                ChannelIDs = live.OutputStreamElectrodeData.Entities.GetIDs(), FileNames = new FileNameCreator.MultiwellFileName { RawDataFile = path } });
+            recorder.UpdateFileWriter(infos, new InfoPlate(InfoPlate.enPlateLayout.Plate_24W700_100FMC), "12345", 0);
+            InfoStreamEvent phases = EventStreamCreator.CreatePhaseEventStream();
+            var (doses, doseIDs) = EventStreamCreator.CreateDoseEventStream(new DilutionSeries(new long[0], true, false));
+            int Phase(EventStreamCreator.enExperimentStateChange state) => EventStreamCreator.GetExperimentStateID(state);
+            foreach (InfoStreamBase stream in new InfoStreamBase[] { live.OutputStreamElectrodeData, live.OutputStreamAuxiliaryData, live.OutputStreamDigitalData })
+                recorder.AddStream(stream, phases, Phase(EventStreamCreator.enExperimentStateChange.RecordingStart), Phase(EventStreamCreator.enExperimentStateChange.RecordingStop));
+            recorder.AddStream(phases, phases, Phase(EventStreamCreator.enExperimentStateChange.ExperimentStart), Phase(EventStreamCreator.enExperimentStateChange.ExperimentStop));
+            recorder.AddStream(doses, phases, Phase(EventStreamCreator.enExperimentStateChange.ExperimentStart), Phase(EventStreamCreator.enExperimentStateChange.ExperimentStop));
+            recorder.Start(Guid.NewGuid(), 0);
+            foreach ((InfoStreamEvent stream, int id) in new[] { (phases, Phase(EventStreamCreator.enExperimentStateChange.ExperimentStart)), (doses, doseIDs["Control"].startId),
+                (phases, Phase(EventStreamCreator.enExperimentStateChange.RecordingStart)) })
+                recorder.EventStream(stream.Stream, id, 0, 0, new long[0]);
+            foreach (var p in packets.Take(15))
+                recorder.AnalogStream(p.Stream, p.Packet);
+            foreach ((InfoStreamEvent stream, int id) in new[] { (phases, Phase(EventStreamCreator.enExperimentStateChange.RecordingStop)), (doses, doseIDs["Control"].stopId),
+                (phases, Phase(EventStreamCreator.enExperimentStateChange.ExperimentStop)) })
+                recorder.EventStream(stream.Stream, id, 500_000, 0, new long[0]);
+            recorder.Stop();
+
+            var player = new VelvaVia.VelvaVia();
+            player.SetDataSource(DataSourceSettings.enDataSource.ReplayFile);
+            player.Connect(new InfoHeadstage("replay"), false);
+            var replayer = (FileReplayerDataSource)player.DataSource;
+            replayer.Settings.ReplayFileName = path;
+            Assert.True(replayer.Initialize());
+            foreach (InfoChannel ch in replayer.AvailableChannels.Values)
+                replayer.Settings.OutputStreamElectrodeData.Entities.Add(ch);
+            var replayed = new List<RawDataPacket<int>>();
+            var finished = new ManualResetEventSlim();
+            replayer.EvtElectrodeData += (s, e) => replayed.Add(e.DataPacket);
+            replayer.EvtDispatcherState += (s, e) => { if (e.State == FileReplayerDataSource.enDispatcherState.FinishRecording) finished.Set(); };
+            replayer.Start();
+            Assert.True(finished.Wait(10000));
+            replayer.Stop();
+            File.Delete(path);
+
+            // The newest packet is held back, so the replay streams the first four of the five packets, sample for sample.
+            var recorded = packets.Take(15).Where(p => p.Stream == live.OutputStreamElectrodeData.Stream).Select(p => p.Packet).ToList();
+            foreach (int ch in live.OutputStreamElectrodeData.Entities.GetIDs())
+                Assert.Equal(recorded.Take(4).SelectMany(p => p.Data[ch].Data), replayed.SelectMany(p => p.Data[ch].Data));
         }
     }
 }
