@@ -21,7 +21,8 @@ namespace Multiwell.Tests
         /// <summary>
         /// A Screen results file whose recording holds the electrodes of only one of the plate's two
         /// wells: the import node takes tick, conversion factor, exponent and channels of the
-        /// experiment from the recording, keeps only the recorded well, and reports the experiment.
+        /// experiment from the recording, keeps only the recorded well, and reports the experiment; the raw
+        /// data node then takes its first well.
         /// </summary>
         [Fact]
         public void ImportTakesTheDataSourceAndWellsOfTheExperimentFromItsRecording()
@@ -87,10 +88,13 @@ namespace Multiwell.Tests
             writer.Close();
 
             var imported = new AnalyzerSettingsCollection();
-            var node = new NeuroImportNode(new ResultsCompound(0, -12), imported, new CutoutReader(new SegmentFileReader()));
+            var analysis = new ResultsCompound(0, -12);
+            var node = new NeuroImportNode(analysis, imported, new CutoutReader(new SegmentFileReader()));
             var reported = new List<ExperimentIdentifier>();
             node.EvtFileImported += (s, e) => reported.Add(e.ExperimentID);
             node.ImportFilesAsync(new[] { mwr }).Wait();
+            // As the Analyzer does when the import finishes: the raw data node, with no well before, takes the first one.
+            new NeuroRawDataNode(analysis, imported).SetCurrentWell(exp, imported[exp].Wells[0]);
             foreach (var file in new[] { mwr, Path.ChangeExtension(mwr, ".mwd") })
                 File.Delete(file);
 

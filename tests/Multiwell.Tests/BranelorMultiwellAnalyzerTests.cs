@@ -1,4 +1,12 @@
+using System;
+using System.Configuration;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Windows.Forms;
 using Branelor.Multiwell.Settings;
+using Branelor.MultiwellAnalyzer;
+using Branelor.MultiwellAnalyzer.Dialogs;
 using Branelor.MultiwellAnalyzer.Panels;
 using GalmeNex;
 using Xunit;
@@ -7,6 +15,31 @@ namespace Multiwell.Tests
 {
     public class BranelorMultiwellAnalyzerTests
     {
+        // A stored application that is neither Cardio nor Neuro (under Mono the first run reads it back
+        // as "") makes the Analyzer ask for one; the choice is stored and taken.
+        [Fact]
+        public void StartAsksForTheApplicationUnlessCardioOrNeuroIsStored()
+        {
+            var settings = (ApplicationSettingsBase)typeof(MainForm).Assembly.GetType("Branelor.MultiwellAnalyzer.Properties.Settings").GetProperty("Default").GetValue(null);
+            settings["Application"] = "";
+            EventHandler choose = (s, e) => Application.OpenForms.OfType<CardioNeuroSelectionDlg>().FirstOrDefault()?.Controls.OfType<Button>().Single(b => b.Text == "Neuro").PerformClick();
+            Application.Idle += choose;
+            // The constructor checks the licence first: only the step that asks for the application runs here.
+            var form = (MainForm)FormatterServices.GetUninitializedObject(typeof(MainForm));
+            GC.SuppressFinalize(form);
+            try
+            {
+                typeof(MainForm).GetMethod("GetApplication", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, null);
+            }
+            finally
+            {
+                Application.Idle -= choose;
+            }
+
+            Assert.Equal(MultiwellSettings.enApplication.Neuro, form.Application);
+            Assert.Equal("Neuro", settings["Application"]);
+        }
+
         // The neuro analysis is triggered by at most one source: the trigger strip selects the one
         // the loaded files name, drops the one selected before, and raises no change event for it.
         [Fact]
