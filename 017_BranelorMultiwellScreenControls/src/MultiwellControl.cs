@@ -203,7 +203,7 @@ namespace Branelor.Multiwell.ScreenControls {
                     if (programInstanceHandler.GetSharedMemoryInfos()[programInstanceHandler.InstanceHandlerInstanceIndex].HeadstageInfo.Serial == "") {
                         programInstanceHandler.NotifyDeviceEnabledChange(
                             programInstanceHandler.InstanceHandlerInstanceIndex,
-                            new InfoHeadstage(deviceControl.CodeScanner.LastUsedHeadStageId), true);
+                            new InfoHeadstage(deviceControl.CodeScanner?.LastUsedHeadStageId), true);
                     }
                 }
                 catch (Exception ex) {
