@@ -30,12 +30,15 @@ namespace LoopbackRobot
 
         public bool DoorOpen { get; set; }
 
-        public Robot(string left, string right)
+        /// <summary>
+        /// robot: "address:port" of the Opentrons API; the protocol and control servers listen at the
+        /// same address.
+        /// </summary>
+        public Robot(string robot, string left, string right)
         {
             // "none" leaves a mount empty.
             pipettes["left"] = left == "none" ? null : left;
             pipettes["right"] = right == "none" ? null : right;
-            string robot = Environment.GetEnvironmentVariable("ZEROCONF_ROBOT") ?? IPAddress.Loopback + ":31950";
             string address = robot.Substring(0, robot.LastIndexOf(':'));
             foreach (string port in new[] { robot.Substring(robot.LastIndexOf(':') + 1), "55667", "55668" })
                 listener.Prefixes.Add($"http://{address}:{port}/");
@@ -43,7 +46,8 @@ namespace LoopbackRobot
 
         public static void Main(string[] args)
         {
-            var robot = new Robot(args.Length > 0 ? args[0] : "p300_single_gen2", args.Length > 1 ? args[1] : "p300_multi_gen2");
+            var robot = new Robot(Environment.GetEnvironmentVariable("ZEROCONF_ROBOT") ?? IPAddress.Loopback + ":31950",
+                args.Length > 0 ? args[0] : "p300_single_gen2", args.Length > 1 ? args[1] : "p300_multi_gen2");
             robot.Start();
             while (Console.ReadLine() != null)
                 Console.WriteLine("door " + ((robot.DoorOpen = !robot.DoorOpen) ? "open" : "closed"));

@@ -57,9 +57,12 @@ namespace Multiwell.Tests
         [Fact]
         public async Task UploadedProtocolIsReportedAndRunByTheProtocolServer()
         {
-            var robot = new LoopbackRobot.Robot("p300_single_gen2", "none");
+            // A loopback address of this run's own, as the servers' ports are fixed: it runs beside a
+            // loopback robot started by hand and beside other test runs.
+            var address = new IPAddress(new byte[] { 127, 0, 0, (byte)(2 + System.Diagnostics.Process.GetCurrentProcess().Id % 250) });
+            var robot = new LoopbackRobot.Robot(address + ":31950", "p300_single_gen2", "none");
             robot.Start();
-            var info = new RobotCommunicationInfo { Address = IPAddress.Loopback.ToString(), Port = 31950 };
+            var info = new RobotCommunicationInfo { Address = address.ToString(), Port = 31950 };
             using (var communicator = new OpentronsCommunicator(info))
             using (var state = new RobotStateCheck("test"))
             {
