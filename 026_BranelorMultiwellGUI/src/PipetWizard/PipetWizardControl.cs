@@ -96,12 +96,14 @@ namespace Branelor.Multiwell.GUI.PipetWizard
             this.vm = viewModel;
             this.vm.EvtProtocolSimulationFinished += this.OnScriptSimulationFinished;
             this.vm.EvtUpdateMeaWellAllocation += this.OnUpdateMeaWellAllocation;
-            this.vm.EvtRobotStateChanged += this.OnRobotStateChanged;
             this.vm.EvtMeaPlateState += this.OnMeaPlateStateChanged;
             this.vm.EvtLabwareCalibrationData += this.OnLabwareCalibrationData;
             this.editorKeywords = editorKeywords;
             this.InitializeComponent();
             this.CreateControls();
+            // Robot states come from the state check's thread at any time: the pages they update
+            // must exist first.
+            this.vm.EvtRobotStateChanged += this.OnRobotStateChanged;
             this.currentPage = enWizardPage.Settings;
             this.lastPage = enWizardPage.Settings;
             Application.AddMessageFilter(this);
