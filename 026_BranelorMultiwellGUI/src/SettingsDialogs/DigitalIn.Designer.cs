@@ -164,7 +164,6 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             this.numericUpDownExperimentStartBit.Name = "numericUpDownExperimentStartBit";
             this.numericUpDownExperimentStartBit.Size = new System.Drawing.Size(68, 31);
             this.numericUpDownExperimentStartBit.TabIndex = 7;
-            this.numericUpDownExperimentStartBit.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
             this.numericUpDownExperimentStartBit.Value = new decimal(new int[] { 1, 0, 0, 0 });
             // 
             // numericUpDownExperimentStopBit
@@ -177,7 +176,6 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             this.numericUpDownExperimentStopBit.Name = "numericUpDownExperimentStopBit";
             this.numericUpDownExperimentStopBit.Size = new System.Drawing.Size(68, 31);
             this.numericUpDownExperimentStopBit.TabIndex = 8;
-            this.numericUpDownExperimentStopBit.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
             this.numericUpDownExperimentStopBit.Value = new decimal(new int[] { 2, 0, 0, 0 });
             // 
             // numericUpDownTestControlStartBit
@@ -190,7 +188,6 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             this.numericUpDownTestControlStartBit.Name = "numericUpDownTestControlStartBit";
             this.numericUpDownTestControlStartBit.Size = new System.Drawing.Size(68, 31);
             this.numericUpDownTestControlStartBit.TabIndex = 9;
-            this.numericUpDownTestControlStartBit.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
             this.numericUpDownTestControlStartBit.Value = new decimal(new int[] { 1, 0, 0, 0 });
             // 
             // numericUpDownTestControlStopBit
@@ -203,7 +200,6 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             this.numericUpDownTestControlStopBit.Name = "numericUpDownTestControlStopBit";
             this.numericUpDownTestControlStopBit.Size = new System.Drawing.Size(68, 31);
             this.numericUpDownTestControlStopBit.TabIndex = 10;
-            this.numericUpDownTestControlStopBit.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
             this.numericUpDownTestControlStopBit.Value = new decimal(new int[] { 2, 0, 0, 0 });
             // 
             // numericUpDownStimulationPulseStartBit
@@ -216,7 +212,6 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             this.numericUpDownStimulationPulseStartBit.Name = "numericUpDownStimulationPulseStartBit";
             this.numericUpDownStimulationPulseStartBit.Size = new System.Drawing.Size(68, 31);
             this.numericUpDownStimulationPulseStartBit.TabIndex = 11;
-            this.numericUpDownStimulationPulseStartBit.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
             this.numericUpDownStimulationPulseStartBit.Value = new decimal(new int[] { 1, 0, 0, 0 });
             // 
             // numericUpDownStimulationPulseStopBit
@@ -229,7 +224,6 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             this.numericUpDownStimulationPulseStopBit.Name = "numericUpDownStimulationPulseStopBit";
             this.numericUpDownStimulationPulseStopBit.Size = new System.Drawing.Size(68, 31);
             this.numericUpDownStimulationPulseStopBit.TabIndex = 12;
-            this.numericUpDownStimulationPulseStopBit.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
             this.numericUpDownStimulationPulseStopBit.Value = new decimal(new int[] { 2, 0, 0, 0 });
             // 
             // labelStartBit
