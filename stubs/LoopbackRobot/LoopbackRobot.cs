@@ -2,7 +2,8 @@
 // control servers on it), which 025's OpentronsCommunicator reaches over HTTP: a plain stand-in that
 // moves no machine. It listens on this machine (the address and Opentrons port of the setting
 // ZEROCONF_ROBOT, as the Zeroconf stand-in reports them; the servers on 55667 and 55668), answers the
-// endpoints that 012 and 025 call with JSON built from what it is sent, and logs each request.
+// endpoints that 012 and 025 call with JSON built from what it is sent, and logs each request. An uploaded
+// protocol is simulated by simulate.py (python3), whose log the upload answers.
 // Start: mono LoopbackRobot.exe [left pipette] [right pipette]   (Opentrons names, e.g. p300_single_gen2)
 // Enter opens or closes the door.
 using System;
@@ -160,7 +161,26 @@ namespace LoopbackRobot
             }
             protocolType = name == "Preparation" ? "PREPARATION" : name == "Application" ? "APPLICATION" : "OTHER";
             SetState("WAITING_FOR_START", -1, "Uploaded " + name);
-            return new JObject { ["result"] = "ok", ["instruments"] = instruments, ["labware"] = labware };
+            return new JObject { ["result"] = "ok", ["instruments"] = instruments, ["labware"] = labware, ["log"] = Simulate(protocol) };
+        }
+
+        /// <summary>
+        /// The log of the protocol's simulation: simulate.py (beside this program) runs it with python3.
+        /// </summary>
+        private static string Simulate(string protocol)
+        {
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, protocol);
+            string script = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "simulate.py");
+            var start = new System.Diagnostics.ProcessStartInfo("python3", $"\"{script}\" \"{file}\"") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+            using (var process = System.Diagnostics.Process.Start(start))
+            {
+                string log = process.StandardOutput.ReadToEnd();
+                Console.Write(process.StandardError.ReadToEnd());
+                process.WaitForExit();
+                File.Delete(file);
+                return log;
+            }
         }
 
         /// <summary>
