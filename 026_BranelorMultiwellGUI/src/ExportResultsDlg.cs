@@ -361,8 +361,8 @@ namespace Branelor.Multiwell.GUI
                 {
                     // Generate all values for electrodes in selected wells
                     var selectedElectrodes = new Dictionary<int, List<InfoElectrode>>();
-                    // There is only one group
-                    selectedElectrodes.Add(0, new List<InfoElectrode>());
+                    // There is only one group; it starts with all recording electrodes of the well
+                    selectedElectrodes.Add(0, new List<InfoElectrode>(well.RecordingElectrodes));
 
                     // Get new well identifier that has compound as key
                     var comppoundWell = GetWellIdentifier(new WellIdentifier(fileName, well.ID));
@@ -374,8 +374,7 @@ namespace Branelor.Multiwell.GUI
                         if (!stimulationWellFound)
                         {
                             // Only the first well that resolves gets focus together with its
-                            // stimulation electrodes. Later wells receive just the empty group set
-                            // above.
+                            // stimulation electrodes. Later wells receive just the group set above.
                             multiwellElectrodeSelection.SelectWellAndElectrodes(comppoundWell, well.StimulationElectrodes, selectedElectrodes, true);
                             stimulationWellFound = true;
                         }
