@@ -544,9 +544,10 @@ namespace Branelor.Multiwell.ScreenControls
 		{
 			switch (stateEventArgs.State)
 			{
-				// The end of a file segment drives the experiment forward. The data source is
-				// stopped and the next phase is entered. The first-packet flag is re-armed so that
-				// the next segment aligns its phase start again.
+				// The end of a file segment (the dispatcher raises FinishRecording last) drives the
+				// experiment forward. The data source is stopped and the next phase is entered. The
+				// first-packet flag is re-armed so that the next segment aligns its phase start again.
+				case FileReplayerDataSource.enDispatcherState.FinishRecording:
 				case FileReplayerDataSource.enDispatcherState.Finished:
 					if (IsExploreActive() && GetTaskState(enTask.Explore) != enTaskState.Stopping)
 					{
@@ -565,7 +566,6 @@ namespace Branelor.Multiwell.ScreenControls
 				case FileReplayerDataSource.enDispatcherState.NextRecording:
 				case FileReplayerDataSource.enDispatcherState.NextROI:
 				case FileReplayerDataSource.enDispatcherState.FinishROI:
-				case FileReplayerDataSource.enDispatcherState.FinishRecording:
 					// disregard from these states
 					break;
 

@@ -511,8 +511,8 @@ namespace Branelor.MultiwellScreen
         menuItemLoadReplayerFile.Enabled = e.TaskStateHandler.GetState(enTask.LoadReplayerFile) != enTaskState.Disabled;
         menuItemSaveResults.Enabled = e.TaskStateHandler.GetState(enTask.SaveReplayerResults) != enTaskState.Disabled;
 
-        // Load Results is only enabled while ExportResults is in the Running state.
-        menuItemLoadResults.Enabled = e.TaskStateHandler.GetState(enTask.SaveReplayerResults) == enTaskState.Running;
+        // Load Results is enabled with Save Results (after a replay or a load of results).
+        menuItemLoadResults.Enabled = e.TaskStateHandler.GetState(enTask.SaveReplayerResults) != enTaskState.Disabled;
 
         SetExploreMenuState(e.TaskStateHandler.GetState(enTask.Explore));
         SetExperimentMenuState(e.TaskStateHandler.GetState(enTask.Experiment));
