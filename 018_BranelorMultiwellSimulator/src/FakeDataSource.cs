@@ -146,8 +146,13 @@ namespace Branelor.Multiwell.Simulator
 
         private void OnTimerElapsed(object sender, ElapsedEventArgs e)
         {
+            // While data is discarded no chunk is made, but the timer is re-armed, so chunks come
+            // again once Discard is cleared.
             if (Discard)
+            {
+                timer.Enabled = true;
                 return;
+            }
 
             var startTime = DateTime.Now;
 
@@ -245,8 +250,7 @@ namespace Branelor.Multiwell.Simulator
             // The next tick is shortened by the time this tick took, keeping about one chunk per
             // 100 ms. The interval never drops below 1 ms, because the timer rejects zero.
             timer.Interval = Math.Max(1, 100 - duration.TotalMilliseconds);
-            // AutoReset is off, so the timer is re-armed only here. An early return, as with
-            // Discard, stops chunk generation until Start or Resume is called again.
+            // AutoReset is off, so the timer is re-armed only here (and while data is discarded).
             timer.Enabled = true;
         }
 
