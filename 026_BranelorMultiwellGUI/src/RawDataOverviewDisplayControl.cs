@@ -235,9 +235,9 @@ namespace Branelor.Multiwell.GUI
                 return;
             }    
             
-            // The layout is rebuilt on the drawing thread because SetChannelBorder only sets this
-            // flag. The flag is volatile because it is written from a different thread than the
-            // one that reads it.
+            // SetChannelBorder only sets this flag; the layout (with its labels) is rebuilt here,
+            // on the UI thread (see DrawLayout). The flag is volatile because it is written from a
+            // different thread than the one that reads it.
             if(channelBorderChanged)
             {
                 DrawLayout();
@@ -301,6 +301,13 @@ namespace Branelor.Multiwell.GUI
 
         private void DrawLayout()
         {
+            // The layout draws text, which GDI+ under Mono (pango) may only draw on the UI thread.
+            if (InvokeRequired)
+            {
+                Invoke(new DelegateUpdate(DrawLayout));
+                return;
+            }
+
             if (pictureBoxTraces.Width == 0 || pictureBoxTraces.Height == 0)
                 return;
 
