@@ -5,6 +5,7 @@ namespace Branelor.DataStream
     {
         /// <summary>The channels the time stamps were found in, keyed by channel ID.</summary>
         public System.Collections.Generic.Dictionary<int, InfoChannel> SourceChannels { get; set; }
-        public Unit Unit { get; set; }
+        /// <summary>Microseconds unless set: the displays' own marker entities (QT, MinMax) give none and read it.</summary>
+        public Unit Unit { get; set; } = new Unit(enUnit.Second, -6);
     }
 }
