@@ -143,6 +143,7 @@ namespace Branelor.Multiwell.Simulator
         }
 
         private DateTime lastLinkTime = DateTime.Now;
+        private int chunkNumber;
 
         private void OnTimerElapsed(object sender, ElapsedEventArgs e)
         {
@@ -180,10 +181,11 @@ namespace Branelor.Multiwell.Simulator
                 oneChunkWithSomePeaks = sinus.Zip(noise, (s, n) => (int)(s + n)).ToArray();
             }
 
-            // One peak in the middle of each chunk, falling in four samples and rising in four, far
-            // beyond the spike (±5 SD) and beat (-10 SD) thresholds of the detectors.
-            for (int i = 0; i < 7; i++)
-                oneChunkWithSomePeaks[samples / 2 + i] -= 20000 * (4 - Math.Abs(i - 3)) / 4;
+            // One peak a second (in every tenth chunk, a beat rate of 1 Hz), falling in four samples
+            // and rising in four, far beyond the spike (±5 SD) and beat (-10 SD) thresholds.
+            if (chunkNumber++ % 10 == 0)
+                for (int i = 0; i < 7; i++)
+                    oneChunkWithSomePeaks[samples / 2 + i] -= 20000 * (4 - Math.Abs(i - 3)) / 4;
 
             int[] oneChunkWithoutPeaks = new int[samples];
 

@@ -51,16 +51,16 @@ namespace Multiwell.Tests
             spikeDetector.EvtSpikeTimeStamps += (s, e) => spikes.AddRange(e.TimeStamps);
             beatDetector.EvtHBParameters += (s, e) => beats.Add(e.HBTimeStamp);
 
-            foreach (var p in Acquire(xpress, 25))
+            foreach (var p in Acquire(xpress, 35))
             {
                 var work = new Dictionary<int, RawDataPacket<int>> { { 0, new RawDataPacket<int>(p.From, p.To, new Dictionary<int, DataChunk<int>> { { channel.ID, p.Data[channel.ID] } }) } };
                 spikeDetector.DoWork(work);
                 beatDetector.DoWork(work);
             }
 
-            // After the first second (thresholds), spikes and beats are found.
-            Assert.True(spikes.Count >= 10, spikes.Count + " spikes");
-            Assert.True(beats.Count >= 5, beats.Count + " beats");
+            // A peak a second: after the first second (thresholds), spikes and beats are found.
+            Assert.True(spikes.Count >= 2, spikes.Count + " spikes");
+            Assert.True(beats.Count >= 2, beats.Count + " beats");
         }
 
         private static FakeXpress ConnectedSimulator()
