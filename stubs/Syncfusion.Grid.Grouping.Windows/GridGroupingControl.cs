@@ -267,7 +267,8 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
         /// <summary>Brings the table's selection up to the view's and reports each record that joined or left it (not while the view is filled).</summary>
         private void UpdateSelection(DataGridView view, GridTableModel model, object sender)
         {
-            var nowSelected = view.SelectedRows.Cast<DataGridViewRow>().OrderBy(r => r.Index).Select(r => (Record)r.Tag).ToList();
+            // A row being added is selected before its record is tied to it: it joins on the next update.
+            var nowSelected = view.SelectedRows.Cast<DataGridViewRow>().Where(r => r.Tag != null).OrderBy(r => r.Index).Select(r => (Record)r.Tag).ToList();
             var nowData = nowSelected.Select(r => r.GetData()).ToList();
             var removed = model.Table.SelectedRecords.Where(x => !nowData.Contains(x.Record.GetData())).ToList();
             var selectedData = model.Table.SelectedRecords.Select(x => x.Record.GetData()).ToList();
