@@ -1169,10 +1169,11 @@ namespace Branelor.MultiwellAnalyzer
 									this.application == MultiwellSettings.enApplication.Cardio ? MultiwellSettings.enApplication.Neuro : MultiwellSettings.enApplication.Cardio);
 							}
 						}
-						catch (BaseImportNode.InvalidFileException ex) 
+						// A file that is not a recording (its application cannot be read) fails as one the import refuses.
+						catch (Exception ex)
 						{
 							MessageBox.Show(
-								"Loading of file " + ex.FileName + " failed!\r\n\r\n" + ex.Message, "Error loading file", MessageBoxButtons.OK, MessageBoxIcon.Error);
+								"Loading of file " + filename + " failed!\r\n\r\n" + ex.Message, "Error loading file", MessageBoxButtons.OK, MessageBoxIcon.Error);
 
 							this.uiStateHandler.Idle(this.settings.Count > 0, this.analysisNode.AreSettingsModified());
 						}
