@@ -674,6 +674,13 @@ namespace Branelor.Multiwell.GUI.PipetWizard
 
         private void OnScriptSimulationFinished(object sender, PipetWizardViewModel.ProtocolSimulationFinishedEventArgs e)
         {
+            // The robot's answer comes on another thread, and can come before the page it is for
+            // has become the current page: it is handled on the UI thread, after the page switch.
+            if (this.InvokeRequired)
+            {
+                this.BeginInvoke(new EventHandler<PipetWizardViewModel.ProtocolSimulationFinishedEventArgs>(this.OnScriptSimulationFinished), sender, e);
+                return;
+            }
             this.calibrationManager = e.CalibrationManager;
             if (this.currentPageControl is PipetWizardPrepLabware prepPage)
             {
