@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using System.Threading;
 using Branelor.DataStream;
 using Branelor.Mapping;
 using Branelor.Multiwell.Settings;
@@ -13,8 +14,8 @@ namespace Branelor.Multiwell.GUI
     /// Makes the small per-well bitmaps of the plate overview: the electrode grid of a well coloured
     /// by a value per channel (peak-to-peak amplitude of the averages, spike or burst counts,
     /// latencies through a map creator, active channels), or a text (channel labels, network burst
-    /// count). Each bitmap has Settings.BitmapSize and is handed on at once through EvtNewBitmap, for
-    /// the current parameter only.
+    /// count). Each bitmap has Settings.BitmapSize and is handed on at once (text ones on the UI
+    /// thread) through EvtNewBitmap, for the current parameter only.
     /// </summary>
     public class OverviewBitmapTool : IDisposable
     {
@@ -54,6 +55,7 @@ namespace Branelor.Multiwell.GUI
         private readonly Dictionary<int, MapCreator> mapCreators = new Dictionary<int, MapCreator>();
         private readonly Dictionary<int, Dictionary<int, long>> peakToPeak = new Dictionary<int, Dictionary<int, long>>();
         private enParameter currentParameter;
+        private readonly SynchronizationContext uiContext = SynchronizationContext.Current;
 
         public OverviewBitmapTool(MultiwellSettings.enApplication application)
         {
@@ -206,7 +208,7 @@ namespace Branelor.Multiwell.GUI
         /// <summary>The label text across the well.</summary>
         public void ExtractWellLabelBitmap(enParameter parameter, int wellID, string label)
         {
-            Hand(parameter, wellID, DrawText(label));
+            HandText(parameter, wellID, label);
         }
 
         /// <summary>The well filled in ActiveColor while it has network bursts, else empty.</summary>
@@ -225,7 +227,7 @@ namespace Branelor.Multiwell.GUI
         /// <summary>The number of network bursts as text.</summary>
         public void ExtractNetworkBurstCountBitmap(int wellID, int networkBurstCount)
         {
-            Hand(enParameter.NetworkBurstCount, wellID, DrawText(networkBurstCount.ToString()));
+            HandText(enParameter.NetworkBurstCount, wellID, networkBurstCount.ToString());
         }
 
         /// <summary>An empty (transparent) bitmap for the well.</summary>
@@ -258,6 +260,18 @@ namespace Branelor.Multiwell.GUI
                 return;
             }
             EvtNewBitmap?.Invoke(this, new BitmapEventArgs(wellID, parameter, bitmap));
+        }
+
+        /// <summary>
+        /// GDI+ under Mono draws text through pango, which is not safe beside the UI thread's painting:
+        /// text bitmaps are drawn and handed on on the UI thread (the one that made this tool), if any.
+        /// </summary>
+        private void HandText(enParameter parameter, int wellID, string text)
+        {
+            if (uiContext == null)
+                Hand(parameter, wellID, DrawText(text));
+            else
+                uiContext.Post(_ => Hand(parameter, wellID, DrawText(text)), null);
         }
 
         private Bitmap NewBitmap()
