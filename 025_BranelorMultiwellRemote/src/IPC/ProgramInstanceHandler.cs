@@ -13,8 +13,8 @@ namespace Branelor.Multiwell.Remote.IPC
     /// Lets up to maxInstanceCount running instances of the program share one table of slots, one
     /// per instance: which headstage each uses and its plate ID. The table is a file in the temp
     /// folder, locked while it is read or written; a slot whose process has ended counts as free.
-    /// Changes made by any instance are reported to all of them by the poll timer, never on the
-    /// thread that made the change.
+    /// Device changes made by the other instances are reported by the poll timer, never an
+    /// instance's own (it can come while the program still starts, before its handler is ready).
     /// </summary>
     public class ProgramInstanceHandler
     {
@@ -126,12 +126,12 @@ namespace Branelor.Multiwell.Remote.IPC
             if (previous == null)
                 return;
 
+            int own = InstanceHandlerInstanceIndex;
             bool deviceChanged = current.Zip(previous, (c, p) =>
-                !c.HeadstageInfo.Equals(p.HeadstageInfo) || c.HeadstageInfo.Enabled != p.HeadstageInfo.Enabled).Any(x => x);
+                !c.HeadstageInfo.Equals(p.HeadstageInfo) || c.HeadstageInfo.Enabled != p.HeadstageInfo.Enabled).Where((x, i) => i != own).Any(x => x);
             if (deviceChanged)
                 EvtDeviceChanged?.Invoke(this, new SharedMemoryEventArgs(current));
 
-            int own = InstanceHandlerInstanceIndex;
             if (own >= 0 && current[own].PlateId != previous[own].PlateId)
                 EvtPlateIdChanged?.Invoke(this, new SharedMemoryEventArgs(current));
         }
