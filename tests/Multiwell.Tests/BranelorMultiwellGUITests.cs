@@ -8,6 +8,7 @@ using Branelor.Multiwell.GUI;
 using Branelor.Multiwell.GUI.SettingsDialogs;
 using Branelor.Multiwell.Settings;
 using Branelor.Multiwell.Settings.Displays;
+using Branelor.Multiwell.Utilities;
 using Xunit;
 
 namespace Multiwell.Tests
@@ -88,6 +89,23 @@ namespace Multiwell.Tests
                 Assert.Equal(new[] { 0 }, compound.WellIDs);
                 Assert.True(Find<Button>(dlg, "buttonNext").Enabled);
                 Assert.Equal(Color.Red.ToArgb(), ((Bitmap)wells.Image).GetPixel(wellA1.X, wellA1.Y).ToArgb());
+            }
+        }
+
+        // In the per-well phase dialog, Auto Fill gives each well of the group one phase, which
+        // makes the assignment valid, so OK turns on.
+        [Fact]
+        public void AutoFillOfAPerWellPhaseGroupEnablesOK()
+        {
+            var plate = TestPlates.TwoWells();
+            var group = new Compound(1);
+            group.AddWells(plate.Wells.Keys, new DilutionSeries(DilutionSeries.enSeriesType.Labelled));
+            using (var dlg = new WellDoseAssignmentDlg(plate, ExperimentAliasGenerator.GetExperimentAliases(ExperimentDefinitionSettings.enExperiment.SimpleRecording)))
+            {
+                dlg.Initialize(group, new DilutionSeries("Control, Phase 1, Phase 2", DilutionSeries.enSeriesType.Labelled));
+                dlg.Show();
+                Find<Button>(dlg, "buttonAutoFill").PerformClick();
+                Assert.True(Find<Button>(dlg, "buttonOK").Enabled);
             }
         }
     }

@@ -74,10 +74,13 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             Text = "Assign " + aliases.Dose + "s to Wells";
             labelSeries.Text = aliases.SeriesShortPlural + ":";
 
-            // The bindings track the view-model properties, so OK and Auto Fill enable and disable
-            // themselves as the assignment changes.
-            buttonOK.DataBindings.Add(new Binding("Enabled", vm, "IsValidConfiguration", false, DataSourceUpdateMode.OnPropertyChanged));
-            buttonAutoFill.DataBindings.Add(new Binding("Enabled", vm, "IsValidForAutoFill", false, DataSourceUpdateMode.OnPropertyChanged));
+            // OK and Auto Fill follow the view-model properties as the assignment changes (a data
+            // binding would not: Mono's bindings do not listen to PropertyChanged).
+            vm.PropertyChanged += (sender, e) =>
+            {
+                buttonOK.Enabled = vm.IsValidConfiguration;
+                buttonAutoFill.Enabled = vm.IsValidForAutoFill;
+            };
         }
 
         public void Initialize(Compound compound, DilutionSeries series)
