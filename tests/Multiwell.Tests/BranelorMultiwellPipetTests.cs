@@ -35,6 +35,35 @@ namespace Multiwell.Tests
         }
 
         /// <summary>
+        /// Three compounds of one series are prepared with the multi-pipette only, which takes its diluent per
+        /// mix-plate column from well_infos_multi: the protocol dispenses each planned well's diluent.
+        /// </summary>
+        [Fact]
+        public void MultiPipettePreparationDispensesThePlannedDiluent()
+        {
+            var settings = new PipetAutomationSettings();
+            settings.Pipettor.SetPipette(InfoPipette.enPipetteModel.P300_Single_Gen2, InfoPipettor.enMount.Left);
+            settings.Pipettor.SetPipette(InfoPipette.enPipetteModel.P300_Multi_Gen2, InfoPipettor.enMount.Right);
+            var plate = new InfoPlate(InfoPlate.enPlateLayout.Plate_24W300_30GBA);
+            settings.MeaPlateWellCount = plate.WellCount;
+            for (int i = 0; i < 3; i++)
+            {
+                var compound = new Compound(i) { CompoundID = "C" + i, StockConcentration = 10000000000 };   // 10 mM
+                compound.AddWells(new[] { i }, ExperimentSettings.GetDilutionSeriesDefault1To10(false));
+                settings.Compounds.Add(compound);
+            }
+            settings.WellAllocation = PipetMeaWellAllocator.AllocateWells(settings, new List<int> { 0, 1, 2 }, Enumerable.Range(0, 6).ToList(), 1, plate);
+            new PipetScriptGenerator(settings, new PipetScriptSnippetHandler()).GeneratePreparationScript(plate);
+
+            Assert.Contains("well_infos_multi.values()", settings.PreparationScript);
+            foreach (var step in settings.PrepareSteps.SelectMany(x => x.Item2))
+            {
+                var column = $"'{step.TargetPlateID}', {step.TargetPlateWellPosition.Item2}";
+                Assert.Contains($"({column}): WellInfo({step.DiluentVolume}, {column})", settings.PreparationScript);
+            }
+        }
+
+        /// <summary>
         /// The preparation plan draws the mix plates that the generated preparation allocates and
         /// describes every well its steps fill.
         /// </summary>

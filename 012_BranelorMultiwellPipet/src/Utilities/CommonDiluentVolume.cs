@@ -52,16 +52,16 @@ namespace Branelor.Multiwell.Pipet.Utilities
                     common[pos] -= settings.Pipettor.GetPipette(InfoPipette.enPipetteType.Single).MinimalSensibleVolume;
                 }
 
-                // special case for 24-Well plates: well we need to make sure that a
-                // vertical (multi-pipette) dispense at the end is worth the
-                // 6 volume-dispenses.
+                // The multi-pipette dispenses a column's common volume where it takes the diluent
+                // (three or more preparations; on 24-Well plates with the multi-pipette, only
+                // without intermediate steps), in the columns with the most rows.
 
                 if (settings.Pipettor.GetPipette(InfoPipette.enPipetteType.Multi) != null 
                     && steps.Count >= 3
                     && common[pos] >= settings.Pipettor.GetPipette(InfoPipette.enPipetteType.Multi).MinimalSensibleVolume
-                    && settings.MeaPlateWellCount == 24
+                    && !(settings.MeaPlateWellCount == 24
                     && settings.UseMultiPipetteFor24Well
-                    && steps.SelectMany(x => x).Any(x => x.IsIntermediateStep)
+                    && steps.SelectMany(x => x).Any(x => x.IsIntermediateStep))
                     && rowCount[pos] >= rowCount.Values.Max())
                 {
                     continue; // col with most rows -> make exception -> continue to next pos
