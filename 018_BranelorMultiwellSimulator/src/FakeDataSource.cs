@@ -380,9 +380,11 @@ namespace Branelor.Multiwell.Simulator
                 currentTimeStamp = 0;
                 dataQueue.Clear();
                 dataQueue.Start();
-                timer.Start();
                 isRunning = true;
                 EvtAcquisitionState?.Invoke(this, new AcquisitionStateEventArgs(0, enAcquisitionState.Start, "Started"));
+                // As the device's acquisition (MultiwellDataSource.StartAcq), chunks come only after the
+                // start is reported: the Screen starts its experiment and recorder there, from time 0.
+                timer.Start();
             }
         }
 

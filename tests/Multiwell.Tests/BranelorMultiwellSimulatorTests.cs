@@ -1,12 +1,21 @@
+using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using Branelor.DataStream;
 using Branelor.Multiwell.Cardio;
+using Branelor.Multiwell.FileIO;
 using Branelor.Multiwell.Neuro;
+using Branelor.Multiwell.RawData;
+using Branelor.Multiwell.Settings;
 using Branelor.Multiwell.Simulator;
+using Branelor.Multiwell.Utilities;
+using Branelor.Tools;
 using GalmeNex;
+using VelvaVia;
+using WelviNia;
 using Xunit;
 
 namespace Multiwell.Tests
@@ -61,6 +70,62 @@ namespace Multiwell.Tests
             // A peak a second: after the first second (thresholds), spikes and beats are found.
             Assert.True(spikes.Count >= 2, spikes.Count + " spikes");
             Assert.True(beats.Count >= 2, beats.Count + " beats");
+        }
+
+        /// <summary>
+        /// Recorded as the Screen records: on the data source's start the recorder starts and the recording
+        /// starts at 0, and packets are written once the experiment runs, when that start is done (the
+        /// Screen's takes longer than a chunk). Read back by the Analyzer's reader, the raw data cache holds
+        /// well A1's channels from 0 on.
+        /// </summary>
+        [Fact]
+        public void RecordingOfTheStartedDataSourceIsInTheRawDataCacheFromTime0()
+        {
+            var xpress = ConnectedSimulator();
+            InfoStreamAnalog electrodes = xpress.DataSource.Settings.OutputStreamElectrodeData;
+            List<int> channels = electrodes.Entities.GetItems(0).Select(ch => ch.ID).ToList();
+            string path = Path.GetTempFileName();
+            var recorder = new Recorder(Recorder.enFileType.RawData, Guid.NewGuid()) { LabBook = new LabBook() };
+            recorder.UpdateFileWriter(new RecorderInfoCollection { new RecorderInfo { CompoundID = "C-1", WellIDs = new List<int> { 0 }, ChannelIDs = channels,
+                FileNames = new FileNameCreator.MultiwellFileName { RawDataFile = path } } }, xpress.PlateHandler.Plate, "12345", 0);
+            InfoStreamEvent phases = EventStreamCreator.CreatePhaseEventStream();
+            int recordingStart = EventStreamCreator.GetExperimentStateID(EventStreamCreator.enExperimentStateChange.RecordingStart);
+            int recordingStop = EventStreamCreator.GetExperimentStateID(EventStreamCreator.enExperimentStateChange.RecordingStop);
+            recorder.AddStream(electrodes, phases, recordingStart, recordingStop);
+            recorder.AddStream(phases, phases, recordingStart, recordingStop);
+            bool running = false;
+            int written = 0;
+            xpress.DataSource.EvtAcquisitionState += (s, e) =>
+            {
+                if (e.State != DataSource.enAcquisitionState.Start)
+                    return;
+                recorder.Start(Guid.NewGuid(), 0);
+                recorder.EventStream(phases.Stream, recordingStart, 0, 0, new long[0]);
+                Thread.Sleep(300); // the rest of the Screen's StartExperiment (settings files, phases)
+                running = true;
+            };
+            xpress.DataSource.EvtElectrodeData += (s, e) => { lock (recorder) if (running && written++ < 5) recorder.AnalogStream(e.Stream, e.DataPacket); };
+            xpress.DataSource.Start();
+            SpinWait.SpinUntil(() => { lock (recorder) return written >= 5; }, 10000);
+            xpress.DataSource.Stop();
+            lock (recorder)
+                recorder.Stop();
+
+            var cache = new RawDataCache();
+            var well = new WellIdentifier(Guid.NewGuid(), 0);
+            var dose = new InfoDose("Control", 0);
+            dose.SetTimeRange(new TimeRange(0, 500_000));
+            var reader = new AnalogFileReader();
+            var finished = new ManualResetEventSlim();
+            reader.EvtRawData += (s, e) => { foreach (DataChunk<int> chunk in e.Data.Data.Values) cache.Add(chunk, well, dose, chunk.ID, electrodes.Entities.GetItem(chunk.ID).Tick); };
+            reader.EvtReaderState += (s, e) => { if (e.State == DispatcherBase.enState.FinishRecording) finished.Set(); };
+            reader.FileOpen(path);
+            reader.Start(electrodes.Stream, channels, new DispatcherBase.RegionOfInterest { From = 0, To = 500_000 });
+            Assert.True(finished.Wait(10000));
+            reader.FileClose();
+            File.Delete(path);
+
+            Assert.All(channels, ch => Assert.True(cache.Contains(well, "Control", ch, 0, 500_000), "channel " + ch + " from " + cache[well]["Control"][ch].From));
         }
 
         private static FakeXpress ConnectedSimulator()
