@@ -15,8 +15,8 @@ namespace Branelor.Multiwell.RawData
     public class RawDataCache : Dictionary<WellIdentifier, Dictionary<string, Dictionary<int, IChannelCache>>>
     {
         /// <summary>
-        /// Shared by RemoveWellDose, Add and Clear so that changes to the nested dictionaries do
-        /// not overlap.
+        /// Shared by RemoveWellDose, Add, Clear and NumElements so that changes to the nested
+        /// dictionaries do not overlap, nor a sum over them.
         /// </summary>
         private object accessLock = new object();
 
@@ -33,8 +33,10 @@ namespace Branelor.Multiwell.RawData
                 if (Count == 0)
                     return 0;
                 // Sums the Count of every channel cache across all wells and doses, for example
-                // two wells with channel counts 3 and 5 give 8.
-                return this.Values.Sum(dose => dose.Values.Sum(channel => channel.Count));
+                // two wells with channel counts 3 and 5 give 8. The reader's thread adds while the
+                // UI thread asks for room in the cache.
+                lock (accessLock)
+                    return this.Values.Sum(dose => dose.Values.Sum(channel => channel.Count));
             }
         }
 
