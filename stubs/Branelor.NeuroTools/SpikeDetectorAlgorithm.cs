@@ -132,6 +132,7 @@ namespace Branelor.NeuroTools
                 ResetBuffer();
                 bufferStart = from;
                 firstPacket = false;
+                lastSpike = long.MinValue;
             }
             buffer.AddRange(chunk.Data);
 

@@ -42,5 +42,28 @@ namespace Multiwell.Tests
             Assert.All(cutouts, x => Assert.Equal(-120, x.Cutout[20]));
             Assert.Equal(1000000, detector.CurrentTimeStamp);
         }
+
+        [Fact]
+        public void SpikeDetectorFindsTheSpikesOfASecondAcquisition()
+        {
+            // Two acquisitions of the same 1 s trace, each started as NeuroControl starts one; the second one's
+            // time stamps begin at 0 again, before the first one's last spike.
+            var detector = new SpikeDetector(1, "Spikes", false);
+            detector.Settings.InputAnalogStream.Entities.Add(new InfoChannel { ID = 7, GroupID = 0, Tick = 50, ConversionFactor = 1000000, Unit = new Unit(enUnit.Volt, -12) });
+            detector.AddDetector(7);
+            var found = new List<long>();
+            detector.EvtSpikeTimeStamps += (s, e) => found.AddRange(e.TimeStamps);
+            int[] trace = new int[20000];
+            trace[2000] = trace[18000] = -120;
+            for (int run = 0; run < 2; run++)
+            {
+                detector.ResetBuffer();
+                detector.ResetFirstPacket();
+                var chunk = new DataChunk<int>(7, 0, false, trace);
+                detector.DoWork(new Dictionary<int, RawDataPacket<int>> { { 0, new RawDataPacket<int>(0, 1000000, new Dictionary<int, DataChunk<int>> { { 7, chunk } }) } });
+            }
+
+            Assert.Equal(new long[] { 100000, 900000, 100000, 900000 }, found);
+        }
     }
 }
