@@ -67,9 +67,7 @@ namespace Multiwell.Tests
         public void MultiwellControlBuildsACardioExperimentOnTheSimulatedHeadstage()
         {
             // As MainForm builds its control after the start with -simulate and one simulated headstage.
-            var xpress = new FakeXpress();
-            var settings = new DataSourceSettings { SerialNumber = "12345", SelectedDataSource = DataSourceSettings.enDataSource.MultiwellMEA };
-            xpress.AddAvailableMultiwellHeadstage(new FakeHeadstageState(settings, true, InfoPlate.enPlateLayout.Plate_24W700_100FMC, 24));
+            var xpress = SimulatedHeadstage();
             var instances = new ProgramInstanceHandler(4, "MultiwellControlTest" + Guid.NewGuid());
             int index = -1;
             Assert.True(instances.InitInstanceIndex(ref index).IsOK());
@@ -77,16 +75,51 @@ namespace Multiwell.Tests
             int builder = Thread.CurrentThread.ManagedThreadId;
             bool raisedWhileBuilding = false;
             instances.EvtDeviceChanged += (s, e) => raisedWhileBuilding |= Thread.CurrentThread.ManagedThreadId == builder;
-            var experiment = new ExperimentDefinitionSettings { Application = MultiwellSettings.enApplication.Cardio, Experiment = ExperimentDefinitionSettings.enExperiment.Custom };
-            var factory = new PanelControlItemFactory();
 
-            var control = new MultiwellControl((IMultiwellScreen)new Screen(new InfoHeadstage("12345")).GetTransparentProxy(),
-                new PanelSettingsControls(factory), new PanelExperimentControls(PanelExperimentControls.enControlMode.Measurement, factory),
-                MultiwellSettings.enApplication.Cardio, experiment, new FakePipetControl(), instances, xpress);
+            var control = Control(xpress, instances, ExperimentDefinitionSettings.enExperiment.Custom);
             instances.CloseDownInstance(index);
 
             Assert.IsType<CardioControl>(control.ApplicationControl);
             Assert.False(raisedWhileBuilding);
+        }
+
+        [Fact]
+        public void ARedefinedExperimentLeavesTheStimulatorToItsNewControl()
+        {
+            // As MainForm defines the experiment again: it finishes the old control and builds a new one on the same device.
+            var xpress = SimulatedHeadstage();
+            var instances = new ProgramInstanceHandler(4, "MultiwellControlTest" + Guid.NewGuid());
+            int index = -1;
+            Assert.True(instances.InitInstanceIndex(ref index).IsOK());
+            var old = Control(xpress, instances, ExperimentDefinitionSettings.enExperiment.Custom);
+            old.Finish();
+            var current = Control(xpress, instances, ExperimentDefinitionSettings.enExperiment.CompoundTesting);
+            instances.CloseDownInstance(index);
+            int oldStates = 0, currentStates = 0;
+            old.EvtState += (s, e) => oldStates++;
+            current.EvtState += (s, e) => currentStates++;
+
+            xpress.Stimulator.Start();
+
+            Assert.Equal(0, oldStates);
+            Assert.NotEqual(0, currentStates);
+        }
+
+        private static FakeXpress SimulatedHeadstage()
+        {
+            var xpress = new FakeXpress();
+            var settings = new DataSourceSettings { SerialNumber = "12345", SelectedDataSource = DataSourceSettings.enDataSource.MultiwellMEA };
+            xpress.AddAvailableMultiwellHeadstage(new FakeHeadstageState(settings, true, InfoPlate.enPlateLayout.Plate_24W700_100FMC, 24));
+            return xpress;
+        }
+
+        private static MultiwellControl Control(FakeXpress xpress, ProgramInstanceHandler instances, ExperimentDefinitionSettings.enExperiment experiment)
+        {
+            var factory = new PanelControlItemFactory();
+            return new MultiwellControl((IMultiwellScreen)new Screen(new InfoHeadstage("12345")).GetTransparentProxy(),
+                new PanelSettingsControls(factory), new PanelExperimentControls(PanelExperimentControls.enControlMode.Measurement, factory),
+                MultiwellSettings.enApplication.Cardio, new ExperimentDefinitionSettings { Application = MultiwellSettings.enApplication.Cardio, Experiment = experiment },
+                new FakePipetControl(), instances, xpress);
         }
     }
 }

@@ -117,6 +117,14 @@ namespace Branelor.Multiwell.ScreenControls.Stimulation
         }
 
         /// <summary>
+        /// Lets go of the stimulator, which the next control of the same device keeps using.
+        /// </summary>
+        public void Finish()
+        {
+            stimulator.EvtState -= OnStimulatorState;
+        }
+
+        /// <summary>
         /// Starts only when the current phase is enabled in StartStop mode and the user has not
         /// stopped the protocol.
         /// </summary>

@@ -45,6 +45,12 @@ namespace Branelor.Multiwell.ScreenControls.Stimulation
             this.stimulationHandler.Disconnect();
         }
 
+        public void Finish()
+        {
+            this.stimulationHandler.Finish();
+            this.ledHandler.Finish();
+        }
+
         public void ConnectLedStimulator()
         {
             this.ledHandler.Connect();
