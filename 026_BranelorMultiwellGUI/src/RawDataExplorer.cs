@@ -361,6 +361,9 @@ namespace Branelor.Multiwell.GUI
                 // The tab Name is the electrode label, not the channel ID. OnTabPageChanged maps
                 // it back.
                 page.Name = currentSettings.Plate.GetElectrode(channel).Label;
+                // As for a dose view (below), the page takes the tab control's page size before the
+                // view is docked and laid out in it.
+                page.Size = tabControl.DisplayRectangle.Size;
                 channelView.Dock = DockStyle.Fill;
                 page.Controls.Add(channelView);
 
@@ -411,6 +414,10 @@ namespace Branelor.Multiwell.GUI
 
                 var page = new TabPage(dose.Label);
                 page.Name = dose.Label;
+                // The page takes the tab control's page size before the view is docked and laid out
+                // in it: the tab control creates the view's handles when it receives the page, before
+                // it sizes it, and in a page of the default 200x100 the nav panel has no height.
+                page.Size = tabControl.DisplayRectangle.Size;
                 page.Controls.Add(doseView);
 
                 toolStripButtonMode.Enabled = true;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Reflection;
@@ -7,6 +8,7 @@ using System.Windows.Forms;
 using Branelor.Multiwell.GUI;
 using Branelor.Multiwell.GUI.SettingsDialogs;
 using Branelor.Multiwell.Settings;
+using Branelor.Multiwell.Settings.RawData;
 using Branelor.Multiwell.Settings.Displays;
 using Branelor.Multiwell.Utilities;
 using Xunit;
@@ -107,6 +109,34 @@ namespace Multiwell.Tests
                 Find<Button>(dlg, "buttonAutoFill").PerformClick();
                 Assert.True(Find<Button>(dlg, "buttonOK").Enabled);
             }
+        }
+
+        // A dose view of the raw data explorer is laid out in a page of the tab control's size
+        // before the tab control receives the page and creates its handles: its nav panel has a
+        // height then, and drawing the overview on handle creation does not fail.
+        [Fact]
+        public void ExplorerViewLaidOutInItsPageKeepsANavPanelWithHeight()
+        {
+            var guid = Guid.NewGuid();
+            var settings = new AnalyzerSettings(MultiwellSettings.enApplication.Cardio) { Plate = TestPlates.TwoWells(), ExperimentID = new ExperimentIdentifier(guid, 0, 0) };
+            settings.RawDataSettings.TimeSegmentFilterSettings.Add(0, new TimeSegmentFilterAlgorithmSettings(0, 100));
+            var series = new DilutionSeries(new List<long>(), true, false);
+            Exception error = null;
+            ThreadExceptionEventHandler onError = (s, e) => error = e.Exception;
+            Application.ThreadException += onError;
+            using (var form = new Form { Size = new Size(320, 900) })
+            {
+                var explorer = new RawDataExplorer { Dock = DockStyle.Fill };
+                form.Controls.Add(explorer);
+                form.Show();
+                explorer.SetWell(new WellIdentifier(guid, 0), settings);
+                explorer.BeginAddExplorerViews();
+                explorer.AddExplorerView(series.First(), series);
+                explorer.EndAddExplorerViews();
+                Assert.True(Find<NavPanelControl>(form, "navPanelControl").NavPanelHeight > 0);
+            }
+            Application.ThreadException -= onError;
+            Assert.Null(error);
         }
     }
 }
