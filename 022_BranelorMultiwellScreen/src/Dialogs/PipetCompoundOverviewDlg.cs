@@ -42,7 +42,7 @@ namespace Branelor.MultiwellScreen.Dialogs
             foreach (int wellID in availableWells ?? plate.Wells.Keys.ToList())
             {
                 Compound compound = settings.Compounds.FirstOrDefault(c => c.WellIDs.Contains(wellID));
-                if (compound == null)
+                if (compound == null || compound.InternalCompoundID == Compound.UnassignedCompoundID)
                 {
                     continue;
                 }
@@ -50,7 +50,7 @@ namespace Branelor.MultiwellScreen.Dialogs
                 DilutionSeries series = compound.WellSeries(wellID);
                 string dose = series != null && series.Count > currentDoseIndex ? series.DoseAtIndex(currentDoseIndex).Label : "-";
                 string well = plate.Wells.TryGetValue(wellID, out InfoWell info) ? info.Label : wellID.ToString();
-                listViewWells.Items.Add(new ListViewItem(new[] { well, compound.CompoundName ?? compound.CompoundID, dose }));
+                listViewWells.Items.Add(new ListViewItem(new[] { well, string.IsNullOrEmpty(compound.CompoundName) ? compound.CompoundID : compound.CompoundName, dose }));
             }
         }
 
