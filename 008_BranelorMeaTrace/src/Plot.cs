@@ -122,6 +122,23 @@ namespace Branelor.MeaTrace
             BackColor = excluded ? excludColor : (selected ? selectColor : defaultColor);
         }
 
+        /// <summary>
+        /// The data, averaging and analysis threads ask the plots for a repaint. Under Mono,
+        /// Invalidate from such a thread renewed the double-buffered plot's invalid region while
+        /// the UI thread painted the plot, and the paint failed in Control.DoubleBuffer.End (GDI+
+        /// InvalidParameter from Region.Exclude); so the plots invalidate on the UI thread.
+        /// </summary>
+        public new void Invalidate()
+        {
+            if (InvokeRequired)
+            {
+                BeginInvoke(new Action(base.Invalidate));
+                return;
+            }
+
+            base.Invalidate();
+        }
+
         protected override void OnMouseClick(MouseEventArgs e)
         {
             base.OnMouseClick(e);
