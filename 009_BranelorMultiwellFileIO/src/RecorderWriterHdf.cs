@@ -142,13 +142,13 @@ namespace Branelor.Multiwell.FileIO
                     if (recSettings.RecordElectrodeData)
                     {
                         // Raw electrode streams are copied and cut down to this recorder's
-                        // channels. GetItem is expected to find every channel in
-                        // recInfo.ChannelIDs.
+                        // channels. Channels the stream lacks (a deactivated well or an excluded
+                        // channel) are left out, as the raw data file does.
                         InfoStreamAnalog info = new InfoStreamAnalog();
                         info.Copy(recSettings.AnalogStreams[id]);
                         info.Entities.Clear();
 
-                        foreach (int ch in recInfo.ChannelIDs)
+                        foreach (int ch in recInfo.ChannelIDs.Where(recSettings.AnalogStreams[id].Entities.Contains))
                         {
                             info.Entities.Add(recSettings.AnalogStreams[id].Entities.GetItem(ch));
                         }
@@ -204,7 +204,7 @@ namespace Branelor.Multiwell.FileIO
                     info.Copy(recSettings.SpikeStreams[id]);
                     info.Entities.Clear();
 
-                    foreach (int ch in recInfo.ChannelIDs)
+                    foreach (int ch in recInfo.ChannelIDs.Where(recSettings.SpikeStreams[id].Entities.Contains))
                     {
                         info.Entities.Add(recSettings.SpikeStreams[id].Entities.GetItem(ch));
                     }
@@ -251,9 +251,9 @@ namespace Branelor.Multiwell.FileIO
             if (recSettings.AnalogStreams[stream].DataSubType == enAnalogSubType.Raw)
             {
                 Dictionary<int, DataChunk<T>> data = new Dictionary<int, DataChunk<T>>();
-                // Throws when the packet lacks one of the recorded channels. Channels outside
-                // ChannelIDs are dropped.
-                foreach (int ch in recInfo.ChannelIDs)
+                // Recorded channels the packet lacks are skipped. Channels outside ChannelIDs are
+                // dropped.
+                foreach (int ch in recInfo.ChannelIDs.Where(packet.Data.ContainsKey))
                 {
                     data.Add(ch, packet.Data[ch]);
                 }

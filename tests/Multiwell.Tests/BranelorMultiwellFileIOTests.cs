@@ -63,12 +63,42 @@ namespace Multiwell.Tests
         [Fact]
         public void RecorderWritesTheDataSourcesElectrodeChannelsOfItsWellToTheRawDataAndHdf5Files()
         {
-            string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-            Directory.CreateDirectory(dir);
             // The data source's electrode stream: channels 0 and 1 in well 0, channel 2 in well 1; the recorder takes well 0.
             var electrodes = new DataSourceSettings().OutputStreamElectrodeData;
             for (int ch = 0; ch < 3; ch++)
                 electrodes.Entities.Add(new InfoChannel { ID = ch, GroupID = ch / 2, Tick = 100, RawDataType = enRawDataType.Int32, Unit = new Unit(enUnit.Volt, -12) });
+            var chunks = new Dictionary<int, DataChunk<int>>();
+            for (int ch = 0; ch < 3; ch++)
+                chunks[ch] = new DataChunk<int>(ch, 0, false, new[] { ch, 10 + ch, 20 + ch });
+            FileNameCreator.MultiwellFileName files = RecordChannels0And1OfWell0(electrodes, chunks);
+
+            var raw = new Branelor.RawDataFileIO.Reader();
+            raw.FileOpen(files.RawDataFile);
+            Assert.Equal(new[] { 0, 1 }, raw.RecordingHdr[0].AnalogStreams[electrodes.Stream].Entities.GetIDs());
+            Assert.Equal(new[] { 1, 11, 21 }, raw.GetChannelData<int>(0, electrodes.Stream, 1, 0, 300)[0]);
+            raw.FileClose();
+            Dictionary<int, int[]> h5Data = ReadHdf5ChannelsAndDeleteFiles(files, electrodes.Stream);
+            Assert.Equal(new[] { 0, 1 }, h5Data.Keys.OrderBy(k => k));
+            Assert.Equal(new[] { 1, 11, 21 }, h5Data[1]);
+        }
+
+        [Fact]
+        public void RecorderWritesTheHdf5FileWithoutTheChannelsMissingFromTheDataSourcesElectrodeStream()
+        {
+            // Channel 1 of well 0 is out of the electrode stream (its well deactivated), and so out of the data.
+            var electrodes = new DataSourceSettings().OutputStreamElectrodeData;
+            electrodes.Entities.Add(new InfoChannel { ID = 0, GroupID = 0, Tick = 100, RawDataType = enRawDataType.Int32, Unit = new Unit(enUnit.Volt, -12) });
+            var chunks = new Dictionary<int, DataChunk<int>> { { 0, new DataChunk<int>(0, 0, false, new[] { 0, 10, 20 }) } };
+            Dictionary<int, int[]> h5Data = ReadHdf5ChannelsAndDeleteFiles(RecordChannels0And1OfWell0(electrodes, chunks), electrodes.Stream);
+            Assert.Equal(new[] { 0 }, h5Data.Keys);
+            Assert.Equal(new[] { 0, 10, 20 }, h5Data[0]);
+        }
+
+        /// <summary>Records one packet of the electrode stream with a recorder (raw data and HDF5 file) for channels 0 and 1 of well 0.</summary>
+        private static FileNameCreator.MultiwellFileName RecordChannels0And1OfWell0(InfoStreamAnalog electrodes, Dictionary<int, DataChunk<int>> chunks)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Directory.CreateDirectory(dir);
             var states = new InfoStreamEvent { StreamType = enStreamType.Event, Stream = Guid.NewGuid(), Label = "States" };
             for (int id = 1; id <= 2; id++)
                 states.Entities.Add(new InfoEvent { ID = id, RawDataType = enRawDataType.Int32 });
@@ -82,25 +112,20 @@ namespace Multiwell.Tests
             recorder.AddStream(states, states, 1, 2);
             recorder.Start(Guid.NewGuid(), 0);
             recorder.EventStream(states.Stream, 1, 0, 0, new long[0]);
-            var chunks = new Dictionary<int, DataChunk<int>>();
-            for (int ch = 0; ch < 3; ch++)
-                chunks[ch] = new DataChunk<int>(ch, 0, false, new[] { ch, 10 + ch, 20 + ch });
             recorder.AnalogStream(electrodes.Stream, new RawDataPacket<int>(0, 300, chunks));
             recorder.EventStream(states.Stream, 2, 300, 0, new long[0]);
             recorder.Stop();
+            return files;
+        }
 
-            var raw = new Branelor.RawDataFileIO.Reader();
-            raw.FileOpen(files.RawDataFile);
-            Assert.Equal(new[] { 0, 1 }, raw.RecordingHdr[0].AnalogStreams[electrodes.Stream].Entities.GetIDs());
-            Assert.Equal(new[] { 1, 11, 21 }, raw.GetChannelData<int>(0, electrodes.Stream, 1, 0, 300)[0]);
-            raw.FileClose();
+        private static Dictionary<int, int[]> ReadHdf5ChannelsAndDeleteFiles(FileNameCreator.MultiwellFileName files, Guid stream)
+        {
             var h5 = new Branelor.Hdf5.FileIO.Reader();
             Assert.True(h5.Open(files.RawDataFileH5));
-            var h5Data = h5.ReadChannelDataAsync<int>(electrodes.Stream, 0).Result;
+            var h5Data = h5.ReadChannelDataAsync<int>(stream, 0).Result;
             h5.Close();
-            Directory.Delete(dir, true);
-            Assert.Equal(new[] { 0, 1 }, h5Data.Keys.OrderBy(k => k));
-            Assert.Equal(new[] { 1, 11, 21 }, h5Data[1]);
+            Directory.Delete(Path.GetDirectoryName(files.RawDataFile), true);
+            return h5Data;
         }
     }
 }
