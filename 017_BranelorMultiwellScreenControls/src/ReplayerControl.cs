@@ -262,6 +262,10 @@ namespace Branelor.Multiwell.ScreenControls
 			SetTaskState(enTask.SetupDataSource, enTaskState.Disabled);
 
 			ResetExperimentFlowStatusFields();
+			// The file of a later phase has no control segment, so its flow starts with a test,
+			// whose start (StartTestPhase) advances the dose index onto the file's first segment.
+			if (experimentStateHandler.NextExperimentPhase == ExperimentStateHandler.enExperimentPhase.Test)
+				this.currentDoseIndex = -1;
 
 			ProceedToNextExperimentPhase(false);
 

@@ -9,9 +9,12 @@ using Branelor.Multiwell.ScreenControls;
 using Branelor.Multiwell.ScreenControls.Interfaces;
 using Branelor.Multiwell.Settings;
 using Branelor.Multiwell.Simulator;
+using Branelor.Multiwell.Utilities;
 using Branelor.MultiwellScreen;
 using Branelor.MultiwellScreen.ViewModels;
 using GalmeNex;
+using VelvaVia;
+using WelviNia;
 using Xunit;
 
 namespace Multiwell.Tests
@@ -103,6 +106,46 @@ namespace Multiwell.Tests
 
             Assert.Equal(0, oldStates);
             Assert.NotEqual(0, currentStates);
+        }
+
+        [Fact]
+        public void ReplayOfALaterPhasesFileStartsOnTheFilesOwnDoseSegment()
+        {
+            var replayer = new Replayer();
+            int doseIndex = replayer.OpenAndGo();
+            replayer.Finish();
+
+            Assert.Equal(0, doseIndex);
+        }
+
+        private class Replayer : ReplayerControl
+        {
+            public Replayer() : base((IMultiwellScreen)new Screen(null).GetTransparentProxy(), new PanelSettingsControls(new PanelControlItemFactory()),
+                new PanelExperimentControls(PanelExperimentControls.enControlMode.Replayer, new PanelControlItemFactory()), MultiwellSettings.enApplication.Neuro) { }
+
+            /// <summary>As LoadReplayerFile and Go! do with the 1 nM file of a Control, 1 nM, 10 nM series: its one dose segment has no control before it.</summary>
+            public int OpenAndGo()
+            {
+                var file = new OpenedFile();
+                dataSource = file;
+                file.DoseSegments.Add("Dose 1", new DispatcherBase.RegionOfInterest { From = 30_000_000, To = 50_000_000 });
+                var compound = new Compound(1);
+                compound.AddWells(new[] { 0, 1, 2 }, new DilutionSeries(new long[] { 1000, 10000 }, true, false));
+                MultiwellSettings.ExperimentSettings.Compounds.Clear();
+                MultiwellSettings.ExperimentSettings.Compounds.Add(compound);
+                configurator.MakeDilutionSeriesFromReplayerSegments(file.DoseSegments);
+                // No plate is loaded, so there is no cutout file to write.
+                rawDataFileRecorder.Settings.RecordCutouts = false;
+                experimentStateHandler.PrepareExperimentFlow(new ExperimentStateHandler.ExperimentStateMachineConfig { IsReplayer = true });
+                StartExperiment();
+                return currentDoseIndex;
+            }
+
+            private class OpenedFile : FileReplayerDataSource
+            {
+                public OpenedFile() : base(new VelvaVia.VelvaVia()) { }
+                public override void ReadOutFilterSettings() { }
+            }
         }
 
         private static FakeXpress SimulatedHeadstage()
