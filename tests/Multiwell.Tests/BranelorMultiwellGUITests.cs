@@ -138,5 +138,23 @@ namespace Multiwell.Tests
             Application.ThreadException -= onError;
             Assert.Null(error);
         }
+
+        // Run closes the modal runner dialog before it raises the run command: an analysis that
+        // starts from the command finds the forms behind the dialog enabled (under Mono they read
+        // as disabled while it is open, and the analysis keeps that state for its end).
+        [Fact]
+        public void RunnerDialogRaisesTheRunCommandOnceClosed()
+        {
+            using (var owner = new Form())
+            using (var dlg = new BaseRunnerConfigDlg(enAnalysisInstrument.HBDetector, null, default, null, true))
+            {
+                owner.Show();
+                bool? ownerEnabled = null;
+                dlg.EvtRunCommand += (s, e) => ownerEnabled = owner.Enabled;
+                dlg.Shown += (s, e) => Find<Button>(dlg, "buttonRun").PerformClick();
+                dlg.ShowDialog(owner);
+                Assert.True(ownerEnabled);
+            }
+        }
     }
 }

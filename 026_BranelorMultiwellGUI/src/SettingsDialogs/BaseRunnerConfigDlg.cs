@@ -166,19 +166,19 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
 
         private void OnButtonRunClick(object sender, EventArgs e)
         {
-            if (isRunning)
-            {
-                EvtRunCommand?.Invoke(this, new RunEventArgs(instrument, BaseAnalysisSettingsHandler.enAnalysisState.Cancel));
-            }
-            else
+            var command = BaseAnalysisSettingsHandler.enAnalysisState.Cancel;
+            if (!isRunning)
             {
                 // The configs reach the handler before the run starts.
                 settingsDlg.ProcessPendingNumericUpDownChanges();
                 viewModel.SendRunnerConfigs();
-                EvtRunCommand?.Invoke(this, new RunEventArgs(instrument, BaseAnalysisSettingsHandler.enAnalysisState.Start));
+                command = BaseAnalysisSettingsHandler.enAnalysisState.Start;
             }
+            // Closed before the command: the analysis starts with the forms behind this modal
+            // dialog enabled again (under Mono they read as disabled while it is open).
             DialogResult = DialogResult.OK;
             Close();
+            EvtRunCommand?.Invoke(this, new RunEventArgs(instrument, command));
         }
 
         private void OnButtonOKClick(object sender, EventArgs e)
