@@ -162,6 +162,8 @@ namespace Branelor.MultiwellAnalyzer
 				this.PSTHDisplayNode.EvtDoseChanged += this.OnPSTHDisplayNodeDoseChanged;
 				this.PSTHDisplayNode.EvtAccessModeSwitch += this.OnPSTHDisplayNodeAccessModeSwitch;
 			}
+
+			this.analysisNode.UiThreadInvoker = this.mainForm;
 		}
 
 		/// <summary>

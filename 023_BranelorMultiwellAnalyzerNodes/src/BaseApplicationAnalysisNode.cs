@@ -89,6 +89,8 @@ namespace Branelor.Multiwell.AnalyzerNodes
 		private IRunnerConfigProvider runnerConfigProvider;
 		protected AnalyzerSettingsCollection globalSettings;
 
+		public Control UiThreadInvoker { get; set; }
+
 		protected BaseApplicationAnalysisNode()
 		{
 			this.notProcessedConfigs = new ConcurrentQueue<(enAnalysisInstrument, BaseRunnerConfigList)>();
@@ -282,9 +284,10 @@ namespace Branelor.Multiwell.AnalyzerNodes
 
 		private void OnError(object sender, BaseAnalysisRunner.ErrorEventArgs e)
 		{
-			// The message box blocks the thread that raised the error until it is closed. Only
-			// after that are the states refreshed and a cancelled finish signalled.
-			MessageBox.Show(e.Message, "Analysis Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+			// The message box is shown on the UI thread and blocks the thread that raised the error
+			// until it is closed. Only after that are the states refreshed and a cancelled finish
+			// signalled.
+			this.UiThreadInvoker.Invoke(new Action(() => MessageBox.Show(e.Message, "Analysis Error", MessageBoxButtons.OK, MessageBoxIcon.Error)));
 			this.UpdateAndSignalInstrumentStates();
 			this.isRunning = false;
 			this.SignalAnalysisFinished(true);
