@@ -117,8 +117,9 @@ namespace Branelor.Multiwell.Results
         /// <param name="source">Source.</param>
         public void Copy(AggregatedResult<TID, TAdd> source)
         {
-            // The whole copy runs under this instance's lock only; the source is read without
-            // taking its lock.
+            // The source is read under its own lock, the one its writers take, so a copy can be
+            // made while other threads change the source.
+            lock (source.accessLock)
             lock (accessLock)
             {
                 BaseLine.Clear();

@@ -155,7 +155,11 @@ namespace Branelor.Multiwell.Results
 
 		internal DoseResponseResult GetDoseResponse(Results.enParameter param)
 		{
-			return aggregator.Aggregated[param];
+			// A copy, so readers on other threads (the dose-response display) can walk its
+			// dictionaries while the analysis changes the dose's own result.
+			var copy = new DoseResponseResult(aggregator.Address, param);
+			copy.Copy(aggregator.Aggregated[param]);
+			return copy;
 		}
 
 		/// <summary>
