@@ -1907,7 +1907,7 @@ namespace Branelor.Multiwell.ScreenControls
 
         /// <summary>
         /// Each well whose selection window has ended is processed once. The result is applied on a
-        /// worker task.
+        /// worker task, one well at a time.
         /// </summary>
         public override void CheckAutomaticChannelSelection(long currentTimeStamp)
         {
@@ -1919,7 +1919,7 @@ namespace Branelor.Multiwell.ScreenControls
                     WellIdentifier id = wellID;
                     channelSelector.PerformChannelSelection(id, currentTimeStamp);
                     int chID = channelSelector.SelectedChannel(wellID);
-                    System.Threading.Tasks.Task.Factory.StartNew(() => DoAutomaticChannelSelection(id, chID));
+                    System.Threading.Tasks.Task.Factory.StartNew(() => { lock (channelSelectionLock) DoAutomaticChannelSelection(id, chID); });
                 }
             }
         }

@@ -40,6 +40,12 @@ namespace Branelor.Multiwell.ScreenControls
 
         protected bool experimentRunning;
 
+        /// <summary>
+        /// The automatic channel selection tasks take it one at a time: the wells of a compound share
+        /// its SelectedChannels and dose aggregates, which they read and update outside resultLock.
+        /// </summary>
+        protected readonly object channelSelectionLock = new object();
+
         protected readonly bool isReplayer;
 
         private CompoundCollection compounds = new CompoundCollection();

@@ -1494,9 +1494,9 @@ namespace Branelor.Multiwell.ScreenControls
                 if (channelSelector.IsFinished(wellID, timeStamp))
                 {
                     int selectedChannel = channelSelector.SelectedChannel(wellID);
-                    // Channel selection runs off the calling thread and reads the current dose
-                    // index when it runs.
-                    Task.Factory.StartNew(() => DoAutomaticChannelSelection(wellID, selectedChannel));
+                    // Channel selection runs off the calling thread, one well at a time, and reads
+                    // the current dose index when it runs.
+                    Task.Factory.StartNew(() => { lock (channelSelectionLock) DoAutomaticChannelSelection(wellID, selectedChannel); });
                 }
             }
         }
