@@ -2,13 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Xml;
 using Branelor.DataStream;
+using Branelor.Multiwell.AnalyzerNodes;
 using Branelor.Multiwell.AnalyzerNodes.Neuro;
 using Branelor.Multiwell.FileIO;
 using Branelor.Multiwell.Results;
 using Branelor.Multiwell.Settings;
 using Branelor.Multiwell.Settings.Neuro;
+using Branelor.Multiwell.Settings.RawData;
 using Branelor.Multiwell.Utilities;
 using Branelor.RawDataFileIO;
 using GalmeNex;
@@ -104,6 +107,33 @@ namespace Multiwell.Tests
             Assert.Equal(59605, imported[exp].DataSourceSettings.ConversionFactor);
             Assert.Equal(-12, imported[exp].DataSourceSettings.SignalExponent);
             Assert.Equal(new[] { 1, 2 }, imported[exp].DataSourceSettings.OutputStreamElectrodeData.Entities.GetIDs().OrderBy(x => x));
+        }
+
+        /// <summary>
+        /// The averager reports the end of a dose on the packet marked last, and the reader reports
+        /// it after that packet, where the averager stands: the dose's post-dose analysis runs once
+        /// and the Cardio dose runner reports the dose finished once.
+        /// </summary>
+        [Fact]
+        public void CardioDoseIsFinishedOnceWhenAveragerAndReaderBothReportItsEnd()
+        {
+            var exp = new ExperimentIdentifier(Guid.NewGuid(), 0, 0);
+            var settings = new AnalyzerSettings(MultiwellSettings.enApplication.Cardio);
+            settings.ExperimentSettings.CumulativeDilutionSeries = false;
+            settings.FileNameInfos.AddDose(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".mwr"), DilutionSeries.ControlLabel);
+            var analysisSettings = new Dictionary<enAnalysisInstrument, IAnalysisSettingsCollection> { { enAnalysisInstrument.TimeSegment, new TimeSegmentAnalysisSettingsCollection() } };
+            Type type = typeof(AnalysisInstrumentNode).Assembly.GetType("Branelor.Multiwell.AnalyzerNodes.Cardio.CardioDoseRunner");
+            // An analysis tree without a QT node: the post-dose analysis finishes the dose at once.
+            object runner = Activator.CreateInstance(type, new ResultsCompound(0, -12), settings, analysisSettings, exp,
+                new ExperimentWellSet { { exp, new HashSet<WellIdentifier>() } }, 0, new AnalysisInstrumentNode(0, enAnalysisInstrument.HBDetector));
+            int finished = 0;
+            type.GetEvent("EvtFinished").AddEventHandler(runner, new EventHandler((s, e) => finished++));
+
+            type.GetMethod("OnHbAveragerFinished", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(runner, new object[] { null, EventArgs.Empty });
+            object readerEnd = Activator.CreateInstance(type.Assembly.GetType("Branelor.Multiwell.AnalyzerNodes.RawDataDoseReaderInstrument+ReaderFinishedEventArgs"), 0L);
+            type.GetMethod("OnReaderFinished", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(runner, new object[] { null, readerEnd });
+
+            Assert.Equal(1, finished);
         }
     }
 }

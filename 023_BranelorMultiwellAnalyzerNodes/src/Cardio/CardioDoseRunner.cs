@@ -41,6 +41,11 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
         private bool thresholdEstimateInProgress;
         private bool disposed;
         /// <summary>
+        /// Set by the first DoPostDoseAnalysis, so that the averager's end and the reader's end of
+        /// the same dose start it once.
+        /// </summary>
+        private bool postDoseAnalysisStarted;
+        /// <summary>
         /// Raw samples collected per channel ID while thresholds are estimated; cleared and
         /// refilled for each estimation run.
         /// </summary>
@@ -287,8 +292,10 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
         }
 
         /// <summary>
-        /// Post-dose analysis starts here only when the averager has already consumed the last
-        /// packet; otherwise OnHbAveragerFinished starts it, so it runs once in either order.
+        /// Post-dose analysis starts here when the averager has already consumed the last packet;
+        /// otherwise OnHbAveragerFinished starts it. The averager may have finished on that packet
+        /// too (the time segment selector marks the packet that reaches the segments' end as last),
+        /// so DoPostDoseAnalysis runs only once.
         /// </summary>
         private void OnReaderFinished(object sender,
             RawDataDoseReaderInstrument.ReaderFinishedEventArgs e)
@@ -307,6 +314,12 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
         /// </summary>
         private void DoPostDoseAnalysis()
         {
+            if (postDoseAnalysisStarted)
+            {
+                return;
+            }
+            postDoseAnalysisStarted = true;
+
             if (!ShouldRunQTAnalysis())
             {
                 FinishAnalysis();
