@@ -21,20 +21,20 @@ namespace Branelor.Multiwell.Utilities
         public Task<bool> WaitAsync(int timeout)
         {
             // Each call replaces the timer without disposing the previous one; a pending earlier
-            // timer can still complete the task with false.
-            timer = new Timer(OnTimerElapsed, null, timeout, -1);
-            return tcs.Task;
+            // timer completes only the task it was started for.
+            var source = tcs;
+            timer = new Timer(OnTimerElapsed, source, timeout, -1);
+            return source.Task;
         }
 
         private void OnTimerElapsed(object state)
         {
-            // Set uses TrySetResult, so a timeout after Set leaves the true result in place.
-            if (!tcs.Task.IsCompleted)
+            // TrySetResult is used, so a timeout after Set leaves the true result in place.
+            var source = (TaskCompletionSource<bool>)state;
+            if (!source.Task.IsCompleted)
             {
-                Set(false);
+                source.TrySetResult(false);
             }
-
-            timer.Dispose();
         }
 
         public void Set(bool result = true)
