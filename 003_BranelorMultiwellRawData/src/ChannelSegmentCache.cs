@@ -99,14 +99,14 @@ namespace Branelor.Multiwell.RawData
         private void AddSegmentToFront(long start)
         {
             // A new front segment joins onto the current first one, so segments stay contiguous.
-            var segmentStart = From == long.MaxValue ? start : From - SegmentLength;
+            var segmentStart = segments.Count == 0 ? start : segments[0].SegmentStart - SegmentLength;
             var newSegment = new CacheSegment(tick, segmentStart, new int[SegmentLength / tick]);
             // Growing at the front evicts from the back, and To shrinks to match.
             while (segments.Count >= maxNumSegments)
             {
                 // Remove last segment because we do not need it anymore
                 segments.RemoveAt(segments.Count - 1);
-                To = segments[segments.Count - 1].SegmentEnd;
+                To = segments.Count > 0 ? segments[segments.Count - 1].SegmentEnd : long.MinValue;
             }
 
             segments.Insert(0, newSegment);
@@ -122,7 +122,7 @@ namespace Branelor.Multiwell.RawData
             {
                 // Remove first segment because we do not need it anymore
                 segments.RemoveAt(0);
-                From = segments[0].SegmentStart;
+                From = segments.Count > 0 ? segments[0].SegmentStart : long.MaxValue;
             }
 
             segments.Add(newSegment);
