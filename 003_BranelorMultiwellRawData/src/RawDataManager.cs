@@ -327,6 +327,10 @@ namespace Branelor.Multiwell.RawData
             Clear();
             Tick = e.Settings.Tick;
             SetCurrentWell(currentWell);
+            if (currentDose == null)
+            {
+                return;
+            }
             SetCurrentDose(currentDose);
             UpdateMemoryLimit(memoryLimit, false);
             RequestDataFullDose(currentWell, currentDose);
@@ -349,9 +353,9 @@ namespace Branelor.Multiwell.RawData
         /// </summary>
         private bool CacheHasRoomForFullDose()
         {
-            // Strictly less than max minus one dose of channels. For example, with a maximum of 44
-            // and 12 channels this is true only while 31 or fewer elements are stored.
-            return cache.NumElements < maxNumElementsInCache - numChannels;
+            // At most max minus one dose of channels. For example, with a maximum of 44
+            // and 12 channels this is true only while 32 or fewer elements are stored.
+            return cache.NumElements <= maxNumElementsInCache - numChannels;
         }
 
         /// <summary>
@@ -489,7 +493,10 @@ namespace Branelor.Multiwell.RawData
                         // FilterData may change e.Data.Data[chIndex] in place, so binning below
                         // receives the same filtered array.
                         DataChunk<int> overlapData = FilterData(well, chIndex, e.Data.Data[chIndex]);
-                        cache.Add(overlapData, well, foundDose, chIndex, Tick);
+                        lock (cacheLock)
+                        {
+                            cache.Add(overlapData, well, foundDose, chIndex, Tick);
+                        }
                         EvtCacheAdded?.Invoke(this, new CacheUpdateEventArgs(well, foundDose, chIndex, e.Data.From, e.Data.To));
                         binningFullRange.AddData(e.Data.Data[chIndex], well, foundDose, chIndex);
                         binningRelativeDuration.AddData(e.Data.Data[chIndex], well, foundDose, chIndex);
@@ -812,7 +819,7 @@ namespace Branelor.Multiwell.RawData
                         {
                             // Stored channels get up to two requests: one for the tail after
                             // CompletedTo and one for the head before From.
-                            IChannelCache channelCache = cache[currentWell][dose.Label][channel];
+                            IChannelCache channelCache = cache[well][dose.Label][channel];
                             if (channelCache.CompletedTo < dose.To)
                             {
                                 doseRequests.Add(new DoseRequest(dose.Label, channelCache.CompletedTo, dose.To));
