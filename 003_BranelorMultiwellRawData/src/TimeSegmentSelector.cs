@@ -57,6 +57,13 @@ namespace Branelor.Multiwell.RawData
 
                 List<RawDataPacket<int>> packets = CreatePackets(chunks);
 
+                // With nothing inside the segments, an empty packet still carries the end flag.
+                if (packets.Count == 0 && packet is FinishableDataPacket<int> finishedInput && finishedInput.Last)
+                {
+                    RawDataPacket<int> emptyPacket = new RawDataPacket<int>(wellPacket.Value.From, wellPacket.Value.To, new Dictionary<int, DataChunk<int>>());
+                    EvtDataPacket?.Invoke(this, new TimeSegmentFilterEventArgs(emptyPacket, true));
+                }
+
                 foreach (RawDataPacket<int> channelPacket in packets)
                 {
                     bool last = false;
