@@ -396,6 +396,12 @@ namespace Branelor.MeaTraceAndTChart
 
             writer.WriteEndElement();
 
+            writer.WriteStartElement("MarkerEntitySettings");
+            foreach (int key in this.MarkerEntitySettings.Keys)
+                MarkerEntitySettings[key].Write(writer);
+
+            writer.WriteEndElement();
+
             writer.WriteStartElement("DisplayMeaTraceSettings");
             this.SettingsMeaTrace.Write(writer);
             writer.WriteEndElement();
