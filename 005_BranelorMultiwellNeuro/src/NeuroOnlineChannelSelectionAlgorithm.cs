@@ -77,6 +77,8 @@ namespace Branelor.Multiwell.Neuro
 
 		public void Start(long currentTime)
 		{
+			this.Reset();
+
 			this.State = enState.Running;
 			this.StartTime = currentTime;
 		}
