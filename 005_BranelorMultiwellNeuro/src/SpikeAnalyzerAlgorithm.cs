@@ -229,6 +229,11 @@ namespace Branelor.Multiwell.Neuro
                 AnalysisMode = enAnalysisMode.Continuous;
             }
 
+            if (AnalysisMode == enAnalysisMode.Continuous && continuousBins.Count > 0)
+            {
+                triggerTimeStamps = new List<long> { continuousBins[0].LowerBound };
+            }
+
             ResetSpikeCounts(triggerTimeStamps: triggerTimeStamps);
             SendSpikeCount();
         }
@@ -314,9 +319,12 @@ namespace Branelor.Multiwell.Neuro
 
                 // Caps the list at about 2000 bins by dropping the oldest one per packet; bin
                 // indices stay unchanged so positions and BinIndex then differ.
-                if (continuousBins.Count > 2000)
+                lock (settingsLock)
                 {
-                    continuousBins.RemoveAt(0);
+                    if (continuousBins.Count > 2000)
+                    {
+                        continuousBins.RemoveAt(0);
+                    }
                 }
             }
             else
@@ -346,7 +354,7 @@ namespace Branelor.Multiwell.Neuro
                     if (continuousBins[index].LowerBound < timeStamp && continuousBins[index].UpperBound >= timeStamp)
                     {
                         continuousBins[index].Count += 1;
-                        modifiedContinuousBins[key: index] = continuousBins[index].CreateCopy();
+                        modifiedContinuousBins[key: continuousBins[index].BinIndex] = continuousBins[index].CreateCopy();
                     }
                     else
                     {
@@ -358,7 +366,7 @@ namespace Branelor.Multiwell.Neuro
                             {
                                 continuousBins[i].Count += 1;
                                 index = i;
-                                modifiedContinuousBins[key: index] = continuousBins[index].CreateCopy();
+                                modifiedContinuousBins[key: continuousBins[index].BinIndex] = continuousBins[index].CreateCopy();
                                 break;
                             }
                         }
