@@ -532,7 +532,7 @@ namespace Branelor.Multiwell.Neuro
         {
             foreach (int wellID in wellIDs)
             {
-                if (Settings.InputAnalogStream.Entities.Contains(wellID))
+                if (Settings.Contains(new WellIdentifier(experimentGuid, wellID)))
                 {
                     EstimateAbsoluteThresholdsFromStatistics(wellID);
                 }
