@@ -82,8 +82,10 @@ namespace Branelor.CardioFileIO
                                     int? id = null;
                                     int? arrayID = null;
                                     int? channelID = null;
-                                    while (reader.Read())
+                                    bool consumed = false;
+                                    while (consumed || reader.Read())
                                     {
+                                        consumed = false;
                                         if (XmlNodeType.EndElement == reader.NodeType &&
                                             "Channel" == reader.Name)
                                         {
@@ -96,11 +98,11 @@ namespace Branelor.CardioFileIO
                                             // ReadElementContentAsInt moves past the end tag, so
                                             // the next sibling is read without another Read call
                                             // and can be checked in the same pass.
-                                            if ("ID" == reader.Name) { id = reader.ReadElementContentAsInt(); }
-                                            if ("MEAID" == reader.Name) { arrayID = reader.ReadElementContentAsInt(); }
+                                            if ("ID" == reader.Name) { id = reader.ReadElementContentAsInt(); consumed = true; }
+                                            if ("MEAID" == reader.Name) { arrayID = reader.ReadElementContentAsInt(); consumed = true; }
                                             // MEAChID is the older name and MEAChannelID the
                                             // current one; Write produces only MEAChannelID.
-                                            if ("MEAChID" == reader.Name || "MEAChannelID" == reader.Name) { channelID = reader.ReadElementContentAsInt(); }
+                                            if ("MEAChID" == reader.Name || "MEAChannelID" == reader.Name) { channelID = reader.ReadElementContentAsInt(); consumed = true; }
                                         }
                                     }
 
