@@ -393,6 +393,7 @@ namespace Branelor.CardioFileIO
 			retVal.AveragerOn = this.AveragerOn;
 
 			retVal.monitoringProperty = monitoringProperty.DeepCopy();
+			retVal.SubscribePropertyEvents(retVal.monitoringProperty);
 			// deep copy of each recording
 			foreach (int recordingID in GetRecordingIDs())
 			{
