@@ -533,6 +533,7 @@ namespace Branelor.CardioFileIO
 
                 property.RawDataCutOuts.Add(cutOut);
             }
+            property.RawDataCutOutsType = RawDataCutOutsType;
             property.RecordingID = RecordingID;
             property.TDetectorDetectionMode = TDetectorDetectionMode;
             property.TDetectorDiffNeighbours = TDetectorDiffNeighbours;
