@@ -144,12 +144,12 @@ namespace Branelor.CardioFileIO
 			writer.WriteAttributeString("Version", writeVersion.ToString());
 			writer.WriteElementString("Device", this.Serial);
 			writer.WriteElementString("HighPassFilterType", this.HighPassFilterType);
-			// Order values are written with the current culture's integer format; the reader
+			// Order values are written with the invariant integer format; the reader
 			// expects plain digits.
-			writer.WriteElementString("HighPassFilterOrder", this.HighPassFilterOrder.ToString());
+			writer.WriteElementString("HighPassFilterOrder", this.HighPassFilterOrder.ToString(CultureInfo.InvariantCulture));
 			writer.WriteElementString("HighPassFilterCutOffFrequency", this.FilterFrequencyAS(this.HighPassFilterCutOffFrequency));
 			writer.WriteElementString("LowPassFilterType", this.LowPassFilterType);
-			writer.WriteElementString("LowPassFilterOrder", this.LowPassFilterOrder.ToString());
+			writer.WriteElementString("LowPassFilterOrder", this.LowPassFilterOrder.ToString(CultureInfo.InvariantCulture));
 			writer.WriteElementString("LowPassFilterCutOffFrequency", this.FilterFrequencyAS(this.LowPassFilterCutOffFrequency));
 			writer.WriteEndElement();
 		}
@@ -192,13 +192,13 @@ namespace Branelor.CardioFileIO
 						else if ("HighPassFilterType" == reader.Name)
 							this.HighPassFilterType = reader.ReadString();
 						else if ("HighPassFilterOrder" == reader.Name)
-							this.HighPassFilterOrder = reader.ReadElementContentAsInt();
+							this.HighPassFilterOrder = XmlConvert.ToInt32(reader.ReadString());
 						else if ("HighPassFilterCutOffFrequency" == reader.Name)
 							this.HighPassFilterCutOffFrequency = this.FilterFrequencyFromString(reader.ReadString());
 						else if ("LowPassFilterType" == reader.Name)
 							this.LowPassFilterType = reader.ReadString();
 						else if ("LowPassFilterOrder" == reader.Name)
-							this.LowPassFilterOrder = reader.ReadElementContentAsInt();
+							this.LowPassFilterOrder = XmlConvert.ToInt32(reader.ReadString());
 						else if ("LowPassFilterCutOffFrequency" == reader.Name)
 							this.LowPassFilterCutOffFrequency = this.FilterFrequencyFromString(reader.ReadString());
 					}
