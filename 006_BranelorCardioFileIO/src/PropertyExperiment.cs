@@ -596,7 +596,7 @@ namespace Branelor.CardioFileIO
 						if ("Series" == reader.Name)
 							this.SeriesAS = reader.ReadString();
 						// The element holding recordings may be self-closing when Count is 0;
-						// empty elements are skipped above, so the list is then kept as it was.
+						// an empty one is handled after this block and clears the list.
 						if ("Recordings" == reader.Name)
 						{
 							this.InfoRecordings.Clear();
@@ -616,6 +616,8 @@ namespace Branelor.CardioFileIO
 							this.ExternalTriggerConfig.Read(reader);
 						}
 					}
+					else if ("Recordings" == reader.Name)
+						this.InfoRecordings.Clear();
 			}
 
 			// Version 1 files have no ExternalTrigger block, so the trigger configuration goes
