@@ -262,6 +262,8 @@ namespace Branelor.CardioFileIO
             Layout = enLayout.Custom;
             Routing = enChannelRouting.Custom;
             this.channels = channels;
+            UpdateReadOnlyCollectionProperties(true, true, true, true);
+            SubscribeChannels(new List<PropertyChannel>(Channels.Values));
         }
         public int GetChannelID(string channelName)
         {
@@ -429,8 +431,8 @@ namespace Branelor.CardioFileIO
             RegularGrid = property.RegularGrid;
             Selected = property.Selected;
             Version = property.Version;
-            // The derived ID lists are not rebuilt here; they keep their previous contents until
-            // the next update.
+            // The derived ID lists are rebuilt from the copied channels.
+            UpdateReadOnlyCollectionProperties(true, true, true, true);
             LastChangedValue = enValue.All;
             Notify = notify;
             NotifyParameterChange();
@@ -648,7 +650,7 @@ namespace Branelor.CardioFileIO
                 {
                     propertyMEA = new PropertyMEA
                     {
-                        LayoutPath = Path.GetDirectoryName(filePath),
+                        LayoutPath = Path.GetDirectoryName(filePath) + Path.DirectorySeparatorChar,
                     };
                     return propertyMEA.LoadLayout(filePath);
                 }
@@ -722,6 +724,8 @@ namespace Branelor.CardioFileIO
             Layout = enLayout.Undefined;
 
             XmlReaderSettings xmlReaderSettings = new XmlReaderSettings();
+            try
+            {
             using (XmlReader reader = XmlReader.Create(fileName, xmlReaderSettings))
             {
                 // Moves to the root element; any other root name is rejected before channels are
@@ -741,7 +745,7 @@ namespace Branelor.CardioFileIO
                         {
                             Layout = (enLayout)Enum.Parse(typeof(enLayout), reader.ReadString());
                         }
-                        else if ("ChannelRouting" == reader.Name)
+                        else if ("ChannelRouting" == reader.Name || "Routing" == reader.Name)
                         {
                             string routingString = reader.ReadString();
                             if (routingString.EndsWith(".xml"))
@@ -801,6 +805,12 @@ namespace Branelor.CardioFileIO
                     }
                 }
             }
+            }
+            catch (Exception)
+            {
+                Notify = oldNotify;
+                throw;
+            }
 
             UpdateReadOnlyCollectionProperties(true, true, true, true);
 
@@ -832,7 +842,7 @@ namespace Branelor.CardioFileIO
         }
         /// <summary>
         /// Maps a channel's change to the lists that depend on it. RecordData also affects
-        /// ProcessDataChIDs through the filter chain, yet only the record list is rebuilt here.
+        /// ProcessDataChIDs through the filter chain, so both lists are rebuilt here.
         /// </summary>
         private void OnChannelEvtPropertyChanged(object sender)
         {
@@ -847,7 +857,7 @@ namespace Branelor.CardioFileIO
 
             if (channel.LastChangedValue == PropertyChannel.enValue.RecordData)
             {
-                UpdateReadOnlyCollectionProperties(false, false, true, false);
+                UpdateReadOnlyCollectionProperties(false, false, true, true);
             }
             if (channel.LastChangedValue == PropertyChannel.enValue.ProcessData)
             {
