@@ -284,6 +284,7 @@ namespace Branelor.CardioFileIO
             CurrentResolution = property.CurrentResolution;
             VoltageRange = property.VoltageRange;
             VoltageResolution = property.VoltageResolution;
+            MemorySizePerChannel = property.MemorySizePerChannel;
 
             // The single notification reports All, because many fields may have changed at once.
             LastChangedValue = enValue.All;
@@ -307,7 +308,10 @@ namespace Branelor.CardioFileIO
         {
             // Notifications are suppressed so that setting each field during the load raises no
             // event.
+            bool oldNotifyState = Notify;
             Notify = false;
+            try
+            {
 
             reader.Read();
             reader.IsStartElement();
@@ -427,7 +431,11 @@ namespace Branelor.CardioFileIO
                 }
             }
 
-            Notify = true;
+            }
+            finally
+            {
+                Notify = oldNotifyState;
+            }
         }
 
         public void Write(XmlWriter writer)
