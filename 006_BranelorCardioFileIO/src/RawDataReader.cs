@@ -82,8 +82,11 @@ namespace Branelor.CardioFileIO
       var infoFile = new InfoFile("", -1);
       if (File.Exists(fileName))
       {
-        // This reuses and then disposes the shared file field, so calling it while a file is open
-        // closes the open reader.
+        // This uses the shared file field for its own reader and puts the reader of an open file
+        // back afterwards.
+        var openFile = file;
+        try
+        {
         using (file = new BinaryReader(File.OpenRead(fileName)))
         {
           // Reads the first two 50-character fields. A value is kept only if its key matches,
@@ -92,6 +95,11 @@ namespace Branelor.CardioFileIO
           int fileVersion = ReadIntField("FileVersion", 50);
           // Strips the eol marker and trailing blanks and line breaks from the ID.
           infoFile = new InfoFile(fileID.Replace(eol, "").TrimEnd(new char[] { ' ', '\r', '\n' }), fileVersion);
+        }
+        }
+        finally
+        {
+          file = openFile;
         }
       }
       return infoFile;
@@ -115,13 +123,22 @@ namespace Branelor.CardioFileIO
     public Guid FileGUID(string fileName)
     {
       Guid guid;
+      // The reader of an open file is put back afterwards, as in GetFileInfo.
+      var openFile = file;
       if (File.Exists(fileName))
+        try
+        {
         using (file = new BinaryReader(File.OpenRead(fileName)))
         {
           // This local variable hides the field, so the header of an open file is not replaced.
           RawDataFileHdr fileHdr;
           fileHdr = ReadFileHdr();
           guid = fileHdr.Guid;
+        }
+        }
+        finally
+        {
+          file = openFile;
         }
       else
       {
@@ -271,9 +288,8 @@ namespace Branelor.CardioFileIO
         fPosNextSegmentHdr = ReadLongField(50);
         fPosNextChSegmentHdr = ReadLongField(50);
 
-        // Returns null whenever the header just read has no successor, even when that header
-        // belongs to chID.
-        if (fPosNextSegmentHdr == -1)
+        // Returns null when the header just read has no successor and belongs to another channel.
+        if (fPosNextSegmentHdr == -1 && dataSegment.ChID != chID)
           return null; //end of file
         // Headers of other channels are skipped by seeking to their next-segment position without
         // reading their samples.
