@@ -108,8 +108,10 @@ namespace Branelor.CardioFileIO
             {
                 string averageFileName = fileName;
                 // The average file name is derived by replacing the results extension; if the name
-                // lacks that extension the averages are written over the results file name itself.
+                // lacks that extension the average extension is appended instead.
                 averageFileName = averageFileName.Replace(ResultsFile.Extension, AverageFile.Extension);
+                if (averageFileName == fileName)
+                    averageFileName += "." + AverageFile.Extension;
                 this.SaveAverages(averageFileName);
             }
 
@@ -209,6 +211,8 @@ namespace Branelor.CardioFileIO
             string averageFileName = fileName;
             // Uses the same extension swap as Save so the pair of files is found together.
             averageFileName = averageFileName.Replace(ResultsFile.Extension, AverageFile.Extension);
+            if (averageFileName == fileName)
+                averageFileName += "." + AverageFile.Extension;
             if (File.Exists(averageFileName))
             {
                 this.LoadAverages(averageFileName);
