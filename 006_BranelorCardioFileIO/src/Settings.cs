@@ -213,7 +213,7 @@ namespace Branelor.CardioFileIO
                         this.MEAs[id].Analyze.GetRecording(Define.MonitoringRecordingID).TDetectorDetectionMode = ((PropertyAnalyzeRecording)sender).TDetectorDetectionMode;
                         break;
                     case PropertyAnalyzeRecording.enValue.TDetectorDiffNeighbours:
-                        this.MEAs[id].Analyze.GetRecording(Define.MonitoringRecordingID).TDetectorDetectionMode = ((PropertyAnalyzeRecording)sender).TDetectorDetectionMode;
+                        this.MEAs[id].Analyze.GetRecording(Define.MonitoringRecordingID).TDetectorDiffNeighbours = ((PropertyAnalyzeRecording)sender).TDetectorDiffNeighbours;
                         break;
                     case PropertyAnalyzeRecording.enValue.TDetectorMinPeakDuration:
                         this.MEAs[id].Analyze.GetRecording(Define.MonitoringRecordingID).TDetectorMinPeakDuration = ((PropertyAnalyzeRecording)sender).TDetectorMinPeakDuration;
