@@ -24,17 +24,16 @@ namespace Branelor.Multiwell.Report
 		{
 			traces = new MeaTraces();
 
-			// The row count is always rounded up by one. For example, 8 doses with 4 columns gives
-			// 3 rows, so the height is based on rows minus one, which is 2, except when there is
-			// only a single row.
-			int rows = doses.Count / numColumns + 1;
-			int rowsOffset = rows == 1? 1 : rows - 1;
+			// The row count is the dose count divided by the column count, rounded up, with at
+			// least one row. For example, 8 doses with 4 columns gives 2 rows, and 5 doses gives
+			// 2 rows, so the height covers every row.
+			int rows = Math.Max(1, (doses.Count + numColumns - 1) / numColumns);
 
-			// The width uses numColumns minus 1 plot widths, so numColumns must be above 1 or the
-			// width becomes zero.
-			traces.SetGridLayout(numColumns, rows, plotWidth * (numColumns-1), plotHeight * rowsOffset);
+			// The grid spans the plot positions, numColumns minus 1 plot widths and rows minus 1
+			// plot heights, so numColumns must be above 1 or the width becomes zero.
+			traces.SetGridLayout(numColumns, rows, plotWidth * (numColumns-1), plotHeight * (rows-1));
 			traces.Width = plotWidth * (numColumns-1);
-			traces.Height = plotHeight * rowsOffset;
+			traces.Height = plotHeight * rows;
 			for (int doseIndex = 0; doseIndex < doses.Count; doseIndex++)
 			{
 				var doseLabel = doses.DoseAtIndex(doseIndex).Label;
