@@ -403,7 +403,7 @@ namespace Branelor.Multiwell.Report
                 bool manuaAdjustmentPresent = false;
                 foreach (int channel in results.SelectedChannels[wellID])
                 {
-                    if (((ResultsChannelCardio)results.Doses[dose].Wells[wellID].DefaultSegment.Channels[channel]).GetSelectedQTInterval().ManuallyChanged)
+                    if (((ResultsChannelCardio)results.Doses[dose].Wells[wellID].DefaultSegment.Channels[channel]).GetSelectedQTInterval()?.ManuallyChanged ?? false)
                     {
                         manuaAdjustmentPresent = true;
                         break;
