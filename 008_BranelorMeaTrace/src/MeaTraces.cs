@@ -365,7 +365,7 @@ namespace Branelor.MeaTrace
 		{
 			// In Overlay mode this control shows the overlay interval in ms and is disabled, so
 			// its value must not become the continuous span.
-			if (Settings.DisplayMode == enDisplayMode.Continuous)
+			if (!initialize && Settings.DisplayMode == enDisplayMode.Continuous)
 			{
 				// Converts seconds to microseconds, so 5 becomes 5,000,000. This also resets the
 				// window start to 0.
@@ -465,6 +465,8 @@ namespace Branelor.MeaTrace
 			toolStripNumericUpDownXSpan.Visible = toolStripXSpanControlVisible;
 			toolStripLabelXSpanNUDUnit.Visible = toolStripXSpanControlVisible;
 			
+			var wasInitializing = initialize;
+			initialize = true;
 			if (Settings.DisplayMode == enDisplayMode.Overlay)
 			{
 				toolStripNumericUpDownXSpan.Enabled = false;
@@ -475,7 +477,7 @@ namespace Branelor.MeaTrace
 				toolStripNumericUpDownXSpan.Maximum = 200;
 				// The overlay interval is in microseconds and is shown in ms with one decimal. For
 				// example, 12,500 shows as 12.5.
-				toolStripNumericUpDownXSpan.Value = (decimal) (Settings.OverlayInterval*0.001);
+				toolStripNumericUpDownXSpan.Value = Math.Min(toolStripNumericUpDownXSpan.NumericUpDownControl.Maximum, Math.Max((decimal) (Settings.OverlayInterval*0.001), toolStripNumericUpDownXSpan.NumericUpDownControl.Minimum));
 				toolStripLabelXSpanNUDUnit.Text = "ms";
 			}
 			else
@@ -485,9 +487,10 @@ namespace Branelor.MeaTrace
 				toolStripNumericUpDownXSpan.DecimalPlaces = 0;
 				toolStripNumericUpDownXSpan.Maximum = 100;
 				// Whole seconds are shown, and the fraction is dropped, so 2,500,000 shows as 2.
-				toolStripNumericUpDownXSpan.Value = (long)(Settings.XAxisRange.Span * 1e-6);
+				toolStripNumericUpDownXSpan.Value = Math.Min(toolStripNumericUpDownXSpan.NumericUpDownControl.Maximum, Math.Max((decimal)(long)(Settings.XAxisRange.Span * 1e-6), toolStripNumericUpDownXSpan.NumericUpDownControl.Minimum));
 				toolStripLabelXSpanNUDUnit.Text = "s";
 			}
+			initialize = wasInitializing;
 
 			toolStripSeparatorOverlay.Visible = toolStripOverlayControlsVisible && Settings.DisplayMode == enDisplayMode.Overlay;
 			toolStripLabelOverlay.Visible = toolStripOverlayControlsVisible && Settings.DisplayMode == enDisplayMode.Overlay;
@@ -1189,8 +1192,8 @@ namespace Branelor.MeaTrace
 			List<int> newGrid = new List<int>(gridElements.Keys);
 			newGrid.Sort();
 
-			var cols = (int)Math.Sqrt(newGrid.Count);
-			var rows = (int)Math.Ceiling(newGrid.Count / (double)cols);
+			var cols = Math.Max(1, (int)Math.Sqrt(newGrid.Count));
+			var rows = Math.Max(1, (int)Math.Ceiling(newGrid.Count / (double)cols));
 
 			SetGridLayout(cols, rows, cols - 1, rows - 1, true);
 
