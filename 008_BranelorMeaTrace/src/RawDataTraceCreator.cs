@@ -398,6 +398,7 @@ namespace Branelor.MeaTrace
 
         private void ExtractDurationPixels(Dictionary<long, long> fromTos, List<Point> pixels)
         {
+            int pixelIncrement = GetPixelsPerSample();
             foreach (var fromTo in fromTos)
             {
                 if (yData.Count > 0)
@@ -411,16 +412,16 @@ namespace Branelor.MeaTrace
                 }
 
                 // Defaults cover ranges that begin before the window (column 0) or are still open
-                // (last column, yData.Count). These are point indexes, not multiplied by
+                // (last column, yData.Count). These are point indexes multiplied by
                 // pixelIncrement.
-                var pixel = new Point(0, yData.Count);
+                var pixel = new Point(0, yData.Count * pixelIncrement);
 
                 int i = 0;
                 for (; i < yData.Count; i++)
                 {
                     if (yData[i].Timestamp >= fromTo.Key)
                     {
-                        pixel.X = i;
+                        pixel.X = i * pixelIncrement;
                         break;
                     }
                 }
@@ -429,7 +430,7 @@ namespace Branelor.MeaTrace
                 {
                     if (yData[i].Timestamp >= fromTo.Value)
                     {
-                        pixel.Y = i;
+                        pixel.Y = i * pixelIncrement;
                         break;
                     }
                 }
