@@ -231,8 +231,8 @@ namespace Branelor.MeaTrace
         protected int PointToPixel(double point)
         {
             // Y grows downward: axisYMax maps to 0 and axisYMin maps to height.
-            int pixel = (int)((axisYMax - point) * scaleFactorY);
-            return Math.Min(absoluteLimitForYPosition, Math.Max(-absoluteLimitForYPosition, pixel));
+            double pixel = (axisYMax - point) * scaleFactorY;
+            return (int)Math.Min(absoluteLimitForYPosition, Math.Max(-absoluteLimitForYPosition, pixel));
         }
 
         public void UpdateDisplay()
