@@ -70,8 +70,8 @@ namespace Branelor.Multiwell.FileIO
                 {
                     // Phase events are transferred before dose events, and the event reader is
                     // closed only after both.
-                    streamWriters.PhaseEventStreamWriter.TransferEventsFromFile(streams, experimentWriter);
-                    streamWriters.DoseEventStreamWriter.TransferEventsFromFile(streams, experimentWriter);
+                    streamWriters.PhaseEventStreamWriter?.TransferEventsFromFile(streams, experimentWriter);
+                    streamWriters.DoseEventStreamWriter?.TransferEventsFromFile(streams, experimentWriter);
                     streams.EventReader.FileClose();
                 }
                 else if (settings[exp].RawDataSource == Settings.AnalyzerSettings.enDataSource.Cardio2D)
