@@ -163,12 +163,12 @@ namespace Branelor.Multiwell.FileIO
 
         /// <summary>
         /// Maps "x.mwa" to "x.mwc". If that exists, picks the first free "x_1.mwc", "x_2.mwc", …
-        /// and remembers the original as the name to replace. Replace acts on every ".mwa" in the
-        /// path, not only the extension.
+        /// and remembers the original as the name to replace. Only the extension is changed,
+        /// whatever its case.
         /// </summary>
         private string MakeFileName(string mwaFileName)
         {
-          string fileName = mwaFileName.Replace(".mwa", ".mwc");
+          string fileName = System.IO.Path.ChangeExtension(mwaFileName, ".mwc");
           if (File.Exists(fileName))
           {
             this.fileExists = true;
