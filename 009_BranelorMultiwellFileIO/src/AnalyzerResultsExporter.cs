@@ -508,7 +508,7 @@ namespace Branelor.Multiwell.FileIO
             }
             if (headerConfig.Samples)
             {
-                if (minMaxResults.Minimum != null)
+                if (minMaxResults.Maximum != null)
                 {
                     ExportEngine.AddContentCell(minMaxResults.Maximum.Samples);
                 }
