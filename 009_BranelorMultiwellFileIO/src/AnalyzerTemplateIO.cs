@@ -147,7 +147,7 @@ namespace Branelor.Multiwell.FileIO
             // At end of file the loop stops and the series holds whatever phases were read.
             while (reader.Read())
             {
-                if (reader.NodeType == XmlNodeType.EndElement && reader.Name == "Series")
+                if ((reader.NodeType == XmlNodeType.EndElement || reader.IsEmptyElement) && reader.Name == "Series")
                     break;
 
                 else if (reader.NodeType == XmlNodeType.Element && reader.Name == "Phase")
