@@ -53,9 +53,12 @@ namespace Branelor.Multiwell.FileIO
                 {
                     int sourceChannel = detectorSettings.AlgorithmSettings[wellIdentifier].RawDataSourceChannelID;
                     
-                    // GetItem is used unchecked here, unlike the 2D path, which returns early when
-                    // the channel is missing.
-                    InfoChannel channel = rawStream.Entities.GetItem(sourceChannel);
+                    // As in the 2D path, a well whose source channel is missing gets no segment.
+                    InfoChannel channel = rawStream.Entities.GetItems().Values.FirstOrDefault(x => x.ID == sourceChannel);
+                    if (channel == null)
+                    {
+                        continue;
+                    }
                     InfoSegment segment = new InfoSegment()
                     {
                         Label = "Triggered_Avg_Well_" + wellIdentifier.ToString(),
