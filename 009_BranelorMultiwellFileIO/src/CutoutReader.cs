@@ -212,7 +212,8 @@ namespace Branelor.Multiwell.FileIO
             if (myStream != null)
                 return myStream;
 
-            throw new InvalidDataException("No average stream found");
+            // Otherwise fall back to the first cutout stream
+            return streams[0];
         }
     }
 }
