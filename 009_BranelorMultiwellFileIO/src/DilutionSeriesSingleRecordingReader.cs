@@ -173,9 +173,9 @@ namespace Branelor.Multiwell.FileIO
             }
 
             var ranges = new List<TimeRange>();
-            // Starts and stops are paired by index; this relies on there being at least as many
-            // stops as starts, otherwise stops[i] throws.
-            for (var i = 0; i < starts.Count; i++)
+            // Starts and stops are paired by index; a start without a matching stop yields no
+            // range.
+            for (var i = 0; i < starts.Count && i < stops.Count; i++)
                 ranges.Add(new TimeRange(starts[i], stops[i]));
             return ranges;
         }
