@@ -234,15 +234,17 @@ namespace Branelor.Multiwell.FileIO
             try
             {
                 var fileNames = GetRawDataFilenames(well, doseRequests);
+                var token = cts.Token;
                 foreach ((string fileName, List<DoseRequest> requests) in fileNames)
                 {
                     // Channel numbers are converted to the IDs used in the file before the call,
                     // because the reader is started with file channel IDs.
-                    await Task.Run(() => RequestRawDataInternal(fileName, well, ConvertChannelsToIdsinFile(well, channels), requests, cts.Token), cts.Token);
+                    await Task.Run(() => RequestRawDataInternal(fileName, well, ConvertChannelsToIdsinFile(well, channels), requests, token), token);
                 }
             }
             catch (Exception e)
             {
+                ReleaseAfterError();
                 Console.WriteLine(e.Message);
             }
         }
@@ -272,6 +274,7 @@ namespace Branelor.Multiwell.FileIO
             }
             catch (Exception e)
             {
+                ReleaseAfterError();
                 Console.WriteLine(e.Message);
             }
         }
@@ -285,6 +288,7 @@ namespace Branelor.Multiwell.FileIO
             }
             catch (Exception e)
             {
+                ReleaseAfterError();
                 Console.WriteLine(e.Message);
             }
         }
@@ -311,6 +315,7 @@ namespace Branelor.Multiwell.FileIO
             }
             catch (Exception e)
             {
+                ReleaseAfterError();
                 Console.WriteLine(e.Message);
             }
         }
@@ -324,6 +329,7 @@ namespace Branelor.Multiwell.FileIO
             }
             catch (Exception e)
             {
+                ReleaseAfterError();
                 Console.WriteLine(e.Message);
             }
         }
@@ -349,6 +355,7 @@ namespace Branelor.Multiwell.FileIO
             }
             catch (Exception e)
             {
+                ReleaseAfterError();
                 Console.WriteLine(e.Message);
             }
         }
@@ -509,7 +516,10 @@ namespace Branelor.Multiwell.FileIO
         private void ReadRoi(RecordingRoi roi, List<int> channels, string fileName)
         {
             if (!HasElectrodeStream())
+            {
+                waitForReaderStart.Set();
                 return;
+            }
 
             currentRequest = new FileRequest(roi.RecordingID, fileName, ElectrodeStreamGuid());
             currentRequest.Rois = new List<Dispatcher.DispatcherBase.RegionOfInterest> { roi };
@@ -535,7 +545,10 @@ namespace Branelor.Multiwell.FileIO
         private void ReadRois(List<RecordingRoi> rois, List<int> channels, string fileName)
         {
             if (!HasElectrodeStream())
+            {
+                waitForReaderStart.Set();
                 return;
+            }
 
             if (rois.Any(roi => isRequestNecessary(roi)))
             {
@@ -619,12 +632,21 @@ namespace Branelor.Multiwell.FileIO
                 {
                     acquisitionIsRunning = true;
                     waitForReaderStop.Reset();
+                    if (reader.IsFileOpen)
+                        CloseFile();
                     OpenFile(settings.FileNameInfos.GetRawDataFileNames().First());
-                    var dilutionSeriesReader = DilutionSeriesReaderFactory.MakeDilutionSeriesReader(reader, settings.ExperimentSettings);
-                    dilutionSeriesReader.ReadRecordingSeries(true);
-                    CloseFile();
-                    acquisitionIsRunning = false;
-                    waitForReaderStop.Set();
+                    try
+                    {
+                        var dilutionSeriesReader = DilutionSeriesReaderFactory.MakeDilutionSeriesReader(reader, settings.ExperimentSettings);
+                        dilutionSeriesReader.ReadRecordingSeries(true);
+                    }
+                    finally
+                    {
+                        CloseFile();
+                        acquisitionIsRunning = false;
+                        waitForReaderStop.Set();
+                        waitForReaderStart.Set();
+                    }
                 }
             }
             waitForReaderStart.Set();
@@ -652,11 +674,20 @@ namespace Branelor.Multiwell.FileIO
                     {
                         acquisitionIsRunning = true;
                         waitForReaderStop.Reset();
+                        if (reader.IsFileOpen)
+                            CloseFile();
                         OpenFile(dosesByFile.Key);
-                        rawDataReader.ReadRecordingSeries(reader, dosesByFile.Value);
-                        CloseFile();
-                        acquisitionIsRunning = false;
-                        waitForReaderStop.Set();
+                        try
+                        {
+                            rawDataReader.ReadRecordingSeries(reader, dosesByFile.Value);
+                        }
+                        finally
+                        {
+                            CloseFile();
+                            acquisitionIsRunning = false;
+                            waitForReaderStop.Set();
+                            waitForReaderStart.Set();
+                        }
                     }
                 }
 
@@ -760,6 +791,17 @@ namespace Branelor.Multiwell.FileIO
             reader.FileClose();
             openFileName = "";
             waitForFileClose.Set();
+        }
+
+        /// <summary>
+        /// After a failed request the file-close event (when no file is open) and the start gate
+        /// are set again, so later requests do not wait forever.
+        /// </summary>
+        private void ReleaseAfterError()
+        {
+            if (!reader.IsFileOpen)
+                waitForFileClose.Set();
+            waitForReaderStart.Set();
         }
 
         /// <summary>
