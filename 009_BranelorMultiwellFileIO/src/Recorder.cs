@@ -361,10 +361,9 @@ namespace Branelor.Multiwell.FileIO
 					{
 						if (!writer.Finished)
 						{
-							// HDF5 writers receive spikes under the derived spike stream GUID, not
-							// the incoming one; this overload needs a prior spike segment stream
-							// from AddStream.
-							writer.WriteSpikes(spikeStream.Stream, chID, spikes);
+							// HDF5 writers receive spikes under the derived spike stream GUID when a
+							// spike segment stream was added in AddStream, else under the incoming one.
+							writer.WriteSpikes(spikeStream != null ? spikeStream.Stream : stream, chID, spikes);
 						}
 					}
 				}
@@ -379,8 +378,13 @@ namespace Branelor.Multiwell.FileIO
 			// Distinct makes each plate region receive the event once, even when several recorders
 			// share it.
 			var plateRegions = recorderWriters.Values.Select(x => x.PlateRegion).Distinct();
+			var states = Settings.StreamRecordInfo.Values.Select(x => (info: x, state: x.RecordState)).ToList();
 			foreach (var plateRegion in plateRegions)
 			{
+				foreach (var s in states)
+				{
+					s.info.RecordState = s.state;
+				}
 				EventStream(stream, eventID, timeStamp, eventDuration, data, plateRegion);
 			}
 		}
