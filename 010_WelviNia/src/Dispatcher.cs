@@ -1050,6 +1050,7 @@ namespace WelviNia
             Dictionary<int, DataChunk<short>> packet = new Dictionary<int, DataChunk<short>>();
             long timeStamp = -1;
             long lastTS = -1;
+            int rowBase = 0;
             List<int> frmIDs = reader.RecordingHdr[recording].FrameStreams[stream].Entities.GetIDs();
 
             foreach (int frame in frmIDs)
@@ -1094,10 +1095,9 @@ namespace WelviNia
                                 lastTS = res.TimeStamp;
                             }
 
-                            // The row index is the packet key. With more than one frame entity,
-                            // the same row number is added again, and Add throws on a duplicate
-                            // key.
-                            packet.Add(row, res);
+                            // The row index, offset by the rows of the earlier frame entities, is
+                            // the packet key.
+                            packet.Add(rowBase + row, res);
                         }
                     }
                     else
@@ -1105,6 +1105,8 @@ namespace WelviNia
                         proc = false;
                     }
                 }
+
+                rowBase += rows;
             }
 
             // An empty packet, for example when every frame lay before dispatchFrom, raises no
