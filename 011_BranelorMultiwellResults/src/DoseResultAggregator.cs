@@ -66,9 +66,8 @@ namespace Branelor.Multiwell.Results
         {
             foreach (enParameter parameter in Enum.GetValues(typeof(enParameter)))
             {
-                // Writes straight into the target's dictionaries and does not recompute RawResult
-                // or NormalizedResult, so the target's aggregate statistics do not include merged
-                // wells.
+                // Raw means go through Set so the target's aggregate statistics include merged
+                // wells; the remaining values are written straight into the target's dictionaries.
                 foreach (var resultID in agg.Aggregated[parameter].RawMeans)
                 {
                     if (agg.Aggregated[parameter].HasBaseLine(resultID.Key))
@@ -78,8 +77,8 @@ namespace Branelor.Multiwell.Results
                         Aggregated[parameter].SetBaseLine(resultID.Key, 
                             agg.Aggregated[parameter].GetBaseLine(resultID.Key));
                     }
-                    Aggregated[parameter].RawMeans[resultID.Key] =
-                        agg.Aggregated[parameter].RawMeans[resultID.Key];
+                    Aggregated[parameter].Set(resultID.Key,
+                        agg.Aggregated[parameter].RawMeans[resultID.Key]);
                     // The same Statistic instance is shared with the source aggregator and not
                     // copied.
                     Aggregated[parameter].RawResults[resultID.Key] =
