@@ -278,22 +278,29 @@ namespace Branelor.Multiwell.Results
         /// </summary>
         internal void SetBursts(IEnumerable<Burst> newBursts)
         {
+            List<Burst> addedBursts;
+            List<long> addedIntervals = new List<long>();
             lock (syncLock)
             {
                 bursts.Clear();
                 interBurstIntervals.Clear();
                 bursts.AddRange(newBursts);
+                for (int i = 1; i < bursts.Count; ++i)
+                {
+                    addedIntervals.Add(bursts[i].Timestamp - (bursts[i - 1].Timestamp + bursts[i - 1].Duration));
+                }
+                interBurstIntervals.AddRange(addedIntervals);
+                addedBursts = new List<Burst>(bursts);
             }
 
-            // This loop runs after the lock is released and appends to interBurstIntervals without
+            // This loop runs after the lock is released and raises events from copies taken under
             // it.
-            for (int i = 0; i < bursts.Count; ++i)
+            for (int i = 0; i < addedBursts.Count; ++i)
             {
-                EvtNewBurst?.Invoke(this, new BurstEventArgs(GetResultAddress(), bursts[i]));
+                EvtNewBurst?.Invoke(this, new BurstEventArgs(GetResultAddress(), addedBursts[i]));
                 if (i > 0)
                 {
-                    long interBurstInterval = bursts[i].Timestamp - (bursts[i - 1].Timestamp + bursts[i - 1].Duration);
-                    interBurstIntervals.Add(interBurstInterval);
+                    long interBurstInterval = addedIntervals[i - 1];
                     if (interBurstInterval > -1)
                     {
                         EvtNewInterBurstInterval?.Invoke(this, new InterBurstIntervalEventArgs(GetResultAddress(), interBurstInterval));
