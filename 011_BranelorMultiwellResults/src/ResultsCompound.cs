@@ -990,8 +990,9 @@ namespace Branelor.Multiwell.Results
                 // Iterates over a copy of the values because doses may be removed in the loop.
                 foreach (var d in Doses.Values.ToList())
                 {
+                    bool hadWell = d.Wells.ContainsKey(wellID);
                     d.RemoveWell(wellID);
-                    if (d.Wells.Count == 0)
+                    if (hadWell && d.Wells.Count == 0)
                     {
                         Doses.Remove(d.Dose);
                         DilutionSeries.Remove(d.Dose);
