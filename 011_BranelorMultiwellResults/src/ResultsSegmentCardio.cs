@@ -307,9 +307,8 @@ namespace Branelor.Multiwell.Results
         {
             lock(syncLock)
             {
-                // Returns the internal list itself; the lock only covers fetching the reference,
-                // not later use.
-                return naPeaks2D;
+                // Returns a copy taken under the lock, so later use does not touch the internal list.
+                return new List<NaPeak2DWithVelocity>(naPeaks2D);
             }
         }
         
