@@ -175,6 +175,10 @@ namespace Branelor.Multiwell.Results
                 }
 
                 networkBursts.Add(networkBurst);
+                if (interNetworkBurstInterval >= 0)
+                {
+                    interNetworkBurstIntervals.Add(interNetworkBurstInterval);
+                }
             }
 
             // Events are raised outside the lock so subscribers can call back into this segment
@@ -182,8 +186,6 @@ namespace Branelor.Multiwell.Results
             EvtNewNetworkBurst?.Invoke(this, new NetworkBurstEventArgs(GetResultAddress(), networkBurst, GetTotalWellSpikeCount()));
             if (interNetworkBurstInterval >= 0)
             {
-                // Added outside syncLock, unlike networkBursts.
-                interNetworkBurstIntervals.Add(interNetworkBurstInterval);
                 EvtNewInterNetworkBurstInterval?.Invoke(this, new InterNetworkBurstIntervalEventArgs(GetResultAddress(), interNetworkBurstInterval));
             }
 
@@ -219,12 +221,15 @@ namespace Branelor.Multiwell.Results
                     }
 
                     networkBursts.Add(networkBurst);
+                    if (interNetworkBurstInterval >= 0)
+                    {
+                        interNetworkBurstIntervals.Add(interNetworkBurstInterval);
+                    }
                 }
 
                 EvtNewNetworkBurst?.Invoke(this, new NetworkBurstEventArgs(GetResultAddress(), networkBurst, GetTotalWellSpikeCount()));
                 if (interNetworkBurstInterval >= 0)
                 {
-                    interNetworkBurstIntervals.Add(interNetworkBurstInterval);
                     EvtNewInterNetworkBurstInterval?.Invoke(this, new InterNetworkBurstIntervalEventArgs(GetResultAddress(), interNetworkBurstInterval));
                 }
             }
