@@ -404,9 +404,12 @@ namespace Branelor.Multiwell.Results
 
         internal void SetPSTH(int chID, PSTH psth)
         {
-            // Set without syncLock. The key is added or replaced, and listeners are notified after
+            // Set under syncLock. The key is added or replaced, and listeners are notified after
             // the entry is stored.
-            psths[chID] = psth;
+            lock (syncLock)
+            {
+                psths[chID] = psth;
+            }
             // A PSTH belongs to the channel, not to a segment. The event therefore carries the
             // invalid segment ID.
             Multiwell.Results.BaseResults.ResultsChangedEventArgs e = new Multiwell.Results.BaseResults.ResultsChangedEventArgs(new ChannelResultAddress(ParentDose.Dose, this.ID, SegmentResultAddress.InvalidSegmentID, chID));
