@@ -128,7 +128,8 @@ namespace Branelor.Multiwell.Results
         {
             if (Aggregated[enParameter.SpikeCount].RawMeans.ContainsKey(channel) &&
                 Aggregated[enParameter.BurstCount].RawMeans.ContainsKey(channel) &&
-                Aggregated[enParameter.BurstSpikeCount].RawMeans.ContainsKey(channel))
+                Aggregated[enParameter.BurstSpikeCount].RawMeans.ContainsKey(channel) &&
+                Aggregated[enParameter.SpikeCount].RawMeans[channel] > 0)
             {
                 double spikes = Aggregated[enParameter.SpikeCount].RawMeans[channel];
                 // Spikes in bursts are estimated as the mean spikes per burst times the burst
