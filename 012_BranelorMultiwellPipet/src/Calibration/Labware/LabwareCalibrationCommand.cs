@@ -28,12 +28,12 @@ namespace Branelor.Multiwell.Pipet.Calibration.Labware
         }
 
         /// <summary>
-        /// This always reports OK, because the response is never checked.
+        /// A null response counts as failure; any non-null response counts as success.
         /// </summary>
         public async Task<ResultTuple> PostAsync(IRestCommunicator communicator)
         {
-            await communicator.PostAsync(Command, GetBody());
-            return ResultTuple.CreateOkTuple();
+            var result = await communicator.PostAsync(Command, GetBody());
+            return result == null ? ResultTuple.CreateFailTuple("Action failed") : ResultTuple.CreateOkTuple();
         }
     }
 }
