@@ -50,10 +50,10 @@ namespace Branelor.Multiwell.Pipet.Calibration.Labware
 			{
 				currentStep = new LabwareCalibrationStepReturnTip(communicator, Pipette);
 			}
-			else if (currentStep is LabwareCalibrationStepReturnTip)
+			else if (currentStep is LabwareCalibrationStepReturnTip && CurrentStepType != LabwareCalibrationStep.enLabwareCalibrationStep.ReturnOtherTip)
 			{
-				// After any return-tip step outside the normal sequence, the next step is
-				// repositioning on this slot.
+				// After this pipette's own tip is returned, the next step is repositioning on
+				// this slot.
 				currentStep = new LabwareCalibrationStepMoveTo(JogToLabware, communicator, Pipette, Slot);                
 			}
 			else
