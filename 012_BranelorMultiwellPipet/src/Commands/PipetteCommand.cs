@@ -40,9 +40,9 @@ namespace Branelor.Multiwell.Pipet.Commands
         {
             if (info is JObject obj && obj.ContainsKey("model"))
             {
-                // An empty mount is reported with a model of "null", which becomes a null pipette
-                // rather than an error.
-                if (obj["model"].ToString() == "null")
+                // An empty mount is reported with a null model or a model of "null", which becomes
+                // a null pipette rather than an error.
+                if (obj["model"].Type == JTokenType.Null || obj["model"].ToString() == "null")
                 {
                     return null;
                 }
