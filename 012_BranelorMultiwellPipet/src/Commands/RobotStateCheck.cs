@@ -100,7 +100,7 @@ namespace Branelor.Multiwell.Pipet.Commands
 
                 // Restart is skipped once disposing is set, so the callback never starts a
                 // disposed timer.
-                if (!disposing) timer.Start();
+                if (!disposing && ReferenceEquals(sender, timer)) timer.Start();
             }
         }
 
