@@ -109,6 +109,11 @@ namespace Branelor.Multiwell.Pipet.Discovery
                 monitor.Start(e.Info, CommunicatorFactory.CreateCommunicator(e.Info));
 
                 // Monitors are keyed by address, matching the duplicate test above.
+                if (robotMonitors.TryGetValue(e.Info.Address, out var oldMonitor))
+                {
+                    oldMonitor.EvtStateChanged -= OnStateChanged;
+                    oldMonitor.Dispose();
+                }
                 robotMonitors[e.Info.Address] = monitor;
 
                 EvtRobotDiscovered?.Invoke(this, e);
