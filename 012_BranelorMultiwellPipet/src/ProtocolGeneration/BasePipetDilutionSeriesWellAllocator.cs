@@ -155,8 +155,8 @@ namespace Branelor.Multiwell.Pipet.ProtocolGeneration
         }
 
         /// <summary>
-        /// Only slots used by preparation are removed, so slot 5, which holds only the MEA plate,
-        /// still counts as unused here.
+        /// Only slots used by preparation are removed; slot 5, which holds only the MEA plate, is
+        /// not among the pipettor's free deck slots.
         /// </summary>
         private HashSet<int> GetUnusedDeckSlots(bool removeBackRowForFirmwareIncompatibilityWorkaround)
         {
@@ -286,7 +286,7 @@ namespace Branelor.Multiwell.Pipet.ProtocolGeneration
             // Only full preparation racks go here. A remainder of columns shares one rack with
             // application tips, which is why applicationTipRacks is reduced by one.
             int preparationTipRacks = (int)Math.Floor((double)tipColumnsForPreparation / settings.TipRack.Columns);
-            int applicationTipRacks = (int)Math.Ceiling((double)tipColumnsForApplication / settings.TipRack.Columns);
+            int applicationTipRacks = GetNumberOfTipRacks(tipColumnsForPreparation, tipColumnsForApplication) - preparationTipRacks;
             bool partialTipRackForPreparationUsed = tipColumnsForPreparation % settings.TipRack.Columns != 0;
 
             // First place preparation tips in the highest numbered slots
@@ -304,8 +304,8 @@ namespace Branelor.Multiwell.Pipet.ProtocolGeneration
                 settings.PreparationLabwareAllocation.Add(tipRackSlot, settings.Pipettor.GetLabware(settings.TipRack.OpentronsID));
                 settings.ApplicationLabwareAllocation.Add(tipRackSlot, settings.Pipettor.GetLabware(settings.TipRack.OpentronsID));
                 unusedDeckSlots.Remove(tipRackSlot);
-                // If application needs no columns, this count becomes -1 and the loop below does
-                // not run.
+                // If application needs no further rack, this count becomes 0 and the loop below
+                // does not run.
                 applicationTipRacks--;
             }
 
