@@ -160,8 +160,8 @@ namespace Branelor.Multiwell.Pipet.ProtocolGeneration.Mea24Well
 
                     assignments[compound.InternalCompoundID].Add((actualRow, actualColumn));
                 }
-                // The strategy stays unset here, so the RowWise branch of the transfer column
-                // logic is never taken for this layout.
+                // The strategy keeps the RowWise default of WellAllocationInfo, so the RowWise
+                // branch of the transfer column logic is taken for this layout.
                 lastRow += (int)Math.Ceiling((double)allocation.NumReplicates / availableColumns.Count);
             }
         }
