@@ -140,7 +140,7 @@ namespace Branelor.Multiwell.Pipet.Utilities
                     maxRows = Math.Max(posRow[0] - 'A' + 1, maxRows);
 
                     // MaxWellVolume is set only when every well has the same totalLiquidVolume.
-                    var maxVolume = int.Parse(((JValue)wells[key]["totalLiquidVolume"]).ToString());
+                    var maxVolume = (int)Math.Round((double)wells[key]["totalLiquidVolume"]);
                     if (maxWellVolume == -1)
                     {
                         maxWellVolume = maxVolume;
