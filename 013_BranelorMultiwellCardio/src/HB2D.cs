@@ -337,10 +337,10 @@ namespace Branelor.Multiwell.Cardio
 					var changed = e.LastChanged;
 					var info = e.Settings.GetType().GetProperty(changed);
 
-					// The changed value is copied to every cluster analyzer. The property must
+					// The changed value is copied to the cluster analyzer of this well. The property must
 					// exist under the same name on both the settings and the analyzer, otherwise
 					// this throws.
-					foreach (var instKey in clusterAnalyzers.Keys)
+					foreach (var instKey in clusterAnalyzers.Keys.Where(k => k.Equals(e.Well)))
 					{
 						var property = clusterAnalyzers[instKey].GetType().GetProperty(changed);
 						if (property != null && info != null)
