@@ -163,6 +163,7 @@ namespace Branelor.Multiwell.Cardio
             }
 
             this.hbAveragers.Clear();
+            this.notYetProcessedTimeStamps.Clear();
             this.Settings.ClearSettings();
             this.Settings.OutputSegmentStream.Entities.Clear();
         }
@@ -197,6 +198,7 @@ namespace Branelor.Multiwell.Cardio
                 this.hbAveragers[id].Reset();
                 this.hbAveragers[id].ResetStartStopTimeStamps();
             }
+            this.notYetProcessedTimeStamps.Clear();
         }
 
 
@@ -208,6 +210,7 @@ namespace Branelor.Multiwell.Cardio
             this.hbAveragers[chID].ResetBuffer();
             this.hbAveragers[chID].Reset();
             this.hbAveragers[chID].ResetStartStopTimeStamps();
+            this.notYetProcessedTimeStamps.Remove(chID);
         }
 
 
