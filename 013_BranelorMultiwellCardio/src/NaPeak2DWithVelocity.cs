@@ -80,7 +80,7 @@ namespace Branelor.Multiwell.Cardio
             writer.WriteAttributeString("Version", writeVersion.ToString());
             // Read uses this flag to decide whether a path element follows, so it must agree with
             // what is written after the peak.
-            writer.WriteAttributeString("HasVelocity", (!double.IsNaN(ConductionVelocityInCmPerSec)).ToString());
+            writer.WriteAttributeString("HasVelocity", (PropagationPath != null).ToString());
 
             Peak2D.Write(writer);
 
