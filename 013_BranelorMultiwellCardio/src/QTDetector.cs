@@ -78,7 +78,7 @@ namespace Branelor.Multiwell.Cardio
 
             // A new segment starts only when the previous one is fully done, otherwise it stays
             // queued and is picked up from CheckIfAnalysisFinished.
-            if (IsAnalysisFinished())
+            if (IsAnalysisFinished() && workQueue.Count > 0)
             {
                 ProcessNextItem();
             }
