@@ -242,10 +242,9 @@ namespace Branelor.Multiwell.Settings
                         int count = int.Parse(reader.GetAttribute("Count"));
                         for (int i = 0; i < count; i++)
                         {
-                            // Each step moves to the next node and expects it to be a FileNameInfo
-                            // element, so any whitespace or comment node between the entries makes
-                            // the read fail.
-                            reader.Read();
+                            // Each step moves to the next FileNameInfo element, past the end tags
+                            // of the previous entry.
+                            reader.ReadToFollowing("FileNameInfo");
                             reader.IsStartElement();
                             if (reader.Name != "FileNameInfo")
                             {
