@@ -62,6 +62,11 @@ namespace Branelor.Multiwell.Settings
 
         protected AnalyzerSettingsCollection(SerializationInfo info, StreamingContext context) : base(info, context)
         {
+			Application = MultiwellSettings.enApplication.Cardio;
+			ReportSheetSettings = new ReportSheetSettings
+			{
+				Enabled = false
+			};
         }
 
         public void Write(XmlWriter writer, bool writeDisplaySettings)
@@ -135,7 +140,7 @@ namespace Branelor.Multiwell.Settings
 
 		public static MultiwellSettings.enApplication ReadApplicationFromFile(string fileName)
 		{
-			MultiwellSettings.enApplication retValue = MultiwellSettings.enApplication.Cardio;
+			MultiwellSettings.enApplication retValue = MultiwellSettings.enApplication.Undefined;
 			using (XmlReader reader = XmlReader.Create(fileName))
 			{
 				while (reader.Read())
@@ -153,9 +158,8 @@ namespace Branelor.Multiwell.Settings
 						break;
 					}
 				}
-				// Cardio is the default as well as the error marker, so a file whose stored
-				// application is Cardio also throws.
-				if (retValue == MultiwellSettings.enApplication.Cardio)
+				// Throws when no stored application was found in the file.
+				if (retValue == MultiwellSettings.enApplication.Undefined)
 				{
 					throw new FieldAccessException("Cannot read SettingsCollection from settings file.");
 				}
