@@ -118,6 +118,8 @@ namespace Branelor.Multiwell.Settings
         /// <param name="experiment">Active experiment</param>
         public virtual void UpdateLocalSettings(AnalyzerSettingsCollection settings, ExperimentIdentifier experiment)
         {
+            this.globalSettings = settings;
+
             foreach (IAnalysisSettingsCollection sc in settingsCollections.Values)
             {
                 // remove non-default wells
