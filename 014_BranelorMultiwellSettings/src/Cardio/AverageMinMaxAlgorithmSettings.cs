@@ -60,7 +60,11 @@ namespace Branelor.Multiwell.Settings.Cardio
         public enTriggerSource TriggerSourceType
         {
             get => paramTriggerSourceType.Value;
-            set => ChangeParameter(paramTriggerSourceType, value);
+            set
+            {
+                ChangeParameter(paramTriggerSourceType, value);
+                UpdateTriggerChannelID();
+            }
         }
         public bool TriggerChannelAuto
         {
