@@ -708,6 +708,7 @@ namespace Branelor.Multiwell.Settings.Cardio
             config.AnalysisSettings.Copy(this.QTSettings[experiment][well]);
 
             config.AnalysisSettings.TDetectionMode = target;
+            config.OverwriteManual = this.QTSettings[experiment][well].OverwriteManualQT;
             configList.Add(config);
             this.Configure(enAnalysisInstrument.QTDetector, configList);
 		}
