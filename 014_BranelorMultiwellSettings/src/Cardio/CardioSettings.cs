@@ -103,7 +103,7 @@ namespace Branelor.Multiwell.Settings.Cardio
       else
       {
         if ((version == 1 && IsNextField("CardioStimulatorSettings", reader)) ||
-          IsNextField(ReportSheetSettings.Name, reader))
+          IsNextField("StimulatorSettings", reader))
           reader.Skip();
       }
     }
