@@ -127,8 +127,9 @@ namespace Branelor.Multiwell.Settings.Displays
 
                 plate = value;
 
-                // Assigning null throws here, after the field has already been cleared.
-                plate.EvtReset += OnPlateReset;
+                // Assigning null detaches the settings from any plate.
+                if (plate != null)
+                    plate.EvtReset += OnPlateReset;
                 if (Notify)
                 {
                     EvtPlateChanged?.Invoke(this, new ResetEventArgs(this));
