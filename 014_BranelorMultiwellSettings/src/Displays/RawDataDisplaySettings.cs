@@ -56,10 +56,10 @@ namespace Branelor.Multiwell.Settings.Displays
             base.Copy(source);
             // The source's stream object is shared, not duplicated, so changes to it are seen by
             // both settings objects.
+            this.InputAnalogStream.EvtEntities -= this.OnInputAnalogStreamEvtEntities;
             this.InputAnalogStream = source.InputAnalogStream;
-            // SetInputAnalogStream subscribes to the stream again, so repeated Copy calls with the
-            // same stream add one more EvtEntities handler each time. It also raises
-            // EvtAnalogEntities at once, while Notify is still false.
+            // SetInputAnalogStream subscribes to the stream once, replacing any earlier handler.
+            // It also raises EvtAnalogEntities at once, while Notify is still false.
             this.SetInputAnalogStream(this.InputAnalogStream);
             Notify = true;
             EvtReset?.Invoke(this, new ResetEventArgs(this));
@@ -125,11 +125,12 @@ namespace Branelor.Multiwell.Settings.Displays
         /// <summary>Sets the Input Analog Stream by the context configuration.</summary>
         public void SetInputAnalogStream(InfoStreamAnalog stream)
         {
+            this.InputAnalogStream.EvtEntities -= this.OnInputAnalogStreamEvtEntities;
             this.InputAnalogStream = stream;
             // EvtAnalogEntities is raised once at once, so subscribers get the current entities
             // without waiting for the stream's next change.
             this.OnInputAnalogStreamEvtEntities(new InfoStreamBase.EntitiesEventArgs(enStreamType.Analog, stream.Stream));
-            // The earlier stream's handler is never removed, so a replaced stream can still raise
+            // The earlier stream's handler is removed above, so only the current stream raises
             // EvtAnalogEntities on this instance.
             stream.EvtEntities += this.OnInputAnalogStreamEvtEntities;
         }
