@@ -86,12 +86,15 @@ namespace Branelor.Multiwell.Settings.Displays
         public void Copy(SegmentDisplaySettings source)
         {
             Notify = false;
-            // PreInterval and PostInterval are not copied, so the target keeps its own intervals
-            // after Copy.
+            // PreInterval and PostInterval are copied while Notify is off, so no
+            // EvtIntervalChanged is raised.
             base.Copy(source);
+            this.PreInterval = source.PreInterval;
+            this.PostInterval = source.PostInterval;
+            this.InputSegmentStream.EvtEntities -= this.OnInputSegmentStreamEvtEntities;
             this.InputSegmentStream = source.InputSegmentStream;
-            // Subscribes again and raises EvtSegmentEntities, as in the raw data Copy; repeated
-            // calls pile up handlers on a shared stream.
+            // Subscribes again and raises EvtSegmentEntities, as in the raw data Copy; the
+            // handler is subscribed only once per stream.
             this.SetInputSegmentStream(this.InputSegmentStream);
             Notify = true;
             EvtReset?.Invoke(this, new ResetEventArgs(this));
@@ -166,9 +169,10 @@ namespace Branelor.Multiwell.Settings.Displays
         /// <summary>Sets the Input Segment Stream by the context configuration.</summary>
         public void SetInputSegmentStream(InfoStreamSegment stream)
         {
+            this.InputSegmentStream.EvtEntities -= this.OnInputSegmentStreamEvtEntities;
             this.InputSegmentStream = stream;
             this.OnInputSegmentStreamEvtEntities(new InfoStreamBase.EntitiesEventArgs(enStreamType.Segment, stream.Stream));
-            // A handler from an earlier stream is not removed when the stream is replaced.
+            // The handler from an earlier stream is removed above when the stream is replaced.
             stream.EvtEntities += this.OnInputSegmentStreamEvtEntities;
         }
 
