@@ -243,6 +243,10 @@ namespace Branelor.Multiwell.Settings
             }
 
             if (!string.IsNullOrEmpty(ageString)) return false;
+            var compact = ageAsString.Replace(" ", "");
+            for (var i = 0; i < compact.Length; i++)
+                if ("wdh".IndexOf(compact[i]) >= 0 && (i == 0 || !char.IsDigit(compact[i - 1]))) return false;
+            if (compact.Length > 0 && "wdh".IndexOf(compact[compact.Length - 1]) < 0) return false;
 
             return true;
         }
@@ -391,7 +395,7 @@ namespace Branelor.Multiwell.Settings
             {
                 if (reader.NodeType == XmlNodeType.EndElement && reader.Name == Name) break;
 
-                if (reader.NodeType == XmlNodeType.Element && !reader.IsEmptyElement)
+                if (reader.NodeType == XmlNodeType.Element)
                 {
                     if ("StudyName" == reader.Name)
                     {
