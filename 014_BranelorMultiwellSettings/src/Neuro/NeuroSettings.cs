@@ -120,7 +120,7 @@ namespace Branelor.Multiwell.Settings.Neuro
                 }
             }
             else if ((version == 1 && IsNextField("NeuroStimulatorSettings", reader))
-                  || IsNextField(ReportSheetSettings.Name, reader)
+                  || IsNextField("StimulatorSettings", reader)
                   )
             {
                 reader.Skip();
