@@ -113,7 +113,7 @@ namespace Branelor.Multiwell.Settings.Pipetting
 				foreach (int column in assignedColumns)
 				{
 					int wellID = plate.GetWell(column, row).ID;
-					if (WellsToCompounds.ContainsKey(wellID))
+					if (WellsToCompounds.ContainsKey(wellID) && WellsToCompounds[wellID] != null)
 					{
 						var series = WellsToCompounds[wellID].WellSeries(wellID);
 						// The series length leaves out one entry, or two when there is a wash-out
@@ -156,7 +156,7 @@ namespace Branelor.Multiwell.Settings.Pipetting
 				writer.WriteAttributeString("Well", wellID.ToString());
 				// Only the compound ID is stored; Read resolves it against the compound list it is
 				// given.
-				writer.WriteAttributeString("CompoundID", WellsToCompounds[wellID].CompoundID);
+				writer.WriteAttributeString("CompoundID", WellsToCompounds[wellID]?.CompoundID);
 				writer.WriteEndElement();
 			}
 			writer.WriteEndElement();
@@ -314,7 +314,7 @@ namespace Branelor.Multiwell.Settings.Pipetting
 			WellsToCompounds.Clear();
 			foreach (KeyValuePair<int, Compound> kvp in other.WellsToCompounds)
 			{
-				WellsToCompounds.Add(kvp.Key, compounds.Where(x => x.CompoundID == kvp.Value.CompoundID).FirstOrDefault());
+				WellsToCompounds.Add(kvp.Key, kvp.Value == null ? null : compounds.Where(x => x.CompoundID == kvp.Value.CompoundID).FirstOrDefault());
 			}
 
 			RowIDPerWellSet.Clear();
