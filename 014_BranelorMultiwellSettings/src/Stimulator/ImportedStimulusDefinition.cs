@@ -176,13 +176,13 @@ namespace Branelor.Multiwell.Settings.Stimulator
 		{
 			int count = Int32.Parse(reader.GetAttribute("Count"));
 			reader.Read();
-			var amps = reader.ReadElementString().Split(' ');
+			var amps = reader.ReadElementString().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 			reader.Read();
 			// Enter data
-			var durs = reader.ReadElementString().Split(' ');
+			var durs = reader.ReadElementString().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 
-			// Both lists must hold exactly Count entries. A pattern with Count 0 still fails,
-			// because splitting an empty string gives one empty item.
+			// Both lists must hold exactly Count entries. An empty string gives no items,
+			// so a pattern with Count 0 reads back as an empty list.
 			if ((amps.Length != count) || (durs.Length != count))
 				throw new FormatException("Amplitudes and Durations need to match the Count Attribute!");
 			// Zip pairs the lists by position; a non-numeric item makes Int64.Parse throw.
