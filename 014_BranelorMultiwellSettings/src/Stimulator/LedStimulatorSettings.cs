@@ -16,6 +16,7 @@ namespace Branelor.Multiwell.Settings.Stimulator
     {
         private const int writeVersion = 5;
         private const string name = "LedStimulatorSettings";
+        private InfoLedStimulator existingStimulator;
 
         /// <summary>
         /// Settings for a single sequential stimulus
@@ -194,6 +195,7 @@ namespace Branelor.Multiwell.Settings.Stimulator
                 // Parsing goes into a fresh instance, so a file that fails partway leaves this
                 // object unchanged. The error is only written to the console.
                 var settings = new LedStimulatorSettings();
+                settings.existingStimulator = LedStimulator;
                 settings.ReadInternal(reader);
                 Copy(settings);
             }
@@ -252,7 +254,7 @@ namespace Branelor.Multiwell.Settings.Stimulator
                 plate.Read(reader);
                 // A full stimulator from the file is rejected when its plate layout differs from a
                 // stimulator that already has LEDs.
-                if (plate.StimulatorPlate.PlateLayout != LedStimulator.StimulatorPlate.PlateLayout && LedStimulator.Leds.Count > 0)
+                if (plate.StimulatorPlate.PlateLayout != existingStimulator.StimulatorPlate.PlateLayout && existingStimulator.Leds.Count > 0)
                 {
                     throw new Exception("Settings File is not valid for this stimulator!");
                 }
