@@ -109,14 +109,14 @@ namespace Branelor.Multiwell.Settings.Stimulator
         }
 
         /// <summary>
-        /// ActiveWells is shared by reference with the source, so later well edits on either object
-        /// show in both. The elements are the source's own instances and are now subscribed by this
+        /// ActiveWells is copied into independent sets, so later well edits on either object do not
+        /// show in the other. The elements are the source's own instances and are now subscribed by this
         /// sequence too.
         /// </summary>
         public void Copy(LedStimulusLedSequence source)
         {
             elements.Clear();
-            ActiveWells = source.ActiveWells;
+            ActiveWells = source.ActiveWells.ToDictionary(x => x.Key, x => new HashSet<int>(x.Value));
             foreach (var element in source)
             {
                 // Each Add raises EvtSequenceChanged, so a copy fires once per element.
