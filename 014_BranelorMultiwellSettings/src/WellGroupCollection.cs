@@ -87,6 +87,9 @@ namespace Branelor.Multiwell.Settings
                             group.DilutionSeries[dose.Label].SetTimeRange(dose);
                             group.DilutionSeries[dose.Label].RecordingID = dose.RecordingID;
                         }
+                        foreach (var other in this)
+                            if (other != group)
+                                other.IDs.Remove(id);
                         UpdateWellIDs();
                         return;
                     }
@@ -204,7 +207,8 @@ namespace Branelor.Multiwell.Settings
         public DilutionSeries GetWellSeries(int wellID)
         {
             // First group holding the well, or null.
-            return Find(g => g.IDs.Contains(wellID))?.DilutionSeries;
+            lock (accessLock)
+                return Find(g => g.IDs.Contains(wellID))?.DilutionSeries;
         }
 
         /// <summary>
@@ -212,12 +216,15 @@ namespace Branelor.Multiwell.Settings
         /// </summary>
         public List<int> GetWellsWithSeries(DilutionSeries series)
         {
-            foreach (var group in this)
+            lock (accessLock)
             {
-                if (group.DilutionSeries.Equals(series))
-                    return group.IDs;
+                foreach (var group in this)
+                {
+                    if (group.DilutionSeries.Equals(series))
+                        return group.IDs;
+                }
+                return new List<int>();
             }
-            return new List<int>();
         }
 
         #region read/write
