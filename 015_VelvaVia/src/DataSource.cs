@@ -256,12 +256,11 @@ namespace VelvaVia
             lock (syncLock)
             {
                 // A pause that was requested but not yet applied by StopIfRequested is cancelled
-                // here. isPaused is still set, so the resume path below runs and restarts the
-                // acquisition.
+                // here. The acquisition never stopped, so there is nothing to restart.
                 if (syncPause)
                 {
                     syncPause = false;
-                    isPaused = true;
+                    return;
                 }
             }
 
