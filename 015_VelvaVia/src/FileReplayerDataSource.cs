@@ -150,7 +150,7 @@ namespace VelvaVia
 			if (acqManagerStream != null)
 				InitializeDigitalInStream(acqManagerStream);
 
-			// If a label is not found, Guid.Empty is used for the event stream lookup.
+			// If a label is not found, the id stays Guid.Empty and initialization fails.
 			var applyDilutionId = Guid.Empty;
 			var experimentStateId = Guid.Empty;
 			foreach (var s in fileReplayer.RecordingHeader[fileReplayerRecordingID].EventStreams)
@@ -160,6 +160,9 @@ namespace VelvaVia
 				else if (s.Value.Label.StartsWith("Experiment State Changes"))
 					experimentStateId = s.Key;
 			}
+
+			if (applyDilutionId == Guid.Empty || experimentStateId == Guid.Empty)
+				return false;
 
 			ParseMultiwellDoseEvents(applyDilutionId);
 			ParseMultiwellRecordingEvents(experimentStateId);
