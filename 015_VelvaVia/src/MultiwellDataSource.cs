@@ -361,6 +361,8 @@ namespace VelvaVia
 
         private void InitializeAuxStream(int nChannels)
         {
+            this.Settings.AvailableAuxiliaryDataChannels.Entities.Clear();
+            this.Settings.OutputStreamAuxiliaryData.Entities.Clear();
             try
             {
                 var adcBits = dataSourceDevice.GetAnalogADCBits();
@@ -781,11 +783,17 @@ namespace VelvaVia
                         if (updater.CheckFirmwareUpdateNeeded())
                         {
                             // The global update flag brackets the flashing so other code can tell
-                            // an update is running. If DoFirmwareUpdate throws, the flag is not
-                            // reset.
+                            // an update is running. The flag is reset even if DoFirmwareUpdate
+                            // throws.
                             VelvaVia.SetFirmwareUpdateStatus(true);
-                            updater.DoFirmwareUpdate(true);
-                            VelvaVia.SetFirmwareUpdateStatus(false);
+                            try
+                            {
+                                updater.DoFirmwareUpdate(true);
+                            }
+                            finally
+                            {
+                                VelvaVia.SetFirmwareUpdateStatus(false);
+                            }
 
                             updateable = true;
                         }
