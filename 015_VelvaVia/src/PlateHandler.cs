@@ -63,7 +63,7 @@ namespace VelvaVia
 				{
 					// Compares the device from the data source with the one held before it is
 					// replaced, so the result depends on reading it before the assignment below.
-					var deviceChanged = mwDataSource.GetDevice().Equals(device);
+					var deviceChanged = Equals(mwDataSource.GetDevice(), device);
 					device = mwDataSource.GetDevice();
 					headstageID = mwDataSource.GetMeaVirtualDeviceOrScuHeadstageConnectorIndex();
 
