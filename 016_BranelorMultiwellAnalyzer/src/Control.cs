@@ -299,40 +299,40 @@ namespace Branelor.MultiwellAnalyzer
 
 			this.uiStateHandler.FileImportFinished();
 
-			// If no file produced analysis information, there is nothing to reanalyse, and the
-			// update loops stay as they are.
-			if (e.AnalysisInfos.Count == 0)
-				return;
-
-			// The current experiment may not be loaded yet, or may have no wells. Indexing
-			// settings without this check would throw.
-			if (this.settings.ContainsKey(this.ExperimentView.CurrentExperiment) && this.settings[this.ExperimentView.CurrentExperiment].Wells.Count > 0)
+			// If no file produced analysis information, there is nothing to reanalyse, and only
+			// the controls and the update loops are restarted.
+			if (e.AnalysisInfos.Count > 0)
 			{
-				// The current well is loaded again only when no raw data is shown yet and at least
-				// one raw data file exists on disk.
-				if (!this.RawDataNode.HasRawData && this.settings[this.ExperimentView.CurrentExperiment].FileNameInfos.GetRawDataFileNames().Any(File.Exists))
+				// The current experiment may not be loaded yet, or may have no wells. Indexing
+				// settings without this check would throw.
+				if (this.settings.ContainsKey(this.ExperimentView.CurrentExperiment) && this.settings[this.ExperimentView.CurrentExperiment].Wells.Count > 0)
 				{
-					this.SetWell(this.ExperimentView.CurrentExperiment, this.ExperimentView.CurrentWell);
+					// The current well is loaded again only when no raw data is shown yet and at least
+					// one raw data file exists on disk.
+					if (!this.RawDataNode.HasRawData && this.settings[this.ExperimentView.CurrentExperiment].FileNameInfos.GetRawDataFileNames().Any(File.Exists))
+					{
+						this.SetWell(this.ExperimentView.CurrentExperiment, this.ExperimentView.CurrentWell);
+					}
+
+					this.UpdateThresholdLines(this.ExperimentView.CurrentExperiment, this.ExperimentView.CurrentWell, this.RawDataNode.CurrentChannel);
 				}
 
-				this.UpdateThresholdLines(this.ExperimentView.CurrentExperiment, this.ExperimentView.CurrentWell, this.RawDataNode.CurrentChannel);
+				// The user is warned before the reanalysis starts, because this message box blocks.
+				CheckCorrectTriggeredAnalysisState(e.AnalysisInfos);
+
+				// The reanalysis runs on a worker thread so the UI stays responsive. The code after
+				// the await continues on the UI thread, so the message boxes and control updates below
+				// are safe to call there.
+				await Task.Run(() =>
+				{
+					this.analysisNode.PerformAnalysisAfterImport(e.AnalysisInfos);
+				});
+
+				// The series merge and trigger checks run only after reanalysis, so they see the
+				// settings as updated by that step.
+				CheckSeriesMergeNecessary();
+				CheckTriggeredAnalysis();
 			}
-
-			// The user is warned before the reanalysis starts, because this message box blocks.
-			CheckCorrectTriggeredAnalysisState(e.AnalysisInfos);
-
-			// The reanalysis runs on a worker thread so the UI stays responsive. The code after
-			// the await continues on the UI thread, so the message boxes and control updates below
-			// are safe to call there.
-			await Task.Run(() =>
-			{
-				this.analysisNode.PerformAnalysisAfterImport(e.AnalysisInfos);
-			});
-
-			// The series merge and trigger checks run only after reanalysis, so they see the
-			// settings as updated by that step.
-			CheckSeriesMergeNecessary();
-			CheckTriggeredAnalysis();
 
 			var hasSettings = this.settings.Count > 0;
 			this.mainForm.EnableControls(hasSettings);
