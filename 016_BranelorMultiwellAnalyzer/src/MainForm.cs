@@ -421,9 +421,10 @@ namespace Branelor.MultiwellAnalyzer {
             // command line is loaded into a fully built UI.
             this.control.CheckLoadFileFromCommandLine();
 
-            // The update check runs off the UI thread. Errors are caught and written to the
-            // console inside CheckForUpdate, so they never reach the user here.
-            Task.Factory.StartNew(this.CheckForUpdate);
+            // The update check starts on the UI thread and awaits the web request, so its dialogs
+            // are shown on the UI thread. Errors are caught and written to the console inside
+            // CheckForUpdate, so they never reach the user here.
+            this.CheckForUpdate();
         }
 
         public void SetTaskbarProgress(int value) {
