@@ -592,6 +592,8 @@ namespace Branelor.Multiwell.ScreenControls
 
             velvaVia.EvtConnectionState -= OnVelvaViaEvtConnectionState;
             velvaVia.EvtDeviceArrivalRemoval -= OnVelvaViaDeviceArrivalRemoval;
+            velvaVia.EvtUsbInfo -= OnVelvaViaUsbInfo;
+            velvaVia.DataSource.EvtAcquisitionState -= OnDataSourceEvtAcquisitionState;
             velvaVia.PlateHandler.Finish();
             velvaVia.PlateHandler.EvtClampState -= OnVelvaViaPlateHandlerClampState;
             dataSource.EvtElectrodeData -= OnElectrodeDataEvent;
