@@ -366,10 +366,10 @@ namespace Branelor.Multiwell.ScreenControls
                 if (result.IsOK())
                 {
                     var authResult = this.scannerCommunicator.Auth();
-                    // Only a return code of 1 counts as an authentication failure here, whereas
-                    // IsCurrentlyConnectedToScanner treats any nonzero code as failure. A return
-                    // of -1 (no MAC address set) therefore still saves the MAC address below.
-                    if (authResult == 1)
+                    // Any nonzero return code counts as an authentication failure, as in
+                    // IsCurrentlyConnectedToScanner, so a return of -1 (no MAC address set)
+                    // does not save the MAC address below.
+                    if (authResult != 0)
                     {
                         result = ResultTuple.CreateFailTuple(
                             $"Scanner authentication failed with code {authResult}."); ;
