@@ -1390,7 +1390,7 @@ namespace Branelor.Multiwell.ScreenControls {
 
                     // A skip during headstage boot is dropped, because the boot itself advances
                     // the phase when it completes.
-                    if (headstageBootHandler.IsBooting) {
+                    if (headstageBootHandler != null && headstageBootHandler.IsBooting) {
                         return;
                     }
                     proceedManually = true;
@@ -2612,7 +2612,7 @@ namespace Branelor.Multiwell.ScreenControls {
 
             // The preferred device decides whether Incub8 or plain serials are published. There is
             // one entry per instance index, up to maxInstanceCount.
-            if (preferred.IsSysavik) {
+            if (preferred == null || preferred.IsSysavik) {
                 for (int i = 0; i < programInstanceHandler.maxInstanceCount; i++) {
                     serials[i] = memoryInfos[i].HeadstageInfo.SysavikSerial;
                 }
