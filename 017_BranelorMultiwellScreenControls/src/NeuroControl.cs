@@ -404,6 +404,7 @@ namespace Branelor.Multiwell.ScreenControls
                 SegmentDisplay.Display.Settings.ChannelExcludeAllowed = true;
                 RawDataDisplay.Display.Settings.ChannelExcludeAllowed = true;
                 analyzerSettingsDlg?.EnableControls(true);
+                spikeDetector.SetThresholdEstimationEnabled(true);
             }
 
             ResetThresholdLines();
@@ -1096,10 +1097,10 @@ namespace Branelor.Multiwell.ScreenControls
                                         new ChannelResultAddress(accessInfo.Dose, accessInfo.Well, pair.Key, channelID);
 
                                     // After the stop moves, the spike list of each selected
-                                    // channel's segment is read and stored back.
+                                    // channel's segment is trimmed to the spikes up to the new stop.
                                     List<long> spikeTimeStampsBeforeStop =
                                         results.Compounds[accessInfo.CompoundID].GetSpikeTimeStamps(channelResultAddress)
-                                            .ToList();
+                                            .Where(x => x <= timeStamp).ToList();
 
                                     results.Compounds[accessInfo.CompoundID]
                                         .SetSpikeTimeStamps(channelResultAddress, spikeTimeStampsBeforeStop);
