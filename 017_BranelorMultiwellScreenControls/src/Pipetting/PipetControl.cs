@@ -201,6 +201,8 @@ namespace Branelor.Multiwell.ScreenControls.Pipetting
             UploadCommand uploadCommand = new UploadCommand();
             Task.Run(async () =>
             {
+              try
+              {
                 // A labware can have a different position in a simulation and in an actual run.
                 // To get the correct position of custom labware in simulation, add them to the upload command
                 List<string> customLabware = customLabwareHandler.GetCustomLabwareForProtocol(protocolContent);
@@ -246,7 +248,7 @@ namespace Branelor.Multiwell.ScreenControls.Pipetting
                     // Get labware allocation from preparation steps to overule the labware allocation by destination (vial) in application simulation
                     Dictionary<InfoLabware.enLabwareType, int> overrideLabwareAllocation = new Dictionary<InfoLabware.enLabwareType, int>();
                     // Dictionary.Add throws if the preparation allocation holds two source plates
-                    // or two compound holders; that exception is not caught inside this task.
+                    // or two compound holders; that exception is reported as a failed simulation.
                     foreach (KeyValuePair<int, InfoLabware> slotLabwarePair in AutomationSettings.PreparationLabwareAllocation)
                     {
                         if (slotLabwarePair.Value.Type == InfoLabware.enLabwareType.Reservoir)
@@ -269,6 +271,11 @@ namespace Branelor.Multiwell.ScreenControls.Pipetting
                 // Initialize calibration and return
                 CalibrationManager calibrationManager = InitializeCalibration(infoProtocol);
                 SignalScriptSimulationFinished(result, calibrationManager);
+              }
+              catch (Exception e)
+              {
+                SignalScriptSimulationFinished(ResultTuple.CreateFailTuple("Simulation failed: " + e.Message), null);
+              }
             });
         }
 
