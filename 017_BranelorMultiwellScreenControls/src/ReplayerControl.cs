@@ -100,6 +100,7 @@ namespace Branelor.Multiwell.ScreenControls
 			base.Finish();
 
 			ExperimentControls.EvtExploreDoseChanged -= OnExploreDoseChanged;
+			ExperimentControls.EvtCommand -= this.OnExperimentControlsEvtCommand;
 
 			DisconnectDataSource();
 			this.velvaVia.Disconnect();
