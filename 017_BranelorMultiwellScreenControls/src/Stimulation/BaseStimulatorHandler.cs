@@ -333,6 +333,10 @@ namespace Branelor.Multiwell.ScreenControls.Stimulation
                     await Task.Run(() => UpdatePattern(offset, duration, experimentStateHandler.CurrentExperimentPhase));
                     stimulator.Start();
                 }
+                else
+                {
+                    SetState(enTaskState.Running);
+                }
             }
         }
 
