@@ -50,9 +50,14 @@ namespace Branelor.Multiwell.ScreenControls.Stimulation
             ds.StartManual();
             ledStimulator.Start();
             this.ToolReady.Set();
-            // Returns after MaxWaitTime milliseconds even if the stop condition never fires.
-            // Whatever was detected by then is then evaluated.
-            waitForFinish.WaitOne(MaxWaitTime);
+            // Returns after MaxWaitTime milliseconds even if the stop condition never fires; the
+            // data source and LED stimulator are then stopped here. Whatever was detected by then
+            // is then evaluated.
+            if (!waitForFinish.WaitOne(MaxWaitTime))
+            {
+                ds.Stop();
+                ledStimulator.Stop();
+            }
 
             // Handlers are detached before evaluation so late packets cannot change the timestamp
             // map while it is being read.
