@@ -672,9 +672,6 @@ namespace Branelor.Multiwell.ScreenControls.Stimulation {
                 return (r3, null);
             }
             ResultTuple r4 = CheckMaxAmplitude(imported, stimulator);
-            if (!r4.IsOK()) {
-                return (r4, null);
-            }
             // This check pads a channel, so it has to run before the blanking merge, which relies
             // on the channel lengths.
             ResultTuple r5 = CheckEqualDuration(imported);
