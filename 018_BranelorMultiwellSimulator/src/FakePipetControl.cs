@@ -309,9 +309,18 @@ namespace Branelor.Multiwell.Simulator
             // We don't check for errors, just display some animation and then send a successful result.
             Task.Delay(3000).ContinueWith(t =>
             {                
-                var protocol = ParseProtocolFromScript(protocolContent);
-                var calibration = new CalibrationManager(communicator, protocol);
-                calibration.Initialize();
+                CalibrationManager calibration = null;
+                try
+                {
+                    var protocol = ParseProtocolFromScript(protocolContent);
+                    calibration = new CalibrationManager(communicator, protocol);
+                    calibration.Initialize();
+                }
+                catch (Exception ex)
+                {
+                    SignalScriptSimulationFinished(ResultTuple.CreateFailTuple(ex.Message), calibration);
+                    return;
+                }
 
                 // Raised before the protocol type and WaitingForStart state are set, so handlers of this
                 // signal still see the previous run state.
