@@ -616,10 +616,10 @@ namespace Branelor.Multiwell.Simulator
       {
         if (robotItem.Tag is RobotCommunicationInfo tag)
         {
-          // The robot named in the event gets image 3. Every other robot item gets image 7.
+          // The robot named in the event gets image 7. Every other robot item gets image 3.
           robotItem.ImageIndex = tag == info
-            ? liquidImageIndex // 3
-            : liquidImageIndex + selectedOffset; // 7
+            ? liquidImageIndex + selectedOffset // 7
+            : liquidImageIndex; // 3
         }
       }
     }
