@@ -107,7 +107,7 @@ namespace Branelor.Hdf5.FileIO
             if (waveform != null)
             {
                 // variable part for W<x> variants only
-                var d = new byte[waveform.Length * 8];
+                var d = new byte[Buffer.ByteLength(waveform)];
                 Buffer.BlockCopy(waveform, 0, d, 0, d.Length);
                 data.AddRange(d);
             }
