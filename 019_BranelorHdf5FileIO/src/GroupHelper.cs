@@ -35,7 +35,7 @@ namespace Branelor.Hdf5.FileIO
                 IntPtr op_data = (IntPtr)gch;
                 // Returning 0 from the callback tells HDF5 to keep iterating. Only names are
                 // gathered here; children are loaded after the iteration has finished.
-                H5L.iterate(_parentObject.Id, H5.index_t.NAME, H5.iter_order_t.NATIVE, ref n, (long _objectId, IntPtr _namePtr, ref H5L.info_t _info, IntPtr _data) =>
+                H5L.iterate(group_id, H5.index_t.NAME, H5.iter_order_t.NATIVE, ref n, (long _objectId, IntPtr _namePtr, ref H5L.info_t _info, IntPtr _data) =>
                 {
                     // HDF5 passes link names as null-terminated C strings.
                     string objectName = Marshal.PtrToStringAnsi(_namePtr);
