@@ -300,7 +300,7 @@ namespace Branelor.Hdf5.FileIO
             // assigned before the failure keep their new values.
             try
             {
-                // The stored "Version" decides whether ProgramID can be read. For files below 3,
+                // The stored "FileVersion" decides whether ProgramID can be read. For files below 3,
                 // ProgramID keeps its current value, which is Guid.Empty on a fresh instance.
                 int version = (int)file.Attributes["Version"].Value;
 
@@ -313,7 +313,7 @@ namespace Branelor.Hdf5.FileIO
                 ProgramName = (String)file.Attributes["ProgramName"].Value;
 
                 // Reading program id was added in file format version 3
-                if (version >= 3)
+                if (FileVersion >= 3)
                 {
                     // Read program id.
                     //
