@@ -879,6 +879,7 @@ namespace Branelor.Hdf5.FileIO
 
         public void Dispose()
         {
+            Close();
         }
         #endregion
     }
