@@ -136,6 +136,10 @@ namespace Branelor.MultiwellScreen.Dialogs
             }
 
             this.groupBoxMultiwellDevice.Visible = true;
+            while (this.groupBoxMultiwellDevice.Controls.Count > 0)
+            {
+                this.groupBoxMultiwellDevice.Controls[0].Dispose();
+            }
 
             // Serial number
             Label snNameLabel  = new Label();
@@ -193,6 +197,10 @@ namespace Branelor.MultiwellScreen.Dialogs
             }
 
             this.groupBoxLedDevice.Visible = true;
+            while (this.groupBoxLedDevice.Controls.Count > 0)
+            {
+                this.groupBoxLedDevice.Controls[0].Dispose();
+            }
 
             // Serial number
             Label snNameLabel  = new Label();
