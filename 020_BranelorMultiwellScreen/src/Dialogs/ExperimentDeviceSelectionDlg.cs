@@ -786,6 +786,13 @@ namespace Branelor.MultiwellScreen.Dialogs
         /// <param name="sharedMemoryEventArgs">The event args containing the shared memory information.</param>
         public void DeviceChanged(SharedMemoryEventArgs sharedMemoryEventArgs)
         {
+            // The report is handled on the UI thread, so the lock is never held while waiting for it.
+            if (InvokeRequired)
+            {
+                Invoke(new Action<SharedMemoryEventArgs>(DeviceChanged), sharedMemoryEventArgs);
+                return;
+            }
+
             lock (syncLock)
             {
                 // Each shared memory entry reports a headstage and whether it is still usable.
