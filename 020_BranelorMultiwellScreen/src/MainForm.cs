@@ -172,7 +172,10 @@ namespace Branelor.MultiwellScreen
 		private void OnEvtDeviceChanged(object sender, SharedMemoryEventArgs e)
 		{
 			List<InfoHeadstage> infoHeadstages = e.SharedMemoryInfos.Select(i => i.HeadstageInfo).ToList();
-			SharedMemoryInfoHelper.UpdateHeadstageInfosFromSharedMemoryInfos(startupInfo.VelvaVia.AvailableSysavikDevices, infoHeadstages);
+			if (startupInfo != null)
+			{
+				SharedMemoryInfoHelper.UpdateHeadstageInfosFromSharedMemoryInfos(startupInfo.VelvaVia.AvailableSysavikDevices, infoHeadstages);
+			}
 
 			// Dont update headstage info or show any controls until DeviceSelectionDlg.Update() is finished!
 			while (inDeviceSelectionDlgInitialize)
@@ -2162,9 +2165,9 @@ namespace Branelor.MultiwellScreen
 
 		private void OnMainFormLoad(object sender, EventArgs e)
 		{
-            // The update check runs on a thread-pool task so the form finishes loading without
-            // waiting for the network.
-            Task.Factory.StartNew(CheckForUpdate);
+            // The update check is started without being awaited, so the form finishes loading
+            // without waiting for the network. Its dialogs continue on the UI thread.
+            _ = CheckForUpdate();
 		}
 
 		public InfoHeadstage GetPreferredMultiwellDevice()
