@@ -1250,7 +1250,7 @@ namespace Branelor.MultiwellScreen
 
 			// Before the handle exists this only stores the list, and OnHandleCreated applies it
 			// later.
-			SetDilutionSeries(doseLabels);
+			SetDilutionSeries(initialDilutionSeries ?? doseLabels);
 		}
 
 
@@ -1498,9 +1498,12 @@ namespace Branelor.MultiwellScreen
 		/// </summary>
 		private void ApplySimpleRecordingDefinition()
 		{
-			controlItems[enPanelControlItem.StimulationRunButton].SetVisible(false);
-			controlItems[enPanelControlItem.StimulationButton].SetVisible(false);
-			controlItems[enPanelControlItem.MeaXpressConnectButton].SetVisible(false);
+			if (controlMode != enControlMode.Replayer)
+			{
+				controlItems[enPanelControlItem.StimulationRunButton].SetVisible(false);
+				controlItems[enPanelControlItem.StimulationButton].SetVisible(false);
+				controlItems[enPanelControlItem.MeaXpressConnectButton].SetVisible(false);
+			}
 
 			pictureBoxReport.Image = null;
 			labelDoseLeft.Visible = false;
