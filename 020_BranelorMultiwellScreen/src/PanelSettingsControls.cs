@@ -239,7 +239,8 @@ namespace Branelor.MultiwellScreen
 
       // The Compounds item is reused for three purposes; only its images, captions and tooltip
       // change, while its ID and click event stay the same.
-      if (definition.Experiment == ExperimentDefinitionSettings.enExperiment.WellGroups)
+      if (definition.Experiment != ExperimentDefinitionSettings.enExperiment.WellGroups &&
+          definition.Experiment != ExperimentDefinitionSettings.enExperiment.Usage)
       {
         controlItems[enPanelControlItem.Compounds].CustomizeItemStateImage(
           PanelControlItem.enGUIItemState.Disabled, Resources.Compound_dis_32);
