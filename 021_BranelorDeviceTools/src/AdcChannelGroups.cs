@@ -350,8 +350,8 @@ namespace Branelor.DeviceTools
         /// <param name="channelStates">The channel states.</param>
         public void InitGroupHwChannelIds(EnChannelGroup group, Dictionary<int, bool> channelStates)  
         {
-            // Unlike the list overload, this keeps the given enable states and does not update
-            // NumberOfChannels.
+            // Unlike the list overload, this keeps the given enable states; NumberOfChannels is
+            // updated the same way.
             void AddStates(AdcChannelGroup chGroup)  //defines a local function
             {
                 chGroup.HardwareChannelStates.Clear();
@@ -360,6 +360,8 @@ namespace Branelor.DeviceTools
                 {
                     chGroup.HardwareChannelStates.Add(i.Key, i.Value);
                 }
+
+                chGroup.NumberOfChannels = chGroup.HardwareChannelStates.Count;
             }
 
             AddStates(channelGroups[group]);
