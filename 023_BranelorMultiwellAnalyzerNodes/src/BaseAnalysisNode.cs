@@ -215,6 +215,8 @@ namespace Branelor.Multiwell.AnalyzerNodes
                 if (disposing)
                 {
                     // dispose all local resources
+                    results.EvtResultsChanged -= OnResultsChanged;
+                    results.EvtResultsReset -= OnResultsReset;
                     updateSignal.Dispose();
                 }
                 disposed = true;
