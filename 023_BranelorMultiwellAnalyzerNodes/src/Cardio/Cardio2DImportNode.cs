@@ -154,19 +154,20 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
       }
       
       rawDataFile2D.FileOpen(rawDataFile);
+      var rawGuid = rawDataFile2D.FileHeader.Guid;
+      rawDataFile2D.FileClose();
 
       // The settings file must carry the same GUID as the raw data header. Otherwise settings and
       // data could come from different recordings. When FileGUID finds no settings file it returns
       // an all-zero GUID, which cannot pass this check.
-      if (FileGUID(settingsFile) == rawDataFile2D.FileHeader.Guid)
+      if (FileGUID(settingsFile) == rawGuid)
       {
         dispatcher = rawDataFile2D;
       }
       else
       {
-        // The raw file is closed only on mismatch. On success the open dispatcher is kept, and its
+        // The raw file is already closed once its header GUID has been read. On success that
         // header GUID becomes the experiment id.
-        rawDataFile2D.FileClose();
         var caption = "Wrong File ID";
         MessageBox.Show("The settings file \n\n" + settingsFile + "\n\ncontains a different GUID than the raw data file \n\n" + rawDataFile, caption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
         return ExperimentIdentifier.InvalidID;
@@ -176,7 +177,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
       var results2D = await this.OpenResultsFile(resultFile, settings2D);
       // The GUID comes from the raw data header, which the check above has just matched to the
       // settings file.
-      var exp = new ExperimentIdentifier(dispatcher.FileHeader.Guid, 0, 0);
+      var exp = new ExperimentIdentifier(rawGuid, 0, 0);
       this.TransferSettings(exp, settings2D, resultFile);
       var wellID = GetWellID(settings2D.MEA.MEAID, settings[exp].Plate, exp);
       // The structure is built from dose series index 0 of compound 0. TransferExperimentSettings
@@ -245,12 +246,12 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
 
     /// <summary>
     /// Settings are rebuilt from the file next to fileName that has the same base name and the
-    /// ResultsFile extension. No experiment is registered and no results are read.
+    /// SettingsFile extension. No experiment is registered and no results are read.
     /// </summary>
     internal static async Task<AnalyzerSettings> ReadSettingsFromCardio2DFile(string fileName)
     {
       var baseFileName = Path.Combine(Path.GetDirectoryName(fileName), Path.GetFileNameWithoutExtension(fileName));
-      return TransferSettings(await OpenSettingsFile(baseFileName + "." + ResultsFile.Extension), baseFileName);
+      return TransferSettings(await OpenSettingsFile(baseFileName + "." + SettingsFile.Extension), baseFileName);
     }
 
     private async Task<ResultsIO> OpenResultsFile(string fileName, SettingsMEA settings2D)
