@@ -985,7 +985,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
                             continue;
                         }
 
-                        foreach (var resultsSegment in results.Doses[accessInfo.Dose].Wells[accessInfo.Well].Segments.Values)
+                        foreach (var resultsSegment in results.Doses[DilutionSeries.ControlLabel].Wells[accessInfo.Well].Segments.Values)
                         {
                             if (resultsSegment.Channels.ContainsKey(chan.ChannelID))
                             {
