@@ -442,7 +442,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
     }
 
     /// <summary>
-    /// Applies the chosen detection target to every channel of every dose and segment in the well,
+    /// Applies the chosen detection target to every channel of every dose and segment with results in the well,
     /// storing that target as the well's detection mode. Each candidate set is indexed by the
     /// target, so it must hold an entry for it.
     /// </summary>
@@ -452,6 +452,8 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
       {
         foreach (var dose in dilutionSeries)
         {
+          if (!results.Doses.ContainsKey(dose.Label) || !results.Doses[dose.Label].Wells.ContainsKey(currentWell)) { continue; }
+
           foreach (var segment in results.Doses[dose.Label].Wells[currentWell].Segments.Values)
           {
             foreach (var channel in segment.Channels.Values)
