@@ -473,7 +473,8 @@ namespace Branelor.Multiwell.AnalyzerNodes.ImportDialog
                 // iterated, so changing selected inside the loop is allowed.
                 ExperimentFileInfo temp = await experimentReader.GetInfoFromFile(unopened.ExperimentFile, unopened.FileType);
                 selected.Remove(unopened);
-                selected.Add(temp);
+                if (temp != null)
+                    selected.Add(temp);
             }
 
             List<string> missingRawData = new List<string>();
@@ -495,7 +496,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.ImportDialog
                         else
                         {
                             missingRawData.Add(exp.ResultFile);
-                            break;
+                            continue;
                         }
                     }
 
@@ -540,8 +541,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.ImportDialog
                         // of that file. Experiments not in SelectedExperiments are ignored.
                         foreach ((string file, long size) in cutoutFilesWithSizeAbove1GB)
                         {
-                            ExperimentInfo experiment = SelectedExperiments.FirstOrDefault(x => x.ResultFile == file);
-                            if (experiment != null)
+                            foreach (ExperimentInfo experiment in SelectedExperiments.Where(x => x.ResultFile == file))
                                 experiment.SkipCutoutFile = true;
                         }
                     }
