@@ -15,7 +15,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.ImportDialog
             // The cast throws if a cell holds something other than a string.
             if (x == null || (string)x == "merged")
             {
-                return -1;
+                return y == null || (string)y == "merged" ? 0 : -1;
             }
 
             if (y == null || (string)y == "merged")
