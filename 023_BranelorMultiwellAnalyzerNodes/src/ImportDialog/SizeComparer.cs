@@ -10,10 +10,10 @@ namespace Branelor.Multiwell.AnalyzerNodes.ImportDialog
     {
         public int Compare(object x, object y)
         {
-            // A null cell sorts before every other cell, including another null.
+            // A null cell sorts before every non-null cell; two null cells are equal.
             if (x == null)
             {
-                return -1;
+                return y == null ? 0 : -1;
             }
 
             if (y == null)
