@@ -102,17 +102,20 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
 
         public void SetAccessMode(RawDataManager.enAccessMode accessMode)
         {
-            currentAccessMode = accessMode;
-            if (accessMode == RawDataManager.enAccessMode.Channel)
+            lock (updateLock)
             {
-                // Channel view shows every dose per electrode, so the dose selection is reset to
-                // the control label rather than kept from the dose view.
-                currentDose = DilutionSeries.ControlLabel;
+                currentAccessMode = accessMode;
+                if (accessMode == RawDataManager.enAccessMode.Channel)
+                {
+                    // Channel view shows every dose per electrode, so the dose selection is reset to
+                    // the control label rather than kept from the dose view.
+                    currentDose = DilutionSeries.ControlLabel;
+                }
+                // Panels are rebuilt for the new mode before the update loop resumes, so results are
+                // never pushed into panels laid out for the other mode.
+                InitializeSelectAndFocus();
+                ContinueUpdateLoop();
             }
-            // Panels are rebuilt for the new mode before the update loop resumes, so results are
-            // never pushed into panels laid out for the other mode.
-            InitializeSelectAndFocus();
-            ContinueUpdateLoop();
         }
 
         private void OnControlRepresentativeChannelSelection()
