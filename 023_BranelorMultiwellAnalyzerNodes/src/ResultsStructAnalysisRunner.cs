@@ -86,8 +86,8 @@ namespace Branelor.Multiwell.AnalyzerNodes
 		{
 			wellRunners = new List<WellRunner>();
 
-			// With no wells, no runners are made, expectedWellCount stays 0 and no finish signal
-			// will ever be raised.
+			// With no wells, no runners are made, expectedWellCount stays 0 and Start signals
+			// the finish at once.
 			int totalWellCount = wells.Values.Sum(x => x.Count);
 			if (totalWellCount == 0)
 				return;
@@ -157,12 +157,17 @@ namespace Branelor.Multiwell.AnalyzerNodes
 			//Make sure finish wells are reset
 			finishedWellCount = 0;
 
+			if (expectedWellCount == 0)
+			{
+				SignalFinished(cts.Token.IsCancellationRequested);
+				return;
+			}
+
 			foreach(WellRunner wellRunner in wellRunners)
 			{
 				// No task is awaited; the end of the run is detected only through OnWellFinished.
-				// A runner whose task is cancelled before it starts never reports, so the finished
-				// count can fall short.
-				Task.Run(() => wellRunner.Start(cts.Token), cts.Token);
+				// Every runner's task is started even after a cancel, so each well reports back.
+				Task.Run(() => wellRunner.Start(cts.Token));
 			}
 		}
 
