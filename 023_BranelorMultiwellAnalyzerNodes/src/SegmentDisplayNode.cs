@@ -209,9 +209,11 @@ namespace Branelor.Multiwell.AnalyzerNodes
 
         private List<int> GetCurrentChannels()
         {
-            // This reads the well straight from the plate dictionary, so unlike MakeDisplayLayout
-            // it has no fallback for wells missing from a virtual plate.
-            return settings[currentExperimentIdentifier].Plate!.Wells[currentWell!.ID].RecordingElectrodes.Select(x => x.ChannelID).ToList();
+            // Like MakeDisplayLayout, wells missing from a virtual plate fall back to any well,
+            // since each well has been modified to have the same electrode set.
+            var wells = settings[currentExperimentIdentifier].Plate!.Wells;
+            var iw = wells.ContainsKey(currentWell!.ID) ? wells[currentWell!.ID] : wells.Values.First();
+            return iw.RecordingElectrodes.Select(x => x.ChannelID).ToList();
         }
 
         public override void SetCurrentChannel(int channelID)
