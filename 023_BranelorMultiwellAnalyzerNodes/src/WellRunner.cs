@@ -81,7 +81,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
                 while (instruments.Count > 0)
                 {
                     if (token.IsCancellationRequested)
-                        return;
+                        break;
 
                     var nextInstrument = instruments.Dequeue();
                     nextInstrument.Run(token);
