@@ -157,11 +157,12 @@ namespace Branelor.CardioTools {
     /// <param name="timeStampTo">The evaluation time stamp of the channel.</param>
     public void Flush(long timeStampTo) {
       foreach (var channelQueue in channelQueues.Values) {
-        // Only analyzed channels are moved forward here. The analysis runs again on the next NewHB
-        // or SetProgress call, not inside this method.
+        // Only analyzed channels are moved forward here. The analysis then runs once inside this
+        // method.
         if (channelQueue.Analyze)
           channelQueue.SetProgress(timeStampTo);
       }
+      AnalyzeTimeStamps();
     }
 
     /// <summary>
@@ -349,7 +350,8 @@ namespace Branelor.CardioTools {
       data.Insert(idx, dataXynew);
 
       // do some interpolation and create the napeak2d instance
-      CreateNaPeak2D(data, interpolatedData, out modifiedNaPeak2D, true);
+      if (!CreateNaPeak2D(data, interpolatedData, out modifiedNaPeak2D, true))
+        return null;
 
       // mark it as manually modified
       modifiedNaPeak2D.ModifiedByUser = true;
