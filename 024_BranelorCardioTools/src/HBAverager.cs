@@ -105,6 +105,11 @@ namespace Branelor.CardioTools {
             // then stops to keep triggers in order.
             int[] data = null;
             var currentTrigger = triggers.Peek();
+            if (currentTrigger != null && currentTrigger.From < buffer.From) {
+              // The window starts before the oldest buffered sample and can never be read.
+              triggers.Dequeue();
+              continue;
+            }
             if (currentTrigger != null &&
                 buffer.From <= currentTrigger.From && currentTrigger.To <= buffer.To) {
               data = buffer.Read(currentTrigger.From, currentTrigger.To);
