@@ -26,8 +26,8 @@ namespace Branelor.CardioTools
             {
                 if (DurationPeakToPeak != 0)
                 {
-                    // The sign is inverted so a fall from maximum to minimum gives a positive
-                    // slope, in the same units as the detector slope.
+                    // Both differences are absolute, so the sign is inverted: a fall from maximum to
+                    // minimum gives a negative slope, like the detector slope and in the same units.
                     return -1d * AmplitudePeakToPeak /
                            (DurationPeakToPeak *
                             Math.Pow(10,
@@ -37,11 +37,11 @@ namespace Branelor.CardioTools
                 // matching sign.
                 if (AmplitudePeakToPeak > 0)
                 {
-                    return double.MaxValue;
+                    return double.MinValue;
                 }
                 if (AmplitudePeakToPeak < 0)
                 {
-                    return double.MinValue;
+                    return double.MaxValue;
                 }
                 return 0;
             }
