@@ -259,9 +259,9 @@ namespace Branelor.Multiwell.GUI
             Settings.InputTimeStampStream.Entities.Contains(timeStampID);
             enUnit type = Settings.InputTimeStampStream.Entities.GetItem(timeStampID).Unit.Type;
 
-            // Scales time stamps to microseconds. With an exponent of -9 the factor is 10^3, so
+            // Scales time stamps to microseconds. With an exponent of -9 the factor is 10^-3, so
             // 2500 ns becomes 2 µs after the cast truncates. With -6 the factor is 1.
-            double unitFactor = Math.Pow(10, (-6 - Settings.InputTimeStampStream.Entities.GetItem(timeStampID).Unit.Exponent));
+            double unitFactor = Math.Pow(10, (Settings.InputTimeStampStream.Entities.GetItem(timeStampID).Unit.Exponent + 6));
 
             foreach (long timeStamp in data.GetTimeStampsForAllTags())
             {
@@ -285,7 +285,7 @@ namespace Branelor.Multiwell.GUI
             int countYs = y.Count;
             int countTimeStamps = data.TimeStamps.Length;
 
-            double unitFactor = Math.Pow(10, (-6 - Settings.InputTimeStampStream.Entities.GetItem(timeStampID).Unit.Exponent));
+            double unitFactor = Math.Pow(10, (Settings.InputTimeStampStream.Entities.GetItem(timeStampID).Unit.Exponent + 6));
 
             for (int i=0; i<countTimeStamps; i++)
             {
