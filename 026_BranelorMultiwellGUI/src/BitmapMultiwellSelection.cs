@@ -231,7 +231,7 @@ namespace Branelor.Multiwell.GUI
 
         #region setting new plate
 
-        private delegate void DelegateInitialize(InfoPlate infoPlate, enSelectionMode selectionMode, enBackgroundDrawMode drawMode);
+        private delegate void DelegateInitialize(IWellPlate infoPlate, enSelectionMode selectionMode, enBackgroundDrawMode drawMode);
 
         public void Initialize(IWellPlate infoPlate, enSelectionMode selectMode, enBackgroundDrawMode drawingMode)
         {
@@ -931,6 +931,10 @@ namespace Branelor.Multiwell.GUI
                 {
                     var groupID = GroupIDUpdater((wellIDtoGroupID[panel.ID], CurrentGroupID, true));
                     wellIDtoGroupID[panel.ID] = groupID;
+                }
+                else
+                {
+                    wellIDtoGroupID[panel.ID] = GroupIDUpdater((wellIDtoGroupID[panel.ID], CurrentGroupID, false));
                 }
             }
             else
