@@ -256,9 +256,10 @@ namespace Branelor.Multiwell.GUI
         {
             lock (bitmapLock)
             {
-                // Disposed before the size check, so a zero or negative size leaves a disposed
-                // bitmap in currentBitmap rather than the old image.
+                // Disposed before the size check, so a zero or negative size leaves no bitmap in
+                // currentBitmap rather than the old image.
                 currentBitmap?.Dispose();
+                currentBitmap = null;
 
                 if (Width <= 0 || Height <= 0)
                     return;
@@ -305,7 +306,7 @@ namespace Branelor.Multiwell.GUI
                                 stringSize = graph.MeasureString(label, labelFont);
                             }
                         }
-                        while (Width < stringSize.Width);
+                        while (Width < stringSize.Width && fontSize > 0.25f);
 
                         using (var labelFont = new Font(this.labelFont.FontFamily, fontSize, this.labelFont.Style))
                         {
@@ -329,10 +330,10 @@ namespace Branelor.Multiwell.GUI
 
             SetState(this.currentState);
 
-            // With a map loaded, its rectangle is set to the whole well size, not the square side
+            // With a map loaded, its rectangle is set to the map's own size, not the square side
             // length.
             if (this.foregroundImage != null)
-                SetPictureBoxCoordinates(size);
+                SetPictureBoxCoordinates(this.foregroundImage.Size);
             else
                 SetPictureBoxCoordinates(new Size(ActivityMapSideLength, ActivityMapSideLength));
         }
