@@ -115,9 +115,9 @@ namespace Branelor.Multiwell.GUI
 
                         if (count == 1 && !compound.IsControl)
                         {
-                            // Clamped to 0..1: index 1 skips a leading control phase when there
-                            // are two or more phases, index 0 is used for a single-phase series.
-                            int phaseIndex = Math.Max(0, Math.Min(1, series.Count - 1));
+                            // Index 1 skips a leading control phase; without one the dose is the
+                            // first phase, at index 0.
+                            int phaseIndex = series.HasControlPhase ? 1 : 0;
                             var wellLabel = series.DoseAtIndex(phaseIndex).Label;
                             dictWellLabels[wellID] = wellLabel;
                         }
