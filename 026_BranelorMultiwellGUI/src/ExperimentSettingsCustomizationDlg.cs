@@ -142,6 +142,7 @@ namespace Branelor.Multiwell.GUI
 			// ReadValue pushes the current viewmodel value into Checked right away, so the
 			// designer's default Checked states do not decide which button shows as selected.
 			b.ReadValue();
+			UpdateRadioButtonLayout(button);
 
 
 		}
