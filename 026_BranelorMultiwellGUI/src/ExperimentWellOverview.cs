@@ -225,11 +225,21 @@ namespace Branelor.Multiwell.GUI
 
         private void OnExperimentsCleared(object sender, EventArgs e)
         {
+            if (InvokeRequired)
+            {
+                BeginInvoke(new MethodInvoker(Clear));
+                return;
+            }
             Clear();
         }
 
         private void OnExperimentRemoved(object sender, AnalyzerSettingsCollection.ExperimentRemovedEventArgs e)
         {
+            if (InvokeRequired)
+            {
+                BeginInvoke(new Action<ExperimentIdentifier>(RemoveExperiment), e.Experiment);
+                return;
+            }
             RemoveExperiment(e.Experiment);
         }
 
@@ -329,36 +339,28 @@ namespace Branelor.Multiwell.GUI
             // Well states are captured before SetWells rebuilds the view, and only wells that were
             // already shown are restored below. Newly merged wells keep whatever state SetWells
             // gives them.
-            var states = multiView.Experiments.SelectMany(x => x.Value).ToDictionary(x => x, x => experimentWellView.GetState(x));
+            var states = multiView.Experiments.SelectMany(x => x.Value).Distinct().ToDictionary(x => x, x => experimentWellView.GetState(x));
             var newWells = new Dictionary<WellIdentifier, Tuple<ExperimentIdentifier, string>>();
-            // The rebuilt map starts from every experiment already in this view. Dictionary.Add
-            // throws if two of those experiments list the same well.
+            // This is assigned before the entries are collected, so the rebuilt map uses the
+            // current well list of compID.
+            multiView.Experiments[compID] = wells;
+            // The rebuilt map starts from every experiment in this view. A well listed by more
+            // than one experiment keeps its first owner.
             foreach (var exp in multiView.Experiments.Keys)
             {
                 foreach (var well in multiView.Experiments[exp])
                 {
-                    newWells.Add(well, new Tuple<ExperimentIdentifier, string>(exp, ((MultiwellSettings)Settings[exp]).Plate.Wells[well.ID].Label));
+                    if (!newWells.ContainsKey(well))
+                    {
+                        newWells.Add(well, new Tuple<ExperimentIdentifier, string>(exp, ((MultiwellSettings)Settings[exp]).Plate.Wells[well.ID].Label));
+                    }
                 }
             }
-            // This is assigned after the existing entries are collected. For a newly merged
-            // experiment, its wells therefore enter newWells only through the loop below.
-            multiView.Experiments[compID] = wells;
-
-            foreach (var well in wells)
-            {
-                // A well already owned by an earlier experiment keeps that experiment and its
-                // label. The first owner wins.
-                if (!newWells.ContainsKey(well))
-                {
-                    newWells.Add(well, new Tuple<ExperimentIdentifier, string>(compID, ((MultiwellSettings)Settings[compID]).Plate.Wells[well.ID].Label));
-                }
-            }
-
 
             experimentWellView.SetWells(newWells);
             foreach (var key in states.Keys)
             {
-                if (experimentWellView.GetState(key) != states[key])
+                if (newWells.ContainsKey(key) && experimentWellView.GetState(key) != states[key])
                 {
                     experimentWellView.SetState(key, states[key]);
                 }
@@ -418,14 +420,24 @@ namespace Branelor.Multiwell.GUI
                 }
                 else
                 {
-                    // In a shared view, only this experiment's wells are removed and the view is
-                    // resized. The focus is not changed here.
+                    // In a shared view, only this experiment's wells that no other experiment of
+                    // the view lists are removed and the view is resized. If this experiment had
+                    // focus, focus moves to the first remaining experiment of the view.
                     foreach (var well in view.Experiments[compID])
                     {
-                        view.View.RemoveWell(well);
+                        if (!view.Experiments.Any(x => !x.Key.Equals(compID) && x.Value.Contains(well)))
+                        {
+                            view.View.RemoveWell(well);
+                        }
                     }
                     view.View.AdjustSize();
                     view.Experiments.Remove(compID);
+
+                    if (experimentWithFocus == compID)
+                    {
+                        experimentWithFocus = view.Experiments.Keys.First();
+                        view.View.SetDefaultFocus();
+                    }
                 }
             }
         }
