@@ -70,6 +70,8 @@ namespace Branelor.Multiwell.GUI
             // A minimum of 1 keeps update interval and window width above zero seconds.
             toolStripNudUpdate.NumericUpDownControl.Minimum = 1;
             toolStripNudWidth.NumericUpDownControl.Minimum = 1;
+            toolStripNudUpdate.NumericUpDownControl.ValueChanged += OnToolStripNudUpdateClick;
+            toolStripNudWidth.NumericUpDownControl.ValueChanged += OnToolStripNudWidthClick;
             Settings.EvtShowControlsChanged += OnShowControlsChanged;
         }
 
@@ -202,8 +204,8 @@ namespace Branelor.Multiwell.GUI
         /// </summary>
         private void OnToolStripNudUpdateClick(object sender, EventArgs e)
         {
-            // Wired to Click rather than ValueChanged, so the setting updates only when the
-            // control is clicked. The value is passed to Convert.Time as text in seconds, for
+            // Wired to Click and ValueChanged, so the setting updates whenever the value
+            // changes. The value is passed to Convert.Time as text in seconds, for
             // example "5 s".
             Settings.UpdateInterval = Convert.Time( toolStripNudUpdate.Value + " s" );
         }
