@@ -304,7 +304,11 @@ namespace Branelor.Multiwell.GUI
         {
             // When the first event binning has more bins than the requested width, the bitmap
             // grows so that no bin column is cut off.
-            Bitmap bmp = new Bitmap(this.eventBinnings.Count > 0 ? Math.Max(width, this.eventBinnings.Values.First().Count) : width, height);
+            Bitmap bmp;
+            lock (this.accessLock)
+            {
+                bmp = new Bitmap(this.eventBinnings.Count > 0 ? Math.Max(width, this.eventBinnings.Values.First().Count) : width, height);
+            }
             if(channelIDs.Count == 0)
                 return bmp;
 
@@ -660,13 +664,13 @@ namespace Branelor.Multiwell.GUI
         {
             // The rectangle is centered on mid and spans two thirds of the row. For example,
             // rowHeight 30 gives top mid-10 and height 20.
-            return new Rectangle(xFrom, mid - rowHeight / 3, xTo - xFrom, 2 * rowHeight / 3);
+            return new Rectangle(xFrom, mid - rowHeight / 3, xTo - xFrom + 1, 2 * rowHeight / 3);
         }
 
         private Rectangle MakeAreaRect(int xFrom, int xTo, int mid, int rowHeight)
         {
             // Spans the whole row height, from mid - rowHeight/2.
-            return new Rectangle(xFrom, mid - rowHeight / 2, xTo - xFrom, rowHeight);
+            return new Rectangle(xFrom, mid - rowHeight / 2, xTo - xFrom + 1, rowHeight);
         }
     }
 }
