@@ -170,7 +170,10 @@ namespace Branelor.Multiwell.GUI
             LockPaint();
             // The panel disposes the previous background image, so a caller must not keep using a
             // bitmap once it has been replaced.
-            BackgroundImage?.Dispose();
+            if (!ReferenceEquals(BackgroundImage, bm))
+            {
+                BackgroundImage?.Dispose();
+            }
             this.BackgroundImage = bm;
             UnlockPaint();
         }
