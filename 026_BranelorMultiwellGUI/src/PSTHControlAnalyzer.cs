@@ -322,8 +322,10 @@ namespace Branelor.Multiwell.GUI
 			{
 				// Channel tabs are named by electrode label, not channel ID, so the ID is mapped
 				// to its label first.
+				if (!CurrentWellContainsChannel(channelID))
+					return;
 				string tabName = currentSettings.Plate.GetElectrode(channelID).Label;
-				if (tabName != tabControl.SelectedTab.Name)
+				if (tabName != tabControl.SelectedTab.Name && tabControl.TabPages.ContainsKey(tabName))
 				{
 					// Suppress OnTabPageChanged so that selecting a tab from code does not raise
 					// EvtChannelSelection back to the caller that asked for it. The flag is
