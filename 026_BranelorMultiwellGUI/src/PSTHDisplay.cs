@@ -620,8 +620,10 @@ namespace Branelor.Multiwell.GUI
                   var rowData = kv.Value;
                   foreach ( var dataKv in dataDict )
                   {
-                     // Each plot's data string for this bin index is appended to the row.
-                     rowData += ", " + dataKv.Value[kv.Key];
+                     // Each plot's data string for this bin index is appended to the row, or four
+                     // empty columns if the plot has no bin at this index.
+                     string binData;
+                     rowData += ", " + ( dataKv.Value.TryGetValue( kv.Key, out binData ) ? binData : ", , , " );
                   }
                   rowData += "\n";
                   sw.Write( rowData );
