@@ -135,12 +135,12 @@ namespace Branelor.Multiwell.GUI
     }
     
     /// <summary>
-    /// This hides Component.Dispose() rather than overriding it. Only UnSubscribe runs, and only
-    /// when it is called through this type.
+    /// This hides Component.Dispose() rather than overriding it. It forwards to the base, whose
+    /// Dispose(bool) runs UnSubscribe.
     /// </summary>
     public void Dispose()
     {
-      UnSubscribe();
+      base.Dispose();
     }
 
     #endregion
@@ -324,7 +324,7 @@ namespace Branelor.Multiwell.GUI
 
         if (psthPlots.Count > 0) {
           // The plot with the most bins supplies the row keys. Each plot's data is then indexed by
-          // those keys, which throws if a plot with fewer bins lacks a key.
+          // those keys, and a plot with fewer bins gets empty cells for the keys it lacks.
           var referenceBinInfo = psthPlots.Values.First().GetBinInfo();
           var data = new Dictionary<int, Dictionary<int, string>>();
 
@@ -339,7 +339,8 @@ namespace Branelor.Multiwell.GUI
             // The column order follows the dictionary's enumeration order, the same order that was
             // used to build the header.
             foreach (var otherPlot in data) {
-              line += ", " + otherPlot.Value[row.Key];
+              string cell;
+              line += ", " + (otherPlot.Value.TryGetValue(row.Key, out cell) ? cell : ", , , ");
             }
 
             line += "\n";
@@ -501,6 +502,10 @@ namespace Branelor.Multiwell.GUI
     /// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
     protected override void Dispose( bool disposing )
     {
+      if (disposing)
+      {
+        UnSubscribe();
+      }
       if( disposing && (components != null) )
       {
         components.Dispose();
