@@ -772,6 +772,7 @@ namespace Branelor.Multiwell.GUI
             tChartHist.Export.Image.PNG.Width = tChartHist.Width;
             tChartHist.Export.Image.PNG.Height = tChartHist.Height;
             tChartHist.Export.Image.PNG.Save(m);
+            m.Position = 0;
 
             tChartHist.Graphics3D.BufferStyle = oldBufferStyle;
             // The stream is left open because Image.FromStream needs it for as long as the image
@@ -832,9 +833,9 @@ namespace Branelor.Multiwell.GUI
             {
                 info.StartTrigger = 0;
                 info.EndTrigger = spikeCounts.TriggerCount - 1;
-                // First and Last need at least one trigger in the PSTH.
-                info.StartTime = spikeCounts.GetTriggers().First();
-                info.EndTime = spikeCounts.GetTriggers().Last();
+                // Without any trigger in the PSTH both times are left at 0.
+                info.StartTime = spikeCounts.GetTriggers().FirstOrDefault();
+                info.EndTime = spikeCounts.GetTriggers().LastOrDefault();
                 return info;
             }
 
