@@ -358,8 +358,9 @@ namespace Branelor.Multiwell.GUI
             }
             else
             {
-                // Dropping the reference does not undo the SetToolTip binding on the existing
-                // instance.
+                // Disposing the instance removes its SetToolTip binding before the reference is
+                // dropped.
+                toolTip?.Dispose();
                 toolTip = null;
             }
         }
