@@ -222,6 +222,7 @@ namespace Branelor.Multiwell.GUI.PipetWizard
 
 
             buttonAdd.Enabled = canEditCompounds;
+            buttonAddControl.Enabled = canEditCompounds;
             buttonClearAll.Enabled = hasSelection && canEditCompounds;
             buttonDeleteCompound.Enabled = hasCompound && canEditCompounds;
             buttonLoadCompound.Enabled = hasCompound && canEditCompounds;
@@ -237,7 +238,7 @@ namespace Branelor.Multiwell.GUI.PipetWizard
             bool restrictedVolume = hasCompound && !selectedCompound.HasUnrestrictedVolume;
             nudMaxVolume.Enabled = restrictedVolume;
             labelMaxVolumeUnit.Enabled = restrictedVolume;
-            checkBoxUnrestrictedVolume.Enabled = (!hasCompound) || (!restrictedVolume);
+            checkBoxUnrestrictedVolume.Enabled = true;
 
             // make sure that all compounds have a defined series
             HasSuccessfullyFinished = hasSelection &&
