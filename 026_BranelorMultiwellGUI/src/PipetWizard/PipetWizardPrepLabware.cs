@@ -303,12 +303,16 @@ namespace Branelor.Multiwell.GUI.PipetWizard
     private void AddCompound(Compound compound)
     {
       // Only compounds without a usable color draw from the shared palette. The entry keyed by
-      // their own ID is preferred, otherwise the first remaining one. Taken colors are removed and
-      // never returned, so repeated Populate calls shrink the palette until First throws.
+      // their own ID is preferred, otherwise the first remaining one. Taken colors are removed, and
+      // the palette is refilled once it has been used up.
       if (compound.Color.IsEmpty || compound.Color == Color.Transparent || compound.Color == Color.White)
       {
         // Assign a uniform color
         int key = compound.InternalCompoundID;
+        if (availableColors.Count == 0)
+        {
+          availableColors = Utils.Colors.CompoundColors();
+        }
         if (!availableColors.ContainsKey(key))
         {
           key = availableColors.First().Key;
