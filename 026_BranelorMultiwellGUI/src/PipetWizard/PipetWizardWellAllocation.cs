@@ -719,6 +719,11 @@ namespace Branelor.Multiwell.GUI.PipetWizard
 
         private void OnToolStripNudReplicatesValueChanged(object sender, EventArgs e)
         {
+            if (!notify)
+            {
+                return;
+            }
+
             RequestAllocateWells();
         }
 
