@@ -1153,7 +1153,7 @@ namespace Branelor.Multiwell.GUI
             {
                 if (currentMode == RawDataManager.enAccessMode.Dose)
                 {
-                    return currentSettings.Plate.GetElectrode(currentWell.ID, int.Parse(tabControl.SelectedTab.Name)).ChannelID;
+                    return doseExplorers[tabControl.SelectedTab.Name].CurrentChannel;
                 }
                 return doseExplorers.Values.First().CurrentChannel;
             }
