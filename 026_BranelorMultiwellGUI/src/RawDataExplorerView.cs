@@ -268,6 +268,7 @@ namespace Branelor.Multiwell.GUI
             this.fastLine.ColorLines.EvtLineDragged -= OnThresholdLineDragged;
             this.displayMeaTrace.EvtChannelClicked -= OnMeaTracesChannelClicked;
             this.fastLine.Settings.EvtXAxesSpan -= OnTChartXAxesSpan;
+            this.settings.DataSourceSettings.EvtTick -= OnTickChanged;
             this.navPanelControl.Clear();
             this.fastLine.Traces.ClearData();
         }
