@@ -99,11 +99,16 @@ namespace Branelor.Multiwell.GUI
                 return;
             }
 
+            // The plate and per-channel maps are rebuilt while no draw or redraw is running.
+            waitForDraw.WaitOne(1000);
+
             plate.Initialize(layout);
             traceCreators.Clear();
             plotPositions.Clear();
             SetPlotPositions(true);
             DrawLayout();
+
+            waitForDraw.Set();
 
             lock(layoutLock)
             {
