@@ -313,20 +313,23 @@ namespace Branelor.Multiwell.GUI
         /// </summary>
         private void OnIntervalChanged(object sender, SegmentDisplaySettings.ResetEventArgs e)
         {
-            Display.SetXAxisMinimum(-Settings.PreInterval);
-            Display.SetXAxisSpan(Settings.PreInterval + Settings.PostInterval);
-
-            MeaTraceAndTChartCutouts d = Display as MeaTraceAndTChartCutouts;
-            if (d != null)
+            lock (settingsLock)
             {
-                //removing any overlayed trace although this might require a new segment exactly fitting the new layout...
-                foreach (int channelID in d.SelectedChannelIDs)
-                {
-                    // Only a cut-out chart is cleared. Stored segments of the old length no longer
-                    // fit the new window.
-                    d.RemoveAllTraces(channelID);
+                Display.SetXAxisMinimum(-Settings.PreInterval);
+                Display.SetXAxisSpan(Settings.PreInterval + Settings.PostInterval);
 
-                    d.ClearStoredSegments(channelID); //these segments cannot just be filled with zeros since their count could change.
+                MeaTraceAndTChartCutouts d = Display as MeaTraceAndTChartCutouts;
+                if (d != null)
+                {
+                    //removing any overlayed trace although this might require a new segment exactly fitting the new layout...
+                    foreach (int channelID in d.SelectedChannelIDs)
+                    {
+                        // Only a cut-out chart is cleared. Stored segments of the old length no longer
+                        // fit the new window.
+                        d.RemoveAllTraces(channelID);
+
+                        d.ClearStoredSegments(channelID); //these segments cannot just be filled with zeros since their count could change.
+                    }
                 }
             }
         }
