@@ -96,6 +96,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             initInProgress = false;
 
             Populate(experimentSettings.CommonPhaseTiming);
+            EnableControls(enabled);
 
 
         }
