@@ -222,8 +222,8 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             dilutionSeriesTextBox.EnableControls(enabled);
             UpdateCompoundInfoControls();
             // New compounds stay possible while there are fewer than the number of wells or fewer
-            // than 24; the placeholder for unassigned wells counts as one.
-            if ((settingsInternal.Compounds.Count < plate.WellCount) || (settingsInternal.Compounds.Count < 24))
+            // than 24, and a free colour remains; the placeholder for unassigned wells counts as one.
+            if (((settingsInternal.Compounds.Count < plate.WellCount) || (settingsInternal.Compounds.Count < 24)) && (availableColors.Count > 0))
             {
                 buttonNewCompound.Enabled = enabled;
             }
@@ -785,6 +785,12 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
                                 }
                             }
                         }
+                    }
+                    else
+                    {
+                        currentCompound.CompoundName = compoundMeta.CompoundName;
+                        currentCompound.Medium = compoundMeta.Medium;
+                        currentCompound.Notes = compoundMeta.Notes;
                     }
                     currentCompound.CompoundID = id;
                     compoundButtons[currentCompoundID].Text = id;
