@@ -70,6 +70,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
       // Every well is first placed in group -1; group 0 is recoloured on each load because the
       // same dialog can be shown again for a different compound.
       allocationPanel.SetGroupSelection(-1, allGroups, false);
+      allocationPanel.SetGroupSelection(0, Compound.WellIDs.ToList(), false);
 
       UpdateWellStates();
     }
