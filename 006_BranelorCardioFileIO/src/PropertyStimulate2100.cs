@@ -396,7 +396,7 @@ namespace Branelor.CardioFileIO
                             // An entry whose ID or value fails to parse is skipped but still
                             // counts toward Count. A repeated ID makes Add throw.
                             if (reader.Name == "Stimulus" && int.TryParse(reader.GetAttribute("ID"), out int stimulusId) &&
-                                bool.TryParse(reader.ReadElementContentAsString(), out bool value))
+                                bool.TryParse(reader.ReadString(), out bool value))
                             {
                                 StimulateCompleteRecording.Add(stimulusId, value);
                             }
@@ -415,19 +415,19 @@ namespace Branelor.CardioFileIO
                 }
                 else if ("CurrentRange" == reader.Name && Version > 1)
                 {
-                    CurrentRange = reader.ReadElementContentAsLong();
+                    CurrentRange = XmlConvert.ToInt64(reader.ReadString());
                 }
                 else if ("CurrentResolution" == reader.Name && Version > 1)
                 {
-                    CurrentResolution = reader.ReadElementContentAsInt();
+                    CurrentResolution = XmlConvert.ToInt32(reader.ReadString());
                 }
                 else if ("VoltageRange" == reader.Name && Version > 1)
                 {
-                    VoltageRange = reader.ReadElementContentAsLong();
+                    VoltageRange = XmlConvert.ToInt64(reader.ReadString());
                 }
                 else if ("VoltageResolution" == reader.Name && Version > 1)
                 {
-                    VoltageResolution = reader.ReadElementContentAsInt();
+                    VoltageResolution = XmlConvert.ToInt32(reader.ReadString());
                 }
             }
 
