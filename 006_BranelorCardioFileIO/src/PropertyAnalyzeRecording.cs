@@ -879,10 +879,10 @@ namespace Branelor.CardioFileIO
                             while (reader.Read())
                             {
                                 if (reader.Name == "Start")
-                                    cutOut.Start = reader.ReadElementContentAsLong();
+                                    cutOut.Start = XmlConvert.ToInt64(reader.ReadString());
                                 if (reader.Name == "Stop")
                                 {
-                                    cutOut.Stop = reader.ReadElementContentAsLong();
+                                    cutOut.Stop = XmlConvert.ToInt64(reader.ReadString());
                                     rawDataCutOuts.Add(cutOut);
                                     break;
                                 }
