@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text;
+using System.Xml;
 using Branelor.CardioFileIO;
 using Xunit;
 
@@ -11,9 +13,12 @@ namespace Multiwell.Tests
         /// <summary>
         /// A results file saved with the averager on takes its averages into the average file beside
         /// it; reading the results file brings them back, because both files carry the settings' GUID.
+        /// A name without the results extension gets the average extension appended.
         /// </summary>
-        [Fact]
-        public void SavedResultsBringBackTheirAverages()
+        [Theory]
+        [InlineData("run.c2r")]
+        [InlineData("run")]
+        public void SavedResultsBringBackTheirAverages(string name)
         {
             string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()) + Path.DirectorySeparatorChar;
             Directory.CreateDirectory(dir);
@@ -31,10 +36,10 @@ namespace Multiwell.Tests
             results.AddRecording(0, new[] { 5 });
             int index = results.AddAverage(0, 5);
             results.SetAverage(0, 5, index, 1000, 551000, new long[] { 10, -20, 30 }, new long[] { 1, 2, 3 }, 7);
-            results.Save(dir + "run." + ResultsFile.Extension);
+            results.Save(dir + name);
 
             var read = new ResultsIO(new SettingsMEA { LayoutPath = dir });
-            read.Read(dir + "run." + ResultsFile.Extension);
+            read.Read(dir + name);
             Results.Average average = read.GetAverage(0, 5);
 
             Assert.True(File.Exists(dir + "run." + AverageFile.Extension));
@@ -42,6 +47,33 @@ namespace Multiwell.Tests
             Assert.Equal(new long[] { 10, -20, 30 }, average.Mean);
             Assert.Equal(new long[] { 1, 2, 3 }, average.StdDev);
             Directory.Delete(dir, true);
+        }
+
+        /// <summary>
+        /// The lists of recorded and processed channels follow a channel that is left out of recording.
+        /// </summary>
+        [Fact]
+        public void ChannelLeftOutOfRecordingIsNoLongerProcessed()
+        {
+            var mea = new PropertyMEA(new Dictionary<int, PropertyChannel> { { 5, new PropertyChannel { ID = 5, RecordData = true, ProcessData = true } } });
+            Assert.Equal(new[] { 5 }, mea.ProcessDataChIDs);
+            mea.Channels[5].RecordData = false;
+            Assert.Empty(mea.RecordDataChIDs);
+            Assert.Empty(mea.ProcessDataChIDs);
+        }
+
+        /// <summary>
+        /// Filter settings written with the XmlWriter defaults (no indentation) read back whole.
+        /// </summary>
+        [Fact]
+        public void FilterSettingsWrittenWithoutIndentationReadBack()
+        {
+            var text = new StringBuilder();
+            using (var writer = XmlWriter.Create(text))
+                new PropertyDeviceFilter { HighPassFilterOrder = 2, HighPassFilterCutOffFrequency = 1, LowPassFilterOrder = 4, LowPassFilterCutOffFrequency = 3500 }.Write(writer);
+            var read = new PropertyDeviceFilter();
+            read.Read(XmlReader.Create(new StringReader(text.ToString())));
+            Assert.Equal(new[] { 2m, 1m, 4m, 3500m }, new decimal[] { read.HighPassFilterOrder, read.HighPassFilterCutOffFrequency, read.LowPassFilterOrder, read.LowPassFilterCutOffFrequency });
         }
     }
 }
