@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Xml;
 using Branelor.DataStream;
 using Branelor.Multiwell.Cardio;
 using GalmeNex;
@@ -54,6 +55,25 @@ namespace Multiwell.Tests
             Assert.Empty(sent[0].e.TimeStamps[0].TimeStamps);
             Assert.Equal(new[] { 1500300L }, sent[1].e.TimeStamps[1].GetTimeStampsForAllTags());
             Assert.Equal(sent[0].e.TimeStamps[1].To, sent[1].e.TimeStamps[1].From);
+        }
+        /// <summary>
+        /// A beat that reached all channels at once has a propagation path without a velocity
+        /// (latency 0): the path is kept through a save and a load of the results.
+        /// </summary>
+        [Fact]
+        public void APathWithoutVelocityIsKeptThroughSaveAndLoad()
+        {
+            var path = new Branelor.CardioTools.PropagationPath { ClusterID = 1, PaceMakerID = 2, TimeStamp = 1000 };
+            path.Complete.Latency = 0;
+            var text = new StringWriter();
+            using (var writer = XmlWriter.Create(text, new XmlWriterSettings { OmitXmlDeclaration = true }))
+                new NaPeak2DWithVelocity(new Branelor.CardioTools.NaPeak2D { ClusterID = 1, PaceMakerID = 2, TimeStamp = 1000 }, path).Write(writer);
+
+            var read = new NaPeak2DWithVelocity();
+            using (var reader = XmlReader.Create(new StringReader(text.ToString())))
+                read.Read(reader);
+            Assert.Equal(1000, read.PropagationPath?.TimeStamp);
+            Assert.Equal(0, read.PropagationPath.Complete.Latency);
         }
     }
 }

@@ -1,9 +1,15 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Branelor.Multiwell.GUI;
 using Branelor.Multiwell.GUI.PipetWizard;
+using Branelor.Multiwell.Pipet.Commands;
 using Branelor.Multiwell.Pipet.ProtocolGeneration;
+using Branelor.Multiwell.Remote.Opentrons;
 using Branelor.Multiwell.Settings;
 using Branelor.Multiwell.Settings.Pipetting;
 using Branelor.Multiwell.Utilities;
@@ -102,6 +108,54 @@ namespace Multiwell.Tests
                     Assert.Contains("Target Concentration", details.Text);
                 }
             }
+        }
+
+        /// <summary>
+        /// The robot's API reports an empty mount with a null model and name: that mount has no
+        /// pipette, and the pipette on the other mount is read.
+        /// </summary>
+        [Fact]
+        public async Task AnEmptyMountReadsAsNoPipette()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var robot = new RobotCommunicationInfo { Address = "127.0.0.1", Port = ((IPEndPoint)probe.LocalEndpoint).Port };
+            probe.Stop();
+            var listener = new HttpListener();
+            listener.Prefixes.Add($"http://127.0.0.1:{robot.Port}/");
+            listener.Start();
+            using (var communicator = new OpentronsCommunicator(robot))
+            {
+                var info = new PipetteCommand().GetInfo(communicator);
+                HttpListenerContext context = await listener.GetContextAsync();
+                byte[] body = Encoding.UTF8.GetBytes("{\"left\": {\"model\": null, \"name\": null}, \"right\": {\"model\": \"p300_multi_v2.0\", \"name\": \"p300_multi_gen2\"}}");
+                context.Response.OutputStream.Write(body, 0, body.Length);
+                context.Response.Close();
+                var (left, right) = await info;
+                listener.Close();
+                Assert.Null(left);
+                Assert.Equal(InfoPipette.enPipetteModel.P300_Multi_Gen2, right.Model);
+            }
+        }
+        /// <summary>
+        /// Preparation takes 11 of a rack's 12 tip columns, and application needs more than the one
+        /// left: application gets that shared rack and a rack of its own.
+        /// </summary>
+        [Fact]
+        public void ApplicationGetsAnotherTipRackWhenTheSharedOneRunsShort()
+        {
+            var settings = new PipetAutomationSettings();
+            settings.Pipettor.SetPipette(InfoPipette.enPipetteModel.P300_Single_Gen2, InfoPipettor.enMount.Left);
+            var plate = new InfoPlate(InfoPlate.enPlateLayout.Plate_96W700_100GMA);
+            var compound = new Compound(0) { CompoundID = "C1", StockConcentration = 1000000000 };
+            compound.AddWells(new[] { 0 }, new DilutionSeries("Control, 1 µM, 10 µM, 100 µM"));
+            settings.Compounds.Add(compound);
+            settings.WellAllocation = PipetMeaWellAllocator.AllocateWells(settings, new List<int> { 0 }, new List<int> { 0, 1 }, 2, plate);
+            var steps = new List<(Compound, List<PrepareStep>)> { (compound, new PipetDilutionSeriesPreparator(settings).ComputePreparationSeries(compound)) };
+
+            new Branelor.Multiwell.Pipet.ProtocolGeneration.Mea96Well.PipetMea96DilutionSeriesWellAllocator(settings, plate).AllocateLabWare(steps, 88, false);
+            Assert.Equal(2, settings.ApplicationLabwareAllocation.Values.Count(x => x.Type == InfoLabware.enLabwareType.TipRack));
+            Assert.Equal(1, settings.PreparationLabwareAllocation.Values.Count(x => x.Type == InfoLabware.enLabwareType.TipRack));
         }
     }
 }
