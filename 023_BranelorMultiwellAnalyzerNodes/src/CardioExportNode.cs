@@ -33,7 +33,14 @@ namespace Branelor.Multiwell.AnalyzerNodes
             var cutoutWriter = new AnalyzerCutoutFileWriter(settings, streamWriterCollection);
             var expWriter    = new ExperimentWriter();
             expWriter.Open(fileName);
-            await Task.Factory.StartNew(() => cutoutWriter.Write(expWriter));
+            try
+            {
+                await Task.Factory.StartNew(() => cutoutWriter.Write(expWriter));
+            }
+            finally
+            {
+                expWriter.Close();
+            }
         }
 
 
