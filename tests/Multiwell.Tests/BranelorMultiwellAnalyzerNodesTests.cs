@@ -135,5 +135,33 @@ namespace Multiwell.Tests
 
             Assert.Equal(1, finished);
         }
+
+        /// <summary>
+        /// An analysis of the results in memory signals its end when it has no well to run, and when it is
+        /// cancelled before its wells' tasks begin: each well then reports back as cancelled.
+        /// </summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ResultsStructRunnerFinishesWithoutWellsAndWhenCancelledAtOnce(bool cancelWithWell)
+        {
+            var exp = new ExperimentIdentifier(Guid.NewGuid(), 0, 0);
+            var settings = new AnalyzerSettingsCollection { { exp, new AnalyzerSettings(MultiwellSettings.enApplication.Neuro) { Plate = TestPlates.TwoWells() } } };
+            var wells = new ExperimentWellSet { { exp, new HashSet<WellIdentifier>() } };
+            if (cancelWithWell)
+                wells[exp].Add(new WellIdentifier(exp.ExperimentGuid, 0));
+            var local = new LocalAnalysisSettingsCollection();
+            Type type = typeof(AnalysisInstrumentNode).Assembly.GetType("Branelor.Multiwell.AnalyzerNodes.ResultsStructAnalysisRunner");
+            var runner = (BaseAnalysisRunner)Activator.CreateInstance(type, settings, local, new AnalysisInstrumentNode(0, enAnalysisInstrument.HBDetector), wells,
+                new NeuroAnalysisResultsSettingsTransfer(new ResultsCompound(0, -12), settings, local));
+            var finished = new System.Threading.ManualResetEventSlim();
+            runner.EvtFinished += (s, e) => finished.Set();
+            runner.Initialize();
+            if (cancelWithWell)
+                runner.Cancel();
+            runner.Start();
+
+            Assert.True(finished.Wait(5000));
+        }
     }
 }

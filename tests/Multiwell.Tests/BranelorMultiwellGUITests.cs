@@ -139,6 +139,25 @@ namespace Multiwell.Tests
             Assert.Null(error);
         }
 
+        // SetWells with a shorter well list for a shown experiment leaves only those wells in its view.
+        [Fact]
+        public void ExperimentOverviewDropsTheWellsThatSetWellsLeavesOut()
+        {
+            var exp = new ExperimentIdentifier(Guid.NewGuid(), 0, 0);
+            var wells = new List<WellIdentifier> { new WellIdentifier(exp.ExperimentGuid, 0), new WellIdentifier(exp.ExperimentGuid, 1) };
+            var settings = new AnalyzerSettings(MultiwellSettings.enApplication.Cardio) { Plate = TestPlates.TwoWells(), ExperimentID = exp, Wells = wells };
+            using (var form = new Form())
+            {
+                var overview = new ExperimentWellOverview(new AnalyzerSettingsCollection { { exp, settings } });
+                form.Controls.Add(overview);
+                form.Show();
+                overview.SetWells(exp, wells.Take(1).ToList());
+                Func<Control, int> count = null;
+                count = c => (c is WellPanelWithLabel ? 1 : 0) + c.Controls.Cast<Control>().Sum(count);
+                Assert.Equal(1, count(overview));
+            }
+        }
+
         // Run closes the modal runner dialog before it raises the run command: an analysis that
         // starts from the command finds the forms behind the dialog enabled (under Mono they read
         // as disabled while it is open, and the analysis keeps that state for its end).
