@@ -237,7 +237,10 @@ namespace Branelor.MultiwellScreen
     private void OnEvtDeviceChanged(object sender, SharedMemoryEventArgs e)
     {
       List<InfoHeadstage> infoHeadstages = e.SharedMemoryInfos.Select(i => i.HeadstageInfo).ToList();
-      SharedMemoryInfoHelper.UpdateHeadstageInfosFromSharedMemoryInfos(startupInfo.VelvaVia.AvailableSysavikDevices, infoHeadstages);
+      if (startupInfo != null)
+      {
+        SharedMemoryInfoHelper.UpdateHeadstageInfosFromSharedMemoryInfos(startupInfo.VelvaVia.AvailableSysavikDevices, infoHeadstages);
+      }
 
       // Do not update headstage info while selection dialog is initialized
       while (inDeviceSelectionDlgInitialize)
@@ -2416,9 +2419,9 @@ namespace Branelor.MultiwellScreen
     /// <param name="e"></param>
     private void OnMainFormLoad(object sender, EventArgs e)
     {
-      // Starts the update check on the thread pool. The task returned is not awaited, so the UI
-      // does not wait for the network.
-      Task.Factory.StartNew<Task>(CheckForUpdate);
+      // Starts the update check without awaiting it, so the UI does not wait for the network.
+      // Its dialogs continue on the UI thread.
+      _ = CheckForUpdate();
     }
 
     #region Multiwell Setup
