@@ -1258,8 +1258,8 @@ namespace Branelor.MultiwellScreen
 
         /// <summary>
         /// Rebuilding the dose labels drops their text. The call to SetDilutionSeries at the end
-        /// refills them from doseLabels. In Replayer mode it also refills the combo box and resets
-        /// its selection.
+        /// refills them from doseLabels, or from a series parked before the handle existed. In
+        /// Replayer mode it also refills the combo box and resets its selection.
         /// </summary>
         private void InitDosesBar(Point location)
         {
@@ -1316,7 +1316,7 @@ namespace Branelor.MultiwellScreen
             this.Controls.Add(labelDoseMidRight);
             this.Controls.Add(labelDoseRight);
 
-            this.SetDilutionSeries(this.doseLabels);
+            this.SetDilutionSeries(this.initialDilutionSeries ?? this.doseLabels);
         }
 
         /// <summary>
@@ -1585,9 +1585,12 @@ namespace Branelor.MultiwellScreen
         /// </summary>
         private void ApplySimpleRecordingDefinition()
         {
-            controlItems[enPanelControlItem.Stimulate2].SetVisible(false);
-            controlItems[enPanelControlItem.Stimulate1].SetVisible(false);
-            controlItems[enPanelControlItem.MEAXpress].SetVisible(false);
+            if (this.controlMode != enControlMode.Replayer)
+            {
+                controlItems[enPanelControlItem.Stimulate2].SetVisible(false);
+                controlItems[enPanelControlItem.Stimulate1].SetVisible(false);
+                controlItems[enPanelControlItem.MEAXpress].SetVisible(false);
+            }
 
             pictureBoxReport.Image = null;
             labelDoseLeft.Visible = false;
