@@ -415,6 +415,7 @@ namespace Branelor.Multiwell.ScreenControls {
 
             velvaVia.PlateHandler.EvtTactileSwitchState -= OnVelvaViaPlateHandlerTactileSwitchState;
             velvaVia.PlateHandler.EvtUnidentifiedPlate -= OnVelvaViaPlateHandlerUnidentifiedPlate;
+            ExperimentControls.EvtCommand -= OnExperimentControlsEvtCommand;
             stimulationControl.Finish();
 
             TemperatureDisplay.EvtRequestTemperature -= OnTemperatureRequested;
