@@ -466,7 +466,7 @@ namespace Branelor.MultiwellAnalyzer
         private void OnMainFormLoad(object sender, EventArgs e)
         {
             this.control.CheckLoadFileFromCommandLine();
-            Task.Factory.StartNew(this.CheckForUpdate);
+            this.CheckForUpdate();
         }
 
         private delegate void DelegateSetTaskbarProgress(int value);
