@@ -611,6 +611,8 @@ namespace Branelor.MultiwellAnalyzer
 			{
 				MessageBox.Show(
 					"Loading of file " + ex.FileName + " failed!\r\n\r\n" + ex.Message, "Error loading file", MessageBoxButtons.OK, MessageBoxIcon.Error);
+				// The loops stopped for the import are restarted as after an import that yields nothing.
+				this.OnFileImportFinished(this, new BaseImportNode.FileImportFinishedEventArgs(new Dictionary<ExperimentIdentifier, BaseImportNode.ImportAnalysisInfos>(), new List<(ExperimentInfo, string)>()));
 			}
 		}
 
@@ -1177,6 +1179,8 @@ namespace Branelor.MultiwellAnalyzer
 							MessageBox.Show(
 								"Loading of file " + filename + " failed!\r\n\r\n" + ex.Message, "Error loading file", MessageBoxButtons.OK, MessageBoxIcon.Error);
 
+							// The loops stopped for the import are restarted as after an import that yields nothing.
+							this.OnFileImportFinished(this, new BaseImportNode.FileImportFinishedEventArgs(new Dictionary<ExperimentIdentifier, BaseImportNode.ImportAnalysisInfos>(), new List<(ExperimentInfo, string)>()));
 							this.uiStateHandler.Idle(this.settings.Count > 0, this.analysisNode.AreSettingsModified());
 						}
 					}
