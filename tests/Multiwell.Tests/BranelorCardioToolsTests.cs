@@ -40,5 +40,34 @@ namespace Multiwell.Tests
             Assert.Equal(new long?[] { null, 830000, 820000 }, found.ConvertAll(e => e.HBRRI));
             Assert.All(found, e => Assert.InRange(e.HBAmplitude, -502000, -498000));
         }
+
+        [Fact]
+        public void HBAveragerSkipsABeatBeforeTheBufferedDataAndAveragesTheNextOne()
+        {
+            var averager = new HBAverager(3) { Tick = 100 };
+            var averages = new List<HBAverager.AverageHBEventArgs>();
+            averager.EvtAverageHB += (s, e) => averages.Add(e);
+            averager.Start(1000, 2000);
+            averager.AddRawData(new DataChunk<int>(3, 0, false, new int[100])); // 0 to 10 ms
+            averager.AddHBTimeStamp(500);  // its window starts 0.5 ms before the first sample
+            averager.AddHBTimeStamp(5000);
+
+            Assert.Equal(1, Assert.Single(averages).Samples);
+        }
+
+        [Fact]
+        public void ClusterAnalyzerFlushDeliversABeatThatOneChannelMissed()
+        {
+            var analyzer = new ClusterAnalyzer(1) { PropagationTime = 10000, MinimumClusterChannels = 2, Tick = 100 };
+            for (int ch = 1; ch <= 3; ch++)
+                analyzer.AddChannel(ch, ch, 0);
+            var peaks = new List<NaPeak2D>();
+            analyzer.EvtNaPeak2D += e => peaks.Add(e.NaPeak2D);
+            analyzer.NewHB(1, 100000);
+            analyzer.NewHB(2, 101000);
+            analyzer.Flush(long.MaxValue);
+
+            Assert.Equal(100000, Assert.Single(peaks).TimeStamp);
+        }
     }
 }
