@@ -161,9 +161,8 @@ namespace Branelor.Multiwell.FileIO
 
         private string MakeFileName(string mwaFileName)
         {
-            // Every ".mwa" in the path is replaced, not only the extension, and a name without
-            // ".mwa" is used unchanged.
-            var newName = mwaFileName.Replace(".mwa", ".mwc");
+            // Only the extension is changed, whatever its case.
+            var newName = System.IO.Path.ChangeExtension(mwaFileName, ".mwc");
             if (File.Exists(newName))
             {
                 FileExists = true;
