@@ -419,6 +419,12 @@ namespace Branelor.Multiwell.GUI.PipetWizard
                         if (settings.CumulativeDilutionSeries)
                             configurator.SetAllWellSeriesForCompound(selectedCompound, selCompound.Series);
                     }
+                    else
+                    {
+                        selectedCompound.CompoundName = selCompound.CompoundName;
+                        selectedCompound.Medium = selCompound.Medium;
+                        selectedCompound.Notes = selCompound.Notes;
+                    }
                     selectedCompound.CompoundID = newID;
                     UpdateCompoundInfoControls();
                 }
