@@ -10,6 +10,7 @@ using Branelor.Multiwell.GUI.SettingsDialogs;
 using Branelor.Multiwell.Settings;
 using Branelor.Multiwell.Settings.RawData;
 using Branelor.Multiwell.Settings.Displays;
+using Branelor.Multiwell.Settings.Neuro;
 using Branelor.Multiwell.Utilities;
 using Xunit;
 
@@ -155,6 +156,42 @@ namespace Multiwell.Tests
                 Func<Control, int> count = null;
                 count = c => (c is WellPanelWithLabel ? 1 : 0) + c.Controls.Cast<Control>().Sum(count);
                 Assert.Equal(1, count(overview));
+            }
+        }
+
+        // Timing settings stored with the analysis phase on open with its start and duration
+        // editable.
+        [Fact]
+        public void TimingSettingsWithTheAnalysisPhaseOnOpenWithItsFieldsEnabled()
+        {
+            var experiment = new ExperimentSettings();
+            experiment.CommonPhaseTiming.AnalysisInTestPhase = ExperimentSettings.enAnalysisInTestPhase.Segment;
+            using (var dlg = new CommonTimingSettingsDlg(experiment, new GalmeNex.DigitalInSettings(), false, false, false))
+                Assert.True(dlg.Controls.Find("nudAnalysisPhaseStart", true)[0].Enabled);
+        }
+
+        // The PSTH view per channel is built for a well before any channel was chosen: its
+        // channel tabs show.
+        [Fact]
+        public void PSTHViewPerChannelBuildsBeforeAChannelIsChosen()
+        {
+            var guid = Guid.NewGuid();
+            var settings = new AnalyzerSettings(MultiwellSettings.enApplication.Neuro) { Plate = TestPlates.TwoWells(), ExperimentID = new ExperimentIdentifier(guid, 0, 0) };
+            settings.ApplicationSettings.SetExperimentGuid(guid);
+            ((NeuroSettings)settings.ApplicationSettings).AnalyzerSettings.SpikeAnalyzerSettings.Add(new WellIdentifier(guid, 0), new SpikeAnalyzerAlgorithmSettings(0, 100));
+            var series = new DilutionSeries(new List<long>(), true, false);
+            using (var form = new Form())
+            {
+                var psth = new PSTHControlAnalyzer { Dock = DockStyle.Fill };
+                form.Controls.Add(psth);
+                form.Show();
+                psth.SetAccessMode(Branelor.Multiwell.RawData.RawDataManager.enAccessMode.Channel);
+                psth.SetWell(new WellIdentifier(guid, 0), settings);
+                psth.BeginAddDisplayPanels();
+                psth.AddDisplayPanel(1, series);
+                psth.AddDisplayPanel(2, series);
+                psth.EndAddDisplayPanels();
+                Assert.Equal(2, Find<TabControl>(form, "tabControl").TabCount);
             }
         }
 
