@@ -45,7 +45,8 @@ namespace Branelor.Multiwell.RawData
 		}
 
 		/// <summary>
-		/// Only channels with a filter pass through. A packet with none of them emits no event.
+		/// Only channels with a filter pass through. A packet with none of them emits no event,
+		/// unless it is the last one, so that the end flag still reaches the detectors.
 		/// </summary>
 		public override void DoWork(Dictionary<int, RawDataPacket<int>> packet)
 		{
@@ -61,7 +62,7 @@ namespace Branelor.Multiwell.RawData
 					}
 				}
 
-				if (outDict.Count > 0)
+				if (outDict.Count > 0 || (packet as FinishableDataPacket<int>)?.Last == true)
 				{
 					var outPacket = new RawDataPacket<int>(pair.Value.From, pair.Value.To, outDict);
 
