@@ -40,5 +40,29 @@ namespace Multiwell.Tests
             }
             Assert.Equal("Control", finished);
         }
+
+        /// <summary>
+        /// Chunks that come before the cached ones, as when the view goes back in time, get new
+        /// segments in front; every sample reads back as added, also in a one-segment cache.
+        /// </summary>
+        [Fact]
+        public void SegmentCacheKeepsChunksAddedBeforeItsStart()
+        {
+            long start = 120000000;
+            int[] data = Enumerable.Range(1, 10).ToArray();
+            // Almost a minute (one segment) of samples up to the cached ones, 100 µs apart.
+            int[] minute = Enumerable.Range(1, (int)(ChannelSegmentCache.SegmentLength / 100) - 5).ToArray();
+            long minuteStart = start - 1000 - minute.Length * 100L;
+            var cache = new ChannelSegmentCache(3, 100);
+            cache.Add(new DataChunk<int>(5, start, false, data));
+            cache.Add(new DataChunk<int>(5, start - 1000, false, data));
+            cache.Add(new DataChunk<int>(5, minuteStart, false, minute));
+            Assert.Equal(minute, cache.Get(minuteStart, start - 1000));
+
+            var single = new ChannelSegmentCache(1, 100);
+            single.Add(new DataChunk<int>(5, start, false, data));
+            single.Add(new DataChunk<int>(5, start - 1000, false, data));
+            Assert.Equal(data, single.Get(start - 1000, start));
+        }
     }
 }
