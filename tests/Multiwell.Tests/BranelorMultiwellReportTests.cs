@@ -63,5 +63,16 @@ namespace Multiwell.Tests
             Assert.Equal(2, wellPage.Split(new[] { "(850)" }, StringSplitOptions.None).Length - 1);
             File.Delete(file);
         }
+
+        // A well's trace plots, one per dose and four to a row: five doses take two rows of 140 pixels.
+        [Fact]
+        public void TracePlotsOfFiveDosesTakeTwoRows()
+        {
+            var tool = new ReportTraceTool();
+            var well = new WellIdentifier(Guid.NewGuid(), 0);
+            tool.AddTracesForChannel(well, 1, 140, 140, 4, new DilutionSeries(new long[] { 10, 100, 1000 }, true, true));
+            using (var bitmap = tool.Export(well, 420))
+                Assert.Equal(280, bitmap.Height);
+        }
     }
 }
