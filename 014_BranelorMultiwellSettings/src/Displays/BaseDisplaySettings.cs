@@ -148,13 +148,10 @@ namespace Branelor.Multiwell.Settings.Displays
          WellID = source.WellID;
          // The streams, plate and DisplaySettings are shared by reference with the source, not
          // cloned.
-         InputEventStream = source.InputEventStream;
-         // Reassigns the same stream so its entity event is raised once and this instance
-         // subscribes to it. Calling Copy twice with the same source subscribes twice, and each
-         // entity change then fires twice.
-         SetInputEventStream(InputEventStream);
-         InputTimeStampStream = source.InputTimeStampStream;
-         SetInputTimeStampStream(InputTimeStampStream);
+         // Takes the source's streams so their entity events are raised once and this instance
+         // subscribes to them, once however often Copy is called.
+         SetInputEventStream(source.InputEventStream);
+         SetInputTimeStampStream(source.InputTimeStampStream);
          Plate = source.Plate;
          DisplaySettings = source.DisplaySettings;
 
@@ -168,6 +165,7 @@ namespace Branelor.Multiwell.Settings.Displays
       /// </summary>
       public void SetInputEventStream(InfoStreamEvent stream)
       {
+         InputEventStream.EvtEntities -= OnInputEventStreamEvtEntities;
          InputEventStream = stream;
          // The Notify flag does not guard this call, so it still fires while Copy has
          // notifications off.
@@ -186,6 +184,7 @@ namespace Branelor.Multiwell.Settings.Displays
       /// </summary>
       public void SetInputTimeStampStream(InfoStreamTimeStamp stream)
       {
+         InputTimeStampStream.EvtEntities -= OnInputTimeStampStreamEvtEntities;
          InputTimeStampStream = stream;
          OnInputTimeStampStreamEvtEntities(new InfoStreamBase.EntitiesEventArgs(enStreamType.BRANELOR_TIMESTAMP, stream.Stream));
          stream.EvtEntities += OnInputTimeStampStreamEvtEntities;
