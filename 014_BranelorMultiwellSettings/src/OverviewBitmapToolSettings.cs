@@ -55,10 +55,10 @@ namespace Branelor.Multiwell.Settings {
 		/// later updates. Stream must not be null.
 		/// </summary>
 		public void SetInputTimeStampStream(InfoStreamTimeStamp stream) {
+			// The subscription on an earlier stream is removed, so only the current one raises the event.
+			if (InputTimeStampStream != null) InputTimeStampStream.EvtEntities -= OnInputTimeStampStreamEvtEntities;
 			InputTimeStampStream = stream;
 			OnInputTimeStampStreamEvtEntities(new InfoStreamBase.EntitiesEventArgs(enStreamType.Event, stream.Stream));
-			// A new stream adds a subscription without removing the one on any earlier stream, so
-			// both keep raising the event.
 			stream.EvtEntities += OnInputTimeStampStreamEvtEntities;
 		}
 		private void OnInputTimeStampStreamEvtEntities(InfoStreamBase.EntitiesEventArgs e) {
@@ -68,6 +68,7 @@ namespace Branelor.Multiwell.Settings {
 		/// Same as SetInputTimeStampStream but for the segment stream, reported as Analog.
 		/// </summary>
 		public void SetInputSegmentStream(InfoStreamSegment stream) {
+			if (InputSegmentStream != null) InputSegmentStream.EvtEntities -= OnInputSegmentStreamEvtEntities;
 			InputSegmentStream = stream;
 			OnInputSegmentStreamEvtEntities(new InfoStreamBase.EntitiesEventArgs(enStreamType.Analog, stream.Stream));
 			stream.EvtEntities += OnInputSegmentStreamEvtEntities;
