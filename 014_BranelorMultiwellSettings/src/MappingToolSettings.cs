@@ -163,6 +163,7 @@ namespace Branelor.Multiwell.Settings
         /// <param name="stream">The input stream</param>
         public void SetInputTimeStampStream(InfoStreamTimeStamp stream)
         {
+            if (InputTimeStampStream != null) InputTimeStampStream.EvtEntities -= OnInputTimeStampStreamEvtEntities;
             InputTimeStampStream = stream;
             OnInputTimeStampStreamEvtEntities(new InfoStreamBase.EntitiesEventArgs(enStreamType.TimeStamp,
                 stream.Stream));
