@@ -43,6 +43,37 @@ namespace Multiwell.Tests
             Assert.Equal(90000000, loaded.GetPhaseTimingForDoseIndex(1).PauseDuration);
         }
 
+        /// <summary>
+        /// A Cardio analysis saved with a multi-file experiment of two doses opens again: the
+        /// file reads as a Cardio file and each dose keeps its own result file.
+        /// </summary>
+        [Fact]
+        public void SavedCardioMultiFileAnalysisLoadsBack()
+        {
+            var exp = new ExperimentIdentifier(Guid.NewGuid(), 0, 0);
+            var saved = new AnalyzerSettings(MultiwellSettings.enApplication.Cardio) { ExperimentID = exp };
+            saved.ExperimentDefinition.Recording = ExperimentDefinitionSettings.enRecording.MultiFile;
+            saved.FileNameInfos.AddDose("Run7_Control.mwr", "Control");
+            saved.FileNameInfos.AddDose("Run7_10uM.mwr", "10uM");
+            var compound = new Compound(0) { CompoundID = "C-7" };
+            compound.AddWells(new[] { 0, 1 }, new DilutionSeries(new List<long> { 10000 }, true, false));
+            saved.ExperimentSettings.Compounds.Add(compound);
+            var collection = new AnalyzerSettingsCollection { { exp, saved } };
+
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".mwa");
+            // As the Analyzer's results export writes it.
+            using (XmlWriter writer = XmlWriter.Create(file, new XmlWriterSettings { Indent = true }))
+                collection.Write(writer, false);
+            var application = AnalyzerSettingsCollection.ReadApplicationFromFile(file);
+            var loaded = new AnalyzerSettingsCollection();
+            using (XmlReader reader = XmlReader.Create(file))
+                loaded.Read(reader, application);
+            File.Delete(file);
+
+            Assert.Equal(MultiwellSettings.enApplication.Cardio, application);
+            Assert.Equal(new[] { "Run7_Control.mwr", "Run7_10uM.mwr" }, loaded[exp].FileNameInfos.GetResultFileNames());
+        }
+
         private static string Xml(ExperimentSettings settings)
         {
             var text = new StringWriter();
