@@ -69,6 +69,18 @@ namespace Branelor.CardioFileIO
             }
         }
 
+        /// <summary>
+        /// The average file name is derived by replacing the results extension; if the name lacks
+        /// that extension the average extension is appended instead.
+        /// </summary>
+        private static string GetAverageFileName(string fileName)
+        {
+            string averageFileName = fileName.Replace(ResultsFile.Extension, AverageFile.Extension);
+            if (averageFileName == fileName)
+                averageFileName += "." + AverageFile.Extension;
+            return averageFileName;
+        }
+
         public bool Save(string fileName)
         {
             // Returns false without writing anything when no settings exist or the name is empty.
@@ -106,13 +118,7 @@ namespace Branelor.CardioFileIO
             // explicitly save averages
             if (this.settingsMEA.Analyze.AveragerOn)
             {
-                string averageFileName = fileName;
-                // The average file name is derived by replacing the results extension; if the name
-                // lacks that extension the average extension is appended instead.
-                averageFileName = averageFileName.Replace(ResultsFile.Extension, AverageFile.Extension);
-                if (averageFileName == fileName)
-                    averageFileName += "." + AverageFile.Extension;
-                this.SaveAverages(averageFileName);
+                this.SaveAverages(GetAverageFileName(fileName));
             }
 
             return true;
@@ -208,11 +214,8 @@ namespace Branelor.CardioFileIO
             }
 
             // load average files if available
-            string averageFileName = fileName;
-            // Uses the same extension swap as Save so the pair of files is found together.
-            averageFileName = averageFileName.Replace(ResultsFile.Extension, AverageFile.Extension);
-            if (averageFileName == fileName)
-                averageFileName += "." + AverageFile.Extension;
+            // Uses the same name as Save so the pair of files is found together.
+            string averageFileName = GetAverageFileName(fileName);
             if (File.Exists(averageFileName))
             {
                 this.LoadAverages(averageFileName);
