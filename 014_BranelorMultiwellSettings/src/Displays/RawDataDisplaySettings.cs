@@ -56,11 +56,9 @@ namespace Branelor.Multiwell.Settings.Displays
             base.Copy(source);
             // The source's stream object is shared, not duplicated, so changes to it are seen by
             // both settings objects.
-            this.InputAnalogStream.EvtEntities -= this.OnInputAnalogStreamEvtEntities;
-            this.InputAnalogStream = source.InputAnalogStream;
             // SetInputAnalogStream subscribes to the stream once, replacing any earlier handler.
             // It also raises EvtAnalogEntities at once, while Notify is still false.
-            this.SetInputAnalogStream(this.InputAnalogStream);
+            this.SetInputAnalogStream(source.InputAnalogStream);
             Notify = true;
             EvtReset?.Invoke(this, new ResetEventArgs(this));
         }

@@ -91,11 +91,9 @@ namespace Branelor.Multiwell.Settings.Displays
             base.Copy(source);
             this.PreInterval = source.PreInterval;
             this.PostInterval = source.PostInterval;
-            this.InputSegmentStream.EvtEntities -= this.OnInputSegmentStreamEvtEntities;
-            this.InputSegmentStream = source.InputSegmentStream;
             // Subscribes again and raises EvtSegmentEntities, as in the raw data Copy; the
             // handler is subscribed only once per stream.
-            this.SetInputSegmentStream(this.InputSegmentStream);
+            this.SetInputSegmentStream(source.InputSegmentStream);
             Notify = true;
             EvtReset?.Invoke(this, new ResetEventArgs(this));
         }
