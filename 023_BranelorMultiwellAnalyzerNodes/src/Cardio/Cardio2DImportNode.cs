@@ -160,14 +160,9 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
       // The settings file must carry the same GUID as the raw data header. Otherwise settings and
       // data could come from different recordings. When FileGUID finds no settings file it returns
       // an all-zero GUID, which cannot pass this check.
-      if (FileGUID(settingsFile) == rawGuid)
+      // On success the raw data header GUID becomes the experiment id.
+      if (FileGUID(settingsFile) != rawGuid)
       {
-        dispatcher = rawDataFile2D;
-      }
-      else
-      {
-        // The raw file is already closed once its header GUID has been read. On success that
-        // header GUID becomes the experiment id.
         var caption = "Wrong File ID";
         MessageBox.Show("The settings file \n\n" + settingsFile + "\n\ncontains a different GUID than the raw data file \n\n" + rawDataFile, caption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
         return ExperimentIdentifier.InvalidID;
