@@ -717,7 +717,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
 
         /// <summary>
         /// Detaching the handlers before disconnecting means the disconnect result is not reported
-        /// to this closing control. EvtScannerDataReceived stays subscribed here, because the
+        /// to this closing control. EvtScannerDataReceived is removed here as well, because the
         /// disconnect event that would remove it is no longer handled.
         /// </summary>
         public void OnFormClosed()
@@ -727,6 +727,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             {
                 CodeScanner.EvtDisConnectScanner -= CodeScannerOnEvtDisConnectScanner;
                 CodeScanner.EvtDisconnectTimerChanged -= CodeScannerOnEvtDisconnectTimerChanged;
+                CodeScanner.EvtScannerDataReceived -= OnEvtScannerDataReceived;
 
                 if (CodeScanner.IsCurrentlyConnectedToScanner())
                 {
