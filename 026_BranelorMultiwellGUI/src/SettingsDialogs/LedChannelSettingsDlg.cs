@@ -79,7 +79,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             // Setting each Value here raises its ValueChanged handler, which writes the ms value
             // back in µs. A fraction is truncated, so 1500 µs shows as 1 ms and is stored back as
             // 1000 µs.
-            nudDuration.Value = (long)(this.stimulus.Duration * 0.001); // us => ms
+            nudDuration.Value = Math.Max(nudDuration.Minimum, (long)(this.stimulus.Duration * 0.001)); // us => ms
             nudIntensity.Value = this.stimulus.Amplitude / 1000000.0m; // nA => mA
             nudIntensity.Minimum = led.MinCurrent / 1000000.0m; // nA => mA
             nudPause.Value = (long)(this.stimulus.Pause * 0.001); // us => ms
