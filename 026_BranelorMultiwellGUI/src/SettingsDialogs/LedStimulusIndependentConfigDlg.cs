@@ -87,11 +87,15 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
                     ledTabs.Add(led.ID, tab);
                     tabControlLeds.TabPages.Add(tab);
                     var ledBmp = CreateLedBitmap(LedColorCreator.GetLedColor(led), 24, 24);
-                    // Enabled icons are looked up at LED ID + 1, which only matches the order
-                    // images are appended here when LED IDs run from 0 with no gaps; a repeat
-                    // Initialize also keeps appending to the list without clearing it.
-                    imageList.Images.Add(ledBmp);
-                    tab.ImageIndex = config.Stimuli[led.ID].Enabled ? led.ID+1 : 0;
+                    // Enabled icons are looked up by a per-LED key; a repeat Initialize
+                    // replaces the image already stored for the same LED.
+                    var ledKey = $"led{led.ID}";
+                    imageList.Images.RemoveByKey(ledKey);
+                    imageList.Images.Add(ledKey, ledBmp);
+                    if (config.Stimuli[led.ID].Enabled)
+                        tab.ImageKey = ledKey;
+                    else
+                        tab.ImageIndex = 0;
                 }
             }
             tabControlLeds.TabPages.Add(timingPage);
@@ -130,7 +134,10 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
         /// </summary>
         private void OnLedEnabledChanged(object sender, LedEnableChangedEventArgs e)
         {
-            ledTabs[e.LED].ImageIndex = e.NewEnableState ? stimulator.GetLedInfo(e.LED).ID+1 : 0;
+            if (e.NewEnableState)
+                ledTabs[e.LED].ImageKey = $"led{stimulator.GetLedInfo(e.LED).ID}";
+            else
+                ledTabs[e.LED].ImageIndex = 0;
             timingDlg.UpdateStimulusDisplay();
             EvtEnableChanged?.Invoke(sender, e);
         }
