@@ -208,16 +208,20 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             this.currentPause = this.stimulus.Pause;        // [µs]
 
             // Duration is truncated to whole milliseconds for display. For example, 2500 µs shows
-            // as 2. The designer Minimum of 1 applies, so values under 1000 µs cannot be shown.
-            this.nudDuration.Value = (long)(currentDuration * 0.001);   // [ms]
+            // as 2. The designer Minimum of 1 applies, so values under 1000 µs show as 1.
+            this.nudDuration.ValueChanged -= this.OnNudDurationValueChanged;
+            this.nudDuration.Value = Math.Max(this.nudDuration.Minimum, (long)(currentDuration * 0.001));   // [ms]
+            this.nudDuration.ValueChanged += this.OnNudDurationValueChanged;
             // Maximum must be set before Value. Otherwise a value above the designer default of
             // 100 would be rejected by the control.
             this.nudIntensity.Maximum = (decimal)maxIntensity;
             this.nudIntensity.Value = currentIntensity;
             // Minimum must be set before Value. The stored pause is truncated to whole
             // milliseconds, so 1500 µs becomes 1 ms.
+            this.nudPause.ValueChanged -= this.OnNudPauseValueChanged;
             this.nudPause.Minimum = (long)(minimumPause * 0.001);       // [ms]
-            this.nudPause.Value = (long)(this.stimulus.Pause * 0.001);  // [ms]
+            this.nudPause.Value = Math.Max(this.nudPause.Minimum, (long)(this.stimulus.Pause * 0.001));  // [ms]
+            this.nudPause.ValueChanged += this.OnNudPauseValueChanged;
 
             // Setting Checked raises CheckedChanged only if the value differs. When it does,
             // EvtEnableChanged fires during Populate.
