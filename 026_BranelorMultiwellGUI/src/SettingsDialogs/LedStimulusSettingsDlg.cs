@@ -234,7 +234,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
 		{
 			int destIndex = ledSettingsDialogs.IndexOf((LedStimulusLedSettingsDlg)sender);
 			int sourceIndex = Math.Max(0, destIndex - 1);
-			if (destIndex != sourceIndex)
+			if (destIndex != sourceIndex && (sourceIndex < ledSequence.Count) == (destIndex < ledSequence.Count))
 			{
 				// Layout is suspended so the two removals and re-adds are laid out once.
 				tableLayoutPanelStimulus.SuspendLayout();
@@ -270,7 +270,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
 		{
 			int sourceIndex = ledSettingsDialogs.IndexOf((LedStimulusLedSettingsDlg)sender);
 			int destIndex = Math.Min(ledSettingsDialogs.Count - 1, sourceIndex + 1);
-			if (sourceIndex != destIndex)
+			if (sourceIndex != destIndex && (sourceIndex < ledSequence.Count) == (destIndex < ledSequence.Count))
 			{
 				tableLayoutPanelStimulus.SuspendLayout();
 
@@ -290,7 +290,10 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
 				ledSettingsDialogs[sourceIndex].MoveRightEnabled = sourceIndex < ledSettingsDialogs.Count - 1;
 				ledSettingsDialogs[destIndex].MoveRightEnabled = destIndex < ledSettingsDialogs.Count - 1;
 
-				ledSequence.MoveElement(sourceIndex, destIndex);
+				if (destIndex < ledSequence.Count)
+				{
+					ledSequence.MoveElement(sourceIndex, destIndex);
+				}
 				UpdateStimulusDisplay();
 			}
 		}
