@@ -128,7 +128,9 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
                 SetSelectedGroup(
                     groupEnableState.Keys
                         .OrderByDescending(x => x) // Use the decimal number to ensure the last subgroup is actually the selected one
-                        .First(x => groupEnableState[x])
+                        .Where(x => groupEnableState[x])
+                        .DefaultIfEmpty(-1)
+                        .First()
                     );
             }
         }
