@@ -34,11 +34,35 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             }
 
         /// <summary>
+        /// Reads a typed value with its unit text before an arrow steps from it.
+        /// </summary>
+        public override void UpButton()
+            {
+            if(UserEdit)
+                UpdateEditText();
+            base.UpButton();
+            }
+
+        public override void DownButton()
+            {
+            if(UserEdit)
+                UpdateEditText();
+            base.DownButton();
+            }
+
+        /// <summary>
         /// Replaces the base text, which shows only the number, so the unit follows every value
         /// shown.
         /// </summary>
         protected override void UpdateEditText()
             {
+            // Read a typed value first, without the unit text that may still follow it.
+            if(UserEdit)
+                {
+                if(this.unit != "" && this.Text.EndsWith(this.unit))
+                    this.Text = this.Text.Substring(0, this.Text.Length - this.unit.Length).Trim();
+                ParseEditText();
+                }
             // An empty unit shows the bare number, with no trailing space.
             if(this.unit != "")
                 this.Text = Value.ToString() + " " + this.unit;
