@@ -111,7 +111,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             // item strings have to be kept identical.
             settings.DoseResponsePlotStyle = comboBoxStyleStringToDisplayStyle[comboBoxDoseResponsePlotStyle.Text];
             settings.InvertSlopeYAxis = cbInvertSlope.Checked;
-            settings.ShowMinMax = cbShowMinMax.Checked;
+            settings.ShowMinMax = cbShowMinMax.Checked && cbShowMinMax.Visible;
             settings.ShowPSTH = cbShowPSTH.Checked;
         }
 
