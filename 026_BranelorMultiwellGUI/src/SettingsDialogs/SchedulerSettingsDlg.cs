@@ -263,10 +263,11 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
 
         private void AddOrUpdatePhaseTimingRow(string doseLabel, PhaseTimingSettings timing, bool addRow)
         {
-            // A dose only counts as the control when it is labelled as such and is the first row
-            // added; a control label later in the table gets a normal editable row.
+            // A dose only counts as the control when it is labelled as such and is the first row;
+            // a control label later in the table gets a normal editable row.
             var isControl =
-                doseLabel == DilutionSeries.ControlLabel && dataGridViewScheduler.RowCount == 0;
+                doseLabel == DilutionSeries.ControlLabel &&
+                (addRow ? dataGridViewScheduler.RowCount == 0 : timing.ID == 0);
             var isLastPhase = !timing.CanHavePausePhase;
             var rowData = CreateRowData(doseLabel, timing, isControl, isLastPhase);
 
@@ -490,13 +491,20 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
 
             foreach (DataGridViewRow row in dataGridViewScheduler.Rows)
             {
+                if (row.Cells[selected.ColumnIndex].ReadOnly &&
+                    (selected.ColumnIndex == hasPipetColumn ||
+                     selected.ColumnIndex == hasWashInColumn ||
+                     selected.ColumnIndex == hasPauseColumn))
+                {
+                    continue;
+                }
+
                 var command = new SchedulerSettingsCommand(settingsEdit.PhaseTimings[row.Index]);
                 // The before state must be copied before the cell is changed, because the
                 // value-changed handler already updates settingsEdit for this row.
                 command.PhaseTimingBefore.Copy(settingsEdit.PhaseTimings[row.Index]);
 
-                // The copied value also goes into the control and last rows, although their locked
-                // cells are normally read-only.
+                // Locked pipet, wash-in and pause cells of the control and last rows are skipped.
                 row.Cells[selected.ColumnIndex].Value = valueToCopy;
                 PhaseTimingSettings settings = ReadOutRow(row.Index);
                 command.PhaseTimingAfter.Copy(settings);
@@ -602,7 +610,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             var column = e.ColumnIndex;
             // Read-only cells are greyed out, except the dose label column, which is always
             // read-only.
-            if (column > doseColumn && dataGridViewScheduler[column, e.RowIndex].ReadOnly)
+            if (column > doseColumn && e.RowIndex >= 0 && dataGridViewScheduler[column, e.RowIndex].ReadOnly)
             {
                 e.CellStyle.BackColor = Color.LightGray;
                 e.CellStyle.ForeColor = Color.DimGray;
