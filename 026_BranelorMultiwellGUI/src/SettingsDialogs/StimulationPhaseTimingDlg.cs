@@ -179,6 +179,10 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
 					ShowTimingControls(true, true);
 					config.Enabled = true;
 					config.Timing = StimulatorTiming.enStimulatorTiming.Timer;
+					if (!initInProgress)
+					{
+						ReadOutDuration();
+					}
 					break;
 				case enStimulationMode.Once:
 					ShowTimingControls(false, true);
