@@ -148,15 +148,15 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             {
                 stimulus.BeginUpdate();
                 microSec = 0;
-                double minStimulusValue = double.MaxValue;
-                double maxStimulusValue = double.MinValue;
+                double minStimulusValue = 0;
+                double maxStimulusValue = 0;
                 // The trace starts at (0,0) and each segment adds two points at the same level,
-                // drawing steps: {(500 mV, 100 µs)} gives (0,0),(0,0.5),(0.0001,0.5).
+                // drawing steps: {(500 mV, 100 µs)} gives (0,0),(0,500),(0.0001,500).
                 stimulus.Add(0, 0);
                 foreach ((long milliVolt, long microSecond) in definition.Stimulus)
                 {
-                    // Value is divided by 1000 whatever the mode, so 500 plots as 0.5 on an axis
-                    // captioned in mV or µA.
+                    // Amplitudes are stored times 1000 (see PerformPostImportChecks), so 500000
+                    // plots as 500 on the axis captioned in mV or µA.
                     double volt = milliVolt / 1000.0;
                     stimulus.Add(microSec, volt);
                     stimulus.Add(microSec + microSecond * pointsAreaDurationScaler, volt);
@@ -166,11 +166,12 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
                 }
                 stimulus.EndUpdate();
 
-                // 5% margin on each side: values from -1 to 1 give an axis from -1.1 to 1.1. With
-                // a single constant value the range collapses to zero width; with no entries the
-                // bounds stay at MaxValue/MinValue.
-                stimulusAxis.Minimum = minStimulusValue -0.05*(maxStimulusValue- minStimulusValue);
-                stimulusAxis.Maximum = maxStimulusValue + 0.05 * (maxStimulusValue - minStimulusValue);
+                // 5% margin on each side: values from -1 to 1 give an axis from -1.1 to 1.1. The
+                // range always includes the zero start point; a zero-width range uses a span of 1.
+                double stimulusRange = maxStimulusValue - minStimulusValue;
+                if (stimulusRange == 0) stimulusRange = 1;
+                stimulusAxis.Minimum = minStimulusValue -0.05*stimulusRange;
+                stimulusAxis.Maximum = maxStimulusValue + 0.05 * stimulusRange;
             }
 
             // Add the sync/blanking data
