@@ -175,6 +175,10 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             nudUnitIPI.Value = stimulusPattern.InterPulseIntervalDuration / 1000;
 
             // Burst stimulation
+            if (stimulatorInfo.StimulatorIsPresent)
+            {
+                nudPulseCount.Maximum = Math.Max(nudPulseCount.Maximum, stimulatorInfo.MaxNumberOfPulses);
+            }
             nudPulseCount.Value = stimulusPattern.BurstPulseCount;
             if (stimulatorInfo.StimulatorIsPresent)
             {
@@ -188,14 +192,14 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             nudPulseCount.Enabled = stimulusPattern.BurstStimulationOn;
             nudIBI.Enabled = stimulusPattern.BurstStimulationOn;
 
-            // initInProgress is true here only when called from Initialize. This replaces the
-            // limits set by SwitchToCurrentMode with a fixed ±500 µA.
+            // initInProgress is true here only when called from Initialize. This reapplies the
+            // hardware-derived limits used by SwitchToCurrentMode.
             if (initInProgress && settings.StimulationMode == StimulatorSettings.enStimulationMode.Current)
             {
                 labelPhase1Amplitude.Text = "µA";
                 labelPhase2Amplitude.Text = "µA";
 
-                int maxCurrent = 500;
+                decimal maxCurrent = (decimal)stimulatorInfo.StimulatorSettings.CurrentRange / 1000 / 2;
                 nudUnitPhase1Amplitude.Maximum = maxCurrent;
                 nudUnitPhase1Amplitude.Minimum = -maxCurrent;
                 nudUnitPhase2Amplitude.Maximum = maxCurrent;
@@ -217,6 +221,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
         public void EnableControls(bool enable)
         {
             // Only disabling is deferred. OnLoad replays it once the handle exists.
+            needsControlsDisableAfterLoad = false;
             if (!enable && !IsHandleCreated)
             {
                 // This method was called before the dialog has been shown. We need to remember
@@ -792,6 +797,14 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             {
                 // Only current mode available
                 settings.StimulationMode = StimulatorSettings.enStimulationMode.Current;
+                SwitchToCurrentMode(false);
+            }
+            else if (settings.StimulationMode == StimulatorSettings.enStimulationMode.Voltage)
+            {
+                SwitchToVoltageMode(false);
+            }
+            else
+            {
                 SwitchToCurrentMode(false);
             }
         }
