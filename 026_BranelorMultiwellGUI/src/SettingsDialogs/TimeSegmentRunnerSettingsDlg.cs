@@ -235,7 +235,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
         private long? GetTimeFromCells(int rowIndex, int cellIndex)
         {
             string timeString = dataGridViewDoses.Rows[rowIndex].Cells[cellIndex].Value?.ToString() ?? "0";
-            string unitString = dataGridViewDoses.Rows[rowIndex].Cells[cellIndex + 1].Value.ToString();
+            string unitString = dataGridViewDoses.Rows[rowIndex].Cells[cellIndex + 1].Value?.ToString();
 
             return !string.IsNullOrEmpty(unitString)
                 ? TimeInfo.GetTime(timeString, unitString)
@@ -245,7 +245,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
         /// <summary>
         /// The previous flag is saved and restored rather than set to true, so this also works
         /// while Populate has the flag off. Writing a null value clears the time cell, and writing
-        /// an empty string clears the unit cell. GetTimeFromCells treats an empty unit as no value.
+        /// a null value clears the unit cell. GetTimeFromCells treats an empty unit as no value.
         /// </summary>
         private void SetGridRow(int rowIndex, long? start, long? duration)
         {
@@ -260,10 +260,10 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
                 : (TimeInfo?)null;
 
             dataGridViewDoses.Rows[rowIndex].Cells[1].Value = tiStart.HasValue ? tiStart.Value.Time.ToString() : null;
-            dataGridViewDoses.Rows[rowIndex].Cells[2].Value = tiStart.HasValue ? tiStart.Value.Unit.ToString() : string.Empty;
+            dataGridViewDoses.Rows[rowIndex].Cells[2].Value = tiStart.HasValue ? tiStart.Value.Unit.ToString() : null;
 
             dataGridViewDoses.Rows[rowIndex].Cells[3].Value = tiDuration.HasValue ? tiDuration.Value.Time.ToString() : null;
-            dataGridViewDoses.Rows[rowIndex].Cells[4].Value = tiDuration.HasValue ? tiDuration.Value.Unit.ToString() : string.Empty;
+            dataGridViewDoses.Rows[rowIndex].Cells[4].Value = tiDuration.HasValue ? tiDuration.Value.Unit.ToString() : null;
             
             userAction = backup;
         }
