@@ -677,11 +677,14 @@ namespace Branelor.Multiwell.GUI
 
       // The Y extremes are converted along with the data so the axis keeps matching the plotted
       // values. Before any point arrives they are still Double.MaxValue and Double.MinValue.
-      minValue = converter(minValue);
-      maxValue = converter(maxValue);
+      if (minValue <= maxValue)
+      {
+        minValue = converter(minValue);
+        maxValue = converter(maxValue);
 
-      tChart.Axes.Left.Automatic = false;
-      tChart.Axes.Left.SetMinMax(minValue, maxValue);
+        tChart.Axes.Left.Automatic = false;
+        tChart.Axes.Left.SetMinMax(minValue, maxValue);
+      }
 
       tChart.Invalidate();
     }
