@@ -161,25 +161,26 @@ namespace Branelor.Multiwell.GUI.Utils
                 return null;
             }
 
-            // Fractions are rounded away before conversion.
-            var value = decimal.Round(nud.Value);
+            // Fractions are kept for conversion and rounded only when no unit is given.
+            var value = nud.Value;
 
             if (unitLabel.Length == 0)
             {
-                return (long)value;
+                return (long)decimal.Round(value);
             }
 
             // Only the last character of the unit selects the converter, so "ms" and "s" both go
             // to time and "mV" or "µV" to voltage.
             var unit = unitLabel[unitLabel.Length - 1];
+            var text = value.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + unitLabel;
             switch (unit)
             {
                 case 's':
-                    return Clr.Time(value + " " + unitLabel);
+                    return Clr.Time(text);
                 case 'V':
-                    return Clr.Voltage(value + " " + unitLabel, signalExponent);
+                    return Clr.Voltage(text, signalExponent);
                 case 'm':
-                    return Clr.Dose(value + " " + unitLabel);
+                    return Clr.Dose(text);
             }
 
             // Reached for any non-empty unit ending in another character.
