@@ -108,9 +108,9 @@ namespace Branelor.Multiwell.GUI.Utils
             wellActive = new SvgGraphic(new MemoryStream(Properties.Resources.well_active));
             wellDeactivated = new SvgGraphic(new MemoryStream(Properties.Resources.well_deactivated));
             wellDisabled = new SvgGraphic(new MemoryStream(Properties.Resources.well_disabled));
-            wellFocusSelected = new SvgGraphic(new MemoryStream(Properties.Resources.well_mouseover));
+            wellFocusSelected = new SvgGraphic(new MemoryStream(Properties.Resources.well_focus_selected));
             wellMouseDown = new SvgGraphic(new MemoryStream(Properties.Resources.well_mousedown));
-            wellMouseOver = new SvgGraphic(new MemoryStream(Properties.Resources.well_focus_selected));
+            wellMouseOver = new SvgGraphic(new MemoryStream(Properties.Resources.well_mouseover));
             wellPanel24 = new SvgGraphic(new MemoryStream(Properties.Resources.Multiwell_24well_plate_no_wells));
             wellPanel96 = new SvgGraphic(new MemoryStream(Properties.Resources.Multiwell_96well_plate_no_wells));
         }
