@@ -92,8 +92,8 @@ namespace Branelor.Multiwell.GUI.ViewModels
 
 		void MakeThresholdApplyCommand(List<ICommand> commands, string fieldName, object value, SettingTransferInfo transferInfo)
 		{
-			// Here the target well's mode decides the field, and the value is rescaled from the
-			// source well's stored threshold.
+			// Here the target well's mode decides the field, and the supplied value is rescaled
+			// to the target's signal exponent.
 			if (((localSettings.Get(transferInfo.ToExperiment, transferInfo.ToWell) as HBDetectorAnalysisSettings) as HBDetectorAlgorithmSettings).HBDetectMode == enHBDetectMode.UserDefinedThreshold)
 			{
 				int fromExponent = settings[transferInfo.FromExperiment].DataSourceSettings.SignalExponent;
@@ -110,7 +110,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
 					var settingStateChange = new SettingStateChange<long>();
 					settingStateChange.Instrument = enAnalysisInstrument.HBDetector;
 					settingStateChange.FieldName = "UserDefinedThreshold";
-					settingStateChange.NewValue = (long)((long)(localSettings.Get(transferInfo.FromExperiment, transferInfo.FromWell) as IAnalysisSettings).GetSetting(settingStateChange.FieldName) *
+					settingStateChange.NewValue = (long)((long)value *
 															Math.Pow(10, (fromExponent - toExponent)));
 					settingStateChange.OldValue = (long)(localSettings.Get(transferInfo.ToExperiment, transferInfo.ToWell) as IAnalysisSettings).GetSetting(settingStateChange.FieldName);
 					command.SettingState = settingStateChange;
