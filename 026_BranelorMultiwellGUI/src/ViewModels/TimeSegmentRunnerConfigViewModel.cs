@@ -231,9 +231,9 @@ namespace Branelor.Multiwell.GUI.ViewModels
                         {
                             long? start = Convert.ToInt64(value);
                             long? duration = setting.DefaultTimeRangeDuration;
-                            // The longest dose duration is used as the limit, despite the variable
-                            // name. For example, doses of 300 and 600 give 600.
-                            long durationLowest = setting.DilutionSeries.Max((x) => x.Duration);
+                            // The shortest dose duration is used as the limit. For example, doses
+                            // of 300 and 600 give 300.
+                            long durationLowest = setting.DilutionSeries.Min((x) => x.Duration);
                             // CommonEndSegment keeps the end fixed, so it uses the end-based
                             // adjustment; other modes adjust from the start.
                             if (setting.SegmentMode != TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CommonEndSegment)
@@ -259,7 +259,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
                         {
                             long? start = setting.DefaultTimeRangeStart;
                             long? duration = Convert.ToInt64(value);
-                            long durationLowest = setting.DilutionSeries.Max((x) => x.Duration);
+                            long durationLowest = setting.DilutionSeries.Min((x) => x.Duration);
                             if (setting.SegmentMode != TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CommonEndSegment)
                             {
                                 TimeSegmentRunnerSettingsViewModel.AdjustStartDuration(durationLowest, ref start, ref duration, false);
