@@ -376,8 +376,8 @@ namespace Branelor.Multiwell.GUI.ViewModels
                 for (var idx = 0; idx < wells.Count; idx++)
                 {
                     // Consecutive wells in column order share a dose: with 3 repetitions, wells
-                    // 0-2 get dose 1, wells 3-5 dose 2, and so on; the +1 skips the control entry.
-                    var doseIndex = (idx / nRepetitions) + 1;
+                    // 0-2 get dose 1, wells 3-5 dose 2, and so on; the offset skips the control entry, if any.
+                    var doseIndex = (idx / nRepetitions) + (this.Series.HasControlPhase ? 1 : 0);
                     // The initializer replaces the type given to the constructor with that of the
                     // current series.
                     var wellDS = new DilutionSeries("Control", DilutionSeries.enSeriesType.Numeric)
