@@ -128,7 +128,7 @@ namespace Branelor.Multiwell.GUI
                 float fontSize = defaultFont.Size;
                 SizeF sizeF = new SizeF();
 
-                while (Width < width)
+                while (Width < width && fontSize > 0.25f)
                 {
                     // this is used to decrease the font size until the label fits the panel
                     fontSize = fontSize - 0.25f;
