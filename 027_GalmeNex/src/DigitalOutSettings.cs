@@ -106,11 +106,14 @@ namespace GalmeNex
                     item.Bit = Int32.Parse(reader.ReadString());
                 }
               }
-              // After the clear, sources not in the file are left out of the dictionary rather
-              // than reset to default.
+              // After the clear, sources not in the file are added back with their defaults once
+              // all entries are read.
               if (source != null)
                 DigitalOutInfos.Add((enDigitalOutSource)source, item);
             }
+            foreach (var e in Enum.GetValues(typeof(enDigitalOutSource)))
+              if (!DigitalOutInfos.ContainsKey((enDigitalOutSource)e))
+                DigitalOutInfos.Add((enDigitalOutSource)e, new DigitalOutInfo { Enabled = false, Bit = 0 });
           }
         }
       }
