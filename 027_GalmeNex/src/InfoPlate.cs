@@ -542,7 +542,7 @@ namespace GalmeNex
                 case enPlateLayout.Plate_96W700_100GBD:
                     return "288-96wellMEA700/100GBD";
                 case enPlateLayout.Plate_24W700_100PBA:
-                    return "288-96wellMEA700/100PBA";
+                    return "288-24wellMEA700/100PBA";
                 case enPlateLayout.Plate_24W700_100PBB:
                     return "288-24wellMEA700/100PBB";
                 case enPlateLayout.Plate_96W700_100PBB:
