@@ -100,6 +100,10 @@ namespace Branelor.MultiwellAnalyzer.Panels
                     HandleLeftClick(e.Node);
                     break;
 
+                case MouseButtons.Right:
+                    HandleRightClick(e.Node);
+                    break;
+
                 case MouseButtons.Middle:
                 case MouseButtons.None:
                 case MouseButtons.XButton1:
