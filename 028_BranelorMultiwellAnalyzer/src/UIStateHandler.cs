@@ -105,7 +105,7 @@ namespace Branelor.MultiwellAnalyzer
     }
 
     /// <summary>
-    /// Analyze is left unchanged here; callers rely on Idle to set it again.
+    /// Analyze is disabled here; callers rely on Idle to set it again once files are present.
     /// </summary>
     public void FileClear()
     {
@@ -113,6 +113,7 @@ namespace Branelor.MultiwellAnalyzer
 
       panelFileControls.SetTaskState(enTask.Clear, enTaskState.Disabled);
       panelFileControls.SetTaskState(enTask.Save, enTaskState.Disabled);
+      panelFileControls.SetTaskState(enTask.Analyze, enTaskState.Disabled);
 
       panelAnalysisGraph.Enabled= false;
     }
