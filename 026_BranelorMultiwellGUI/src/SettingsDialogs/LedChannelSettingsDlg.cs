@@ -77,12 +77,16 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             nudIntensity.Maximum = led.MaxCurrent / 1000000.0m; // nA => mA
             checkBoxEnable.Checked = this.stimulus.Enabled;
             // Setting each Value here raises its ValueChanged handler, which writes the ms value
-            // back in µs. A fraction is truncated, so 1500 µs shows as 1 ms and is stored back as
-            // 1000 µs.
+            // back in µs. Duration and pause are set with their handlers detached, so 1500 µs
+            // shows as 1 ms and stays stored as 1500 µs.
+            nudDuration.ValueChanged -= OnNudDurationValueChanged;
             nudDuration.Value = Math.Max(nudDuration.Minimum, (long)(this.stimulus.Duration * 0.001)); // us => ms
+            nudDuration.ValueChanged += OnNudDurationValueChanged;
             nudIntensity.Value = this.stimulus.Amplitude / 1000000.0m; // nA => mA
             nudIntensity.Minimum = led.MinCurrent / 1000000.0m; // nA => mA
+            nudPause.ValueChanged -= OnNudPauseValueChanged;
             nudPause.Value = (long)(this.stimulus.Pause * 0.001); // us => ms
+            nudPause.ValueChanged += OnNudPauseValueChanged;
             nudStartOffset.Value = (long)(this.stimulus.StartOffsetDuration * 0.001); // us => ms
             // Maximum is set before the value so a stored count up to maxRepeats fits.
             nudRepeats.Maximum = maxRepeats;
