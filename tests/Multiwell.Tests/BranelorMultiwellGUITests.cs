@@ -212,5 +212,17 @@ namespace Multiwell.Tests
                 Assert.True(ownerEnabled);
             }
         }
+
+        // Opening the editor of an LED pulse shows its times in whole ms and keeps the stored
+        // ones: a 2.5 ms pulse with a 1.5 ms pause stays 2500 and 1500 µs.
+        [Fact]
+        public void LedPulseEditorKeepsTheStoredTimesWhenItOpens()
+        {
+            var pulse = new Branelor.Multiwell.Settings.Stimulator.LedStimulusLedSequenceElement(0) { Duration = 2500, Pause = 1500 };
+            using (var editor = new LedStimulusLedSettingsDlg())
+                editor.Populate(new GalmeNex.InfoLed(0), pulse, 0, 20);
+            Assert.Equal(2500, pulse.Duration);
+            Assert.Equal(1500, pulse.Pause);
+        }
     }
 }
