@@ -224,5 +224,26 @@ namespace Multiwell.Tests
             Assert.Equal(2500, pulse.Duration);
             Assert.Equal(1500, pulse.Pause);
         }
+
+        // With every LED disabled, the LED assignment turns single well selection on and off
+        // again; no group is left selected.
+        [Fact]
+        public void LedAssignmentLeavesSingleWellSelectionWithAllLedsDisabled()
+        {
+            var stimulator = new GalmeNex.InfoLedStimulator();
+            stimulator.Initialize24Well();
+            using (var form = new Form())
+            {
+                var selection = new MultiwellLEDSelection { Dock = DockStyle.Fill };
+                form.Controls.Add(selection);
+                selection.Initialize(new List<Compound>(), stimulator.StimulatorPlate);
+                form.Show();
+                selection.SetGroupSequence(new List<(int, int)>(), new List<(int, int)> { (2, -2) });
+                var pointer = Find<ToolStrip>(form, "toolStrip1").Items.OfType<ToolStripButton>().Single(b => b.ToolTipText == "Enable Single Well Selection");
+                pointer.PerformClick();
+                pointer.PerformClick();
+                Assert.Equal(-1, selection.SelectedGroup);
+            }
+        }
     }
 }
