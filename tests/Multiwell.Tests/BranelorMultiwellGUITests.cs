@@ -11,6 +11,7 @@ using Branelor.Multiwell.Settings;
 using Branelor.Multiwell.Settings.RawData;
 using Branelor.Multiwell.Settings.Displays;
 using Branelor.Multiwell.Settings.Neuro;
+using Branelor.Multiwell.Settings.Stimulator;
 using Branelor.Multiwell.Utilities;
 using Xunit;
 
@@ -168,6 +169,24 @@ namespace Multiwell.Tests
             experiment.CommonPhaseTiming.AnalysisInTestPhase = ExperimentSettings.enAnalysisInTestPhase.Segment;
             using (var dlg = new CommonTimingSettingsDlg(experiment, new GalmeNex.DigitalInSettings(), false, false, false))
                 Assert.True(dlg.Controls.Find("nudAnalysisPhaseStart", true)[0].Enabled);
+        }
+
+        // A stimulation phase switched to Once and back to Timer stores the duration it shows
+        // again, not the -1 that Once left.
+        [Fact]
+        public void StimulationPhaseSwitchedFromOnceBackToTimerKeepsItsDuration()
+        {
+            var timing = new StimulatorPhaseTiming(StimulatorTiming.enStimulatorExperimentPhase.Pipet, "Pipet")
+                { Enabled = true, Timing = StimulatorTiming.enStimulatorTiming.Timer, Duration = 30000000 };
+            using (var form = new Form())
+            {
+                form.Controls.Add(new StimulationPhaseTimingDlg(timing, false));
+                form.Show();
+                var mode = Find<ComboBox>(form, "comboBoxStimulationMode");
+                mode.SelectedIndex = 2; // Once
+                mode.SelectedIndex = 1; // Timer
+            }
+            Assert.Equal(30000000, timing.Duration);
         }
 
         // The PSTH view per channel is built for a well before any channel was chosen: its
