@@ -88,7 +88,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             }
         }
 
-        private async void OnCardioAnalyzerConfigDlgFormClosing(object sender, FormClosingEventArgs formClosingEventArgs)
+        private void OnCardioAnalyzerConfigDlgFormClosing(object sender, FormClosingEventArgs formClosingEventArgs)
         {
             IsShowing = false;
             // A close through OK keeps the edits. A close while controls are disabled keeps the
@@ -97,9 +97,8 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             {
                 // Runs only when the dialog closes without OK while controls are enabled. Edits
                 // made in this session are then reverted by copying the local settings back to the
-                // initial ones, on a worker thread. The handler is async void, so closing does not
-                // wait for the copy to finish.
-                await Task.Factory.StartNew(() => viewModel.CopyLocalToInitialSettings());
+                // initial ones, on the UI thread. Closing waits for the copy to finish.
+                viewModel.CopyLocalToInitialSettings();
             }
         }
 
