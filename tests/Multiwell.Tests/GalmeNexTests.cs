@@ -1,5 +1,7 @@
 using GalmeNex;
+using System.IO;
 using System.Linq;
+using System.Xml;
 using Xunit;
 
 namespace Multiwell.Tests
@@ -24,6 +26,20 @@ namespace Multiwell.Tests
             settings.Initialize(plate);
             Assert.Equal(new[] { 0, 1, 2, 3 }, settings.OutputStreamElectrodeData.Entities.GetIDs());
             Assert.Equal(1, settings.AvailableElectrodeDataChannels.Entities.GetItem(3).GroupID);
+        }
+
+        // A settings file saved before a digital out source existed still gives that source,
+        // disabled, next to the stored ones.
+        [Fact]
+        public void DigitalOutSettingsFromAnOlderFileKeepEverySource()
+        {
+            var settings = new DigitalOutSettings();
+            string xml = "<DigitalOutSettings Version=\"1\"><DigitalOutInfos Count=\"1\"><DigitalOutInfo><Source>Experiment</Source><Enabled>True</Enabled><Bit>3</Bit></DigitalOutInfo></DigitalOutInfos></DigitalOutSettings>";
+            using (var reader = XmlReader.Create(new StringReader(xml)))
+                settings.Read(reader);
+
+            Assert.Equal(3, settings.DigitalOutInfos[enDigitalOutSource.Experiment].Bit);
+            Assert.False(settings.DigitalOutInfos[enDigitalOutSource.StimulationPulse].Enabled);
         }
     }
 }
