@@ -290,10 +290,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
 				ledSettingsDialogs[sourceIndex].MoveRightEnabled = sourceIndex < ledSettingsDialogs.Count - 1;
 				ledSettingsDialogs[destIndex].MoveRightEnabled = destIndex < ledSettingsDialogs.Count - 1;
 
-				if (destIndex < ledSequence.Count)
-				{
-					ledSequence.MoveElement(sourceIndex, destIndex);
-				}
+				ledSequence.MoveElement(sourceIndex, destIndex);
 				UpdateStimulusDisplay();
 			}
 		}
