@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Forms;
-using System.Threading.Tasks;
 using Branelor.Multiwell.GUI.ViewModels;
 using Branelor.Multiwell.Settings;
 using Branelor.Multiwell.Utilities;
