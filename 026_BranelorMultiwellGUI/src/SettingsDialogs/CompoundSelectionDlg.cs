@@ -120,9 +120,9 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
 
     private void EnableControls()
     {
-      bool flag = GetSelectedCompoundMeta() != null;
-      buttonOK.Enabled = flag;
-      buttonDelete.Enabled = flag;
+      bool isCompoundSelected = GetSelectedCompoundMeta() != null;
+      buttonOK.Enabled = isCompoundSelected;
+      buttonDelete.Enabled = isCompoundSelected;
     }
 
     private void ClearDataGridView()
@@ -284,14 +284,14 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
       {
         return;
       }
-      string text = (string)e.CellValue1;
-      string text2 = (string)e.CellValue2;
+      string seriesText1 = (string)e.CellValue1;
+      string seriesText2 = (string)e.CellValue2;
       // In ascending order, entries without a series sort after those with one.
-      if (text == "N/A")
+      if (seriesText1 == "N/A")
       {
         e.SortResult = 1;
       }
-      else if (text2 == "N/A")
+      else if (seriesText2 == "N/A")
       {
         e.SortResult = -1;
       }
@@ -299,19 +299,19 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
       {
         // The column field named DilutionSeries hides the type here, so the static call is fully
         // qualified.
-        bool flag = Branelor.Multiwell.Utilities.DilutionSeries.TryGetSeriesType(text, out var seriesType);
-        bool flag2 = Branelor.Multiwell.Utilities.DilutionSeries.TryGetSeriesType(text2, out var seriesType2);
-        if (flag && flag2)
+        bool isSeries1 = Branelor.Multiwell.Utilities.DilutionSeries.TryGetSeriesType(seriesText1, out var seriesType1);
+        bool isSeries2 = Branelor.Multiwell.Utilities.DilutionSeries.TryGetSeriesType(seriesText2, out var seriesType2);
+        if (isSeries1 && isSeries2)
         {
-          DilutionSeries dilutionSeries = new DilutionSeries(text, seriesType);
-          DilutionSeries other = new DilutionSeries(text2, seriesType2);
+          DilutionSeries dilutionSeries = new DilutionSeries(seriesText1, seriesType1);
+          DilutionSeries other = new DilutionSeries(seriesText2, seriesType2);
           e.SortResult = dilutionSeries.CompareTo(other);
         }
         else
         {
           // If either value fails to parse as a series, the two are compared as text,
           // case-insensitively.
-          e.SortResult = string.Compare(text, text2, StringComparison.CurrentCultureIgnoreCase);
+          e.SortResult = string.Compare(seriesText1, seriesText2, StringComparison.CurrentCultureIgnoreCase);
         }
       }
       e.Handled = true;

@@ -120,7 +120,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             allocationPanel.ResumeUpdate();
         }
 
-        private void OnAllocationPanelEvtReset(object sender, EventArgs obj)
+        private void OnAllocationPanelEvtReset(object sender, EventArgs e)
         {
             // The first reset after initialization builds the buttons for the loaded compounds;
             // later resets do nothing. Placeholder compounds with internal ID -1 get no button.

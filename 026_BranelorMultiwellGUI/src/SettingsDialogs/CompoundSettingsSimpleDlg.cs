@@ -76,7 +76,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
         /// Builds the compound buttons once, on the first reset raised by the allocation panel
         /// after Initialize; later resets are ignored because the flag is cleared first.
         /// </summary>
-        private void OnAllocationPanelEvtReset(object sender, EventArgs obj)
+        private void OnAllocationPanelEvtReset(object sender, EventArgs e)
         {
             if (initializationRunning)
             {

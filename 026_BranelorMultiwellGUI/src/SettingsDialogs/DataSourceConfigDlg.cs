@@ -218,8 +218,8 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             // Tick is the sample period in microseconds. A Tick of 50 gives 1000000 / 50 = 20000,
             // which is matched against the list text. If no entry matches, the current selection
             // stays as it is.
-            int val = (int)(1000000 / externalSettings.Tick);
-            int index = cbSamplingRate.FindStringExact(val.ToString());
+            int samplingRate = (int)(1000000 / externalSettings.Tick);
+            int index = cbSamplingRate.FindStringExact(samplingRate.ToString());
 
             if (index >= 0)
             {
@@ -305,12 +305,12 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
 
         public void ReadOut()
         {
-            string val = cbSamplingRate.Text;
-            if (val.Length > 0 && cbSamplingRate.Enabled)
+            string samplingRateText = cbSamplingRate.Text;
+            if (samplingRateText.Length > 0 && cbSamplingRate.Enabled)
             {
                 // This is the inverse of the conversion in Populate. Selecting 20000 Hz stores a
                 // tick of 50. The text is parsed only while the box is enabled and not empty.
-                externalSettings.SetTick(1000000 / Int64.Parse(val));
+                externalSettings.SetTick(1000000 / Int64.Parse(samplingRateText));
             }
             // The offset is always written back, even when its group is hidden. The designer
             // limits it to -10000..10000 µm in steps of 10.

@@ -116,8 +116,8 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             // an empty list.
             comboBoxTriggerChannel.Items.Clear(); //always clear the items, will repopulate conditionally if needed...
 
-            var TriggerSourceType = ViewModel.GetTriggerSourceType();
-            if (TriggerSourceType == null) //#94992 this actual never should happen in the UI -> the TriggerTyppeLabel selection determines the enTriggerSource, which builds and defines the trigger source type...
+            var triggerSourceType = ViewModel.GetTriggerSourceType();
+            if (triggerSourceType == null) //#94992 this actual never should happen in the UI -> the TriggerTyppeLabel selection determines the enTriggerSource, which builds and defines the trigger source type...
             {
                 comboBoxTriggerChannel.Visible = false; //...so in UI, the box is always visible if a trigger source type is set. This state is when no TriggerSourceType at all is set...
                 comboBoxTriggerChannel.EndUpdate();
@@ -126,7 +126,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
 
             comboBoxTriggerChannel.Visible = ViewModel.ShowTriggerChannel();
             bool? triggerChannelAuto;
-            switch (TriggerSourceType)
+            switch (triggerSourceType)
             {
                 case AverageMinMaxAlgorithmSettings.enTriggerSource.Heartbeat:
                     triggerChannelAuto = ViewModel.GetTriggerChannelAuto();

@@ -212,9 +212,9 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
         /// <summary>
         /// A new map size invalidates all drawn layouts, so every selected well is redrawn.
         /// </summary>
-        private void OnMultiWellPanelEvtActivityMapSize(object sender, BitmapMultiwellSelection.ActivityMapSizeEventArgs obj)
+        private void OnMultiWellPanelEvtActivityMapSize(object sender, BitmapMultiwellSelection.ActivityMapSizeEventArgs e)
         {
-            layoutMapSize = obj.ActivityMapSideLength;
+            layoutMapSize = e.ActivityMapSideLength;
             foreach (WellIdentifier key in SelectedElectrodes.Keys)
             {
                 DrawLayoutForWell(key);

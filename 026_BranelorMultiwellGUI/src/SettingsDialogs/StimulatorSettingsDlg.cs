@@ -180,7 +180,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             CheckForMultipleElectrodeWarning();
       }
 
-      private void OnStimulusSettingsDlgEvtValueChanged(object sender, EventArgs obj)
+      private void OnStimulusSettingsDlgEvtValueChanged(object sender, EventArgs e)
       {
          UpdateAfterStimulusChange();
       }
