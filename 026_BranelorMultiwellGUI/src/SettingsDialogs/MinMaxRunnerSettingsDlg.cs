@@ -95,7 +95,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             PopulateTriggerChannel();
 
             //interval
-            nudPreTrigger.WriteUnitValue(-ViewModel.GetPreTriggerInterval(), "ms", -12); //ms to us! #97891 take also care with negative values, as the ui wants to show those as positive values (twice the circumvolution...)
+            nudPreTrigger.WriteUnitValue(-ViewModel.GetPreTriggerInterval(), "ms", -12); //ms to us! take also care with negative values, as the ui wants to show those as positive values (twice the circumvolution...)
             nudPostTrigger.WriteUnitValue(ViewModel.GetPostTriggerInterval(), "ms", -12); //ms to us! (-12)
 
             EnableControlsForEnableState(ViewModel.GetEnabled());
@@ -117,7 +117,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             comboBoxTriggerChannel.Items.Clear(); //always clear the items, will repopulate conditionally if needed...
 
             var triggerSourceType = ViewModel.GetTriggerSourceType();
-            if (triggerSourceType == null) //#94992 this actual never should happen in the UI -> the TriggerTyppeLabel selection determines the enTriggerSource, which builds and defines the trigger source type...
+            if (triggerSourceType == null) //this actual never should happen in the UI -> the TriggerTyppeLabel selection determines the enTriggerSource, which builds and defines the trigger source type...
             {
                 comboBoxTriggerChannel.Visible = false; //...so in UI, the box is always visible if a trigger source type is set. This state is when no TriggerSourceType at all is set...
                 comboBoxTriggerChannel.EndUpdate();
@@ -133,7 +133,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
                     // A null auto flag is treated like automatic, so no channels are listed.
                     if (triggerChannelAuto != null && triggerChannelAuto.Value == false) // only show entries to select from when the trigger channel ist not set to "automatic"!
                     {
-                        foreach (string label in ViewModel.GetChannelLabels()) //#97891: in neuro mode the labels shouldd be intialized from the data "possible mea channel labels" ("L1" etc.)
+                        foreach (string label in ViewModel.GetChannelLabels()) //in neuro mode the labels shouldd be intialized from the data "possible mea channel labels" ("L1" etc.)
                             comboBoxTriggerChannel.Items.Add(label);
                     }
                     break;
@@ -183,7 +183,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
         }
         //---
 
-        private void ProcessNumericUpDownResult(object sender) //#97891 tab and -1 values should update triggerintervals!!
+        private void ProcessNumericUpDownResult(object sender) //tab and -1 values should update triggerintervals!!
         {
             // Clearing the pending marker first keeps ProcessPendingNumericUpDownChanges from
             // handling the same input a second time.
@@ -201,7 +201,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
 
                     // ReadValue returns null when the box holds no value; the view model is then
                     // told null and no range check runs.
-                    long? pre = nudPreTrigger.ReadValue("ms", -12); //ms -> us #100497 #97891 change pre-trigger to positive values on ui
+                    long? pre = nudPreTrigger.ReadValue("ms", -12); //ms -> us, change pre-trigger to positive values on ui
                     if (pre == null)
                     {
                         ViewModel.ProcessPreTriggerResult(null);
