@@ -239,7 +239,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             // List item i is drawn from series dose i + 1, because the list box leaves out the
             // control and wash-out entries and the first series entry is taken to be one of them.
             // OnSelectedIndexChanged uses the same offset, so both must change together.
-            string label = (string)vm.Series.DoseAtIndex(e.Index + 1).Label;
+            string label = vm.Series.DoseAtIndex(e.Index + 1).Label;
             // A label already in the compound's saved dilution series draws in regular weight. A
             // label that exists only in the series being edited draws bold, marking it as new.
             if (ConfiguredCompound.DilutionSeries.Contains(label))
@@ -261,7 +261,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             // Get the dose from the currently selected item
             if (vm.Series.Count <= (listBoxDoses.SelectedIndex + 1)) return;
 
-            string doseLabel = (string)vm.Series.DoseAtIndex(listBoxDoses.SelectedIndex + 1).Label;
+            string doseLabel = vm.Series.DoseAtIndex(listBoxDoses.SelectedIndex + 1).Label;
             // Marking wells on the plate after this assigns them to the selected dose's group.
             multiwellPanel.CurrentGroupID = vm.GetGroupID(doseLabel);
         }
