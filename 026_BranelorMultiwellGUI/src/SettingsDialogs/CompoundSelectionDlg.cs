@@ -108,7 +108,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
       ClearDataGridView();
       foreach (CompoundMeta compound in compounds)
       {
-        string series = compound.Series?.ToString() ?? "N/A";
+        string series = compound.Series?.ToString() ?? nonExistentDilutionSeries;
         object[] values = new object[5] { compound.CompoundID, compound.CompoundName, compound.Medium, series, compound.Notes };
         dataGridViewCompounds.Rows.Add(values);
         // Each row carries its CompoundMeta, so the selection maps back to its entry in any sort
@@ -267,7 +267,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
               e.ToolTipText = compoundMeta.Medium;
               break;
             case 3:
-              e.ToolTipText = compoundMeta.Series?.ToString() ?? "N/A";
+              e.ToolTipText = compoundMeta.Series?.ToString() ?? nonExistentDilutionSeries;
               break;
             case 4:
               e.ToolTipText = compoundMeta.Notes;
@@ -287,11 +287,11 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
       string seriesText1 = (string)e.CellValue1;
       string seriesText2 = (string)e.CellValue2;
       // In ascending order, entries without a series sort after those with one.
-      if (seriesText1 == "N/A")
+      if (seriesText1 == nonExistentDilutionSeries)
       {
         e.SortResult = 1;
       }
-      else if (seriesText2 == "N/A")
+      else if (seriesText2 == nonExistentDilutionSeries)
       {
         e.SortResult = -1;
       }

@@ -246,7 +246,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             {
                 // Column 0 holds the dose label; it is reused so a reset only refreshes the timing
                 // values.
-                var doseLabel = (string)dataGridViewScheduler.Rows[timing.ID].Cells[0].Value;
+                var doseLabel = (string)dataGridViewScheduler.Rows[timing.ID].Cells[doseColumn].Value;
                 UpdatePhaseTimingRow(doseLabel, timing);
             }
         }
@@ -473,7 +473,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             // MultiSelect is off, so the first selected cell is the only one.
             DataGridViewCell selected = dataGridViewScheduler.SelectedCells[0];
             // The dose label column is read-only and is never copied.
-            if (selected.ColumnIndex == 0)
+            if (selected.ColumnIndex == doseColumn)
             {
                 return;
             }
