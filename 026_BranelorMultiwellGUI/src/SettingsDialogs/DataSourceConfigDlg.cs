@@ -353,8 +353,8 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
                 return;
             }
 
-            var cb = (FilterSummary)cbHPFreq.SelectedItem;
-            hpFilter.FrequencymHz = cb.FrequencymHz;
+            var filterSummary = (FilterSummary)cbHPFreq.SelectedItem;
+            hpFilter.FrequencymHz = filterSummary.FrequencymHz;
             SignalFilterChanged();
         }
 
@@ -365,8 +365,8 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
                 return;
             }
 
-            var cb = (FilterSummary)cbLPFreq.SelectedItem;
-            lpFilter.FrequencymHz = cb.FrequencymHz;
+            var filterSummary = (FilterSummary)cbLPFreq.SelectedItem;
+            lpFilter.FrequencymHz = filterSummary.FrequencymHz;
             SignalFilterChanged();
         }
 

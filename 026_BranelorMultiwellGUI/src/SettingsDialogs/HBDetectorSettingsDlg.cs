@@ -188,8 +188,8 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             else {
                 // Shared handler for both min/max radio buttons; the stored mode follows whichever
                 // button is currently checked.
-                var dateIsOk = radioButtonGlobalMinMax.Checked ? enHBMinMaxMode.Global : enHBMinMaxMode.Local;
-                ViewModel.ProcessMinMaxModeResult(dateIsOk);
+                var minMaxMode = radioButtonGlobalMinMax.Checked ? enHBMinMaxMode.Global : enHBMinMaxMode.Local;
+                ViewModel.ProcessMinMaxModeResult(minMaxMode);
             }
         }
 

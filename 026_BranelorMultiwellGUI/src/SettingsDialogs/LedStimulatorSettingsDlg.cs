@@ -233,13 +233,13 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             {
                 var ledColor = LedColorCreator.GetLedColor(led);
                 var (activeID, inactiveID) = GetActiveInactiveIDs(led);
-                var btnImage1 = CreateLedToolbarButton(ledColor, true);
-                ledSelection.SetElectrodeGroup(activeID, ledColor, btnImage1, $"Enable {led.Name} LED ({led.Wavelength} nm)");
+                var activeButtonImage = CreateLedToolbarButton(ledColor, true);
+                ledSelection.SetElectrodeGroup(activeID, ledColor, activeButtonImage, $"Enable {led.Name} LED ({led.Wavelength} nm)");
                 // The inactive group uses the same LED color at alpha 100 of 255, so it shows as a
                 // faded version of the active color.
                 var ledColorInactive = Color.FromArgb(100, ledColor);
-                var btnImage2 = CreateLedToolbarButton(ledColor, false);
-                ledSelection.SetElectrodeGroup(inactiveID, ledColorInactive, btnImage2, $"Disable {led.Name} LED ({led.Wavelength} nm)");
+                var inactiveButtonImage = CreateLedToolbarButton(ledColor, false);
+                ledSelection.SetElectrodeGroup(inactiveID, ledColorInactive, inactiveButtonImage, $"Disable {led.Name} LED ({led.Wavelength} nm)");
 
                 activeInactiveGroupIds.Add((ActiveID: activeID, InactiveID: inactiveID));
 

@@ -100,8 +100,8 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             {
                 Dictionary<int, List<GalmeNex.InfoElectrode>> sel = new Dictionary<int, List<GalmeNex.InfoElectrode>>();
                 sel.Add(0, new List<GalmeNex.InfoElectrode>());
-                List<GalmeNex.InfoElectrode> first = ElectrodeType == enElectrodeType.Stimulation ? wellInfo.StimulationElectrodes : wellInfo.RecordingElectrodes;
-                sel[0].Add(ElectrodeSelection.GetTopLeftElectrode(first));
+                List<GalmeNex.InfoElectrode> wellElecs = ElectrodeType == enElectrodeType.Stimulation ? wellInfo.StimulationElectrodes : wellInfo.RecordingElectrodes;
+                sel[0].Add(ElectrodeSelection.GetTopLeftElectrode(wellElecs));
                 SelectedElectrodes.Add(new WellIdentifier(experiment, wellInfo.ID), sel);
             }
    

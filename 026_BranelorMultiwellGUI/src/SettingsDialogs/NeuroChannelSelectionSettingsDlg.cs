@@ -69,18 +69,18 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
       cbOnlyActiveWells.SetChecked(ViewModel.GetOnlyActiveWells());
       cbAutoUpdateSelection.SetChecked(ViewModel.GetAutoUpdateSelection());
 
-      var radioButtonSelection = ViewModel.GetChannelSelectionType();
+      var channelSelectionType = ViewModel.GetChannelSelectionType();
       // A null type means neither option is chosen, so both radio buttons are cleared instead of
       // keeping the designer default of Best Channel.
-      if (radioButtonSelection == null)
+      if (channelSelectionType == null)
       {
         rbBestChannel.Checked = false;
         rbMultipleChannels.Checked = false;
       }
       else
       {
-        rbBestChannel.Checked = radioButtonSelection == BaseOfflineChannelSelectionAlgorithmSettings.enChannelSelectionType.Best;
-        rbMultipleChannels.Checked = radioButtonSelection == BaseOfflineChannelSelectionAlgorithmSettings.enChannelSelectionType.AllActive;
+        rbBestChannel.Checked = channelSelectionType == BaseOfflineChannelSelectionAlgorithmSettings.enChannelSelectionType.Best;
+        rbMultipleChannels.Checked = channelSelectionType == BaseOfflineChannelSelectionAlgorithmSettings.enChannelSelectionType.AllActive;
       }
 
       // Items are cleared first so that populating again does not add the dose labels twice. Items
@@ -236,11 +236,11 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
         ViewModel.ProcessChannelSelectionTypeResult(null);
       }
 
-      var selectedRadioButton = rbBestChannel.Checked
+      var channelSelectionType = rbBestChannel.Checked
         ? BaseOfflineChannelSelectionAlgorithmSettings.enChannelSelectionType.Best
         : BaseOfflineChannelSelectionAlgorithmSettings.enChannelSelectionType.AllActive;
 
-      ViewModel.ProcessChannelSelectionTypeResult(selectedRadioButton);
+      ViewModel.ProcessChannelSelectionTypeResult(channelSelectionType);
 
     }
 
