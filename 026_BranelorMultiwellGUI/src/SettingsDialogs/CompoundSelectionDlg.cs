@@ -188,8 +188,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
 
     private void OnButtonOKClick(object sender, EventArgs e)
     {
-      CompoundMeta selectedCompoundMeta = GetSelectedCompoundMeta();
-      SelectedCompound = selectedCompoundMeta;
+      SelectedCompound = GetSelectedCompoundMeta();
       base.DialogResult = DialogResult.OK;
       Close();
     }
@@ -230,8 +229,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
 
     private void OnDataGridViewCompoundsCellDoubleClick(object sender, DataGridViewCellEventArgs e)
     {
-      CompoundMeta selectedCompoundMeta = GetSelectedCompoundMeta();
-      SelectedCompound = selectedCompoundMeta;
+      SelectedCompound = GetSelectedCompoundMeta();
       if (SelectedCompound != null)
       {
         base.DialogResult = DialogResult.OK;
