@@ -1552,8 +1552,8 @@ namespace Branelor.Multiwell.GUI
                 values += "\n" + Settings.Doses.DoseAtIndex(i).Label + ",";
                 try
                 {
-                    double val = (double)cvLine.YValues[cvLine.XValues.IndexOf(i)];
-                    values += val.ToString(CultureInfo.InvariantCulture);
+                    double meanCV = (double)cvLine.YValues[cvLine.XValues.IndexOf(i)];
+                    values += meanCV.ToString(CultureInfo.InvariantCulture);
                 }
                 catch (IndexOutOfRangeException)
                 {

@@ -703,8 +703,8 @@ namespace Branelor.Multiwell.GUI
     {
       var wellSet = new WellPanel.WellPanelBitmapSet();
       // A zero width or height falls back to 100 pixels so the SVG is never rendered at size 0.
-      int iSize = size.Width == 0? 100 : size.Width;
-      int iSize2 = size.Height == 0? 100 : size.Height;
+      int width = size.Width == 0? 100 : size.Width;
+      int height = size.Height == 0? 100 : size.Height;
       // set active color
       Color activeClickColor = Color.FromArgb( (int)(activeColor.R * 0.9), (int)(activeColor.G * 0.9), (int)(activeColor.B * 0.9) );
       Color activeMouseoverColor = this.GetMouseOverColor( activeColor );
@@ -716,12 +716,12 @@ namespace Branelor.Multiwell.GUI
       this.svgPanels.WellMouseDown.ReplaceColor( Color.White, activeClickColor );
       this.svgPanels.WellMouseOver.ReplaceColor( Color.White, activeMouseoverColor );
       // create bitmaps
-      wellSet.BitmapWellActive = this.svgPanels.WellActive.GetBitmap( iSize, iSize2 );
-      wellSet.BitmapWellDeactivated = this.svgPanels.WellDeactivated.GetBitmap( iSize, iSize2 );
-      wellSet.BitmapWellDisabled = this.svgPanels.WellDisabled.GetBitmap( iSize, iSize2 );
-      wellSet.BitmapWellFocusSelected = this.svgPanels.WellFocusSelected.GetBitmap( iSize, iSize2 );
-      wellSet.BitmapWellMouseDown = this.svgPanels.WellFocusSelected.GetBitmap( iSize, iSize2 );
-      wellSet.BitmapWellMouseOver = this.svgPanels.WellFocusSelected.GetBitmap( iSize, iSize2 );
+      wellSet.BitmapWellActive = this.svgPanels.WellActive.GetBitmap( width, height );
+      wellSet.BitmapWellDeactivated = this.svgPanels.WellDeactivated.GetBitmap( width, height );
+      wellSet.BitmapWellDisabled = this.svgPanels.WellDisabled.GetBitmap( width, height );
+      wellSet.BitmapWellFocusSelected = this.svgPanels.WellFocusSelected.GetBitmap( width, height );
+      wellSet.BitmapWellMouseDown = this.svgPanels.WellFocusSelected.GetBitmap( width, height );
+      wellSet.BitmapWellMouseOver = this.svgPanels.WellFocusSelected.GetBitmap( width, height );
       // reset the panels to their original state
       this.svgPanels.WellActive.ReplaceColor( activeColor, Color.White );
       this.svgPanels.WellFocusSelected.ReplaceColor( focusedColor, Color.FromArgb( 255, 179, 230, 255 ) );
@@ -738,15 +738,15 @@ namespace Branelor.Multiwell.GUI
     private WellPanel.WellPanelBitmapSet CreateOriginalBitmapSet( Size size )
     {
       var wellSet = new WellPanel.WellPanelBitmapSet();
-      int iSize = size.Width == 0? 100 : size.Width;
-      int iSize2 = size.Height == 0? 100 : size.Height;
+      int width = size.Width == 0? 100 : size.Width;
+      int height = size.Height == 0? 100 : size.Height;
       // create bitmaps
-      wellSet.BitmapWellActive = this.svgPanels.WellActive.GetBitmap( iSize, iSize2 );
-      wellSet.BitmapWellDeactivated = this.svgPanels.WellDeactivated.GetBitmap( iSize, iSize2 );
-      wellSet.BitmapWellDisabled = this.svgPanels.WellDisabled.GetBitmap( iSize, iSize2 );
-      wellSet.BitmapWellFocusSelected = this.svgPanels.WellFocusSelected.GetBitmap( iSize, iSize2 );
-      wellSet.BitmapWellMouseDown = this.svgPanels.WellFocusSelected.GetBitmap( iSize, iSize2 );
-      wellSet.BitmapWellMouseOver = this.svgPanels.WellFocusSelected.GetBitmap( iSize, iSize2 );
+      wellSet.BitmapWellActive = this.svgPanels.WellActive.GetBitmap( width, height );
+      wellSet.BitmapWellDeactivated = this.svgPanels.WellDeactivated.GetBitmap( width, height );
+      wellSet.BitmapWellDisabled = this.svgPanels.WellDisabled.GetBitmap( width, height );
+      wellSet.BitmapWellFocusSelected = this.svgPanels.WellFocusSelected.GetBitmap( width, height );
+      wellSet.BitmapWellMouseDown = this.svgPanels.WellFocusSelected.GetBitmap( width, height );
+      wellSet.BitmapWellMouseOver = this.svgPanels.WellFocusSelected.GetBitmap( width, height );
       return wellSet;
     }
 

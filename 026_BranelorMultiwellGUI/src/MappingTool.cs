@@ -162,7 +162,7 @@ namespace Branelor.Multiwell.GUI
         {
             if (mapCreators.ContainsKey(wellID))
             {
-                List<int> chIDs = new List<int>(interpolatedLatencies.Keys);
+                List<int> interpolatedChIDs = new List<int>(interpolatedLatencies.Keys);
                 Dictionary<int, long> intpl0Measurements = new Dictionary<int, long>();
 
                 if (interpolatedLatencies.Count > 0)
@@ -172,10 +172,10 @@ namespace Branelor.Multiwell.GUI
                         intpl0Measurements.Add(kV.Key, kV.Value.TimeStamps[0].Timestamp);
                     }
                 }
-                List<int> chIDs1 = new List<int>(latencies.Keys);
+                List<int> chIDs = new List<int>(latencies.Keys);
                 Dictionary<int, long> ch0Measurements = new Dictionary<int, long>();
 
-                if (chIDs1.Count > 0)
+                if (chIDs.Count > 0)
                 {
                     foreach (KeyValuePair<int, DataTimeStamp> kV in latencies)
                     {
@@ -185,20 +185,20 @@ namespace Branelor.Multiwell.GUI
 
                 // latencies must contain at least one channel; the map timestamp comes from its
                 // first entry, and an empty dictionary throws here.
-                long ts = latencies[chIDs1[0]].From;
+                long ts = latencies[chIDs[0]].From;
                 // Measured channel IDs come first, then interpolated ones, matching the order
                 // DoWork builds.
-                chIDs1.AddRange(chIDs);
+                chIDs.AddRange(interpolatedChIDs);
 
-                mapCreators[wellID].Create(ts, chIDs1, ch0Measurements, intpl0Measurements);
+                mapCreators[wellID].Create(ts, chIDs, ch0Measurements, intpl0Measurements);
 
                 if (lastMaps.ContainsKey(wellID))
                 {
-                    lastMaps[wellID] = new MapValues(wellID, ts, chIDs1, ch0Measurements, intpl0Measurements);
+                    lastMaps[wellID] = new MapValues(wellID, ts, chIDs, ch0Measurements, intpl0Measurements);
                 }
                 else
                 {
-                    lastMaps.Add(wellID, new MapValues(wellID, ts, chIDs1, ch0Measurements, intpl0Measurements));
+                    lastMaps.Add(wellID, new MapValues(wellID, ts, chIDs, ch0Measurements, intpl0Measurements));
                 }
             }
         }

@@ -642,22 +642,22 @@ namespace Branelor.Multiwell.GUI
             yVal = Math.Max(yVal, -this.yMax);
             // Negated because screen y grows downward. For example, yMax 1000, rowHeight 40 and
             // yVal 500 give -10, which is 10 px above mid; ±yMax reaches exactly half a row.
-            int yVal2 = (int)((double)(-yVal) / (double)this.yMax * (double)rowHeight / 2.0);
-            return new Point(x, yVal2 + mid);
+            int yOffset = (int)((double)(-yVal) / (double)this.yMax * (double)rowHeight / 2.0);
+            return new Point(x, yOffset + mid);
         }
 
         private Point MakeEventPoint(int x, int yVal, int mid, int rowHeight)
         {
             // Integer math with no clamping. For example, value 1 with rowHeight 40 gives 8 px.
-            int yVal2 = yVal * rowHeight / 5;
-            return new Point(x, yVal2 + mid);
+            int yOffset = yVal * rowHeight / 5;
+            return new Point(x, yOffset + mid);
         }
 
         private Point MakeStimulationPoint(int x, int yVal, int mid, int rowHeight)
         {
             // A value of 1 moves half a row. For example, rowHeight 40 gives 20 px from mid.
-            int yVal2 = yVal * rowHeight / 2;
-            return new Point(x, yVal2 + mid);
+            int yOffset = yVal * rowHeight / 2;
+            return new Point(x, yOffset + mid);
         }
 
         private Rectangle MakeDurationRect(int xFrom, int xTo, int mid, int rowHeight)

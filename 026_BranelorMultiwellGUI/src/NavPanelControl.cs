@@ -314,7 +314,7 @@ namespace Branelor.Multiwell.GUI
       // zero count. Example: a height of 88 with 3 names gives rows of 29, a spare pixel of 88 -
       // 87 = 1, and an offset of 0 + 14 - 5 = 9. The labels then sit at y = 9, 38 and 67.
       var height = panelChannelsLeft.Height / channelNames.Count;
-      var tmpOffset = (panelChannelsLeft.Height - height * channelNames.Count) / 2 + height / 2 - 5;
+      var labelOffset = (panelChannelsLeft.Height - height * channelNames.Count) / 2 + height / 2 - 5;
       // Both label sets take the left column's width minus a 5 px margin. This assumes columns 0
       // and 2 have equal widths, as SetTraceNameWidth sets them.
       var width = (int) tableLayoutPanel1.ColumnStyles[0].Width - 5;
@@ -323,7 +323,7 @@ namespace Branelor.Multiwell.GUI
         // Left
         var label = new Label();
         label.Text = channelName;
-        label.Location = new Point(0, height * i + tmpOffset);
+        label.Location = new Point(0, height * i + labelOffset);
         label.Size = new Size(width, height);
         label.TextAlign = ContentAlignment.TopRight;
         panelChannelsLeft.Controls.Add(label);
@@ -331,7 +331,7 @@ namespace Branelor.Multiwell.GUI
         // Right
         var labelR = new Label();
         labelR.Text = channelName;
-        labelR.Location = new Point(0, height * i + tmpOffset);
+        labelR.Location = new Point(0, height * i + labelOffset);
         labelR.Size = new Size(width, height);
         labelR.TextAlign = ContentAlignment.TopLeft;
         panelChannelsRight.Controls.Add(labelR);

@@ -394,12 +394,12 @@ namespace Branelor.Multiwell.GUI
             }
             // Disabled is the fallback: when enabled is false, running and digitalin only affect
             // the tooltip, never the chosen state.
-            enGUIItemState sstate = enGUIItemState.Disabled;
+            enGUIItemState newState = enGUIItemState.Disabled;
             if (enabled)
             {
                 if (digitalin)
                 {
-                    sstate = (running) ? enGUIItemState.DigitalInRunning : enGUIItemState.DigitalIn;
+                    newState = (running) ? enGUIItemState.DigitalInRunning : enGUIItemState.DigitalIn;
                     if (toolTip != null)
                         toolTip.Active = false;
                 }
@@ -412,16 +412,16 @@ namespace Branelor.Multiwell.GUI
                         // SetState would ignore it, leaving the old look.
                         if (mouseOver && states.ContainsKey(enGUIItemState.RunningMouseOver))
                         {
-                            sstate = enGUIItemState.RunningMouseOver;
+                            newState = enGUIItemState.RunningMouseOver;
                         }
                         else
                         {
-                            sstate = enGUIItemState.Running;
+                            newState = enGUIItemState.Running;
                         }
                     }
                     else
                     {
-                        sstate = (mouseOver && states.ContainsKey(enGUIItemState.EnabledMouseOver)) ? enGUIItemState.EnabledMouseOver : enGUIItemState.Enabled;
+                        newState = (mouseOver && states.ContainsKey(enGUIItemState.EnabledMouseOver)) ? enGUIItemState.EnabledMouseOver : enGUIItemState.Enabled;
                     }
                     if (toolTip != null)
                         toolTip.Active = true;
@@ -433,7 +433,7 @@ namespace Branelor.Multiwell.GUI
                 if (toolTip != null)
                     toolTip.Active = !digitalin;
             }
-            SetState(sstate);
+            SetState(newState);
             // The parameterless SetState only swaps image and text, so the cached visibility is
             // reapplied here on every state change; this keeps a SetVisible(false) from being lost
             // when the state is set later.

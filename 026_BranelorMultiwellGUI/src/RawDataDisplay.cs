@@ -283,19 +283,19 @@ namespace Branelor.Multiwell.GUI
 
                 // Duration entity for the same LED. LED 3 gets int.MinValue + 100003, while its
                 // start marker is int.MinValue + 4.
-                int key2 = int.MinValue + led.ID + 100000;
-                if (!Display.Settings.MarkerEntitySettings.ContainsKey(key2))
+                int durationKey = int.MinValue + led.ID + 100000;
+                if (!Display.Settings.MarkerEntitySettings.ContainsKey(durationKey))
                 {
-                    Display.AddDurationMarkerEntity(key2);
+                    Display.AddDurationMarkerEntity(durationKey);
                 }                
-                Display.Settings.MarkerEntitySettings[key2].Title = "Stimulation";
-                Display.Settings.MarkerEntitySettings[key2].Position = TChart.FastLine.MarkerTool.enMarkerPos.Position0;
-                Display.Settings.MarkerEntitySettings[key2].ColorInTChart = LedColorCreator.GetLedColor(led);
-                Display.Settings.MarkerEntitySettings[key2].PointerStyle = TChart.FastLine.MarkerTool.enPointerStyle.Bomb;
-                Display.Settings.MarkerEntitySettings[key2].PointerSize = new Size(5, 5);
-                Display.Settings.MarkerEntitySettings[key2].ShowInMeaTrace = false;
+                Display.Settings.MarkerEntitySettings[durationKey].Title = "Stimulation";
+                Display.Settings.MarkerEntitySettings[durationKey].Position = TChart.FastLine.MarkerTool.enMarkerPos.Position0;
+                Display.Settings.MarkerEntitySettings[durationKey].ColorInTChart = LedColorCreator.GetLedColor(led);
+                Display.Settings.MarkerEntitySettings[durationKey].PointerStyle = TChart.FastLine.MarkerTool.enPointerStyle.Bomb;
+                Display.Settings.MarkerEntitySettings[durationKey].PointerSize = new Size(5, 5);
+                Display.Settings.MarkerEntitySettings[durationKey].ShowInMeaTrace = false;
 
-                ledStimulationDurationMarkerIds.Add(led.ID, key2);
+                ledStimulationDurationMarkerIds.Add(led.ID, durationKey);
             }
         }
 

@@ -507,14 +507,14 @@ namespace Branelor.Multiwell.GUI
             // Picks an SI prefix from the magnitude scaled to picovolts: log10 divided by 3 gives
             // 0 for p, up to 4 for V, clamped at both ends. A zero bound gives log10(0) =
             // -infinity, which is clamped to 0.
-            int index1 = Math.Max(0, (int)Math.Floor(Math.Log10(Math.Abs(Settings.YRange.Min * exponent)) / 3));
-            if (index1 > 4)
-                index1 = 4;
-            int index2 = Math.Max(0, (int)Math.Floor(Math.Log10(Math.Abs(Settings.YRange.Max * exponent)) / 3));
-            if (index2 > 4)
-                index2 = 4;
+            int minIndex = Math.Max(0, (int)Math.Floor(Math.Log10(Math.Abs(Settings.YRange.Min * exponent)) / 3));
+            if (minIndex > 4)
+                minIndex = 4;
+            int maxIndex = Math.Max(0, (int)Math.Floor(Math.Log10(Math.Abs(Settings.YRange.Max * exponent)) / 3));
+            if (maxIndex > 4)
+                maxIndex = 4;
 
-            int index = Math.Max(index1, index2);
+            int index = Math.Max(minIndex, maxIndex);
 
             string unit = prefixes[index] + "V";
             if (index > 0)

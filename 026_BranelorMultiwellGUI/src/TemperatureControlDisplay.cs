@@ -241,10 +241,10 @@ namespace Branelor.Multiwell.GUI
       // check if minimum offset is reached
       if (maxValue - minValue < Settings.MinYRange)
       {
-        double missing1 = (Settings.MinYRange - (maxValue - minValue)) / (double)2;
-        double missing2 = (Settings.MinYRange - (maxValue - minValue)) / (double)2;
-        minValue = minValue - missing1;
-        maxValue = maxValue + missing2;
+        double missingBelow = (Settings.MinYRange - (maxValue - minValue)) / (double)2;
+        double missingAbove = (Settings.MinYRange - (maxValue - minValue)) / (double)2;
+        minValue = minValue - missingBelow;
+        maxValue = maxValue + missingAbove;
       }
 
       // set ranges and update chart
