@@ -38,7 +38,7 @@ namespace Branelor.Multiwell.GUI
         /// <summary>
         /// Used as the base 10 for the unit conversion in the CSV export.
         /// </summary>
-        private const double barPercent = 10d;
+        private const double unitConversionBase = 10d;
 
         // Unit exponents of the displayed parameters, indexed by parameter
         private static readonly int[] PARAM_EXPONENTS =
@@ -470,25 +470,25 @@ namespace Branelor.Multiwell.GUI
                     // exist.
                     double x = doseIndex + xOffsetsForScatter[well];
                     // Only the mean scatter follows scaleFactor. CV values are stored unscaled.
-                    double offset = style == DoseResponsePlotSettings.enDisplayStyle.MeanScatter ? scaleFactor : 1;
+                    double valueFactor = style == DoseResponsePlotSettings.enDisplayStyle.MeanScatter ? scaleFactor : 1;
                     // IndexOf on an x value not present may throw instead of returning -1. The
                     // catch appends the point in that case.
                     if (pts[well].XValues.Value.Contains(x) && pts[well].XValues.Count > 0)
                     {
                         try
                         {
-                            pts[well].YValues.Value[pts[well].XValues.IndexOf(x)] = values[well] * offset;
+                            pts[well].YValues.Value[pts[well].XValues.IndexOf(x)] = values[well] * valueFactor;
                             pts[well].YValues.Modified = true;
                         }
                         catch (IndexOutOfRangeException)
                         {
-                            pts[well].Add(x, values[well] * offset);
+                            pts[well].Add(x, values[well] * valueFactor);
                         }
 
                     }
                     else
                     {
-                        pts[well].Add(x, values[well] * offset);
+                        pts[well].Add(x, values[well] * valueFactor);
                     }
                 }
             }
@@ -1483,7 +1483,7 @@ namespace Branelor.Multiwell.GUI
                 values += "\n" + d.Key + ",";
                 if (!double.IsNaN(mean))
                 {
-                    values += ((Math.Pow(barPercent, exp)) * mean).ToString(CultureInfo.InvariantCulture);
+                    values += ((Math.Pow(unitConversionBase, exp)) * mean).ToString(CultureInfo.InvariantCulture);
                 }
 
                 if (Settings.DisplayStyle == DoseResponsePlotSettings.enDisplayStyle.MeanSEM)
@@ -1491,7 +1491,7 @@ namespace Branelor.Multiwell.GUI
                     values += ",";
                     if (!double.IsNaN(sem))
                     {
-                        values += ((Math.Pow(barPercent, exp)) * sem).ToString(CultureInfo.InvariantCulture);
+                        values += ((Math.Pow(unitConversionBase, exp)) * sem).ToString(CultureInfo.InvariantCulture);
                     }
                 }
                 else if (Settings.DisplayStyle == DoseResponsePlotSettings.enDisplayStyle.MeanStdDev)
@@ -1499,7 +1499,7 @@ namespace Branelor.Multiwell.GUI
                     values += ",";
                     if (!double.IsNaN(stddev))
                     {
-                        values += ((Math.Pow(barPercent, exp)) * stddev).ToString(CultureInfo.InvariantCulture);
+                        values += ((Math.Pow(unitConversionBase, exp)) * stddev).ToString(CultureInfo.InvariantCulture);
                     }
                 }
                 else if (Settings.DisplayStyle == DoseResponsePlotSettings.enDisplayStyle.MeanScatter)

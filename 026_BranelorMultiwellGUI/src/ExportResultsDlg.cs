@@ -332,14 +332,14 @@ namespace Branelor.Multiwell.GUI
         private void OnExportResultsDlgLoad(object sender, EventArgs e)
         {
             // Get first file name as experiment identifier
-            var fileName = new Guid();
+            var experimentGuid = new Guid();
             // Requires Initialize to have run before the form loads; otherwise
-            // compoundWellsChannels is null. With no entries, fileName stays Guid.Empty, every
+            // compoundWellsChannels is null. With no entries, experimentGuid stays Guid.Empty, every
             // lookup below fails, and every well is deactivated.
             if (compoundWellsChannels.Count > 0)
             {
                 // Only the experiment of the first key in enumeration order is used.
-                fileName = compoundWellsChannels.Keys.First().ExperimentGuid;
+                experimentGuid = compoundWellsChannels.Keys.First().ExperimentGuid;
             }
 
             // Initialize multiwell electrode selection control
@@ -365,7 +365,7 @@ namespace Branelor.Multiwell.GUI
                     selectedElectrodes.Add(0, new List<InfoElectrode>(well.RecordingElectrodes));
 
                     // Get new well identifier that has compound as key
-                    var comppoundWell = GetWellIdentifier(new WellIdentifier(fileName, well.ID));
+                    var comppoundWell = GetWellIdentifier(new WellIdentifier(experimentGuid, well.ID));
                     if (comppoundWell.ExperimentGuid != Guid.Empty)
                     {
                         multiwellElectrodeSelection.SetSelectedElectrodes(comppoundWell, selectedElectrodes);

@@ -80,9 +80,9 @@ namespace Branelor.Multiwell.GUI
             // The well is taken from the first channel, measured channels first. All channels in
             // one call are assumed to belong to the same well. An empty packet pair or a channel
             // missing from channelMap throws here.
-            int chid = channelMap[chIDs[0]];
+            int wellID = channelMap[chIDs[0]];
 
-            if (mapCreators.ContainsKey(chid))
+            if (mapCreators.ContainsKey(wellID))
             {
                 Dictionary<int, long> chValues = new Dictionary<int, long>();
                 Dictionary<int, long> intplch0Values = new Dictionary<int, long>();
@@ -97,11 +97,11 @@ namespace Branelor.Multiwell.GUI
                 {
                     intplch0Values.Add(id, intpPacket.Data[id].Data[0]);
                 }
-                mapCreators[chid].Create(measPacket.From, chIDs, chValues, intplch0Values);
+                mapCreators[wellID].Create(measPacket.From, chIDs, chValues, intplch0Values);
 
                 // The last input per well is kept so RecreateMaps can redraw after settings
                 // change.
-                lastMaps[chid] = new MapValues(chid, measPacket.From, chIDs, chValues, intplch0Values);
+                lastMaps[wellID] = new MapValues(wellID, measPacket.From, chIDs, chValues, intplch0Values);
             }
         }
         

@@ -381,14 +381,14 @@ namespace Branelor.Multiwell.GUI
                 // If the dose is not in the series, IndexOf can return -1. The marker IDs then
                 // become 0 and 0 and collide, so every key of minMaxDict is expected to be a dose
                 // of the series.
-                int minMarkerIndex = series.IndexOf(entry.Key);
+                int doseIndex = series.IndexOf(entry.Key);
                 // Magenta is used when the dose has no trace yet, so its markers are still drawn
                 // in a visible color.
                 Color traceColor = traceColors.ContainsKey(entry.Key) ? traceColors[entry.Key] : Color.Magenta;
                 // The min and max definitions share one MinMax and one visibility flag. MarkerType
                 // alone decides which half of MinMax each marker shows.
-                markerDefinitions.Add(new MinMaxMarkerDefinition(DoseIndexToMinMarkerIndex(minMarkerIndex), minMarkerIndex, entry.Key, traceColor, entry.Value.MinMax, enMinMaxType.Minimum, entry.Value.Visible));
-                markerDefinitions.Add(new MinMaxMarkerDefinition(DoseIndexToMaxMarkerIndex(minMarkerIndex), minMarkerIndex, entry.Key, traceColor, entry.Value.MinMax, enMinMaxType.Maximum, entry.Value.Visible));
+                markerDefinitions.Add(new MinMaxMarkerDefinition(DoseIndexToMinMarkerIndex(doseIndex), doseIndex, entry.Key, traceColor, entry.Value.MinMax, enMinMaxType.Minimum, entry.Value.Visible));
+                markerDefinitions.Add(new MinMaxMarkerDefinition(DoseIndexToMaxMarkerIndex(doseIndex), doseIndex, entry.Key, traceColor, entry.Value.MinMax, enMinMaxType.Maximum, entry.Value.Visible));
             }
 
             return markerDefinitions;

@@ -1627,11 +1627,11 @@ namespace Branelor.Multiwell.GUI
                 return;
             }
 
-            Dictionary<int, List<int>> indexToWellIDMap = GroupIDtoWellIDs();
+            Dictionary<int, List<int>> groupToWells = GroupIDtoWellIDs();
 
-            if (indexToWellIDMap.ContainsKey(groupID))
+            if (groupToWells.ContainsKey(groupID))
             {
-                List<int> affectedWellIDs = indexToWellIDMap[groupID];
+                List<int> affectedWellIDs = groupToWells[groupID];
 
                 // Each listed well goes to -1 under the default updater.
                 foreach(int wellID in affectedWellIDs)
@@ -1681,11 +1681,11 @@ namespace Branelor.Multiwell.GUI
 
                     // Both Active and Focused count as activated; any other state counts as
                     // deactivated.
-                    bool isActiveStateChanged = (activeState.Value == WellPanel.enState.Active || activeState.Value == WellPanel.enState.Focused);
-                    activatedWells[activeState.Key] = isActiveStateChanged;
+                    bool isActive = (activeState.Value == WellPanel.enState.Active || activeState.Value == WellPanel.enState.Focused);
+                    activatedWells[activeState.Key] = isActive;
                     if (launchEvent)
                     {
-                        EvtWellActiveStateChanged?.Invoke(this, new WellPanel.WellActiveStateChangedEventArgs(activeState.Key, isActiveStateChanged));
+                        EvtWellActiveStateChanged?.Invoke(this, new WellPanel.WellActiveStateChangedEventArgs(activeState.Key, isActive));
                     }
                 }
             }

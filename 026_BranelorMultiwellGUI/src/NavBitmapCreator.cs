@@ -354,11 +354,11 @@ namespace Branelor.Multiwell.GUI
         }
 
 
-        private void DrawEventsDetectionMode(Graphics g, int chan, int rowHeight, int rowCount, int offset, bool fromStart)
+        private void DrawEventsDetectionMode(Graphics g, int chan, int rowHeight, int rowIndex, int offset, bool fromStart)
         {
             // mid is the vertical center of the row. Row 2 with rowHeight 40 and offset 1 gives
             // 40*2 + 20 + 1 = 101.
-            int mid = rowHeight * rowCount + rowHeight / 2 + offset;
+            int mid = rowHeight * rowIndex + rowHeight / 2 + offset;
 
             using (Pen pen = new Pen(Color.Black))
             {
@@ -381,11 +381,11 @@ namespace Branelor.Multiwell.GUI
             }
         }
 
-        private void DrawEventsRawDataMode(Graphics g, int chan, int rowHeight, int rowCount, int offset, bool fromStart)
+        private void DrawEventsRawDataMode(Graphics g, int chan, int rowHeight, int rowIndex, int offset, bool fromStart)
         {
             // mid here is the row's bottom edge rather than its center, so event ticks sit at the
             // bottom of the trace row.
-            int mid = rowHeight * rowCount + rowHeight + offset; // Length of the row should be marked as the max extent of the events drawn
+            int mid = rowHeight * rowIndex + rowHeight + offset; // Length of the row should be marked as the max extent of the events drawn
 
             // At least 2 px so the ticks stay visible on short rows. For example, rowHeight 40
             // gives 4 px.
@@ -409,9 +409,9 @@ namespace Branelor.Multiwell.GUI
             }
         }
 
-        private void DrawStimuli(Graphics g, int chan, int rowHeight, int rowCount, int offset, bool fromStart)
+        private void DrawStimuli(Graphics g, int chan, int rowHeight, int rowIndex, int offset, bool fromStart)
         {
-            int mid = rowHeight * rowCount + rowHeight / 2 + offset;
+            int mid = rowHeight * rowIndex + rowHeight / 2 + offset;
 
             using (Pen pen = new Pen(Colors.ControlIconOrange))
             {
@@ -429,9 +429,9 @@ namespace Branelor.Multiwell.GUI
             }
         }
 
-        private void DrawLedStimuli(Graphics g, int chan, int rowHeight, int rowCount, int offset, bool fromStart)
+        private void DrawLedStimuli(Graphics g, int chan, int rowHeight, int rowIndex, int offset, bool fromStart)
         {
-            int mid = rowHeight * rowCount + rowHeight / 2 + offset;
+            int mid = rowHeight * rowIndex + rowHeight / 2 + offset;
             // One pen per LED so each LED is drawn in its own color; later LEDs paint over earlier
             // ones in the same column.
             foreach(int ledIdx in this.ledBinnings[chan].Keys)
@@ -453,9 +453,9 @@ namespace Branelor.Multiwell.GUI
             }
         }
 
-        private void DrawDurationsRawDataMode(Graphics g, int chan, int rowHeight, int rowCount, int offset, bool fromStart)
+        private void DrawDurationsRawDataMode(Graphics g, int chan, int rowHeight, int rowIndex, int offset, bool fromStart)
         {
-            int mid = rowHeight * rowCount + rowHeight + offset;
+            int mid = rowHeight * rowIndex + rowHeight + offset;
 
             // With rowHeight 40, tickHeight is 4 and realMid is 6 px above the row's bottom edge.
             int tickHeight = Math.Max(1, rowHeight / 10);
@@ -510,9 +510,9 @@ namespace Branelor.Multiwell.GUI
             }
         }
 
-        private void DrawDurationsDetectionMode(Graphics g, int chan, int rowHeight, int rowCount, int offset, bool fromStart)
+        private void DrawDurationsDetectionMode(Graphics g, int chan, int rowHeight, int rowIndex, int offset, bool fromStart)
         {
-            int mid = rowHeight * rowCount + rowHeight / 2 + offset;
+            int mid = rowHeight * rowIndex + rowHeight / 2 + offset;
 
             // Detection mode draws a filled rectangle per run instead of a line.
             using (System.Drawing.Brush brush = new SolidBrush(Color.Red))
@@ -551,9 +551,9 @@ namespace Branelor.Multiwell.GUI
             }
         }
 
-        private void DrawNetworkBursts(Graphics g, int chan, int rowHeight, int rowCount, int offset, bool fromStart)
+        private void DrawNetworkBursts(Graphics g, int chan, int rowHeight, int rowIndex, int offset, bool fromStart)
         {
-            int mid = rowHeight * rowCount + rowHeight / 2 + offset;
+            int mid = rowHeight * rowIndex + rowHeight / 2 + offset;
 
             // Alpha 100 makes the network-burst band translucent, so the marks drawn over it and
             // the row beneath stay visible.
@@ -593,9 +593,9 @@ namespace Branelor.Multiwell.GUI
             }
         }
 
-        private void DrawChannelTrace(Graphics g, int chan, int rowHeight, int rowCount, int offset, bool fromStart)
+        private void DrawChannelTrace(Graphics g, int chan, int rowHeight, int rowIndex, int offset, bool fromStart)
         {
-            int mid = rowHeight * rowCount + rowHeight / 2 + offset;
+            int mid = rowHeight * rowIndex + rowHeight / 2 + offset;
             bool previousExists = false;
             int previousYVal = 0;
 

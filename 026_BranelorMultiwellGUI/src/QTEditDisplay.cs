@@ -172,14 +172,14 @@ namespace Branelor.Multiwell.GUI
             // MarkerTool.MarkerDragEventArgs reports the internal marker entity,
             // not the entity ID defined in the MultiwellSettings.
             // We need to get the actual entity ID to look up the DoseIndex.
-            int internalEntityID = e.MarkerEntity;
+            int entityID = e.MarkerEntity;
             // Reverse lookup: scans every settings time-stamp ID until its internal ID equals the
             // dragged marker entity. The first match wins.
             foreach (int id in Settings.GetAllTimeStampIDs())
             {
                 if (Settings.GetInternalTimeStampID(id) == e.MarkerEntity)
                 {
-                    internalEntityID = id;
+                    entityID = id;
                     break;
                 }
             }
@@ -187,11 +187,11 @@ namespace Branelor.Multiwell.GUI
             // DoseIndex carries the settings time-stamp ID found above, or the internal marker
             // entity when no settings ID maps to it. The channel is always the first selected
             // channel, so the display is expected to show one channel at a time.
-            EvtQTMarkerDragged?.Invoke(this, new QTMarkerDraggedEventArgs(chID, internalEntityID, e.X, e.Y));
+            EvtQTMarkerDragged?.Invoke(this, new QTMarkerDraggedEventArgs(chID, entityID, e.X, e.Y));
 
             if (e.Finished)
             {
-                EvtQTMarkerDragFinished?.Invoke(this, new QTMarkerDragFinished(chID, internalEntityID));
+                EvtQTMarkerDragFinished?.Invoke(this, new QTMarkerDragFinished(chID, entityID));
                 QTEditInProgress = false;
             }
         }

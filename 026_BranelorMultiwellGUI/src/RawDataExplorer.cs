@@ -1191,7 +1191,7 @@ namespace Branelor.Multiwell.GUI
             }
         }
 
-        public TimeRange GetDisplayedTimeRange(string dose, int channels)
+        public TimeRange GetDisplayedTimeRange(string dose, int channel)
         {
             lock (explorerAccessLock)
             {
@@ -1208,9 +1208,9 @@ namespace Branelor.Multiwell.GUI
                     // The channel view's displayed range is moved from its own dose onto the named
                     // dose's timeline. Example: view dose From 1000, shown 1200..1700, named dose
                     // From 5000 gives 5200..5700.
-                    if (doseExplorers.ContainsKey(channels.ToString()))
+                    if (doseExplorers.ContainsKey(channel.ToString()))
                     {
-                        var explorer = doseExplorers[channels.ToString()];
+                        var explorer = doseExplorers[channel.ToString()];
                         return new TimeRange(
                             explorer.DisplayedTimeRange.From - explorer.Dose.From + dilutionSeries[dose].From,
                             explorer.DisplayedTimeRange.To - explorer.Dose.From + dilutionSeries[dose].From);

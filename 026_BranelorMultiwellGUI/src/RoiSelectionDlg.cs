@@ -533,23 +533,23 @@ namespace Branelor.Multiwell.GUI
 
         long GetNavStartTimestamp(double relativePosition, int doseIndex, long windowWidth)
         {
-            var control = dilutionSeries.DoseAtIndex(doseIndex);
+            var dose = dilutionSeries.DoseAtIndex(doseIndex);
             var offset = settings.SegmentMode == TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.CommonEndSegment
                            ?
-                               dilutionSeries.Max(x => x.Duration) - control.Duration
+                               dilutionSeries.Max(x => x.Duration) - dose.Duration
                            : 0;
             // The relative position is a fraction of the panel width. Subtracting the
             // end-alignment shift gives a time in the dose's own timebase. With 600 s total, a
             // cursor at 0.5 and a 60 s window, the start falls 270 s after the dose start.
-            var newStart = (long) (relativePosition * totalDuration) + control.From - offset;
+            var newStart = (long) (relativePosition * totalDuration) + dose.From - offset;
             newStart -= windowWidth / 2;
-            newStart = Math.Max(control.From, newStart);
+            newStart = Math.Max(dose.From, newStart);
             // The upper clamp uses the longest duration, not this dose's end. For an unlocked
             // move, MoveRoi then clamps the end to the dose end.
-            newStart = Math.Min(control.From + totalDuration - windowWidth, newStart);
+            newStart = Math.Min(dose.From + totalDuration - windowWidth, newStart);
             // Snap to the tick grid, counted from the dose start and not from zero, so that
             // segments line up with sample boundaries.
-            newStart = control.From + ((newStart - control.From) / tick) * tick;
+            newStart = dose.From + ((newStart - dose.From) / tick) * tick;
             return newStart;
         }
 
