@@ -456,9 +456,9 @@ namespace Branelor.Multiwell.GUI
             timeStampLastBitmap[wellID] = -1;
         }
 
-        private void OnReset(object sender, EventArgs obj)
+        private void OnReset(object sender, EventArgs e)
         {
-            EvtReset?.Invoke(this, obj);
+            EvtReset?.Invoke(this, e);
         }
 
         public event EventHandler<ParameterEventArgs> EvtParameterChanged;
@@ -467,20 +467,20 @@ namespace Branelor.Multiwell.GUI
         public event EventHandler<EventArgs> EvtReset;
         public event EventHandler<MuxChangedEventArgs> EvtMuxChanged;
 
-        private void OnWellActiveStateChanged(object sender, WellPanel.WellActiveStateChangedEventArgs obj)
+        private void OnWellActiveStateChanged(object sender, WellPanel.WellActiveStateChangedEventArgs e)
         {
-            EvtWellActiveStateChanged?.Invoke(this, obj);
+            EvtWellActiveStateChanged?.Invoke(this, e);
         }
 
-        private void OnWellFocused(object sender, WellPanel.WellClickedEventArgs obj)
+        private void OnWellFocused(object sender, WellPanel.WellClickedEventArgs e)
         {
-            EvtWellFocused?.Invoke(this, obj);
+            EvtWellFocused?.Invoke(this, e);
         }
 
         public event EventHandler<BitmapMultiwellSelection.ActivityMapSizeEventArgs> EvtActivityMapSize;
-        private void OnActivityMapSize(object sender, BitmapMultiwellSelection.ActivityMapSizeEventArgs obj)
+        private void OnActivityMapSize(object sender, BitmapMultiwellSelection.ActivityMapSizeEventArgs e)
         {
-            EvtActivityMapSize?.Invoke(this, obj);
+            EvtActivityMapSize?.Invoke(this, e);
         }
 
         private delegate void DelegatePlateSwitchOverlay();

@@ -801,7 +801,7 @@ namespace Branelor.Multiwell.GUI
         ///  Well clicked event information.
         /// </param>
         ///___________________________________________________________________________________________________
-        private void OnWellPanelEvtWellClicked(object sender, WellPanel.WellClickedEventArgs obj)
+        private void OnWellPanelEvtWellClicked(object sender, WellPanel.WellClickedEventArgs e)
         {
             if(!AllowMouseClick)
             { return; }
@@ -810,9 +810,9 @@ namespace Branelor.Multiwell.GUI
             {
                 // Focus moves only to a different, activated well; clicks on deactivated wells are
                 // ignored in single mode.
-                if (focusedWellID != obj.WellID &&
-                    activatedWells[obj.WellID] == true &&
-                    focusedWellID != obj.WellID)
+                if (focusedWellID != e.WellID &&
+                    activatedWells[e.WellID] == true &&
+                    focusedWellID != e.WellID)
                 {
                     // The previous focus falls back to Active or Deactivated according to its
                     // stored activation.
@@ -824,7 +824,7 @@ namespace Branelor.Multiwell.GUI
                     {
                         wellPanels[focusedWellID].SetState(WellPanel.enState.Deactivated);
                     }
-                    focusedWellID = obj.WellID;
+                    focusedWellID = e.WellID;
                     EvtWellFocused?.Invoke(this, new WellPanel.WellClickedEventArgs(focusedWellID));
                 }
             }
@@ -832,12 +832,12 @@ namespace Branelor.Multiwell.GUI
             {
                 // A click passes isSingleClick = true. With the default updater, this toggles the
                 // well between the current group and no group.
-                wellIDtoGroupID[obj.WellID] = GroupIDUpdater((wellIDtoGroupID[obj.WellID], CurrentGroupID, true));
+                wellIDtoGroupID[e.WellID] = GroupIDUpdater((wellIDtoGroupID[e.WellID], CurrentGroupID, true));
 
-                UpdateGroupAssigmentGUI(new List<int>() {obj.WellID});
+                UpdateGroupAssigmentGUI(new List<int>() {e.WellID});
                 // The mapping dictionary itself is passed, not a copy, so later changes are
                 // visible through the event args.
-                EvtGroupSelection?.Invoke(this, new GroupSelectionEventArgs(GroupIDtoWellIDs(), wellIDtoGroupID, true,  obj.WellID));
+                EvtGroupSelection?.Invoke(this, new GroupSelectionEventArgs(GroupIDtoWellIDs(), wellIDtoGroupID, true,  e.WellID));
             }
         }
 
@@ -852,20 +852,20 @@ namespace Branelor.Multiwell.GUI
         ///  Well active state changed event information.
         /// </param>
         ///___________________________________________________________________________________________________
-        private void OnWellPanelEvtWellActiveStateChanged(object sender, WellPanel.WellActiveStateChangedEventArgs obj)
+        private void OnWellPanelEvtWellActiveStateChanged(object sender, WellPanel.WellActiveStateChangedEventArgs e)
         {
             // The stored activation follows the panel. A reactivated focused well regains its
             // focus look; a deactivated one keeps whatever state the panel set.
-            activatedWells[obj.WellID] = obj.IsActive;
-            if (obj.IsActive)
+            activatedWells[e.WellID] = e.IsActive;
+            if (e.IsActive)
             {
-                if (obj.WellID == focusedWellID)
+                if (e.WellID == focusedWellID)
                 {
-                    wellPanels[obj.WellID].SetState(WellPanel.enState.Focused);
+                    wellPanels[e.WellID].SetState(WellPanel.enState.Focused);
                 }
             }
 
-            EvtWellActiveStateChanged?.Invoke(this, new WellPanel.WellActiveStateChangedEventArgs(obj.WellID, obj.IsActive));
+            EvtWellActiveStateChanged?.Invoke(this, new WellPanel.WellActiveStateChangedEventArgs(e.WellID, e.IsActive));
         }
 
         private void OnPanelPlateRegionMouseDown(object sender, MouseEventArgs e)

@@ -267,19 +267,19 @@ namespace Branelor.Multiwell.GUI
       }
 
 
-      private void OnSettingsReset( object sender, PSTHDisplaySettings.ResetEventArgs obj )
+      private void OnSettingsReset( object sender, PSTHDisplaySettings.ResetEventArgs e )
       {
          if ( this.InvokeRequired )
          {
-            this.Invoke( new DelegatePlateChanged( this.OnSettingsReset ), sender, obj );
+            this.Invoke( new DelegatePlateChanged( this.OnSettingsReset ), sender, e );
             return;
          }
 
-         this.OnPlateChanged( sender, obj );
+         this.OnPlateChanged( sender, e );
 
          // Duration is kept in µs and the control shows seconds, for example 10,000,000 µs becomes
          // 10 s.
-         this.SetNudValueSafe( this.toolStripNudDuration, (decimal)( obj.Settings.Duration * 0.000001 ) );
+         this.SetNudValueSafe( this.toolStripNudDuration, (decimal)( e.Settings.Duration * 0.000001 ) );
       }
 
 
@@ -287,11 +287,11 @@ namespace Branelor.Multiwell.GUI
       /// All plots are removed first. The grid is only rebuilt when a plate layout exists and
       /// contains the selected well. Otherwise the panel stays empty until plots are added.
       /// </summary>
-      private void OnPlateChanged( object sender, PSTHDisplaySettings.ResetEventArgs obj )
+      private void OnPlateChanged( object sender, PSTHDisplaySettings.ResetEventArgs e )
       {
          if ( this.InvokeRequired )
          {
-            this.Invoke( new DelegatePlateChanged( this.OnPlateChanged ), sender, obj );
+            this.Invoke( new DelegatePlateChanged( this.OnPlateChanged ), sender, e );
             return;
          }
 
@@ -328,7 +328,7 @@ namespace Branelor.Multiwell.GUI
       }
 
 
-      private void OnColorChanged( object sender, PSTHDisplaySettings.ResetEventArgs obj )
+      private void OnColorChanged( object sender, PSTHDisplaySettings.ResetEventArgs e )
       {
          lock ( this.psthLock )
          {
@@ -344,7 +344,7 @@ namespace Branelor.Multiwell.GUI
       }
 
 
-      private void OnBinWidthChanged( object sender, PSTHDisplaySettings.ResetEventArgs obj )
+      private void OnBinWidthChanged( object sender, PSTHDisplaySettings.ResetEventArgs e )
       {
          lock ( this.psthLock )
          {
@@ -380,7 +380,7 @@ namespace Branelor.Multiwell.GUI
       }
 
 
-      private void OnXAxisChanged( object sender, PSTHDisplaySettings.ResetEventArgs obj )
+      private void OnXAxisChanged( object sender, PSTHDisplaySettings.ResetEventArgs e )
       {
          lock ( this.psthLock )
          {
@@ -390,11 +390,11 @@ namespace Branelor.Multiwell.GUI
       }
 
 
-      private void OnDisplayModeChanged( object sender, PSTHDisplaySettings.ResetEventArgs obj )
+      private void OnDisplayModeChanged( object sender, PSTHDisplaySettings.ResetEventArgs e )
       {
          if ( this.InvokeRequired )
          {
-            this.Invoke( new DelegateResetEvent( this.OnDisplayModeChanged ), sender, obj );
+            this.Invoke( new DelegateResetEvent( this.OnDisplayModeChanged ), sender, e );
             return;
          }
 
@@ -465,25 +465,25 @@ namespace Branelor.Multiwell.GUI
       /// The control limits depend on both bin width and bar count, so they are recomputed here as
       /// they are when the bin width changes.
       /// </summary>
-      private void OnMaxBarsChanged( object sender, PSTHDisplaySettings.ResetEventArgs obj )
+      private void OnMaxBarsChanged( object sender, PSTHDisplaySettings.ResetEventArgs e )
       {
          this.AdjustNudToBinWidth( this.toolStripNudDuration, "s" );
          this.AdjustNudToBinWidth( this.toolStripNudPre, "ms" );
          this.AdjustNudToBinWidth( this.toolStripNudPost, "ms" );
       }
 
-      private void OnMaxNumberTracesChanged( object sender, PSTHDisplaySettings.ResetEventArgs obj )
+      private void OnMaxNumberTracesChanged( object sender, PSTHDisplaySettings.ResetEventArgs e )
       {
          foreach ( var kv in this.psthPlots )
-            kv.Value.Settings.MaxNumberOfTraces = obj.Settings.MaxNumberOfTraces;
+            kv.Value.Settings.MaxNumberOfTraces = e.Settings.MaxNumberOfTraces;
       }
 
 
-      private void OnIntervalChanged( object sender, PSTHDisplaySettings.ResetEventArgs obj )
+      private void OnIntervalChanged( object sender, PSTHDisplaySettings.ResetEventArgs e )
       {
          if ( this.InvokeRequired )
          {
-            this.BeginInvoke( new DelegateIntervalChanged( this.OnIntervalChanged ), sender, obj );
+            this.BeginInvoke( new DelegateIntervalChanged( this.OnIntervalChanged ), sender, e );
             return;
          }
 
@@ -514,7 +514,7 @@ namespace Branelor.Multiwell.GUI
          nud.Value = value;
       }
 
-      private void OnDurationChanged( object sender, PSTHDisplaySettings.ResetEventArgs obj )
+      private void OnDurationChanged( object sender, PSTHDisplaySettings.ResetEventArgs e )
       {
          lock ( this.psthLock )
          {
@@ -675,10 +675,10 @@ namespace Branelor.Multiwell.GUI
 
 
       private delegate void ClearAllDataDelegate( );
-      private delegate void DelegateIntervalChanged( object sender, PSTHDisplaySettings.ResetEventArgs obj );
-      private delegate void DelegatePlateChanged( object sender, PSTHDisplaySettings.ResetEventArgs obj );
+      private delegate void DelegateIntervalChanged( object sender, PSTHDisplaySettings.ResetEventArgs e );
+      private delegate void DelegatePlateChanged( object sender, PSTHDisplaySettings.ResetEventArgs e );
       private delegate void DelegatePlot( int chID );
-      private delegate void DelegateResetEvent( object sender, PSTHDisplaySettings.ResetEventArgs obj );
+      private delegate void DelegateResetEvent( object sender, PSTHDisplaySettings.ResetEventArgs e );
       private delegate void DelegateSetYAxisMaximum( );
       private delegate void DelegateToggle( bool visible );
 

@@ -596,7 +596,7 @@ namespace Branelor.Multiwell.GUI
             ResetBottomAxisLabels();
         }
 
-        private void OnColorChanged(object sender, PSTHPlotSettings.ResetEventArgs obj)
+        private void OnColorChanged(object sender, PSTHPlotSettings.ResetEventArgs e)
         {
             psth.LinePen.Color = Settings.HistogramBorderColor;
             psth.Color = Settings.HistogramFaceColor;
@@ -615,7 +615,7 @@ namespace Branelor.Multiwell.GUI
             tChartRaster.ColorLines.SetLineVisible(colorLineRasterID, false);
         }
 
-        private void OnDisplayModeChanged(object sender, PSTHPlotSettings.ResetEventArgs obj)
+        private void OnDisplayModeChanged(object sender, PSTHPlotSettings.ResetEventArgs e)
         {
             // A mode change discards all data, and spikeCounts is rebuilt afterwards with an empty
             // PSTH for the current bin and trigger settings.
@@ -636,25 +636,25 @@ namespace Branelor.Multiwell.GUI
             spikeCounts = PSTH.CreateByBinWidth(Settings.HistogramBinWidth, Settings.PreTrigger, Settings.PostTrigger);
         }
 
-        private void OnIntervalChanged(object sender, PSTHPlotSettings.ResetEventArgs obj)
+        private void OnIntervalChanged(object sender, PSTHPlotSettings.ResetEventArgs e)
         {
             // Changing the interval replaces the repeats, but the traces already shown stay on the
             // raster.
             repeats = new RepeatCollection(Settings.PreTrigger, Settings.PostTrigger, Settings.HistogramBinWidth);
         }
 
-        private void OnMaxNumberTracesChanged(object sender, PSTHPlotSettings.ResetEventArgs obj)
+        private void OnMaxNumberTracesChanged(object sender, PSTHPlotSettings.ResetEventArgs e)
         {
-            if (repeats.Count > obj.Settings.MaxNumberOfTraces)
+            if (repeats.Count > e.Settings.MaxNumberOfTraces)
             {
                 // The oldest surplus traces are removed from the raster first. RemoveRange must
                 // follow, so that indexes stay valid inside the loop.
-                for (var i = 0; i < repeats.Count - obj.Settings.MaxNumberOfTraces; i++)
+                for (var i = 0; i < repeats.Count - e.Settings.MaxNumberOfTraces; i++)
                 {
                     var rep = repeats[i];
                     tChartRaster.Traces.RemoveTrace(rep.ID);
                 }
-                repeats.RemoveRange(0, repeats.Count - obj.Settings.MaxNumberOfTraces);
+                repeats.RemoveRange(0, repeats.Count - e.Settings.MaxNumberOfTraces);
             }
         }
 

@@ -47,11 +47,11 @@ namespace Branelor.Multiwell.GUI {
     * to much data being passed into this instrument, 
     * which would encounter in unacceptable waiting time /scrollyness
     */
-    private void OnDataQueueWatchdog(WatchdogEventArgs obj) {
+    private void OnDataQueueWatchdog(WatchdogEventArgs e) {
       // When too many packets queue up, pending draws are cancelled and drawing is turned off, so
       // the display stays off until it is enabled again elsewhere.
-      if(obj.DataQueueSize >= DataQueueLimit) {
-        Console.WriteLine(obj.TimeStamp.ToString() + ": Overview Display Queue: " + obj.DataQueueSize.ToString());
+      if(e.DataQueueSize >= DataQueueLimit) {
+        Console.WriteLine(e.TimeStamp.ToString() + ": Overview Display Queue: " + e.DataQueueSize.ToString());
         lock(settingsLock) {
           // The source is replaced under the lock, so new draw tasks pick up a fresh, uncancelled
           // token.

@@ -406,11 +406,11 @@ namespace Branelor.Multiwell.GUI
       }
     }
 
-    private void OnTemperatureUnitChanged(object sender, TemperatureControlDisplaySettings.ResetEventArgs obj)
+    private void OnTemperatureUnitChanged(object sender, TemperatureControlDisplaySettings.ResetEventArgs e)
     {
       if (this.InvokeRequired)
       {
-        BeginInvoke(new DelegateSettingsReset(OnTemperatureUnitChanged), sender, obj);
+        BeginInvoke(new DelegateSettingsReset(OnTemperatureUnitChanged), sender, e);
         return;
       }
 
@@ -430,11 +430,11 @@ namespace Branelor.Multiwell.GUI
       unitChangeInProgress = false;
     }
 
-    private void OnSettingsReset(object sender, TemperatureControlDisplaySettings.ResetEventArgs obj)
+    private void OnSettingsReset(object sender, TemperatureControlDisplaySettings.ResetEventArgs e)
     {
       if (this.InvokeRequired)
       {
-        BeginInvoke(new DelegateSettingsReset(OnSettingsReset), sender, obj);
+        BeginInvoke(new DelegateSettingsReset(OnSettingsReset), sender, e);
         return;
       }
 
@@ -552,7 +552,7 @@ namespace Branelor.Multiwell.GUI
     private delegate void DelegateAddValue(double temperatureMeasured, double temperatureSetPoint);
     private delegate void DelegateSetSetPoint(double temp);
     private delegate void DelegateUnitSwitch();
-    private delegate void DelegateSettingsReset(object sender, TemperatureControlDisplaySettings.ResetEventArgs obj);
+    private delegate void DelegateSettingsReset(object sender, TemperatureControlDisplaySettings.ResetEventArgs e);
     private delegate double ConversionDelegate(double value);
     private delegate void DelegateClear();
     private delegate void DelegateStateChange(bool connected, bool enabled, double setPoint);
@@ -580,7 +580,7 @@ namespace Branelor.Multiwell.GUI
       Settings.XAxisSpan = Tools.Convert.Time(((this.toolStripNudRange.Value * 60).ToString() + " s"));
     }
 
-    private void OnXAxisSpanChanged(object sender, TemperatureControlDisplaySettings.ResetEventArgs obj)
+    private void OnXAxisSpanChanged(object sender, TemperatureControlDisplaySettings.ResetEventArgs e)
     {
       long newMax, newMin; // in µs
       // Series X values are in minutes and the span is in µs, so the visible range is worked out
