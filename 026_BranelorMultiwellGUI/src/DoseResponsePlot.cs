@@ -1552,7 +1552,7 @@ namespace Branelor.Multiwell.GUI
                 values += "\n" + Settings.Doses.DoseAtIndex(i).Label + ",";
                 try
                 {
-                    double meanCV = (double)cvLine.YValues[cvLine.XValues.IndexOf(i)];
+                    double meanCV = cvLine.YValues[cvLine.XValues.IndexOf(i)];
                     values += meanCV.ToString(CultureInfo.InvariantCulture);
                 }
                 catch (IndexOutOfRangeException)

@@ -286,7 +286,7 @@ namespace Branelor.Multiwell.GUI
 
             // Each well is paired with its owning experiment and the label taken from that
             // experiment's plate settings.
-            experimentWellView.SetWells(wells.ToDictionary(x => x, x => new Tuple<ExperimentIdentifier, string>(compID, ((MultiwellSettings)Settings[compID]).Plate.Wells[x.ID].Label)));
+            experimentWellView.SetWells(wells.ToDictionary(x => x, x => new Tuple<ExperimentIdentifier, string>(compID, Settings[compID].Plate.Wells[x.ID].Label)));
 
             experimentWellView.Dock = DockStyle.Top;
             experimentWellView.SetMinimizeButtonVisibility(ShowMinimizeButton);
@@ -352,7 +352,7 @@ namespace Branelor.Multiwell.GUI
                 {
                     if (!newWells.ContainsKey(well))
                     {
-                        newWells.Add(well, new Tuple<ExperimentIdentifier, string>(exp, ((MultiwellSettings)Settings[exp]).Plate.Wells[well.ID].Label));
+                        newWells.Add(well, new Tuple<ExperimentIdentifier, string>(exp, Settings[exp].Plate.Wells[well.ID].Label));
                     }
                 }
             }

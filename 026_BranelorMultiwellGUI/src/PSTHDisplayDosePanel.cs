@@ -35,7 +35,7 @@ namespace Branelor.Multiwell.GUI
         {
             // The electrode grid size and positions come from the plate settings of the current
             // well, so each chart is placed where its electrode sits.
-            var electrodeSettings = ((MultiwellSettings)analyzerSettings).Plate.Wells[currentWell.ID];
+            var electrodeSettings = analyzerSettings.Plate.Wells[currentWell.ID];
             this.grid.ColumnCount = electrodeSettings.ElectrodeGridColumns;
             this.grid.RowCount = electrodeSettings.ElectrodeGridRows;
             this.grid.ColumnStyles.Clear();

@@ -58,7 +58,7 @@ namespace Branelor.Multiwell.GUI
             this.conversionFactor = conversionFactor;
             // The longest dose sets the time axis, so all doses share one horizontal scale on the
             // navigation panel.
-            totalDuration = dilutionSeries.Max(x => ((TimeRange)x).Duration);
+            totalDuration = dilutionSeries.Max(x => x.Duration);
             
             roiPanelControl.Initialize(settings, dilutionSeries);
             Populate();

@@ -76,7 +76,7 @@ namespace Branelor.Multiwell.GUI
             imageHeight = size.Height;
 
             BackgroundImageLayout = ImageLayout.Stretch;
-            BackgroundImage = (Image)svgPanels.WellActive.GetBitmap(imageWidth, imageHeight);
+            BackgroundImage = svgPanels.WellActive.GetBitmap(imageWidth, imageHeight);
             if (selectionMode == MultiwellSelection.enSelectionMode.Groups)
             {
                 imageWellActiveGroup = svgPanels.WellActive.GetBitmap(imageWidth, imageHeight);
@@ -158,11 +158,11 @@ namespace Branelor.Multiwell.GUI
                 {
                     if (selectionMode == MultiwellSelection.enSelectionMode.Single)
                     { 
-                        BackgroundImage = (Image)(mouseOver ? svgPanels.WellMouseOver.GetBitmap(Width, Height)  : svgPanels.WellActive.GetBitmap(Width, Height));
+                        BackgroundImage = mouseOver ? svgPanels.WellMouseOver.GetBitmap(Width, Height)  : svgPanels.WellActive.GetBitmap(Width, Height);
                     }
                     else
                     {
-                        BackgroundImage = (Image)(mouseOver ? imageWellMouseOverGroup : imageWellActiveGroup );
+                        BackgroundImage = mouseOver ? imageWellMouseOverGroup : imageWellActiveGroup;
                     }
                     pictureBox.Visible = true;
                     break;
@@ -170,7 +170,7 @@ namespace Branelor.Multiwell.GUI
 
                 case enState.Deactivated:
                 {
-                    BackgroundImage = (Image)(selectionMode == MultiwellSelection.enSelectionMode.Single ? svgPanels.WellDeactivated.GetBitmap(Width, Height) : imageWellDeactivatedGroup);
+                    BackgroundImage = selectionMode == MultiwellSelection.enSelectionMode.Single ? svgPanels.WellDeactivated.GetBitmap(Width, Height) : imageWellDeactivatedGroup;
                     
                     BackColor = defaultBackColor;
                     pictureBox.Visible = false;
@@ -179,7 +179,7 @@ namespace Branelor.Multiwell.GUI
 
                 case enState.Disabled:
                 {
-                    BackgroundImage = (Image)(selectionMode == MultiwellSelection.enSelectionMode.Single ? svgPanels.WellDisabled.GetBitmap(Width, Height) : imageWellDisabledGroup );
+                    BackgroundImage = selectionMode == MultiwellSelection.enSelectionMode.Single ? svgPanels.WellDisabled.GetBitmap(Width, Height) : imageWellDisabledGroup;
                     BackColor = defaultBackColor;
                     pictureBox.Visible = false;
                     break;
@@ -189,11 +189,11 @@ namespace Branelor.Multiwell.GUI
                 {
                     if (selectionMode == MultiwellSelection.enSelectionMode.Single)
                     {
-                        BackgroundImage = (Image)(mouseOver ? svgPanels.WellMouseOver.GetBitmap(Width, Height) : svgPanels.WellFocusSelected.GetBitmap(Width, Height));
+                        BackgroundImage = mouseOver ? svgPanels.WellMouseOver.GetBitmap(Width, Height) : svgPanels.WellFocusSelected.GetBitmap(Width, Height);
                     }
                     else
                     {
-                        BackgroundImage = (Image)(mouseOver ? imageWellMouseOverGroup : imageWellFocusSelectedGroup );
+                        BackgroundImage = mouseOver ? imageWellMouseOverGroup : imageWellFocusSelectedGroup;
                     }
                     pictureBox.Visible = true;
                     break;
@@ -275,7 +275,7 @@ namespace Branelor.Multiwell.GUI
             if (currentState == enState.Disabled || currentState == enState.Deactivated)
                 return;
 
-            BackgroundImage = (Image)(selectionMode == MultiwellSelection.enSelectionMode.Single ? svgPanels.WellMouseDown.GetBitmap(Width, Height) : imageWellMouseDownGroup);
+            BackgroundImage = selectionMode == MultiwellSelection.enSelectionMode.Single ? svgPanels.WellMouseDown.GetBitmap(Width, Height) : imageWellMouseDownGroup;
 
             EvtMouseDown?.Invoke(this, e);
         }
@@ -289,7 +289,7 @@ namespace Branelor.Multiwell.GUI
 
             // Shows the hover look whether the well was Active or Focused; OnMouseLeave or the
             // next SetState restores the state image.
-            BackgroundImage = (Image)(selectionMode == MultiwellSelection.enSelectionMode.Single ? svgPanels.WellMouseOver.GetBitmap(Width, Height) : imageWellMouseOverGroup);
+            BackgroundImage = selectionMode == MultiwellSelection.enSelectionMode.Single ? svgPanels.WellMouseOver.GetBitmap(Width, Height) : imageWellMouseOverGroup;
 
             EvtMouseUp?.Invoke(this, e);
         }
@@ -308,7 +308,7 @@ namespace Branelor.Multiwell.GUI
                 if (currentState == enState.Disabled || currentState == enState.Deactivated)
                     return;
 
-                BackgroundImage = (Image)(selectionMode == MultiwellSelection.enSelectionMode.Single ? svgPanels.WellMouseOver.GetBitmap(Width, Height) : imageWellMouseOverGroup);
+                BackgroundImage = selectionMode == MultiwellSelection.enSelectionMode.Single ? svgPanels.WellMouseOver.GetBitmap(Width, Height) : imageWellMouseOverGroup;
 
                 if (defaultBackColor != mouseOverBackColor)
                 {
@@ -331,17 +331,17 @@ namespace Branelor.Multiwell.GUI
                 switch (currentState)
                 {
                     case enState.Active:
-                        BackgroundImage = (Image)(selectionMode == MultiwellSelection.enSelectionMode.Single ? svgPanels.WellActive.GetBitmap(Width, Height) : imageWellActiveGroup);
+                        BackgroundImage = selectionMode == MultiwellSelection.enSelectionMode.Single ? svgPanels.WellActive.GetBitmap(Width, Height) : imageWellActiveGroup;
                         Refresh();
                         break;
 
                     case enState.Deactivated:
-                        BackgroundImage = (Image)(selectionMode == MultiwellSelection.enSelectionMode.Single ? svgPanels.WellDeactivated.GetBitmap(Width, Height) : imageWellDeactivatedGroup);
+                        BackgroundImage = selectionMode == MultiwellSelection.enSelectionMode.Single ? svgPanels.WellDeactivated.GetBitmap(Width, Height) : imageWellDeactivatedGroup;
                         Refresh();
                         break;
 
                     case enState.Focused:
-                        BackgroundImage = (Image)(selectionMode == MultiwellSelection.enSelectionMode.Single ? svgPanels.WellFocusSelected.GetBitmap(Width, Height) : imageWellFocusSelectedGroup);
+                        BackgroundImage = selectionMode == MultiwellSelection.enSelectionMode.Single ? svgPanels.WellFocusSelected.GetBitmap(Width, Height) : imageWellFocusSelectedGroup;
                         Refresh();
                         break;
                 }

@@ -50,7 +50,7 @@ namespace Branelor.Multiwell.GUI
                 foreach (string well in checkeditems[expName])
                 {
                     // -> find the real well ID by comparing the well label
-                    int wellID = ((MultiwellSettings)settings[expID]).Plate.Wells.Values.First(x => x.Label == well).ID;
+                    int wellID = settings[expID].Plate.Wells.Values.First(x => x.Label == well).ID;
                     // Labels map back to IDs through the first well with that label, so labels
                     // must be unique on a plate.
                     wellIDs.Add(new WellIdentifier(expID.ExperimentGuid, wellID));
@@ -97,7 +97,7 @@ namespace Branelor.Multiwell.GUI
             foreach (var well in setting.Wells)
             {
                 // Dictionary.Add throws on a duplicate well label within one experiment.
-                propertiesWithDifferingMarked.Add(((MultiwellSettings)setting).Plate.Wells[well.ID].Label, false);
+                propertiesWithDifferingMarked.Add(setting.Plate.Wells[well.ID].Label, false);
             }
 
             return GenerateTreeNodeList(treeView, propertiesWithDifferingMarked);
@@ -108,7 +108,7 @@ namespace Branelor.Multiwell.GUI
             Dictionary<string, bool> propertiesWithDifferingMarked = new Dictionary<string, bool>();
             foreach (var well in setting.Wells)
             {
-                propertiesWithDifferingMarked.Add(((MultiwellSettings)setting).Plate.Wells[well.ID].Label, markedWells.Contains(well));
+                propertiesWithDifferingMarked.Add(setting.Plate.Wells[well.ID].Label, markedWells.Contains(well));
             }
 
             return GenerateTreeNodeList(treeView, propertiesWithDifferingMarked);
