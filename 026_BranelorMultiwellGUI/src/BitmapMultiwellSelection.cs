@@ -117,7 +117,7 @@ namespace Branelor.Multiwell.GUI
             // -1, and clicking any other well moves it into the group. Drag and programmatic calls
             // pass false, which always assigns the given group ID. For example, (3, 3, true) gives
             // -1, (3, 3, false) gives 3 and (5, 3, true) gives 3.
-            GroupIDUpdater = (state) => state.doesBelongToTheGroup ? state.wellGroupID == state.groupID ? -1 : state.groupID : state.groupID;
+            GroupIDUpdater = (state) => state.doesBelongToTheGroup ? state.wellGroupID == state.groupID ? InvalidGroupID : state.groupID : state.groupID;
         }
 
         private void OnHandleCreated(object sender, EventArgs e)
@@ -347,7 +347,7 @@ namespace Branelor.Multiwell.GUI
                 foreach (int wellID in labware.GetWellIDs())
                 {
                     // Every well starts unassigned.
-                    wellIDtoGroupID.Add(wellID, -1);
+                    wellIDtoGroupID.Add(wellID, InvalidGroupID);
                 }
                 if (selectionMode == enSelectionMode.Single && this.wellPanels.ContainsKey(focusedWellID))
                 {
@@ -407,7 +407,7 @@ namespace Branelor.Multiwell.GUI
             wellIDtoGroupID.Clear();
             foreach (int wellID in newPlate.Wells.Keys)
             {
-                wellIDtoGroupID.Add(wellID, -1);
+                wellIDtoGroupID.Add(wellID, InvalidGroupID);
             }
             if (selectionMode == enSelectionMode.Single)
             {
@@ -451,7 +451,7 @@ namespace Branelor.Multiwell.GUI
         /// </summary>
         private int GetTopLeftWellID(Dictionary<int, InfoWell> wellInfo)
         {
-            int topLeftWellID = -1;
+            int topLeftWellID = invalidWellID;
             int minX = int.MaxValue;
             int minY = int.MaxValue;
             foreach (var well in wellInfo.Values)
@@ -1262,7 +1262,7 @@ namespace Branelor.Multiwell.GUI
 
                 // Unassigned wells, marked -1, are left out of the result, so a group with no
                 // wells has no key.
-                if (groupID != -1)
+                if (groupID != InvalidGroupID)
                 {
                     if (!result.ContainsKey(groupID))
                     {
@@ -1300,7 +1300,7 @@ namespace Branelor.Multiwell.GUI
                         // Wells that leave the group are sent through GroupIDUpdater with -1.
                         if (!wellIDs.Contains(affectedID))
                         {                            
-                            var newGroupID = GroupIDUpdater((wellIDtoGroupID[affectedID], -1, false));
+                            var newGroupID = GroupIDUpdater((wellIDtoGroupID[affectedID], InvalidGroupID, false));
                             wellIDtoGroupID[affectedID] = newGroupID;
                             affectedWells.Add(affectedID);
                         }
@@ -1526,7 +1526,7 @@ namespace Branelor.Multiwell.GUI
 
 
 
-        public int CurrentGroupID { get; set; } = -1;
+        public int CurrentGroupID { get; set; } = InvalidGroupID;
 
         /// <summary>
         /// This changes only the mapping. Nothing is repainted until a later GUI update covers this

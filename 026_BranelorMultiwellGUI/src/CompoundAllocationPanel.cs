@@ -93,7 +93,7 @@ namespace Branelor.Multiwell.GUI
                 foreach (var compound in settings.Compounds)
                 {
                     // ID -1 marks the group of empty wells, which gets no labels.
-                    if (compound.InternalCompoundID == -1)
+                    if (compound.InternalCompoundID == Compound.UnassignedCompoundID)
                         continue;
 
                     foreach (var wellID in compound.WellIDs)

@@ -43,7 +43,7 @@ namespace Branelor.Multiwell.GUI
             allocationPanel.AllowMouseClick = false;
 
             // special: no colorgroup for empty wells
-            allocationPanel.SetGroup(-1, Color.White);
+            allocationPanel.SetGroup(BitmapMultiwellSelection.InvalidGroupID, Color.White);
         }
 
 
@@ -60,7 +60,7 @@ namespace Branelor.Multiwell.GUI
         {
             foreach (var compound in settings.Compounds)
             {
-                if (compound.InternalCompoundID == -1)
+                if (compound.InternalCompoundID == Compound.UnassignedCompoundID)
                 {
                     continue;
                 }
@@ -83,7 +83,7 @@ namespace Branelor.Multiwell.GUI
 
             foreach (var compound in settings.Compounds)
             {
-                if (compound.InternalCompoundID == -1)
+                if (compound.InternalCompoundID == Compound.UnassignedCompoundID)
                 {
                     continue;
                 }
@@ -111,7 +111,7 @@ namespace Branelor.Multiwell.GUI
 
             foreach (Compound compound in settings.Compounds)
             {
-                if (compound.InternalCompoundID == -1)
+                if (compound.InternalCompoundID == Compound.UnassignedCompoundID)
                 {
                     continue;
                 }

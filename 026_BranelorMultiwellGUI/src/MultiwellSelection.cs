@@ -197,7 +197,7 @@ namespace Branelor.Multiwell.GUI
         private InfoPlate.enPlateLayout                     currentLayout;
         private bool                                        resizingInProgress;
         private System.Windows.Forms.Timer                  timerResize = new System.Windows.Forms.Timer();
-        private int                                         currentGroupID = invalidWellID;
+        private int                                         currentGroupID = InvalidGroupID;
         private enSelectionMode                             selectionMode;
         /// <summary>
         /// volatile because the flag is read and written from several mouse handlers during a drag.
@@ -331,11 +331,11 @@ namespace Branelor.Multiwell.GUI
             HandleCreated += OnHandleCreated;
             // -1 is the "no group" placeholder with a white look. It is always present and always
             // first in groupIDs.
-            groupIDs.Add(-1);
-            groupIDtoColor.Add(-1, Color.White);
+            groupIDs.Add(InvalidGroupID);
+            groupIDtoColor.Add(InvalidGroupID, Color.White);
             // A 37 x 37 initial size is used because no well panel exists yet to take a size from.
-            groupIDBitmaps.Add(-1, CreateWellPanelBitmapSet(Color.White, new Size(37, 37)));
-            CurrentGroupID = -1;
+            groupIDBitmaps.Add(InvalidGroupID, CreateWellPanelBitmapSet(Color.White, new Size(37, 37)));
+            CurrentGroupID = InvalidGroupID;
 
             timerResize.Stop();
             timerResize.Interval = 250;
@@ -355,7 +355,7 @@ namespace Branelor.Multiwell.GUI
             // already has that group. A drag always assigns the selected group. Example: a well in
             // group 2 clicked with group 2 selected becomes -1; a well in group 2 dragged over
             // with group 2 selected stays 2.
-            GroupIDUpdater = (state) => state.isSingleClick ? (state.currentGroupID != state.selectionGroupID ? state.selectionGroupID : invalidWellID) : state.selectionGroupID;
+            GroupIDUpdater = (state) => state.isSingleClick ? (state.currentGroupID != state.selectionGroupID ? state.selectionGroupID : InvalidGroupID) : state.selectionGroupID;
         }
         #endregion
 
@@ -1188,7 +1188,7 @@ namespace Branelor.Multiwell.GUI
             // aligned with the drawn plate. Example: the designer size of 701 x 420 gives a
             // control ratio of 1.669, which is wider than 1.423, so the height is kept at 420 and
             // the width becomes (int)(420 * 1.423) = 597.
-            double imageRatio = 740 / 520.0;
+            double imageRatio = (double)plateWidth / plateHeight;
 
             int imageWidthUsed;
             int imageHeightUsed;
@@ -1458,7 +1458,7 @@ namespace Branelor.Multiwell.GUI
 
             // The -1 placeholder can never be removed; it is the "no group" identity every
             // ungrouped well points to.
-            if (groupIDs.Contains(groupID) && groupID != invalidWellID)
+            if (groupIDs.Contains(groupID) && groupID != InvalidGroupID)
             {   // Do not allow removal of well IDs as only placeholder to give "no group" identity 
                 // Wells are returned to -1 first, while the group's bitmaps still exist, so they
                 // repaint with the placeholder look.
@@ -1512,7 +1512,7 @@ namespace Branelor.Multiwell.GUI
                 int groupID = wellToGroupPair.Value;
 
                 // Ungrouped wells are left out, and a group with no wells gets no key at all.
-                if (groupID == invalidWellID)
+                if (groupID == InvalidGroupID)
                 {
                     continue;
                 }
@@ -1560,7 +1560,7 @@ namespace Branelor.Multiwell.GUI
                     {
                         // Passes -1 as the selection. With the default updater and isSingleClick
                         // false, the well becomes ungrouped.
-                        wellIDtoGroupID[wellID] = GroupIDUpdater((wellIDtoGroupID[wellID], invalidWellID, false));
+                        wellIDtoGroupID[wellID] = GroupIDUpdater((wellIDtoGroupID[wellID], InvalidGroupID, false));
                         affectedWellIDs.Add(wellID);
                     }
                 }
@@ -1636,7 +1636,7 @@ namespace Branelor.Multiwell.GUI
                 // Each listed well goes to -1 under the default updater.
                 foreach(int wellID in affectedWellIDs)
                 {
-                    wellIDtoGroupID[wellID] = GroupIDUpdater((wellIDtoGroupID[wellID], invalidWellID, false));
+                    wellIDtoGroupID[wellID] = GroupIDUpdater((wellIDtoGroupID[wellID], InvalidGroupID, false));
                 }
 
                 UpdateGroupAssigmentGUI(affectedWellIDs);

@@ -145,7 +145,7 @@ namespace Branelor.Multiwell.GUI {
     void AddStimulationMarkers(long timeStamp) {
       if (stimulationTimestamps.Count > 0) {
         foreach (long ts in stimulationTimestamps.Where(t => t >= timeStamp && t < DisplayedTimeRange.To)) {
-          fastLine.Markers.AddMarker(2, ts);
+          fastLine.Markers.AddMarker(stimulationMarkerID, ts);
         }
       }
     }
@@ -156,7 +156,7 @@ namespace Branelor.Multiwell.GUI {
         fastLine.Markers.ClearMarkers();
         if (stimulationTimestamps.Count > 0) {
           foreach (long ts in stimulationTimestamps.Where(t => t >= timeStamp && t < DisplayedTimeRange.To)) {
-            fastLine.Markers.AddMarker(2, ts);
+            fastLine.Markers.AddMarker(stimulationMarkerID, ts);
           }
         }
       }
@@ -199,7 +199,7 @@ namespace Branelor.Multiwell.GUI {
     public override void AddDetectionTimestamps(string dose, int chan, List<long> timeStamps) {
       foreach (long ts in timeStamps) {
         if (dose == Dose.Label) {
-          fastLine.Markers.AddMarker(0, ts);
+          fastLine.Markers.AddMarker(detectionMarkerID, ts);
         }
         displayMeaTrace.NewMarker(dilutionSeries.IndexOf(dose), ts - dilutionSeries[dose].From);
       }
@@ -212,9 +212,9 @@ namespace Branelor.Multiwell.GUI {
           // A new marker starts only where there is a gap. Touching or overlapping ranges extend
           // the previous marker instead of starting a new one.
           if (i == 0 || durations[i - 1].To < range.From) {
-            fastLine.Markers.AddMarker(1, range.From);
+            fastLine.Markers.AddMarker(durationMarkerID, range.From);
           }
-          fastLine.Markers.ExtendDuration(1, range.To);
+          fastLine.Markers.ExtendDuration(durationMarkerID, range.To);
         }
         displayMeaTrace.NewDuration(dilutionSeries.IndexOf(dose), range.From - dilutionSeries[dose].From, range.To - dilutionSeries[dose].From);
       }
@@ -225,9 +225,9 @@ namespace Branelor.Multiwell.GUI {
         TimeRange range = durations[i];
         if (dose == Dose.Label) {
           if (i == 0 || durations[i - 1].To < range.From) {
-            fastLine.Markers.AddMarker(3, range.From);
+            fastLine.Markers.AddMarker(areaMarkerID, range.From);
           }
-          fastLine.Markers.ExtendDuration(3, range.To);
+          fastLine.Markers.ExtendDuration(areaMarkerID, range.To);
         }
         displayMeaTrace.NewArea(dilutionSeries.IndexOf(dose), range.From - dilutionSeries[dose].From, range.To - dilutionSeries[dose].From);
       }
@@ -235,8 +235,8 @@ namespace Branelor.Multiwell.GUI {
 
     public override void ClearDetectionTimestamps(string dose, int chan) {
       if (dose == Dose.Label) {
-        fastLine.Markers.ClearMarker(0);
-        fastLine.Markers.ClearMarker(1);
+        fastLine.Markers.ClearMarker(detectionMarkerID);
+        fastLine.Markers.ClearMarker(durationMarkerID);
       }
       displayMeaTrace.ClearMarker(dilutionSeries.IndexOf(dose));
     }

@@ -99,7 +99,7 @@ namespace Branelor.Multiwell.GUI
 
             navPanelControl.AddRois(rois);
 
-            navPanelControl.ShowRois = settings.RawDataSettings.TimeSegmentFilterSettings.AlgorithmSettings[currentWell].SegmentMode != 0;
+            navPanelControl.ShowRois = settings.RawDataSettings.TimeSegmentFilterSettings.AlgorithmSettings[currentWell].SegmentMode != Branelor.Multiwell.Settings.RawData.TimeSegmentFilterAlgorithmSettings.enAnalysisSegmentMode.Full;
         }
         private Rectangle MakeRoiRectangle(TimeRange range)
         {
@@ -175,7 +175,7 @@ namespace Branelor.Multiwell.GUI
                 // [timeStamp, DisplayedTimeRange.To).
                 foreach (long t in stimulationTimestamps.Where(t => t >= timeStamp && t < DisplayedTimeRange.To))
                 {
-                    fastLine.Markers.AddMarker(2, t);
+                    fastLine.Markers.AddMarker(stimulationMarkerID, t);
                 }
             }
         }
@@ -425,7 +425,7 @@ namespace Branelor.Multiwell.GUI
             {
                 if (channel == CurrentChannel)
                 {
-                    fastLine.Markers.AddMarker(0, timeStamp);
+                    fastLine.Markers.AddMarker(detectionMarkerID, timeStamp);
                 }
                 displayMeaTrace.NewMarker(channel, timeStamp);
             }
@@ -443,9 +443,9 @@ namespace Branelor.Multiwell.GUI
                     // marker, so one contiguous run draws as one block.
                     if (i == 0 || durations[i - 1].To < range.From) // we need to add a marker at segment start
                     {
-                        fastLine.Markers.AddMarker(1, range.From);
+                        fastLine.Markers.AddMarker(durationMarkerID, range.From);
                     }
-                    fastLine.Markers.ExtendDuration(1, range.To);
+                    fastLine.Markers.ExtendDuration(durationMarkerID, range.To);
                 }
                 displayMeaTrace.NewDuration(channel, range.From, range.To);
             }
@@ -462,9 +462,9 @@ namespace Branelor.Multiwell.GUI
                     // a new area marker.
                     if (i == 0 || durations[i - 1].To < range.From) // we need to add a marker at segment start
                     {
-                        fastLine.Markers.AddMarker(3, range.From);
+                        fastLine.Markers.AddMarker(areaMarkerID, range.From);
                     }
-                    fastLine.Markers.ExtendDuration(3, range.To);
+                    fastLine.Markers.ExtendDuration(areaMarkerID, range.To);
                 }
                 displayMeaTrace.NewArea(channel, range.From, range.To);
             }
@@ -476,8 +476,8 @@ namespace Branelor.Multiwell.GUI
             {
                 // Only event and duration markers are cleared from the chart; area and stimulation
                 // markers stay.
-                fastLine.Markers.ClearMarker(0);
-                fastLine.Markers.ClearMarker(1);
+                fastLine.Markers.ClearMarker(detectionMarkerID);
+                fastLine.Markers.ClearMarker(durationMarkerID);
             }
             displayMeaTrace.ClearMarker(channel);
         }
