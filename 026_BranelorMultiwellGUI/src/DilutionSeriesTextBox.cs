@@ -373,7 +373,7 @@ namespace Branelor.Multiwell.GUI
             // Changing the series type discards the current entries and starts again from a
             // control-only series.
             seriesType = radioButtonLabelled.Checked ? DilutionSeries.enSeriesType.Labelled : DilutionSeries.enSeriesType.Numeric;
-            var series = new DilutionSeries("Control", seriesType);
+            var series = new DilutionSeries(DilutionSeries.ControlLabel, seriesType);
             SetDilutionSeries(series, cumulativeSeries);
             SetFocusToTextBox();
         }

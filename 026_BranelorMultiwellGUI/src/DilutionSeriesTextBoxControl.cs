@@ -17,7 +17,7 @@ namespace Branelor.Multiwell.GUI
 		{
 			// Series is created before InitializeComponent and is never replaced, only overwritten
 			// through Copy. Anyone holding the reference from an event sees later changes.
-			Series = new DilutionSeries("Control", DilutionSeries.enSeriesType.Numeric);
+			Series = new DilutionSeries(DilutionSeries.ControlLabel, DilutionSeries.enSeriesType.Numeric);
 			InitializeComponent();
 		}
 

@@ -608,7 +608,7 @@ namespace Branelor.Multiwell.GUI
         {
             // A synthetic dose from 0 to totalDuration gives every dose's raster the same time
             // axis. Timestamps are shifted to be relative to their own dose start.
-            var control = new InfoDose("Control", 0);
+            var control = new InfoDose(DilutionSeries.ControlLabel, 0);
             control.SetTimeRange(new TimeRange(0, totalDuration));
             var binning = new EventBinning(currentWell, dilutionSeries.IndexOf(dose), 4000, tick, control);
             if (timeStamps.Count > 0)
