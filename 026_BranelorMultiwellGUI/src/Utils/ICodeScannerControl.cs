@@ -45,7 +45,7 @@ namespace Branelor.Multiwell.GUI.Utils
         /// <summary>
         /// Serial Number of headstage text box value. Saved when user asks for a new settings file.
         /// Needed to connect the experiment to a headstage serial number when the scanner was not
-        /// connected during the settings file request (MEA-349).
+        /// connected during the settings file request.
         /// </summary>
         string LastUsedHeadStageId { get; set; }
 
@@ -102,7 +102,7 @@ namespace Branelor.Multiwell.GUI.Utils
         event EventHandler<LastHeadStageIdSetEventArgs> EvtNewLastUsedHsId;
 
         /// <summary>
-        /// MEA-1133: Scanner was removed from its originally commissioned MainFrame.
+        /// Scanner was removed from its originally commissioned MainFrame.
         /// </summary>
         event EventHandler<DisConnectedScannerEventArgs> EvtDisConnectScanner;
 
@@ -149,13 +149,11 @@ namespace Branelor.Multiwell.GUI.Utils
         ResultTuple SetInitialLastUsedHeadStageId(string headStageSerialNumber);
 
         /// <summary>
-        /// MEA-356: 
         /// Returns the current macaddress string.
         /// </summary>
         string GetCurrentMacAddress();
 
         /// <summary>
-        /// MEA-356: 
         /// Sets the current macaddress string.
         /// </summary>
         void SetCurrentMacAddress(string macAddress);
