@@ -263,10 +263,10 @@ namespace Branelor.Multiwell.GUI
             paintRemoveMutex.WaitOne();
             // The ratio new/old is applied in place. Stored y values always equal the raw value
             // times the current scaleFactor.
-            double divider = newScaleFactor / oldScaleFactor;
+            double factor = newScaleFactor / oldScaleFactor;
             for (int i = 0; i < meanLine.YValues.Count; i++)
             {
-                meanLine.YValues.Value[i] *= divider;
+                meanLine.YValues.Value[i] *= factor;
             }
             meanLine.YValues.Modified = true;
             paintRemoveMutex.ReleaseMutex();
@@ -307,11 +307,11 @@ namespace Branelor.Multiwell.GUI
         private void RescaleStdDevs(double oldScaleFactor, double newScaleFactor)
         {
             paintRemoveMutex.WaitOne();
-            double divider = newScaleFactor / oldScaleFactor;
+            double factor = newScaleFactor / oldScaleFactor;
             for (int i = 0; i < stddevBars.ValuesLists[2].Count; i++)
             {
-                stddevBars.ValuesLists[1].Value[i] *= divider;
-                stddevBars.ValuesLists[2].Value[i] *= divider;
+                stddevBars.ValuesLists[1].Value[i] *= factor;
+                stddevBars.ValuesLists[2].Value[i] *= factor;
             }
             stddevBars.ValuesLists[1].Modified = true;
             stddevBars.ValuesLists[2].Modified = true;
@@ -349,11 +349,11 @@ namespace Branelor.Multiwell.GUI
         private void RescaleSEMs(double oldScaleFactor, double newScaleFactor)
         {
             paintRemoveMutex.WaitOne();
-            double divider = newScaleFactor / oldScaleFactor;
+            double factor = newScaleFactor / oldScaleFactor;
             for (int i = 0; i < semBars.ValuesLists[2].Count; i++)
             {
-                semBars.ValuesLists[1].Value[i] *= divider;
-                semBars.ValuesLists[2].Value[i] *= divider;
+                semBars.ValuesLists[1].Value[i] *= factor;
+                semBars.ValuesLists[2].Value[i] *= factor;
             }
             semBars.ValuesLists[1].Modified = true;
             semBars.ValuesLists[2].Modified = true;
@@ -409,12 +409,12 @@ namespace Branelor.Multiwell.GUI
         private void RescaleBoxPlots(double oldScaleFactor, double newScaleFactor)
         {
             paintRemoveMutex.WaitOne();
-            double divider = newScaleFactor / oldScaleFactor;
+            double factor = newScaleFactor / oldScaleFactor;
             foreach (Box b in boxPlots.Values)
             {
                 for (int i = 0; i < b.YValues.Count; i++)
                 {
-                    b.YValues.Value[i] *= divider;
+                    b.YValues.Value[i] *= factor;
                 }
                 b.YValues.Modified = true;
             }
@@ -522,12 +522,12 @@ namespace Branelor.Multiwell.GUI
         private void RescaleScatter(double oldScaleFactor, double newScaleFactor)
         {
             paintRemoveMutex.WaitOne();
-            double divider = newScaleFactor / oldScaleFactor;
+            double factor = newScaleFactor / oldScaleFactor;
             foreach (Points p in points.Values)
             {
                 for (int i = 0; i < p.YValues.Count; i++)
                 {
-                    p.YValues.Value[i] *= divider;
+                    p.YValues.Value[i] *= factor;
                 }
                 p.YValues.Modified = true;
             }
@@ -586,10 +586,10 @@ namespace Branelor.Multiwell.GUI
         private void RescaleCVLine(double oldScaleFactor, double newScaleFactor)
         {
             paintRemoveMutex.WaitOne();
-            double divider = newScaleFactor / oldScaleFactor;
+            double factor = newScaleFactor / oldScaleFactor;
             for (int i = 0; i < cvLine.YValues.Count; i++)
             {
-                cvLine.YValues.Value[i] *= divider;
+                cvLine.YValues.Value[i] *= factor;
             }
             cvLine.YValues.Modified = true;
             paintRemoveMutex.ReleaseMutex();
@@ -608,12 +608,12 @@ namespace Branelor.Multiwell.GUI
         private void RescaleCV(double oldScaleFactor, double newScaleFactor)
         {
             paintRemoveMutex.WaitOne();
-            double divider = newScaleFactor / oldScaleFactor;
+            double factor = newScaleFactor / oldScaleFactor;
             foreach (Points p in cvPoints.Values)
             {
                 for (int i = 0; i < p.YValues.Count; i++)
                 {
-                    p.YValues.Value[i] *= divider;
+                    p.YValues.Value[i] *= factor;
                 }
                 p.YValues.Modified = true;
             }
@@ -1812,10 +1812,10 @@ namespace Branelor.Multiwell.GUI
         private void RescaleFitLine(double oldScaleFactor, double newScaleFactor)
         {
             paintRemoveMutex.WaitOne();
-            double divider = newScaleFactor / oldScaleFactor;
+            double factor = newScaleFactor / oldScaleFactor;
             for (int i = 0; i < fitLine.YValues.Count; i++)
             {
-                fitLine.YValues.Value[i] *= divider;
+                fitLine.YValues.Value[i] *= factor;
             }
             fitLine.YValues.Modified = true;
             paintRemoveMutex.ReleaseMutex();

@@ -297,7 +297,7 @@ namespace Branelor.Multiwell.GUI
             // Becomes true once the first well has been handled. As a result, only the first well
             // of the first analyzer setting is preselected with all its recording electrodes.
             // Every other well only gets an empty group 0.
-            bool isFirst = false;
+            bool firstWellHandled = false;
             foreach (AnalyzerSettings analyzerSetting in settings.Values)
             {
                 var selectedElectrodes = new Dictionary<int, List<InfoElectrode>>();
@@ -309,14 +309,14 @@ namespace Branelor.Multiwell.GUI
                     // analyzerSetting.Wells.
                     InfoWell infoWell = analyzerSetting.Plate.Wells[well.ID];
                     this.experimentElectrodeSelection.SetSelectedElectrodes(well, selectedElectrodes);
-                    if (!isFirst)
+                    if (!firstWellHandled)
                     {
                         this.experimentElectrodeSelection.SelectWellAndElectrodes(
                             well,
                             infoWell.RecordingElectrodes,
                             selectedElectrodes, 
                             true);
-                        isFirst = true;
+                        firstWellHandled = true;
                     }
                 }
             }
