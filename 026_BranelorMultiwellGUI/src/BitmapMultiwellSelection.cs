@@ -1184,13 +1184,11 @@ namespace Branelor.Multiwell.GUI
             }
             else
             {
-                Color backColor1 = color;
-                Color backcolor2 = color;
                 foreach (int wellID in wells)
                 {
                     if (wellPanels.ContainsKey(wellID))
                     {
-                        wellPanels[wellID].SetBackColors(backColor1, backcolor2);
+                        wellPanels[wellID].SetBackColors(color, color);
                     }
                 }
             }

@@ -1431,14 +1431,11 @@ namespace Branelor.Multiwell.GUI
                 return;
             }
 
-            Color backColorFocusedSelected = color;
-            Color backColorInactive = color;
-
             foreach (var id in wells)
             {
                 if (wellPanels.ContainsKey(id))
                 {
-                    wellPanels[id].SetBackColors(backColorFocusedSelected, backColorInactive);
+                    wellPanels[id].SetBackColors(color, color);
                 }
             }
         }
