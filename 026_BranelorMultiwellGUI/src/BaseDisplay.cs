@@ -224,13 +224,13 @@ namespace Branelor.Multiwell.GUI
                 // Contains ignores its result here, so an ID not in the stream still reaches
                 // GetInternalEventID.
                 Settings.InputEventStream.Entities.Contains(settingsDict[id].ID);
-                int final = Settings.GetInternalEventID(settingsDict[id].ID);
+                int internalID = Settings.GetInternalEventID(settingsDict[id].ID);
 
-                Display.Settings.MarkerEntitySettings[final].Position  = settingsDict[id].Position;
-                Display.Settings.MarkerEntitySettings[final].ColorInTChart = settingsDict[id].ColorInTChart;
-                Display.Settings.MarkerEntitySettings[final].ColorInMeaTrace = settingsDict[id].ColorInMeaTrace;
-                Display.Settings.MarkerEntitySettings[final].PointerStyle = settingsDict[id].Style;
-                Display.Settings.MarkerEntitySettings[final].PointerSize = settingsDict[id].Size;
+                Display.Settings.MarkerEntitySettings[internalID].Position  = settingsDict[id].Position;
+                Display.Settings.MarkerEntitySettings[internalID].ColorInTChart = settingsDict[id].ColorInTChart;
+                Display.Settings.MarkerEntitySettings[internalID].ColorInMeaTrace = settingsDict[id].ColorInMeaTrace;
+                Display.Settings.MarkerEntitySettings[internalID].PointerStyle = settingsDict[id].Style;
+                Display.Settings.MarkerEntitySettings[internalID].PointerSize = settingsDict[id].Size;
             }
         }
 
@@ -398,13 +398,13 @@ namespace Branelor.Multiwell.GUI
             foreach (int id in settingsDict.Keys)
             {
                 Settings.InputTimeStampStream.Entities.Contains(settingsDict[id].ID);
-                int final = Settings.GetInternalTimeStampID(settingsDict[id].ID);
+                int internalID = Settings.GetInternalTimeStampID(settingsDict[id].ID);
                 
-                Display.Settings.MarkerEntitySettings[final].Position  = settingsDict[id].Position;
-                Display.Settings.MarkerEntitySettings[final].ColorInTChart = settingsDict[id].ColorInTChart;
-                Display.Settings.MarkerEntitySettings[final].ColorInMeaTrace = settingsDict[id].ColorInMeaTrace;
-                Display.Settings.MarkerEntitySettings[final].PointerStyle = settingsDict[id].Style;
-                Display.Settings.MarkerEntitySettings[final].PointerSize = settingsDict[id].Size;
+                Display.Settings.MarkerEntitySettings[internalID].Position  = settingsDict[id].Position;
+                Display.Settings.MarkerEntitySettings[internalID].ColorInTChart = settingsDict[id].ColorInTChart;
+                Display.Settings.MarkerEntitySettings[internalID].ColorInMeaTrace = settingsDict[id].ColorInMeaTrace;
+                Display.Settings.MarkerEntitySettings[internalID].PointerStyle = settingsDict[id].Style;
+                Display.Settings.MarkerEntitySettings[internalID].PointerSize = settingsDict[id].Size;
             }
         }
 
