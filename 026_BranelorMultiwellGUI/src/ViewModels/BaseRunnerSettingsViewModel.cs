@@ -410,7 +410,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
             {
                 Instrument = instrument,
                 FieldName = fieldName,
-                OldValue = hasValue[fieldName] ? ((object)setObject.GetSetting(fieldName)).ToString() : null,
+                OldValue = hasValue[fieldName] ? setObject.GetSetting(fieldName).ToString() : null,
                 NewValue = newValue?.ToString()
             };
             if (userAction && command.OldValue != command.NewValue)
@@ -502,7 +502,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
             {
                 Instrument = instrument,
                 FieldName = fieldName,
-                OldValue = hasValue[fieldName] ? ((object)setObject.GetSetting(fieldName)).ToString() : null,
+                OldValue = hasValue[fieldName] ? setObject.GetSetting(fieldName).ToString() : null,
                 NewValue = newValue?.ToString()
             };
             // Since T is unconstrained, newValue can be null only when it is a reference or
