@@ -548,7 +548,7 @@ namespace Branelor.Multiwell.Pipet.Utilities
                     concentration *= Math.Pow(10, -exponent);
                     // The value is rounded to three decimals in engineering notation. For 1234567
                     // the exponent is 6, 1.234567 rounds to 1.235, and the result is 1235000.
-                    var conc = (long)((decimal)Math.Round((decimal)concentration, 3) * (decimal)Math.Pow(10, exponent));
+                    var conc = (long)(Math.Round((decimal)concentration, 3) * (decimal)Math.Pow(10, exponent));
                     return Name + " Dilution (" + Tools.Convert.Dose(conc) + ")";
                 }
             }

@@ -169,7 +169,7 @@ namespace Branelor.Multiwell.Pipet.ProtocolGeneration.Templates
             {
                 // Reference comparison, so only the first element, not an equal step, adds the
                 // source well as the entry at index 0.
-                if ((object)step == (object)steps[0])
+                if (step == steps[0])
                 {
                     CompoundPrepareStep compoundStep = new CompoundPrepareStep();
                     compoundStep.PlateID = step.SourcePlateID;
