@@ -22,11 +22,11 @@ namespace Branelor.Multiwell.GUI.ViewModels
         {
             // nameof ties each template to the averager settings field name; both values move between
             // wells as Int64.
-            var tSignalKernelDuration = new CommandTemplate(nameof(HBAveragerAlgorithmSettings.PreInterval), "Duration Pre", MakeSimpleTransferCommand<Int64>(), MakeSimpleApplyCommand<Int64>());
-            RegisterCommandTemplate(tSignalKernelDuration);
+            var tPreInterval = new CommandTemplate(nameof(HBAveragerAlgorithmSettings.PreInterval), "Duration Pre", MakeSimpleTransferCommand<Int64>(), MakeSimpleApplyCommand<Int64>());
+            RegisterCommandTemplate(tPreInterval);
 
-            var tSnrSignalDetectorMaxWidthMs = new CommandTemplate(nameof(HBAveragerAlgorithmSettings.PostInterval), "Duration Post", MakeSimpleTransferCommand<Int64>(), MakeSimpleApplyCommand<Int64>());
-            RegisterCommandTemplate(tSnrSignalDetectorMaxWidthMs);
+            var tPostInterval = new CommandTemplate(nameof(HBAveragerAlgorithmSettings.PostInterval), "Duration Post", MakeSimpleTransferCommand<Int64>(), MakeSimpleApplyCommand<Int64>());
+            RegisterCommandTemplate(tPostInterval);
         }
 
         protected override void Populate(enAnalysisInstrument instrument)

@@ -375,8 +375,8 @@ namespace Branelor.Multiwell.GUI.ViewModels
                     var sets = collection.Get();
                     return GetCommonTick(sets);
                 case enSettingChangeScope.Group:
-                    var sets2 = collection.Get(currentExperiment);
-                    return GetCommonTick(sets2);
+                    var groupSets = collection.Get(currentExperiment);
+                    return GetCommonTick(groupSets);
                 case enSettingChangeScope.Well:
                     // In well scope, the current well's own tick is used without any LCM.
                     return collection.Get(currentExperiment, currentWell).Tick;

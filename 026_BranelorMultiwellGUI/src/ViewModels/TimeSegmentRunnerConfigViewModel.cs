@@ -57,15 +57,15 @@ namespace Branelor.Multiwell.GUI.ViewModels
                 MakeCustomApplyCommand);
             RegisterCommandTemplate(customTemplate);
 
-            CommandTemplate defaultTimeRange = new CommandTemplate("DefaultTimeRangeStart", "Common Analysis Start",
+            CommandTemplate defaultTimeRangeStart = new CommandTemplate("DefaultTimeRangeStart", "Common Analysis Start",
                 MakeSimpleTransferCommand<long>(),
                 MakeSimpleApplyCommand<long>());
-            RegisterCommandTemplate(defaultTimeRange);
+            RegisterCommandTemplate(defaultTimeRangeStart);
 
-            CommandTemplate defaultTimeRange1 = new CommandTemplate("DefaultTimeRangeDuration", "Common Analysis Duration",
+            CommandTemplate defaultTimeRangeDuration = new CommandTemplate("DefaultTimeRangeDuration", "Common Analysis Duration",
                 MakeSimpleTransferCommand<long>(),
                 MakeSimpleApplyCommand<long>());
-            RegisterCommandTemplate(defaultTimeRange1);
+            RegisterCommandTemplate(defaultTimeRangeDuration);
         }      
         #endregion
 
