@@ -155,9 +155,9 @@ namespace Branelor.Multiwell.Pipet.ProtocolGeneration.Templates
         {
 
             List<List<CompoundPrepareStep>> compoundSteps = new List<List<CompoundPrepareStep>>();
-            foreach (var (compound, compoundSteps2) in compounds)
+            foreach (var (compound, prepareSteps) in compounds)
             {
-                compoundSteps.Add(TranslateToCompoundSteps(compoundSteps2));
+                compoundSteps.Add(TranslateToCompoundSteps(prepareSteps));
             }
             return compoundSteps;
         }
