@@ -116,7 +116,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
             {
                 // Floor then plus one gives the next step up; for negative input, -150 becomes
                 // -100.
-                value = (Math.Floor(value.Value / 100) + decimal.One) * MultipleOf;
+                value = (Math.Floor(value.Value / MultipleOf) + decimal.One) * MultipleOf;
             }
 
             return value;
