@@ -82,7 +82,7 @@ namespace Branelor.Multiwell.Pipet.ProtocolGeneration
             }
 
             // Fewer than three preparations never use the multi-channel pipette.
-            if (preparations.Count < 3)
+            if (preparations.Count < PipetScriptGenerator.MinNumberCompoundsForMultiPipettePreparation)
             {
                 return (false, -1);
             }
@@ -191,7 +191,7 @@ namespace Branelor.Multiwell.Pipet.ProtocolGeneration
                 return (false, -1);
             }
 
-            if (preparations.Count < 3)
+            if (preparations.Count < PipetScriptGenerator.MinNumberCompoundsForMultiPipettePreparation)
             {
                 return (false, -1);
             }

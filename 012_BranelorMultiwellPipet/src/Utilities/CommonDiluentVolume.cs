@@ -57,7 +57,7 @@ namespace Branelor.Multiwell.Pipet.Utilities
                 // without intermediate steps), in the columns with the most rows.
 
                 if (settings.Pipettor.GetPipette(InfoPipette.enPipetteType.Multi) != null 
-                    && steps.Count >= 3
+                    && steps.Count >= ProtocolGeneration.PipetScriptGenerator.MinNumberCompoundsForMultiPipettePreparation
                     && common[pos] >= settings.Pipettor.GetPipette(InfoPipette.enPipetteType.Multi).MinimalSensibleVolume
                     && !(settings.MeaPlateWellCount == 24
                     && settings.UseMultiPipetteFor24Well
