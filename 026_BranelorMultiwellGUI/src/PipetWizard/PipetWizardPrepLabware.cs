@@ -425,14 +425,14 @@ namespace Branelor.Multiwell.GUI.PipetWizard
         var match = rx.Match(stateMessage);
         if (match.Success)
         {
-          bool ok1 = int.TryParse(match.Groups[1].Value, out int val1);
-          bool ok2 = int.TryParse(match.Groups[2].Value, out int val2);
+          bool ok1 = int.TryParse(match.Groups[1].Value, out int finishedCompounds);
+          bool ok2 = int.TryParse(match.Groups[2].Value, out int totalCompounds);
 
           // Both numbers must parse; digits too long for an int fail TryParse and the message is
           // skipped.
           if (ok1 && ok2)
           {
-            busyView.SetProgress(val1, val2);
+            busyView.SetProgress(finishedCompounds, totalCompounds);
           }
         }
       }
