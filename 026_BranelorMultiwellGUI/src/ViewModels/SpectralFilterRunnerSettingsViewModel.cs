@@ -506,7 +506,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
         /// <summary>
         /// Low pass cutoff choices in Hz, in ascending order from 10 to 10000.
         /// </summary>
-        public static readonly decimal[] LowPassFrequencySelection = { 10, 20, 50, 100, 200, 500, 1000, 2000, 3500, 5000, 7000, (decimal)10000 };
+        public static readonly decimal[] LowPassFrequencySelection = { 10, 20, 50, 100, 200, 500, 1000, 2000, 3500, 5000, 7000, 10000 };
         #endregion
     }
 }
