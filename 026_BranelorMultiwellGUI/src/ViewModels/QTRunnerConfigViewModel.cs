@@ -118,7 +118,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
 					long averagerStopOffset = ((HBAveragerAlgorithmSettings)((CardioAnalysisSettingsHandler)settingsHandler).AveragerSettings[transferInfo.ToExperiment][transferInfo.ToWell]).PostInterval;
 					// A null lifted comparison is false, so the value is left uncapped when it is
 					// not a long.
-					if (averagerStopOffset < ((object)value as long?))
+					if (averagerStopOffset < (value as long?))
 						state.NewValue = (T)((BaseAlgorithmSettings)((CardioAnalysisSettingsHandler)settingsHandler).AveragerSettings[transferInfo.ToExperiment][transferInfo.ToWell]).GetSetting("PostInterval");
 				}
 			}

@@ -275,7 +275,7 @@ namespace Branelor.Multiwell.GUI.ViewModels
                     {
                         // Copies into the existing object instead of replacing it, so other
                         // holders of that reference see the change.
-                        setting.SegmentedTimeRange.Copy((object)value as SegmentedTimeRange);
+                        setting.SegmentedTimeRange.Copy(value as SegmentedTimeRange);
                     }
                     else
                     {
