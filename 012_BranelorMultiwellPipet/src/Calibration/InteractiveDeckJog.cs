@@ -56,8 +56,8 @@ namespace Branelor.Multiwell.Pipet.Calibration
 		private void CmdJogXExecute(object obj)
         {
             bool direction;
-            if (obj is bool temp)
-                direction = temp;
+            if (obj is bool positive)
+                direction = positive;
             else
             {
                 throw new ArgumentException("Direction not set!");
@@ -75,8 +75,8 @@ namespace Branelor.Multiwell.Pipet.Calibration
 		private void CmdJogYExecute(object obj)
 		{
 			bool direction;
-			if (obj is bool temp)
-				direction = temp;
+			if (obj is bool positive)
+				direction = positive;
 			else
 			{
 				throw new ArgumentException("Direction not set!");
@@ -91,8 +91,8 @@ namespace Branelor.Multiwell.Pipet.Calibration
 		private void CmdJogZExecute(object obj)
 		{
 			bool direction;
-			if (obj is bool temp)
-				direction = temp;
+			if (obj is bool positive)
+				direction = positive;
 			else
 			{
 				throw new ArgumentException("Direction not set!");

@@ -63,8 +63,8 @@ namespace Branelor.Multiwell.Pipet.Calibration
         private void CmdJogXExecute(object obj)
         {
             bool direction;
-            if (obj is bool temp)
-                direction = temp;
+            if (obj is bool positive)
+                direction = positive;
             else
             {
                 throw new ArgumentException("Direction not set!");
@@ -82,8 +82,8 @@ namespace Branelor.Multiwell.Pipet.Calibration
         private void CmdJogYExecute(object obj)
         {
             bool direction;
-            if (obj is bool temp)
-                direction = temp;
+            if (obj is bool positive)
+                direction = positive;
             else
             {
                 throw new ArgumentException("Direction not set!");
@@ -98,8 +98,8 @@ namespace Branelor.Multiwell.Pipet.Calibration
         private void CmdJogZExecute(object obj)
         {
             bool direction;
-            if (obj is bool temp)
-                direction = temp;
+            if (obj is bool positive)
+                direction = positive;
             else
             {
                 throw new ArgumentException("Direction not set!");
