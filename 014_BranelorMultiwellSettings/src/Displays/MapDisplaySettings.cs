@@ -43,7 +43,7 @@ namespace Branelor.Multiwell.Settings.Displays
       EventHandler<MapDisplaySettings.ResetEventArgs> evtReset = this.EvtReset;
       if (evtReset == null)
         return;
-      evtReset((object) this, new MapDisplaySettings.ResetEventArgs(this));
+      evtReset(this, new MapDisplaySettings.ResetEventArgs(this));
     }
 
     public long UpdateInterval
@@ -57,7 +57,7 @@ namespace Branelor.Multiwell.Settings.Displays
         EventHandler<MapDisplaySettings.ResetEventArgs> intervalChanged = this.EvtUpdateIntervalChanged;
         if (intervalChanged == null)
           return;
-        intervalChanged((object) this, new MapDisplaySettings.ResetEventArgs(this));
+        intervalChanged(this, new MapDisplaySettings.ResetEventArgs(this));
       }
     }
 
@@ -72,7 +72,7 @@ namespace Branelor.Multiwell.Settings.Displays
         EventHandler<MapDisplaySettings.ResetEventArgs> widthChanged = this.EvtWindowWidthChanged;
         if (widthChanged == null)
           return;
-        widthChanged((object) this, new MapDisplaySettings.ResetEventArgs(this));
+        widthChanged(this, new MapDisplaySettings.ResetEventArgs(this));
       }
     }
 
@@ -87,7 +87,7 @@ namespace Branelor.Multiwell.Settings.Displays
         EventHandler<MapDisplaySettings.ResetEventArgs> showControlsChanged = this.EvtShowControlsChanged;
         if (showControlsChanged == null)
           return;
-        showControlsChanged((object) this, new MapDisplaySettings.ResetEventArgs(this));
+        showControlsChanged(this, new MapDisplaySettings.ResetEventArgs(this));
       }
     }
 
@@ -137,7 +137,7 @@ namespace Branelor.Multiwell.Settings.Displays
       EventHandler<MapDisplaySettings.ResetEventArgs> evtReset = this.EvtReset;
       if (evtReset == null)
         return;
-      evtReset((object) this, new MapDisplaySettings.ResetEventArgs(this));
+      evtReset(this, new MapDisplaySettings.ResetEventArgs(this));
     }
 
     public class ResetEventArgs : EventArgs

@@ -93,7 +93,7 @@ namespace Branelor.Multiwell.Settings.Displays
       EventHandler<PSTHDisplaySettings.ResetEventArgs> evtReset = this.EvtReset;
       if (evtReset == null)
         return;
-      evtReset((object) this, new PSTHDisplaySettings.ResetEventArgs(this));
+      evtReset(this, new PSTHDisplaySettings.ResetEventArgs(this));
     }
 
     public Color RasterColor
@@ -107,7 +107,7 @@ namespace Branelor.Multiwell.Settings.Displays
         EventHandler<PSTHDisplaySettings.ResetEventArgs> colorChanged = this.EvtColorChanged;
         if (colorChanged == null)
           return;
-        colorChanged((object) this, new PSTHDisplaySettings.ResetEventArgs(this));
+        colorChanged(this, new PSTHDisplaySettings.ResetEventArgs(this));
       }
     }
 
@@ -122,7 +122,7 @@ namespace Branelor.Multiwell.Settings.Displays
         EventHandler<PSTHDisplaySettings.ResetEventArgs> colorChanged = this.EvtColorChanged;
         if (colorChanged == null)
           return;
-        colorChanged((object) this, new PSTHDisplaySettings.ResetEventArgs(this));
+        colorChanged(this, new PSTHDisplaySettings.ResetEventArgs(this));
       }
     }
 
@@ -137,7 +137,7 @@ namespace Branelor.Multiwell.Settings.Displays
         EventHandler<PSTHDisplaySettings.ResetEventArgs> colorChanged = this.EvtColorChanged;
         if (colorChanged == null)
           return;
-        colorChanged((object) this, new PSTHDisplaySettings.ResetEventArgs(this));
+        colorChanged(this, new PSTHDisplaySettings.ResetEventArgs(this));
       }
     }
 
@@ -152,7 +152,7 @@ namespace Branelor.Multiwell.Settings.Displays
         EventHandler<PSTHDisplaySettings.ResetEventArgs> binWidthChanged = this.EvtBinWidthChanged;
         if (binWidthChanged == null)
           return;
-        binWidthChanged((object) this, new PSTHDisplaySettings.ResetEventArgs(this));
+        binWidthChanged(this, new PSTHDisplaySettings.ResetEventArgs(this));
       }
     }
 
@@ -171,7 +171,7 @@ namespace Branelor.Multiwell.Settings.Displays
         EventHandler<PSTHDisplaySettings.ResetEventArgs> evtReset = this.EvtReset;
         if (evtReset == null)
           return;
-        evtReset((object) this, new PSTHDisplaySettings.ResetEventArgs(this));
+        evtReset(this, new PSTHDisplaySettings.ResetEventArgs(this));
       }
     }
 
@@ -186,7 +186,7 @@ namespace Branelor.Multiwell.Settings.Displays
         EventHandler<PSTHDisplaySettings.ResetEventArgs> partChanged = this.EvtPlateChanged;
         if (partChanged == null)
           return;
-        partChanged((object) this, new PSTHDisplaySettings.ResetEventArgs(this));
+        partChanged(this, new PSTHDisplaySettings.ResetEventArgs(this));
       }
     }
 
@@ -205,7 +205,7 @@ namespace Branelor.Multiwell.Settings.Displays
         EventHandler<PSTHDisplaySettings.ResetEventArgs> xAxisChanged = this.EvtXAxisChanged;
         if (xAxisChanged == null)
           return;
-        xAxisChanged((object) this, new PSTHDisplaySettings.ResetEventArgs(this));
+        xAxisChanged(this, new PSTHDisplaySettings.ResetEventArgs(this));
       }
     }
 
@@ -220,7 +220,7 @@ namespace Branelor.Multiwell.Settings.Displays
         EventHandler<PSTHDisplaySettings.ResetEventArgs> xAxisChanged = this.EvtXAxisChanged;
         if (xAxisChanged == null)
           return;
-        xAxisChanged((object) this, new PSTHDisplaySettings.ResetEventArgs(this));
+        xAxisChanged(this, new PSTHDisplaySettings.ResetEventArgs(this));
       }
     }
 
@@ -235,7 +235,7 @@ namespace Branelor.Multiwell.Settings.Displays
         EventHandler<PSTHDisplaySettings.ResetEventArgs> displayModeChanged = this.EvtDisplayModeChanged;
         if (displayModeChanged == null)
           return;
-        displayModeChanged((object) this, new PSTHDisplaySettings.ResetEventArgs(this));
+        displayModeChanged(this, new PSTHDisplaySettings.ResetEventArgs(this));
       }
     }
 
@@ -250,7 +250,7 @@ namespace Branelor.Multiwell.Settings.Displays
         EventHandler<PSTHDisplaySettings.ResetEventArgs> maxBarsChanged = this.EvtMaxBarsChanged;
         if (maxBarsChanged == null)
           return;
-        maxBarsChanged((object) this, new PSTHDisplaySettings.ResetEventArgs(this));
+        maxBarsChanged(this, new PSTHDisplaySettings.ResetEventArgs(this));
       }
     }
 
@@ -269,7 +269,7 @@ namespace Branelor.Multiwell.Settings.Displays
         EventHandler<PSTHDisplaySettings.ResetEventArgs> intervalChanged = this.EvtIntervalChanged;
         if (intervalChanged == null)
           return;
-        intervalChanged((object) this, new PSTHDisplaySettings.ResetEventArgs(this));
+        intervalChanged(this, new PSTHDisplaySettings.ResetEventArgs(this));
       }
     }
 
@@ -284,7 +284,7 @@ namespace Branelor.Multiwell.Settings.Displays
         EventHandler<PSTHDisplaySettings.ResetEventArgs> intervalChanged = this.EvtIntervalChanged;
         if (intervalChanged == null)
           return;
-        intervalChanged((object) this, new PSTHDisplaySettings.ResetEventArgs(this));
+        intervalChanged(this, new PSTHDisplaySettings.ResetEventArgs(this));
       }
     }
 
@@ -299,7 +299,7 @@ namespace Branelor.Multiwell.Settings.Displays
         EventHandler<PSTHDisplaySettings.ResetEventArgs> durationChanged = this.EvtDurationChanged;
         if (durationChanged == null)
           return;
-        durationChanged((object) this, new PSTHDisplaySettings.ResetEventArgs(this));
+        durationChanged(this, new PSTHDisplaySettings.ResetEventArgs(this));
       }
     }
 
@@ -318,7 +318,7 @@ namespace Branelor.Multiwell.Settings.Displays
         EventHandler<PSTHDisplaySettings.ResetEventArgs> colorChanged = this.EvtColorChanged;
         if (colorChanged == null)
           return;
-        colorChanged((object) this, new PSTHDisplaySettings.ResetEventArgs(this));
+        colorChanged(this, new PSTHDisplaySettings.ResetEventArgs(this));
       }
     }
 
@@ -333,7 +333,7 @@ namespace Branelor.Multiwell.Settings.Displays
         EventHandler<PSTHDisplaySettings.ResetEventArgs> colorChanged = this.EvtColorChanged;
         if (colorChanged == null)
           return;
-        colorChanged((object) this, new PSTHDisplaySettings.ResetEventArgs(this));
+        colorChanged(this, new PSTHDisplaySettings.ResetEventArgs(this));
       }
     }
 
@@ -348,7 +348,7 @@ namespace Branelor.Multiwell.Settings.Displays
         EventHandler<PSTHDisplaySettings.ResetEventArgs> numberTracesChanged = this.EvtMaxNumberTracesChanged;
         if (numberTracesChanged == null)
           return;
-        numberTracesChanged((object) this, new PSTHDisplaySettings.ResetEventArgs(this));
+        numberTracesChanged(this, new PSTHDisplaySettings.ResetEventArgs(this));
       }
     }
 
@@ -397,7 +397,7 @@ namespace Branelor.Multiwell.Settings.Displays
       EventHandler<PSTHDisplaySettings.ResetEventArgs> evtReset = this.EvtReset;
       if (evtReset == null)
         return;
-      evtReset((object) this, new PSTHDisplaySettings.ResetEventArgs(this));
+      evtReset(this, new PSTHDisplaySettings.ResetEventArgs(this));
     }
 
     public class ResetEventArgs : EventArgs

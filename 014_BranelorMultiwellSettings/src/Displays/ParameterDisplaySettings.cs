@@ -55,7 +55,7 @@ namespace Branelor.Multiwell.Settings.Displays
       EventHandler<ParameterDisplaySettings.ResetEventArgs> evtReset = this.EvtReset;
       if (evtReset == null)
         return;
-      evtReset((object) this, new ParameterDisplaySettings.ResetEventArgs(this));
+      evtReset(this, new ParameterDisplaySettings.ResetEventArgs(this));
     }
 
     public ParameterDisplaySettings.enParameter DisplayedParameter
@@ -69,7 +69,7 @@ namespace Branelor.Multiwell.Settings.Displays
         EventHandler<ParameterDisplaySettings.ResetEventArgs> evtParameter = this.EvtParameter;
         if (evtParameter == null)
           return;
-        evtParameter((object) this, new ParameterDisplaySettings.ResetEventArgs(this));
+        evtParameter(this, new ParameterDisplaySettings.ResetEventArgs(this));
       }
     }
 
@@ -84,7 +84,7 @@ namespace Branelor.Multiwell.Settings.Displays
         EventHandler<ParameterDisplaySettings.ResetEventArgs> evtParameter = this.EvtParameter;
         if (evtParameter == null)
           return;
-        evtParameter((object) this, new ParameterDisplaySettings.ResetEventArgs(this));
+        evtParameter(this, new ParameterDisplaySettings.ResetEventArgs(this));
       }
     }
 
@@ -99,7 +99,7 @@ namespace Branelor.Multiwell.Settings.Displays
         EventHandler<ParameterDisplaySettings.ResetEventArgs> evtAxisLabelChanged = this.EvtAxisLabelChanged;
         if (evtAxisLabelChanged == null)
           return;
-        evtAxisLabelChanged((object) this, new ParameterDisplaySettings.ResetEventArgs(this));
+        evtAxisLabelChanged(this, new ParameterDisplaySettings.ResetEventArgs(this));
       }
     }
 
@@ -114,7 +114,7 @@ namespace Branelor.Multiwell.Settings.Displays
         EventHandler<ParameterDisplaySettings.ResetEventArgs> evtAxisLabelChanged = this.EvtAxisLabelChanged;
         if (evtAxisLabelChanged == null)
           return;
-        evtAxisLabelChanged((object) this, new ParameterDisplaySettings.ResetEventArgs(this));
+        evtAxisLabelChanged(this, new ParameterDisplaySettings.ResetEventArgs(this));
       }
     }
 
@@ -155,7 +155,7 @@ namespace Branelor.Multiwell.Settings.Displays
         EventHandler<ParameterDisplaySettings.ResetEventArgs> channelChanged = this.EvtSelectedChannelChanged;
         if (channelChanged == null)
           return;
-        channelChanged((object) this, new ParameterDisplaySettings.ResetEventArgs(this));
+        channelChanged(this, new ParameterDisplaySettings.ResetEventArgs(this));
       }
     }
 
@@ -195,7 +195,7 @@ namespace Branelor.Multiwell.Settings.Displays
       EventHandler<ParameterDisplaySettings.ResetEventArgs> evtReset = this.EvtReset;
       if (evtReset == null)
         return;
-      evtReset((object) this, new ParameterDisplaySettings.ResetEventArgs(this));
+      evtReset(this, new ParameterDisplaySettings.ResetEventArgs(this));
     }
 
     /// <summary>

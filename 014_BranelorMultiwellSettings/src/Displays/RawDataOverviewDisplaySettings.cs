@@ -65,7 +65,7 @@ namespace Branelor.Multiwell.Settings.Displays
       EventHandler<RawDataOverviewDisplaySettings.ResetEventArgs> evtReset = this.EvtReset;
       if (evtReset == null)
         return;
-      evtReset((object) this, new RawDataOverviewDisplaySettings.ResetEventArgs(this));
+      evtReset(this, new RawDataOverviewDisplaySettings.ResetEventArgs(this));
     }
 
     public InfoPlate Plate
@@ -79,7 +79,7 @@ namespace Branelor.Multiwell.Settings.Displays
         EventHandler<RawDataOverviewDisplaySettings.ResetEventArgs> partChanged = this.EvtPlateChanged;
         if (partChanged == null)
           return;
-        partChanged((object) this, new RawDataOverviewDisplaySettings.ResetEventArgs(this));
+        partChanged(this, new RawDataOverviewDisplaySettings.ResetEventArgs(this));
       }
     }
 
@@ -98,7 +98,7 @@ namespace Branelor.Multiwell.Settings.Displays
         EventHandler<RawDataOverviewDisplaySettings.ResetEventArgs> xSpanChanged = this.EvtXSpanChanged;
         if (xSpanChanged == null)
           return;
-        xSpanChanged((object) this, new RawDataOverviewDisplaySettings.ResetEventArgs(this));
+        xSpanChanged(this, new RawDataOverviewDisplaySettings.ResetEventArgs(this));
       }
     }
 
@@ -113,7 +113,7 @@ namespace Branelor.Multiwell.Settings.Displays
         EventHandler<RawDataOverviewDisplaySettings.ResetEventArgs> yRangeChanged = this.EvtYRangeChanged;
         if (yRangeChanged == null)
           return;
-        yRangeChanged((object) this, new RawDataOverviewDisplaySettings.ResetEventArgs(this));
+        yRangeChanged(this, new RawDataOverviewDisplaySettings.ResetEventArgs(this));
       }
     }
 
@@ -128,7 +128,7 @@ namespace Branelor.Multiwell.Settings.Displays
         EventHandler<RawDataOverviewDisplaySettings.ResetEventArgs> enableChanged = this.EvtEnableChanged;
         if (enableChanged == null)
           return;
-        enableChanged((object) this, new RawDataOverviewDisplaySettings.ResetEventArgs(this));
+        enableChanged(this, new RawDataOverviewDisplaySettings.ResetEventArgs(this));
       }
     }
 
@@ -182,7 +182,7 @@ namespace Branelor.Multiwell.Settings.Displays
       EventHandler<RawDataOverviewDisplaySettings.ResetEventArgs> evtReset = this.EvtReset;
       if (evtReset == null)
         return;
-      evtReset((object) this, new RawDataOverviewDisplaySettings.ResetEventArgs(this));
+      evtReset(this, new RawDataOverviewDisplaySettings.ResetEventArgs(this));
     }
 
     public class ResetEventArgs : EventArgs
