@@ -291,7 +291,7 @@ namespace Branelor.Multiwell.Settings.Cardio
         public override void Write(XmlWriter writer)
         {
             writer.WriteStartElement(name);
-            writer.WriteAttributeString("Version", 2.ToString());
+            writer.WriteAttributeString("Version", writeVersion.ToString());
 
             WriteParameter(this.paramID, writer);
 

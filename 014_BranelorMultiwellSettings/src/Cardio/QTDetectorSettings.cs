@@ -63,7 +63,7 @@ namespace Branelor.Multiwell.Settings.Cardio
         public override void Write(XmlWriter writer)
         {
             writer.WriteStartElement(name);
-            writer.WriteAttributeString("Version", 1.ToString());
+            writer.WriteAttributeString("Version", writeVersion.ToString());
 
             this.WriteSettings(writer);
 

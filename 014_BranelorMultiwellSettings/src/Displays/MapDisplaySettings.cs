@@ -98,7 +98,7 @@ namespace Branelor.Multiwell.Settings.Displays
       if (!this.ShowUpdateAndWidthControls)
         return;
       writer.WriteStartElement(MapDisplaySettings.name);
-      writer.WriteAttributeString("Version", 1.ToString());
+      writer.WriteAttributeString("Version", writeVersion.ToString());
       writer.WriteElementString(nameof (UpdateInterval), this.UpdateInterval.ToString());
       writer.WriteElementString(nameof (WindowWidth), this.WindowWidth.ToString());
       writer.WriteEndElement();

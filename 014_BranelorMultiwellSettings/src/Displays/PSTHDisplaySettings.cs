@@ -355,8 +355,7 @@ namespace Branelor.Multiwell.Settings.Displays
     public void Write(XmlWriter writer)
     {
       writer.WriteStartElement(PSTHDisplaySettings.name);
-      // The version attribute is the literal 2, matching writeVersion.
-      writer.WriteAttributeString("Version", 2.ToString());
+      writer.WriteAttributeString("Version", writeVersion.ToString());
       // Times are written through Convert.Time as text, and Read turns them back the same way, so
       // both must use the same format.
       writer.WriteElementString(nameof (Duration), Convert.Time(this.Duration));

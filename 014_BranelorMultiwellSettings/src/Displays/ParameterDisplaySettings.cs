@@ -167,7 +167,7 @@ namespace Branelor.Multiwell.Settings.Displays
     public void Write(XmlWriter writer)
     {
       writer.WriteStartElement(ParameterDisplaySettings.name);
-      writer.WriteAttributeString("Version", 1.ToString());
+      writer.WriteAttributeString("Version", writeVersion.ToString());
       writer.WriteElementString("DisplayedParameter", this.DisplayedParameter.ToString());
       writer.WriteEndElement();
     }

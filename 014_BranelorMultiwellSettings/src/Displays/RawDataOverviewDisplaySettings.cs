@@ -135,8 +135,7 @@ namespace Branelor.Multiwell.Settings.Displays
     public void Write(XmlWriter writer)
     {
       writer.WriteStartElement(RawDataOverviewDisplaySettings.name);
-      // The version attribute is written as the literal 1, matching writeVersion.
-      writer.WriteAttributeString("Version", 1.ToString());
+      writer.WriteAttributeString("Version", writeVersion.ToString());
       writer.WriteElementString(nameof (Enable), this.Enable.ToString());
       // Element names differ from the property names for the span and axis limits, and Read
       // matches on these strings, so both sides must change together.
