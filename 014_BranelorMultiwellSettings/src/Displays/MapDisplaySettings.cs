@@ -115,9 +115,8 @@ namespace Branelor.Multiwell.Settings.Displays
       reader.IsStartElement();
       if (MapDisplaySettings.name != reader.Name)
         throw new FieldAccessException("Cannot read Map Display settings from settings file.");
-      string attribute = reader.GetAttribute("Version");
       // Throws if the Version attribute is missing, because int.Parse gets null.
-      this.Version = int.Parse(attribute);
+      this.Version = int.Parse(reader.GetAttribute("Version"));
       while (reader.NodeType != XmlNodeType.EndElement ||
  reader.Name != MapDisplaySettings.name)
       {

@@ -372,9 +372,8 @@ namespace Branelor.Multiwell.Settings.Displays
       reader.IsStartElement();
       if (PSTHDisplaySettings.name != reader.Name)
         throw new FieldAccessException("Cannot read PSTHDisplay settings from settings file.");
-      string attribute = reader.GetAttribute("Version");
       // The version is stored on the instance but parsing does not vary with it.
-      this.Version = int.Parse(attribute);
+      this.Version = int.Parse(reader.GetAttribute("Version"));
       while (reader.NodeType != XmlNodeType.EndElement ||
  reader.Name != PSTHDisplaySettings.name)
       {

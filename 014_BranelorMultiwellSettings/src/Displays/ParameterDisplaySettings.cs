@@ -139,8 +139,7 @@ namespace Branelor.Multiwell.Settings.Displays
           index = 0;
         if (index > 4)
           index = 4;
-        string str = yAxisUnitLabel + strArray[index];
-        return str + this.YAxisUnit;
+        return yAxisUnitLabel + strArray[index] + this.YAxisUnit;
       }
     }
 
@@ -179,8 +178,7 @@ namespace Branelor.Multiwell.Settings.Displays
       reader.IsStartElement();
       if (ParameterDisplaySettings.name != reader.Name)
         throw new FieldAccessException("Cannot read ParameterDisplay settings from settings file.");
-      string attribute = reader.GetAttribute("Version");
-      this.Version = int.Parse(attribute);
+      this.Version = int.Parse(reader.GetAttribute("Version"));
       while (reader.NodeType != XmlNodeType.EndElement ||
  reader.Name != ParameterDisplaySettings.name)
       {
