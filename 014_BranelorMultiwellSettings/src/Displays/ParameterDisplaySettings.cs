@@ -129,7 +129,7 @@ namespace Branelor.Multiwell.Settings.Displays
         // Without a unit the label is empty and no prefix is added.
         if (string.IsNullOrEmpty(this.YAxisUnit))
           return yAxisUnitLabel;
-        string[] strArray = new string[5]{ "", "m", "µ", "n", "p" };
+        string[] prefixes = new string[5]{ "", "m", "µ", "n", "p" };
         // Each step of -3 moves one prefix: exponent -6 gives index 2, "µ", so unit "V" becomes
         // "µV". Exponents not a multiple of 3 truncate toward zero, e.g. -7 gives index 2.
         int index = this.YAxisExponent / -3;
@@ -139,7 +139,7 @@ namespace Branelor.Multiwell.Settings.Displays
           index = 0;
         if (index > 4)
           index = 4;
-        return yAxisUnitLabel + strArray[index] + this.YAxisUnit;
+        return yAxisUnitLabel + prefixes[index] + this.YAxisUnit;
       }
     }
 
