@@ -276,10 +276,10 @@ namespace WelviNia
             lastTimeStamp = new Dictionary<Guid, long>();
             // Both dictionaries are filled before the recording check, so they always hold every
             // requested stream, even if Replay returns early.
-            foreach ((Guid item1, _) in streams)
+            foreach ((Guid streamId, _) in streams)
             {
-                baseTimeStamp.Add(item1, 0);
-                lastTimeStamp.Add(item1, -1);
+                baseTimeStamp.Add(streamId, 0);
+                lastTimeStamp.Add(streamId, -1);
             }
 
             if (!reader.RecordingHdr.ContainsKey(recording))
@@ -294,16 +294,16 @@ namespace WelviNia
             // replay; other types are ignored.
             dispatchRois = rois.Select(x => (x, streams)).ToList();
 
-            foreach ((Guid item1, List<int> item2) in streams)
+            foreach ((Guid streamId, List<int> channels) in streams)
             {
-                enStreamType streamType = reader.RecordingHdr[replayRecording].GetStreamType(item1);
+                enStreamType streamType = reader.RecordingHdr[replayRecording].GetStreamType(streamId);
                 switch (streamType)
                 {
                     case enStreamType.Analog:
-                        replayStreams.Add((item1, item2));
+                        replayStreams.Add((streamId, channels));
                         break;
                     case enStreamType.Frame:
-                        replayStreams.Add((item1, item2));
+                        replayStreams.Add((streamId, channels));
                         break;
                 }
             }
@@ -316,9 +316,9 @@ namespace WelviNia
                 dispatchTo = dispatchRois[0].roi.To;
                 currentRoiIndex = 0;
 
-                foreach ((Guid item1, List<int> item2) in replayStreams)
+                foreach ((Guid streamId, List<int> channels) in replayStreams)
                 {
-                    reader.SetReaderPosition(replayRecording, item1, item2, dispatchFrom);
+                    reader.SetReaderPosition(replayRecording, streamId, channels, dispatchFrom);
                 }
 
                 isDispatching = true;
@@ -380,10 +380,10 @@ namespace WelviNia
                     currentRoiIndex++;
                     dispatchFrom = dispatchRois[currentRoiIndex].roi.From;
                     dispatchTo = dispatchRois[currentRoiIndex].roi.To;
-                    foreach ((Guid item1, List<int> item2) in replayStreams)
+                    foreach ((Guid streamId, List<int> channels) in replayStreams)
                     {
-                        reader.SetReaderPosition(replayRecording, item1,
-                            item2, dispatchFrom);
+                        reader.SetReaderPosition(replayRecording, streamId,
+                            channels, dispatchFrom);
                     }
                     DispatchEvtState(dispatchRecording, enState.NextROI);
                 }
@@ -392,10 +392,10 @@ namespace WelviNia
                     currentRoiIndex = 0;
                     dispatchFrom = dispatchRois[0].roi.From;
                     dispatchTo = dispatchRois[0].roi.To;
-                    foreach ((Guid item1, List<int> item2) in replayStreams)
+                    foreach ((Guid streamId, List<int> channels) in replayStreams)
                     {
-                        reader.SetReaderPosition(replayRecording, item1, 
-                            item2, dispatchFrom);
+                        reader.SetReaderPosition(replayRecording, streamId, 
+                            channels, dispatchFrom);
                     }
                     DispatchEvtState(dispatchRecording, enState.NextROI);
                 }
@@ -625,24 +625,24 @@ namespace WelviNia
                 if (dispatchFrom >= 0 && dispatchFrom <= dispatchTo)
                 {
                     DispatchEvtState(dispatchRecording, enState.NextROI);
-                    foreach ((Guid item1, List<int> item2) in roiStreams)
+                    foreach ((Guid streamId, List<int> channels) in roiStreams)
                     {
-                        if (item2 == null)
+                        if (channels == null)
                         {
                             // A null entity list means the whole stream. The reader is positioned
                             // for all entities, and the dispatch helpers below enumerate the IDs
                             // from the header.
-                            reader.SetReaderPosition(dispatchRecording, item1, dispatchFrom);
+                            reader.SetReaderPosition(dispatchRecording, streamId, dispatchFrom);
                         }
                         else
                         {
-                            reader.SetReaderPosition(dispatchRecording, item1, item2, dispatchFrom);
+                            reader.SetReaderPosition(dispatchRecording, streamId, channels, dispatchFrom);
                         }
 
                         // Every stream starts active in each region. The loop below runs until
                         // every stream has reported its end or Stop is called.
-                        proc[item1] = true;
-                        enStreamType type = reader.RecordingHdr[dispatchRecording].GetStreamType(item1);
+                        proc[streamId] = true;
+                        enStreamType type = reader.RecordingHdr[dispatchRecording].GetStreamType(streamId);
 
                         switch (type)
                         {
@@ -650,36 +650,36 @@ namespace WelviNia
                                 // Segment, timestamp and event streams are read in fixed windows
                                 // starting at the region start. Each pass moves the window by its
                                 // interval, for example 0–1 s, then 1–2 s.
-                                segTimeStamps[item1] = dispatchFrom;
+                                segTimeStamps[streamId] = dispatchFrom;
                                 break;
                             case enStreamType.TimeStamp:
-                                tsTimeStamps[item1] = dispatchFrom;
+                                tsTimeStamps[streamId] = dispatchFrom;
                                 break;
                             case enStreamType.Event:
-                                evtTimeStamps[item1] = dispatchFrom;
+                                evtTimeStamps[streamId] = dispatchFrom;
                                 break;
                         }
                     }
 
                     do
                     {
-                        foreach ((Guid item1, List<int> item2) in roiStreams)
+                        foreach ((Guid streamId, List<int> channels) in roiStreams)
                         {
-                            if (proc[item1])
+                            if (proc[streamId])
                             {
                                 bool res;
-                                enStreamType type = reader.RecordingHdr[dispatchRecording].GetStreamType(item1);
+                                enStreamType type = reader.RecordingHdr[dispatchRecording].GetStreamType(streamId);
 
                                 switch (type)
                                 {
                                     case enStreamType.Analog:
-                                        if (item2 == null)
+                                        if (channels == null)
                                         {
-                                            res = DispatchNextChannelPacket(dispatchRecording, item1, out _);
+                                            res = DispatchNextChannelPacket(dispatchRecording, streamId, out _);
                                         }
                                         else
                                         {
-                                            res = DispatchNextChannelPacket(dispatchRecording, item1, item2,
+                                            res = DispatchNextChannelPacket(dispatchRecording, streamId, channels,
                                                 out _);
                                         }
 
@@ -687,37 +687,37 @@ namespace WelviNia
 
                                     case enStreamType.Segment:
                                         enSegmentSubType subType = reader
-                                            .RecordingHdr[dispatchRecording].SegmentStreams[item1].DataSubType;
+                                            .RecordingHdr[dispatchRecording].SegmentStreams[streamId].DataSubType;
                                         switch (subType)
                                         {
                                             case enSegmentSubType.Spike:
                                             case enSegmentSubType.Wave:
-                                                if (item2 == null)
+                                                if (channels == null)
                                                 {
-                                                    res = DispatchNextSegments(dispatchRecording, item1,
-                                                        segTimeStamps[item1]);
+                                                    res = DispatchNextSegments(dispatchRecording, streamId,
+                                                        segTimeStamps[streamId]);
                                                 }
                                                 else
                                                 {
-                                                    res = DispatchNextSegments(dispatchRecording, item1, item2,
-                                                        segTimeStamps[item1]);
+                                                    res = DispatchNextSegments(dispatchRecording, streamId, channels,
+                                                        segTimeStamps[streamId]);
                                                 }
 
-                                                segTimeStamps[item1] += SegmentDispatchInterval;
+                                                segTimeStamps[streamId] += SegmentDispatchInterval;
                                                 break;
                                             case enSegmentSubType.Average:
-                                                if (item2 == null)
+                                                if (channels == null)
                                                 {
-                                                    res = DispatchNextAverages(dispatchRecording, item1,
-                                                        segTimeStamps[item1]);
+                                                    res = DispatchNextAverages(dispatchRecording, streamId,
+                                                        segTimeStamps[streamId]);
                                                 }
                                                 else
                                                 {
-                                                    res = DispatchNextAverages(dispatchRecording, item1, item2,
-                                                        segTimeStamps[item1]);
+                                                    res = DispatchNextAverages(dispatchRecording, streamId, channels,
+                                                        segTimeStamps[streamId]);
                                                 }
 
-                                                segTimeStamps[item1] += SegmentDispatchInterval;
+                                                segTimeStamps[streamId] += SegmentDispatchInterval;
                                                 break;
                                             default:
                                                 // An unsupported segment subtype ends the whole
@@ -732,37 +732,37 @@ namespace WelviNia
                                         break;
 
                                     case enStreamType.TimeStamp:
-                                        if (item2 == null)
+                                        if (channels == null)
                                         {
                                             res = DispatchNextTimestamps(dispatchRecording,
-                                                item1, tsTimeStamps[item1]);
+                                                streamId, tsTimeStamps[streamId]);
                                         }
                                         else
                                         {
                                             res = DispatchNextTimestamps(dispatchRecording,
-                                                item1, item2, tsTimeStamps[item1]);
+                                                streamId, channels, tsTimeStamps[streamId]);
                                         }
 
-                                        tsTimeStamps[item1] += TimeStampDispatchInterval;
+                                        tsTimeStamps[streamId] += TimeStampDispatchInterval;
                                         break;
 
                                     case enStreamType.Event:
-                                        if (item2 == null)
+                                        if (channels == null)
                                         {
                                             res = DispatchNextDataEvents(dispatchRecording,
-                                                item1, evtTimeStamps[item1]);
+                                                streamId, evtTimeStamps[streamId]);
                                         }
                                         else
                                         {
                                             res = DispatchNextDataEvents(dispatchRecording,
-                                                item1, item2, evtTimeStamps[item1]);
+                                                streamId, channels, evtTimeStamps[streamId]);
                                         }
 
-                                        evtTimeStamps[item1] += EventDispatchInterval;
+                                        evtTimeStamps[streamId] += EventDispatchInterval;
                                         break;
 
                                     case enStreamType.Frame:
-                                        res = DispatchNextFramePacket(dispatchRecording, item1,
+                                        res = DispatchNextFramePacket(dispatchRecording, streamId,
                                             100 * 1000);
                                         break;
 
@@ -776,13 +776,13 @@ namespace WelviNia
                                         return;
                                 }
 
-                                if (proc[item1])
+                                if (proc[streamId])
                                 {
                                     if (!res)
                                     {
                                         // no more data in this stream
-                                        proc[item1] = false;
-                                        DispatchEvtStreamFinished(item1);
+                                        proc[streamId] = false;
+                                        DispatchEvtStreamFinished(streamId);
                                     }
                                 }
                             }
@@ -791,11 +791,11 @@ namespace WelviNia
 
                     // Streams cut short by Stop still receive their finished event, so every
                     // stream that started gets exactly one.
-                    foreach ((Guid item1, List<int> _) in roiStreams)
+                    foreach ((Guid streamId, List<int> _) in roiStreams)
                     {
-                        if (proc[item1])
+                        if (proc[streamId])
                         {
-                            DispatchEvtStreamFinished(item1);
+                            DispatchEvtStreamFinished(streamId);
                         }
                     }
 
