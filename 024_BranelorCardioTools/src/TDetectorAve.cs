@@ -148,7 +148,7 @@ namespace Branelor.CardioTools
                 this.firstDerivativeMajorPeaks = ExtractMajorPeaks(this.firstDerivative, this.firstDerivativeTimeStamp, tick, this.peakFactor, this.minPeakDuration);
 
                 // searches the cut out for T dips and T maxima
-                TDetection[] tDetections = Homunculus(this.roi, this.roiTimeStamp, this.firstDerivativeMajorPeaks, this.tick, this.interPeakNoiseTime);
+                TDetection[] tDetections = FindTExtrema(this.roi, this.roiTimeStamp, this.firstDerivativeMajorPeaks, this.tick, this.interPeakNoiseTime);
 
                 // raise event all detection are evaluated
                 if (this.EvtTDetections != null)
@@ -343,7 +343,7 @@ namespace Branelor.CardioTools
         /// falling run and the next rising one. Runs count as adjacent only if the gap is at most
         /// noiseTime.
         /// </summary>
-        private TDetection[] Homunculus(long[] cutout, long cutoutTimeStamp, Peak[] firstDerivativePeaks, long tick, long noiseTime)
+        private TDetection[] FindTExtrema(long[] cutout, long cutoutTimeStamp, Peak[] firstDerivativePeaks, long tick, long noiseTime)
         {
             var tDetections = new List<TDetection>();
             var maxPeakLocations = new List<long>();
