@@ -449,7 +449,7 @@ namespace Branelor.Multiwell.Utilities
         }
         public IEnumerator<InfoDose> GetEnumerator()
         {
-            return (IEnumerator<InfoDose>)doseList.GetEnumerator();
+            return doseList.GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator()
