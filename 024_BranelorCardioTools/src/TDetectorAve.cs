@@ -361,7 +361,7 @@ namespace Branelor.CardioTools
                         // so timestamp 130.
                         long indexOfMax = nextPeak.StartTimeStamp - (currentPeak.StartTimeStamp + currentPeak.Duration);
                         indexOfMax /= tick;
-                        indexOfMax = (long)Math.Round((double)(indexOfMax / 2.0), MidpointRounding.AwayFromZero);
+                        indexOfMax = (long)Math.Round(indexOfMax / 2.0, MidpointRounding.AwayFromZero);
                         indexOfMax *= tick;
                         indexOfMax += currentPeak.StartTimeStamp + currentPeak.Duration;
 
@@ -379,7 +379,7 @@ namespace Branelor.CardioTools
                     {
                         long indexOfMin = nextPeak.StartTimeStamp - (currentPeak.StartTimeStamp + currentPeak.Duration);
                         indexOfMin /= tick;
-                        indexOfMin = (long)Math.Round((double)(indexOfMin / 2.0), MidpointRounding.AwayFromZero);
+                        indexOfMin = (long)Math.Round(indexOfMin / 2.0, MidpointRounding.AwayFromZero);
                         indexOfMin *= tick;
                         indexOfMin += currentPeak.StartTimeStamp + currentPeak.Duration;
 
