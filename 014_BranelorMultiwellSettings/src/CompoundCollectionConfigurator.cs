@@ -784,9 +784,9 @@ namespace Branelor.Multiwell.Settings
             IDs.Sort();
             if (IDs.Count > 0)
             {
-                foreach (int num in IDs)
+                foreach (int id in IDs)
                 {
-                    if (nextNumeric == num)
+                    if (nextNumeric == id)
                     {
                         ++nextNumeric;
                     }

@@ -237,8 +237,8 @@ namespace Branelor.Multiwell.Settings
             while (ageString.Contains(' ')) ageString = ageString.Remove(ageString.IndexOf(' '), 1);
             for (var i = 0; i < 10; i++)
             {
-                var num = char.Parse(i.ToString());
-                while (ageString.Contains(num))
+                var digit = char.Parse(i.ToString());
+                while (ageString.Contains(digit))
                     ageString = ageString.Remove(ageString.IndexOf(i.ToString()), 1);
             }
 

@@ -68,9 +68,9 @@ namespace Branelor.Multiwell.Settings.Neuro
 
             // Version 1 files stored the bare integer, so it is parsed directly; later versions
             // store a voltage string that is rescaled to the current exponent.
-            AlgorithmParameter<long>.DelegateRead ReadVoltage = (hextString) =>
+            AlgorithmParameter<long>.DelegateRead ReadVoltage = (text) =>
             {
-                return Version == 1 ? long.Parse(hextString) : Convert.Voltage(hextString, paramSignalExponent.Value);
+                return Version == 1 ? long.Parse(text) : Convert.Voltage(text, paramSignalExponent.Value);
             };
 
             // The default of 20 µV is expressed at exponent -12.

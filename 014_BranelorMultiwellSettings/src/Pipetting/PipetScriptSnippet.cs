@@ -474,9 +474,9 @@ namespace Branelor.Multiwell.Settings.Pipetting
                 new Dictionary<PipetScriptSnippet.enSnippetCategory, bool>();
             // The loop covers every enum value, Unknown included. GetFileName gives a path for
             // each, for example "SnippetDefineCompounds.py".
-            foreach (var val in Enum.GetValues(typeof(PipetScriptSnippet.enSnippetCategory)))
+            foreach (var category in Enum.GetValues(typeof(PipetScriptSnippet.enSnippetCategory)))
             {
-                oldSnippetAvailable[(PipetScriptSnippet.enSnippetCategory)val] = File.Exists(GetFileName((PipetScriptSnippet.enSnippetCategory)val));
+                oldSnippetAvailable[(PipetScriptSnippet.enSnippetCategory)category] = File.Exists(GetFileName((PipetScriptSnippet.enSnippetCategory)category));
             }
 
             foreach (PipetScriptSnippet snippet in this.customSnippets.Values)
