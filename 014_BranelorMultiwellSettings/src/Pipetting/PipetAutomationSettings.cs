@@ -345,15 +345,15 @@ namespace Branelor.Multiwell.Settings.Pipetting
                             reader.ReadToFollowing("Labware");
                             int slot = Int32.Parse(reader.GetAttribute("Slot"));
 
-                            InfoLabware tmp = InfoLabware.Create(reader);
+                            InfoLabware labware = InfoLabware.Create(reader);
                             // The parsed labware is used only for its OpentronsID; the instance
                             // stored is the pipettor's own, so property changes made on the
                             // pipettor are kept.
-                            tmp = GetLabware(tmp.OpentronsID);
+                            labware = GetLabware(labware.OpentronsID);
 
                             // Add throws on a slot that is already present, so a file with two
                             // Labware entries for one slot cannot be read.
-                            PreparationLabwareAllocation.Add(slot, tmp);
+                            PreparationLabwareAllocation.Add(slot, labware);
                         }
                     }
                     else if ("ApplicationLabwareAllocation" == reader.Name)
@@ -365,10 +365,10 @@ namespace Branelor.Multiwell.Settings.Pipetting
                             reader.ReadToFollowing("Labware");
                             int slot = Int32.Parse(reader.GetAttribute("Slot"));
 
-                            InfoLabware tmp = InfoLabware.Create(reader);
-                            tmp = GetLabware(tmp.OpentronsID);
+                            InfoLabware labware = InfoLabware.Create(reader);
+                            labware = GetLabware(labware.OpentronsID);
 
-                            ApplicationLabwareAllocation.Add(slot, tmp);
+                            ApplicationLabwareAllocation.Add(slot, labware);
                         }
                     }
                     else if ("AdvancedMode" == reader.Name)

@@ -228,9 +228,9 @@ namespace Branelor.Multiwell.Settings.Stimulator
 						{
 							// The -1 is replaced by the Led value read from the file. Duplicate
 							// LEDs make Add throw.
-							LedStimulusLedDefinition tmp = new LedStimulusLedDefinition(-1);
-							tmp.Read(reader);
-							Stimuli.Add(tmp.Led, tmp);
+							LedStimulusLedDefinition stimulus = new LedStimulusLedDefinition(-1);
+							stimulus.Read(reader);
+							Stimuli.Add(stimulus.Led, stimulus);
 						}
 					}
 				}
