@@ -292,19 +292,19 @@ namespace Branelor.CardioTools
 
             if (this.EvtTDetectionStatistics != null)
             {
-                QTIntervalRaw tmp = new QTIntervalRaw();
-                tmp.Maximum.Samples = this.maxTimeStamp.samples;
-                tmp.Maximum.AmplitudeMean = (long)Math.Round(this.maxAmplitude.mean, MidpointRounding.AwayFromZero);
-                tmp.Maximum.AmplitudeStdDev = (long)Math.Round(this.maxAmplitude.stdDev, MidpointRounding.AwayFromZero);
-                tmp.Maximum.TimeStampMean = (long)Math.Round(this.maxTimeStamp.mean, MidpointRounding.AwayFromZero);
-                tmp.Maximum.TimeStampStdDev = (long)Math.Round(this.maxTimeStamp.stdDev, MidpointRounding.AwayFromZero);
-                tmp.Minimum.Samples = this.minTimeStamp.samples;
-                tmp.Minimum.AmplitudeMean = (long)Math.Round(this.minAmplitude.mean, MidpointRounding.AwayFromZero);
-                tmp.Minimum.AmplitudeStdDev = (long)Math.Round(this.minAmplitude.stdDev, MidpointRounding.AwayFromZero);
-                tmp.Minimum.TimeStampMean = (long)Math.Round(this.minTimeStamp.mean, MidpointRounding.AwayFromZero);
-                tmp.Minimum.TimeStampStdDev = (long)Math.Round(this.minTimeStamp.stdDev, MidpointRounding.AwayFromZero);
+                QTIntervalRaw statistics = new QTIntervalRaw();
+                statistics.Maximum.Samples = this.maxTimeStamp.samples;
+                statistics.Maximum.AmplitudeMean = (long)Math.Round(this.maxAmplitude.mean, MidpointRounding.AwayFromZero);
+                statistics.Maximum.AmplitudeStdDev = (long)Math.Round(this.maxAmplitude.stdDev, MidpointRounding.AwayFromZero);
+                statistics.Maximum.TimeStampMean = (long)Math.Round(this.maxTimeStamp.mean, MidpointRounding.AwayFromZero);
+                statistics.Maximum.TimeStampStdDev = (long)Math.Round(this.maxTimeStamp.stdDev, MidpointRounding.AwayFromZero);
+                statistics.Minimum.Samples = this.minTimeStamp.samples;
+                statistics.Minimum.AmplitudeMean = (long)Math.Round(this.minAmplitude.mean, MidpointRounding.AwayFromZero);
+                statistics.Minimum.AmplitudeStdDev = (long)Math.Round(this.minAmplitude.stdDev, MidpointRounding.AwayFromZero);
+                statistics.Minimum.TimeStampMean = (long)Math.Round(this.minTimeStamp.mean, MidpointRounding.AwayFromZero);
+                statistics.Minimum.TimeStampStdDev = (long)Math.Round(this.minTimeStamp.stdDev, MidpointRounding.AwayFromZero);
 
-                EvtTDetectionStatistics(new TDetectionStatisticsEventArgs(ChID, this.analysisStartedTimeStamp, this.analysisStoppedTimeStamp, tmp));
+                EvtTDetectionStatistics(new TDetectionStatisticsEventArgs(ChID, this.analysisStartedTimeStamp, this.analysisStoppedTimeStamp, statistics));
             }
         }
 
