@@ -174,9 +174,9 @@ namespace Branelor.Multiwell.Settings.Neuro
 			else
 				throw (new FieldAccessException(@"Cannot read BurstDetector settings from settings file."));
 
-			bool bone = reader.Read();
+			bool hasMore = reader.Read();
 
-			while (bone)
+			while (hasMore)
 			{
 				if (reader.NodeType == XmlNodeType.EndElement && reader.Name == name)
 				{
@@ -201,7 +201,7 @@ namespace Branelor.Multiwell.Settings.Neuro
 					}
 				}
 
-				bone = reader.Read();
+				hasMore = reader.Read();
 			}
 
 			SignalReset();

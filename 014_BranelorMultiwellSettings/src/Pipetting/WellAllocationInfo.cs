@@ -191,8 +191,8 @@ namespace Branelor.Multiwell.Settings.Pipetting
 
 			// Reads until the matching end element, so elements after this block are left for the
 			// caller.
-			bool bone = reader.Read();
-			while (bone)
+			bool hasMore = reader.Read();
+			while (hasMore)
 			{
 				if (reader.NodeType == XmlNodeType.EndElement && reader.Name == name)
 					break;
@@ -281,7 +281,7 @@ namespace Branelor.Multiwell.Settings.Pipetting
 					}
 				}
 
-				bone = reader.Read();
+				hasMore = reader.Read();
 			}
 		}
 
