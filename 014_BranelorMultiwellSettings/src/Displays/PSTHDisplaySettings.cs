@@ -183,10 +183,10 @@ namespace Branelor.Multiwell.Settings.Displays
         this.plate = value;
         if (!this.Notify)
           return;
-        EventHandler<PSTHDisplaySettings.ResetEventArgs> partChanged = this.EvtPlateChanged;
-        if (partChanged == null)
+        EventHandler<PSTHDisplaySettings.ResetEventArgs> plateChanged = this.EvtPlateChanged;
+        if (plateChanged == null)
           return;
-        partChanged(this, new PSTHDisplaySettings.ResetEventArgs(this));
+        plateChanged(this, new PSTHDisplaySettings.ResetEventArgs(this));
       }
     }
 

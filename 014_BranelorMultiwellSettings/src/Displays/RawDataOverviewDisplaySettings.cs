@@ -76,10 +76,10 @@ namespace Branelor.Multiwell.Settings.Displays
         this.plate = value;
         if (!this.Notify)
           return;
-        EventHandler<RawDataOverviewDisplaySettings.ResetEventArgs> partChanged = this.EvtPlateChanged;
-        if (partChanged == null)
+        EventHandler<RawDataOverviewDisplaySettings.ResetEventArgs> plateChanged = this.EvtPlateChanged;
+        if (plateChanged == null)
           return;
-        partChanged(this, new RawDataOverviewDisplaySettings.ResetEventArgs(this));
+        plateChanged(this, new RawDataOverviewDisplaySettings.ResetEventArgs(this));
       }
     }
 
