@@ -22,8 +22,7 @@ namespace Branelor.CardioTools {
     public event Action<NaPeak2DEventArgs> EvtNaPeak2D;
 
     /// <summary>
-    /// Value given to channels without a time stamp when a beat is assembled; code below writes the
-    /// literal -1 rather than this constant.
+    /// Value given to channels without a time stamp when a beat is assembled.
     /// </summary>
     private const int missingData = -1;
 
@@ -224,7 +223,7 @@ namespace Branelor.CardioTools {
             // the earliest one belongs to a later beat and is interpolated here instead.
             foreach (var chID in channelQueues.Keys) {
               // add channels to data if the time stamp is within the specified propagation time relative to the minimum value.
-              var dataXy = new DataXY() { ChID = chID, X = channelQueues[chID].X, Y = channelQueues[chID].Y, Value = -1 };
+              var dataXy = new DataXY() { ChID = chID, X = channelQueues[chID].X, Y = channelQueues[chID].Y, Value = missingData };
               // check if the channel has a timestamp
               if (listOfHbTimeStamps.ContainsKey(chID)) {
                 // The real stamp is kept even for late channels, although Interpolate receives it
