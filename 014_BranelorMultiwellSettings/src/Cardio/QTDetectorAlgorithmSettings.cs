@@ -182,9 +182,9 @@ namespace Branelor.Multiwell.Settings.Cardio
         public static Dictionary<string, QTDetectorAlgorithmSettings> PredefinedParameterSets =
             new Dictionary<string, QTDetectorAlgorithmSettings>
             {
-                ["Strong Noise Suppression"] = MakeQTParameterSet(default(enTDetectionTarget), 10, 300, Tools.Convert.Time("30 ms")),
-                ["Medium Noise Suppression"] = MakeQTParameterSet(default(enTDetectionTarget), 2, 300, Tools.Convert.Time("30 ms")),
-                ["Weak Noise Suppression"] = MakeQTParameterSet(default(enTDetectionTarget), 2, 100, Tools.Convert.Time("30 ms"))
+                ["Strong Noise Suppression"] = MakeQTParameterSet(enTDetectionTarget.GlobalExtremum, 10, 300, Tools.Convert.Time("30 ms")),
+                ["Medium Noise Suppression"] = MakeQTParameterSet(enTDetectionTarget.GlobalExtremum, 2, 300, Tools.Convert.Time("30 ms")),
+                ["Weak Noise Suppression"] = MakeQTParameterSet(enTDetectionTarget.GlobalExtremum, 2, 100, Tools.Convert.Time("30 ms"))
             };
 
 
@@ -243,7 +243,7 @@ namespace Branelor.Multiwell.Settings.Cardio
             this.AddParameter(paramSignalExponent);
 
             paramDetectionMode = new AlgorithmEnumParameter<enTDetectionTarget>("TDetectionMode",
-                default(enTDetectionTarget),
+                enTDetectionTarget.GlobalExtremum,
                 EnumWriter<enTDetectionTarget>, EnumReader<enTDetectionTarget>);
             this.AddParameter(paramDetectionMode);
 

@@ -246,9 +246,9 @@ namespace Branelor.Multiwell.Settings.Pipetting
                     else if ("DilutionSeries" == reader.Name)
                     {
                         DefaultDilutionSeries.Clear();
-                        // Without a Type attribute the series type becomes the enum default rather
+                        // Without a Type attribute the series type becomes Numeric rather
                         // than keeping its earlier value.
-                        DilutionSeries.enSeriesType type = default(DilutionSeries.enSeriesType);
+                        DilutionSeries.enSeriesType type = DilutionSeries.enSeriesType.Numeric;
                         string typeString = reader.GetAttribute("Type");
                         if (typeString != null)
                         {
