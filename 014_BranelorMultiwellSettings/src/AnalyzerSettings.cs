@@ -131,7 +131,7 @@ namespace Branelor.Multiwell.Settings
 
 		public PlateInfo Read(XmlReader reader, LoadConfiguration config)
 		{
-            PlateInfo plateInfo = new PlateInfo(default(GalmeNex.InfoPlate.enPlateLayout), 0);
+            PlateInfo plateInfo = new PlateInfo(GalmeNex.InfoPlate.enPlateLayout.Undefined, 0);
             if (name == reader.Name)
 			{
 				int version;
@@ -166,7 +166,7 @@ namespace Branelor.Multiwell.Settings
 
         private PlateInfo ReadPreV6(XmlReader reader, LoadConfiguration config)
         {
-            PlateInfo plateInfo = new PlateInfo(default(GalmeNex.InfoPlate.enPlateLayout), 0);
+            PlateInfo plateInfo = new PlateInfo(GalmeNex.InfoPlate.enPlateLayout.Undefined, 0);
             string resultFileNames = string.Empty;
             string rawDataFileNames = string.Empty;
             string cutoutFileNames = string.Empty;
@@ -220,7 +220,7 @@ namespace Branelor.Multiwell.Settings
         }
         private PlateInfo ReadInternal(XmlReader reader, LoadConfiguration config)
         {
-            PlateInfo plateInfo = new PlateInfo(default(GalmeNex.InfoPlate.enPlateLayout), 0);
+            PlateInfo plateInfo = new PlateInfo(GalmeNex.InfoPlate.enPlateLayout.Undefined, 0);
             ExperimentDefinitionSettings.enRecording recordingType = ExperimentDefinitionSettings.enRecording.SingleFile;
             Dictionary<string, string> resultFileNames = new Dictionary<string, string>();
             Dictionary<string, string> rawDataFileNames = new Dictionary<string, string>();
