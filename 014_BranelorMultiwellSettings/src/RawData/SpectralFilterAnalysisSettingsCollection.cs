@@ -98,9 +98,9 @@ namespace Branelor.Multiwell.Settings.RawData
     public IEnumerable<WellIdentifier> Wells(ExperimentIdentifier exp)
     {
       // Throws KeyNotFoundException for an unknown experiment.
-      var expKey = this[exp];
+      var expDic = this[exp];
 
-      return expKey.Keys;
+      return expDic.Keys;
     }
 
     /// <summary>

@@ -110,9 +110,9 @@ namespace Branelor.Multiwell.Settings.RawData
     {
       // Throws KeyNotFoundException for an unknown experiment; use Contains first if the key may
       // be absent.
-      var expKey = this[exp];
+      var expDic = this[exp];
 
-      return expKey.Keys;
+      return expDic.Keys;
     }
 
     /// <summary>
