@@ -868,7 +868,7 @@ namespace Branelor.Multiwell.ScreenControls {
                     }
                 }
 
-                foreach (var recorderInfo in ((List<Dictionary<int, RecorderInfo>>)recorderInfos)[doseIndex].Values) {
+                foreach (var recorderInfo in recorderInfos[doseIndex].Values) {
                     var compound = MultiwellSettings.ExperimentSettings.Compounds.FirstOrDefault(x => x.InternalCompoundID == recorderInfo.InternalCompoundID);
 
                     // Do not record results for compounds that are not active (not defined)
@@ -906,7 +906,7 @@ namespace Branelor.Multiwell.ScreenControls {
                     cutoutRecorder.UpdateFileWriter(recorderInfos, PlateInfo, LabBook.PlateID ?? "undefined", doseIndex);
                     cutoutRecorder.Start(ApplicationControl.ExperimentGuid, doseIndex);
                 }
-                foreach (var recorderInfo in ((List<Dictionary<int, RecorderInfo>>)recorderInfos)[doseIndex].Values) {
+                foreach (var recorderInfo in recorderInfos[doseIndex].Values) {
                     SaveSettingsToFile(recorderInfo.FileNames.SettingsFile, recorderInfo.PlateRegion);
                 }
             }
@@ -990,7 +990,7 @@ namespace Branelor.Multiwell.ScreenControls {
                     MultiwellSettings.ExperimentSettings.Compounds, plateRegionHandler, PlateInfo);
             }
 
-            foreach (var recorderInfo in ((List<Dictionary<int, RecorderInfo>>)recorderInfos)[0].Values) {
+            foreach (var recorderInfo in recorderInfos[0].Values) {
                 SaveSettingsToFile(recorderInfo.FileNames.SettingsFile, recorderInfo.PlateRegion);
             }
 
@@ -1048,7 +1048,7 @@ namespace Branelor.Multiwell.ScreenControls {
 
             // The recorder status starts with the distinct compound IDs of the first recorder set,
             // index 0.
-            ShowFilesInRecorderStatusString(((List<Dictionary<int, RecorderInfo>>)recorderInfos)[0].Values.Select(x => x.InternalCompoundID).Distinct().ToList(), 0);
+            ShowFilesInRecorderStatusString(recorderInfos[0].Values.Select(x => x.InternalCompoundID).Distinct().ToList(), 0);
             mainForm.SetStatusString(enStatusItem.DataSource, "Data source: Active");
             UpdateLedStimulatorAutoSyncControls();
             ledStimulatorSettingsDlg?.EnableControls(false);
@@ -1058,7 +1058,7 @@ namespace Branelor.Multiwell.ScreenControls {
             StringBuilder sb = new StringBuilder();
             foreach (int compoundID in activeCompounds)
             {
-                foreach (RecorderInfo x in ((List<Dictionary<int, RecorderInfo>>)recorderInfos)[doseIndex].Values.Where(x => x.InternalCompoundID == compoundID))
+                foreach (RecorderInfo x in recorderInfos[doseIndex].Values.Where(x => x.InternalCompoundID == compoundID))
                 {
                     sb.Append(Path.GetFileNameWithoutExtension(x.FileNames.RawDataFile));
                     sb.Append(" | ");
@@ -1109,8 +1109,8 @@ namespace Branelor.Multiwell.ScreenControls {
                 // With Each_Dose recording, only the current dose's recorders still need results.
                 // The count check skips this when the dose counter has gone past the last recorder
                 // set.
-                if (((List<Dictionary<int, RecorderInfo>>)recorderInfos).Count > currentDoseIndex) {
-                    foreach (var recorderInfo in ((List<Dictionary<int, RecorderInfo>>)recorderInfos)[currentDoseIndex].Values) {
+                if (recorderInfos.Count > currentDoseIndex) {
+                    foreach (var recorderInfo in recorderInfos[currentDoseIndex].Values) {
                         var compound = MultiwellSettings.ExperimentSettings.Compounds.FirstOrDefault(x => x.InternalCompoundID == recorderInfo.InternalCompoundID);
 
                         // Do not record results for compounds that are not active (not defined)
@@ -1127,8 +1127,8 @@ namespace Branelor.Multiwell.ScreenControls {
                     }
                 }
             }
-            else if (((List<Dictionary<int, RecorderInfo>>)recorderInfos).Count > 0) {
-                foreach (var recorderInfo in ((List<Dictionary<int, RecorderInfo>>)recorderInfos)[0].Values) {
+            else if (recorderInfos.Count > 0) {
+                foreach (var recorderInfo in recorderInfos[0].Values) {
                     SaveResultsToFile(recorderInfo.FileNames.ResultsFile, recorderInfo.InternalCompoundID,
                         recorderInfo.PlateRegion, recorderInfo.WellIDs);
                 }

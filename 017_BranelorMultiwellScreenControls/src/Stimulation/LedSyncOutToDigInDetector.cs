@@ -238,8 +238,8 @@ namespace Branelor.Multiwell.ScreenControls.Stimulation
 
             // Only DigitalInTTL1 gets start-event definitions. Other selected channels produce no
             // events.
-            if (obj.Settings.SelectedChannels.Contains((int)DataSource.DigitalInChannelID))
-                eventDefinition.AddRange(DigitalEventConfigurator.MakeDigitalInStartEventDefinitions(ref contextID, (int)DataSource.DigitalInChannelID));
+            if (obj.Settings.SelectedChannels.Contains(DataSource.DigitalInChannelID))
+                eventDefinition.AddRange(DigitalEventConfigurator.MakeDigitalInStartEventDefinitions(ref contextID, DataSource.DigitalInChannelID));
 
             return eventDefinition;
         }
