@@ -3328,7 +3328,7 @@ namespace Branelor.Multiwell.ScreenControls
         {
             // In single-sync mode one trigger fires all enabled LEDs one after another. Each later
             // pulse is shifted by the durations and pauses of the pulses before it.
-            long pildeDelay = 0;
+            long pulseDelay = 0;
             foreach (var led in MultiwellSettings.ApplicationSettings.LedStimulatorSettings.LedStimulator.Leds)
             {
                 ISingleLedPulse pulse =
@@ -3344,21 +3344,21 @@ namespace Branelor.Multiwell.ScreenControls
                             .GetLedInfo(pulse.Led).ID;
                         lock (writeData)
                         {
-                            rawDataFileRecorder.EventStream(ledStimulationStream.Stream, eventID, e.TimeStamp + pildeDelay, pulse.Duration,
+                            rawDataFileRecorder.EventStream(ledStimulationStream.Stream, eventID, e.TimeStamp + pulseDelay, pulse.Duration,
                                 info);
                             if (cutoutRecorder.Settings.RecordCutouts)
                             {
-                                cutoutRecorder.EventStream(ledStimulationStream.Stream, eventID, e.TimeStamp + pildeDelay, pulse.Duration,
+                                cutoutRecorder.EventStream(ledStimulationStream.Stream, eventID, e.TimeStamp + pulseDelay, pulse.Duration,
                                     info);
                             }
                         }
                     }
-                    ApplicationControl.SignalLedStimulationTime(pulse.Led, e.TimeStamp + pildeDelay,
+                    ApplicationControl.SignalLedStimulationTime(pulse.Led, e.TimeStamp + pulseDelay,
                         pulse.Duration);
                     // Example: a first pulse with Duration 10 and Pause 5 makes the next enabled
                     // LED start at TimeStamp + 15. Disabled or missing pulses add no delay.
-                    pildeDelay += pulse.Duration + pulse.Pause;
-                    Console.WriteLine("LED Trigger: " + pulse.Led + ": " + e.TimeStamp + pildeDelay);
+                    pulseDelay += pulse.Duration + pulse.Pause;
+                    Console.WriteLine("LED Trigger: " + pulse.Led + ": " + e.TimeStamp + pulseDelay);
                 }
             }
         }
