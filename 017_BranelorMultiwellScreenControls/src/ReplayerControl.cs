@@ -880,17 +880,17 @@ namespace Branelor.Multiwell.ScreenControls
 					int eventIDPreV11910 = 0;
 					// Digital channel 0 carries the in and out definitions. Channel 1 carries the
 					// stimulator definitions, and only these set stimulationTriggerEventID.
-					if (obj.Settings.SelectedChannels.Contains(0))
+					if (obj.Settings.SelectedChannels.Contains(DataSource.DigitalInOutChannelID))
 					{
-						eventDefinitionsPreV11910.AddRange(DigitalEventConfigurator.MakeDigitalInEventDefinitionsPreV11190(ref eventIDPreV11910, 0));
-						eventDefinitionsPreV11910.AddRange(DigitalEventConfigurator.MakeDigitalOutEventDefinitionsPreV11190(ref eventIDPreV11910, 0));
+						eventDefinitionsPreV11910.AddRange(DigitalEventConfigurator.MakeDigitalInEventDefinitionsPreV11190(ref eventIDPreV11910, DataSource.DigitalInOutChannelID));
+						eventDefinitionsPreV11910.AddRange(DigitalEventConfigurator.MakeDigitalOutEventDefinitionsPreV11190(ref eventIDPreV11910, DataSource.DigitalInOutChannelID));
 					}
 
-					if (obj.Settings.SelectedChannels.Contains(1))
+					if (obj.Settings.SelectedChannels.Contains(DataSource.STGSidebandChannelID))
 					{
-						eventDefinitionsPreV11910.AddRange(DigitalEventConfigurator.MakeStgEventDefinitionsPreV11190(ref eventIDPreV11910, 1));
+						eventDefinitionsPreV11910.AddRange(DigitalEventConfigurator.MakeStgEventDefinitionsPreV11190(ref eventIDPreV11910, DataSource.STGSidebandChannelID));
 						this.stimulationTriggerEventID = eventIDPreV11910 - 5;
-						eventDefinitionsPreV11910.AddRange(DigitalEventConfigurator.MakeStgMarkerEventDefinitionsPreV11190(ref eventIDPreV11910, 1));
+						eventDefinitionsPreV11910.AddRange(DigitalEventConfigurator.MakeStgMarkerEventDefinitionsPreV11190(ref eventIDPreV11910, DataSource.STGSidebandChannelID));
 					}
 					return eventDefinitionsPreV11910;
 				}
