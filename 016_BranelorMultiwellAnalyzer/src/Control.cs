@@ -633,8 +633,8 @@ namespace Branelor.MultiwellAnalyzer
 
 			this.StatisticsNode.DoseResponseDisplay.ClearAllData(true);
 			this.SegmentDisplayNode.Clear();
-			(this.MinMaxDisplayNode as SegmentDisplayNode)?.Clear();
-			(PSTHDisplayNode as TriggeredAnalysisDisplayNode)?.Clear();
+			this.MinMaxDisplayNode?.Clear();
+			this.PSTHDisplayNode?.Clear();
 			this.ExperimentView.Clear();
 			this.RawDataNode.Clear();
 
@@ -1003,7 +1003,7 @@ namespace Branelor.MultiwellAnalyzer
 		{
 			this.SegmentDisplayNode.SetCurrentWell(experiment, well);
 			this.MinMaxDisplayNode?.SetCurrentWell(experiment, well);
-			(this.PSTHDisplayNode as TriggeredAnalysisDisplayNode)?.SetCurrentWell(experiment, well);
+			this.PSTHDisplayNode?.SetCurrentWell(experiment, well);
 			this.RawDataNode.SetCurrentWell(experiment, well);
 			this.StatisticsNode.SetCurrentWell(well);
 		}
@@ -1015,18 +1015,18 @@ namespace Branelor.MultiwellAnalyzer
 		private void OnRawDataNodeChannelChanged(object sender, BaseAnalysisNode.ChannelChangedEventArgs e)
 		{
 			this.SegmentDisplayNode.SetCurrentChannel(e.ChannelID);
-			(this.PSTHDisplayNode as TriggeredAnalysisDisplayNode)?.SetCurrentChannel(e.ChannelID);
+			this.PSTHDisplayNode?.SetCurrentChannel(e.ChannelID);
 		}
 
 		private void OnRawDataNodeDoseChanged(object sender, BaseAnalysisNode.DoseChangedEventArgs e)
 		{
-			((CutoutDisplayMultiViewNode)(object)this.SegmentDisplayNode).SetCurrentDose(e.Dose);
+			((CutoutDisplayMultiViewNode)this.SegmentDisplayNode).SetCurrentDose(e.Dose);
 			this.PSTHDisplayNode?.SetCurrentDose(e.Dose);
 		}
 
 		private void OnRawDataNodeAccessModeSwitch(object sender, RawDataManager.enAccessMode accessMode)
 		{
-			(this.PSTHDisplayNode as PSTHDisplayNode)?.SetAccessMode(accessMode);
+			this.PSTHDisplayNode?.SetAccessMode(accessMode);
 		}
 
 		private void OnPSTHDisplayNodeChannelChanged(object sender, BaseAnalysisNode.ChannelChangedEventArgs e)
@@ -1038,7 +1038,7 @@ namespace Branelor.MultiwellAnalyzer
 		private void OnPSTHDisplayNodeDoseChanged(object sender, BaseAnalysisNode.DoseChangedEventArgs e)
 		{
 			this.RawDataNode.SetCurrentDose(e.Dose);
-			((CutoutDisplayMultiViewNode)(object)this.SegmentDisplayNode).SetCurrentDose(e.Dose);
+			((CutoutDisplayMultiViewNode)this.SegmentDisplayNode).SetCurrentDose(e.Dose);
 		}
 
 		private void OnPSTHDisplayNodeAccessModeSwitch(object sender, PSTHDisplayNode.AccessModeSwitchEventArgs e)
@@ -1049,7 +1049,7 @@ namespace Branelor.MultiwellAnalyzer
 		private void OnSegmentDisplayChannelChanged(object sender, BaseAnalysisNode.ChannelChangedEventArgs e)
 		{
 			this.RawDataNode.SetCurrentChannel(e.ChannelID);
-			(this.PSTHDisplayNode as TriggeredAnalysisDisplayNode)?.SetCurrentChannel(e.ChannelID);
+			this.PSTHDisplayNode?.SetCurrentChannel(e.ChannelID);
 		}
 
 		private void OnSegmentDisplayDoseChanged(object sender, BaseAnalysisNode.DoseChangedEventArgs e)
