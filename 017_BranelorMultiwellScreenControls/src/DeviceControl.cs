@@ -451,10 +451,9 @@ namespace Branelor.Multiwell.ScreenControls
 		private async void OnUpdateCalibrationData(object sender, EventArgs e)
 		{
 			var calibrations = await pipet.GetLabwareCalibrations();
-			var data = calibrations;
 			// The calibration data is passed to the wizard on the thread pool, not on the thread
 			// that awaited it.
-			Task.Run(() => { pipetWizardViewModel?.SetCalibrationData(data); });
+			Task.Run(() => { pipetWizardViewModel?.SetCalibrationData(calibrations); });
 		}
 
 		private async void OnLabwareCalibrationReset(object sender, PipetWizardViewModel.LabwareCalibrationResetEventArgs e)

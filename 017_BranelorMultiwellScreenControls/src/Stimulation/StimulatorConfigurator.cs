@@ -413,9 +413,7 @@ namespace Branelor.Multiwell.ScreenControls.Stimulation {
                 config.Pattern = imported.Stimulus.Pattern.Select(x => new StimulusStep(1, x.time)).ToList();
             }
             if (imported.Sync != null) {
-                foreach ((double Amplitude, long Duration) in imported.Sync.Pattern) {
-                    double state = Amplitude;
-                    long duration = Duration;
+                foreach ((double state, long duration) in imported.Sync.Pattern) {
                     SyncBlankingStep step = new SyncBlankingStep(state > 0, state > 0, duration);
                     config.SyncBlanking.Add(step);
                 }
@@ -531,9 +529,7 @@ namespace Branelor.Multiwell.ScreenControls.Stimulation {
             long timestamp = 0;
             long tsStart = -1;
             List<(long Start, long End)> stimulationABB = new List<(long Start, long End)>();
-            foreach ((double Amplitude, long Duration) in imported.Stimulus.Pattern) {
-                double amplitude = Amplitude;
-                long duration = Duration;
+            foreach ((double amplitude, long duration) in imported.Stimulus.Pattern) {
                 // Consecutive nonzero steps form one span. Example: amplitudes 5, −5, 0 with
                 // durations 10, 10, 20 give the span (0, 20).
                 if (amplitude != 0 && tsStart == -1) {
@@ -551,9 +547,7 @@ namespace Branelor.Multiwell.ScreenControls.Stimulation {
             timestamp = 0;
             tsStart = -1;
             List<(long Start, long End)> stimulationBNC = new List<(long Start, long End)>();
-            foreach ((double Amplitude, long Duration) in imported.Sync.Pattern) {
-                double state = Amplitude;
-                long duration = Duration;
+            foreach ((double state, long duration) in imported.Sync.Pattern) {
                 if (state != 0 && tsStart == -1) {
                     tsStart = timestamp;
                 } else if (state == 0 && tsStart > -1) {
@@ -568,16 +562,12 @@ namespace Branelor.Multiwell.ScreenControls.Stimulation {
             tsMax = Math.Max(tsMax, timestamp);
             List<(long Timestamp, int Amplitude)> pulseList = new List<(long Timestamp, int Amplitude)>();
 
-            foreach ((long Start, long End) in stimulationABB) {
-                long start = Start;
-                long end = End;
+            foreach ((long start, long end) in stimulationABB) {
                 pulseList.Add((start, 1));
                 pulseList.Add((end, -1));
             }
 
-            foreach ((long Start, long End) in stimulationBNC) {
-                long start = Start;
-                long end = End;
+            foreach ((long start, long end) in stimulationBNC) {
                 pulseList.Add((start, 1));
                 pulseList.Add((end, -1));
             }
@@ -589,9 +579,7 @@ namespace Branelor.Multiwell.ScreenControls.Stimulation {
             List<(bool Active, long Duration)> result = new List<(bool Active, long Duration)>();
             int activeCount = 0;
             long ts = 0;
-            foreach ((long timestamp2, int amplitude2) in pulseList) {
-                long ts2 = timestamp2;
-                int amplitude = amplitude2;
+            foreach ((long ts2, int amplitude) in pulseList) {
 
                 // The counter tracks how many spans overlap. An idle gap is recorded whenever
                 // coverage starts again, and an active step whenever coverage drops to zero.
@@ -645,9 +633,7 @@ namespace Branelor.Multiwell.ScreenControls.Stimulation {
             config.StartOffset = 0;
             config.Duration = -1;
 
-            foreach ((bool Active, long Duration) in blanking) {
-                bool active = Active;
-                long duration = Duration;
+            foreach ((bool active, long duration) in blanking) {
                 SyncBlankingStep step = new SyncBlankingStep(active, active, duration);
                 config.SyncBlanking.Add(step);
             }
