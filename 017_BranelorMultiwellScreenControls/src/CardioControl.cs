@@ -1538,9 +1538,9 @@ namespace Branelor.Multiwell.ScreenControls
                 // peak.
                 if (exploreRunning)
                 {
-                    var ressults = results.Compounds[info.CompoundID].GetNaPeaks(addr);
+                    var naPeaks = results.Compounds[info.CompoundID].GetNaPeaks(addr);
 
-                    if (ressults.Count > 0 && ressults.Last().GetTimeStamp(timestampType) < lastPlateRegionSwitchTimestamp)
+                    if (naPeaks.Count > 0 && naPeaks.Last().GetTimeStamp(timestampType) < lastPlateRegionSwitchTimestamp)
                     {
                         newNaPeak = true;
                     }
