@@ -151,12 +151,12 @@ namespace Branelor.Multiwell.Neuro
           throw new ArgumentOutOfRangeException();
       }
 
-      EvtState?.Invoke((object)this, new StateEventArgs(e.TimeStamp, this.ID, this.Name, dataQueueState));
+      EvtState?.Invoke(this, new StateEventArgs(e.TimeStamp, this.ID, this.Name, dataQueueState));
     }
 
     private void OnBurstQueueEvtWatchdog(object sender, Branelor.DataStream.DataQueueWatchdog e)
     {
-      EvtWatchdog?.Invoke((object)this, new Branelor.InstrumentBase.WatchdogEventArgs(e.TimeStamp, this.ID, this.Name, e.DataQueueSize));
+      EvtWatchdog?.Invoke(this, new Branelor.InstrumentBase.WatchdogEventArgs(e.TimeStamp, this.ID, this.Name, e.DataQueueSize));
       // The queue is cleared only when limiting is enabled and the reported size is strictly
       // greater than the maximum. Clearing drops every pending packet, not just the excess ones.
       if (!this.burstQueueLimit || e.DataQueueSize <= this.maxBurstQueueSize)
@@ -164,7 +164,7 @@ namespace Branelor.Multiwell.Neuro
       // Cleared packets are never analysed, so any bursts they contained are lost to network-burst
       // detection.
       this.burstQueue.Clear();
-      EvtState?.Invoke((object)this, new StateEventArgs(e.TimeStamp, this.ID, this.Name, NetworkBurstDetector.enState.DataQueueCleared));
+      EvtState?.Invoke(this, new StateEventArgs(e.TimeStamp, this.ID, this.Name, NetworkBurstDetector.enState.DataQueueCleared));
     }
 
     public void SetBurstQueueLimit(bool enable, long maxItems)
@@ -288,7 +288,7 @@ namespace Branelor.Multiwell.Neuro
         return;
       // The current limit is reported before the queue starts. Calling SetBurstQueueLimit after
       // Start still affects the watchdog check, but no new event is raised.
-      EvtQueueLimit?.Invoke((object)this, new QueueLimitEventArgs(ID, Name, this.burstQueueLimit, this.maxBurstQueueSize));
+      EvtQueueLimit?.Invoke(this, new QueueLimitEventArgs(ID, Name, this.burstQueueLimit, this.maxBurstQueueSize));
       this.burstQueue.Start();
     }
 

@@ -79,7 +79,7 @@ namespace Branelor.Multiwell.Neuro
 				// instead of a single named property.
 				if (e.LastChanged == "All")
 				{
-					this.UpdateSelectorSettings(e.Well, (NeuroOnlineChannelSelectionAlgorithmSettings)(object)e.Settings);
+					this.UpdateSelectorSettings(e.Well, (NeuroOnlineChannelSelectionAlgorithmSettings)e.Settings);
 				}
 				else
 				{
@@ -111,7 +111,7 @@ namespace Branelor.Multiwell.Neuro
 		{
 			if (this.channelSelectors.ContainsKey(wellID))
 			{
-				NeuroOnlineChannelSelectionAlgorithmSettings s = (NeuroOnlineChannelSelectionAlgorithmSettings)(object)set;
+				NeuroOnlineChannelSelectionAlgorithmSettings s = (NeuroOnlineChannelSelectionAlgorithmSettings)set;
 
 				this.channelSelectors[wellID].SelectionDuration = s.SelectionDuration;
 				this.channelSelectors[wellID].SelectionMode = s.SelectionMode;
@@ -130,8 +130,8 @@ namespace Branelor.Multiwell.Neuro
 				{
 					// Settings are re-read here so a run always starts with the current mode and
 					// duration, even if no change event reached the selector.
-					this.channelSelectors[pair.Key].SelectionMode = ((NeuroOnlineChannelSelectionAlgorithmSettings)(object)this.Settings.AlgorithmSettings[pair.Key]).SelectionMode;
-					this.channelSelectors[pair.Key].SelectionDuration = ((NeuroOnlineChannelSelectionAlgorithmSettings)(object)this.Settings.AlgorithmSettings[pair.Key]).SelectionDuration;
+					this.channelSelectors[pair.Key].SelectionMode = ((NeuroOnlineChannelSelectionAlgorithmSettings)this.Settings.AlgorithmSettings[pair.Key]).SelectionMode;
+					this.channelSelectors[pair.Key].SelectionDuration = ((NeuroOnlineChannelSelectionAlgorithmSettings)this.Settings.AlgorithmSettings[pair.Key]).SelectionDuration;
 					
 					this.channelSelectors[pair.Key].OverwriteCurrentSelection = true;
 
