@@ -153,7 +153,7 @@ public class CutoutDisplayControl : UserControl
             d.Display.SetTick(settings.DataSourceSettings.Tick);
             d.Display.SetConversionFactor(settings.DataSourceSettings.ConversionFactor);
             d.Display.SetSignalExponent(settings.DataSourceSettings.SignalExponent);
-            ((MeaTraceAndTChartCutouts)(object)d.Display).NumberOfTracesDisplayed = 500;
+            ((MeaTraceAndTChartCutouts)d.Display).NumberOfTracesDisplayed = 500;
             long preTrigger = ((NeuroSettings)settings.ApplicationSettings).AnalyzerSettings.SpikeDetectorSettings.AlgorithmSettings[well].PreTrigger;
             long postTrigger = ((NeuroSettings)settings.ApplicationSettings).AnalyzerSettings.SpikeDetectorSettings.AlgorithmSettings[well].PostTrigger;
             d.SetPrePostInterval(preTrigger, postTrigger);
@@ -167,13 +167,13 @@ public class CutoutDisplayControl : UserControl
                     int segments = results.Doses[dose].Wells[currentWell].Segments.Count;
                     if (segments > 0)
                     {
-                        ((MeaTraceAndTChartCutouts)(object)d.Display).ShowTriggerControls(true);
-                        ((MeaTraceAndTChartCutouts)(object)d.Display).SetTriggerInfo(0, segments, GetTriggerTimeString(dose, 0));
+                        ((MeaTraceAndTChartCutouts)d.Display).ShowTriggerControls(true);
+                        ((MeaTraceAndTChartCutouts)d.Display).SetTriggerInfo(0, segments, GetTriggerTimeString(dose, 0));
                     }
                 }
             }
 
-            ((MeaTraceAndTChartCutouts)(object)d.Display).EvtTriggerChanged += OnDisplayTriggerChanged;
+            ((MeaTraceAndTChartCutouts)d.Display).EvtTriggerChanged += OnDisplayTriggerChanged;
 
             d.Settings.WellID = well.ID;
             d.Start();
@@ -222,10 +222,10 @@ public class CutoutDisplayControl : UserControl
 
             ChannelResultAddress address = new ChannelResultAddress(currentDose, currentWell, currentSegment, currentChannel);
             List<Spike> spikes = results.GetSpikeCutouts(address);
-            ((MeaTraceAndTChartCutouts)(object)displays[currentDose].Display).MaxNumberOfTraces = spikes.Count;
+            ((MeaTraceAndTChartCutouts)displays[currentDose].Display).MaxNumberOfTraces = spikes.Count;
 
             int max = Math.Min(spikes.Count, 500);
-            ((MeaTraceAndTChartCutouts)(object)displays[currentDose].Display).NumberOfTracesDisplayed = max;
+            ((MeaTraceAndTChartCutouts)displays[currentDose].Display).NumberOfTracesDisplayed = max;
 
             if (!externalSelection)
             {
@@ -274,7 +274,7 @@ public class CutoutDisplayControl : UserControl
         {
             d.Display.EvtChannelClick -= OnChannelClick;
             d.Display.EvtChannelSelectButtonClick -= OnChannelSelectClick;
-            ((MeaTraceAndTChartCutouts)(object)d.Display).EvtTriggerChanged -= OnDisplayTriggerChanged;
+            ((MeaTraceAndTChartCutouts)d.Display).EvtTriggerChanged -= OnDisplayTriggerChanged;
             d.Display.Dispose();
         }
 
@@ -370,14 +370,14 @@ public class CutoutDisplayControl : UserControl
 
         foreach (int ch in channels)
         {
-            ((MeaTraceAndTChartCutouts)(object)displays[dose].Display).RemoveAllTraces(ch);
+            ((MeaTraceAndTChartCutouts)displays[dose].Display).RemoveAllTraces(ch);
 
             var address = new ChannelResultAddress(dose, well, currentSegment, ch);
             List<Spike> spikes = results.GetSpikeCutouts(address).ToList();
 
             if (ch == currentChannel)
             {
-                ((MeaTraceAndTChartCutouts)(object)displays[dose].Display).MaxNumberOfTraces = spikes.Count;
+                ((MeaTraceAndTChartCutouts)displays[dose].Display).MaxNumberOfTraces = spikes.Count;
             }
 
             int max = Math.Min(spikes.Count, 500);
@@ -386,7 +386,7 @@ public class CutoutDisplayControl : UserControl
 
             if (ch == currentChannel)
             {
-                ((MeaTraceAndTChartCutouts)(object)displays[dose].Display).NumberOfTracesDisplayed = max;
+                ((MeaTraceAndTChartCutouts)displays[dose].Display).NumberOfTracesDisplayed = max;
             }
         }
     }
@@ -477,14 +477,14 @@ public class CutoutDisplayControl : UserControl
                 {
                     foreach (SegmentDisplay display in displays.Values)
                     {
-                        ((MeaTraceAndTChartCutouts)(object)display.Display).ShowTriggerControls(true);
+                        ((MeaTraceAndTChartCutouts)display.Display).ShowTriggerControls(true);
                     }
 
                     // All displays show trigger controls, but only the current dose gets trigger
                     // info here. Other doses get it through their own trigger changes.
                     if (displays.ContainsKey(currentDose))
                     {
-                        ((MeaTraceAndTChartCutouts)(object)displays[currentDose].Display).SetTriggerInfo(currentSegment, segments, GetTriggerTimeString(currentDose, currentSegment));
+                        ((MeaTraceAndTChartCutouts)displays[currentDose].Display).SetTriggerInfo(currentSegment, segments, GetTriggerTimeString(currentDose, currentSegment));
                     }
 
                     activateTriggerChanging = true;
@@ -497,7 +497,7 @@ public class CutoutDisplayControl : UserControl
             currentSegment = 0;
             foreach (var display in displays.Values)
             {
-                ((MeaTraceAndTChartCutouts)(object)display.Display).ShowTriggerControls(false);
+                ((MeaTraceAndTChartCutouts)display.Display).ShowTriggerControls(false);
             }
         }
     }
