@@ -122,8 +122,8 @@ namespace Branelor.Multiwell.RawData
             }
 
             var series = seriesDict[well];
-            var maxDoseDuration = series.Select(x => ((TimeRange)x).To - ((TimeRange)x).From).Max();
-            var currentDoseDuration = ((TimeRange)series[dose]).To - ((TimeRange)series[dose]).From;
+            var maxDoseDuration = series.Select(x => x.To - x.From).Max();
+            var currentDoseDuration = series[dose].To - series[dose].From;
             return (int)((double)BinCount * currentDoseDuration / maxDoseDuration);
         }
 
