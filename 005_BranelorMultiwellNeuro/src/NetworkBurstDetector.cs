@@ -245,7 +245,7 @@ namespace Branelor.Multiwell.Neuro
         // settings object and the detector.
         if (e.LastChanged == "All")
         {
-          UpdateDetectorSettings((NetworkBurstDetectorAlgorithmSettings)e.Settings);
+          UpdateDetectorSettings(e.Settings);
         }
         else
         {
