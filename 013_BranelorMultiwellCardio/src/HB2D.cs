@@ -110,7 +110,7 @@ namespace Branelor.Multiwell.Cardio
 						Dictionary<int, InfoChannel> sourceChannels = Settings.InputTimeStampStream.Entities.GetItem(wellElectrode.ChannelID).SourceChannels;
 						if (sourceChannels.Count > 0)
 						{
-							tick = ((InfoBaseAnalog)sourceChannels[sourceChannels.Keys.First()]).Tick;
+							tick = sourceChannels[sourceChannels.Keys.First()].Tick;
 						}
 					}
 

@@ -328,7 +328,7 @@ namespace Branelor.Multiwell.Cardio
             if (this.Settings.Contains(e.Well))
             {
                 if (e.LastChanged == "All")
-                    this.UpdateDetectorSettings((HBAveragerAlgorithmSettings)e.Settings);
+                    this.UpdateDetectorSettings(e.Settings);
                 else
                 {
                     string lastChanged          = e.LastChanged;
