@@ -32,8 +32,8 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
 
                     // Negated so the pre-event edge is a signed offset before the event,
                     // comparable with avg.PreInterval below.
-                    long preInterval = -((HBAveragerAlgorithmSettings)(analyzerSettings as AveragerAnalysisSettings)).PreInterval;      // us, must be negative, signed!
-                    long postInterval = ((HBAveragerAlgorithmSettings)(analyzerSettings as AveragerAnalysisSettings)).PostInterval;    // us, signed!
+                    long preInterval = -(analyzerSettings as AveragerAnalysisSettings).PreInterval;      // us, must be negative, signed!
+                    long postInterval = (analyzerSettings as AveragerAnalysisSettings).PostInterval;    // us, signed!
 
 
                     // The new window must lie inside the stored one, or the copies below would

@@ -56,7 +56,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
 
       foreach (var w in wells.Keys)
       {
-        var qtD = ((CardioSettings)((MultiwellSettings)settings[compID]).ApplicationSettings).AnalyzerSettings.QTDetectorSettings;
+        var qtD = ((CardioSettings)settings[compID].ApplicationSettings).AnalyzerSettings.QTDetectorSettings;
         if (qtD.Contains(w))
         {
           compoundChapter.TDetectionStart[w] = qtD.AlgorithmSettings[w].SearchIntervalStartOffset;
@@ -97,12 +97,12 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
     /// </summary>
     private long GetTDetectionStop(ExperimentIdentifier exp, WellIdentifier well)
     {
-      long stop = ((CardioSettings)((MultiwellSettings)settings[exp]).ApplicationSettings).AnalyzerSettings.QTDetectorSettings.AlgorithmSettings[well].SearchIntervalStopOffset;
+      long stop = ((CardioSettings)settings[exp].ApplicationSettings).AnalyzerSettings.QTDetectorSettings.AlgorithmSettings[well].SearchIntervalStopOffset;
 
       if (results.SelectedChannels[well].Count > 0)
       {
         stop = Math.Max(stop, GetLastQTInterval(well) + Convert.Time("50 ms"));
-        var hbaverager = ((CardioSettings)((MultiwellSettings)settings[exp]).ApplicationSettings).AnalyzerSettings.HBAveragerSettings;
+        var hbaverager = ((CardioSettings)settings[exp].ApplicationSettings).AnalyzerSettings.HBAveragerSettings;
         if (hbaverager.Contains(well))
           stop = Math.Min(stop, hbaverager.AlgorithmSettings[well].PostInterval);
       }

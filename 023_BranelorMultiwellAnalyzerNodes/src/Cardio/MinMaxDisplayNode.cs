@@ -179,7 +179,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
 			// returns early while an edit is in progress.
 			ResetTraceHighlight();
 			ContinueUpdateLoop();
-			((MeaTraceAndTChart.MeaTraceAndTChart)this.segmentDisplay.Display).SetTChartCursor(Cursors.Default);
+			this.segmentDisplay.Display.SetTChartCursor(Cursors.Default);
 		}
 
 		private void ResetTraceHighlight()
@@ -266,8 +266,8 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
 		/// </summary>
 		private void SetMinMaxMarkersInSegmentDisplay()
 		{
-			((MeaTraceAndTChart.MeaTraceAndTChart)this.segmentDisplay.Display).Suspend(true);
-			((MeaTraceAndTChart.MeaTraceAndTChart)this.segmentDisplay.Display).SetAutoRepaintMode(false);
+			this.segmentDisplay.Display.Suspend(true);
+			this.segmentDisplay.Display.SetAutoRepaintMode(false);
 
 			this.segmentDisplay.ClearAllTimeStampMarkers();
 
@@ -308,8 +308,8 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
 
 			((MinMaxEditDisplay) this.segmentDisplay).SetMinMaxPoints(this.dilutionSeries, minMaxValues);
 
-			((MeaTraceAndTChart.MeaTraceAndTChart)this.segmentDisplay.Display).SetAutoRepaintMode(true);
-			((MeaTraceAndTChart.MeaTraceAndTChart)this.segmentDisplay.Display).Resume(true);
+			this.segmentDisplay.Display.SetAutoRepaintMode(true);
+			this.segmentDisplay.Display.Resume(true);
 		}
 
 		private void UpdateForMinMaxLimitChange()
@@ -319,7 +319,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
 
 			// Pre- and post-trigger intervals come from the min/max detector settings of the
 			// current well.
-			AverageMinMaxSettings instrSettings = ((CardioSettings)((MultiwellSettings) this.settings[this.currentExperimentIdentifier]).ApplicationSettings).AnalyzerSettings.MinMaxDetectorSettings;
+			AverageMinMaxSettings instrSettings = ((CardioSettings)this.settings[this.currentExperimentIdentifier].ApplicationSettings).AnalyzerSettings.MinMaxDetectorSettings;
 
 			if (!instrSettings.Contains(this.currentWell))
 				return;
@@ -333,8 +333,8 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
 			if (pre != this.segmentDisplay.Settings.PreInterval ||
 				post != this.segmentDisplay.Settings.PostInterval)
 			{
-				((MeaTraceAndTChart.MeaTraceAndTChart)this.segmentDisplay.Display).ClearAllMarkers();
-				((MeaTraceAndTChart.MeaTraceAndTChart)this.segmentDisplay.Display).ClearAllTraces();
+				this.segmentDisplay.Display.ClearAllMarkers();
+				this.segmentDisplay.Display.ClearAllTraces();
 
 				this.segmentDisplay.SetPrePostInterval(pre, post);
 			}
@@ -372,11 +372,11 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
 		/// </summary>
 		protected override void BuildSegmentDisplay(ExperimentIdentifier compID, WellIdentifier well)
 		{
-			this.segmentDisplay.Settings.Plate = ((MultiwellSettings)this.settings[compID]).Plate;
+			this.segmentDisplay.Settings.Plate = this.settings[compID].Plate;
 
 			MakeDisplayLayout();
 
-			AverageMinMaxSettings instrSettings = ((CardioSettings)((MultiwellSettings) this.settings[compID]).ApplicationSettings).AnalyzerSettings.MinMaxDetectorSettings;
+			AverageMinMaxSettings instrSettings = ((CardioSettings)this.settings[compID].ApplicationSettings).AnalyzerSettings.MinMaxDetectorSettings;
 
 			if (instrSettings.Contains(well))
 			{
@@ -384,9 +384,9 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
 				long PostInterval = instrSettings.AlgorithmSettings[well].PostTriggerInterval;
 
 				this.segmentDisplay.SetPrePostInterval(PreInterval, PostInterval);
-				((MeaTraceAndTChart.MeaTraceAndTChart)this.segmentDisplay.Display).TChartYAdjustSignal();
+				this.segmentDisplay.Display.TChartYAdjustSignal();
 
-				((MeaTraceAndTChart.MeaTraceAndTChart)this.segmentDisplay.Display).Resume(false);
+				this.segmentDisplay.Display.Resume(false);
 
 				this.segmentDisplay.Settings.WellID = well.ID;
 			}

@@ -179,8 +179,8 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
       // previous time axis.
       if (!settings.ContainsKey(currentExperimentIdentifier)) { return; }
 
-      var preInterval = ((CardioSettings)((MultiwellSettings)settings[currentExperimentIdentifier]).ApplicationSettings).AnalyzerSettings.HBAveragerSettings.AlgorithmSettings[currentWell].PreInterval;
-      var postInterval = ((CardioSettings)((MultiwellSettings)settings[currentExperimentIdentifier]).ApplicationSettings).AnalyzerSettings.HBAveragerSettings.AlgorithmSettings[currentWell].PostInterval;
+      var preInterval = ((CardioSettings)settings[currentExperimentIdentifier].ApplicationSettings).AnalyzerSettings.HBAveragerSettings.AlgorithmSettings[currentWell].PreInterval;
+      var postInterval = ((CardioSettings)settings[currentExperimentIdentifier].ApplicationSettings).AnalyzerSettings.HBAveragerSettings.AlgorithmSettings[currentWell].PostInterval;
 
       if (preInterval == segmentDisplay.Settings.PreInterval && postInterval == segmentDisplay.Settings.PostInterval) { return; }
 
@@ -210,11 +210,11 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
 
     protected override void BuildSegmentDisplay(ExperimentIdentifier compID, WellIdentifier well)
     {
-      segmentDisplay.Settings.Plate = ((MultiwellSettings)settings[compID]).Plate;
+      segmentDisplay.Settings.Plate = settings[compID].Plate;
       MakeDisplayLayout();
 
-      var preInterval = ((CardioSettings)((MultiwellSettings)settings[compID]).ApplicationSettings).AnalyzerSettings.HBAveragerSettings.AlgorithmSettings[well].PreInterval;
-      var postInterval = ((CardioSettings)((MultiwellSettings)settings[compID]).ApplicationSettings).AnalyzerSettings.HBAveragerSettings.AlgorithmSettings[well].PostInterval;
+      var preInterval = ((CardioSettings)settings[compID].ApplicationSettings).AnalyzerSettings.HBAveragerSettings.AlgorithmSettings[well].PreInterval;
+      var postInterval = ((CardioSettings)settings[compID].ApplicationSettings).AnalyzerSettings.HBAveragerSettings.AlgorithmSettings[well].PostInterval;
       segmentDisplay.SetPrePostInterval(preInterval, postInterval);
       segmentDisplay.Display.Resume(false);
 
@@ -257,7 +257,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
         }
         else
         {
-          interval = new QTIntervalAve(((MultiwellSettings)settings.GetSettingsForWell(currentWell)).DataSourceSettings.SignalExponent);
+          interval = new QTIntervalAve(settings.GetSettingsForWell(currentWell).DataSourceSettings.SignalExponent);
           interval.ManuallyChanged = true;
           // The placeholder sits at PostInterval, the right edge of the window, with the amplitude
           // of the last mean sample.
@@ -314,7 +314,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
     {
       var adr = new ChannelResultAddress(dose, currentWell, 0, chID);
       var average = results.GetAverage(adr);
-      var newInterval = new QTIntervalAve(((MultiwellSettings)settings.GetSettingsForWell(currentWell)).DataSourceSettings.SignalExponent)
+      var newInterval = new QTIntervalAve(settings.GetSettingsForWell(currentWell).DataSourceSettings.SignalExponent)
       {
         ManuallyChanged = true,
         TTimeStamp = Math.Min(average.PostInterval - tick, Math.Max(average.PreInterval, timeStamp))
@@ -357,7 +357,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
         var interval = results.GetSelectedQTInterval(chAdr);
         if (interval == null)
         {
-          interval = new QTIntervalAve(((MultiwellSettings)settings.GetSettingsForWell(currentWell)).DataSourceSettings.SignalExponent);
+          interval = new QTIntervalAve(settings.GetSettingsForWell(currentWell).DataSourceSettings.SignalExponent);
           interval.ManuallyChanged = true;
           // A newly included dose with no stored interval gets its marker at the right edge of the
           // visible axis, pulled back into the span of its own average.
@@ -391,7 +391,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
     {
       var channelSelection = new CardioOfflineChannelSelectionAlgorithm(results, well, dilutionSeries);
       // This local hides the settings field; the field is reached through this.settings.
-      var settings = (CardioOfflineChannelSelectionAlgorithmSettings)((CardioSettings)((MultiwellSettings)this.settings.GetSettingsForWell(well)).ApplicationSettings).AnalyzerSettings.ChannelSelectionSettings.AlgorithmSettings[well];
+      var settings = (CardioOfflineChannelSelectionAlgorithmSettings)((CardioSettings)this.settings.GetSettingsForWell(well).ApplicationSettings).AnalyzerSettings.ChannelSelectionSettings.AlgorithmSettings[well];
 
       channelSelection.ConversionFactor = settings.ConversionFactor;
       channelSelection.ChannelSelectionType = settings.ChannelSelectionType;
@@ -421,9 +421,9 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
     private void AddAverageOverlayForChannel(int chID)
     {
       // Channels not found on the plate are ignored.
-      if (!settings.ContainsKey(currentExperimentIdentifier) || ((MultiwellSettings)settings[currentExperimentIdentifier]).Plate.GetWell(chID) == null) { return; }
+      if (!settings.ContainsKey(currentExperimentIdentifier) || settings[currentExperimentIdentifier].Plate.GetWell(chID) == null) { return; }
 
-      var wellID = ((MultiwellSettings)settings[currentExperimentIdentifier]).Plate.GetWell(chID).ID;
+      var wellID = settings[currentExperimentIdentifier].Plate.GetWell(chID).ID;
       var chooseWell = new WellIdentifier(currentExperimentIdentifier.ExperimentGuid, wellID);
 
       var averages = new Dictionary<string, Average>();
@@ -464,7 +464,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
           }
         }
 
-        ((CardioSettings)((MultiwellSettings)settings.GetSettingsForWell(currentWell)).ApplicationSettings).AnalyzerSettings.QTDetectorSettings.AlgorithmSettings[currentWell].TDetectionMode =
+        ((CardioSettings)settings.GetSettingsForWell(currentWell).ApplicationSettings).AnalyzerSettings.QTDetectorSettings.AlgorithmSettings[currentWell].TDetectionMode =
           e.SelectionAlgorithm;
 
         // Raised only when the current well has results; otherwise the selection is dropped
@@ -485,7 +485,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
       averagesHaveChanged = true;
       base.SetCurrentWell(compID, well);
 
-      var algSettings = ((CardioSettings)((MultiwellSettings)settings.GetSettingsForWell(currentWell)).ApplicationSettings).AnalyzerSettings.QTDetectorSettings.AlgorithmSettings[currentWell];
+      var algSettings = ((CardioSettings)settings.GetSettingsForWell(currentWell).ApplicationSettings).AnalyzerSettings.QTDetectorSettings.AlgorithmSettings[currentWell];
       ((QTEditDisplay)segmentDisplay).SetQTSelectionAlgorithm(algSettings.TDetectionMode);
       var paramSetName = QTDetectorAlgorithmSettings.GetPredefinedParameterSetName(algSettings);
       ((QTEditDisplay)segmentDisplay).SetQTParameterSet(paramSetName);
@@ -499,7 +499,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
       if (!running && settings.ContainsKey(currentExperimentIdentifier) && settings[currentExperimentIdentifier].Wells.Contains(currentWell))
       {
         var name = QTDetectorAlgorithmSettings.GetPredefinedParameterSetName(
-          ((CardioSettings)((MultiwellSettings)settings.GetSettingsForWell(currentWell)).ApplicationSettings).AnalyzerSettings.QTDetectorSettings.AlgorithmSettings[currentWell]);
+          ((CardioSettings)settings.GetSettingsForWell(currentWell).ApplicationSettings).AnalyzerSettings.QTDetectorSettings.AlgorithmSettings[currentWell]);
 
         ((QTEditDisplay)segmentDisplay).SetQTParameterSet(name);
       }

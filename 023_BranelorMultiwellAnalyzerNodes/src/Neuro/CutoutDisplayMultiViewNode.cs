@@ -55,7 +55,7 @@ public class CutoutDisplayMultiViewNode : SegmentDisplayNode
 
     private List<int> GetCurrentChannels()
     {
-        return ((MultiwellSettings)settings[currentExperimentIdentifier]).Plate.Wells[currentWell.ID].RecordingElectrodes.Select(x => x.ChannelID).ToList();
+        return settings[currentExperimentIdentifier].Plate.Wells[currentWell.ID].RecordingElectrodes.Select(x => x.ChannelID).ToList();
     }
 
     private void OnDoseSelection(object sender, CutoutDisplayControl.DoseSelectEventArgs e)
@@ -183,7 +183,7 @@ public class CutoutDisplayMultiViewNode : SegmentDisplayNode
 
         displayControl.BeginAddDisplays();
         // Tabs come from the first compound's dose series for this well, one per dose label.
-        List<InfoDose> trajectory = ((MultiwellSettings)settings[compID]).ExperimentSettings.Compounds[0].WellSeries(well.ID).ToList();
+        List<InfoDose> trajectory = settings[compID].ExperimentSettings.Compounds[0].WellSeries(well.ID).ToList();
         foreach (var dose in trajectory)
         {
             displayControl.AddDisplay(dose.Label, well, settings[compID]);

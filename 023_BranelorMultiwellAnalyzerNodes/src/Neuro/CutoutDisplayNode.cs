@@ -68,8 +68,8 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
 			// detector setting keeps existing traces and markers.
 			if(preInterval != segmentDisplay.Settings.PreInterval || postInterval != segmentDisplay.Settings.PostInterval)
 			{
-                ((MeaTraceAndTChart.MeaTraceAndTChart) segmentDisplay.Display).ClearAllMarkers();
-                ((MeaTraceAndTChart.MeaTraceAndTChart) segmentDisplay.Display).ClearAllTraces();
+                segmentDisplay.Display.ClearAllMarkers();
+                segmentDisplay.Display.ClearAllTraces();
                 segmentDisplay.SetPrePostInterval(preInterval, postInterval);
                 // Clearing the markers removes the channel selection, so it is set again for the
                 // current well.
@@ -87,7 +87,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
 			long postInterval = ((NeuroSettings) settings[compID].ApplicationSettings).AnalyzerSettings.SpikeDetectorSettings.AlgorithmSettings[well].PostTrigger;
 			segmentDisplay.SetPrePostInterval(preInterval, postInterval);
 
-            ((MeaTraceAndTChart.MeaTraceAndTChart) segmentDisplay.Display).Resume(false);
+            segmentDisplay.Display.Resume(false);
             segmentDisplay.Settings.WellID = well.ID;      
         }
 
@@ -115,7 +115,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
 			// Only the first dose of the dilution series is shown.
 			InfoDose dose = dilutionSeries.DoseAtIndex(0);
 
-            foreach (int id in settings[currentExperimentIdentifier].Plate.Wells[wellID].RecordingElectrodes.Select(x => (int)(x.ChannelID)))
+            foreach (int id in settings[currentExperimentIdentifier].Plate.Wells[wellID].RecordingElectrodes.Select(x => x.ChannelID))
 			{
                 ((MeaTraceAndTChartCutouts) segmentDisplay.Display).ClearStoredSegments(id);
 				List<Spike> spikes = results.GetSpikeCutouts(dose.Label, well, id, dose.From, dose.To);

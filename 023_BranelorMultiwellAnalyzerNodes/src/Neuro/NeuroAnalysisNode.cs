@@ -371,7 +371,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
                         // These are the recording electrodes of the well on the plate. They are
                         // used to give each channel a zero threshold when the experiment has no
                         // earlier thresholds for this well.
-                        var channels = ((MultiwellSettings)globalSettings[exp]).Plate.Wells[well.ID].RecordingElectrodes;
+                        var channels = globalSettings[exp].Plate.Wells[well.ID].RecordingElectrodes;
 
                         // copy thresholds in case they already exist - if not set them to 0
                         detector.AnalysisSettings.RisingThresholdValues.Clear();
@@ -421,8 +421,8 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
                         normal.AnalysisSettings = new NetworkBurstDetectorAnalysisSettings(well.ID);
                         normal.AnalysisSettings.Copy(template.NetworkBurstDetectorSettings.AlgorithmSettings.Get().Values.First(), false);
                         normal.AnalysisSettings.CopyDataSourceSettings(globalSettings[exp].DataSourceSettings);
-                        ((NetworkBurstDetectorAlgorithmSettings)normal.AnalysisSettings).SetMaxNumberChannels(((MultiwellSettings)globalSettings[exp]).Plate.Wells[well.ID].RecordingElectrodes.Count);
-                        ((NetworkBurstDetectorAlgorithmSettings)normal.AnalysisSettings).MaxSpikeBurstDecisionDelay = NetworkBurstDetectorAlgorithmSettings.GetMaxSpikeBurstDecisionDelay((BurstDetectorAlgorithmSettings)burst.AnalysisSettings);
+                        normal.AnalysisSettings.SetMaxNumberChannels(globalSettings[exp].Plate.Wells[well.ID].RecordingElectrodes.Count);
+                        normal.AnalysisSettings.MaxSpikeBurstDecisionDelay = NetworkBurstDetectorAlgorithmSettings.GetMaxSpikeBurstDecisionDelay(burst.AnalysisSettings);
                         allNetworkBursts.Add(normal);
 
                         var analyzer = new SpikeAnalyzerRunnerConfig();

@@ -78,8 +78,8 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
                     }
                     else
                     {
-                        ((InfoChannel)settings[compID].DataSourceSettings.OutputStreamElectrodeData.Entities.GetItem(
-                            infoSegment.Value.ID)).Copy(infoSegment.Value.SourceChannels.Values.First());
+                        settings[compID].DataSourceSettings.OutputStreamElectrodeData.Entities.GetItem(
+                            infoSegment.Value.ID).Copy(infoSegment.Value.SourceChannels.Values.First());
                     }
                 }
             }

@@ -174,7 +174,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
             {
                 // Only the first compound's series is used; any failure in the settings lookup
                 // falls through to an empty dosage series so callers never get null.
-                DilutionSeries ret = ((MultiwellSettings)settings[currentExperimentIdentifier]).ExperimentSettings.Compounds[0].WellSeries(well.ID);
+                DilutionSeries ret = settings[currentExperimentIdentifier].ExperimentSettings.Compounds[0].WellSeries(well.ID);
                 if (ret != null)
                 {
                     return ret;
@@ -194,7 +194,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
                 {
                     // Missing experiment settings or an unknown well yield an empty list, not an
                     // exception.
-                    channels = ((MultiwellSettings)settings[currentExperimentIdentifier]).Plate.Wells[well.ID].RecordingElectrodes.Select(x => x.ChannelID).ToList();
+                    channels = settings[currentExperimentIdentifier].Plate.Wells[well.ID].RecordingElectrodes.Select(x => x.ChannelID).ToList();
                 }
             }
             catch (Exception)
@@ -287,7 +287,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
             }
             else
             {
-                foreach (InfoElectrode electrode in ((MultiwellSettings)settings[currentExperimentIdentifier]).Plate.Wells[currentWell.ID].RecordingElectrodes)
+                foreach (InfoElectrode electrode in settings[currentExperimentIdentifier].Plate.Wells[currentWell.ID].RecordingElectrodes)
                 {
                     (Dictionary<string, PSTH> psths, Dictionary<string, List<long>> originalSpikeTimes) = ExtractResults(electrode.ChannelID, currentWell);
                     psthControl.UpdateResults(electrode.ChannelID, psths, originalSpikeTimes);
@@ -381,9 +381,9 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
             // A channel is applied only if it is a recording electrode of the current well;
             // otherwise the previous selection stays.
             if (settings.ContainsKey(currentExperimentIdentifier) &&
-                ((MultiwellSettings)settings[currentExperimentIdentifier]).Plate.Wells.ContainsKey(currentWell.ID))
+                settings[currentExperimentIdentifier].Plate.Wells.ContainsKey(currentWell.ID))
             {
-                foreach (InfoElectrode electrode in ((MultiwellSettings)settings[currentExperimentIdentifier]).Plate.Wells[currentWell.ID].RecordingElectrodes)
+                foreach (InfoElectrode electrode in settings[currentExperimentIdentifier].Plate.Wells[currentWell.ID].RecordingElectrodes)
                 {
                     if (electrode.ChannelID == channelID)
                     {
