@@ -41,91 +41,91 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
             root.RelativePosition = new System.Drawing.Point(0, 2);
             root.NodeState = NodeSettings.enState.Pass;
 
-            AnalysisInstrumentNode filtering =
+            AnalysisInstrumentNode timeSegment =
                 new AnalysisInstrumentNode(1, enAnalysisInstrument.TimeSegment);
-            filtering.RelativePosition = new System.Drawing.Point(1, 2);
-            filtering.NodeState = NodeSettings.enState.Pass;
-            // add filtering node as a child
+            timeSegment.RelativePosition = new System.Drawing.Point(1, 2);
+            timeSegment.NodeState = NodeSettings.enState.Pass;
+            // add time segment node as a child
 
-            root.Children.Add(filtering);
+            root.Children.Add(timeSegment);
 
-            AnalysisInstrumentNode average =
+            AnalysisInstrumentNode spectralFilter =
               new AnalysisInstrumentNode(2, enAnalysisInstrument.SpectralFilter);
-            average.RelativePosition = new System.Drawing.Point(2, 2);
-            average.NodeState = NodeSettings.enState.Pass;
+            spectralFilter.RelativePosition = new System.Drawing.Point(2, 2);
+            spectralFilter.NodeState = NodeSettings.enState.Pass;
 
-            // add average node as a child of filtering
-            filtering.Children.Add(average);
+            // add spectral filter node as a child of time segment
+            timeSegment.Children.Add(spectralFilter);
 
-            AnalysisInstrumentNode processing =
+            AnalysisInstrumentNode hbDetector =
                 new AnalysisInstrumentNode(3, enAnalysisInstrument.HBDetector);
-            processing.RelativePosition = new System.Drawing.Point(3, 2);
-            processing.NodeState = NodeSettings.enState.Pass;
-            // Processing, QIPP, Classification and QT are marked Blocking, while Burst, BDTP and
-            // ExportResults are not.
-            processing.Blocking = true;
+            hbDetector.RelativePosition = new System.Drawing.Point(3, 2);
+            hbDetector.NodeState = NodeSettings.enState.Pass;
+            // HB detector, averager, QT detector and HB2D are marked Blocking, while channel selector,
+            // min/max detector and results are not.
+            hbDetector.Blocking = true;
 
-            // add processing node as a child of average
-            average.Children.Add(processing);
+            // add HB detector node as a child of spectral filter
+            spectralFilter.Children.Add(hbDetector);
 
-            AnalysisInstrumentNode qipp =
+            AnalysisInstrumentNode averager =
                 new AnalysisInstrumentNode(5, enAnalysisInstrument.Averager);
-            qipp.RelativePosition = new System.Drawing.Point(4, 2);
-            qipp.NodeState = NodeSettings.enState.Pass;
-            qipp.Blocking = true;
+            averager.RelativePosition = new System.Drawing.Point(4, 2);
+            averager.NodeState = NodeSettings.enState.Pass;
+            averager.Blocking = true;
 
-            processing.Children.Add(qipp);
+            hbDetector.Children.Add(averager);
 
-            AnalysisInstrumentNode clustering =
+            AnalysisInstrumentNode qtDetector =
                 new AnalysisInstrumentNode(6, enAnalysisInstrument.QTDetector);
-            clustering.RelativePosition = new System.Drawing.Point(5, 2);
-            clustering.NodeState = NodeSettings.enState.Pass;
-            clustering.Blocking = true;
+            qtDetector.RelativePosition = new System.Drawing.Point(5, 2);
+            qtDetector.NodeState = NodeSettings.enState.Pass;
+            qtDetector.Blocking = true;
 
-            qipp.Children.Add(clustering);
+            averager.Children.Add(qtDetector);
 
 
-            AnalysisInstrumentNode statistics =
+            AnalysisInstrumentNode hb2D =
                 new AnalysisInstrumentNode(8, enAnalysisInstrument.HB2D);
-            // QT, Burst and BDTP share column 6 and differ only in row (1, 2, 3), so they are
-            // drawn side by side as parallel branches.
-            statistics.RelativePosition = new System.Drawing.Point(6, 1);
-            statistics.NodeState = NodeSettings.enState.Pass;
-            statistics.Blocking = true;
+            // HB2D, channel selector and min/max detector share column 6 and differ only in row
+            // (1, 2, 3), so they are drawn side by side as parallel branches.
+            hb2D.RelativePosition = new System.Drawing.Point(6, 1);
+            hb2D.NodeState = NodeSettings.enState.Pass;
+            hb2D.Blocking = true;
 
-            // add qt fragment node to processing node as a child
-            processing.Children.Add(statistics);
+            // add HB2D node to HB detector node as a child
+            hbDetector.Children.Add(hb2D);
 
 
-            AnalysisInstrumentNode burst =
+            AnalysisInstrumentNode channelSelector =
                 new AnalysisInstrumentNode(9, enAnalysisInstrument.ChannelSelector);
-            burst.RelativePosition = new System.Drawing.Point(6, 2);
-            burst.NodeState = NodeSettings.enState.Pass;
-            burst.Blocking = false;
+            channelSelector.RelativePosition = new System.Drawing.Point(6, 2);
+            channelSelector.NodeState = NodeSettings.enState.Pass;
+            channelSelector.Blocking = false;
 
-            clustering.Children.Add(burst);
+            qtDetector.Children.Add(channelSelector);
 
 
-            AnalysisInstrumentNode bdtp =
+            AnalysisInstrumentNode minMaxDetector =
                 new AnalysisInstrumentNode(10, enAnalysisInstrument.MinMaxDetector);
-            bdtp.RelativePosition = new System.Drawing.Point(6, 3);
-            bdtp.NodeState = NodeSettings.enState.Pass;
-            bdtp.Blocking = false;
+            minMaxDetector.RelativePosition = new System.Drawing.Point(6, 3);
+            minMaxDetector.NodeState = NodeSettings.enState.Pass;
+            minMaxDetector.Blocking = false;
 
-            processing.Children.Add(bdtp);
+            hbDetector.Children.Add(minMaxDetector);
 
 
-            AnalysisInstrumentNode exportQipp =
+            AnalysisInstrumentNode results =
                 new AnalysisInstrumentNode(11, enAnalysisInstrument.Results);
-            exportQipp.RelativePosition = new System.Drawing.Point(7, 2);
-            exportQipp.NodeState = NodeSettings.enState.Pass;
-            exportQipp.Blocking = false;
+            results.RelativePosition = new System.Drawing.Point(7, 2);
+            results.NodeState = NodeSettings.enState.Pass;
+            results.Blocking = false;
 
 
-            // node is a child of bdtp, burst and qt
-            bdtp.Children.Add(exportQipp);
-            burst.Children.Add(exportQipp);
-            statistics.Children.Add(exportQipp);
+            // node is a child of min/max detector, channel selector and HB2D
+            minMaxDetector.Children.Add(results);
+            channelSelector.Children.Add(results);
+            hb2D.Children.Add(results);
 
             analysisTree.Root = root;
         }

@@ -23,27 +23,27 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
         }
 
         /// <summary>
-        /// Builds a single chain: filter, sort, latencies, burst detection with spike statistics,
-        /// burst statistics, network statistics, synchronization, then dose response. IDs are not
-        /// consecutive, and X positions follow chain order.
+        /// Builds a single chain: raw data, time segment, spectral filter, spike detection with spike
+        /// analysis, burst detection, network burst detection, channel selection, then results. IDs
+        /// are not consecutive, and X positions follow chain order.
         /// </summary>
         private void MakeTree()
         {
             analysisTree = new AnalysisTree.AnalysisTree();
 
-            var filter = new AnalysisInstrumentNode(0, enAnalysisInstrument.RawData);
-            filter.RelativePosition = new Point(0, 1);
-            filter.NodeState = NodeSettings.enState.Enabled;
+            var rawData = new AnalysisInstrumentNode(0, enAnalysisInstrument.RawData);
+            rawData.RelativePosition = new Point(0, 1);
+            rawData.NodeState = NodeSettings.enState.Enabled;
 
-            var sort = new AnalysisInstrumentNode(1, enAnalysisInstrument.TimeSegment);
-            sort.RelativePosition = new Point(1, 1);
-            sort.NodeState = NodeSettings.enState.Enabled;
-            filter.Children.Add(sort);
+            var timeSegment = new AnalysisInstrumentNode(1, enAnalysisInstrument.TimeSegment);
+            timeSegment.RelativePosition = new Point(1, 1);
+            timeSegment.NodeState = NodeSettings.enState.Enabled;
+            rawData.Children.Add(timeSegment);
 
-            var latencies = new AnalysisInstrumentNode(2, enAnalysisInstrument.SpectralFilter);
-            latencies.RelativePosition = new Point(2, 1);
-            latencies.NodeState = NodeSettings.enState.Enabled;
-            sort.Children.Add(latencies);
+            var spectralFilter = new AnalysisInstrumentNode(2, enAnalysisInstrument.SpectralFilter);
+            spectralFilter.RelativePosition = new Point(2, 1);
+            spectralFilter.NodeState = NodeSettings.enState.Enabled;
+            timeSegment.Children.Add(spectralFilter);
 
             // One node holds two instruments, so their states are merged in
             // SetInternalInstrumentStates.
@@ -52,33 +52,33 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
             multiNode.RelativePosition = new Point(3, 1);
             multiNode.NodeState = NodeSettings.enState.Enabled;
             multiNode.Blocking = true;
-            latencies.Children.Add(multiNode);
+            spectralFilter.Children.Add(multiNode);
 
-            var burstStats = new AnalysisInstrumentNode(5, enAnalysisInstrument.BurstDetector);
-            burstStats.RelativePosition = new Point(4, 1);
-            burstStats.NodeState = NodeSettings.enState.Enabled;
-            burstStats.Blocking = true;
-            multiNode.Children.Add(burstStats);
+            var burstDetector = new AnalysisInstrumentNode(5, enAnalysisInstrument.BurstDetector);
+            burstDetector.RelativePosition = new Point(4, 1);
+            burstDetector.NodeState = NodeSettings.enState.Enabled;
+            burstDetector.Blocking = true;
+            multiNode.Children.Add(burstDetector);
 
-            var networkStats = new AnalysisInstrumentNode(6, enAnalysisInstrument.NetworkBurstDetector);
-            networkStats.RelativePosition = new Point(5, 1);
-            networkStats.NodeState = NodeSettings.enState.Enabled;
-            networkStats.Blocking = true;
-            burstStats.Children.Add(networkStats);
+            var networkBurstDetector = new AnalysisInstrumentNode(6, enAnalysisInstrument.NetworkBurstDetector);
+            networkBurstDetector.RelativePosition = new Point(5, 1);
+            networkBurstDetector.NodeState = NodeSettings.enState.Enabled;
+            networkBurstDetector.Blocking = true;
+            burstDetector.Children.Add(networkBurstDetector);
 
-            var synchroResults = new AnalysisInstrumentNode(9, enAnalysisInstrument.ChannelSelector);
-            synchroResults.RelativePosition = new Point(6, 1);
-            synchroResults.NodeState = NodeSettings.enState.Enabled;
-            synchroResults.Blocking = false;
-            networkStats.Children.Add(synchroResults);
+            var channelSelector = new AnalysisInstrumentNode(9, enAnalysisInstrument.ChannelSelector);
+            channelSelector.RelativePosition = new Point(6, 1);
+            channelSelector.NodeState = NodeSettings.enState.Enabled;
+            channelSelector.Blocking = false;
+            networkBurstDetector.Children.Add(channelSelector);
 
-            var doseResponse = new AnalysisInstrumentNode(10, enAnalysisInstrument.Results);
-            doseResponse.RelativePosition = new Point(7, 1);
-            doseResponse.NodeState = NodeSettings.enState.Enabled;
-            doseResponse.Blocking = false;
-            synchroResults.Children.Add(doseResponse);
+            var results = new AnalysisInstrumentNode(10, enAnalysisInstrument.Results);
+            results.RelativePosition = new Point(7, 1);
+            results.NodeState = NodeSettings.enState.Enabled;
+            results.Blocking = false;
+            channelSelector.Children.Add(results);
 
-            analysisTree.Root = filter;
+            analysisTree.Root = rawData;
         }
 
         /// <summary>
