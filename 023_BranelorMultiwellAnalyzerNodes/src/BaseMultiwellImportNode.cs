@@ -996,14 +996,14 @@ namespace Branelor.Multiwell.AnalyzerNodes
       var analyzedWells = new HashSet<WellIdentifier>(results.Doses.Values.First().Wells.Keys);
 
       // remove wells from settings when it hasn't been analyzed
-      foreach (var settings2 in settings.Values)
+      foreach (var experimentSettings in settings.Values)
       {
         // copy wells because they are removed from the list later on
-        foreach (var well in settings2.Wells.ToList())
+        foreach (var well in experimentSettings.Wells.ToList())
         {
           if (!analyzedWells.Contains(well))
           {
-            settings2.Wells.Remove(well);
+            experimentSettings.Wells.Remove(well);
           }
         }
       }

@@ -147,13 +147,13 @@ namespace Branelor.Multiwell.AnalyzerNodes
             // and runner types differ by application.
             if (settings.Application == MultiwellSettings.enApplication.Cardio)
             {
-                var @set = selectionSettings as CardioOfflineChannelSelectionAnalysisSettings;
+                var cardioSelectionSettings = selectionSettings as CardioOfflineChannelSelectionAnalysisSettings;
                 var dilutionSeries = settings.ExperimentSettings.Compounds[0].WellSeries(well.ID);
-                return new CardioChannelSelectionWellRunner(results, @set, well, channels, dilutionSeries, IsChannelSelectorActive(@set));
+                return new CardioChannelSelectionWellRunner(results, cardioSelectionSettings, well, channels, dilutionSeries, IsChannelSelectorActive(cardioSelectionSettings));
             }
-            var set2 = selectionSettings as NeuroOfflineChannelSelectionAnalysisSettings;
-            var dilutionSeries2 = settings.ExperimentSettings.Compounds[0].WellSeries(well.ID);
-            return new NeuroChannelSelectionWellRunner(results, set2, well, channels, dilutionSeries2, IsChannelSelectorActive(set2));
+            var neuroSelectionSettings = selectionSettings as NeuroOfflineChannelSelectionAnalysisSettings;
+            var neuroDilutionSeries = settings.ExperimentSettings.Compounds[0].WellSeries(well.ID);
+            return new NeuroChannelSelectionWellRunner(results, neuroSelectionSettings, well, channels, neuroDilutionSeries, IsChannelSelectorActive(neuroSelectionSettings));
         }
 
         /// <summary>

@@ -132,7 +132,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
 		{
 			Dictionary<int, RawDataPacket<int>> d = new Dictionary<int, RawDataPacket<int>>();
 
-			bool ifetch = false;
+			bool last = false;
 
 			Dictionary<int, DataChunk<int>> dict = new Dictionary<int, DataChunk<int>>();
 			int i = 0;
@@ -141,7 +141,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
 			long eventPostInterval = 0;
 			foreach (Spike spike in spikes)
 			{
-				DataChunk<int> dc = new DataChunk<int>(chID, spike.Timestamp, ifetch, spike.Cutout.ToArray());
+				DataChunk<int> dc = new DataChunk<int>(chID, spike.Timestamp, last, spike.Cutout.ToArray());
 				// Keys are running indices from 0, so duplicate timestamps cannot collide.
 				dict.Add(i++, dc);
 

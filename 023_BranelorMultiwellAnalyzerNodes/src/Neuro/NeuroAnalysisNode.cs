@@ -142,29 +142,29 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
                     if (channelSelection.ContainsKey(exp) && channelSelection[exp].ContainsKey(well) &&
                         experiments[exp].MissingAnalysis.Contains(Results.Results.enResultsInput.ActiveChannels))
                     {
-                        NeuroOfflineChannelSelectorRunnerConfig anotherOne = new NeuroOfflineChannelSelectorRunnerConfig();
-                        anotherOne.ExperimentID = exp;
-                        anotherOne.WellID = well;
+                        NeuroOfflineChannelSelectorRunnerConfig selector = new NeuroOfflineChannelSelectorRunnerConfig();
+                        selector.ExperimentID = exp;
+                        selector.WellID = well;
 
-                        anotherOne.AnalysisSettings = new NeuroOfflineChannelSelectionAnalysisSettings(well.ID);
-                        anotherOne.AnalysisSettings.Copy(channelSelection[exp][well], true);
+                        selector.AnalysisSettings = new NeuroOfflineChannelSelectionAnalysisSettings(well.ID);
+                        selector.AnalysisSettings.Copy(channelSelection[exp][well], true);
                         // Leave this as it is. The selector only updates the active channels, so
                         // it does not write to files that the Analyzer writes at the same time.
-                        anotherOne.AnalysisSettings.RunOnlyActiveChannelUpdate = true; // workaround to avoid write access to same files - Analyzer does it
-                        allChannels.Add(anotherOne);
+                        selector.AnalysisSettings.RunOnlyActiveChannelUpdate = true; // workaround to avoid write access to same files - Analyzer does it
+                        allChannels.Add(selector);
                     }
 
                     if (experiments.ContainsKey(exp) && experiments[exp].MissingAnalysis.Contains(Results.Results.enResultsInput.NetworkBurst))
                     {
-                        NetworkBurstRunnerConfig anotherOne = new NetworkBurstRunnerConfig();
-                        anotherOne.ExperimentID = exp;
-                        anotherOne.WellID = well;
+                        NetworkBurstRunnerConfig networkBurstConfig = new NetworkBurstRunnerConfig();
+                        networkBurstConfig.ExperimentID = exp;
+                        networkBurstConfig.WellID = well;
 
-                        anotherOne.AnalysisSettings = new NetworkBurstDetectorAnalysisSettings(well.ID);
+                        networkBurstConfig.AnalysisSettings = new NetworkBurstDetectorAnalysisSettings(well.ID);
                         // This assumes network burst settings exist for every well that needs this
                         // analysis. A missing key throws here.
-                        anotherOne.AnalysisSettings.Copy(networkBurst[exp][well], true);
-                        allNetworkBursts.Add(anotherOne);
+                        networkBurstConfig.AnalysisSettings.Copy(networkBurst[exp][well], true);
+                        allNetworkBursts.Add(networkBurstConfig);
                     }
                 }
             }
@@ -243,16 +243,16 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
             {
                 foreach (WellIdentifier well in wells[exp])
                 {
-                    var anotherOne = new SpikeAnalyzerRunnerConfig();
-                    anotherOne.ExperimentID = exp;
-                    anotherOne.WellID = well;
-                    anotherOne.AnalysisSettings = new SpikeAnalyzerAnalysisSettings(well.ID, 1L);
+                    var analyzer = new SpikeAnalyzerRunnerConfig();
+                    analyzer.ExperimentID = exp;
+                    analyzer.WellID = well;
+                    analyzer.AnalysisSettings = new SpikeAnalyzerAnalysisSettings(well.ID, 1L);
 
                     // Every well in the set must have spike analyzer settings, or the indexer
                     // throws. The continuous variant below skips such wells instead.
-                    anotherOne.AnalysisSettings.Copy(((NeuroAnalysisSettingsHandler)settingsHandler).SpikeAnalyzerSettings[exp][well], true);
-                    anotherOne.AnalysisSettings.TriggerSource = triggerSource;
-                    all.Add(anotherOne);
+                    analyzer.AnalysisSettings.Copy(((NeuroAnalysisSettingsHandler)settingsHandler).SpikeAnalyzerSettings[exp][well], true);
+                    analyzer.AnalysisSettings.TriggerSource = triggerSource;
+                    all.Add(analyzer);
                 }
             }
 
@@ -277,14 +277,14 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
 
                     if (analyzerSettings.Contains(exp, well))
                     {
-                        var anotherOne = new SpikeAnalyzerRunnerConfig();
-                        anotherOne.ExperimentID = exp;
-                        anotherOne.WellID = well;
-                        anotherOne.AnalysisSettings = new SpikeAnalyzerAnalysisSettings(well.ID, 1L);
+                        var analyzer = new SpikeAnalyzerRunnerConfig();
+                        analyzer.ExperimentID = exp;
+                        analyzer.WellID = well;
+                        analyzer.AnalysisSettings = new SpikeAnalyzerAnalysisSettings(well.ID, 1L);
 
-                        anotherOne.AnalysisSettings.Copy(analyzerSettings[exp][well], true);
-                        anotherOne.AnalysisSettings.TriggerSource = enAnalysisTriggerSource.Disabled;
-                        all.Add(anotherOne);
+                        analyzer.AnalysisSettings.Copy(analyzerSettings[exp][well], true);
+                        analyzer.AnalysisSettings.TriggerSource = enAnalysisTriggerSource.Disabled;
+                        all.Add(analyzer);
                     }
                 }
             }
@@ -338,7 +338,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
         {
             try
             {
-                TimeSegmentRunnerConfigList timesega = ApplyAndCheckTimeSegmentTemplate(templateRaw, series);
+                TimeSegmentRunnerConfigList timeSegments = ApplyAndCheckTimeSegmentTemplate(templateRaw, series);
                 var filterEvents = new SpectralFilterRunnerConfigList();
                 var allEvents = new SpikeRunnerConfigList();
                 var allBursts = new BurstRunnerConfigList();
@@ -352,15 +352,15 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
                     long conversionFactor = globalSettings[exp].DataSourceSettings.ConversionFactor;
                     foreach (WellIdentifier well in globalSettings[exp].Wells)
                     {
-                        var anotherOne = new SpectralFilterRunnerConfig(); // filter always has to be executed
-                        anotherOne.ExperimentID = exp;
-                        anotherOne.WellID = well;
-                        anotherOne.AnalysisSettings = new SpectralFilterAnalysisSettings(well.ID, ticks);
+                        var filter = new SpectralFilterRunnerConfig(); // filter always has to be executed
+                        filter.ExperimentID = exp;
+                        filter.WellID = well;
+                        filter.AnalysisSettings = new SpectralFilterAnalysisSettings(well.ID, ticks);
                         // Only the template's first algorithm settings entry is used for every
                         // well, so the template is expected to hold one shared setting.
-                        anotherOne.AnalysisSettings.Copy(templateRaw.SpectralFilterSettings.AlgorithmSettings.Get().Values.First(), false);
-                        anotherOne.AnalysisSettings.CopyDataSourceSettings(globalSettings[exp].DataSourceSettings);
-                        filterEvents.Add(anotherOne);
+                        filter.AnalysisSettings.Copy(templateRaw.SpectralFilterSettings.AlgorithmSettings.Get().Values.First(), false);
+                        filter.AnalysisSettings.CopyDataSourceSettings(globalSettings[exp].DataSourceSettings);
+                        filterEvents.Add(filter);
 
                         var detector = new SpikeRunnerConfig();
                         detector.ExperimentID = exp;
@@ -415,15 +415,15 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
                         burst.AnalysisSettings.CopyDataSourceSettings(globalSettings[exp].DataSourceSettings);
                         allBursts.Add(burst);
 
-                        var normal = new NetworkBurstRunnerConfig();
-                        normal.ExperimentID = exp;
-                        normal.WellID = well;
-                        normal.AnalysisSettings = new NetworkBurstDetectorAnalysisSettings(well.ID);
-                        normal.AnalysisSettings.Copy(template.NetworkBurstDetectorSettings.AlgorithmSettings.Get().Values.First(), false);
-                        normal.AnalysisSettings.CopyDataSourceSettings(globalSettings[exp].DataSourceSettings);
-                        normal.AnalysisSettings.SetMaxNumberChannels(globalSettings[exp].Plate.Wells[well.ID].RecordingElectrodes.Count);
-                        normal.AnalysisSettings.MaxSpikeBurstDecisionDelay = NetworkBurstDetectorAlgorithmSettings.GetMaxSpikeBurstDecisionDelay(burst.AnalysisSettings);
-                        allNetworkBursts.Add(normal);
+                        var networkBurst = new NetworkBurstRunnerConfig();
+                        networkBurst.ExperimentID = exp;
+                        networkBurst.WellID = well;
+                        networkBurst.AnalysisSettings = new NetworkBurstDetectorAnalysisSettings(well.ID);
+                        networkBurst.AnalysisSettings.Copy(template.NetworkBurstDetectorSettings.AlgorithmSettings.Get().Values.First(), false);
+                        networkBurst.AnalysisSettings.CopyDataSourceSettings(globalSettings[exp].DataSourceSettings);
+                        networkBurst.AnalysisSettings.SetMaxNumberChannels(globalSettings[exp].Plate.Wells[well.ID].RecordingElectrodes.Count);
+                        networkBurst.AnalysisSettings.MaxSpikeBurstDecisionDelay = NetworkBurstDetectorAlgorithmSettings.GetMaxSpikeBurstDecisionDelay(burst.AnalysisSettings);
+                        allNetworkBursts.Add(networkBurst);
 
                         var analyzer = new SpikeAnalyzerRunnerConfig();
                         analyzer.ExperimentID = exp;
@@ -445,7 +445,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Neuro
 
                 // Every instrument is configured only after all wells are built. An exception
                 // inside the loop therefore leaves the configuration from before untouched.
-                Configure(enAnalysisInstrument.TimeSegment, timesega);
+                Configure(enAnalysisInstrument.TimeSegment, timeSegments);
                 Configure(enAnalysisInstrument.SpectralFilter, filterEvents);
                 Configure(enAnalysisInstrument.SpikeDetector, allEvents);
                 Configure(enAnalysisInstrument.SpikeAnalyzer, allActivityMaps);
