@@ -166,13 +166,13 @@ namespace Branelor.Multiwell.Results
                 // into this well.
                 foreach (var segment in Segments.Values)
                 {
-                    var segment2 = (ResultsSegmentCardio)segment;
-                    segment2.EvtResultsChanged -= OnSegmentResultChanged;
-                    segment2.Aggregator.EvtMeanChanged -= OnAggregatorMeanChanged;
-                    segment2.EvtNewMinMax -= Aggregator.OnNewMinMax;
-                    segment2.EvtNewNaPeak2D -= Aggregator.OnNewNaPeak2D;
+                    var cardioSegment = (ResultsSegmentCardio)segment;
+                    cardioSegment.EvtResultsChanged -= OnSegmentResultChanged;
+                    cardioSegment.Aggregator.EvtMeanChanged -= OnAggregatorMeanChanged;
+                    cardioSegment.EvtNewMinMax -= Aggregator.OnNewMinMax;
+                    cardioSegment.EvtNewNaPeak2D -= Aggregator.OnNewNaPeak2D;
 
-                    segment2.Clear();
+                    cardioSegment.Clear();
 
                     Aggregator.Remove(segment.GetResultAddress());
                 }
