@@ -198,16 +198,16 @@ namespace Branelor.Multiwell.RawData
         {
             lock (accessLock)
             {
-                int num = prefetched.Count;
+                int numElementsToRemove = prefetched.Count;
                 if (accessed.Count > 0 && lastAccessed.Count > 0)
                 {
                     int numElements = accessed.Count(x => x.Well != lastAccessed[0].Well);
                     if (numElements > maxNumOldWellElements)
                     {
-                        num += numElements - maxNumOldWellElements;
+                        numElementsToRemove += numElements - maxNumOldWellElements;
                     }
                 }
-                return num;
+                return numElementsToRemove;
             }
         }
 
