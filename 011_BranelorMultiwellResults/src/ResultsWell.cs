@@ -37,7 +37,7 @@ namespace Branelor.Multiwell.Results
             get
             {
                 if (HasDefaultSegment)
-                    return Segments[0];
+                    return Segments[ResultsSegment.DefaultSegmentID];
                 else
                     throw new ArgumentException("There is no default segment!");
             }

@@ -72,15 +72,15 @@ namespace Branelor.Multiwell.Results
             // other segment throws.
             lock (syncLock)
             {
-                if (HasDefaultSegment && Segments.ContainsKey(0)) return;
+                if (HasDefaultSegment && Segments.ContainsKey(ResultsSegment.DefaultSegmentID)) return;
                 if (Segments.Count > 0) throw new ArgumentException("Only a single default segment possible!");
                 HasDefaultSegment = true;
                 // The default segment spans the whole dose time range and is triggered at its
                 // start.
-                var seg = new ResultsSegmentCardio(0, signalExponent, DoseTimeRange.From, DoseTimeRange, this);
-                Segments.Add(0, seg);
+                var seg = new ResultsSegmentCardio(ResultsSegment.DefaultSegmentID, signalExponent, DoseTimeRange.From, DoseTimeRange, this);
+                Segments.Add(ResultsSegment.DefaultSegmentID, seg);
             }
-            ConnectSegment(0);
+            ConnectSegment(ResultsSegment.DefaultSegmentID);
         }
 
         public override void AddSegment(int segmentID, long trigger, TimeRange timeRange)

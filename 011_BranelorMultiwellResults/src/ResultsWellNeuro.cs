@@ -66,7 +66,7 @@ namespace Branelor.Multiwell.Results
             {
                 // A call on a well that already has its default segment does nothing, so the
                 // method can safely be called again, as Read and ReadPreV5 do.
-                if (HasDefaultSegment && Segments.ContainsKey(0))
+                if (HasDefaultSegment && Segments.ContainsKey(ResultsSegment.DefaultSegmentID))
                 {
                     // already specified
                     return;
@@ -80,11 +80,11 @@ namespace Branelor.Multiwell.Results
                 HasDefaultSegment = true;
                 // The default segment has ID 0, its trigger is the start of the dose range, and it
                 // covers the whole dose range.
-                var defaultSegment = new ResultsSegmentNeuro(0, signalExponent, DoseTimeRange.From, DoseTimeRange, this);
-                Segments.Add(0, defaultSegment);
+                var defaultSegment = new ResultsSegmentNeuro(ResultsSegment.DefaultSegmentID, signalExponent, DoseTimeRange.From, DoseTimeRange, this);
+                Segments.Add(ResultsSegment.DefaultSegmentID, defaultSegment);
             }
             // Called outside the lock. ConnectSegment itself takes no lock.
-            ConnectSegment(0);
+            ConnectSegment(ResultsSegment.DefaultSegmentID);
         }
 
         /// <summary>
