@@ -256,7 +256,7 @@ namespace Branelor.Multiwell.RawData
             // * (60,000,000 / Tick) * numChannels bytes. With Tick 100 and 12 channels that is 4 *
             // 600,000 * 12 = 28,800,000 bytes, so 1 GB holds 37 segments. 60,000,000 / Tick is an
             // integer division and is truncated before the multiplication.
-            cache.MaxNumberSegments = (int)(memoryLimit * GBFactor / (bytesPerSample * 60000000L / Tick * numChannels));
+            cache.MaxNumberSegments = (int)(memoryLimit * GBFactor / (bytesPerSample * ChannelSegmentCache.SegmentLength / Tick * numChannels));
         }
 
         private void PrepareFullCache(bool updateCache, int oldLimit)
