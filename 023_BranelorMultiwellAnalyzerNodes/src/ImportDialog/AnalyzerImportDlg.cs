@@ -11,7 +11,7 @@ using Syncfusion.Windows.Forms.Grid.Grouping;
 
 using Branelor.Multiwell.Utilities;
 
-using ValueTupleLongString = System.ValueTuple<System.String, System.Int64>;
+using ValueTupleStringLong = System.ValueTuple<System.String, System.Int64>;
 
 namespace Branelor.Multiwell.AnalyzerNodes.ImportDialog
 {
@@ -478,7 +478,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.ImportDialog
             }
 
             List<string> missingRawData = new List<string>();
-            List<ValueTupleLongString> cutoutFilesWithSizeAbove1GB = new List<ValueTupleLongString>();
+            List<ValueTupleStringLong> cutoutFilesWithSizeAbove1GB = new List<ValueTupleStringLong>();
 
             if (selected.Count > 0)
             {
@@ -506,7 +506,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.ImportDialog
                         // The limit is 1 GB = 1024^3 = 1073741824 bytes, and the comparison is
                         // strict. Example: a size of 1610612736 bytes is shown as 1.5 GB.
                         if (exp.CutoutFileSize > 1024L * 1024L * 1024L)
-                            cutoutFilesWithSizeAbove1GB.Add(new ValueTupleLongString(exp.ResultFile, exp.CutoutFileSize));
+                            cutoutFilesWithSizeAbove1GB.Add(new ValueTupleStringLong(exp.ResultFile, exp.CutoutFileSize));
                     }
                 }
 
