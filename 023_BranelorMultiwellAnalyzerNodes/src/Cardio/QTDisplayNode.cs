@@ -197,12 +197,12 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
     private Dictionary<int, RawDataPacket<int>> WrapAverageInRawDataPacket(int chID, Average avg)
     {
       var chunkList = new Dictionary<int, DataChunk<int>>();
-      var chunkOut0 = new DataChunk<int>(chID, avg.From, false, avg.Mean);
-      chunkList.Add(0, chunkOut0);
-      var chunkOut1 = new DataChunk<int>(chID, avg.From, false, avg.StdDev);
-      chunkList.Add(1, chunkOut1);
-      var chunkOut2 = new DataChunk<int>(chID, avg.From, false, new[] { avg.Samples });
-      chunkList.Add(2, chunkOut2);
+      var meanChunk = new DataChunk<int>(chID, avg.From, false, avg.Mean);
+      chunkList.Add(0, meanChunk);
+      var stdDevChunk = new DataChunk<int>(chID, avg.From, false, avg.StdDev);
+      chunkList.Add(1, stdDevChunk);
+      var samplesChunk = new DataChunk<int>(chID, avg.From, false, new[] { avg.Samples });
+      chunkList.Add(2, samplesChunk);
 
       var outPack = new RawDataPacket<int>(avg.PreInterval, avg.PostInterval, chunkList);
       return new Dictionary<int, RawDataPacket<int>> { { chID, outPack } };
