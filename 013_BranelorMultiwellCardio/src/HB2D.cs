@@ -192,14 +192,14 @@ namespace Branelor.Multiwell.Cardio
 		/// </summary>
 		public void Reset()
 		{
-			foreach (var clusterAnalyzer in clusterAnalyzers.Keys)
+			foreach (var wellId in clusterAnalyzers.Keys)
 			{
-				clusterAnalyzers[clusterAnalyzer].Reset();
+				clusterAnalyzers[wellId].Reset();
 			}
 
-			foreach (var pathAnalyzer in pathAnalyzers.Keys)
+			foreach (var wellId in pathAnalyzers.Keys)
 			{
-				pathAnalyzers[pathAnalyzer].Reset();
+				pathAnalyzers[wellId].Reset();
 			}
 		}
 
@@ -239,9 +239,9 @@ namespace Branelor.Multiwell.Cardio
 		/// </summary>
 		public void Flush(long timeStamp)
 		{
-			foreach (var clusterAnalyzer in clusterAnalyzers.Keys)
+			foreach (var wellId in clusterAnalyzers.Keys)
 			{
-				clusterAnalyzers[clusterAnalyzer].Flush(timeStamp);
+				clusterAnalyzers[wellId].Flush(timeStamp);
 			}
 		}
 
