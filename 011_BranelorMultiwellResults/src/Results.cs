@@ -242,9 +242,9 @@ namespace Branelor.Multiwell.Results
 			// Read loops exactly Count times over child compounds, so this count must equal the
 			// number of compounds written below.
 			writer.WriteAttributeString("Count", Compounds.Count.ToString());
-			foreach (var ch in Compounds.Values)
+			foreach (var compound in Compounds.Values)
 			{
-				ch.Write(writer);
+				compound.Write(writer);
 			}
 			writer.WriteEndElement();
 			writer.WriteEndElement();
