@@ -242,9 +242,9 @@ namespace Branelor.Multiwell.Results
 			writer.WriteElementString("Dose", Dose);
 			writer.WriteStartElement("Wells");
 			writer.WriteAttributeString("Count", Wells.Count.ToString());
-			foreach (var ch in Wells)
+			foreach (var well in Wells)
 			{
-				ch.Value.Write(writer);
+				well.Value.Write(writer);
 			}
 			writer.WriteEndElement();
 			writer.WriteEndElement();
