@@ -1462,9 +1462,9 @@ namespace Branelor.Multiwell.AnalyzerNodes
 
       // A second pass catches compound well IDs that have no WellIdentifier in settings. It
       // iterates a copy because RemoveWell changes the list.
-      var channels = settings[compID].ExperimentSettings.Compounds[0].WellIDs.ToList();
+      var compoundWellIds = settings[compID].ExperimentSettings.Compounds[0].WellIDs.ToList();
 
-      foreach (var wellId in channels)
+      foreach (var wellId in compoundWellIds)
       {
         if (!wellIDs.Contains(wellId))
         {
