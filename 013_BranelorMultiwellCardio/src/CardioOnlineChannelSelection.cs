@@ -50,8 +50,8 @@ namespace Branelor.Multiwell.Cardio
 			// The algorithm is keyed by the numeric well ID only. The WellIdentifier key keeps the
 			// experiment part, and SetExperimentGuid rebuilds it. Adding the same well twice
 			// throws from Dictionary.Add.
-			var consistent = new CardioOnlineChannelSelectionAlgorithm(id.ID);			
-			channelSelectors.Add(id, consistent);
+			var newSelector = new CardioOnlineChannelSelectionAlgorithm(id.ID);			
+			channelSelectors.Add(id, newSelector);
 
 			// Existing settings for the well are kept, so values restored before AddSelector take
 			// precedence over the defaults created here.
