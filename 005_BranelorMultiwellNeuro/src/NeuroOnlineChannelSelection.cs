@@ -65,7 +65,7 @@ namespace Branelor.Multiwell.Neuro
 
 		#region Event Handling
 
-		private void OnSettingsReset(object sender, ChannelSelectionSettings.ResetEventArgs obj)
+		private void OnSettingsReset(object sender, ChannelSelectionSettings.ResetEventArgs e)
 		{
 			foreach (KeyValuePair<WellIdentifier, BaseChannelSelectionAlgorithmSettings> entry in this.Settings.AlgorithmSettings.Get())
 				this.UpdateSelectorSettings(entry.Key, entry.Value);

@@ -243,7 +243,7 @@ namespace Branelor.Multiwell.Neuro
 
         #region Private Functions
 
-        private void OnSettingsReset(object sender, BaseInstrumentSettings<SpikeAnalyzerAlgorithmSettings>.ResetEventArgs obj)
+        private void OnSettingsReset(object sender, BaseInstrumentSettings<SpikeAnalyzerAlgorithmSettings>.ResetEventArgs e)
         {
 
             foreach (var p in Settings.AlgorithmSettings.Get())
@@ -346,9 +346,9 @@ namespace Branelor.Multiwell.Neuro
             EvtContinuousHistogram?.Invoke(this, e);
         }
 
-        private void OnRequestTimeStamps(object sender, SpikeAnalyzerAlgorithm.RequestTimeStampsEventArgs obj)
+        private void OnRequestTimeStamps(object sender, SpikeAnalyzerAlgorithm.RequestTimeStampsEventArgs e)
         {
-            EvtRequestTimeStamps?.Invoke(this, obj);
+            EvtRequestTimeStamps?.Invoke(this, e);
         }
 
         public void SetExperimentGuid(Guid experimentGuid)
