@@ -117,7 +117,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
             MarkSelectedChannel(currentWell);
         }
 
-        private void OnMeaIDChanged(object? sender, Settings.Displays.BaseDisplaySettings.ResetEventArgs obj)
+        private void OnMeaIDChanged(object? sender, Settings.Displays.BaseDisplaySettings.ResetEventArgs e)
         {
             this.Update();
         }
