@@ -25,12 +25,12 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
 
     protected override CompoundChapter MakeCompoundChapter(ExperimentIdentifier compID, Compound compound)
     {
-      var issues = new List<string>();
+      var sectionTitles = new List<string>();
       // Lists a label such as "Well B3" for every compound well present in the first dose and
       // among the experiment's wells, the same filter used for the wells dictionary below.
-      issues.AddRange(settings[compID].Plate.Wells.Where(x => compound.WellIDs.Contains(x.Key) &&
-                                                              results.Doses.First().Value.Wells.ContainsKey(new WellIdentifier(compID.ExperimentGuid, x.Key)) &&
-                                                              settings[compID].Wells.Contains(new WellIdentifier(compID.ExperimentGuid, x.Key))).Select(x => "Well " + x.Value.Label));
+      sectionTitles.AddRange(settings[compID].Plate.Wells.Where(x => compound.WellIDs.Contains(x.Key) &&
+                                                                     results.Doses.First().Value.Wells.ContainsKey(new WellIdentifier(compID.ExperimentGuid, x.Key)) &&
+                                                                     settings[compID].Wells.Contains(new WellIdentifier(compID.ExperimentGuid, x.Key))).Select(x => "Well " + x.Value.Label));
 
       var wells = new Dictionary<WellIdentifier, InfoWell>();
       foreach (var w in compound.WellIDs)
@@ -40,7 +40,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
           wells.Add(well, settings[compID].Plate.Wells[w]);
       }
 
-      var compoundChapter = new CompoundChapterCardio(compound, wells, results, settings[compID].ExperimentSettings, issues);
+      var compoundChapter = new CompoundChapterCardio(compound, wells, results, settings[compID].ExperimentSettings, sectionTitles);
       compoundChapter.SignalExponent = settings[compID].DataSourceSettings.SignalExponent;
       compoundChapter.Tick = settings[compID].DataSourceSettings.Tick;
       compoundChapter.ConversionFactor = settings[compID].DataSourceSettings.ConversionFactor;
@@ -141,8 +141,8 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
     /// </summary>
     protected override CompoundChapter MakeDoseResponseChapter()
     {
-      var issues = new List<string>();
-      issues.Add("Dose-Response-Curves");
+      var sectionTitles = new List<string>();
+      sectionTitles.Add("Dose-Response-Curves");
       var compound = new Multiwell.Settings.Compound(-1);
       var compoundID = settings.Values.First().ExperimentSettings.Compounds.First().CompoundID;
 
@@ -156,7 +156,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
 
       var wells = new Dictionary<WellIdentifier, InfoWell>();
 
-      var compoundChapter = new CompoundChapterCardio(compound, wells, results, settings.Values.First().ExperimentSettings, issues)
+      var compoundChapter = new CompoundChapterCardio(compound, wells, results, settings.Values.First().ExperimentSettings, sectionTitles)
       {
         ShowTraces = false,
         ShowNaPeakPlots = false,
