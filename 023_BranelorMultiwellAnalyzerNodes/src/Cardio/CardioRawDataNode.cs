@@ -89,7 +89,7 @@ namespace Branelor.Multiwell.AnalyzerNodes.Cardio
       if (!settings.ContainsKey(currentExperiment))
         return new List<long>();
 
-      var timeStampType = ((CardioSettings)((MultiwellSettings)settings[currentExperiment]).ApplicationSettings).AnalyzerSettings.HBDetectorSettings.AlgorithmSettings[well].HBTimeStampType;
+      var timeStampType = ((CardioSettings)settings[currentExperiment].ApplicationSettings).AnalyzerSettings.HBDetectorSettings.AlgorithmSettings[well].HBTimeStampType;
       var naPeaks = results.GetNaPeaks(dose, well, channel, from, to, timeStampType);
 
       if (naPeaks.Count > 0)
