@@ -196,13 +196,13 @@ namespace Branelor.Multiwell.Results
         /// Only the channel ID of the address is used. Each parameter that holds that channel loses
         /// it.
         /// </summary>
-        internal void Remove(ChannelResultAddress segment)
+        internal void Remove(ChannelResultAddress address)
         {
             foreach (enParameter p in Enum.GetValues(typeof(enParameter)))
             {
-                if (Aggregated[p].RawMeans.ContainsKey(segment.ChannelID))
+                if (Aggregated[p].RawMeans.ContainsKey(address.ChannelID))
                 {
-                    Aggregated[p].Remove(segment.ChannelID);
+                    Aggregated[p].Remove(address.ChannelID);
                 }
             }
         }
