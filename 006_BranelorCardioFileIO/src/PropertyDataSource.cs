@@ -564,7 +564,7 @@ namespace Branelor.CardioFileIO
         {
             // The caller's Notify state is saved so the bulk copy sends no per-field notices. One
             // "All" notice follows, and the saved state is then restored.
-            bool h = Notify;
+            bool oldNotify = Notify;
             Notify = false;
 
             // ADZero and ConversionFactor are copied first, but the later Range, Gain and
@@ -617,7 +617,7 @@ namespace Branelor.CardioFileIO
             Notify = notify;
             // Notify is set to the caller's choice only for this single summary notice.
             NotifyParameterChange();
-            Notify = h;
+            Notify = oldNotify;
         }
 
         /// <summary>

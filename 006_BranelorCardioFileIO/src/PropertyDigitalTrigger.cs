@@ -160,11 +160,11 @@ namespace Branelor.CardioFileIO
 		/// <returns>Deep copy of trigger settings.</returns>
 		public override PropertyDigitalTrigger DeepCopy()
 		{
-			PropertyDigitalTrigger obj = new PropertyDigitalTrigger();
+			PropertyDigitalTrigger propertyCopy = new PropertyDigitalTrigger();
 			// A fresh instance is built and filled with notify false, so making a copy raises no
 			// event.
-			obj.DeepCopy(this, false);
-			return obj;
+			propertyCopy.DeepCopy(this, false);
+			return propertyCopy;
 		}
 
 		/// <summary>

@@ -179,9 +179,9 @@ namespace Branelor.CardioFileIO
 		/// <returns>Deep copy of environment.</returns>
 		public override PropertyEnvironment DeepCopy()
 		{
-			PropertyEnvironment obj = new PropertyEnvironment();
-			obj.DeepCopy(this, false);
-			return obj;
+			PropertyEnvironment propertyCopy = new PropertyEnvironment();
+			propertyCopy.DeepCopy(this, false);
+			return propertyCopy;
 		}
 
 		/// <summary>
@@ -231,9 +231,9 @@ namespace Branelor.CardioFileIO
 
 			if (PropertyEnvironment.name == reader.Name)
 			{
-				String dummy;
+				String versionAttribute;
 				// Files without a Version attribute are treated as version 1.
-				this.Version = (dummy = reader.GetAttribute("Version")) != null ? int.Parse(dummy) : 1;
+				this.Version = (versionAttribute = reader.GetAttribute("Version")) != null ? int.Parse(versionAttribute) : 1;
 			}
 			else
 				throw new System.FieldAccessException("Cannot read Environment info from settings file.");

@@ -259,14 +259,14 @@ namespace Branelor.CardioFileIO
 			{
 				// Splits on commas and trims each entry, so "1 nM,10 nM" and "1 nM, 10 nM" parse
 				// the same. Each entry is converted by Convert.Dose.
-				string[] text = value.Split(',');
-				long[] series_ = new long[text.Length];
-				for (int i = 0; i < text.Length; i++)
+				string[] doses = value.Split(',');
+				long[] newSeries = new long[doses.Length];
+				for (int i = 0; i < doses.Length; i++)
 				{
-					text[i] = text[i].Trim();
-					series_[i] = Branelor.Tools.Convert.Dose(text[i]);
+					doses[i] = doses[i].Trim();
+					newSeries[i] = Branelor.Tools.Convert.Dose(doses[i]);
 				}
-				this.Series = series_;
+				this.Series = newSeries;
 			}
 		}
 
@@ -497,9 +497,9 @@ namespace Branelor.CardioFileIO
 		/// <returns>Deep copy of experiment.</returns>
 		public override PropertyExperiment DeepCopy()
 		{
-			PropertyExperiment obj = new PropertyExperiment();
-			obj.DeepCopy(this, false);
-			return obj;
+			PropertyExperiment propertyCopy = new PropertyExperiment();
+			propertyCopy.DeepCopy(this, false);
+			return propertyCopy;
 		}
 
 		/// <summary>
@@ -562,8 +562,8 @@ namespace Branelor.CardioFileIO
 
 			if (PropertyExperiment.name == reader.Name)
 			{
-				String version_;
-				this.Version = ((version_ = reader.GetAttribute("Version")) != null ? int.Parse(version_) : 1);
+				String versionAttribute;
+				this.Version = ((versionAttribute = reader.GetAttribute("Version")) != null ? int.Parse(versionAttribute) : 1);
 			}
 			else
 				throw new FieldAccessException("Cannot read experiment info from settings file.");
@@ -846,9 +846,9 @@ namespace Branelor.CardioFileIO
 			/// <returns>Deep copy of recording.</returns>
 			public override PropertyExperiment.InfoRecording DeepCopy()
 			{
-				PropertyExperiment.InfoRecording obj = new PropertyExperiment.InfoRecording();
-				obj.DeepCopy(this, false);
-				return obj;
+				PropertyExperiment.InfoRecording propertyCopy = new PropertyExperiment.InfoRecording();
+				propertyCopy.DeepCopy(this, false);
+				return propertyCopy;
 			}
 
 			public override void Reset()

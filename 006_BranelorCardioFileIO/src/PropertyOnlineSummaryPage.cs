@@ -103,7 +103,7 @@ namespace Branelor.CardioFileIO
         {
             // Notify is saved and cleared so the individual setters below do not each raise a
             // change event; a single notification follows once everything is copied.
-            bool n = Notify;
+            bool oldNotify = Notify;
             Notify = false;
 
             Enabled = property.Enabled;
@@ -117,7 +117,7 @@ namespace Branelor.CardioFileIO
             // it; the earlier Notify state is then put back.
             Notify = notify;
             NotifyParameterChange();
-            Notify = n;
+            Notify = oldNotify;
         }
         /// <summary>
         /// 

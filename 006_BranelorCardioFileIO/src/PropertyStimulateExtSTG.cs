@@ -512,7 +512,7 @@ namespace Branelor.CardioFileIO
         {
             // Notify is saved and cleared so the many setters below do not each raise an event; a
             // single notification follows once everything is copied.
-            bool n = Notify;
+            bool oldNotify = Notify;
             Notify = false;
 
             BCDDevice = property.BCDDevice;
@@ -540,7 +540,7 @@ namespace Branelor.CardioFileIO
 
             Notify = notify;
             NotifyParameterChange();
-            Notify = n;
+            Notify = oldNotify;
         }
 
         /// <summary>
