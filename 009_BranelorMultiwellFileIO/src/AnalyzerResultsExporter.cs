@@ -436,7 +436,7 @@ namespace Branelor.Multiwell.FileIO
                 return ResultTuple.CreateOkTuple();
             }
             var headerConfig = (MinMaxAggregatedExportConfiguration)ExportConfig;
-            (MinMax Minimum, Average Maximum) minMaxResults = ((ResultsSegmentCardio)dose.Wells[well].Segments[segment]).GetMinMax();
+            (MinMax Extrema, Average Average) minMaxResults = ((ResultsSegmentCardio)dose.Wells[well].Segments[segment]).GetMinMax();
             var segmentInfo = GetSegmentInfoLine(dose, well, segment);
             var errorResult = ExportEngine.StartNewResultRow();
             if (!errorResult.IsOK())
@@ -449,10 +449,10 @@ namespace Branelor.Multiwell.FileIO
             }
             if (headerConfig.Min)
             {
-                if (minMaxResults.Minimum != null)
+                if (minMaxResults.Extrema != null)
                 {
                     // Amplitudes go through ConvertAmplitude with exponent -12 before writing.
-                    var min = ConvertAmplitude(minMaxResults.Minimum.Min, -12);
+                    var min = ConvertAmplitude(minMaxResults.Extrema.Min, -12);
                     ExportEngine.AddContentCell(min);
                 }
                 else
@@ -462,9 +462,9 @@ namespace Branelor.Multiwell.FileIO
             }
             if (headerConfig.MinTimestamp)
             {
-                if (minMaxResults.Minimum != null)
+                if (minMaxResults.Extrema != null)
                 {
-                    ExportEngine.AddContentCell(minMaxResults.Minimum.MinTimeStamp);
+                    ExportEngine.AddContentCell(minMaxResults.Extrema.MinTimeStamp);
                 }
                 else
                 {
@@ -473,9 +473,9 @@ namespace Branelor.Multiwell.FileIO
             }
             if (headerConfig.Max)
             {
-                if (minMaxResults.Minimum != null)
+                if (minMaxResults.Extrema != null)
                 {
-                    var max = ConvertAmplitude(minMaxResults.Minimum.Max, -12);
+                    var max = ConvertAmplitude(minMaxResults.Extrema.Max, -12);
                     ExportEngine.AddContentCell(max);
                 }
                 else
@@ -485,9 +485,9 @@ namespace Branelor.Multiwell.FileIO
             }
             if (headerConfig.MaxTimestamp)
             {
-                if (minMaxResults.Minimum != null)
+                if (minMaxResults.Extrema != null)
                 {
-                    ExportEngine.AddContentCell(minMaxResults.Minimum.MaxTimeStamp);
+                    ExportEngine.AddContentCell(minMaxResults.Extrema.MaxTimeStamp);
                 }
                 else
                 {
@@ -496,9 +496,9 @@ namespace Branelor.Multiwell.FileIO
             }
             if (headerConfig.Difference)
             {
-                if (minMaxResults.Minimum != null)
+                if (minMaxResults.Extrema != null)
                 {
-                    var diff = ConvertAmplitude(minMaxResults.Minimum.Difference, -12);
+                    var diff = ConvertAmplitude(minMaxResults.Extrema.Difference, -12);
                     ExportEngine.AddContentCell(diff);
                 }
                 else
@@ -508,9 +508,9 @@ namespace Branelor.Multiwell.FileIO
             }
             if (headerConfig.Samples)
             {
-                if (minMaxResults.Maximum != null)
+                if (minMaxResults.Average != null)
                 {
-                    ExportEngine.AddContentCell(minMaxResults.Maximum.Samples);
+                    ExportEngine.AddContentCell(minMaxResults.Average.Samples);
                 }
                 else
                 {
@@ -518,9 +518,9 @@ namespace Branelor.Multiwell.FileIO
                 }
             }
             // The manual-change flag is always written, regardless of the column configuration.
-            if (minMaxResults.Minimum != null)
+            if (minMaxResults.Extrema != null)
             {
-                ExportEngine.AddContentCell(minMaxResults.Minimum.ManuallyChanged);
+                ExportEngine.AddContentCell(minMaxResults.Extrema.ManuallyChanged);
             }
             else
             {
@@ -546,7 +546,7 @@ namespace Branelor.Multiwell.FileIO
             var compoundNameInfo = new List<string> { "Compound Name" };
             var experimentInfo = new List<string> { "Experiment" };
             var doseInfo = new List<string> { "Dose [pM]" };
-            var doseLabeInfol = new List<string> { "Dose Label" };
+            var doseLabelInfo = new List<string> { "Dose Label" };
             var traceHeader = new List<string> { "Traces" };
 
             // There is one entry per exported trace column, in the same order as the header lists
@@ -564,8 +564,8 @@ namespace Branelor.Multiwell.FileIO
                         // Only export channels that contain information
                         if (exportedChannels.ContainsKey(well))
                         {
-                            var cardioSettings = ((CardioSettings)settings[exp].ApplicationSettings).AnalyzerSettings.MinMaxDetectorSettings;
-                            var algorithmSettings = cardioSettings.AlgorithmSettings[well];
+                            var minMaxSettings = ((CardioSettings)settings[exp].ApplicationSettings).AnalyzerSettings.MinMaxDetectorSettings;
+                            var algorithmSettings = minMaxSettings.AlgorithmSettings[well];
                             // Wells whose min/max algorithm is switched off get no columns at all.
                             // No timestamp entry is added, which keeps the header and
                             // timestampInfo in step.
@@ -583,7 +583,7 @@ namespace Branelor.Multiwell.FileIO
                             compoundNameInfo.Add(cmpInfo.CompoundName);
                             experimentInfo.Add(settings[exp].FileNameInfos.ExperimentName);
                             doseInfo.Add(string.Empty);
-                            doseLabeInfol.Add(string.Empty);
+                            doseLabelInfo.Add(string.Empty);
                             traceHeader.Add("Timestamp [µs]");
                             // The timestamp column is shared by all doses and segments of this
                             // well, so only the first trace column of the well is flagged to write
@@ -602,13 +602,13 @@ namespace Branelor.Multiwell.FileIO
                                     if (dose.Value.Dose == DilutionSeries.ControlLabel || dose.Value.Dose == DilutionSeries.WashOutLabel)
                                     {
                                         doseInfo.Add("0");
-                                        doseLabeInfol.Add(dose.Value.Dose);
+                                        doseLabelInfo.Add(dose.Value.Dose);
                                     }
                                     else
                                     {
                                         var resultDose = Branelor.Tools.Convert.TryConvertDose(dose.Value.Dose, out var d);
                                         doseInfo.Add(resultDose.IsOK() ? d.ToString() : string.Empty);
-                                        doseLabeInfol.Add(dose.Value.Dose);
+                                        doseLabelInfo.Add(dose.Value.Dose);
                                     }
                                     traceHeader.Add("Voltage Dose " + dose.Value.Dose + " [" + VoltageUnit + "]");
                                     // Getting timestamp info, some recordings only run till the first stimulus,
@@ -637,7 +637,7 @@ namespace Branelor.Multiwell.FileIO
             WriteAsRow(compoundNameInfo);
             WriteAsRow(experimentInfo);
             WriteAsRow(doseInfo);
-            WriteAsRow(doseLabeInfol);
+            WriteAsRow(doseLabelInfo);
             WriteAsRow(traceHeader);
             // Write one row per sample as CSV
             var sampleIndex = 0;
@@ -744,9 +744,9 @@ namespace Branelor.Multiwell.FileIO
         private void WriteAsRow(List<string> entries)
         {
             ExportEngine.StartNewResultRow();
-            foreach (var infolist in entries)
+            foreach (var entry in entries)
             {
-                ExportEngine.AddContentCell(infolist);
+                ExportEngine.AddContentCell(entry);
             }
             ExportEngine.FinishResultRow();
         }

@@ -39,7 +39,7 @@ namespace Branelor.Multiwell.FileIO
         /// <param name="timeRange">resulting averages will be in this range</param>
         public Dictionary<int, Average> GetAverages(IEnumerable<int> chIDs, TimeRange timeRange)
         {
-            Dictionary<int, Average> dictionary = new Dictionary<int, Average>();
+            Dictionary<int, Average> averages = new Dictionary<int, Average>();
             foreach (var chID in chIDs)
             {
                 var average = GetAverage(chID, timeRange);
@@ -48,11 +48,11 @@ namespace Branelor.Multiwell.FileIO
                     // The dictionary holds at most one average per channel. Channels with no
                     // matching average are left out, and a repeated chID in the input throws on
                     // Add.
-                    dictionary.Add(chID, average);
+                    averages.Add(chID, average);
                 }
             }
 
-            return dictionary;
+            return averages;
         }
 
         public List<int> GetRecordings()

@@ -247,9 +247,9 @@ namespace Branelor.Multiwell.FileIO
 			var splitData = regex.Split(line);
 			if (splitData.Length == 2)
 			{
-				if (int.TryParse(splitData[1], out var u))
+				if (int.TryParse(splitData[1], out var formatVersion))
 				{
-					result.FormatVersion = u;
+					result.FormatVersion = formatVersion;
 					result.FormatVersionFound = true;
 				}
 				else
@@ -300,9 +300,9 @@ namespace Branelor.Multiwell.FileIO
 			var splitData = regex.Split(line);
 			if (splitData.Length == 2)
 			{
-				if (int.TryParse(splitData[1], out var l))
+				if (int.TryParse(splitData[1], out var channelCount))
 				{
-					result.NumChannels = l;
+					result.NumChannels = channelCount;
 					result.NumChannelsFound = true;
 				}
 				else
@@ -343,9 +343,9 @@ namespace Branelor.Multiwell.FileIO
 						// The non-short-circuit & runs both parses. Values use invariant culture,
 						// so "0.5" is parsed the same on every locale, while the time must be an
 						// integer.
-						if (double.TryParse(splitData[0], NumberStyles.Float, CultureInfo.InvariantCulture, out var dd) & long.TryParse(splitData[1], out var ll))
+						if (double.TryParse(splitData[0], NumberStyles.Float, CultureInfo.InvariantCulture, out var value) & long.TryParse(splitData[1], out var time))
 						{
-							res.Pattern.Add((value: dd, time: ll));
+							res.Pattern.Add((value: value, time: time));
 						}
 						else
 						{
