@@ -575,7 +575,7 @@ namespace Branelor.CardioFileIO
             // string.Copy throws on null, so the source must have ChannelRoutingPath, DeviceName
             // and SerialNumber set. A freshly built instance leaves them null.
             ChannelRoutingPath = string.Copy(property.ChannelRoutingPath);
-            DeviceBus = (enDeviceBus)property.DeviceBus;
+            DeviceBus = property.DeviceBus;
             DeviceName = string.Copy(property.DeviceName);
             FirmwareInfo = property.FirmwareInfo;
             HardwareInfo = property.HardwareInfo;
@@ -592,7 +592,7 @@ namespace Branelor.CardioFileIO
             ProductID = property.ProductID;
             Range = property.Range;
             AnalogRange = property.AnalogRange;
-            RawDataType = (enRawDataType)property.RawDataType;
+            RawDataType = property.RawDataType;
             // Resolution comes after RawDataType so that ADZero follows the copied data format.
             Resolution = property.Resolution;
             // SampleRate and Tick both set the same field, so the later Tick assignment decides
