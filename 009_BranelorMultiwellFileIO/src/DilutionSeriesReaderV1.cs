@@ -42,7 +42,7 @@ namespace Branelor.Multiwell.FileIO
         {
             // Start and Stop events arrive separately, so each dose is filled in two halves: start
             // sets From and keeps To, stop sets To and keeps From.
-            dilutionSeries = new DilutionSeries(default(DilutionSeries.enSeriesType));
+            dilutionSeries = new DilutionSeries(DilutionSeries.enSeriesType.Numeric);
             foreach (var e in fileReader.GetEventStreams()[doseStream].Entities.GetItems().Values)
                 if (e.Label.Contains("Start"))
                     AddStartEvent(e);
