@@ -147,7 +147,7 @@ namespace Branelor.CardioFileIO
 			this.Bit = property.Bit;
 			this.Edge = property.Edge;
 
-			this.LastChangedValue = (Enum)PropertyDigitalTrigger.enValue.All;
+			this.LastChangedValue = PropertyDigitalTrigger.enValue.All;
 			this.Notify = notify;
 			this.NotifyParameterChange();
 
