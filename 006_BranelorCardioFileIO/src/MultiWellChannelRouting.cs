@@ -47,15 +47,15 @@ namespace Branelor.CardioFileIO
                         {
                             // The Routing text is matched to an enChannelRouting name. Text with
                             // no matching name yields Undefined instead of an error.
-                            var tmp = reader.ReadString();
+                            var routing = reader.ReadString();
 
                             // sometimes the name comes with a ".xml" at the end
-                            if (tmp.EndsWith(".xml"))
-                                tmp = tmp.Substring(0, tmp.Length - ".xml".Length);
+                            if (routing.EndsWith(".xml"))
+                                routing = routing.Substring(0, routing.Length - ".xml".Length);
 
                             // Enum.TryParse also accepts numeric strings, so a digit-only Routing
                             // value can map to an enum value.
-                            if (Enum.TryParse(tmp, out enChannelRouting rType))
+                            if (Enum.TryParse(routing, out enChannelRouting rType))
                                 routingType = rType;
                             else
                                 routingType = enChannelRouting.Undefined;

@@ -129,9 +129,9 @@ namespace Branelor.CardioFileIO
 		/// </summary>
 		private decimal FilterFrequencyFromString(string filterAS)
 		{
-			decimal val = 0;
-			decimal.TryParse(filterAS.Replace("Hz", "").Trim(), NumberStyles.Number, CultureInfo.InvariantCulture, out val);
-			return val;
+			decimal frequency = 0;
+			decimal.TryParse(filterAS.Replace("Hz", "").Trim(), NumberStyles.Number, CultureInfo.InvariantCulture, out frequency);
+			return frequency;
 		}
 
 		/// <summary>
