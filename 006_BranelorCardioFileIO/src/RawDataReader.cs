@@ -434,8 +434,8 @@ namespace Branelor.CardioFileIO
       }
       // Each channel takes four 50-character fields, so the count is checked at 200 bytes per
       // channel.
-      int no_ch = CheckCount(ReadIntField(50), 4 * 50);
-      for (int i = 0; i < no_ch; i++)
+      int channelCount = CheckCount(ReadIntField(50), 4 * 50);
+      for (int i = 0; i < channelCount; i++)
       {
         var channel = new InfoChannel()
         {

@@ -302,14 +302,14 @@ namespace Branelor.CardioFileIO
             foreach (NaPeak naPeak in this.GetNaPeaks(recordingID, channelID))
             {
                 line = string.Empty;
-                bool val = false;
+                bool hasValue = false;
                 first = false;
                 if (max)
                 {
                     if (first) line += ",";
                     line += naPeak.MaximumTimeStamp.ToString();
                     line += "," + naPeak.MaximumAmplitude.ToString();
-                    val = true;
+                    hasValue = true;
                     first = true;
                 }
                 if (min)
@@ -317,28 +317,28 @@ namespace Branelor.CardioFileIO
                     if (first) line += ",";
                     line += naPeak.MinimumTimeStamp.ToString();
                     line += "," + naPeak.MinimumAmplitude.ToString();
-                    val = true;
+                    hasValue = true;
                     first = true;
                 }
                 if (amplitude)
                 {
                     if (first) line += ",";
                     line += naPeak.AmplitudePeakToPeak.ToString();
-                    val = true;
+                    hasValue = true;
                     first = true;
                 }
                 if (duration)
                 {
                     if (first) line += ",";
                     line += naPeak.DurationPeakToPeak.ToString();
-                    val = true;
+                    hasValue = true;
                     first = true;
                 }
                 if (slope)
                 {
                     if (first) line += ",";
                     line += DoubleToString(naPeak.SlopePeakToPeak, 3);
-                    val = true;
+                    hasValue = true;
                     first = true;
                 }
                 if (maxSlope)
@@ -347,7 +347,7 @@ namespace Branelor.CardioFileIO
                     line += DoubleToString(naPeak.Slope, 3);
                     line += "," + naPeak.SlopeAtTimeStamp.ToString();
                     line += "," + naPeak.SlopeAtAmplitude.ToString();
-                    val = true;
+                    hasValue = true;
                     first = true;
                 }
                 if (beatRate)
@@ -369,7 +369,7 @@ namespace Branelor.CardioFileIO
                         }
 
                         line += this.DoubleToString(value, 3);
-                        val = true;
+                        hasValue = true;
                     }
                     first = true;
                 }
@@ -387,7 +387,7 @@ namespace Branelor.CardioFileIO
                             case enHBTimeStampType.Minimum: line += (naPeak.MinimumTimeStamp - previousTimeStamp).ToString(); break;
                         }
 
-                        val = true;
+                        hasValue = true;
                     }
                     first = true;
                 }
@@ -406,7 +406,7 @@ namespace Branelor.CardioFileIO
                 // A row is written only if at least one column produced a value; with only the
                 // rate or interval columns selected, the first peak therefore yields no row at
                 // all, so row count can be one less than the peak count.
-                if (val)
+                if (hasValue)
                     sr.WriteLine(line);
             }
 

@@ -108,13 +108,13 @@ namespace Branelor.CardioFileIO
                     case PropertyAnalyze.enValue.PropagationPathElectrodeIDs:
                         // A fresh list gives each array its own copy, so later edits to one
                         // array's list do not change the global list or another array's.
-                        var tmp = new System.Collections.Generic.List<int>();
+                        var electrodeIDs = new System.Collections.Generic.List<int>();
                         foreach (var electrodeId in ((PropertyAnalyze)sender).GetRecording(Define.MonitoringRecordingID).PropagationPathElectrodeIDs)
                         {
-                            tmp.Add(electrodeId);
+                            electrodeIDs.Add(electrodeId);
                         }
 
-                        this.MEAs[id].Analyze.PropagationPathElectrodeIDs = tmp;
+                        this.MEAs[id].Analyze.PropagationPathElectrodeIDs = electrodeIDs;
                         break;
                     case PropertyAnalyze.enValue.QTAnalyzerOn:
                         this.MEAs[id].Analyze.QTAnalyzerOn = ((PropertyAnalyze)sender).QTAnalyzerOn;
@@ -201,9 +201,9 @@ namespace Branelor.CardioFileIO
                         {
                             // Each cut-out is deep-copied, so per-array edits do not alter the
                             // global cut-outs.
-                            var tmp = new PropertyAnalyzeRecording.CutOut();
-                            tmp.DeepCopy(cutOut);
-                            this.MEAs[id].Analyze.GetRecording(Define.MonitoringRecordingID).RawDataCutOuts.Add(tmp);
+                            var cutOutCopy = new PropertyAnalyzeRecording.CutOut();
+                            cutOutCopy.DeepCopy(cutOut);
+                            this.MEAs[id].Analyze.GetRecording(Define.MonitoringRecordingID).RawDataCutOuts.Add(cutOutCopy);
                         }
                         break;
                     case PropertyAnalyzeRecording.enValue.RawDataCutOutsType:
@@ -353,11 +353,11 @@ namespace Branelor.CardioFileIO
                 // exception, never with false.
                 if (reader.IsStartElement() && name == reader.Name)
                 {
-                    int m_version = 1;
+                    int templateVersion = 1;
                     // A root with attributes but no Version attribute makes GetAttribute return
                     // null, and int.Parse then throws.
                     if (reader.HasAttributes)
-                        m_version = int.Parse(reader.GetAttribute("Version"));
+                        templateVersion = int.Parse(reader.GetAttribute("Version"));
 
                     this.DataSource.Read(reader);
                     this.Experiment.Read(reader);
@@ -367,20 +367,20 @@ namespace Branelor.CardioFileIO
                     // and analysis. Version 3 adds the summary page. Version 4 adds 2100
                     // stimulation and the stimulation tool. The read order must match the order
                     // WriteTemplate uses.
-                    if (m_version > 1)
+                    if (templateVersion > 1)
                     {
                         this.GlobalLabBook.Read(reader);
                         this.StimulateExtStg.Read(reader);
                         // Version 4 places these two sections between external stimulation and
                         // analysis, so they must be read here and not later.
-                        if (m_version > 3)
+                        if (templateVersion > 3)
                         {
                             this.Stimulate2100.Read(reader);
                             this.StimulationTool.Read(reader);
                         }
                         this.GlobalAnalyze.ReadFromTemplate(reader);
                     }
-                    if (m_version > 2)
+                    if (templateVersion > 2)
                     {
                         this.SummaryPage.Read(reader);
                     }
@@ -390,7 +390,7 @@ namespace Branelor.CardioFileIO
 
                     // This runs after MEAs.ReadFromTemplate so that the arrays it copies from
                     // already exist.
-                    if (m_version <= 1)
+                    if (templateVersion <= 1)
                     {
                         // Version 1 templates carry no global lab book, external stimulation or
                         // analysis, so these are taken from the first array read. This assumes the
