@@ -55,27 +55,27 @@ namespace Branelor.Multiwell.FileIO
             // The dose label is the entity label with "Start" removed, so "Dose 3 Start" becomes
             // "Dose 3".
             var dose = entity.Label.Replace("Start", "").Trim();
-            var l = fileReader.GetEvents(doseStream, entity.ID);
-            if (!IsValidEventList(l))
+            var events = fileReader.GetEvents(doseStream, entity.ID);
+            if (!IsValidEventList(events))
                 return;
 
             if (!dilutionSeries.Contains(dose))
                 dilutionSeries.Add(dose);
             // Only the first timestamp is used; a second, Last-flagged event is ignored.
-            dilutionSeries[dose].SetTimeRange(new TimeRange(l[0].TimeStamp, dilutionSeries[dose].To));
+            dilutionSeries[dose].SetTimeRange(new TimeRange(events[0].TimeStamp, dilutionSeries[dose].To));
         }
 
         private void AddStopEvent(DataStream.InfoEvent entity)
         {
             var dose = entity.Label.Replace("Stop", "").Trim();
-            var l = fileReader.GetEvents(doseStream, entity.ID);
-            if (!IsValidEventList(l))
+            var events = fileReader.GetEvents(doseStream, entity.ID);
+            if (!IsValidEventList(events))
                 return;
 
             if (!dilutionSeries.Contains(dose))
                 dilutionSeries.Add(dose);
 
-            dilutionSeries[dose].SetTimeRange(new TimeRange(dilutionSeries[dose].From, l[0].TimeStamp));
+            dilutionSeries[dose].SetTimeRange(new TimeRange(dilutionSeries[dose].From, events[0].TimeStamp));
         }
 
         /// <summary>
@@ -137,9 +137,9 @@ namespace Branelor.Multiwell.FileIO
         /// </param>
         protected override void UpdateWellSeries(bool removeMissing = true)
         {
-            var c = new CompoundCollectionConfigurator(settings);
+            var configurator = new CompoundCollectionConfigurator(settings);
             // Only the first compound receives the series, and every well gets the same one.
-            c.SetAllWellSeriesForCompound(settings.Compounds[0], dilutionSeries);
+            configurator.SetAllWellSeriesForCompound(settings.Compounds[0], dilutionSeries);
         }
 
         #endregion

@@ -44,28 +44,28 @@ namespace Branelor.Multiwell.FileIO
             // Start and stop entities of one dose share an index, e.g. IDs 6 and 7 both give index
             // 3.
             var doseIndex = EventStreamCreator.GetDoseIndexFromDoseEventEntityID(entity.ID);
-            var l = fileReader.GetEvents(doseStream, entity.ID);
-            if (!IsValidEventList(l))
+            var events = fileReader.GetEvents(doseStream, entity.ID);
+            if (!IsValidEventList(events))
                 return;
             
             if (!doseTimeRanges.ContainsKey(doseIndex))
                 doseTimeRanges.Add(doseIndex, new TimeRange());
             // A struct-like TimeRange is replaced whole rather than changed in place, keeping the
             // other end from any earlier event.
-            doseTimeRanges[doseIndex] = new TimeRange(l[0].TimeStamp, doseTimeRanges[doseIndex].To);
+            doseTimeRanges[doseIndex] = new TimeRange(events[0].TimeStamp, doseTimeRanges[doseIndex].To);
         }
 
         private void AddStopEvent(DataStream.InfoEvent entity)
         {
             var doseIndex = EventStreamCreator.GetDoseIndexFromDoseEventEntityID(entity.ID);
-            var l = fileReader.GetEvents(doseStream, entity.ID);
-            if (!IsValidEventList(l))
+            var events = fileReader.GetEvents(doseStream, entity.ID);
+            if (!IsValidEventList(events))
                 return;
             
             if (!doseTimeRanges.ContainsKey(doseIndex))
                 doseTimeRanges.Add(doseIndex, new TimeRange());
 
-            doseTimeRanges[doseIndex] = new TimeRange(doseTimeRanges[doseIndex].From, l[0].TimeStamp);
+            doseTimeRanges[doseIndex] = new TimeRange(doseTimeRanges[doseIndex].From, events[0].TimeStamp);
         }
 
         /// <summary>
@@ -115,10 +115,10 @@ namespace Branelor.Multiwell.FileIO
         /// </summary>
         protected override void UpdateWellSeries(bool removeMissing=true)
         {
-            var c = settings.Compounds[0];
-            foreach (var well in c.WellIDs)
+            var compound = settings.Compounds[0];
+            foreach (var well in compound.WellIDs)
             {
-                var oldSeries = c.WellSeries(well);
+                var oldSeries = compound.WellSeries(well);
                 var newSeries = new DilutionSeries(oldSeries.SeriesType);
                 // With removeMissing false the old doses are kept and only those with read ranges
                 // are overwritten.
@@ -140,7 +140,7 @@ namespace Branelor.Multiwell.FileIO
                         newSeries[dose.Label].RecordingID = dose.RecordingID;
                     }
                 }
-                c.SetDilutionSeriesForWell(well, newSeries);
+                compound.SetDilutionSeriesForWell(well, newSeries);
             }
         }
     }

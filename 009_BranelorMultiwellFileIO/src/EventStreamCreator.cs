@@ -180,18 +180,18 @@ namespace Branelor.Multiwell.FileIO
         /// <returns>The Event Stream with added doses.</returns>
         public static (InfoStreamEvent eventStream,Dictionary<string,(int startId,int stopId)> doseIds) CreateDoseEventStream(DilutionSeries series)
         {
-            var des = new InfoStreamEvent();
-            des.StreamType = enStreamType.Event;
-            des.DataSubType = enEventSubType.Digital;
-            des.Stream = Guid.NewGuid();
-            des.SourceStream = Guid.Empty;
+            var doseEventStream = new InfoStreamEvent();
+            doseEventStream.StreamType = enStreamType.Event;
+            doseEventStream.DataSubType = enEventSubType.Digital;
+            doseEventStream.Stream = Guid.NewGuid();
+            doseEventStream.SourceStream = Guid.Empty;
             // This label is the prefix readers look for to find the dose stream, so changing it
             // breaks reading.
-            des.Label = "Applied Dilution Series";
+            doseEventStream.Label = "Applied Dilution Series";
 
-            var ids = CreateDoseEvents(des,series);
+            var ids = CreateDoseEvents(doseEventStream,series);
 
-            return (des,ids);
+            return (doseEventStream,ids);
         }
 
         private static Dictionary<string, (int startId, int stopId)> CreateDoseEvents(InfoStreamEvent doseEventStream, DilutionSeries series)
@@ -222,10 +222,10 @@ namespace Branelor.Multiwell.FileIO
         {
             // Each dose takes two consecutive IDs: start at 2×index, stop at 2×index+1, so dose 3
             // uses 6 and 7.
-            var (item1, item2) = (startId: doseID * 2, stopId:(doseID * 2) + 1);
-            CreateDoseStartEventEntity(doseEventStream, dose, item1);
-            CreateDoseStopEventEntity(doseEventStream, dose, item2);
-            return (item1, item2);
+            var (startId, stopId) = (startId: doseID * 2, stopId:(doseID * 2) + 1);
+            CreateDoseStartEventEntity(doseEventStream, dose, startId);
+            CreateDoseStopEventEntity(doseEventStream, dose, stopId);
+            return (startId, stopId);
         }
 
         /// <summary>

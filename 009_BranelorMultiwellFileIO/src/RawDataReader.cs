@@ -712,8 +712,8 @@ namespace Branelor.Multiwell.FileIO
                             wait = waitForReaderStart.WaitOne(100);
                         waitForReaderStart.Reset();
                         OpenFile(fileName);
-                        var sepr = new StimulationEventReader(reader);
-                        StimulationTimestamps.AddRange(sepr.GetStimulationTimestamps());
+                        var stimulationReader = new StimulationEventReader(reader);
+                        StimulationTimestamps.AddRange(stimulationReader.GetStimulationTimestamps());
                         CloseFile();
                         waitForReaderStart.Set();
                     }
@@ -739,13 +739,13 @@ namespace Branelor.Multiwell.FileIO
                             wait = waitForReaderStart.WaitOne(100);
                         waitForReaderStart.Reset();
                         OpenFile(fileName);
-                        var sepr = new StimulationEventReader(reader);
+                        var stimulationReader = new StimulationEventReader(reader);
                         foreach (var i in settings.ApplicationSettings.LedStimulatorSettings.StimulusDefinition.GetEnabledLeds())
                         {
                             var ledInfo = settings.ApplicationSettings.LedStimulatorSettings.LedStimulator.GetLedInfo(i);
                             if (ledInfo != null)
                             {
-                                var stimEvents = sepr.GetLedStimulationTimeStamps(ledInfo);
+                                var stimEvents = stimulationReader.GetLedStimulationTimeStamps(ledInfo);
                                 // An empty list is replaced rather than extended, and later files
                                 // append their events to the same LED's list.
                                 if (!LedStimulationTimestamps.ContainsKey(i) || LedStimulationTimestamps[i].Count == 0)
@@ -817,9 +817,9 @@ namespace Branelor.Multiwell.FileIO
                 var fileName = GetRawDataFileName(well, request);
                 if (!collector.ContainsKey(fileName))
                 {
-                    var l = new List<DoseRequest>();
-                    collector.Add(fileName, l);
-                    returnList.Add((fileName, l));
+                    var fileRequests = new List<DoseRequest>();
+                    collector.Add(fileName, fileRequests);
+                    returnList.Add((fileName, fileRequests));
                 }
                 collector[fileName].Add(request);
             }

@@ -101,46 +101,46 @@ namespace Branelor.Multiwell.FileIO
         private ResultTuple ExportInternal()
         {
             // create delegates for header generation and result writing
-            DelegateHeaderGenerator hg;
-            DelegateExportResult er;
+            DelegateHeaderGenerator headerGenerator;
+            DelegateExportResult resultExporter;
 
             switch (ExportConfig.ExportType)
             {
                 case ExportConfiguration.enExportType.Heartbeat:
-                    hg = GenerateHeartbeatHeader;
-                    er = ExportHeartbeatChannelResult;
+                    headerGenerator = GenerateHeartbeatHeader;
+                    resultExporter = ExportHeartbeatChannelResult;
                     break;
                 case ExportConfiguration.enExportType.Heartbeat2D:
-                    hg = GenerateHeartbeat2DHeader;
-                    er = ExportHeartbeat2DResult;
+                    headerGenerator = GenerateHeartbeat2DHeader;
+                    resultExporter = ExportHeartbeat2DResult;
                     break;
                 case ExportConfiguration.enExportType.QTInterval:
-                    hg = GenerateQTIntervalHeader;
-                    er = ExportQTChannelResult;
+                    headerGenerator = GenerateQTIntervalHeader;
+                    resultExporter = ExportQTChannelResult;
                     break;
                 case ExportConfiguration.enExportType.CardioSummary:
-                    hg = GenerateCardioSummaryHeader;
-                    er = ExportCardioSummaryResult;
+                    headerGenerator = GenerateCardioSummaryHeader;
+                    resultExporter = ExportCardioSummaryResult;
                     break;
                 case ExportConfiguration.enExportType.Spikes:
-                    hg = GenerateSpikeHeader;
-                    er = ExportSpikeChannelResult;
+                    headerGenerator = GenerateSpikeHeader;
+                    resultExporter = ExportSpikeChannelResult;
                     break;
                 case ExportConfiguration.enExportType.Bursts:
-                    hg = GenerateBurstHeader;
-                    er = ExportBurstResult;
+                    headerGenerator = GenerateBurstHeader;
+                    resultExporter = ExportBurstResult;
                     break;
                 case ExportConfiguration.enExportType.NeuroSummary:
-                    hg = GenerateNeuroSummaryHeader;
-                    er = ExportNeuroSummaryResult;
+                    headerGenerator = GenerateNeuroSummaryHeader;
+                    resultExporter = ExportNeuroSummaryResult;
                     break;
                 case ExportConfiguration.enExportType.Cipa:
-                    hg = GenerateCipaHeader;
-                    er = ExportCipaResults;
+                    headerGenerator = GenerateCipaHeader;
+                    resultExporter = ExportCipaResults;
                     break;
                 case ExportConfiguration.enExportType.MinMaxAggregated:
-                    hg = GenerateMinMaxAggregatedHeader;
-                    er = ExportMinMaxResults;
+                    headerGenerator = GenerateMinMaxAggregatedHeader;
+                    resultExporter = ExportMinMaxResults;
                     break;
                 case ExportConfiguration.enExportType.MinMaxTrace:
                     // The min-max trace export writes neither the shared header nor the per-well
@@ -148,12 +148,12 @@ namespace Branelor.Multiwell.FileIO
                     ExportMinMaxTrace(ExportConfig.ExportedChannels);
                     return ResultTuple.CreateOkTuple();
                 case ExportConfiguration.enExportType.NetworkBursts:
-                    hg = GenerateNetworkBurstsHeader;
-                    er = ExportNetworkBurstsResult;
+                    headerGenerator = GenerateNetworkBurstsHeader;
+                    resultExporter = ExportNetworkBurstsResult;
                     break;
                 case ExportConfiguration.enExportType.PSTH:
-                    hg = GeneratePSTHHeader;
-                    er = ExportPSTHResult;
+                    headerGenerator = GeneratePSTHHeader;
+                    resultExporter = ExportPSTHResult;
                     break;
                 default:
                     // An export type with no branch here raises an exception, which Write turns
@@ -163,8 +163,8 @@ namespace Branelor.Multiwell.FileIO
 
             // The header must be finished before StartResults, so header generation always runs
             // before any result row.
-            WriteHeader(hg);
-            return WriteResults(er);
+            WriteHeader(headerGenerator);
+            return WriteResults(resultExporter);
         }
 
         /// <summary>
