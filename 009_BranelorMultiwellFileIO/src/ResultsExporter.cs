@@ -1374,10 +1374,10 @@ namespace Branelor.Multiwell.FileIO
             {
                 if (spikeTimeStamps.Count > 0)
                 {
-                    int burstPct = bursts.Sum(x => x.SpikeCount);
+                    int spikesInBursts = bursts.Sum(x => x.SpikeCount);
                     // The spike counts of the bursts are summed and compared with all spikes of
                     // the channel. Example: 40 of 200 gives 20.
-                    ExportEngine.AddContentCell(burstPct * 100.0 / spikeTimeStamps.Count);
+                    ExportEngine.AddContentCell(spikesInBursts * 100.0 / spikeTimeStamps.Count);
                 }
                 else
                 {
@@ -1462,8 +1462,8 @@ namespace Branelor.Multiwell.FileIO
 
                 if (spikeCount > 0 && networkBursts.Count > 0)
                 {
-                    int burstPct = networkBursts.Sum(x => x.SpikeCount);
-                    ExportEngine.AddContentCell(burstPct * 100.0 / spikeCount);
+                    int spikesInNetworkBursts = networkBursts.Sum(x => x.SpikeCount);
+                    ExportEngine.AddContentCell(spikesInNetworkBursts * 100.0 / spikeCount);
                 }
                 else
                 {
