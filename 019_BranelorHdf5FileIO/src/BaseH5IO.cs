@@ -123,9 +123,9 @@ namespace Branelor.Hdf5.FileIO
         public static ulong GetItemCount(ulong[] dims)
         {
             ulong numberOfItems = 0;
-            if (dims.Length == 1) { numberOfItems = (ulong)dims[0]; }
-            if (dims.Length == 2) { numberOfItems = (ulong)(dims[0] * dims[1]); }
-            if (dims.Length == 3) { numberOfItems = (ulong)(dims[0] * dims[1] * dims[2]); }
+            if (dims.Length == 1) { numberOfItems = dims[0]; }
+            if (dims.Length == 2) { numberOfItems = dims[0] * dims[1]; }
+            if (dims.Length == 3) { numberOfItems = dims[0] * dims[1] * dims[2]; }
             return numberOfItems;
         }
     }
