@@ -163,9 +163,9 @@ namespace Branelor.Hdf5.FileIO
                 case enRawDataType.Float32: return H5T.copy(H5T.NATIVE_FLOAT);
                 case enRawDataType.Double: return H5T.copy(H5T.NATIVE_DOUBLE);
                 case enRawDataType.String:
-                    long text = H5T.copy(H5T.C_S1);
-                    H5T.set_size(text, H5T.VARIABLE);
-                    return text;
+                    long stringType = H5T.copy(H5T.C_S1);
+                    H5T.set_size(stringType, H5T.VARIABLE);
+                    return stringType;
                 default:
                     throw new Hdf5UnsupportedDataTypeException();
             }
