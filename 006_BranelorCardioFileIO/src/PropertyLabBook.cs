@@ -262,7 +262,7 @@ namespace Branelor.CardioFileIO
     /// <param name="notify">Flag whether to notify all attached views</param>
     public override void DeepCopy(PropertyLabBook property, bool notify)
     {
-      var valuesInitial = Notify;
+      var oldNotify = Notify;
       Notify = false;
 
       // Every setter raises a notice. With Notify off, only the final NotifyParameterChange
@@ -286,7 +286,7 @@ namespace Branelor.CardioFileIO
       NotifyParameterChange();
 
       // Restores the caller's notification state.
-      Notify = valuesInitial;
+      Notify = oldNotify;
     }
 
     /// <summary>
@@ -345,12 +345,12 @@ namespace Branelor.CardioFileIO
 
       if ((nameV1 == reader.Name) || (name == reader.Name))
       {
-        var readName = reader.GetAttribute("Version");
+        var versionAttribute = reader.GetAttribute("Version");
         // Version 1 files have no Version attribute.
-        if (null == readName)
+        if (null == versionAttribute)
           Version = 1;
         else
-          Version = int.Parse(readName);
+          Version = int.Parse(versionAttribute);
       }  
       else
         throw (new FieldAccessException("Cannot read LabBook info from settings file."));
