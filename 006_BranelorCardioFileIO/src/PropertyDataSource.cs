@@ -42,7 +42,7 @@ namespace Branelor.CardioFileIO
             {
                 // idendification MEA 1060 device
                 //    Vendor 4328, device ID =33000 ==> MC_Card.
-                if (VendorID == 4328 && ProductID == 33000)
+                if (VendorID == 4328 && ProductID == (int)enDataAcquisitionSystem.MC_Card)
                     return enDataAcquisitionSystem.MC_Card;
 
                 // iden MEA2100, MEA2100-Lite, HS32, HS64, ME128, ME256, ME2100, 
