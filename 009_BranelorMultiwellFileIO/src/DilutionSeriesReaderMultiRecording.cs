@@ -49,8 +49,8 @@ namespace Branelor.Multiwell.FileIO
             {
                 var preSeries = preRecordingSettings.Compounds[0].WellSeries(well);
                 var series = settings.ExperimentSettings.Compounds[0].WellSeries(well);
-                foreach (var f in preSeries)
-                    series[f.Label].SetTimeRange(f);
+                foreach (var dose in preSeries)
+                    series[dose.Label].SetTimeRange(dose);
             }
         }
 
@@ -69,10 +69,10 @@ namespace Branelor.Multiwell.FileIO
 
             // Only the first well of each group is read, on the assumption that grouped wells
             // share one series.
-            foreach (var g in doseSettings.Compounds[0].GetGroupedWells())
+            foreach (var wellGroup in doseSettings.Compounds[0].GetGroupedWells())
             {
-                var series = doseSettings.Compounds[0].WellSeries(g[0]);
-                var wellSeries = settings.ExperimentSettings.Compounds[0].WellSeries(g[0]);
+                var series = doseSettings.Compounds[0].WellSeries(wellGroup[0]);
+                var wellSeries = settings.ExperimentSettings.Compounds[0].WellSeries(wellGroup[0]);
                 foreach (var doseLabel in dosesInFile)
                     if (wellSeries.Contains(doseLabel))
                         wellSeries[doseLabel].SetTimeRange(series.DoseAtIndex(0));
@@ -84,16 +84,16 @@ namespace Branelor.Multiwell.FileIO
         /// </summary>
         public void RemoveMissingDoses()
         {
-            foreach (var g in settings.ExperimentSettings.Compounds[0].GetGroupedWells())
+            foreach (var wellGroup in settings.ExperimentSettings.Compounds[0].GetGroupedWells())
             {
-                var series = settings.ExperimentSettings.Compounds[0].WellSeries(g[0]);
+                var series = settings.ExperimentSettings.Compounds[0].WellSeries(wellGroup[0]);
                 // The filter is materialised with ToList so doses can be removed from the series
                 // being filtered.
-                foreach (var p in series.Where(x => x.Duration == 0).ToList())
-                    series.Remove(p);
+                foreach (var dose in series.Where(x => x.Duration == 0).ToList())
+                    series.Remove(dose);
                 // The trimmed series is written back to the whole group so all its wells stay
                 // alike.
-                settings.ExperimentSettings.Compounds[0].SetDilutionSeriesForWells(g, series);
+                settings.ExperimentSettings.Compounds[0].SetDilutionSeriesForWells(wellGroup, series);
             }
         }
 
