@@ -506,7 +506,7 @@ namespace Branelor.MeaTraceAndTChart
         protected override int GetTraceIDForChannel(int chID)
         {
             if(channelIDToTraceID.ContainsKey(chID))
-                return channelIDToTraceID[chID][2]; //mean -> for summary lists
+                return channelIDToTraceID[chID][meanTrace]; //mean -> for summary lists
             else
                 return chID;//For Pulses; no algorithm is setup
         }
@@ -528,9 +528,9 @@ namespace Branelor.MeaTraceAndTChart
             }
             else
             {
-                result.Add("Mean", tChart.Settings.SettingsTrace[channelIDToTraceID[chID][2]].Color);
-                result.Add("Mean + Std", tChart.Settings.SettingsTrace[channelIDToTraceID[chID][1]].Color);
-                result.Add("Mean - Std", tChart.Settings.SettingsTrace[channelIDToTraceID[chID][0]].Color);
+                result.Add("Mean", tChart.Settings.SettingsTrace[channelIDToTraceID[chID][meanTrace]].Color);
+                result.Add("Mean + Std", tChart.Settings.SettingsTrace[channelIDToTraceID[chID][meanPlusStdDevTrace]].Color);
+                result.Add("Mean - Std", tChart.Settings.SettingsTrace[channelIDToTraceID[chID][meanMinusStdDevTrace]].Color);
             }
             return result;
         }
