@@ -586,13 +586,13 @@ namespace Branelor.MeaTraceAndTChart
 				// Keys are the channel IDs shown in the grid; values are LayoutSettings keys that
 				// supply the electrode position. Keys whose value is not in the layout are left
 				// out of the grid.
-				int val = channelMap[key];
-				if (Settings.LayoutSettings.ContainsKey(val))
+				int layoutChannelID = channelMap[key];
+				if (Settings.LayoutSettings.ContainsKey(layoutChannelID))
 				{
-					AddChannelToMeaTrace(key, Settings.LayoutSettings[val]);
+					AddChannelToMeaTrace(key, Settings.LayoutSettings[layoutChannelID]);
 				}
 
-				if (val == root)
+				if (layoutChannelID == root)
 				{
 					// If several keys map to the top-left layout channel, the one enumerated last
 					// is highlighted.
