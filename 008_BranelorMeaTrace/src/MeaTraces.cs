@@ -1439,20 +1439,20 @@ namespace Branelor.MeaTrace
 		#endregion
 		
 		#region Settings update
-		private delegate void DelegateSettingsReset(object sender, ResetEventArgs obj);
-		private void OnSettingsEvtReset(object sender, ResetEventArgs obj)
+		private delegate void DelegateSettingsReset(object sender, ResetEventArgs e);
+		private void OnSettingsEvtReset(object sender, ResetEventArgs e)
 		{
 			if (InvokeRequired)
 			{
-				BeginInvoke(new DelegateSettingsReset(OnSettingsEvtReset), sender, obj);
+				BeginInvoke(new DelegateSettingsReset(OnSettingsEvtReset), sender, e);
 				return;
 			}
 
 			// The long division truncates before the clamp, so 2,500,000 gives 2. The clamp keeps
 			// the value within the control's range, because assigning a value outside it throws.
-			decimal val = (decimal) (obj.Settings.XAxisRange.Span/1000000);
-			val = Math.Min(toolStripNumericUpDownXSpan.NumericUpDownControl.Maximum, Math.Max(val, toolStripNumericUpDownXSpan.NumericUpDownControl.Minimum));
-			toolStripNumericUpDownXSpan.NumericUpDownControl.Value = val;
+			decimal xSpanSeconds = (decimal) (e.Settings.XAxisRange.Span/1000000);
+			xSpanSeconds = Math.Min(toolStripNumericUpDownXSpan.NumericUpDownControl.Maximum, Math.Max(xSpanSeconds, toolStripNumericUpDownXSpan.NumericUpDownControl.Minimum));
+			toolStripNumericUpDownXSpan.NumericUpDownControl.Value = xSpanSeconds;
 
 			if (Settings.ShowYAxisControl)
 			{
