@@ -109,10 +109,10 @@ namespace Branelor.Multiwell.Report
       // anchor heads the plot section.
       if (ShowDoseResponsePlots)
       {
-        var parse = new Paragraph();
-        parse.Font = ReportGenerator.SubTitleFont;
-        parse.Add(SectionTitles[0].Anchor);
-        chap.AddSection(parse);
+        var sectionTitle = new Paragraph();
+        sectionTitle.Font = ReportGenerator.SubTitleFont;
+        sectionTitle.Add(SectionTitles[0].Anchor);
+        chap.AddSection(sectionTitle);
 
         chap.Add(MakeDoseResponsePlots(writer));
       }
