@@ -439,11 +439,11 @@ namespace VelvaVia
 
         private bool AssignElectrodesToDacGroups(List<int> channelList, ElectrodeDacMuxEnumNet dacGroup)
         {
-            foreach (var ches in channelList)
+            foreach (var electrodeID in channelList)
             {
-                if (!electrodeIDtoDacGroup.ContainsKey(ches))
+                if (!electrodeIDtoDacGroup.ContainsKey(electrodeID))
                 {
-                    electrodeIDtoDacGroup.Add(ches, dacGroup);
+                    electrodeIDtoDacGroup.Add(electrodeID, dacGroup);
                 }
                 else
                 {
