@@ -137,7 +137,7 @@ namespace VelvaVia
             // The poll value packs two status bits per stimulator, so stimulator n sits at bits 2n
             // and 2n+1. For stimulatorIDs[0] = 1, the value is shifted right by 2 and masked with
             // 3. Only the first stimulator in the list drives the reported state.
-            Stg200xTriggerStatusEnumNet state = (Stg200xTriggerStatusEnumNet)(int)((v >> (2 * stimulatorIDs[0])) & 3);
+            Stg200xTriggerStatusEnumNet state = (Stg200xTriggerStatusEnumNet)((v >> (2 * stimulatorIDs[0])) & 3);
             // Only the Idle and Running states change the cached states. Any other status leaves
             // them as they were, and that old pair is raised again.
             if (state == Stg200xTriggerStatusEnumNet.STG_200X_TRIGGER_STATUS_IDLE)

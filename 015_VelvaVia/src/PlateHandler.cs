@@ -1009,7 +1009,7 @@ namespace VelvaVia
 
 		private const int tactSwitchBusAddress = 2;
 		private const int tactSwitchBusNumber = 0;
-		private const int ledPatternLocked = unchecked((int) 0x0F0FF0F0);
+		private const int ledPatternLocked = 0x0F0FF0F0;
 
 		private int headstageID;
 		private CMultiwellCallbackFunctionNet multiwellCallbackFunctionNet;
