@@ -854,9 +854,9 @@ namespace VelvaVia
 			return state;
 		}
 
-		internal void SetTactileSwitchState(int _state)
+		internal void SetTactileSwitchState(int switchState)
 		{
-			var state = ToSwitchState(_state);
+			var state = ToSwitchState(switchState);
 			// Only transitions are reported, just as with the clamp state.
 			if (state != lastSwitchState)
 			{
