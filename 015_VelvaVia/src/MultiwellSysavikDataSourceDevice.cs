@@ -406,15 +406,15 @@ namespace VelvaVia
             // Only ScuIDs 0 and 1 have a sideband group; any other value returns null.
             if (ScuID == 0)
             {
-                int cc0;
+                int channelCount;
                 return meaDevice.ChannelBlock.GetGroupChannelDataI32(DacqGroupChannelEnumNet.SCU_SIDEBANDTTLSC_0, rawDataSegmentSize, out
-                    cc0);
+                    channelCount);
             }
             else if (ScuID == 1)
             {
-                int cc1;
+                int channelCount;
                 return meaDevice.ChannelBlock.GetGroupChannelDataI32(DacqGroupChannelEnumNet.SCU_SIDEBANDTTLSC_1, rawDataSegmentSize, out
-                    cc1);
+                    channelCount);
             }
             return null;
         }
