@@ -112,7 +112,7 @@ namespace Branelor.Multiwell.Results
             // hold fewer than naPeaks.Count - 1 entries.
             if (rrInterval > 0)
             {
-                rrIntervals.Add(rrInterval);
+                lock (syncLock) rrIntervals.Add(rrInterval);
                 EvtNewRRInterval?.Invoke(this, new RRIntervalEventArgs(GetResultAddress(), rrInterval));
                 SignalParameterChanged(enResultsInput.RRInterval);
             }
@@ -152,7 +152,7 @@ namespace Branelor.Multiwell.Results
 
                 if (rrInterval > 0)
                 {
-                    rrIntervals.Add(rrInterval);
+                    lock (syncLock) rrIntervals.Add(rrInterval);
                     EvtNewRRInterval?.Invoke(this, new RRIntervalEventArgs(GetResultAddress(), rrInterval));
                 }
             }
