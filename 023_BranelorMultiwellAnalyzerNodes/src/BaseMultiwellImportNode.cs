@@ -1520,11 +1520,9 @@ namespace Branelor.Multiwell.AnalyzerNodes
         }
       }
 
-      // update led trigger timestamps
-      if (!set.TriggerTimeStamps.ContainsKey(enAnalysisTriggerSource.LedStimulation))
-      {
-        set.TriggerTimeStamps[enAnalysisTriggerSource.LedStimulation] = new List<long>();
-      }
+      // update led trigger timestamps: the reader holds those of all the experiment's recordings,
+      // so the LED lists are filled anew rather than extended
+      set.TriggerTimeStamps[enAnalysisTriggerSource.LedStimulation] = new List<long>();
 
       foreach (var led in set.ApplicationSettings.LedStimulatorSettings.LedStimulator.Leds)
       {
@@ -1536,7 +1534,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
           // are added to the per-LED source and to the combined LED source.
           if (set.ApplicationSettings.LedStimulatorSettings.StimulusDefinition.ActiveWells[led.ID].Intersect(set.Wells.Select(x => x.ID)).Any())
           {
-            if (!set.TriggerTimeStamps.ContainsKey(triggerSource))
+            if (triggerSource != enAnalysisTriggerSource.LedStimulation)
             {
               set.TriggerTimeStamps[triggerSource] = rawDataReader.LedStimulationTimestamps[led.ID].Select(x => x.Item1).ToList();
             }
@@ -1546,8 +1544,9 @@ namespace Branelor.Multiwell.AnalyzerNodes
             }
 
             // Several LEDs append here in turn, so the combined list is sorted once after the
-            // loop.
-            set.TriggerTimeStamps[enAnalysisTriggerSource.LedStimulation].AddRange(set.TriggerTimeStamps[triggerSource]);
+            // loop. An LED without a source of its own was added to the combined list above.
+            if (triggerSource != enAnalysisTriggerSource.LedStimulation)
+              set.TriggerTimeStamps[enAnalysisTriggerSource.LedStimulation].AddRange(set.TriggerTimeStamps[triggerSource]);
           }
         }
 
