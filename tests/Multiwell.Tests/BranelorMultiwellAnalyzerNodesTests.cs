@@ -110,6 +110,50 @@ namespace Multiwell.Tests
         }
 
         /// <summary>
+        /// The LED triggers of a recording are read once for each recording of a multi-recording import: each LED pulse stands once in its LED's list and once in the combined list.
+        /// </summary>
+        [Fact]
+        public void LedTriggersOfARecordingReadTwiceStandOnce()
+        {
+            string mwr = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".mwr");
+            var set = new AnalyzerSettings(MultiwellSettings.enApplication.Neuro) { Plate = TestPlates.TwoWells() };
+            set.Wells.Add(new WellIdentifier(Guid.NewGuid(), 0));
+            set.FileNameInfos.Initialize(mwr, new[] { DilutionSeries.ControlLabel });
+            var stimulator = new InfoLedStimulator();
+            stimulator.Leds.Add(new InfoLed(0));
+            var led = set.ApplicationSettings.LedStimulatorSettings;
+            led.Initialize(stimulator);
+            led.UseIndependentStimulus = true;
+            led.StimulusDefinitionIndependent.Stimuli[0].Enabled = true;
+            led.StimulusDefinitionIndependent.ActiveWells[0].Add(0);
+
+            var electrodes = new InfoStreamAnalog { Stream = Guid.NewGuid(), StreamType = enStreamType.Analog, DataSubType = enAnalogSubType.Electrode, Label = "Electrode Data" };
+            electrodes.Entities.Add(new InfoChannel { ID = 1, GroupID = 0, Label = "E1", Tick = 100, ConversionFactor = 59605, RawDataType = enRawDataType.Int32_t, Unit = new Unit(enUnit.Volt, -12) });
+            var pulses = new InfoStreamEvent { Stream = Guid.NewGuid(), StreamType = enStreamType.Event, DataSubType = enEventSubType.Trigger, Label = "LED Stimulation Events" };
+            var header = new RecordingHeader();
+            header.AnalogStreams.Add(electrodes.Stream, electrodes);
+            header.EventStreams.Add(pulses.Stream, pulses);
+            var writer = new Writer { Magic = "Multiwell" };
+            writer.Open(Path.ChangeExtension(mwr, ".mwd"));
+            writer.WriteFileHdr(new FileHeader());
+            writer.WriteRecordingHdr(header);
+            writer.WriteAnalog(electrodes.Stream, 1, 0, Enumerable.Range(0, 100).ToArray(), 4);
+            foreach (long t in new long[] { 1000, 5000 })
+                writer.WriteEvent(pulses.Stream, 0, t, 500, new long[0], 8);
+            writer.FinishRecording(10000);
+            writer.Close();
+
+            var node = new NeuroImportNode(new ResultsCompound(0, -12), new AnalyzerSettingsCollection(), new CutoutReader(new SegmentFileReader()));
+            MethodInfo read = typeof(BaseMultiwellImportNode).GetMethod("ReadStimulationTimestampsFromRawDataFile", BindingFlags.NonPublic | BindingFlags.Instance);
+            for (int recording = 0; recording < 2; recording++)
+                read.Invoke(node, new object[] { Path.ChangeExtension(mwr, ".mwd"), set });
+            File.Delete(Path.ChangeExtension(mwr, ".mwd"));
+
+            Assert.Equal(new long[] { 1000, 5000 }, set.TriggerTimeStamps[enAnalysisTriggerSource.Led0]);
+            Assert.Equal(new long[] { 1000, 5000 }, set.TriggerTimeStamps[enAnalysisTriggerSource.LedStimulation]);
+        }
+
+        /// <summary>
         /// The averager reports the end of a dose on the packet marked last, and the reader reports
         /// it after that packet, where the averager stands: the dose's post-dose analysis runs once
         /// and the Cardio dose runner reports the dose finished once.
