@@ -1277,8 +1277,6 @@ namespace Branelor.Multiwell.GUI
         {
             this.RescaleMeans(oldScaleFactor, newScaleFactor);
             this.RescaleBoxPlots(oldScaleFactor, newScaleFactor);
-            this.RescaleCV(oldScaleFactor, newScaleFactor);
-            this.RescaleCVLine(oldScaleFactor, newScaleFactor);
             this.RescaleSEMs(oldScaleFactor, newScaleFactor);
             this.RescaleScatter(oldScaleFactor, newScaleFactor);
             this.RescaleStdDevs(oldScaleFactor, newScaleFactor);
@@ -1299,7 +1297,7 @@ namespace Branelor.Multiwell.GUI
             scaleFactor *= 1000;
             Settings.YAxisExponent -= 3;
             // Old and new factors are passed so each series can be multiplied by their ratio. For
-            // example, going from 1 to 1000 multiplies every stored y value by 1000.
+            // example, going from 1 to 1000 multiplies every stored y value but the CVs by 1000.
             this.RescaleAll(scaleFactor / 1000, scaleFactor);
         }
 
