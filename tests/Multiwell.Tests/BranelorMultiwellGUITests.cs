@@ -160,6 +160,37 @@ namespace Multiwell.Tests
             }
         }
 
+        // RR intervals in µs are scaled down to fit the dose-response plot's axis; the CVs keep
+        // their values, shown and exported.
+        [Fact]
+        public void DoseResponsePlotKeepsTheCVsWhenItScalesTheMeans()
+        {
+            string dose = DilutionSeries.ControlLabel;
+            var well = new WellIdentifier(Guid.NewGuid(), 0);
+            var compound = new Branelor.Multiwell.Results.ResultsCompound(1, -9);
+            compound.AddDose(dose);
+            compound.Doses[dose].AddCardioWell(well.ExperimentGuid, well.ID, null);
+            compound.Doses[dose].Wells[well].AddDefaultSegment();
+            foreach (int ch in new[] { 10, 11 })
+                compound.Doses[dose].Wells[well].AddChannel(ch);
+            compound.SetResultChannelsForWell(well, new[] { 10, 11 });
+            foreach (int ch in new[] { 10, 11 })
+                foreach (long t in new long[] { 0, 800000 + ch * 20000 })
+                    compound.AddNaPeak(new Branelor.Multiwell.Results.ChannelResultAddress(dose, well, 0, ch), new Branelor.CardioTools.NaPeak { MaximumTimeStamp = t }, Branelor.CardioTools.enHBTimeStampType.Maximum);
+            var results = compound.GetDoseResponse(Branelor.Multiwell.Results.Results.enParameter.RRInterval);
+            using (var plot = new DoseResponsePlot(0))
+            {
+                plot.Settings.Plate = TestPlates.TwoWells();
+                plot.Settings.Doses = new DilutionSeries(new List<long>(), true, false);
+                plot.Settings.DisplayStyle = DoseResponsePlotSettings.enDisplayStyle.CoefficientOfVariation;
+                plot.Settings.YAxisExponent = -6;
+                plot.Settings.ScalingAllowed = true;
+                plot.SetAllRawResults(results);
+                plot.AdjustYAxis();
+                Assert.Equal(results[dose].CVs[well], double.Parse(plot.GetData().Split('\n')[1].Split(',')[1], System.Globalization.CultureInfo.InvariantCulture), 9);
+            }
+        }
+
         // Timing settings stored with the analysis phase on open with its start and duration
         // editable.
         [Fact]
