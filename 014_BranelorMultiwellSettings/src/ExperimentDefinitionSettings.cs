@@ -314,9 +314,8 @@ namespace Branelor.Multiwell.Settings
         }
 
         /// <summary>
-        /// The hash also mixes in the two availability flags that Equals ignores, so two equal
-        /// objects whose flags differ get different hashes. This matters when these objects are
-        /// used as dictionary or set keys.
+        /// Like Equals, the hash leaves out the two availability flags, so two equal objects whose
+        /// flags differ get the same hash, as dictionary and set keys need.
         /// </summary>
         public override int GetHashCode()
         {
@@ -328,8 +327,6 @@ namespace Branelor.Multiwell.Settings
             hashCode = hashCode * -1521134295 + Recording.GetHashCode();
             hashCode = hashCode * -1521134295 + Reporting.GetHashCode();
             hashCode = hashCode * -1521134295 + Application.GetHashCode();
-            hashCode = hashCode * -1521134295 + LedStimulationAvailable.GetHashCode();
-            hashCode = hashCode * -1521134295 + LiquidHandlerAvailable.GetHashCode();
             return hashCode;
         }
     }
