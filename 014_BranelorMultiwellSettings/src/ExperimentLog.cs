@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 
 namespace Branelor.Multiwell.Settings
@@ -92,10 +93,9 @@ namespace Branelor.Multiwell.Settings
             foreach (var entry in LogFileEntries)
             {
                 writer.WriteStartElement("Entry");
-                // The "G" format uses the current culture, for example "3/14/2024 1:05:09 PM" in
-                // en-US. Read parses it with the current culture, so a file written under one
-                // culture may fail to parse or give a different date under another culture.
-                writer.WriteElementString("Date", entry.Time.ToString("G")); // NOTE: the format is hard-coded at two places: here and in non-xml export
+                // The "s" format is the same in every culture, for example "2024-03-14T13:05:09",
+                // so Read gives the same date under any culture.
+                writer.WriteElementString("Date", entry.Time.ToString("s")); // NOTE: the format is hard-coded at two places: here and in non-xml export
                 writer.WriteElementString("Event", entry.Event);
                 writer.WriteEndElement();
             }
@@ -160,9 +160,12 @@ namespace Branelor.Multiwell.Settings
                             }
                             else if ("Date" == reader.Name)
                             {
-                                // Throws FormatException on a date that cannot be parsed in the
-                                // current culture, which aborts the whole log read.
-                                entryTime = DateTime.Parse(reader.ReadString());
+                                // Older files hold the "G" format of the culture that wrote them,
+                                // which is parsed with the current culture; a date that fails
+                                // there too throws FormatException, which aborts the whole log read.
+                                string date = reader.ReadString();
+                                if (!DateTime.TryParseExact(date, "s", CultureInfo.InvariantCulture, DateTimeStyles.None, out entryTime))
+                                    entryTime = DateTime.Parse(date);
                             }
                             else if ("Event" == reader.Name)
                             {
