@@ -190,7 +190,7 @@ namespace Branelor.Multiwell.Settings {
 		/// <summary>
 		/// Elements may come in any order, and unknown or empty elements are skipped. A stored Has*
 		/// value is read through its setter, so Can* must come before it in the file to take
-		/// effect.
+		/// effect; WashInPhase, which Write puts before CanHavePipetPhase, is taken as stored.
 		/// </summary>
 		public void Read(XmlReader reader) {
 			// Set reader to element start. Use to skip whitespace.
@@ -213,7 +213,7 @@ namespace Branelor.Multiwell.Settings {
 				} else if("WashInDurationTimer" == reader.Name) {
 					WashInTimer = (ExperimentSettings.enPhaseTimer)Enum.Parse(typeof(ExperimentSettings.enPhaseTimer), reader.ReadString());
 				} else if("WashInPhase" == reader.Name) {
-					HasWashInPhase = Boolean.Parse(reader.ReadString());
+					hasWashInPhase = Boolean.Parse(reader.ReadString());
 				} else if("TestPhaseRecordingDuration" == reader.Name) {
 					TestPhaseRecordingDuration = Int64.Parse(reader.ReadString());
 				} else if("TestPhaseAnalysisStart" == reader.Name) {
