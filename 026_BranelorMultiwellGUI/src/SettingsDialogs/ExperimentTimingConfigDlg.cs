@@ -94,6 +94,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             // hidden.
             if (settings.Experiment == ExperimentDefinitionSettings.enExperiment.SimpleRecording)
             {
+                settingsInternal.HasCommonPhaseTiming = true;
                 ShowScheduler(false);
                 buttonToggleScheduler.Visible = false; 
                 Height = 360;
