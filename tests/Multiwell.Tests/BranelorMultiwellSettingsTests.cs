@@ -74,6 +74,20 @@ namespace Multiwell.Tests
             Assert.Equal(new[] { "Run7_Control.mwr", "Run7_10uM.mwr" }, loaded[exp].FileNameInfos.GetResultFileNames());
         }
 
+        /// <summary>
+        /// Two experiment definitions that differ only in their hardware availability flags are
+        /// equal and find each other as set keys.
+        /// </summary>
+        [Fact]
+        public void ExperimentDefinitionsDifferingOnlyInHardwareFlagsAreOneKey()
+        {
+            var withHardware = new ExperimentDefinitionSettings { LedStimulationAvailable = true, LiquidHandlerAvailable = true };
+            var withoutHardware = new ExperimentDefinitionSettings();
+
+            Assert.Equal(withHardware, withoutHardware);
+            Assert.Contains(withoutHardware, new HashSet<ExperimentDefinitionSettings> { withHardware });
+        }
+
         private static string Xml(ExperimentSettings settings)
         {
             var text = new StringWriter();
