@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Xml;
 using Branelor.Multiwell.Settings;
 using Branelor.Multiwell.Utilities;
@@ -86,6 +88,35 @@ namespace Multiwell.Tests
 
             Assert.Equal(withHardware, withoutHardware);
             Assert.Contains(withoutHardware, new HashSet<ExperimentDefinitionSettings> { withHardware });
+        }
+
+        /// <summary>
+        /// An experiment log saved under a German culture loads under a US culture with the same
+        /// entry times.
+        /// </summary>
+        [Fact]
+        public void ExperimentLogSavedUnderOneCultureLoadsUnderAnother()
+        {
+            var saved = new ExperimentLog();
+            saved.AddEntry(new DateTime(2024, 2, 3, 13, 5, 9), "Experiment started");
+            var loaded = new ExperimentLog();
+            var culture = Thread.CurrentThread.CurrentCulture;
+            var text = new StringWriter();
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                using (XmlWriter writer = XmlWriter.Create(text))
+                    saved.Write(writer);
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+                using (XmlReader reader = XmlReader.Create(new StringReader(text.ToString())))
+                    loaded.Read(reader);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+
+            Assert.Equal(new DateTime(2024, 2, 3, 13, 5, 9), loaded.LogFileEntries.Single().Time);
         }
 
         private static string Xml(ExperimentSettings settings)
