@@ -119,6 +119,23 @@ namespace Multiwell.Tests
             Assert.Equal(new DateTime(2024, 2, 3, 13, 5, 9), loaded.LogFileEntries.Single().Time);
         }
 
+        /// <summary>
+        /// A phase timing saved with wash-in keeps it when read into a timing made without a pipet
+        /// phase, as the first phase is made.
+        /// </summary>
+        [Fact]
+        public void PhaseTimingReadIntoATimingWithoutPipetPhaseKeepsTheSavedWashIn()
+        {
+            var text = new StringWriter();
+            using (XmlWriter writer = XmlWriter.Create(text))
+                new PhaseTimingSettings(1).Write(writer);
+            var loaded = new PhaseTimingSettings(0, canHavePipet: false);
+            using (XmlReader reader = XmlReader.Create(new StringReader(text.ToString())))
+                loaded.Read(reader);
+
+            Assert.True(loaded.CanHavePipetPhase && loaded.HasWashInPhase);
+        }
+
         private static string Xml(ExperimentSettings settings)
         {
             var text = new StringWriter();
