@@ -202,6 +202,21 @@ namespace Multiwell.Tests
                 Assert.True(dlg.Controls.Find("nudAnalysisPhaseStart", true)[0].Enabled);
         }
 
+        // Timing settings kept per step open for a Simple Recording, which hides the scheduler,
+        // and OK saves them with the common timing that the dialog shows.
+        [Fact]
+        public void SimpleRecordingTimingDialogSavesTheCommonTimingItShows()
+        {
+            var experiment = new ExperimentSettings { HasCommonPhaseTiming = false };
+            using (var dlg = new ExperimentTimingConfigDlg(experiment, new GalmeNex.DigitalInSettings(), false, false, false, false))
+            {
+                dlg.ApplyExperimentDefinition(new ExperimentDefinitionSettings { Experiment = ExperimentDefinitionSettings.enExperiment.SimpleRecording }, false);
+                dlg.Show();
+                Find<Button>(dlg, "buttonOK").PerformClick();
+            }
+            Assert.True(experiment.HasCommonPhaseTiming);
+        }
+
         // A stimulation phase switched to Once and back to Timer stores the duration it shows
         // again, not the -1 that Once left.
         [Fact]
