@@ -144,6 +144,10 @@ namespace VelvaVia
             this.switchToPassThroughAfterStart = switchToPassThroughAfterStart;
             this.switchToPassThroughAfterStop = switchToPassThroughAfterStop;
             this.detectionMode = detectionMode;
+            // As on a resume, the next buffer seeds the previous levels from its first sample, so
+            // a level already high at the start is not taken as an edge.
+            lastStartBitValue = -1;
+            lastStopBitValue = -1;
 
             // With filtering off, the trigger settings are stored but never used, because every
             // packet passes through unchanged.
