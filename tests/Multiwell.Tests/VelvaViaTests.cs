@@ -59,6 +59,26 @@ namespace Multiwell.Tests
             Assert.Equal(new long[] { 0, 4, 7 }, streamed.Select(p => p.From / source.Settings.Tick));
         }
 
+        /// <summary>An experiment trigger already high when acquisition starts is no start; the next rising edge is.</summary>
+        [Fact]
+        public void ExperimentTriggerHighAtStartIsNoStartEdge()
+        {
+            var xpress = new VelvaVia.VelvaVia();
+            xpress.SetDataSource(DataSourceSettings.enDataSource.ReplayFile);
+            xpress.Connect(new InfoHeadstage("replay"), false);
+
+            var source = new Source(xpress);
+            source.Settings.DigitalInSettings.ExperimentTriggerSource = DigitalInSettings.enExperimentTriggerSource.DigitalIn;
+            int starts = 0;
+            source.EvtExperimentStartTriggerFound += (s, e) => starts++;
+            source.Start();
+            // The trigger (bit 0 of digital in) is high from the first sample, then falls and rises again.
+            source.Push(new[] { 0, 1, 2, 3 }, new[] { 1, 1, 1, 1 });
+            Assert.Equal(0, starts);
+            source.Push(new[] { 4, 5, 6, 7 }, new[] { 0, 0, 1, 1 });
+            Assert.Equal(1, starts);
+        }
+
         [Fact]
         public void ReplayerDataSourceStreamsTheSamplesTheRecorderWroteFromTheSimulator()
         {
