@@ -61,14 +61,14 @@ namespace VelvaVia
         }
 
         /// <summary>
-        /// The hash uses the list references, not their contents, so two configurations that are
-        /// Equal with different list instances can hash differently.
+        /// The hash uses the list counts, not the list references, so two configurations that are
+        /// Equal with different list instances hash alike.
         /// </summary>
         public override int GetHashCode()
         {
             var hashCode = 1946291890;
-            hashCode = hashCode * -1521134295 + EqualityComparer<List<GalmeNex.StimulatorSettings.StimulusStep>>.Default.GetHashCode(Pattern);
-            hashCode = hashCode * -1521134295 + EqualityComparer<List<GalmeNex.StimulatorSettings.SyncBlankingStep>>.Default.GetHashCode(SyncBlanking);
+            hashCode = hashCode * -1521134295 + Pattern.Count.GetHashCode();
+            hashCode = hashCode * -1521134295 + SyncBlanking.Count.GetHashCode();
             hashCode = hashCode * -1521134295 + Duration.GetHashCode();
             hashCode = hashCode * -1521134295 + StartOffset.GetHashCode();
             return hashCode;
