@@ -79,6 +79,20 @@ namespace Multiwell.Tests
             Assert.Equal(1, starts);
         }
 
+        /// <summary>Two stimulus configurations with the same steps in their own lists hash alike, so a set keeps one.</summary>
+        [Fact]
+        public void EqualStimulusConfigurationsHashAlike()
+        {
+            StimulusConfiguration Make() => new StimulusConfiguration
+            {
+                Duration = 1000,
+                Pattern = { new GalmeNex.StimulatorSettings.StimulusStep(100, 500) },
+                SyncBlanking = { new GalmeNex.StimulatorSettings.SyncBlankingStep(true, false, 500) }
+            };
+            Assert.Equal(Make(), Make());
+            Assert.Single(new HashSet<StimulusConfiguration> { Make(), Make() });
+        }
+
         [Fact]
         public void ReplayerDataSourceStreamsTheSamplesTheRecorderWroteFromTheSimulator()
         {
