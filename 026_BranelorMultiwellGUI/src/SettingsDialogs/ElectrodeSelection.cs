@@ -124,14 +124,14 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             }
             set
             {
-                // A null or empty dictionary is still stored, but groupAssignment, the colours and
-                // the event are left as they were.
+                // A null or empty dictionary is still stored and empties groupAssignment, but the
+                // colours and the event are left as they were.
                 selectedElectrodes = value;
+                groupAssignment.Clear();
                 if (selectedElectrodes != null && selectedElectrodes.Count > 0)
                 {
                     // Add throws if one electrode appears in two groups, so every electrode may
                     // belong to at most one group.
-                    groupAssignment.Clear();
                     foreach (var groupID in selectedElectrodes.Keys)
                         foreach (var electrode in selectedElectrodes[groupID].Where(x => x != null))
                             groupAssignment.Add(electrode, groupID);
@@ -189,8 +189,8 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
                 foreach (var groupID in SelectedElectrodes.Keys)
                     electrodes.Add(groupID, new List<InfoElectrode>());
 
-                // Nothing is cleared through the setter when no group exists, because an empty
-                // dictionary is ignored there.
+                // When no group exists, the setter only empties groupAssignment, because it colours
+                // nothing and raises no event for an empty dictionary.
                 SelectedElectrodes = electrodes;
             }
         }
@@ -237,8 +237,8 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
 
         private void SetDefaultChannel()
         {
-            // An empty dictionary is ignored by the setter, so groupAssignment keeps its earlier
-            // entries here.
+            // The setter empties groupAssignment for the empty dictionary; the panels are coloured
+            // below.
             SelectedElectrodes = new Dictionary<int, List<InfoElectrode>>();
             HandleElectrodePanels();
         }
