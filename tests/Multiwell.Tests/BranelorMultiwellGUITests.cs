@@ -217,6 +217,29 @@ namespace Multiwell.Tests
             Assert.True(experiment.HasCommonPhaseTiming);
         }
 
+        // An electrode selected before the well is initialized again is selected by one click
+        // afterwards.
+        [Fact]
+        public void ElectrodeSelectedBeforeTheWellIsInitializedAgainIsSelectedByOneClick()
+        {
+            var plate = TestPlates.OneWell();
+            var well = new WellIdentifier(Guid.NewGuid(), 0);
+            var electrodes = plate.Wells[0].RecordingElectrodes;
+            using (var selection = new ElectrodeSelection())
+            {
+                selection.Initialize(plate, well, electrodes);
+                selection.SetGroup(0, Color.Red);
+                selection.SelectedElectrodes = new Dictionary<int, List<GalmeNex.InfoElectrode>> { { 0, new List<GalmeNex.InfoElectrode> { electrodes[0] } } };
+                selection.Initialize(plate, well, electrodes);
+                selection.SetGroup(0, Color.Red);
+                var panel = selection.Controls[0].Controls.Cast<Control>().Single(c => c.Tag == electrodes[0]);
+                typeof(Control).GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(panel, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 1, 1, 0) });
+                Assert.Equal(new[] { electrodes[0] }, selection.SelectedElectrodes[0]);
+                Assert.Equal(Color.Red.ToArgb(), panel.BackColor.ToArgb());
+            }
+        }
+
         // A stimulation phase switched to Once and back to Timer stores the duration it shows
         // again, not the -1 that Once left.
         [Fact]
