@@ -47,6 +47,8 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
             // Populate raises and lowers the guard itself, so it can run after the flag is
             // cleared.
             Populate();
+            // The analysis controls follow the check box, which Populate has only now set.
+            EnableControls(enabled);
         }
 
         public event EventHandler<EventArgs> EvtSettingModified;
