@@ -192,7 +192,7 @@ namespace Multiwell.Tests
         }
 
         // Timing settings stored with the analysis phase on open with its start and duration
-        // editable.
+        // editable, in the common timing settings and in the experiment timing dialog.
         [Fact]
         public void TimingSettingsWithTheAnalysisPhaseOnOpenWithItsFieldsEnabled()
         {
@@ -200,6 +200,8 @@ namespace Multiwell.Tests
             experiment.CommonPhaseTiming.AnalysisInTestPhase = ExperimentSettings.enAnalysisInTestPhase.Segment;
             using (var dlg = new CommonTimingSettingsDlg(experiment, new GalmeNex.DigitalInSettings(), false, false, false))
                 Assert.True(dlg.Controls.Find("nudAnalysisPhaseStart", true)[0].Enabled);
+            using (var dlg = new ExperimentSettingsTimingDlg(experiment, false, false))
+                Assert.True(Find<NumericUpDown>(dlg, "nudAnalysisPhaseStart").Enabled && Find<NumericUpDown>(dlg, "nudAnalysisPhaseDuration").Enabled);
         }
 
         // Timing settings kept per step open for a Simple Recording, which hides the scheduler,
