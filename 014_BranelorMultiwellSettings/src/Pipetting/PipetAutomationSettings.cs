@@ -591,6 +591,10 @@ namespace Branelor.Multiwell.Settings.Pipetting
         /// </summary>
         public void Copy(PipetAutomationSettings other, bool copyPipettor=false)
         {
+            if (copyPipettor)
+            {
+                Pipettor = other.Pipettor;
+            }
             CopyGlobalSettings(other);
             CopyCompoundDefinition(other, true);
             CompoundsInDatabase.Clear();
@@ -598,10 +602,6 @@ namespace Branelor.Multiwell.Settings.Pipetting
             CompoundsInDatabase.AddRange(other.CompoundsInDatabase); //We can copy the references, since CompoundMeta is an immutable type
             PreparationScript = other.PreparationScript;
             ApplicationScript = other.ApplicationScript;
-            if (copyPipettor)
-            {
-                Pipettor = other.Pipettor;
-            }
 
 
 
