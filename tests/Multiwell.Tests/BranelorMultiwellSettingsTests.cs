@@ -6,6 +6,7 @@ using System.Linq;
 using System.Threading;
 using System.Xml;
 using Branelor.Multiwell.Settings;
+using Branelor.Multiwell.Settings.Pipetting;
 using Branelor.Multiwell.Utilities;
 using Xunit;
 
@@ -134,6 +135,22 @@ namespace Multiwell.Tests
                 loaded.Read(reader);
 
             Assert.True(loaded.CanHavePipetPhase && loaded.HasWashInPhase);
+        }
+
+        /// <summary>
+        /// Pipetting settings copied with their pipettor take the deck labware from that pipettor.
+        /// </summary>
+        [Fact]
+        public void PipetSettingsCopiedWithPipettorUseItsLabware()
+        {
+            var source = new PipetAutomationSettings();
+            var copy = new PipetAutomationSettings();
+
+            copy.Copy(source, true);
+
+            Assert.Same(source.Pipettor, copy.Pipettor);
+            Assert.Same(source.CompoundHolder, copy.CompoundHolder);
+            Assert.Same(source.TipRack, copy.TipRack);
         }
 
         private static string Xml(ExperimentSettings settings)
