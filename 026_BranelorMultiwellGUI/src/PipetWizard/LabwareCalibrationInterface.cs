@@ -148,8 +148,8 @@ namespace Branelor.Multiwell.GUI.PipetWizard
                 return;
             }
 
-            // Plate labware leaves the button enabled state as it is. The index check skips the
-            // update when the pipette list is empty.
+            // Mix plate buttons follow only whether calibration is allowed. The index check skips
+            // the update when the pipette list is empty.
             if (Labware.Type != InfoLabware.enLabwareType.MixPlate && SelectedPipetteIndex >= 0 && SelectedPipetteIndex < PossiblePipettes.Count)
             {
                 foreach (InfoPipette pipette in PossiblePipettes)
@@ -163,6 +163,11 @@ namespace Branelor.Multiwell.GUI.PipetWizard
                         buttonCalibrateLeft.Enabled = calibrateAllowed && (pipette.HasTips || Labware.Type == InfoLabware.enLabwareType.TipRack);
                     }
                 }
+            }
+            else if (Labware.Type == InfoLabware.enLabwareType.MixPlate)
+            {
+                buttonCalibrateLeft.Enabled = calibrateAllowed;
+                buttonCalibrateRight.Enabled = calibrateAllowed;
             }
         }
 
