@@ -6,11 +6,13 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Branelor.Multiwell.GUI;
+using Branelor.Multiwell.GUI.PipetWizard;
 using Branelor.Multiwell.GUI.SettingsDialogs;
 using Branelor.Multiwell.Settings;
 using Branelor.Multiwell.Settings.RawData;
 using Branelor.Multiwell.Settings.Displays;
 using Branelor.Multiwell.Settings.Neuro;
+using Branelor.Multiwell.Settings.Pipetting;
 using Branelor.Multiwell.Settings.Stimulator;
 using Branelor.Multiwell.Utilities;
 using Xunit;
@@ -333,6 +335,25 @@ namespace Multiwell.Tests
                 pointer.PerformClick();
                 pointer.PerformClick();
                 Assert.Equal(-1, selection.SelectedGroup);
+            }
+        }
+
+        // A mix plate's calibrate button in the pipetting wizard stays off until labware calibration is allowed.
+        [Fact]
+        public void MixPlateCalibrationWaitsUntilLabwareCalibrationIsAllowed()
+        {
+            var settings = new PipetAutomationSettings();
+            settings.Pipettor.SetPipette(InfoPipette.enPipetteModel.P300_Single_Gen2, InfoPipettor.enMount.Left);
+            using (var form = new Form())
+            {
+                var row = new LabwareCalibrationInterface();
+                form.Controls.Add(row);
+                row.Populate(6, settings.MixingPlate, new List<InfoPipette> { settings.Pipettor.LeftPipette }, false);
+                form.Show();
+                var calibrate = Find<Button>(form, "buttonCalibrateLeft");
+                Assert.False(calibrate.Enabled);
+                row.EnableCalibrate(true);
+                Assert.True(calibrate.Enabled);
             }
         }
     }
