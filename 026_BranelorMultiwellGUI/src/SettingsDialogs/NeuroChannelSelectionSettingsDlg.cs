@@ -234,6 +234,7 @@ namespace Branelor.Multiwell.GUI.SettingsDialogs
       if (!rbBestChannel.Checked && !rbMultipleChannels.Checked)
       {
         ViewModel.ProcessChannelSelectionTypeResult(null);
+        return;
       }
 
       var channelSelectionType = rbBestChannel.Checked
