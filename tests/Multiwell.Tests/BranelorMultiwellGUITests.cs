@@ -356,5 +356,22 @@ namespace Multiwell.Tests
                 Assert.True(calibrate.Enabled);
             }
         }
+
+        // Clearing the checked channel selection type outside populate, so that neither type is
+        // checked, leaves the type unset; no type is chosen for the user.
+        [Fact]
+        public void ChannelSelectionTypeClearedOutsidePopulateStaysUnset()
+        {
+            var settings = new NeuroOfflineChannelSelectionAlgorithmSettings(0);
+            using (var form = new Form())
+            {
+                var dlg = new NeuroChannelSelectionSettingsDlg();
+                form.Controls.Add(dlg);
+                form.Show();
+                dlg.ViewModel.Populate(settings, new DilutionSeries("Control", DilutionSeries.enSeriesType.Numeric), 12, -12, settings.GetParameterNames().ToDictionary(x => x, x => true));
+                Find<RadioButton>(form, "rbBestChannel").Checked = false;
+                Assert.Null(dlg.ViewModel.GetChannelSelectionType());
+            }
+        }
     }
 }
