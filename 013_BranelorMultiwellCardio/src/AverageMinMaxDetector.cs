@@ -197,10 +197,11 @@ namespace Branelor.Multiwell.Cardio
             }
             minMaxAlgos.Clear();
 
-            // Settings and output segments are cleared together with the detectors, keeping the
-            // three collections consistent.
+            // Settings, output segments and trigger source lists are cleared together with the
+            // detectors, keeping the four collections consistent.
             this.Settings.ClearSettings();
             this.Settings.OutputSegmentStream.Entities.Clear();
+            foreach (var wells in wellsWithTriggerSource.Values) wells.Clear();
         }
 
         private void AddOutputSegmentEntity(int chID, WellIdentifier wellID, InfoChannel inputChannel)
@@ -295,11 +296,12 @@ namespace Branelor.Multiwell.Cardio
         {
             foreach (WellIdentifier id in timeStamps.Keys)
             {
-                // Wells with no stamps in this batch are skipped; their pending queue is left
-                // unchanged.
+                // Wells with no stamps in this batch, or without a detector, are skipped; their
+                // pending queue is left unchanged.
                 long[] triggerTimeStamps = timeStamps[id].GetTimeStampsForAllTags();
 
-                if (triggerTimeStamps.Length == 0)
+                AverageMinMaxAlgorithm algorithm;
+                if (triggerTimeStamps.Length == 0 || !minMaxAlgos.TryGetValue(id, out algorithm))
                 {
                     continue;
                 }
@@ -313,7 +315,7 @@ namespace Branelor.Multiwell.Cardio
                 }
                 else
                 {
-                    minMaxAlgos[id].AddTimeStamp(triggerTimeStamps[0]);
+                    algorithm.AddTimeStamp(triggerTimeStamps[0]);
                 }
 
                 // Only one trigger per well is handed to the algorithm at a time. The remaining
