@@ -1,4 +1,4 @@
-// Stand-in for Branelor.DataStream (the maker's library, not served): InfoStreamBase, what every stream description holds (kind, id, source stream, label) and the event that its entities changed.
+// Stand-in for Branelor.DataStream (the maker's library, not served): InfoStreamBase, what every stream description holds (kind, id, source stream, label), its copy, and the event that its entities changed.
 using System;
 
 namespace Branelor.DataStream
@@ -9,6 +9,15 @@ namespace Branelor.DataStream
         public Guid Stream { get; set; }
         public Guid SourceStream { get; set; }
         public string Label { get; set; }
+
+        /// <summary>Takes over the kind, id, source stream and label of another stream.</summary>
+        protected void CopyDescription(InfoStreamBase source)
+        {
+            StreamType = source.StreamType;
+            Stream = source.Stream;
+            SourceStream = source.SourceStream;
+            Label = source.Label;
+        }
 
         public class EntitiesEventArgs : EventArgs
         {
