@@ -1,4 +1,4 @@
-// Stand-in for Branelor.DataStream (the maker's library, not served): InfoStreamTimeStamp, the description of a time stamp stream.
+// Stand-in for Branelor.DataStream (the maker's library, not served): InfoStreamTimeStamp, the description of a time stamp stream; Copy takes over another one.
 namespace Branelor.DataStream
 {
     public class InfoStreamTimeStamp : InfoStreamBase
@@ -9,6 +9,16 @@ namespace Branelor.DataStream
         public InfoStreamTimeStamp()
         {
             Entities.Changed += OnEntitiesChanged;
+        }
+
+        /// <summary>Takes over the description and the time stamp entities of another stream.</summary>
+        public void Copy(InfoStreamTimeStamp source)
+        {
+            CopyDescription(source);
+            DataSubType = source.DataSubType;
+            Entities.Clear();
+            foreach (InfoTimeStamp timeStamp in source.Entities)
+                Entities.Add(timeStamp);
         }
     }
 }
