@@ -85,7 +85,8 @@ namespace Branelor.Multiwell.Settings.Cardio
     }
 
     /// <summary>
-    /// perfrom deep copy of stream info
+    /// perfrom deep copy of stream info: the output stream's description is copied into this
+    /// instance's own output stream; the input stream is the source's, the stream both read from
     /// </summary>
     /// <param name="source">HBDetectorSettings</param>
     /// <remarks>Uses <see cref="Copy"/> to copy the settings.</remarks>
@@ -100,7 +101,7 @@ namespace Branelor.Multiwell.Settings.Cardio
       // to the new input's Stream.
       SetInputAnalogStream(InputAnalogStream);
 
-      OutputTimeStampStream = source.OutputTimeStampStream;
+      OutputTimeStampStream.Copy(source.OutputTimeStampStream);
       SetOutputTimeStampStream(OutputTimeStampStream);
 
       PacketsToWait = source.PacketsToWait;
