@@ -102,7 +102,7 @@ namespace Branelor.Multiwell.Settings
         public void Copy(MappingToolSettings source)
         {
             Notify = false;
-            MapCreatorSettings = source.MapCreatorSettings;
+            MapCreatorSettings.DeepCopy(source.MapCreatorSettings, false);
             MaxSize = source.MaxSize;
             Notify = true;
             EvtReset?.Invoke(this, new ResetEventArgs(this));
