@@ -5,6 +5,8 @@ using System.Linq;
 using System.Xml;
 using Branelor.DataStream;
 using Branelor.Multiwell.Cardio;
+using Branelor.Multiwell.Settings.Cardio;
+using Branelor.Multiwell.Utilities;
 using GalmeNex;
 using Xunit;
 
@@ -56,6 +58,23 @@ namespace Multiwell.Tests
             Assert.Equal(new[] { 1500300L }, sent[1].e.TimeStamps[1].GetTimeStampsForAllTags());
             Assert.Equal(sent[0].e.TimeStamps[1].To, sent[1].e.TimeStamps[1].From);
         }
+
+        /// <summary>
+        /// Heartbeats that arrive after all min-max detectors were removed are ignored.
+        /// </summary>
+        [Fact]
+        public void MinMaxDetectorIgnoresHeartbeatsAfterAllDetectorsAreRemoved()
+        {
+            var detector = new AverageMinMaxDetector(1, "MinMax", false);
+            detector.Settings.Plate = TestPlates.OneWell();
+            detector.Settings.InputAnalogStream.Entities.Add(new InfoChannel { ID = 0, GroupID = 0, Tick = 100, ConversionFactor = 1000 });
+            detector.AddDetector(new WellIdentifier(Guid.Empty, 0));
+            detector.RemoveAllDetectors();
+
+            detector.AddTimeStamps(AverageMinMaxAlgorithmSettings.enTriggerSource.Heartbeat,
+                new Dictionary<int, DataTimeStamp> { { 0, new DataTimeStamp(0, 0, 100000, false, new[] { 50000L }) } });
+        }
+
         /// <summary>
         /// A beat that reached all channels at once has a propagation path without a velocity
         /// (latency 0): the path is kept through a save and a load of the results.
