@@ -76,6 +76,23 @@ namespace Multiwell.Tests
         }
 
         /// <summary>
+        /// A well with min-max settings but no detector, switched to stimulus triggers, lets the
+        /// stimuli pass without a detector to take them.
+        /// </summary>
+        [Fact]
+        public void MinMaxDetectorSkipsStimuliForAWellWithSettingsButNoDetector()
+        {
+            var detector = new AverageMinMaxDetector(1, "MinMax", false);
+            detector.Settings.Plate = TestPlates.OneWell();
+            var settings = new AverageMinMaxAlgorithmSettings(0, 100, 1000, -12, detector.Settings.Plate);
+            detector.Settings.Add(new WellIdentifier(Guid.Empty, 0), settings);
+            settings.TriggerSourceType = AverageMinMaxAlgorithmSettings.enTriggerSource.Stimulator;
+
+            detector.AddTimeStamps(AverageMinMaxAlgorithmSettings.enTriggerSource.Stimulator,
+                new Dictionary<int, DataTimeStamp> { { 0, new DataTimeStamp(0, 0, 100000, false, new[] { 50000L }) } });
+        }
+
+        /// <summary>
         /// A beat that reached all channels at once has a propagation path without a velocity
         /// (latency 0): the path is kept through a save and a load of the results.
         /// </summary>
