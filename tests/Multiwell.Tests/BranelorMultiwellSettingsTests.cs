@@ -5,7 +5,9 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Xml;
+using Branelor.DataStream;
 using Branelor.Multiwell.Settings;
+using Branelor.Multiwell.Settings.Cardio;
 using Branelor.Multiwell.Settings.Pipetting;
 using Branelor.Multiwell.Utilities;
 using Xunit;
@@ -151,6 +153,22 @@ namespace Multiwell.Tests
             Assert.Same(source.Pipettor, copy.Pipettor);
             Assert.Same(source.CompoundHolder, copy.CompoundHolder);
             Assert.Same(source.TipRack, copy.TipRack);
+        }
+
+        /// <summary>
+        /// A copy of heartbeat detector settings given another input stream leaves the source's
+        /// output linked to the source's input.
+        /// </summary>
+        [Fact]
+        public void HBDetectorSettingsCopyGivenAnotherInputLeavesTheSourceOutputLink()
+        {
+            var source = new HBDetectorSettings();
+            var copy = new HBDetectorSettings();
+            copy.Copy(source);
+
+            copy.SetInputAnalogStream(new InfoStreamAnalog { Stream = Guid.NewGuid() });
+
+            Assert.Equal(source.InputAnalogStream.Stream, source.OutputTimeStampStream.SourceStream);
         }
 
         private static string Xml(ExperimentSettings settings)
