@@ -171,6 +171,22 @@ namespace Multiwell.Tests
             Assert.Equal(source.InputAnalogStream.Stream, source.OutputTimeStampStream.SourceStream);
         }
 
+        /// <summary>
+        /// A change to the map settings of a copied mapping tool leaves those of the source as
+        /// they were.
+        /// </summary>
+        [Fact]
+        public void MappingToolSettingsCopyKeepsItsOwnMapSettings()
+        {
+            var source = new MappingToolSettings(Branelor.Mapping.enMapParameter.CARDIO);
+            var copy = new MappingToolSettings(Branelor.Mapping.enMapParameter.CARDIO);
+            copy.Copy(source);
+
+            copy.MapCreatorSettings.Max = 50;
+
+            Assert.Equal(0, source.MapCreatorSettings.Max);
+        }
+
         private static string Xml(ExperimentSettings settings)
         {
             var text = new StringWriter();
