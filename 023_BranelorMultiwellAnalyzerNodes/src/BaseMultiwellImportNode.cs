@@ -334,7 +334,9 @@ namespace Branelor.Multiwell.AnalyzerNodes
         }
       }
 
-      await ImportFilesAsync(experimentInfos);
+      // The set overload starts with a new token source, so a cancellation while the files were
+      // scanned is passed on as an empty selection.
+      await ImportFilesAsync(cts.Token.IsCancellationRequested ? new HashSet<ImportDialog.ExperimentInfo>() : experimentInfos);
     }
 
     public override async Task ImportFilesAsync(HashSet<ImportDialog.ExperimentInfo> experiments)
