@@ -22,18 +22,14 @@ namespace Multiwell.Tests
     public class BranelorMultiwellAnalyzerNodesTests
     {
         /// <summary>
-        /// A Screen results file whose recording holds the electrodes of only one of the plate's two
-        /// wells: the import node takes tick, conversion factor, exponent and channels of the
-        /// experiment from the recording, keeps only the recorded well, and reports the experiment; the raw
-        /// data node then takes its first well.
+        /// Writes a Screen results file (.mwr) of a plate of two wells, and beside it its recording (.mwd), which
+        /// holds the electrodes of well 0 only; returns the results file's name.
         /// </summary>
-        [Fact]
-        public void ImportTakesTheDataSourceAndWellsOfTheExperimentFromItsRecording()
+        private static string WriteScreenFiles(ExperimentIdentifier exp)
         {
             // Two wells of two electrodes each: channels 1 and 2 lie in well 0, channels 0 and 3 in well 1.
             InfoPlate plate = TestPlates.TwoWells();
 
-            var exp = new ExperimentIdentifier(Guid.NewGuid(), 0, 0);
             string mwr = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".mwr");
             var screen = new MultiwellSettings(MultiwellSettings.enApplication.Neuro, false) { Plate = plate };
             var compound = new Compound(0) { CompoundID = "C-1" };
@@ -89,6 +85,20 @@ namespace Multiwell.Tests
             writer.WriteEvent(phases.Stream, EventStreamCreator.GetExperimentStateID(EventStreamCreator.enExperimentStateChange.RecordingStop), 10000, 0, new long[0], 8);
             writer.FinishRecording(10000);
             writer.Close();
+            return mwr;
+        }
+
+        /// <summary>
+        /// A Screen results file whose recording holds the electrodes of only one of the plate's two
+        /// wells: the import node takes tick, conversion factor, exponent and channels of the
+        /// experiment from the recording, keeps only the recorded well, and reports the experiment; the raw
+        /// data node then takes its first well.
+        /// </summary>
+        [Fact]
+        public void ImportTakesTheDataSourceAndWellsOfTheExperimentFromItsRecording()
+        {
+            var exp = new ExperimentIdentifier(Guid.NewGuid(), 0, 0);
+            string mwr = WriteScreenFiles(exp);
 
             var imported = new AnalyzerSettingsCollection();
             var analysis = new ResultsCompound(0, -12);
@@ -207,5 +217,25 @@ namespace Multiwell.Tests
 
             Assert.True(finished.Wait(5000));
         }
+
+        /// <summary>
+        /// An import of file names that is cancelled while the files are still scanned imports none of them.
+        /// </summary>
+        [Fact]
+        public void ImportOfFileNamesCancelledWhileScanningImportsNothing()
+        {
+            string mwr = WriteScreenFiles(new ExperimentIdentifier(Guid.NewGuid(), 0, 0));
+            var imported = new AnalyzerSettingsCollection();
+            var node = new NeuroImportNode(new ResultsCompound(0, -12), imported, new CutoutReader(new SegmentFileReader()));
+
+            var import = node.ImportFilesAsync(new[] { mwr });
+            node.Cancel();
+            import.Wait();
+            foreach (var file in new[] { mwr, Path.ChangeExtension(mwr, ".mwd") })
+                File.Delete(file);
+
+            Assert.Empty(imported);
+        }
+
     }
 }
