@@ -244,7 +244,11 @@ namespace Branelor.Multiwell.AnalyzerNodes
                 rawDataManager.ReadDilutionSeries(settings[currentExperiment].RawDataSource == AnalyzerSettings.enDataSource.Multiwell);
                 rawDataManager.ReadStimulationTimestamps();
 
-                SetCurrentWell(currentExperiment, currentWell);
+                // Without a current well SetCurrentWell rebuilds the reader, as the experiment may
+                // have changed while the node was disabled.
+                WellIdentifier well = currentWell;
+                currentWell = null;
+                SetCurrentWell(currentExperiment, well);
             }
             else
             {
@@ -476,9 +480,9 @@ namespace Branelor.Multiwell.AnalyzerNodes
         {
             hasRawData = false;
 
-            // Checks the previously selected experiment, not compID: when none of its raw data
-            // files exist, the view is cleared and the new selection is ignored.
-            if (settings.ContainsKey(currentExperiment) && settings[currentExperiment].FileNameInfos.GetRawDataFileNames().All(x => !File.Exists(x)))
+            // When none of the raw data files of the selected experiment exist, the view is cleared
+            // and the selection is ignored.
+            if (settings.ContainsKey(compID) && settings[compID].FileNameInfos.GetRawDataFileNames().All(x => !File.Exists(x)))
             {
                 Clear();
                 return;
