@@ -237,5 +237,32 @@ namespace Multiwell.Tests
             Assert.Empty(imported);
         }
 
+        /// <summary>
+        /// Once an experiment whose raw data file is missing was selected, the raw data node takes the next
+        /// experiment selected and asks for the thresholds of its well.
+        /// </summary>
+        [Fact]
+        public void RawDataNodeTakesTheExperimentSelectedAfterOneWithoutRawData()
+        {
+            var experiments = new[] { new ExperimentIdentifier(Guid.NewGuid(), 0, 0), new ExperimentIdentifier(Guid.NewGuid(), 0, 0) };
+            var mwrs = experiments.Select(WriteScreenFiles).ToList();
+            var imported = new AnalyzerSettingsCollection();
+            var analysis = new ResultsCompound(0, -12);
+            new NeuroImportNode(analysis, imported, new CutoutReader(new SegmentFileReader())).ImportFilesAsync(mwrs).Wait();
+            File.Delete(Path.ChangeExtension(mwrs[0], ".mwd"));
+            var node = new NeuroRawDataNode(analysis, imported);
+            var requested = new List<ExperimentIdentifier>();
+            node.EvtThresholdRequest += (s, e) => requested.Add(e.Experiment);
+
+            foreach (var exp in experiments)
+                node.SetCurrentWell(exp, imported[exp].Wells[0]);
+            foreach (var mwr in mwrs)
+            {
+                File.Delete(mwr);
+                File.Delete(Path.ChangeExtension(mwr, ".mwd"));
+            }
+
+            Assert.Contains(experiments[1], requested);
+        }
     }
 }
