@@ -107,16 +107,6 @@ namespace Branelor.Multiwell.GUI
       this.experimentView.EvtShowExperimentInfo += this.OnShowExperimentInfo;
       this.panel.Controls.Add( this.experimentView );
 
-      // Selection for what to display.
-      this.toolStripComboBoxParameter.SelectedIndex = 0;
-
-      // Doses.
-      foreach( string labelDilution in series.GetLabels() )
-      {
-        this.toolStripComboBoxDose.Items.Add( labelDilution );
-      }
-      this.toolStripComboBoxDose.SelectedIndex = 0;
-
       // Make the bitmaps.
       this.bitmapCreator = new OverviewBitmapTool( settings.Application );
       this.bitmapCreator.Settings.Plate = new InfoPlate();
@@ -125,10 +115,6 @@ namespace Branelor.Multiwell.GUI
       this.bitmapCreator.Settings.ActiveColor = Color.FromArgb( 255, 57, 181, 74 );
       this.bitmapCreator.Settings.InactiveColor = Color.Red;
       this.bitmapCreator.EvtNewBitmap += this.OnNewBitmap;
-
-      // The dose combo's selection above already ran its handler; the dose is set again here so
-      // display starts on the control label whatever the first combo entry was.
-      this.currentDose = DilutionSeries.ControlLabel;
 
       // create wellstate bitmaps
       Size size = this.bitmapCreator.Settings.BitmapSize;
@@ -144,6 +130,20 @@ namespace Branelor.Multiwell.GUI
       this.wellStateBitmaps.Add(
         ExperimentOverviewDisplay.enWellState.Disabled,
         this.CreateWellPanelBitmapSet( Color.FromArgb( 255, 180, 180, 180 ), Color.FromArgb( 255, 200, 200, 200 ), size ) );
+
+      // Selection for what to display.
+      this.toolStripComboBoxParameter.SelectedIndex = 0;
+
+      // Doses.
+      foreach( string labelDilution in series.GetLabels() )
+      {
+        this.toolStripComboBoxDose.Items.Add( labelDilution );
+      }
+      this.toolStripComboBoxDose.SelectedIndex = 0;
+
+      // The dose combo's selection above already ran its handler; the dose is set again here so
+      // display starts on the control label whatever the first combo entry was.
+      this.currentDose = DilutionSeries.ControlLabel;
     }
 
     private void OnShowExperimentInfo( object sender, ExperimentWellView.ExperimentInfoEventArgs e )
@@ -213,6 +213,7 @@ namespace Branelor.Multiwell.GUI
         // First throws if no loaded experiment contains the well; processingExperiment must be set
         // before the bitmap call because OnNewBitmap reads it.
         this.processingExperiment = this.settings.Keys.First( x => this.settings[x].Wells.Contains( e.WellID ) );
+        this.bitmapCreator.Settings.Plate.Initialize( this.settings[this.processingExperiment].Plate.PlateLayout );
         this.MakeActiveChannelBitmap( e.WellID );
       }
     }
