@@ -89,7 +89,10 @@ namespace Branelor.Multiwell.GUI.PipetWizard
 
                 pipette.EvtHasTipsChanged += OnHasTipsChanged;
             }
-            // With a single pipette, the button for the mount that has no pipette is hidden.
+            // Both buttons are shown first; with a single pipette, the button for the mount that
+            // has no pipette is then hidden.
+            buttonCalibrateLeft.Visible = true;
+            buttonCalibrateRight.Visible = true;
             if (pipettes.Count != 2 && pipettes.Count == 1)
             {
                 if (pipettes[0].Mount == InfoPipettor.enMount.Left)
