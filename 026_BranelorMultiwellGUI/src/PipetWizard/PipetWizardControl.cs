@@ -1024,12 +1024,15 @@ namespace Branelor.Multiwell.GUI.PipetWizard
             this.Enabled = false;
             robotInfoDlg.ShowRestartState(true);
 
+            // Waits at most one minute for the protocol server to connect again, as the connect to
+            // the robot does, so a server that does not come back leaves the wizard enabled.
+            DateTime restartTime = DateTime.Now;
             do
             {
                 await Task.Delay(500);
                 robotInfo = this.vm.RobotStateCallback?.Invoke();
                 robotInfoDlg.Populate(robotInfo.Value.Item1, robotInfo.Value.Item3);
-            } while (robotInfo.HasValue && robotInfo.Value.Item2 != enBranelorProtocolServerConnectionState.Connected);
+            } while (robotInfo.HasValue && robotInfo.Value.Item2 != enBranelorProtocolServerConnectionState.Connected && DateTime.Now - restartTime < TimeSpan.FromMinutes(1));
             robotInfoDlg.ShowRestartState(false);
             this.Enabled = true;
             robotInfoDlg.Populate(robotInfo.Value.Item1, robotInfo.Value.Item3);
