@@ -1386,6 +1386,7 @@ namespace Branelor.Multiwell.GUI
                     tChart.Export.Image.JPEG.Save(stream);
                     break;
             }
+            stream.Position = 0;
             return Image.FromStream(stream);
         }
 
