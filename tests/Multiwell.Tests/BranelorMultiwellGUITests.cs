@@ -162,6 +162,19 @@ namespace Multiwell.Tests
             }
         }
 
+        // The experiment overview is built for settings that already hold an experiment and
+        // starts on the well labels, without the dose choice.
+        [Fact]
+        public void ExperimentOverviewBuildsWithAnExperimentLoaded()
+        {
+            var exp = new ExperimentIdentifier(Guid.NewGuid(), 0, 0);
+            var wells = new List<WellIdentifier> { new WellIdentifier(exp.ExperimentGuid, 0), new WellIdentifier(exp.ExperimentGuid, 1) };
+            var settings = new AnalyzerSettings(MultiwellSettings.enApplication.Cardio) { Plate = TestPlates.TwoWells(), ExperimentID = exp, Wells = wells };
+            using (var overview = new ExperimentOverviewDisplay(new AnalyzerSettingsCollection { { exp, settings } },
+                new Branelor.Multiwell.Results.ResultsCompound(1, -9), new DilutionSeries(DilutionSeries.ControlLabel, DilutionSeries.enSeriesType.None)))
+                Assert.False(((ToolStrip)overview.Controls.Find("toolStrip1", true)[0]).Items["toolStripComboBoxDose"].Available);
+        }
+
         // RR intervals in µs are scaled down to fit the dose-response plot's axis; the CVs keep
         // their values, shown and exported.
         [Fact]
