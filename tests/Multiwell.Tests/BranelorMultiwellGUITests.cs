@@ -175,6 +175,33 @@ namespace Multiwell.Tests
                 Assert.False(((ToolStrip)overview.Controls.Find("toolStrip1", true)[0]).Items["toolStripComboBoxDose"].Available);
         }
 
+        // A channel selection in one experiment is drawn on that experiment's plate, not on the
+        // plate of the experiment drawn last: its channel shows as inactive (red).
+        [Fact]
+        public void ExperimentOverviewDrawsAChannelSelectionOnItsExperimentsPlate()
+        {
+            var a = new ExperimentIdentifier(Guid.NewGuid(), 0, 0);
+            var b = new ExperimentIdentifier(Guid.NewGuid(), 0, 0);
+            var well = new WellIdentifier(a.ExperimentGuid, 1);
+            var settings = new AnalyzerSettingsCollection
+            {
+                { a, new AnalyzerSettings(MultiwellSettings.enApplication.Cardio) { Plate = TestPlates.TwoWells(), ExperimentID = a, Wells = new List<WellIdentifier> { well } } },
+                { b, new AnalyzerSettings(MultiwellSettings.enApplication.Cardio) { Plate = TestPlates.OneWell(), ExperimentID = b, Wells = new List<WellIdentifier> { new WellIdentifier(b.ExperimentGuid, 0) } } }
+            };
+            var results = new Branelor.Multiwell.Results.ResultsCompound(1, -9);
+            results.AddDose(DilutionSeries.ControlLabel);
+            results.Doses[DilutionSeries.ControlLabel].AddCardioWell(well.ExperimentGuid, well.ID, null);
+            results.AddChannel(DilutionSeries.ControlLabel, well, 0);
+            using (var overview = new ExperimentOverviewDisplay(settings, results, new DilutionSeries(DilutionSeries.ControlLabel, DilutionSeries.enSeriesType.None)))
+            {
+                ((ToolStripComboBox)((ToolStrip)overview.Controls.Find("toolStrip1", true)[0]).Items["toolStripComboBoxParameter"]).SelectedIndex = 1;
+                Bitmap map = null;
+                ((OverviewBitmapTool)typeof(ExperimentOverviewDisplay).GetField("bitmapCreator", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(overview)).EvtNewBitmap += (s, e) => map = e.Bitmap;
+                results.SetResultChannelsForWell(well, new[] { 0 });
+                Assert.Equal(Color.Red.ToArgb(), map.GetPixel(25, 17).ToArgb());
+            }
+        }
+
         // RR intervals in µs are scaled down to fit the dose-response plot's axis; the CVs keep
         // their values, shown and exported.
         [Fact]
