@@ -413,5 +413,24 @@ namespace Multiwell.Tests
                 Assert.Null(dlg.ViewModel.GetChannelSelectionType());
             }
         }
+
+        // A calibration row populated again with a pipette on each mount shows the button of the
+        // mount that had no pipette before.
+        [Fact]
+        public void CalibrationRowRepopulatedWithTwoPipettesShowsBothMounts()
+        {
+            var settings = new PipetAutomationSettings();
+            settings.Pipettor.SetPipette(InfoPipette.enPipetteModel.P300_Single_Gen2, InfoPipettor.enMount.Left);
+            settings.Pipettor.SetPipette(InfoPipette.enPipetteModel.P300_Multi_Gen2, InfoPipettor.enMount.Right);
+            using (var form = new Form())
+            {
+                var row = new LabwareCalibrationInterface();
+                form.Controls.Add(row);
+                row.Populate(6, settings.MixingPlate, new List<InfoPipette> { settings.Pipettor.LeftPipette });
+                row.Populate(6, settings.MixingPlate, new List<InfoPipette> { settings.Pipettor.LeftPipette, settings.Pipettor.RightPipette });
+                form.Show();
+                Assert.True(Find<Button>(form, "buttonCalibrateRight").Visible);
+            }
+        }
     }
 }
