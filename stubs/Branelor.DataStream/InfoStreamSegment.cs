@@ -1,4 +1,4 @@
-// Stand-in for Branelor.DataStream (the maker's library, not served): InfoStreamSegment, the description of a segment stream and its segment entities.
+// Stand-in for Branelor.DataStream (the maker's library, not served): InfoStreamSegment, the description of a segment stream and its segment entities; Copy takes over another one.
 namespace Branelor.DataStream
 {
     public class InfoStreamSegment : InfoStreamBase
@@ -9,6 +9,16 @@ namespace Branelor.DataStream
         public InfoStreamSegment()
         {
             Entities.Changed += OnEntitiesChanged;
+        }
+
+        /// <summary>Takes over the description and the segment entities of another stream.</summary>
+        public void Copy(InfoStreamSegment source)
+        {
+            CopyDescription(source);
+            DataSubType = source.DataSubType;
+            Entities.Clear();
+            foreach (InfoSegment segment in source.Entities)
+                Entities.Add(segment);
         }
     }
 }
