@@ -70,7 +70,8 @@ namespace Branelor.Multiwell.Settings.Cardio
     }
 
     /// <summary>
-    /// perfrom deep copy of stream info
+    /// perfrom deep copy of stream info: the output stream's description is copied into this
+    /// instance's own output stream; the input streams are the source's, the streams both read from
     /// </summary>
     /// <param name="source">HBAveragerSettings</param>
     /// <remarks>Uses <see cref="Copy"/> to copy the settings.</remarks>
@@ -88,7 +89,7 @@ namespace Branelor.Multiwell.Settings.Cardio
       InputTimeStampStream = source.InputTimeStampStream;
       this.SetInputTimeStampStream(InputTimeStampStream);
 
-      OutputSegmentStream = source.OutputSegmentStream;
+      OutputSegmentStream.Copy(source.OutputSegmentStream);
       this.SetOutputSegmentStream(OutputSegmentStream);
 
       base.Copy(source);
