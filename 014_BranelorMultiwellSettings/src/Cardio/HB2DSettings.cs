@@ -50,9 +50,9 @@ namespace Branelor.Multiwell.Settings.Cardio
       this.Notify = false;
       this.InputTimeStampStream = source.InputTimeStampStream;
       // Setting the input again relinks the output's source to it, and setting the output then
-      // re-points the copied output back at the input.
+      // re-points this instance's own output, into which the source's is copied, at the input.
       this.SetInputTimeStampStream(this.InputTimeStampStream);
-      this.OutputTimeStampStream = source.OutputTimeStampStream;
+      this.OutputTimeStampStream.Copy(source.OutputTimeStampStream);
       this.SetOutputTimeStampStream(this.OutputTimeStampStream);
       base.Copy(source);
       this.Notify = true;
