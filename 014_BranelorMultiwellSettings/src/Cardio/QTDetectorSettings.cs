@@ -49,7 +49,7 @@ namespace Branelor.Multiwell.Settings.Cardio
 			this.InputSegmentStream = source.InputSegmentStream;
 			// Relinks the output source to the copied input stream.
 			this.SetInputSegmentStream(this.InputSegmentStream);
-			this.OutputTimeStampStream = source.OutputTimeStampStream;
+			this.OutputTimeStampStream.Copy(source.OutputTimeStampStream);
 			this.SetOutputTimeStampStream(this.OutputTimeStampStream);
 			base.Copy(source);
 			this.Notify = true;
