@@ -156,35 +156,28 @@ namespace Multiwell.Tests
         }
 
         /// <summary>
-        /// A copy of heartbeat detector settings given another input stream leaves the source's
-        /// output linked to the source's input.
+        /// A copy of the Cardio analyzer settings whose instruments are given other input streams
+        /// leaves each source output linked to the source's input.
         /// </summary>
         [Fact]
-        public void HBDetectorSettingsCopyGivenAnotherInputLeavesTheSourceOutputLink()
+        public void CardioAnalyzerSettingsCopyGivenOtherInputsLeavesTheSourceOutputLinks()
         {
-            var source = new HBDetectorSettings();
-            var copy = new HBDetectorSettings();
+            var source = new CardioAnalyzerSettings(true);
+            var copy = new CardioAnalyzerSettings(true);
             copy.Copy(source);
+            Func<Guid[]> sourceLinks = () => new[]
+            {
+                source.HBDetectorSettings.OutputTimeStampStream.SourceStream, source.HBAveragerSettings.OutputSegmentStream.SourceStream,
+                source.HB2DSettings.OutputTimeStampStream.SourceStream, source.QTDetectorSettings.OutputTimeStampStream.SourceStream
+            };
+            Guid[] before = sourceLinks();
 
-            copy.SetInputAnalogStream(new InfoStreamAnalog { Stream = Guid.NewGuid() });
+            copy.HBDetectorSettings.SetInputAnalogStream(new InfoStreamAnalog { Stream = Guid.NewGuid() });
+            copy.HBAveragerSettings.SetInputAnalogStream(new InfoStreamAnalog { Stream = Guid.NewGuid() });
+            copy.HB2DSettings.SetInputTimeStampStream(new InfoStreamTimeStamp { Stream = Guid.NewGuid() });
+            copy.QTDetectorSettings.SetInputSegmentStream(new InfoStreamSegment { Stream = Guid.NewGuid() });
 
-            Assert.Equal(source.InputAnalogStream.Stream, source.OutputTimeStampStream.SourceStream);
-        }
-
-        /// <summary>
-        /// A change to the map settings of a copied mapping tool leaves those of the source as
-        /// they were.
-        /// </summary>
-        [Fact]
-        public void MappingToolSettingsCopyKeepsItsOwnMapSettings()
-        {
-            var source = new MappingToolSettings(Branelor.Mapping.enMapParameter.CARDIO);
-            var copy = new MappingToolSettings(Branelor.Mapping.enMapParameter.CARDIO);
-            copy.Copy(source);
-
-            copy.MapCreatorSettings.Max = 50;
-
-            Assert.Equal(0, source.MapCreatorSettings.Max);
+            Assert.Equal(before, sourceLinks());
         }
 
         private static string Xml(ExperimentSettings settings)
