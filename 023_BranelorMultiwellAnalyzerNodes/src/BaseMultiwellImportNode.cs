@@ -363,7 +363,7 @@ namespace Branelor.Multiwell.AnalyzerNodes
       {
         if (cts.Token.IsCancellationRequested)
         {
-          return;
+          break;
         }
 
         // The cutout is skipped for the whole analyzer file if any of its experiments asks to skip
