@@ -46,6 +46,14 @@ namespace Branelor.DataStream
                 Changed?.Invoke();
         }
 
+        /// <summary>Replaces the entities with those of another collection.</summary>
+        internal void CopyFrom(EntityCollection<T> source)
+        {
+            Clear();
+            foreach (T item in source)
+                Add(item);
+        }
+
         public void Remove(T item)
         {
             Remove(item.ID);

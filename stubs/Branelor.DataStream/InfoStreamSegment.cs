@@ -16,9 +16,7 @@ namespace Branelor.DataStream
         {
             CopyDescription(source);
             DataSubType = source.DataSubType;
-            Entities.Clear();
-            foreach (InfoSegment segment in source.Entities)
-                Entities.Add(segment);
+            Entities.CopyFrom(source.Entities);
         }
     }
 }

@@ -16,9 +16,7 @@ namespace Branelor.DataStream
         {
             CopyDescription(source);
             DataSubType = source.DataSubType;
-            Entities.Clear();
-            foreach (InfoTimeStamp timeStamp in source.Entities)
-                Entities.Add(timeStamp);
+            Entities.CopyFrom(source.Entities);
         }
     }
 }
