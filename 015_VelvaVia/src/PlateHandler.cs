@@ -420,8 +420,9 @@ namespace VelvaVia
 					catch (Exception ex)
 					{
 						// Any validation or device error is only logged. In that case the override
-						// set above stays armed and PlateSupportInfo.PlateType keeps its earlier
+						// set above is disarmed and PlateSupportInfo.PlateType keeps its earlier
 						// value.
+						overrideNextLayout = false;
 						Console.WriteLine("plate: " + ex.Message);
 					}
 
