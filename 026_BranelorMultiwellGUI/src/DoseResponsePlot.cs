@@ -1439,7 +1439,7 @@ namespace Branelor.Multiwell.GUI
             {
                 foreach (WellIdentifier well in points.Keys)
                 {
-                    if (Settings.Plate.Wells.ContainsKey(well.ID))
+                    if (Settings.Plate != null && Settings.Plate.Wells.ContainsKey(well.ID))
                     {
                         values += ",Well " + Settings.Plate.Wells[well.ID].Label;
                     }
@@ -1530,7 +1530,7 @@ namespace Branelor.Multiwell.GUI
             string values = "Dose,Mean CV";
             foreach (WellIdentifier well in cvPoints.Keys)
             {
-                if (Settings.Plate.Wells.ContainsKey(well.ID))
+                if (Settings.Plate != null && Settings.Plate.Wells.ContainsKey(well.ID))
                 {
                     values += ",CV Well " + Settings.Plate.Wells[well.ID].Label;
                 }
