@@ -846,8 +846,7 @@ namespace Branelor.Multiwell.GUI
             }
             this.ConstructDisplay();
 
-            // CV values are not auto-scaled, because ConstructDisplay resets scaleFactor to 1 for
-            // this style.
+            // CV values are not auto-scaled, because they are stored unscaled.
             if (Settings.DisplayStyle != DoseResponsePlotSettings.enDisplayStyle.CoefficientOfVariation)
             {
                 this.AdjustYAxis();
@@ -1132,9 +1131,8 @@ namespace Branelor.Multiwell.GUI
                     ConstructCVDisplay();
                     tChart.Axes.Left.Labels.ValueFormat = "#.00 \"x10\" E+0";
                     tChart.Axes.Left.Labels.Exponent = true;
-                    // CV values are stored unscaled, so the factor is set to 1 for this style. It
-                    // is not restored when the display switches back to another style.
-                    scaleFactor = 1;
+                    // CV values are stored unscaled. The factor stays that of the means, which are
+                    // still kept and shown again when the display switches back to another style.
                     break;
             }
             tChart.Axes.Bottom.Labels.Items.Clear();
