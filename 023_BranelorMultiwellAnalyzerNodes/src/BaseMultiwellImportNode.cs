@@ -1121,12 +1121,12 @@ namespace Branelor.Multiwell.AnalyzerNodes
       localSettings.Plate = plate;
 
       // update all InfoWells
-      foreach (var dose in tempResults.Doses.Values)
+      foreach (var dose in (addToExistingResults ? results : tempResults).Doses.Values)
       {
         foreach (var well in dose.Wells.Values)
         {
-          // Wells from the file are linked to the plate layout read from the same file. The key is
-          // well.ID.ID.
+          // Wells from the file, read into the shared or the temporary compound, are linked to the
+          // plate layout read from the same file. The key is well.ID.ID.
           well.WellInfo = plate.Wells[well.ID.ID];
         }
       }
