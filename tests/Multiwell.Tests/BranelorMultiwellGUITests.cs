@@ -209,17 +209,7 @@ namespace Multiwell.Tests
         {
             string dose = DilutionSeries.ControlLabel;
             var well = new WellIdentifier(Guid.NewGuid(), 0);
-            var compound = new Branelor.Multiwell.Results.ResultsCompound(1, -9);
-            compound.AddDose(dose);
-            compound.Doses[dose].AddCardioWell(well.ExperimentGuid, well.ID, null);
-            compound.Doses[dose].Wells[well].AddDefaultSegment();
-            foreach (int ch in new[] { 10, 11 })
-                compound.Doses[dose].Wells[well].AddChannel(ch);
-            compound.SetResultChannelsForWell(well, new[] { 10, 11 });
-            foreach (int ch in new[] { 10, 11 })
-                foreach (long t in new long[] { 0, 800000 + ch * 20000 })
-                    compound.AddNaPeak(new Branelor.Multiwell.Results.ChannelResultAddress(dose, well, 0, ch), new Branelor.CardioTools.NaPeak { MaximumTimeStamp = t }, Branelor.CardioTools.enHBTimeStampType.Maximum);
-            var results = compound.GetDoseResponse(Branelor.Multiwell.Results.Results.enParameter.RRInterval);
+            var results = RRIntervalDoseResponse(dose, well);
             using (var plot = new DoseResponsePlot(0))
             {
                 plot.Settings.Plate = TestPlates.TwoWells();
@@ -230,6 +220,50 @@ namespace Multiwell.Tests
                 plot.SetAllRawResults(results);
                 plot.AdjustYAxis();
                 Assert.Equal(results[dose].CVs[well], double.Parse(plot.GetData().Split('\n')[1].Split(',')[1], System.Globalization.CultureInfo.InvariantCulture), 9);
+            }
+        }
+
+        /// <summary>
+        /// The RR interval dose response of one well of two channels at the control dose, in µs.
+        /// </summary>
+        private static Dictionary<string, Branelor.Multiwell.Results.DoseResponseResult> RRIntervalDoseResponse(string dose, WellIdentifier well)
+        {
+            var compound = new Branelor.Multiwell.Results.ResultsCompound(1, -9);
+            compound.AddDose(dose);
+            compound.Doses[dose].AddCardioWell(well.ExperimentGuid, well.ID, null);
+            compound.Doses[dose].Wells[well].AddDefaultSegment();
+            foreach (int ch in new[] { 10, 11 })
+                compound.Doses[dose].Wells[well].AddChannel(ch);
+            compound.SetResultChannelsForWell(well, new[] { 10, 11 });
+            foreach (int ch in new[] { 10, 11 })
+                foreach (long t in new long[] { 0, 800000 + ch * 20000 })
+                    compound.AddNaPeak(new Branelor.Multiwell.Results.ChannelResultAddress(dose, well, 0, ch), new Branelor.CardioTools.NaPeak { MaximumTimeStamp = t }, Branelor.CardioTools.enHBTimeStampType.Maximum);
+            return compound.GetDoseResponse(Branelor.Multiwell.Results.Results.enParameter.RRInterval);
+        }
+
+        // Means scaled down to fit the axis keep their scale through a switch to the CV style and
+        // back: the same results loaded again export the same. A plot without a plate exports the
+        // wells under their numbers.
+        [Fact]
+        public void DoseResponsePlotKeepsTheMeansScaleThroughTheCVStyle()
+        {
+            string dose = DilutionSeries.ControlLabel;
+            var results = RRIntervalDoseResponse(dose, new WellIdentifier(Guid.NewGuid(), 0));
+            using (var plot = new DoseResponsePlot(0))
+            {
+                plot.Settings.Doses = new DilutionSeries(new List<long>(), true, false);
+                plot.Settings.DisplayStyle = DoseResponsePlotSettings.enDisplayStyle.MeanScatter;
+                plot.Settings.YAxisExponent = -6;
+                plot.Settings.ScalingAllowed = true;
+                plot.SetAllRawResults(results);
+                plot.AdjustYAxis();
+                string data = plot.GetData();
+                Assert.StartsWith("Dose,Mean,Well 1", data);
+                plot.Settings.DisplayStyle = DoseResponsePlotSettings.enDisplayStyle.CoefficientOfVariation;
+                plot.Settings.DisplayStyle = DoseResponsePlotSettings.enDisplayStyle.MeanScatter;
+                plot.SetAllRawResults(results);
+                plot.AdjustYAxis();
+                Assert.Equal(data, plot.GetData());
             }
         }
 
