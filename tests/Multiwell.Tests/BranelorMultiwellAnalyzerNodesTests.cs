@@ -117,6 +117,8 @@ namespace Multiwell.Tests
             Assert.Equal(59605, imported[exp].DataSourceSettings.ConversionFactor);
             Assert.Equal(-12, imported[exp].DataSourceSettings.SignalExponent);
             Assert.Equal(new[] { 1, 2 }, imported[exp].DataSourceSettings.OutputStreamElectrodeData.Entities.GetIDs().OrderBy(x => x));
+            // The results of this first import, read straight into the shared compound, are linked to the plate's wells.
+            Assert.All(analysis.Doses.Values.SelectMany(d => d.Wells.Values), w => Assert.Equal(w.ID.ID, w.WellInfo?.ID));
         }
 
         /// <summary>
